@@ -1,0 +1,23 @@
+using Definition.Enums;
+
+namespace CommonConfirmerBL
+{
+    public class CellValueConverterFactory
+    {
+        public static CellValueConverter NewCellValueConverter(ReadType readType)
+        {
+            // Only DigitalMark values get bracket reduction. Handwritten, OCR and any unlisted
+            // read type share the pass-through converter.
+            switch (readType)
+            {
+                case ReadType.DigitalMark:
+                    return new CellValueConverterDigitalMark();
+                case ReadType.Handwritten:
+                case ReadType.OCR:
+                default:
+                    return new CellValueConverter();
+            }
+        }
+
+    }
+}

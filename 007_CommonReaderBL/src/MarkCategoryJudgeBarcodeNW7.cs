@@ -1,0 +1,22 @@
+using System.Data;
+using Core;
+using Definition;
+
+namespace CommonReaderBL
+{
+    public class MarkCategoryJudgeBarcodeNW7 : MarkCategoryJudge
+    {
+        /// <summary>
+        /// Reads the field as an NW7 barcode and stores the text keyed by category and image order
+        /// number.
+        /// </summary>
+        public override void GetJudgeValue(System.Data.DataRow imageFileRow, int markCategoryID, ScannedDataEntity scannedDataEntity, SheetInfoEntity sheetInfoEntity, ReadSettingEntity readSettingEntity, byte[] byteArray, uint offBits, int bmpWidth, int bmpHeight, float horizontalResolution, float verticalResolution, LocationAdjuster locationAdjuster, bool isDebugMode)
+        {
+            string identifierString = BarCodeReader.ReadBarcode(imageFileRow, markCategoryID, scannedDataEntity, sheetInfoEntity, readSettingEntity, byteArray, offBits, bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, Definition.Enums.BarcodeType.Barcode_NW7, isDebugMode);
+            scannedDataEntity.AddBarcodeValue(markCategoryID, (int)imageFileRow.Field<long>("imageFileOrderNumber"), identifierString);
+
+
+        }
+
+    }
+}

@@ -1,0 +1,15 @@
+using CommonXDAO;
+using Core;
+using Core.BaseDAO;
+using Definition;
+
+
+namespace CommonSettingBL
+{
+    /// <summary>
+    /// This type declares no members.
+    /// </summary>
+    public class CommonSettingFacade
+    {
+    }
+}

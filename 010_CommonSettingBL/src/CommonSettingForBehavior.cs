@@ -1,0 +1,9 @@
+namespace CommonSettingBL
+{
+    /// <summary>
+    /// Empty class; it declares no members.
+    /// </summary>
+    class CommonSettingForBehavior
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Core;
+
+namespace Definition
+{
+    public partial class ScannedDataEntity : IGettableNumberSetting
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ScoringResultBL
+{
+    /// <summary>
+    /// This class has no members.
+    /// </summary>
+    public class FileCreator
+    {
+    }
+}

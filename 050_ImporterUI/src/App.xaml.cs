@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace ImporterUI
+{
+    public partial class App : Application
+    {
+    }
+}
