@@ -109,8 +109,8 @@ namespace AttendanceOutputUI
 				(object sender2, DoWorkEventArgs e2) =>
 				{
 					displayDt = DisplayDtCreatorIF.CreateDisplayAttendanceRateDt_View(testID, 
-					connectionString, Core.BaseDAO.DBType.EDU_SHIEN_DB,
-					connectionString, Core.BaseDAO.DBType.EDU_SHIEN_DB,
+					connectionString, Core.BaseDAO.DBType.SQLite,
+					connectionString, Core.BaseDAO.DBType.SQLite,
 					ChildrenSubjectIdList, dataUnitEntity, NamelistbasePropertiesDt, out subjectColumnNameList);
 					
 					foreach (DataColumn dc in displayDt.Columns)
@@ -282,7 +282,7 @@ namespace AttendanceOutputUI
 
 			Microsoft.Win32.SaveFileDialog dlg = new Microsoft.Win32.SaveFileDialog();
 			dlg.FileName = "出席率一覧_" + DataunitEntity.GetDataunitName(testID, connectionString, 
-				Core.BaseDAO.DBType.EDU_SHIEN_DB);
+				Core.BaseDAO.DBType.SQLite);
 			dlg.FileName = Normalization.ToSafetyName(dlg.FileName);
 			dlg.InitialDirectory = outputFilePath;
 			dlg.Filter = filter;

@@ -92,14 +92,14 @@ namespace AttendanceOutputUI
             // only after displayDt and the column name lists are filled.
             using (var r = new FormLoadingRing(new DoWorkEventHandler((sender,e)=>
             {
-                var namelistbaseTestID = DataunitEntity.GetNamelistParentIDForCorrectData(testID, dataUnitEntity, connectionString, BaseDAO.DBType.MsSql);
+                var namelistbaseTestID = DataunitEntity.GetNamelistParentIDForCorrectData(testID, dataUnitEntity, connectionString, BaseDAO.DBType.SQLite);
 
                 this.displayDt = AttendanceOutputIF.DisplayDtCreatorIF.CreateDisplayAttendanceDetailDt(testID,
                                                                                                         namelistbaseTestID,
                                                                                                         connectionString,
-                                                                                                        BaseDAO.DBType.MsSql,
+                                                                                                        BaseDAO.DBType.SQLite,
                                                                                                         connectionString,
-                                                                                                        BaseDAO.DBType.MsSql,
+                                                                                                        BaseDAO.DBType.SQLite,
                                                                                                         ChildrenTestIDList,
                                                                                                         dataUnitEntity,
                                                                                                         NamelistbasePropertiesDt,
@@ -284,7 +284,7 @@ namespace AttendanceOutputUI
             var saveFileDialog = new Microsoft.Win32.SaveFileDialog();
             // The file name is passed through ToSafetyName because the data unit name may contain
             // characters that cannot appear in a file name.
-            saveFileDialog.FileName = Normalization.ToSafetyName("科目別詳細_" + DataunitEntity.GetDataunitName(testID, connectionString, BaseDAO.DBType.MsSql));
+            saveFileDialog.FileName = Normalization.ToSafetyName("科目別詳細_" + DataunitEntity.GetDataunitName(testID, connectionString, BaseDAO.DBType.SQLite));
             saveFileDialog.InitialDirectory = OutputDir;
             saveFileDialog.Filter = filter;
             saveFileDialog.FilterIndex = 0;

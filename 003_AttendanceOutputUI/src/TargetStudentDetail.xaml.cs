@@ -82,7 +82,7 @@ namespace AttendanceOutputUI
             {
                 //集計対象学生詳細表示用データ
                 this.displayDt =
-                    DisplayDtCreatorIF.CreateDisplayTargetSutudentDetailDt_View(childrenYearIdList, connectionString, BaseDAO.DBType.SQLServer,
+                    DisplayDtCreatorIF.CreateDisplayTargetSutudentDetailDt_View(childrenYearIdList, connectionString, BaseDAO.DBType.SQLite,
                     TargetDataRow, PropertyKeyNameList, IsKeyNameList, out SubjectColumnNameList , Date);
 
                 foreach (DataColumn dc in this.displayDt.Columns)

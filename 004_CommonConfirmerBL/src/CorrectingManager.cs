@@ -172,7 +172,7 @@ namespace CommonConfirmerBL
         protected ScannedDataEntity GetScannedDataEntityFromDB(string connectionStringScannedData)
         {
             return new Definition.ScannedDataEntity(
-                connectionStringScannedData, Core.BaseDAO.DBType.MSAccess_2007);
+                connectionStringScannedData, Core.BaseDAO.DBType.SQLite);
         }
 
         protected MarkErrorSettingEntity CreateMarkErrorSettingEntity(string currentDirectoryPath,

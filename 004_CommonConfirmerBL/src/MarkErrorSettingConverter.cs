@@ -60,7 +60,7 @@ namespace CommonConfirmerBL
 					else
 					{
 						//dataunit_option.datafolderuser_id = XXX and dataunit_option.name = 'isUsedNamelist'
-						DataunitEntity dataunitEntity = new DataunitEntity(nameList.namelistEntity.ConnectionString, Core.BaseDAO.DBType.SQLITE_IWJ);
+						DataunitEntity dataunitEntity = new DataunitEntity(nameList.namelistEntity.ConnectionString, Core.BaseDAO.DBType.SQLite);
 						// The option value is read as text and parsed with bool.Parse, so a
 						// missing option throws on ToString and any text other than "True" or
 						// "False" (case-insensitive) throws FormatException.
@@ -71,7 +71,7 @@ namespace CommonConfirmerBL
 							// The valid vote count is the number of rows in the election setting
 							// table, so with no rows the upper bound passed on is 0 while the
 							// lower bound stays 1.
-							ElectionSettingEntity electionSettingEntity = new ElectionSettingEntity(nameList.namelistEntity.ConnectionString, nameList.namelistEntity.ParentID, null, Core.BaseDAO.DBType.SQLITE_IWJ);
+							ElectionSettingEntity electionSettingEntity = new ElectionSettingEntity(nameList.namelistEntity.ConnectionString, nameList.namelistEntity.ParentID, null, Core.BaseDAO.DBType.SQLite);
 							// 有効票数
 							maximumMarkCount = electionSettingEntity.DisplayElectionSettingDt.Rows.Count;
 

@@ -251,7 +251,7 @@ namespace CommonConfirmerBL
         /// <param name="markCategoryName"></param>
         private static bool CheckUseMarkCategory_ElectionManagement(NamelistEntity namelistEntity, string markCategoryName)
         {
-            DataunitEntity dataunitEntity = new DataunitEntity(namelistEntity.ConnectionString, Core.BaseDAO.DBType.SQLServer);
+            DataunitEntity dataunitEntity = new DataunitEntity(namelistEntity.ConnectionString, Core.BaseDAO.DBType.SQLite);
             // The option value must parse as "True" or "False"; anything else makes bool.Parse
             // throw.
             string useNamelist = dataunitEntity.GetOptionValue(namelistEntity.ParentID, "isUsedNamelist").ToString();

@@ -437,7 +437,7 @@ namespace CommonConfirmerUI
                 if (sheetNum == ""){
                     return 0;
                 }
-                QuestionSettingEntity qse = new QuestionSettingEntity(this.connectionString, dataunitId, this.sheetInfoEntity, sheetNum, Core.BaseDAO.DBType.MASTER);
+                QuestionSettingEntity qse = new QuestionSettingEntity(this.connectionString, dataunitId, this.sheetInfoEntity, sheetNum, Core.BaseDAO.DBType.SQLite);
                 double point = double.Parse(qse.PointAllocation.ToString());
 
                 return point;

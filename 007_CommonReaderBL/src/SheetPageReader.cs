@@ -1374,13 +1374,13 @@ namespace CommonReaderBL
             long sheetOrderNumber = Convert.ToInt64(imageFileRow["sheetOrderNumber"]);
 
             var qs = new QuestionSettingEntity(connctionString, jobDataUnitID, sheetInfoEntity, sheetType,
-                        Core.BaseDAO.DBType.SQLSERVER);
+                        Core.BaseDAO.DBType.SQLite);
             var questions = qs.QuestionDt.AsEnumerable();
 
             var lst = new QuestionSettingDsListGetter().GetQuestionSettingDsList(qs.DisplayQuestionSettingDt, qs.GetQuestionCategoryNameList());
 
             // 採点設定シートを参照して○、×を設定
-            using (var chrdao = new CommonXDAO.CharacterRecognitionDAO(connctionString, Core.BaseDAO.DBType.SQLSERVER))
+            using (var chrdao = new CommonXDAO.CharacterRecognitionDAO(connctionString, Core.BaseDAO.DBType.SQLite))
             {
                 chrdao.ConnectionOpen();
                 // The transaction is opened here, but only reads are done inside it.
@@ -1503,7 +1503,7 @@ namespace CommonReaderBL
             var connctionString = scannedDataEntity.GetConnectionString();
             long jobDataUnitID = (scannedDataEntity as ScannedDataEntityUseDataUnit).parentDataUnitID;
             var qs = new QuestionSettingEntity(connctionString, jobDataUnitID, sheetInfoEntity, sheetType,
-                        Core.BaseDAO.DBType.SQLSERVER);
+                        Core.BaseDAO.DBType.SQLite);
 
             var questionDrs = qs.QuestionDt.AsEnumerable();
 
@@ -1629,7 +1629,7 @@ namespace CommonReaderBL
                    Bitmap deleteLineBitmap, byte[] deleteLineByteArray, uint deleteLineOffBits, Bitmap rawImageBitmap,
                    IEnumerable<DataRow> questionDrs, float threshold1, float threshold2, string monoImageSaveFilePath, bool isQuestionnaire)
         {
-            using (var chrdao = new CommonXDAO.CharacterRecognitionDAO(connctionString, Core.BaseDAO.DBType.SQLSERVER))
+            using (var chrdao = new CommonXDAO.CharacterRecognitionDAO(connctionString, Core.BaseDAO.DBType.SQLite))
             {
                 chrdao.ConnectionOpen();
                 chrdao.BeginTransaction();

@@ -36,9 +36,9 @@ namespace CommonReaderIF
             Form readingForm,
             SheetSaveDirectoryPathCreator sheetSaveDirectoryPathCreator,
             Action<bool> setStartStopButtonEnableAction, Action<string> showScanSnapAlert,
-            BaseDAO.DBType scannedDataDbType = BaseDAO.DBType.PostgreSQL,
-            BaseDAO.DBType readSettingDbType = BaseDAO.DBType.PostgreSQL,
-            BaseDAO.DBType sheetInfoDbType = BaseDAO.DBType.PostgreSQL,
+            BaseDAO.DBType scannedDataDbType = BaseDAO.DBType.SQLite,
+            BaseDAO.DBType readSettingDbType = BaseDAO.DBType.SQLite,
+            BaseDAO.DBType sheetInfoDbType = BaseDAO.DBType.SQLite,
             int readCountLimit = 0,
             readSheettype sheetReadingMode = readSheettype.AutoReading)
         {

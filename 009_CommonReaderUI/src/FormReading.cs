@@ -72,9 +72,9 @@ namespace CommonReaderUI
             string title,
             string currentSaveDirecrotyPath,
             SheetSaveDirectoryPathCreator sheetSaveDirectoryPathCreator,
-            BaseDAO.DBType scannedDataDbType = BaseDAO.DBType.SQLITE,
-            BaseDAO.DBType readSettingDbType = BaseDAO.DBType.SQLITE,
-            BaseDAO.DBType sheetInfoDbTypes = BaseDAO.DBType.SQLITE,
+            BaseDAO.DBType scannedDataDbType = BaseDAO.DBType.SQLite,
+            BaseDAO.DBType readSettingDbType = BaseDAO.DBType.SQLite,
+            BaseDAO.DBType sheetInfoDbTypes = BaseDAO.DBType.SQLite,
             int readCountLimit = 0,
             Enums.readSheettype sheetReadingMode = Enums.readSheettype.normal
             )

@@ -162,7 +162,7 @@ namespace CommonSettingBL
             
             int sum_unit;
             string pageTypes;
-            using (ScannedDataDAO dao = new ScannedDataDAO(connectionString, Core.BaseDAO.DBType.OLE_DB,false))
+            using (ScannedDataDAO dao = new ScannedDataDAO(connectionString, Core.BaseDAO.DBType.Access,false))
             {
               
                 DataTable file = dao.GetImageFile();

@@ -13,7 +13,7 @@ namespace CommonSettingIF
 		/// Both database types default to OleDB, so callers on another provider must pass them
 		/// explicitly.
 		/// </summary>
-		public static void SetDefaultValue(string[] selectedSheetTypes, string connStringScannedData, string connStringSheetInfo, string customSheetInfoDirectoryPath, BaseDAO.DBType scannedDataDBType = BaseDAO.DBType.OleDB, BaseDAO.DBType sheetInfoSettingDBType = BaseDAO.DBType.OleDB)
+		public static void SetDefaultValue(string[] selectedSheetTypes, string connStringScannedData, string connStringSheetInfo, string customSheetInfoDirectoryPath, BaseDAO.DBType scannedDataDBType = BaseDAO.DBType.Access, BaseDAO.DBType sheetInfoSettingDBType = BaseDAO.DBType.Access)
 		{
 			CommonSettingBL.SetScannedDataDefaultValue(selectedSheetTypes, connStringScannedData, connStringSheetInfo, customSheetInfoDirectoryPath, scannedDataDBType, sheetInfoSettingDBType);
 		}

@@ -370,7 +370,7 @@ namespace CommonSettingUI
         {
             // The dialog is modal and its result is ignored. Nothing on this form is reloaded
             // afterwards.
-            var setting = new FormSetReadSetting(this.connStringReadSetting, BaseDAO.DBType.EliminationOthersButWriting, false);
+            var setting = new FormSetReadSetting(this.connStringReadSetting, BaseDAO.DBType.SQLite, false);
             setting.ShowDialog(this);
         }
 

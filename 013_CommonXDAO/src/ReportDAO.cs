@@ -12,7 +12,7 @@ namespace CommonXDAO
         #endregion
         private XControler xc;
 
-        public ReportDAO(string connectionString, DBType targetD) : base(connectionString, DBType.SQLITE)
+        public ReportDAO(string connectionString, DBType targetD) : base(connectionString, DBType.SQLite)
         {
             this.xc = new XControler(System.IO.Path.Combine(
                 System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),

@@ -12,7 +12,7 @@ namespace CommonXDAO
 	{
 		private XControler xc;
 		public ScorerDAO(string connectionString)
-			:base(connectionString, DBType.PostgreSQL)
+			:base(connectionString, DBType.SQLite)
 		{
 			xc = new XControler(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "ScorerQuery.sssetting"));
 		}

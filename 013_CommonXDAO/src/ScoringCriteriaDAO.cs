@@ -25,7 +25,7 @@ namespace CommonXDAO
 		private const string COLUMNNAMES_OPTIONNAME = "optionName";
 
 		public ScoringCriteriaDAO(string connectionString)
-			:base(connectionString, DBType.PostgreSQL)
+			:base(connectionString, DBType.SQLite)
 		{
 			xc = new XControler(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "ScoringCriteriaQuery.sssetting"));
 		}

@@ -12,7 +12,7 @@ namespace CommonXDAO {
 		private XControler xc;
 
 		public UserInfoDAO(String connectionString)
-			: base(connectionString, BaseDAO.DBType.SQL_SERVER) {
+			: base(connectionString, BaseDAO.DBType.SQLite) {
 			// コントロールファイルを開く
 			string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			xc = new XControler(Path.Combine(dir, @"UserInfoQuery.sssetting"));

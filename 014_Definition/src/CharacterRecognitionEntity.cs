@@ -10,7 +10,7 @@ namespace Definition
     {
         public static void RemoveCharacterRecognitionData(string connectionString, long parentID)
         {
-            using (CharacterRecognitionDAO characterRecognitionDAO = new CharacterRecognitionDAO(connectionString, DBType.MySql))
+            using (CharacterRecognitionDAO characterRecognitionDAO = new CharacterRecognitionDAO(connectionString, DBType.SQLite))
             {
                 // Settings are deleted before values for the same parentID, both through one DAO
                 // instance disposed afterwards.
@@ -22,7 +22,7 @@ namespace Definition
         public static CharacterRecognitionTypeEnum GetCharacterRecognitionType(string questionName, string connectionString, long parentID)
         {
             List<CharacterRecognitionSetting> characterRecognitionSettings = null;
-            using (CharacterRecognitionDAO characterRecognitionDAO = new CharacterRecognitionDAO(connectionString, DBType.MySql))
+            using (CharacterRecognitionDAO characterRecognitionDAO = new CharacterRecognitionDAO(connectionString, DBType.SQLite))
             {
                 characterRecognitionSettings = characterRecognitionDAO.GetCharacterRecognitionSetting(parentID);
             }

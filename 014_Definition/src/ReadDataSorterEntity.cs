@@ -247,7 +247,7 @@ namespace Definition
 
                     // The destination entity is always opened as SQL Server, whatever targetDBType
                     // says.
-                    var destScannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connectionString, destID, DBType.SQLServer);
+                    var destScannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connectionString, destID, DBType.SQLite);
                     var destDataRows = destScannedDataEntity.GetScannedDataPages();
 
                     var sourceDataRows = sourceScannedDataEntity.GetScannedDataPages();

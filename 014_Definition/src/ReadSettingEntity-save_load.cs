@@ -25,8 +25,8 @@ namespace Definition
         public static ReadSettingEntity CreateReadSettingEntity(string connectionString)
         {
             // Delegates with SQL Server as the database type, so the result matches calling the
-            // two-argument overload with DBType.MSSQLServer.
-            return ReadSettingEntity.CreateReadSettingEntity(connectionString, DBType.MSSQLServer);
+            // two-argument overload with DBType.SQLite.
+            return ReadSettingEntity.CreateReadSettingEntity(connectionString, DBType.SQLite);
         }
 
         /// <summary>
@@ -242,7 +242,7 @@ namespace Definition
         /// データベースを更新します。
         /// </summary>
         /// <param name="connectionString"></param>
-        public void UpdateDataBase(string connectionString,DBType targetDB = DBType.MSSQLServer)
+        public void UpdateDataBase(string connectionString,DBType targetDB = DBType.SQLite)
         {
             ReadSettingDAO readSettingDAO = new ReadSettingDAO(connectionString, targetDB);
             // Writes back the DataSet as edited in memory, including rows marked deleted by the

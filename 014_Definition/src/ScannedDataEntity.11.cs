@@ -30,7 +30,7 @@ namespace Definition
         /// <summary>
         /// The data access object is disposed as soon as the settings table has been read.
         /// </summary>
-        public static DataTable GetStringConvertSetting(string connectionString, BaseDAO.DBType dBType = BaseDAO.DBType.SqlServer)
+        public static DataTable GetStringConvertSetting(string connectionString, BaseDAO.DBType dBType = BaseDAO.DBType.SQLite)
         {
             using (ScannedDataDAO sDao = new ScannedDataDAO(connectionString, dBType, false))
                 return sDao.GetStringConvertSetting();

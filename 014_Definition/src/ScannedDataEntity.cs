@@ -78,7 +78,7 @@ namespace Definition
         [Obsolete("引数でDBTypeを指定してください")]
         public static ScannedDataEntity CreateScannedDataEntity(string connectionString)
         {
-            return CreateScannedDataEntity(connectionString, DBType.Sqlite);
+            return CreateScannedDataEntity(connectionString, DBType.SQLite);
         }
 
         public string GetConnectionString()
@@ -142,7 +142,7 @@ namespace Definition
         /// <summary>
         /// Loads everything through one DAO; the DAO is disposed before the dictionaries are built.
         /// </summary>
-        public ScannedDataEntity(string scannedDataConnectionString, DBType targetDBType = DBType.Sqlite)
+        public ScannedDataEntity(string scannedDataConnectionString, DBType targetDBType = DBType.SQLite)
             : this()
         {
             connectionString = scannedDataConnectionString;

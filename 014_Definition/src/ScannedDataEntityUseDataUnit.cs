@@ -26,7 +26,7 @@ namespace Definition
 		/// Marked as an error so callers must pass parentDataUnitID; the body can never be reached.
 		/// </summary>
 		[Obsolete("オーバーロードされたメソッドを使用してください", true)]
-		public static new ScannedDataEntity CreateScannedDataEntity(string connectionString, DBType targetDBType = DBType.Job)
+		public static new ScannedDataEntity CreateScannedDataEntity(string connectionString, DBType targetDBType = DBType.SQLite)
 		{
 			throw new System.Exception();
 		}
@@ -577,7 +577,7 @@ namespace Definition
 		}
 
 
-		public static DataTable GetStringConvertSettingByParentDataUnitID(long parentDataUnitID, string connectionString, DBType dBType = DBType.Scanned)
+		public static DataTable GetStringConvertSettingByParentDataUnitID(long parentDataUnitID, string connectionString, DBType dBType = DBType.SQLite)
 		{
 			using (ScannedDataDAO dao = new ScannedDataDAO(connectionString, dBType, false))
 			{

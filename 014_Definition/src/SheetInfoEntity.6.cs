@@ -153,7 +153,7 @@ namespace Definition
         /// <param name="connStringSheetInfo"></param>
         /// <param name="customSheetDirectoryPath"></param>
         /// <returns></returns>
-        public static DataRow[] GetAllSheets(string connStringSheetInfo, string customSheetDirectoryPath, BaseDAO.DBType targetDB = BaseDAO.DBType.SQLServer, List<string> ignoreClassNamePartList = null)
+        public static DataRow[] GetAllSheets(string connStringSheetInfo, string customSheetDirectoryPath, BaseDAO.DBType targetDB = BaseDAO.DBType.SQLite, List<string> ignoreClassNamePartList = null)
         {
             List<DataRow> sheetRowList = new List<DataRow>();
             // Custom sheets come before the standard ones in the result, and each group keeps its

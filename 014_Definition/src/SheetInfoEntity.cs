@@ -366,7 +366,7 @@ namespace Definition
         [Obsolete("引数でDBTypeを指定してください")]
         public static SheetInfoEntity CreateSheetInfoEntity(string connectionString, string customSheetDirectoryPath, IEnumerable<string> sheetTypes)
         {
-            return SheetInfoEntity.CreateSheetInfoEntity(connectionString, customSheetDirectoryPath, sheetTypes, BaseDAO.DBType.SQLiteDatabase);
+            return SheetInfoEntity.CreateSheetInfoEntity(connectionString, customSheetDirectoryPath, sheetTypes, BaseDAO.DBType.SQLite);
         }
 
         public int GetScanningSide()

@@ -24,7 +24,7 @@ namespace DigiRakuDAO
         public IndividualCellValueDAO(string connectionString,
                                       long     parentDataUnit)
                                      : base(connectionString,
-                                            BaseDAO.DBType.SqlServer)
+                                            BaseDAO.DBType.SQLite)
         {
             this.parentDataUnit = parentDataUnit;
             // The query file is resolved next to this assembly, not the working directory, so it

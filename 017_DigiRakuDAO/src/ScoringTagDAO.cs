@@ -78,7 +78,7 @@ namespace DigiRakuDAO
         public ScoringTagDAO(string connectionString,
                              long parentDataUnit)
                             : base(connectionString,
-                                   BaseDAO.DBType.SqlServer)
+                                   BaseDAO.DBType.SQLite)
         {
             this.parentDataUnit = parentDataUnit;
             this.xc = new XControler(Path.Combine(

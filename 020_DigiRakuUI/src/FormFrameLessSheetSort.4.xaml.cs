@@ -54,7 +54,7 @@ namespace DigiRakuUI
                                         this.scannedDataEntity.GetConnectionString(),
                                         this.dataUnitID,
                                         basePropertiesDt,
-                                        Core.BaseDAO.DBType.SQLSERVER);
+                                        Core.BaseDAO.DBType.SQLite);
 
                 keyNames = namelistEntity.GetKeyPropertyNameList();
 
@@ -64,7 +64,7 @@ namespace DigiRakuUI
 
                 DataTable dt = namelistEntity.DisplayNamelistDt.Copy();
                 DataTable faDt = new DataTable();
-                using (AttendanceDAO attendDao = new AttendanceDAO(this.scannedDataEntity.GetConnectionString(), Core.BaseDAO.DBType.SQLSERVER))
+                using (AttendanceDAO attendDao = new AttendanceDAO(this.scannedDataEntity.GetConnectionString(), Core.BaseDAO.DBType.SQLite))
                 {
                     faDt = attendDao.GetFrameLessAbsenceTable(this.dataUnitID);
                 }
@@ -77,7 +77,7 @@ namespace DigiRakuUI
                                                     this.scannedDataEntity.GetConnectionString(),
                                                     examDataunitId,
                                                     null,
-                                                    Core.BaseDAO.DBType.SQLSERVER);
+                                                    Core.BaseDAO.DBType.SQLite);
                     adoptedFlNamelist.Add(useNamelistEntity);
                 }
                 // A non-empty roster from the first exam data unit replaces the base roster. The

@@ -304,7 +304,7 @@ namespace DigiRakuUI
         private void GetCorrectAnswer()
         {
             long id = (scannedDataEntity as ScannedDataEntityUseDataUnit).parentDataUnitID;
-            var dao = new CommonXDAO.CharacterRecognitionDAO(scannedDataEntity.GetConnectionString(), Core.BaseDAO.DBType.PostgreSQL);
+            var dao = new CommonXDAO.CharacterRecognitionDAO(scannedDataEntity.GetConnectionString(), Core.BaseDAO.DBType.SQLite);
             List<Core.CharacterRecognition.CharacterRecognitionSetting> settings = dao.GetCharacterRecognitionSetting(id);
             if (IsGroup)
             {

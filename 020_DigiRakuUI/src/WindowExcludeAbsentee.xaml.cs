@@ -65,7 +65,7 @@ namespace DigiRakuUI
         /// <param name="e"></param>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            using (AttendanceDAO dao = new AttendanceDAO(this.scannedDataEntity.GetConnectionString(), BaseDAO.DBType.SQLITE))
+            using (AttendanceDAO dao = new AttendanceDAO(this.scannedDataEntity.GetConnectionString(), BaseDAO.DBType.SQLite))
             {
                 this.AbsenceDt = dao.GetFrameLessAbsenceTable(this.dataUnitID);
 
@@ -461,7 +461,7 @@ namespace DigiRakuUI
                 }
             }
 
-            using (AttendanceDAO dao = new AttendanceDAO(this.scannedDataEntity.GetConnectionString(), BaseDAO.DBType.SQLITE))
+            using (AttendanceDAO dao = new AttendanceDAO(this.scannedDataEntity.GetConnectionString(), BaseDAO.DBType.SQLite))
             {
                 // The whole AbsenceDt is written, including rows for students who were not shown
                 // in the grid.

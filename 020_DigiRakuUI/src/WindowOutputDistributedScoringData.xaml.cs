@@ -190,8 +190,8 @@ namespace DigiRakuUI
 						// scorer busy on this data unit gets the "working" message below.
 						if (DigiRakuCore.LicenseForPP.IsLicenseForPP())
 						{
-							existsPreScorerSettingWorkingUser = WorkingUserForDigitalScoring.CheckExistsPreScorerSettingWorkingUser_PP(this.scannedDataConnectionString, Core.BaseDAO.DBType.Original, scorerData.DataFolderUserID, dataUnitID);
-							if (!existsPreScorerSettingWorkingUser && WorkingUserForDigitalScoring.CheckExistsPreScorerSettingWorkingUser_PP(this.scannedDataConnectionString, Core.BaseDAO.DBType.Original, scorerData.DataFolderUserID))
+							existsPreScorerSettingWorkingUser = WorkingUserForDigitalScoring.CheckExistsPreScorerSettingWorkingUser_PP(this.scannedDataConnectionString, Core.BaseDAO.DBType.SQLite, scorerData.DataFolderUserID, dataUnitID);
+							if (!existsPreScorerSettingWorkingUser && WorkingUserForDigitalScoring.CheckExistsPreScorerSettingWorkingUser_PP(this.scannedDataConnectionString, Core.BaseDAO.DBType.SQLite, scorerData.DataFolderUserID))
 							{
 								MessageBox.Show(string.Format("オフライン分散採点中の採点者が選択されています。\r\n採点を完了しオフライン分散採点結果データ取り込み後に再度実施してください。", scorerData.UserName), ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), MessageBoxButton.OK, MessageBoxImage.Asterisk);
 								return;
@@ -200,7 +200,7 @@ namespace DigiRakuUI
 						else
 						{
 							Definition.License.License license = new Definition.License.License(scorerData.LicenseCode);
-							existsPreScorerSettingWorkingUser = WorkingUserForDigitalScoring.CheckExistsPreScorerSettingWorkingUser(this.scannedDataConnectionString, Core.BaseDAO.DBType.Original, license, dataUnitID);
+							existsPreScorerSettingWorkingUser = WorkingUserForDigitalScoring.CheckExistsPreScorerSettingWorkingUser(this.scannedDataConnectionString, Core.BaseDAO.DBType.SQLite, license, dataUnitID);
 						}
 						// Any selected scorer who is busy on any data unit stops the whole export
 						// before anything is written.
@@ -218,7 +218,7 @@ namespace DigiRakuUI
 				foreach (long dataUnitID in this.dataUnitIDList)
 				{
 					// PreScorerSetting情報をScorerSettingへ登録
-					if (ScannedDataEntityUseDataUnit.GetExistReadSheet(scannedDataConnectionString, dataUnitID, Core.BaseDAO.DBType.Original))
+					if (ScannedDataEntityUseDataUnit.GetExistReadSheet(scannedDataConnectionString, dataUnitID, Core.BaseDAO.DBType.SQLite))
 					{
 						using (ScorerDAO scorerDAO = new ScorerDAO(scannedDataConnectionString))
 						{
@@ -227,15 +227,15 @@ namespace DigiRakuUI
 								// Only this data unit's sheet type is loaded, and it is passed
 								// both as the list and as its first element.
 								string[] sheetTypes = new string[] { this.dataunitEntity.GetOptionValue(dataUnitID, "SheetType") };
-								SheetInfoEntity sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(this.sheetInfoConnectionString, this.customSheetDirectoryPath, sheetTypes, Core.BaseDAO.DBType.Original);
-								QuestionSettingEntity questionSettingEntity =new QuestionSettingEntityWithScorer(this.scannedDataConnectionString, dataUnitID, sheetInfoEntity, sheetTypes[0], Core.BaseDAO.DBType.Original);
+								SheetInfoEntity sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(this.sheetInfoConnectionString, this.customSheetDirectoryPath, sheetTypes, Core.BaseDAO.DBType.SQLite);
+								QuestionSettingEntity questionSettingEntity =new QuestionSettingEntityWithScorer(this.scannedDataConnectionString, dataUnitID, sheetInfoEntity, sheetTypes[0], Core.BaseDAO.DBType.SQLite);
 
-								WorkingUserForDigitalScoring.UpdateWorkingState(this.scannedDataConnectionString, Core.BaseDAO.DBType.Original, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.PreScorerSetting, dataUnitID);
+								WorkingUserForDigitalScoring.UpdateWorkingState(this.scannedDataConnectionString, Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.PreScorerSetting, dataUnitID);
 								ScorerIF scorerSettingIF = new ScorerIF(this.scannedDataConnectionString, dataUnitID);
 								DataTable scorerSettingTable = scorerSettingIF.PreScorerSettingConvertToScorerSetting(questionSettingEntity);
 								scorerSettingIF.UpdateData(scorerSettingTable, null);
 								scorerDAO.DeletePreScorerTableDataUnitID(dataUnitID);
-								WorkingUserForDigitalScoring.UpdateWorkingState(this.scannedDataConnectionString, Core.BaseDAO.DBType.Original, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.None, dataUnitID);
+								WorkingUserForDigitalScoring.UpdateWorkingState(this.scannedDataConnectionString, Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.None, dataUnitID);
 							}
 							// The using block already disposes scorerDAO; this Dispose runs
 							// earlier, on the same object.
@@ -293,7 +293,7 @@ namespace DigiRakuUI
             using (FormLoadingRing fLoading = new FormLoadingRing(
                 (sender2, e2) =>
                 {
-                    DataRow[] workingUserTable = WorkingUserForDigitalScoring.CheckExistsOnlineScoringGradedWorkingUserForDataUnitID_PP(settingConnectionString, BaseDAO.DBType.Original, Definition.License.License.GetLicense(), dataUnitID);
+                    DataRow[] workingUserTable = WorkingUserForDigitalScoring.CheckExistsOnlineScoringGradedWorkingUserForDataUnitID_PP(settingConnectionString, BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), dataUnitID);
                     int cntWorkingUserOnline = workingUserTable.Count();
 
                     //カウントが1以上であれば
@@ -318,7 +318,7 @@ namespace DigiRakuUI
                                 if (uploadFile != null)
                                 {
                                     //添付ファイルがあれば配布処理状態を配布待ち状態に戻す
-                                    WorkingUser.RemoveOnlineWorkingStateUserOneTest(settingConnectionString, BaseDAO.DBType.Original, dataFolderUserId, dataUnitID);
+                                    WorkingUser.RemoveOnlineWorkingStateUserOneTest(settingConnectionString, BaseDAO.DBType.SQLite, dataFolderUserId, dataUnitID);
 
                                     //zipファイルを削除する
                                     try

@@ -279,7 +279,7 @@ namespace DataunitBL
                                     // dbType_QuestionSetting says.
                                     CommonSettingBL.ScannedDataDefaultValueSetterBL.CopyScannedDataImageFile(settingName, sheetTypeConvert, connectionString, newTestID, 
                                         testID, sheetInfoEntity.connectionString, customSheetDirectoryPath,
-                            BaseDAO.DBType.SQLServer, BaseDAO.DBType.SQLServer);
+                            BaseDAO.DBType.SQLite, BaseDAO.DBType.SQLite);
                                 }
                             }
 
@@ -324,7 +324,7 @@ namespace DataunitBL
                 ScannedDataEntity sourceScannedDatasourcescannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(
                     connectionString_QuestionSetting,
                     sourceExamID,
-                    BaseDAO.DBType.SQLServer,
+                    BaseDAO.DBType.SQLite,
                     true,
                     false,
                     false);
@@ -348,7 +348,7 @@ namespace DataunitBL
                 ScannedDataEntity newExamScannedDatasourcescannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(
                     connectionString_QuestionSetting,
                     newExamID,
-                    BaseDAO.DBType.SQLServer,
+                    BaseDAO.DBType.SQLite,
                     true,
                     false,
                     false);
@@ -496,7 +496,7 @@ namespace DataunitBL
 
                             var sourcedataunitEntity = sheetInfoEntity;
                             DigiRakuFreeFormatIF.IF objDigiRakuFreeFormatIF = new DigiRakuFreeFormatIF.IF
-                                (sourcedataunitEntity.connectionString, customSheetDirectoryPath, new string[] { sheetType }, BaseDAO.DBType.SQLServer, connectionString, destParentID, isFrameLess);
+                                (sourcedataunitEntity.connectionString, customSheetDirectoryPath, new string[] { sheetType }, BaseDAO.DBType.SQLite, connectionString, destParentID, isFrameLess);
                             List<string> questionItemNameList = new List<string>();
                             List<long> sheetAngleList = new List<long>();
                             DataTable questionSettingDt = objDigiRakuFreeFormatIF.createQuestionSettingDt();
@@ -605,7 +605,7 @@ namespace DataunitBL
 
 
 
-                            var characterRecognitionDAO = new CommonXDAO.CharacterRecognitionDAO(dataunitEntity.ConnectionString, BaseDAO.DBType.SQLServer);
+                            var characterRecognitionDAO = new CommonXDAO.CharacterRecognitionDAO(dataunitEntity.ConnectionString, BaseDAO.DBType.SQLite);
                             // The settings are read from the source test and saved under the new
                             // test ID.
                             var characterRecognitionSettingList = characterRecognitionDAO.GetCharacterRecognitionSetting(sourceParentID);

@@ -563,9 +563,9 @@ namespace DataunitBL
                     }
                     //文字認識詳細設定コードを返還するデータテーブルが一致しない場合移動はできない
                     //nmsScannedDataEntityを作成し他階層を含めて丸ごと取得する方法を選択
-                    ScannedDataEntityUseDataUnit srcNmsScannedData = new ScannedDataEntityUseDataUnit(dataunitEntity.ConnectionString, dataunitID, DBType.MySql, isNotUsedDataUnit: true);
+                    ScannedDataEntityUseDataUnit srcNmsScannedData = new ScannedDataEntityUseDataUnit(dataunitEntity.ConnectionString, dataunitID, DBType.SQLite, isNotUsedDataUnit: true);
                     DataTable srcDt = CommonSettingBL.StringConvertSettingBL.GetStringConvertSettingTable(srcNmsScannedData);
-                    ScannedDataEntityUseDataUnit dstNmsScannedData = new ScannedDataEntityUseDataUnit(dataunitEntity.ConnectionString, targetDataunitID, DBType.MySql, isNotUsedDataUnit: true);
+                    ScannedDataEntityUseDataUnit dstNmsScannedData = new ScannedDataEntityUseDataUnit(dataunitEntity.ConnectionString, targetDataunitID, DBType.SQLite, isNotUsedDataUnit: true);
                     DataTable dstDt = CommonSettingBL.StringConvertSettingBL.GetStringConvertSettingTable(dstNmsScannedData);
                     // The rows must match in both content and order, because SequenceEqual
                     // compares them in sequence.

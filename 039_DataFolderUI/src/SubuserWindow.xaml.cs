@@ -61,7 +61,7 @@ namespace DataFolderUI
             {
 				var licenseCode = licenseCodes[0];
                 //削除できるか
-                if (DataFolderIF.WorkingUser.CheckDeletableSubuser(this.connectionStringQuestionSetting, DBType.MariaDB, licenseCode))
+                if (DataFolderIF.WorkingUser.CheckDeletableSubuser(this.connectionStringQuestionSetting, DBType.SQLite, licenseCode))
                 {
                     //採点者を削除
                     DataTable checkOnlineUsePrivUserID;

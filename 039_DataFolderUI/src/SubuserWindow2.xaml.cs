@@ -65,7 +65,7 @@ namespace DataFolderUI
 				// selected.
 				var id = ids[0];
 				//削除できるか
-				if (DataFolderIF.WorkingUser.CheckDeletableSubuser_PP(this.connectionStringQuestionSetting, DBType.MariaDB, id))
+				if (DataFolderIF.WorkingUser.CheckDeletableSubuser_PP(this.connectionStringQuestionSetting, DBType.SQLite, id))
 				{
 					//採点者を削除
 					DataTable checkOnlineUsePrivUserID;
@@ -112,7 +112,7 @@ namespace DataFolderUI
 		{
 			using (var frm = new FormLoadingRing((sender2, e2) =>
 				{
-					var workingUsers = DataFolderIF.WorkingUserForDigitalScoring.CheckExistsOnlineScoringGradedWorkingUserForUserID_PP(settingConnectionString, DBType.MariaDB, Definition.License.License.GetLicense(), dataFolderUserId);
+					var workingUsers = DataFolderIF.WorkingUserForDigitalScoring.CheckExistsOnlineScoringGradedWorkingUserForUserID_PP(settingConnectionString, DBType.SQLite, Definition.License.License.GetLicense(), dataFolderUserId);
 					//該当する採点者（未PWでも採点済みユーザー）が存在する
 					if (workingUsers.Count() > 0)
 					{
@@ -125,7 +125,7 @@ namespace DataFolderUI
 							if (mergedFileFullpath != null)
 							{
 								//ワーキングユーザーのオンライン個別採点中情報を削除
-								DataFolderIF.WorkingUser.RemoveOnlineWorkingStateSeleteScorer(settingConnectionString, DBType.MariaDB, Convert.ToInt64(dr["DATAFOLDERUSERID"]), workingDataUnitId);
+								DataFolderIF.WorkingUser.RemoveOnlineWorkingStateSeleteScorer(settingConnectionString, DBType.SQLite, Convert.ToInt64(dr["DATAFOLDERUSERID"]), workingDataUnitId);
 								// A failed file delete is ignored, because the working state has
 								// already been cleared.
 								try

@@ -41,7 +41,7 @@ namespace MarkKun3
             downloadDataEntity_GGLCLSRM = _downloadDataEntity_GGLCLSRM;
             connStringScannedData = _connStringScannedData;
             currentSaveDirectoryPath = _currentSaveDirectoryPath;
-            scannedDataEntity = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, dataunitID, Core.BaseDAO.DBType.SQLITE, true, false, false);
+            scannedDataEntity = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, dataunitID, Core.BaseDAO.DBType.SQLite, true, false, false);
         }
 
         /// <summary>

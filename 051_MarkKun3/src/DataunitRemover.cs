@@ -49,7 +49,7 @@ namespace MarkKun3 {
         // 文字認識のキャッシュ
         CharacterRecognitionEntity.RemoveCharacterRecognitionData(connectionString, deleteID);
         // タグ付け情報
-        QuestionSettingEntity.deleteQUESTIONTABLEGROUPOWNER(dataunitEntity.ConnectionString, DBType.ACCESS, deleteID);
+        QuestionSettingEntity.deleteQUESTIONTABLEGROUPOWNER(dataunitEntity.ConnectionString, DBType.SQLite, deleteID);
 
         // 要素情報の種類
         DataunitType dataType = dataunitEntity.GetDataunitType(deleteID);

@@ -302,7 +302,7 @@ namespace MarkKun3
 		private bool checkAccessibleDataFolder(string scannedDataConnectionString)
         {
 			//データフォルダヘのアクセス可能状態を確認
-			if (Accessibility.CheckAccessible(DataFolderUserEntity.GetDataFolderUserEntity(scannedDataConnectionString, DBType.SQLServer, false), scannedDataConnectionString))
+			if (Accessibility.CheckAccessible(DataFolderUserEntity.GetDataFolderUserEntity(scannedDataConnectionString, DBType.SQLite, false), scannedDataConnectionString))
 			{
 				return true;
 			}
@@ -365,28 +365,28 @@ namespace MarkKun3
 			string scannedDataConnectionString = "Data Source=" + scannedDataFilePath + ";Cache=Shared;PRAGMA journal_mode=WAL;";
 
 			//データフォルダのユーザーテーブルが存在しない場合はテーブル作成
-			DataFolderUserEntity.CreateDbTable(scannedDataConnectionString, DBType.SQLServer, true);
+			DataFolderUserEntity.CreateDbTable(scannedDataConnectionString, DBType.SQLite, true);
 
 			//ワーキングユーザーテーブルの作成
-			WorkingUser.CreateDbTable(scannedDataConnectionString, DBType.SQLServer);
+			WorkingUser.CreateDbTable(scannedDataConnectionString, DBType.SQLite);
 
 			// 設問設定テーブル作成
-			QuestionSettingEntity.CreateDbTable(scannedDataConnectionString, DBType.SQLServer);
+			QuestionSettingEntity.CreateDbTable(scannedDataConnectionString, DBType.SQLite);
 
 			// 採点者テーブルのカラム追加(すでに存在する場合は追加しない)
 			ScorerEntity.CheckAndAddSheetOrderNumberColumn(scannedDataConnectionString);
 
 			// 採点者のテーブル
-			ScorerEntity.CreateDbTable(scannedDataConnectionString, DBType.SQLServer);
+			ScorerEntity.CreateDbTable(scannedDataConnectionString, DBType.SQLite);
 
 			// モノクロ二値化画像のテーブル
-			UseMonochromeImageEntity.CreateDbTable(scannedDataConnectionString, DBType.SQLServer);
+			UseMonochromeImageEntity.CreateDbTable(scannedDataConnectionString, DBType.SQLite);
 
 			// 欠席情報のテーブルを作成する
-			AttendanceEntity.CreateFrameLessAbsenceTable(scannedDataConnectionString, DBType.SQLServer);
+			AttendanceEntity.CreateFrameLessAbsenceTable(scannedDataConnectionString, DBType.SQLite);
 
 			//ScannedDataテーブルにIsAlignedカラムの追加
-			ScannedDataEntity.AddIsAlignedColumn(scannedDataConnectionString, DBType.SQLServer);
+			ScannedDataEntity.AddIsAlignedColumn(scannedDataConnectionString, DBType.SQLite);
 		}
 
 		/// <summary>
@@ -395,7 +395,7 @@ namespace MarkKun3
 		/// <param name="connStringReadSetting"></param>
 		public void AddColumnToReadSettingDB(string connStringReadSetting)
         {
-			ReadSettingEntity.AddUsesImageAligner(connStringReadSetting, DBType.SQLServer);
+			ReadSettingEntity.AddUsesImageAligner(connStringReadSetting, DBType.SQLite);
 		}
 
 		/// <summary>
@@ -407,7 +407,7 @@ namespace MarkKun3
 			if (Definition.License.License.GetLicense().IsRegistedLicense)
 			{
 				// 管理ユーザー情報を取得
-				var p = DataFolderUserEntity.GetDataFolderUserEntity(scannedDataConnectionString, DBType.SQLServer, false);
+				var p = DataFolderUserEntity.GetDataFolderUserEntity(scannedDataConnectionString, DBType.SQLite, false);
 
 				//ユーザー名を書き換える
 				p.SetPcAccountName(Definition.License.License.GetLicense().LicenseCode);
@@ -424,7 +424,7 @@ namespace MarkKun3
 
 			if (license.IsRegistedLicense)
 			{
-				var p = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, DBType.SQLServer, false);
+				var p = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, DBType.SQLite, false);
 
 				//管理ユーザーを取得
 				Definition.License.License administratorLicense = p.GetAdministratorLicense();
@@ -474,7 +474,7 @@ namespace MarkKun3
 				ucTestButton.btnScoring.IsEnabled = ucTestButton.btnCorrect.IsEnabled;
 
 				//管理ユーザーを取得
-				Definition.License.License administratorLicense = DataFolderUserEntity.GetAdministratorLicense(settingConnectionString, DBType.SQLServer);
+				Definition.License.License administratorLicense = DataFolderUserEntity.GetAdministratorLicense(settingConnectionString, DBType.SQLite);
 
 				if (license.IsAdministrator(administratorLicense))
 				{
@@ -489,7 +489,7 @@ namespace MarkKun3
 						 	ucTestButton.btnScoringMerge.IsEnabled = true;
 						}
 						else if (DigitalScoring.DigitalScoringIF.CheckPreScorerSetting(settingConnectionString, test.id) 
-							&& ScannedDataEntityUseDataUnit.GetExistReadSheet(settingConnectionString, test.id, DBType.SQLServer))
+							&& ScannedDataEntityUseDataUnit.GetExistReadSheet(settingConnectionString, test.id, DBType.SQLite))
 						{
 							ucTestButton.btnScoringMerge.IsEnabled = true;
 						}
@@ -499,7 +499,7 @@ namespace MarkKun3
 						}
 
 						// プレインストールデータならば、答ボタンは無効
-						using (CommonXDAO.DataUnitDAO dataunitDAO = new CommonXDAO.DataUnitDAO(settingConnectionString, DBType.SQLServer))
+						using (CommonXDAO.DataUnitDAO dataunitDAO = new CommonXDAO.DataUnitDAO(settingConnectionString, DBType.SQLite))
 						{
 							if (dataunitDAO.CheckIsPreInstallData(test.id))
 							{
@@ -519,7 +519,7 @@ namespace MarkKun3
 						//採点者の登録がなければボタン使用不可
 						ucTestButton.btnSetScorer.IsEnabled = false;
 						ucTestButton.btnScoringMerge.IsEnabled = false;
-						using (CommonXDAO.DataUnitDAO dataunitDAO = new CommonXDAO.DataUnitDAO(settingConnectionString, DBType.SQLServer))
+						using (CommonXDAO.DataUnitDAO dataunitDAO = new CommonXDAO.DataUnitDAO(settingConnectionString, DBType.SQLite))
 						{
 							if (dataunitDAO.CheckIsPreInstallData(test.id))
 							{
@@ -643,7 +643,7 @@ namespace MarkKun3
 				bool? canDistributedScoring = DigitalScoring.DigitalScoringIF.CheckUseDistributedScoring(settingConnectionString, test.id);
 
 				//管理ユーザーを取得
-				Definition.License.License administratorLicense = DataFolderUserEntity.GetAdministratorLicense(settingConnectionString, DBType.SQLServer);
+				Definition.License.License administratorLicense = DataFolderUserEntity.GetAdministratorLicense(settingConnectionString, DBType.SQLite);
 
 				if (license.IsAdministrator(administratorLicense))
 				{
@@ -722,7 +722,7 @@ namespace MarkKun3
 
 			if (license.IsRegistedLicense)
 			{
-				var p = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, DBType.SQLServer, false);
+				var p = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, DBType.SQLite, false);
 
 				//管理ユーザーを取得
 				Definition.License.License administratorLicense = p.GetAdministratorLicense();
@@ -780,7 +780,7 @@ namespace MarkKun3
 			//ライセンスに登録されているユーザーを取得
 			if (Definition.License.License.GetLicense().IsRegistedLicense)
 			{
-				var p = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, DBType.SQLServer, false);
+				var p = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, DBType.SQLite, false);
 
 				//管理ユーザーを取得
 				Definition.License.License administratorLicense = p.GetAdministratorLicense();
@@ -805,7 +805,7 @@ namespace MarkKun3
 			if (license.IsRegistedLicense)
 			{
 				//管理ユーザーを取得
-				var p = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, DBType.SQLServer, false);
+				var p = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, DBType.SQLite, false);
 				Definition.License.License administratorLicense = p.GetAdministratorLicense();
 
 				//ファイル
@@ -880,7 +880,7 @@ namespace MarkKun3
 
 			if (license.IsRegistedLicense)
 			{
-				var p = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, DBType.SQLServer, false);
+				var p = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, DBType.SQLite, false);
 
 				//管理ユーザーを取得
 				Definition.License.License administratorLicense = p.GetAdministratorLicense();
@@ -905,7 +905,7 @@ namespace MarkKun3
 			{
 				//管理ユーザーを取得
 
-				var p = DataFolderUserEntity.GetDataFolderUserEntity(connStringScannedData, DBType.SQLServer, false);
+				var p = DataFolderUserEntity.GetDataFolderUserEntity(connStringScannedData, DBType.SQLite, false);
 				Definition.License.License administratorLicense = p.GetAdministratorLicense();
 
 				// Scanning on load starts only for an administrator or an unregistered licence.
@@ -917,7 +917,7 @@ namespace MarkKun3
 			}
 
 			//CommonSetting
-			CommonSettingIF.CommonSettingIF cmSettingIF = new CommonSettingIF.CommonSettingIF(connStringReadSetting, DBType.SQLServer);
+			CommonSettingIF.CommonSettingIF cmSettingIF = new CommonSettingIF.CommonSettingIF(connStringReadSetting, DBType.SQLite);
 
 			cmSettingIF.SetScanSnapHomeOnAppLoading(ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), iWin32Window);
 		}

@@ -230,9 +230,9 @@ namespace MarkKun3
                     copyTestQuestionSetting_Category,
                     copyTestQuestionSetting_Question,
                     connectionString,
-                    Core.BaseDAO.DBType.MSAccess,
+                    Core.BaseDAO.DBType.SQLite,
                     connectionString,
-                    Core.BaseDAO.DBType.MSAccess,
+                    Core.BaseDAO.DBType.SQLite,
                     copyExamType,
                     rootSaveDirectoryPath,
                     sheetInfoEntity,
@@ -243,12 +243,12 @@ namespace MarkKun3
                     //文字コンバート設定はコピーする
 
                     Definition.ScannedDataEntity srcScannedDataEntity = new Definition.ScannedDataEntityUseDataUnit(connectionString,
-                sourceExamID, Core.BaseDAO.DBType.MSAccess, true, false, false);
+                sourceExamID, Core.BaseDAO.DBType.SQLite, true, false, false);
 
                     System.Data.DataTable scannFileBuild_ExtractInfo = CommonSettingIF.StringConvertSettingIF.GetStringConvertSettingTable(srcScannedDataEntity);
 
                     Definition.ScannedDataEntity scannedDataEntity = new Definition.ScannedDataEntityUseDataUnit(connectionString,
-                newExamID, Core.BaseDAO.DBType.MSAccess, true, false, false);
+                newExamID, Core.BaseDAO.DBType.SQLite, true, false, false);
                     CommonSettingIF.StringConvertSettingIF.SaveStringConvertSettingTable(scannedDataEntity, scannFileBuild_ExtractInfo);
                     scannedDataEntity.UpdateDataBase();
 

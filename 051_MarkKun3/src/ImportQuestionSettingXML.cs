@@ -143,7 +143,7 @@ namespace MarkKun3
             };
 
             SheetInfoEntity sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(sheetInfoConnectionString, "",
-                targetSheetType, DBType.PostgreSQL);
+                targetSheetType, DBType.SQLite);
 
             //xmlドキュメント作成
             var xmlDocument = new XmlDocument();
@@ -247,7 +247,7 @@ namespace MarkKun3
                 "SN-PFLA5S","SN-PFLA5D","SN-PFLA4S", "SN-PFLA4D","SN-PFLA3S","SN-PFLA3D",
                 "SN-PFLB5S","SN-PFLB5D","SN-PFLB4S", "SN-PFLB4D"
             };
-            var sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(sheetInfoConnectionString, "",targetSheetType, DBType.PostgreSQL);
+            var sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(sheetInfoConnectionString, "",targetSheetType, DBType.SQLite);
              //xmlドキュメント作成
             var xmlDocument = new XmlDocument();
             xmlDocument.Load(iQuestionN);
@@ -828,14 +828,14 @@ namespace MarkKun3
                 // The question rows come from the sheet type's layout. Rows read from the XML are
                 // added to DisplayQuestionSettingDt in document order, and later lookups rely on
                 // that row order.
-                var questionSettingEntity = new QuestionSettingEntity(dataunitEntity.ConnectionString, parentID, sheetInfoEntity, sheetType, DBType.PostgreSQL);
+                var questionSettingEntity = new QuestionSettingEntity(dataunitEntity.ConnectionString, parentID, sheetInfoEntity, sheetType, DBType.SQLite);
 
                 // se is filled through the ref argument. The code after this assumes it is not
                 // null.
                 CommonSettingIF.ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnitForPreInstall(new string[]
                 {sheetType}, settingConnectionString, parentID, sheetInfoEntity.connectionString,
-                    settingFolderPath, DBType.PostgreSQL,
-                    DBType.PostgreSQL, ref se, true);
+                    settingFolderPath, DBType.SQLite,
+                    DBType.SQLite, ref se, true);
 
                 string exeFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
@@ -1230,7 +1230,7 @@ namespace MarkKun3
                 if (notFreeFormatDataTable.Rows.Count > 0)
                 {
                     var setOwnerID = (long)0;
-                    using (var questionModel = new Question(settingConnectionString, DBType.PostgreSQL))
+                    using (var questionModel = new Question(settingConnectionString, DBType.SQLite))
                     {
                         // New group IDs continue from the current database maximum. The counter
                         // advances only when a row is actually added, so skipped rows use up no
@@ -1318,7 +1318,7 @@ namespace MarkKun3
                     new string[]
                     {
                     sheetType
-                    }, DBType.PostgreSQL, settingConnectionString, parentID, true);
+                    }, DBType.SQLite, settingConnectionString, parentID, true);
 
                 freeFormatIfNode.isFrameLess = true;
                 freeFormatIfNode.FrameLessDt = frameLessDt;
@@ -1332,7 +1332,7 @@ namespace MarkKun3
                 freeFormatIfNode.reSetScannedDataEntity(new string[] { scannedDataForSheetTypeToUse });
 
                 sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(sheetInfoEntity.connectionString, settingFolderPath,
-                    new string[] { scannedDataForSheetTypeToUse }, DBType.PostgreSQL);
+                    new string[] { scannedDataForSheetTypeToUse }, DBType.SQLite);
 
                 var markCategoriesDt =
                     sheetInfoEntity.GetMarkCategoryAndChoicesDt(scannedDataForSheetTypeToUse,
@@ -1496,7 +1496,7 @@ namespace MarkKun3
                 exfolderName = "SN-0431L";
             }
             QuestionSettingEntity entity =
-                new QuestionSettingEntity(dataunitEntity.ConnectionString, parentID, sheetInfoEntity, exfolderName, DBType.PostgreSQL);
+                new QuestionSettingEntity(dataunitEntity.ConnectionString, parentID, sheetInfoEntity, exfolderName, DBType.SQLite);
             var n = 0;
             var iscy = false;
             foreach (XmlNode jugyoshiNode in childXmlNode.ChildNodes)

@@ -166,7 +166,7 @@ namespace MarkKun3
             // -1 is passed to GetDataunitDs here and again after the import, when the data is
             // reloaded.
             DataSet ds = w.dataunitEntity.GetDataunitDs(-1);
-            Definition.AttendanceEntity attendanceEntity = Definition.AttendanceEntity.CreateAttendanceEntity(w.settingConnectionString, Core.BaseDAO.DBType.sqlserver);
+            Definition.AttendanceEntity attendanceEntity = Definition.AttendanceEntity.CreateAttendanceEntity(w.settingConnectionString, Core.BaseDAO.DBType.SQLite);
 
             //科目のDGを更新する日付リスト
             List<long> yearIdList = new List<long>();
@@ -181,7 +181,7 @@ namespace MarkKun3
                 // subject table and filter below read data that includes the imported subjects.
                 using (FormLoadingRing f = new FormLoadingRing(delegate (object sender2, DoWorkEventArgs e2)
                 {
-                    w.dataunitEntity = new Definition.DataunitEntity(w.settingConnectionString, Core.BaseDAO.DBType.sqlserver);
+                    w.dataunitEntity = new Definition.DataunitEntity(w.settingConnectionString, Core.BaseDAO.DBType.SQLite);
                     ds = w.dataunitEntity.GetDataunitDs(-1);
                     // ツリービューにココの最新データを反映
                     w.testDataList = new MainModel().GetTestDataTreeView(w.dataunitEntity);
@@ -253,7 +253,7 @@ namespace MarkKun3
                 long testID = dataUnitID;
 
                 //オンラインで採点する可能性のあるユーザリストを抽出
-                System.Data.DataRow[] drs = DataFolderIF.WorkingUserForDigitalScoring.CheckExistsOnlineScoringGradedWorkingUserForDataUnitID_PP(w.settingConnectionString, Core.BaseDAO.DBType.sqlserver, Definition.License.License.GetLicense(), testID);
+                System.Data.DataRow[] drs = DataFolderIF.WorkingUserForDigitalScoring.CheckExistsOnlineScoringGradedWorkingUserForDataUnitID_PP(w.settingConnectionString, Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), testID);
                 if (drs.Count() > 0)
                 {
                     foreach (System.Data.DataRow dr in drs)
@@ -270,7 +270,7 @@ namespace MarkKun3
                             //採点画面起動中フラグ解除
                             DataFolderIF.WorkingUser.RemoveOnlineWorkingStateUserOneTest(
                                      w.SettingConnectionString,
-                                     Core.BaseDAO.DBType.sqlserver,
+                                     Core.BaseDAO.DBType.SQLite,
                                      Convert.ToInt64(dr["DATAFOLDERUSERID"]), //採点者ID
                                      testID //テストID
                                      );
@@ -374,16 +374,16 @@ namespace MarkKun3
             {
                 //枠なし化仕分けウィンドウ表示中に編集中フラグを立てる
                 //採点中状態ではない場合は再採点画面は表示させない
-                if (!DataFolderIF.WorkingUser.CheckFrameLessSheetSort(w.SettingConnectionString, Core.BaseDAO.DBType.sqlserver, Definition.License.License.GetLicense(), dataUnitID)) { return; }
+                if (!DataFolderIF.WorkingUser.CheckFrameLessSheetSort(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), dataUnitID)) { return; }
             }
             //オンラインマージの確認
             onlineMergDataCheckAndMerge(testData.id, w);
 
             //作業フラグ更新
-            DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.sqlserver, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.frameless_sort, dataUnitID);
+            DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.frameless_sort, dataUnitID);
 
-            var sheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, drawFormType, Core.BaseDAO.DBType.sqlserver);
-            var scannedDataEntity = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(directoryPathSetting, dataUnitID, Core.BaseDAO.DBType.sqlserver, true, true, false);
+            var sheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, drawFormType, Core.BaseDAO.DBType.SQLite);
+            var scannedDataEntity = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(directoryPathSetting, dataUnitID, Core.BaseDAO.DBType.SQLite, true, true, false);
 
             List<long> groupIdList = new List<long>();
 
@@ -442,7 +442,7 @@ namespace MarkKun3
             formFrameLessSheetSort.ShowDialog();
 
             //枠なし化仕分けウィンドウ表示終了後は編集中フラグを戻す
-            DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.sqlserver, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.none, dataUnitID);
+            DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.none, dataUnitID);
 
             w.SetStatusOfTest(testData);
 

@@ -799,7 +799,7 @@ namespace MarkKun3
 				typeList.Add("SN-0431L");
 				typeList.Add("SN-0431R");
 			}
-			SheetInfoEntity sie = SheetInfoEntity.CreateSheetInfoEntity(sheetInfoConnectionString, customSheetDirectoryPath, typeList.ToArray(), Core.BaseDAO.DBType.XDocument);
+			SheetInfoEntity sie = SheetInfoEntity.CreateSheetInfoEntity(sheetInfoConnectionString, customSheetDirectoryPath, typeList.ToArray(), Core.BaseDAO.DBType.SQLite);
 			string directoryPathFrom = DirectoryPathGetter.GetCurrentSaveDirectoryPath(td.parentID);
 			string directoryPathTo = DirectoryPathGetter.GetCurrentSaveDirectoryPath(td.id);
 			SubjectCopyWindow w = new SubjectCopyWindow(ref dataunitEntity, td.id,
@@ -955,7 +955,7 @@ namespace MarkKun3
 			MainModel.SetPatternSetting();
 
 			//schema復元を行わず、dataunitEntityを作る
-			dataunitEntity = new DataunitEntity(settingConnectionString, Core.BaseDAO.DBType.XDocument);
+			dataunitEntity = new DataunitEntity(settingConnectionString, Core.BaseDAO.DBType.SQLite);
 
 			ucSbjFillterPanel = new ucSubjectFillterPanel(this);
 			// An empty store is seeded with both roots, "トップ" and "出席管理", each with parent 0.
@@ -1020,7 +1020,7 @@ namespace MarkKun3
 			stackPanel.Children.Add(ucFolder);
 
 			//ScannedDataEntityの中のIMAGELISTが消えている場合に再作成する
-			ScannedDataEntity.CheckCreateTeble(settingConnectionString, Core.BaseDAO.DBType.XDocument);
+			ScannedDataEntity.CheckCreateTeble(settingConnectionString, Core.BaseDAO.DBType.SQLite);
 		}
 	}
 }

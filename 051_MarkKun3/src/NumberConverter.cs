@@ -180,7 +180,7 @@ namespace MarkKun3
         public DataTable GetStringConvertSettingTable_NotEntity(long dataUnitID, string connStringScannedData)
         {
 
-            DataTable returnDt = Definition.ScannedDataEntity.getStringConvertSetting_query(connStringScannedData, Core.BaseDAO.DBType.SQLServer, dataUnitID);
+            DataTable returnDt = Definition.ScannedDataEntity.getStringConvertSetting_query(connStringScannedData, Core.BaseDAO.DBType.SQLite, dataUnitID);
 
             return returnDt;
         }
@@ -243,7 +243,7 @@ namespace MarkKun3
 
         public void SetScannedDataEntity(long dataUnitID, string connStringScannedData, bool createUnitValueCollection = true)
         {
-            scannedDataEntity = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, dataUnitID, Core.BaseDAO.DBType.SQLServer, createUnitValueCollection, false, false);
+            scannedDataEntity = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, dataUnitID, Core.BaseDAO.DBType.SQLite, createUnitValueCollection, false, false);
         }
         #endregion
 

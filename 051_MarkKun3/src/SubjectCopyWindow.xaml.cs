@@ -246,7 +246,7 @@ namespace MarkKun3
                             }
                         }
                     }
-                    AttendanceEntity checkAttendanceEntity = new AttendanceEntity(connectionString, Core.BaseDAO.DBType.DataBase);
+                    AttendanceEntity checkAttendanceEntity = new AttendanceEntity(connectionString, Core.BaseDAO.DBType.SQLite);
                     DataTable subjectList = checkAttendanceEntity.getSameSettingSubject(parentDataunitID.ToString(), examName, days, hours, teacher,
                         subConde, remarks, "");
                     if (subjectList.Rows.Count > 0)
@@ -269,7 +269,7 @@ namespace MarkKun3
 
                 using (FormLoadingRing form = new FormLoadingRing((sender2, e2) =>
                 {
-                    newExamID = CopierIF.CopyExam(ref dataunitEntity, sourceExamID, examName, startDate, endDate, copyExamNamelist, copyTestNamelist, copyTestQuestionSetting_Category, copyTestQuestionSetting_Question, connectionString, Core.BaseDAO.DBType.DataBase, this.connectionString, Core.BaseDAO.DBType.DataBase, copyExamType, rootSaveDirectoryPath, sheetInfoEntity, connStringScannedData, connectionString, isFrameLess);
+                    newExamID = CopierIF.CopyExam(ref dataunitEntity, sourceExamID, examName, startDate, endDate, copyExamNamelist, copyTestNamelist, copyTestQuestionSetting_Category, copyTestQuestionSetting_Question, connectionString, Core.BaseDAO.DBType.SQLite, this.connectionString, Core.BaseDAO.DBType.SQLite, copyExamType, rootSaveDirectoryPath, sheetInfoEntity, connStringScannedData, connectionString, isFrameLess);
                 }, null
                 ))
                 {
@@ -279,9 +279,9 @@ namespace MarkKun3
                 }
 
                 //文字列変換設定のコピー
-                ScannedDataEntity sourceScannedDataEnity = new ScannedDataEntityUseDataUnit(connectionString, sourceExamID, Core.BaseDAO.DBType.DataBase, true ,false, false);
+                ScannedDataEntity sourceScannedDataEnity = new ScannedDataEntityUseDataUnit(connectionString, sourceExamID, Core.BaseDAO.DBType.SQLite, true ,false, false);
                 DataTable strconDt = StringConvertSettingIF.GetStringConvertSettingTable(sourceScannedDataEnity);
-                ScannedDataEntity destScannedDataEnity = new ScannedDataEntityUseDataUnit(connectionString, newExamID, Core.BaseDAO.DBType.DataBase ,true ,false, false);
+                ScannedDataEntity destScannedDataEnity = new ScannedDataEntityUseDataUnit(connectionString, newExamID, Core.BaseDAO.DBType.SQLite ,true ,false, false);
                 StringConvertSettingIF.SaveStringConvertSettingTable(destScannedDataEnity, strconDt);
                 destScannedDataEnity.UpdateDataBase();
 

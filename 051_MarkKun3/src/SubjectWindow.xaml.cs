@@ -400,7 +400,7 @@ namespace MarkKun3
                 this.gbxSelectNumber.IsEnabled =
                         DataunitIF.DataunitManager.ChangeableExamKeytype(
                     dataunitId
-                    , this.dataunitEntity, this.dataunitEntity.ConnectionString, BaseDAO.DBType.sqlLite, this.dataunitEntity.ConnectionString, BaseDAO.DBType.sqlLite, this.dataunitEntity.ConnectionString, BaseDAO.DBType.sqlLite);
+                    , this.dataunitEntity, this.dataunitEntity.ConnectionString, BaseDAO.DBType.SQLite, this.dataunitEntity.ConnectionString, BaseDAO.DBType.SQLite, this.dataunitEntity.ConnectionString, BaseDAO.DBType.SQLite);
             }
         }
 

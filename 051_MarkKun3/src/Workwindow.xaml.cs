@@ -196,15 +196,15 @@ namespace MarkKun3
                 var dataunitType = dataunitEntity.GetDataunitType(parentID);
                 if (dataunitType == DataunitType.Course)
                     //科目の作業の場合、作成できるのは科目で使用できる番号型の型番だけに制限する
-                    sheetTypeHistory = new SheetTypeHistory(sheetInfoConnectionString, customSheetDirectoryPath, DBType.SqLite, getParentNumberType(), customizeSheetList);
+                    sheetTypeHistory = new SheetTypeHistory(sheetInfoConnectionString, customSheetDirectoryPath, DBType.SQLite, getParentNumberType(), customizeSheetList);
                 else if (dataunitType == DataunitType.Subject)
-                    sheetTypeHistory = new SheetTypeHistory(sheetInfoConnectionString, customSheetDirectoryPath, DBType.SqLite);
+                    sheetTypeHistory = new SheetTypeHistory(sheetInfoConnectionString, customSheetDirectoryPath, DBType.SQLite);
                 else
-                    sheetTypeHistory = new SheetTypeHistory(sheetInfoConnectionString, customSheetDirectoryPath, DBType.SqLite);
+                    sheetTypeHistory = new SheetTypeHistory(sheetInfoConnectionString, customSheetDirectoryPath, DBType.SQLite);
             }
             else
             {
-                sheetTypeHistory = new SheetTypeHistory(sheetInfoConnectionString, customSheetDirectoryPath, DBType.SqLite);
+                sheetTypeHistory = new SheetTypeHistory(sheetInfoConnectionString, customSheetDirectoryPath, DBType.SQLite);
             }
         }
 
@@ -214,7 +214,7 @@ namespace MarkKun3
         private void CreateSheerDataTable()
         {
             var sheetApp = getSheetApp();
-            var enableSheets = SelectScannedDataIF.GetCustomSheetsAndUseSheets(sheetInfoConnectionString, customSheetDirectoryPath, DBType.SqLite, sheetApp);
+            var enableSheets = SelectScannedDataIF.GetCustomSheetsAndUseSheets(sheetInfoConnectionString, customSheetDirectoryPath, DBType.SQLite, sheetApp);
 
             //データテーブルの作成
             sheetDt = new DataTable();
@@ -715,7 +715,7 @@ namespace MarkKun3
             {
                 var testID = long.Parse(dataunitDs.Tables[DataunitEntity.GetTableName_KeyTable()].Rows[0][DataunitEntity.GetColumnName_KeyTable_ID()].ToString());
                 //作成済みのテストで子データ(回答データも含む)が存在する場合にシート型番が変更できたら困るのでコンボボックスは参照モードにしておく
-                if (DataunitManager.ChangeableTestSheetType(testID, dataunitEntity, dataunitEntity.ConnectionString, DBType.SqLite, dataunitEntity.ConnectionString, DBType.SqLite, dataunitEntity.ConnectionString, DBType.SqLite) == false)
+                if (DataunitManager.ChangeableTestSheetType(testID, dataunitEntity, dataunitEntity.ConnectionString, DBType.SQLite, dataunitEntity.ConnectionString, DBType.SQLite, dataunitEntity.ConnectionString, DBType.SQLite) == false)
                 {
                     // Locks both the sheet selection and the digit counts. The number type group
                     // is not touched here.
@@ -755,7 +755,7 @@ namespace MarkKun3
 
             // 変換の型番の場合はその元となった型番を使用する
             var sheetTypes = GetSheetTypesAddTrimnSheet(cmbSheetType.SelectedValue.ToString());
-            SheetInfoEntity sie = SheetInfoEntity.CreateSheetInfoEntity(sheetInfoConnectionString, customSheetDirectoryPath, sheetTypes, DBType.SqLite);
+            SheetInfoEntity sie = SheetInfoEntity.CreateSheetInfoEntity(sheetInfoConnectionString, customSheetDirectoryPath, sheetTypes, DBType.SQLite);
             var dtSheetType = sie.GetSheettypenameAndKeyTypeDt();
             // Only the first row of the sheet info table decides the key type.
             int keyType = int.Parse(dtSheetType.Rows[0][SheetInfoEntity.GetColumnName_SheetTypeAndKeyTypeDt_KeyType()].ToString());
@@ -1125,7 +1125,7 @@ namespace MarkKun3
             }
 
             var sheetTypes = GetSheetTypesAddTrimnSheet(cmbSheetType.SelectedValue.ToString());
-            SheetInfoEntity sie = SheetInfoEntity.CreateSheetInfoEntity(sheetInfoConnectionString, customSheetDirectoryPath, sheetTypes, DBType.SqLite);
+            SheetInfoEntity sie = SheetInfoEntity.CreateSheetInfoEntity(sheetInfoConnectionString, customSheetDirectoryPath, sheetTypes, DBType.SQLite);
             var dtSheetType = sie.GetSheettypenameAndKeyTypeDt();
             int keyType = int.Parse(dtSheetType.Rows[0][SheetInfoEntity.GetColumnName_SheetTypeAndKeyTypeDt_KeyType()].ToString());
 

@@ -97,7 +97,7 @@ namespace QuestionSettingUI
 
 				Microsoft.Win32.SaveFileDialog sfd = new Microsoft.Win32.SaveFileDialog();
 				// String型の初期ファイル名
-				sfd.FileName = "正解配点情報_" + DataunitEntity.GetDataunitName(parentId, connectionString, Core.BaseDAO.DBType.DataUnit) + ".zisp";
+				sfd.FileName = "正解配点情報_" + DataunitEntity.GetDataunitName(parentId, connectionString, Core.BaseDAO.DBType.SQLite) + ".zisp";
 				// Square brackets in the data unit name become parentheses in the suggested file
 				// name, so "[A]" becomes "(A)".
 				sfd.FileName = sfd.FileName.Replace("[", "(");
@@ -346,7 +346,7 @@ namespace QuestionSettingUI
 			long key = parentId;
 
             //親ブロックであればブロックIDを使用して読取データを取得する
-            ScannedDataEntity childScannedEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connectionString, key, Core.BaseDAO.DBType.DataUnit, true, false, false);
+            ScannedDataEntity childScannedEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connectionString, key, Core.BaseDAO.DBType.SQLite, true, false, false);
             // These are the correct-answer image rows of the data unit identified by parentId.
             var ends = ((ScannedDataEntityUseDataUnit)childScannedEntity).GetCorrectAnswerImageFileNames();
 

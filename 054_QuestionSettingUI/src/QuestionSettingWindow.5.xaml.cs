@@ -644,7 +644,7 @@ namespace QuestionSettingUI
                             // On Yes, the scanned cells and individual cell values for each
                             // changed question are reset in the database. No or Cancel aborts the
                             // save.
-                            using (Question question = new Question(questionSettingEntity.ConnectionString, DBType.MSSQLSERVER))
+                            using (Question question = new Question(questionSettingEntity.ConnectionString, DBType.SQLite))
                             {
                                 foreach(string questionStr in changedQuestionNameList)
                                 {
@@ -694,12 +694,12 @@ namespace QuestionSettingUI
                         System.Data.DataTable preScorerTableDt = scorerDao.GetPreScorerTable(this.parentId.ToString());
                             if (preScorerTableDt.Rows.Count > 0)
                             {
-                                DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(this.connectionString, DBType.MSSQLSERVER, License.GetLicense(), WorkingState.editing_PreScanData, this.parentId);
+                                DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(this.connectionString, DBType.SQLite, License.GetLicense(), WorkingState.editing_PreScanData, this.parentId);
                                 ScorerIF scorerIF = new ScorerIF(this.connectionString, this.parentId);
                                 DataTable preScoringTableConvert = scorerIF.PreScorerSettingConvertToScorerSetting(this.questionSettingEntity);
                                 scorerIF.UpdateData(preScoringTableConvert, null);
                                 scorerDao.DeletePreScorerTableDataUnitID(this.parentId);
-                                DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(this.connectionString, DBType.MSSQLSERVER, License.GetLicense(), WorkingState.waiting_PreScanData, this.parentId);
+                                DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(this.connectionString, DBType.SQLite, License.GetLicense(), WorkingState.waiting_PreScanData, this.parentId);
                             }
                         scorerDao.Dispose();
                     }
@@ -829,11 +829,11 @@ namespace QuestionSettingUI
             //出力するエクセルファイルのデフォルトファイル名を採点固有IDを入れる
             if (isDigiRakuQuestionnaire)
             {
-                dlg.FileName = $"設問設定_{DataunitEntity.GetDataunitName(parentId, connectionString, DBType.MSSQLSERVER)}.xlsx";
+                dlg.FileName = $"設問設定_{DataunitEntity.GetDataunitName(parentId, connectionString, DBType.SQLite)}.xlsx";
             }
             else
             {
-                dlg.FileName = $"正解配点_{DataunitEntity.GetDataunitName(parentId, connectionString, DBType.MSSQLSERVER)}.xlsx";
+                dlg.FileName = $"正解配点_{DataunitEntity.GetDataunitName(parentId, connectionString, DBType.SQLite)}.xlsx";
             }
             // ファイル名に採点固有IDに"[]"があれば置換する
             dlg.FileName = dlg.FileName.Replace("[", "(");

@@ -753,9 +753,9 @@ namespace QuestionSettingUI
 
             // Sets the default values for the read sheet types before FormReading opens against
             // the scoring mark database.
-            ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(sheetTypes_read, _connectionString, _parentId, _connectionStringCommon, _appArgument, DBType.ScoringMarkData, DBType.ScoringMarkData, false);
+            ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(sheetTypes_read, _connectionString, _parentId, _connectionStringCommon, _appArgument, DBType.SQLite, DBType.SQLite, false);
 
-            FormReading formReading = (new FormReading(_connectionString, _parentId, _connectString, _connectionStringCommon, _appArgument, _strAppMode, currentSaveDirecrotyPath2, saveDirectoryPathCreator, DBType.ScoringMarkData, DBType.ScoringMarkData, DBType.ScoringMarkData, readCountLimit, readSheettype.BasicScoreSheet, readSheettype_DownloadSheet.Undefined, null, false, null, false));
+            FormReading formReading = (new FormReading(_connectionString, _parentId, _connectString, _connectionStringCommon, _appArgument, _strAppMode, currentSaveDirecrotyPath2, saveDirectoryPathCreator, DBType.SQLite, DBType.SQLite, DBType.SQLite, readCountLimit, readSheettype.BasicScoreSheet, readSheettype_DownloadSheet.Undefined, null, false, null, false));
 
             // When the watch folder is not available, the dialog is never shown and the read
             // counts as failed.

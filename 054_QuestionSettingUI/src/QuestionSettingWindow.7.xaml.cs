@@ -140,7 +140,7 @@ namespace QuestionSettingUI
 				DataTable table = this.questionSettingEntity.DisplayQuestionSettingDt;
 				SetDisplayTable_DigiRakuQuestionnaire(ref table, questionnaireTableItemList);
 			}
-			BeldeBex.FreeFormat ff = new BeldeBex.FreeFormat(sheetInfoEntity.connectionString, new string[] { sheetType }, parentId, this.connStringReadSetting, this.currentSaveDirecrotyPath, BaseDAO.DBType.SqlServer, connectionString, dataunitDs, dataunitEntity, questionSettingEntity, isDigiRakuQuestionnaire, isFrameLess, withScorer);
+			BeldeBex.FreeFormat ff = new BeldeBex.FreeFormat(sheetInfoEntity.connectionString, new string[] { sheetType }, parentId, this.connStringReadSetting, this.currentSaveDirecrotyPath, BaseDAO.DBType.SQLite, connectionString, dataunitDs, dataunitEntity, questionSettingEntity, isDigiRakuQuestionnaire, isFrameLess, withScorer);
 			ff.Owner = this;
 			ff.Icon = this.Icon;
 			ff.ShowDialog();
@@ -191,7 +191,7 @@ namespace QuestionSettingUI
 				// A fresh entity is loaded from the database for the new sheet type so the scoring
 				// criteria already stored can be deleted before the converted settings are saved
 				// over them.
-				Definition.QuestionSetting.QuestionSettingEntity questionSettingEntity_Old = new Definition.QuestionSetting.QuestionSettingEntity(connectionString, parentId, sheetInfoEntity, sheetTypes[0], BaseDAO.DBType.SqlServer);
+				Definition.QuestionSetting.QuestionSettingEntity questionSettingEntity_Old = new Definition.QuestionSetting.QuestionSettingEntity(connectionString, parentId, sheetInfoEntity, sheetTypes[0], BaseDAO.DBType.SQLite);
 				for (int index = 0; index < questionSettingEntity_Old.DisplayQuestionSettingDt.Rows.Count; index++)
 				{
 					// 採点基準テーブルが存在し、自由記述設問の場合
@@ -405,7 +405,7 @@ namespace QuestionSettingUI
 					Directory.CreateDirectory(dirName);
 				}
 
-				DigitalScoring.DigitalScoringIF.ClearPointAdditionDeductionData(deleteCellValueQuestionIdList, connectionString, parentId, BaseDAO.DBType.SqlServer, questionSettingEntity, dirName);
+				DigitalScoring.DigitalScoringIF.ClearPointAdditionDeductionData(deleteCellValueQuestionIdList, connectionString, parentId, BaseDAO.DBType.SQLite, questionSettingEntity, dirName);
 			}
 		}
 

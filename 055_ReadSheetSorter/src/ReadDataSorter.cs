@@ -38,18 +38,18 @@ namespace ReadSheetSorter
 
             //0431LRを定義
             string[] sheetInfoSheetTypes = { "SN-0431L", "SN-0431R" };
-            var sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(connStringSheetInfo, customSheetInfoDirectoryPath, sheetInfoSheetTypes, DBType.SQLServer);
+            var sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(connStringSheetInfo, customSheetInfoDirectoryPath, sheetInfoSheetTypes, DBType.SQLite);
 
             ScannedDataEntityUseDataUnit scannedDataEntity;
             // An empty isAnswerSheet selects normal subject-based sorting; any other value is
             // taken as the answer-sheet unit ID and uses the answer-sort entity.
             if (isAnswerSheet != "")
             {
-                scannedDataEntity = new ScannedDataEntityUseDataUnitCA(connStringScannedData, examID, DBType.SQLServer);
+                scannedDataEntity = new ScannedDataEntityUseDataUnitCA(connStringScannedData, examID, DBType.SQLite);
             }
             else
             {
-                scannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, examID, DBType.SQLServer, true, false, false);
+                scannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, examID, DBType.SQLite, true, false, false);
             }
             SortReadSheet(scannedDataEntity, examID, dataunitEntity, connStringScannedData, sheetInfoEntity, isAnswerSheet);
         }
@@ -58,7 +58,7 @@ namespace ReadSheetSorter
         {
             //0431LRを定義
             string[] sheetInfoSheetTypes = { "SN-0431L", "SN-0431R" };
-            var sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(connStringSheetInfo, customSheetInfoDirectoryPath, sheetInfoSheetTypes, DBType.SQLServer);
+            var sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(connStringSheetInfo, customSheetInfoDirectoryPath, sheetInfoSheetTypes, DBType.SQLite);
 
             List<long> childDataUnitIdList = dataunitEntity.GetChildDataunitIdList(examID);
             foreach (var childDataUnitId in childDataUnitIdList)
@@ -77,7 +77,7 @@ namespace ReadSheetSorter
                     sheetTypeArray = sheetInfoSheetTypes;
                 }
 
-                ReadDataSorterEntity.sortSheetSettingSort_NotCopy(connStringScannedData, DBType.SQLServer, examID, childDataUnitId, sheetTypeArray);
+                ReadDataSorterEntity.sortSheetSettingSort_NotCopy(connStringScannedData, DBType.SQLite, examID, childDataUnitId, sheetTypeArray);
             }
             SortReadSheet_NotCopy(examID, dataunitEntity, connStringScannedData, sheetInfoEntity, isAnswerSheet);
         }
@@ -97,7 +97,7 @@ namespace ReadSheetSorter
                     sheetTypeArray = multiSheetType_Reading.GetSheetTypes(sheetTypeStr);
                 }
 
-                ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(sheetTypeArray, connStringScannedData, childDataUnitId, connStringSheetInfo, customSheetInfoDirectoryPath, DBType.SQLServer, DBType.SQLServer,false);
+                ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(sheetTypeArray, connStringScannedData, childDataUnitId, connStringSheetInfo, customSheetInfoDirectoryPath, DBType.SQLite, DBType.SQLite,false);
             }
         }
 
@@ -170,7 +170,7 @@ namespace ReadSheetSorter
                 {
                     var subjectCell = imageOrderNumbers.First();
                     var listImageOrderNumber = subjectCell.Value;
-                    var destScannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, testDataUnitId, DBType.SQLServer, true, false, false);
+                    var destScannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, testDataUnitId, DBType.SQLite, true, false, false);
                     foreach (var value in listImageOrderNumber)
                     {
                         ChangeReadData(value, examID, testDataUnitId, scannedDataEntity, destScannedDataEntity, ref optionValueTable);
@@ -184,7 +184,7 @@ namespace ReadSheetSorter
                 if (isAnswerSheet == "" && subject.Length > 0 && imageOrderNumbers.ContainsKey(subject))
                 {
                     List<List<long>> listImageOrderNumber = imageOrderNumbers[subject];
-                    var destScannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, testDataUnitId, DBType.SQLServer, true, false, false);
+                    var destScannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, testDataUnitId, DBType.SQLite, true, false, false);
                     foreach (var value in listImageOrderNumber)
                     {
                         ChangeReadData(value, examID, testDataUnitId, scannedDataEntity, destScannedDataEntity, ref optionValueTable);
@@ -275,7 +275,7 @@ namespace ReadSheetSorter
             string saveRootDirectoryPath = ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", "");
 
 
-            ChangeReadData3(dataunitEntity, examID, newDataunitId, scannedDataEntity, ref optionValueTable, connStringScannedData, DBType.SQLServer, GetCurrentSaveDirectoryPath(examID), Path.Combine(saveRootDirectoryPath, currentDataDirectoyName));
+            ChangeReadData3(dataunitEntity, examID, newDataunitId, scannedDataEntity, ref optionValueTable, connStringScannedData, DBType.SQLite, GetCurrentSaveDirectoryPath(examID), Path.Combine(saveRootDirectoryPath, currentDataDirectoyName));
 
 
 
@@ -291,7 +291,7 @@ namespace ReadSheetSorter
         {
             string currentDataDirectoyName = ConfigControler.GetAppConfigValue("CurrentSaveDirectoryName", "");
             string saveRootDirectoryPath = ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", "");
-            ChangeReadData_NotCopy(dataunitEntity, examID, connStringScannedData, DBType.SQLServer, GetCurrentSaveDirectoryPath(examID), Path.Combine(saveRootDirectoryPath, currentDataDirectoyName));
+            ChangeReadData_NotCopy(dataunitEntity, examID, connStringScannedData, DBType.SQLite, GetCurrentSaveDirectoryPath(examID), Path.Combine(saveRootDirectoryPath, currentDataDirectoyName));
 
             return true;
 
@@ -704,7 +704,7 @@ namespace ReadSheetSorter
 
 
 
-            scannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, examID, DBType.SQLServer, true, false, false);
+            scannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, examID, DBType.SQLite, true, false, false);
 
 
             sheetSortDictionary = new Dictionary<string, List<TestSort>>();
@@ -769,7 +769,7 @@ namespace ReadSheetSorter
         public List<string> GetNotSortingSheetTypeList(long examID, string connStringScannedData)
         {
             ScannedDataEntityUseDataUnit scannedDataEntity;
-            scannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, examID, DBType.SQLServer, true, false, false);
+            scannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, examID, DBType.SQLite, true, false, false);
 
             var notSortingSheetTypeList = new List<string>();
 

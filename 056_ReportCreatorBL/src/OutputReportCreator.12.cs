@@ -173,13 +173,13 @@ namespace ReportCreatorBL
             foreach (var testDataunitId in testDataunitList)
             {
                 // チェック：取込みデータがあるか
-                int count = ScannedDataEntityUseDataUnit.GetReadCount(this.connectionString_Master, testDataunitId, BaseDAO.DBType.Master);
+                int count = ScannedDataEntityUseDataUnit.GetReadCount(this.connectionString_Master, testDataunitId, BaseDAO.DBType.SQLite);
                 // A test with no scanned answers produces no report and does not affect hasError.
                 if (count < 1)
                     continue;
 
                 // チェック：設問情報が登録されているか
-                if (!QuestionSettingEntity.CheckRegistedQuestionSetting(this.connectionString_Master, testDataunitId, BaseDAO.DBType.Master) 
+                if (!QuestionSettingEntity.CheckRegistedQuestionSetting(this.connectionString_Master, testDataunitId, BaseDAO.DBType.SQLite) 
                     && "自己採点シート" != this.dataUnitEntity.GetOptionValue(this.DataUnitId, "科目").ToString())
                     continue;
 

@@ -25,7 +25,7 @@ namespace ReportCreatorBL
         {
             // Loaded once before the loop and shared by every per-examinee PDF call below, so the
             // scanned data is read from the database a single time for the whole run.
-            var scannedDataEntity = new Definition.ScannedDataEntityUseDataUnit(connStringScannedData, parentDataUnitID, BaseDAO.DBType.SQLServer, true, false, false);
+            var scannedDataEntity = new Definition.ScannedDataEntityUseDataUnit(connStringScannedData, parentDataUnitID, BaseDAO.DBType.SQLite, true, false, false);
 
             Definition.SheetSaveDirectoryPathCreator sheetSaveDirectoryPathCreator = new Definition.SheetSaveDirectoryPathCreatorForScoring();
 
@@ -51,7 +51,7 @@ namespace ReportCreatorBL
                     QuestionSetting questionSettingBL_master = null;
                     if (isCheckedOutputCategoryScore)
                     {
-                        questionSettingBL_master = new CommonConfirmerBL.QuestionSetting(connStringQuestionSetting, parentDataUnitID, sheetInfoEntity, sheetType, BaseDAO.DBType.SQLServer);
+                        questionSettingBL_master = new CommonConfirmerBL.QuestionSetting(connStringQuestionSetting, parentDataUnitID, sheetInfoEntity, sheetType, BaseDAO.DBType.SQLite);
 
                         List<string> targetNameList = questionSettingBL_master.questionSettingEntity.GetQuestionCategoryNameList();
                         if (targetNameList.Any())

@@ -120,7 +120,7 @@ namespace ReportCreatorBL
             this.ExamineeDt.ReadXml(Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(customSheetInfoDirectoryPath)), "outPutsetting.xml"));
 
             // The all-results factory is always opened as MSAccess, whatever dbType_Master says.
-            this.resultDataFactory_All = new ResultDataFactory_All(connectionString_Master, DBType.MSAccess, directoryPathDictionary, connectionString_SheetInfo, dbType_SheetInfo, customSheetInfoDirectoryPath, downloadDataEntity_GGLCLSRM);
+            this.resultDataFactory_All = new ResultDataFactory_All(connectionString_Master, DBType.SQLite, directoryPathDictionary, connectionString_SheetInfo, dbType_SheetInfo, customSheetInfoDirectoryPath, downloadDataEntity_GGLCLSRM);
             this.TestFolderDict = testFolderDict;
             this.AppDispName = appDispName;
             this.Uploader = uploader;
@@ -336,7 +336,7 @@ namespace ReportCreatorBL
             string[] sheetTypes = { this.dataUnitEntity.GetOptionValue(this.DataUnitId, "sheetType") };
 
             //シートタイプ（科目）でフィルタリングしたinfoを取得
-            SheetInfoEntity infoE_Test = SheetInfoEntity.CreateSheetInfoEntity(this.sheetInfoEntity.connectionString, CustomSettingDirectory.GetCustomSheetDirectoryPath(), sheetTypes, DBType.MSAccess);
+            SheetInfoEntity infoE_Test = SheetInfoEntity.CreateSheetInfoEntity(this.sheetInfoEntity.connectionString, CustomSettingDirectory.GetCustomSheetDirectoryPath(), sheetTypes, DBType.SQLite);
 
             List<long> ExamineeIdList = this.reportItemCreator.GetExamineeIdList_Attending();
             // Only names ticked in the output settings (checkCol equal to "True") that are also in

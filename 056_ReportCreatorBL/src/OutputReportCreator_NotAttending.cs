@@ -111,11 +111,11 @@ namespace ReportCreatorBL
             var folder_list = new List<string>();
             foreach (long testId in testIdList)
             {
-                int readCount = ScannedDataEntityUseDataUnit.GetReadCount(this.connectionString_Master, testId, Core.BaseDAO.DBType.MySql);
+                int readCount = ScannedDataEntityUseDataUnit.GetReadCount(this.connectionString_Master, testId, Core.BaseDAO.DBType.SQLite);
                 // A test is skipped if nothing has been read for it. It is also skipped if it has
                 // no registered question setting, unless the data unit's subject option is the
                 // self-grading sheet.
-                if (readCount < 1 || !(Definition.QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(this.connectionString_Master, testId, Core.BaseDAO.DBType.MySql)
+                if (readCount < 1 || !(Definition.QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(this.connectionString_Master, testId, Core.BaseDAO.DBType.SQLite)
                     || this.dataUnitEntity.GetOptionValue(this.DataUnitId, "科目").ToString() == "自己採点シート"))
                 {
                     continue;

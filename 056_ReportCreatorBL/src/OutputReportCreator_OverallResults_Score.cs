@@ -306,7 +306,7 @@ namespace ReportCreatorBL
                     // A test column is produced only when its ID is non-empty and has a registered
                     // question setting. The same check is repeated wherever columns are matched up
                     // again, so all passes select the same columns in the same order.
-                    if (!string.IsNullOrEmpty(outPutPatternRow["テストID"].ToString()) && QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(connectionString_Master, long.Parse(outPutPatternRow["テストID"].ToString()), BaseDAO.DBType.SqlServer))
+                    if (!string.IsNullOrEmpty(outPutPatternRow["テストID"].ToString()) && QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(connectionString_Master, long.Parse(outPutPatternRow["テストID"].ToString()), BaseDAO.DBType.SQLite))
                     {
                         Int64 testId = Int64.Parse(outPutPatternRow["テストID"].ToString());
                         // The column name is the test ID, and exam-type columns use the ID plus
@@ -795,7 +795,7 @@ namespace ReportCreatorBL
             {
                 if (outPutPatternRow["unitID"].ToString() == DataUnitId.ToString())
                 {
-                    if (!string.IsNullOrEmpty(outPutPatternRow["テストID"].ToString()) && QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(connectionString_Master, long.Parse(outPutPatternRow["テストID"].ToString()), BaseDAO.DBType.SqlServer))
+                    if (!string.IsNullOrEmpty(outPutPatternRow["テストID"].ToString()) && QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(connectionString_Master, long.Parse(outPutPatternRow["テストID"].ToString()), BaseDAO.DBType.SQLite))
                     {
                         ikazi_dt.Rows[0][outPutPatternRow["テストID"].ToString()] = outPutPatternRow["グループ"];
                         ikazi_dt.Rows[1][outPutPatternRow["テストID"].ToString()] = outPutPatternRow["科目、受験型"];
@@ -1042,7 +1042,7 @@ namespace ReportCreatorBL
                         if (outPutPatternRow["unitID"].ToString() == DataUnitId.ToString())
                         {
                             string testName = "";
-                            if (!string.IsNullOrEmpty(outPutPatternRow["テストID"].ToString()) && QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(connectionString_Master, long.Parse(outPutPatternRow["テストID"].ToString()), BaseDAO.DBType.SqlServer))
+                            if (!string.IsNullOrEmpty(outPutPatternRow["テストID"].ToString()) && QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(connectionString_Master, long.Parse(outPutPatternRow["テストID"].ToString()), BaseDAO.DBType.SQLite))
                             {
                                 testName = outPutPatternRow["テストID"].ToString();
                             }
@@ -1092,7 +1092,7 @@ namespace ReportCreatorBL
                         if (outPutPatternRow["unitID"].ToString() == DataUnitId.ToString())
                         {
                             string testName = "";
-                            if (!string.IsNullOrEmpty(outPutPatternRow["テストID"].ToString()) && QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(connectionString_Master, long.Parse(outPutPatternRow["テストID"].ToString()), BaseDAO.DBType.SqlServer))
+                            if (!string.IsNullOrEmpty(outPutPatternRow["テストID"].ToString()) && QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(connectionString_Master, long.Parse(outPutPatternRow["テストID"].ToString()), BaseDAO.DBType.SQLite))
                             {
                                 testName = outPutPatternRow["テストID"].ToString();
                             }

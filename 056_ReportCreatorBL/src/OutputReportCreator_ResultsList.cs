@@ -1703,13 +1703,13 @@ namespace ReportCreatorBL
 
             foreach (long _dataunitId in dataunitIdList)
             {
-                int cnt = ScannedDataEntityUseDataUnit.GetReadCount(this.connectionString_Master, _dataunitId, BaseDAO.DBType.SQLiteDataBase);
+                int cnt = ScannedDataEntityUseDataUnit.GetReadCount(this.connectionString_Master, _dataunitId, BaseDAO.DBType.SQLite);
                 // Tests with no scanned sheets are skipped.
                 if (cnt < 1) continue;
 
                 // A test without registered question settings is skipped unless the parent unit's
                 // "科目" option is "自己採点シート".
-                if(! QuestionSettingEntity.CheckRegistedQuestionSetting(this.connectionString_Master, _dataunitId, BaseDAO.DBType.SQLiteDataBase) && !("自己採点シート" == dataUnitEntity.GetOptionValue(DataUnitId, "科目").ToString()))
+                if(! QuestionSettingEntity.CheckRegistedQuestionSetting(this.connectionString_Master, _dataunitId, BaseDAO.DBType.SQLite) && !("自己採点シート" == dataUnitEntity.GetOptionValue(DataUnitId, "科目").ToString()))
                 {
                     continue;
                 }

@@ -939,7 +939,7 @@ namespace ReportCreatorBL
                 {
                     if (!string.IsNullOrEmpty(dr["テストID"].ToString()))
                     {
-                        if (QuestionSettingEntity.CheckRegistedQuestionSetting(connectionString_Master, long.Parse(dr["テストID"].ToString()), Core.BaseDAO.DBType.Master))
+                        if (QuestionSettingEntity.CheckRegistedQuestionSetting(connectionString_Master, long.Parse(dr["テストID"].ToString()), Core.BaseDAO.DBType.SQLite))
                         {
                             jikkousyoriExamIDarray.Add(long.Parse(dr["テストID"].ToString()));
                         }

@@ -97,7 +97,7 @@ namespace ReportCreatorBL
 		public DataFolderUserEntity GetDataFolderUserEntity()
 		{
 			if(dataFolderUserEntity == null)
-				dataFolderUserEntity = DataFolderUserEntity.GetDataFolderUserEntity(GetConnectionString(), BaseDAO.DBType.Type2, false);
+				dataFolderUserEntity = DataFolderUserEntity.GetDataFolderUserEntity(GetConnectionString(), BaseDAO.DBType.SQLite, false);
 			return dataFolderUserEntity;
 
 

@@ -52,7 +52,7 @@ namespace ReportCreatorBL
                 //出力用スキャンデータの参照するディレクトリのデータユニットID
                 long scannedDirectPathDataunitId = scannedDataEntity.parentDataUnitID;
                 //名簿データとして使用するデータセンターユニットID
-                long namelistResolvedDataunitId = DataunitEntity.GetNamelistParentIDForCorrectData(scannedDataEntity.parentDataUnitID, dataunitEntity, dataunitEntity.ConnectionString, DBType.SQLSERVER);
+                long namelistResolvedDataunitId = DataunitEntity.GetNamelistParentIDForCorrectData(scannedDataEntity.parentDataUnitID, dataunitEntity, dataunitEntity.ConnectionString, DBType.SQLite);
 
                 //ディレクトリパスがない場合
                 if (!directoryPathDictionary.ContainsKey(scannedDirectPathDataunitId))
@@ -65,7 +65,7 @@ namespace ReportCreatorBL
                 List<DataSet> categoryNameList = null;
                 try
                 {
-                    var namelistForDisplayScannedData = new Namelist(scannedDataEntity.GetConnectionString(), namelistResolvedDataunitId, DBType.SQLSERVER);
+                    var namelistForDisplayScannedData = new Namelist(scannedDataEntity.GetConnectionString(), namelistResolvedDataunitId, DBType.SQLite);
                     var sheetPage = scannedDataEntity.GetSheetPage();
                     var sheetType = sheetPage[0]["sheetType"].ToString();
                     //T_DATAUNITテーブルに記録されたシート種類が「SN-0431」かきはじめ.xlsx・もじとかずのかきとり.xlsxの場合はシート種類を「SN-0431L」にする
@@ -86,7 +86,7 @@ namespace ReportCreatorBL
                     // still leaves it as plain "SN-0431"; the question setting below is loaded for
                     // the final sheet type.
                     if (sheetType == "SN-0431") sheetType = "SN-0431L";
-                    var questionSettingForDisplayScannedData = new QuestionSetting(scannedDataEntity.GetConnectionString(), scannedDataEntity.parentDataUnitID, sheetInfoEntity, sheetType, DBType.SQLSERVER);
+                    var questionSettingForDisplayScannedData = new QuestionSetting(scannedDataEntity.GetConnectionString(), scannedDataEntity.parentDataUnitID, sheetInfoEntity, sheetType, DBType.SQLite);
 
                     // Key properties must be set before the display table is built, because the
                     // examinee lookup inside relies on them.
@@ -162,7 +162,7 @@ namespace ReportCreatorBL
         {
             var resultDataset = new DataSet();
 
-            ReportEntity report = new ReportEntity(connectionString, DBType.SQLSERVER);
+            ReportEntity report = new ReportEntity(connectionString, DBType.SQLite);
             try
             {
                 List<long> DAitemIDList = report.getChildrenDataUnitIdList(DataUnitID);
@@ -189,11 +189,11 @@ namespace ReportCreatorBL
                     List<DataSet> categoryNameList = null;
                     try
                     {
-                        Namelist namelistForDisplayScannedData = new Namelist(connectionString, namelistResolvedDataunitId, DBType.SQLSERVER);
+                        Namelist namelistForDisplayScannedData = new Namelist(connectionString, namelistResolvedDataunitId, DBType.SQLite);
                         //T_DATAUNITテーブルに記録されたシート種類が「SN-0431」かきはじめ.xlsx・もじとかずのかきとり.xlsxの場合はシート種類を「SN-0431L」にする
                         var sheetType = report.getSheetType(DAitemID);
                         if (sheetType == "SN-0431") sheetType = "SN-0431L";
-                        QuestionSetting questionSettingForDisplayScannedData = new QuestionSetting(connectionString, DAitemID, sheetInfoEntity, sheetType, DBType.SQLSERVER);
+                        QuestionSetting questionSettingForDisplayScannedData = new QuestionSetting(connectionString, DAitemID, sheetInfoEntity, sheetType, DBType.SQLite);
 
                         IList<string> unuseColumnNameIList;
                         IList<string> useColumnNameIList;
@@ -205,14 +205,14 @@ namespace ReportCreatorBL
                         // in the report store.
                         if (sheetType == "SN-0431L")
                         {
-                            Definition.ScannedDataEntity scannedDataEntity = new Definition.ScannedDataEntityUseDataUnit(connectionString, DAitemID, DBType.SQLSERVER, true, false, false);
+                            Definition.ScannedDataEntity scannedDataEntity = new Definition.ScannedDataEntityUseDataUnit(connectionString, DAitemID, DBType.SQLite, true, false, false);
 
                             scannedDataEntity.SetIsKey(namelistsKeyPropertyNameList);  //受験者情報の取得のために必要
                             displayScannedDataTable = DisplayScannedDataTableCreator.CreateDisplayScannedDataTable(scannedDataEntity, directoryPathDictionary[(scannedDataEntity as ScannedDataEntityUseDataUnit).parentDataUnitID], namelistForDisplayScannedData, questionSettingForDisplayScannedData, out unuseColumnNameIList, out useColumnNameIList, sheetInfoEntity, false, null, false);
                         }
                         else if (report.selectDisplayTable(DAitemID) == null)
                         {
-                            Definition.ScannedDataEntity scannedDataEntity = new Definition.ScannedDataEntityUseDataUnit(connectionString, DAitemID, DBType.SQLSERVER, true, false, false);
+                            Definition.ScannedDataEntity scannedDataEntity = new Definition.ScannedDataEntityUseDataUnit(connectionString, DAitemID, DBType.SQLite, true, false, false);
                             scannedDataEntity.SetIsKey(namelistsKeyPropertyNameList);  //受験者情報の取得のために必要
                             displayScannedDataTable = DisplayScannedDataTableCreator.CreateDisplayScannedDataTable(scannedDataEntity, directoryPathDictionary[(scannedDataEntity as ScannedDataEntityUseDataUnit).parentDataUnitID], namelistForDisplayScannedData, questionSettingForDisplayScannedData, out unuseColumnNameIList, out useColumnNameIList, sheetInfoEntity, false, null, false);
                             report.InsertReportValue(scannedDataEntity, DAitemID, displayScannedDataTable);
@@ -347,12 +347,12 @@ namespace ReportCreatorBL
                 List<DataSet> categoryNameList = null;
                 try
                 {
-                    var namelistForDisplayScannedData = new Namelist(scannedDataEntity.GetConnectionString(), scannedDataEntity.parentDataUnitID, DBType.SQLSERVER);
+                    var namelistForDisplayScannedData = new Namelist(scannedDataEntity.GetConnectionString(), scannedDataEntity.parentDataUnitID, DBType.SQLite);
                     var sheetPage = scannedDataEntity.GetSheetPage();
                     var sheetType = sheetPage[0]["sheetType"].ToString();
                     //T_DATAUNITテーブルに記録されたシート種類が「SN-0431」の場合はシート種類を「SN-0431L」にする
                     if (sheetType == "SN-0431") sheetType = "SN-0431L";
-                    var questionSettingForDisplayScannedData = new QuestionSetting(scannedDataEntity.GetConnectionString(), scannedDataEntity.parentDataUnitID, sheetInfoEntity, sheetType, DBType.SQLSERVER);
+                    var questionSettingForDisplayScannedData = new QuestionSetting(scannedDataEntity.GetConnectionString(), scannedDataEntity.parentDataUnitID, sheetInfoEntity, sheetType, DBType.SQLite);
 
                     scannedDataEntity.SetIsKey(namelistsKeyPropertyNameList);  //受験者情報の取得のために必要
                     IList<string> unuseColumnNameIList;

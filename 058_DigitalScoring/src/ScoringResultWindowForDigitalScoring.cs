@@ -511,7 +511,7 @@ namespace DigitalScoring
 
             //デジタル採点用の採点ロジック
             //カテゴリ配点を少数で保持する方には対応していない
-            QuestionSettingEntity entity = new QuestionSettingEntity(this.connStringScannedData, this.testID, this.sheetInfoEntity, this.sheetType, Core.BaseDAO.DBType.sqlserver);
+            QuestionSettingEntity entity = new QuestionSettingEntity(this.connStringScannedData, this.testID, this.sheetInfoEntity, this.sheetType, Core.BaseDAO.DBType.SQLite);
             List<string> questionNamelist = entity.GetQuestionNamelist();
             DataTable settingDt = entity.DisplayQuestionSettingDt;
 

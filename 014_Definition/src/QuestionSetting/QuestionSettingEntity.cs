@@ -420,10 +420,10 @@ namespace Definition.QuestionSetting
             DbType = dbType;
             PointAllocation = 0;
 
-            var dataunitEntity = new DataunitEntity.DataunitEntity(connectionString, Core.BaseDAO.DBType.SQLServer);
+            var dataunitEntity = new DataunitEntity.DataunitEntity(connectionString, Core.BaseDAO.DBType.SQLite);
             bool kamokuIsJikosaiten = dataunitEntity.KamokuIsJikosaitenn(parentId);
 
-            using (var qDao = new CommonXDAO.Question(connectionString, Core.BaseDAO.DBType.SQLServer))
+            using (var qDao = new CommonXDAO.Question(connectionString, Core.BaseDAO.DBType.SQLite))
             {
                 // All subject tables live in this one DataSet and the properties look them up by
                 // name, so the table names set below must stay as they are.
@@ -673,7 +673,7 @@ namespace Definition.QuestionSetting
         /// </summary>
         public static void Copy(string connectionString, long sourceParentID, Core.BaseDAO.DBType dbType, long destParentID, bool copyCategory, bool copyQuestion)
         {
-            using (var dao = new CommonXDAO.Question(connectionString, Core.BaseDAO.DBType.SQLServer))
+            using (var dao = new CommonXDAO.Question(connectionString, Core.BaseDAO.DBType.SQLite))
             {
                 // With both flags set, the combined routine runs, so category item rows can be
                 // pointed at both the new category IDs and the new question IDs. The separate
@@ -699,7 +699,7 @@ namespace Definition.QuestionSetting
         /// </summary>
         public static void Copy(string connectionString, long sourceParentID, Core.BaseDAO.DBType dbType, long destParentID)
         {
-            using (var dao = new CommonXDAO.Question(connectionString, Core.BaseDAO.DBType.SQLServer))
+            using (var dao = new CommonXDAO.Question(connectionString, Core.BaseDAO.DBType.SQLite))
             {
                 var categoryItemDt = dao.GetQUESTIONCATEGORYITEM("PARENTID = " + sourceParentID);
                 categoryItemDt.TableName = tableName_QUESTIONCATEGORYITEMTABLE;
@@ -2799,7 +2799,7 @@ namespace Definition.QuestionSetting
         public static string GetImageSourceFileName(string connStringScannedData, long dataUnitID)
         {
             var scannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, dataUnitID,
-                Core.BaseDAO.DBType.SQLServer, true, false, false);
+                Core.BaseDAO.DBType.SQLite, true, false, false);
 
             var rows = (scannedDataEntity as ScannedDataEntityUseDataUnit).GetCorrectAnswerImageFileNames();
 
@@ -2824,7 +2824,7 @@ namespace Definition.QuestionSetting
         public static List<string> GetImageSourceFileNames(string connStringScannedData, long dataUnitID)
         {
             var scannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, dataUnitID,
-                Core.BaseDAO.DBType.SQLServer, true, false, false);
+                Core.BaseDAO.DBType.SQLite, true, false, false);
 
             var rows = (scannedDataEntity as ScannedDataEntityUseDataUnit).GetCorrectAnswerImageFileNames();
 

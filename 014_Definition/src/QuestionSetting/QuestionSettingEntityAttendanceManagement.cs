@@ -13,10 +13,10 @@ namespace Definition.QuestionSetting {
 
 			// The self-scoring flag is read before the tables load because the display table built
 			// below depends on it.
-			DataunitEntity dataunitEntity = new DataunitEntity(connectionString, DBType.SQLServer);
+			DataunitEntity dataunitEntity = new DataunitEntity(connectionString, DBType.SQLite);
 			bool kamokuIsJikosaitenn = dataunitEntity.KamokuIsJikosaitenn(parentId);//自己採点かどうか受け取る
 
-			using(Question questionDAO = new Question(connectionString, DBType.SQLServer)) {
+			using(Question questionDAO = new Question(connectionString, DBType.SQLite)) {
 				dataset = new DataSet(GetTableName_displayTable());
 				//設問カテゴリテーブル
 				DataTable questionCategoryDt = questionDAO.GetQUESTIONCATEGORY("PARENTID = " + ParentID.ToString());

@@ -40,7 +40,7 @@ namespace DigiRakuBL
             try
             {
                 //状態を取り込み中にする
-                WorkingUserForDigitalScoring.UpdateOnlineSetUserIDWorkingState(ssDbConnectionString, BaseDAO.DBType.SQLITE, importFolderID, WorkingStateOnline.Importing, dataUnitID);
+                WorkingUserForDigitalScoring.UpdateOnlineSetUserIDWorkingState(ssDbConnectionString, BaseDAO.DBType.SQLite, importFolderID, WorkingStateOnline.Importing, dataUnitID);
                 //バックアップ
                 string backupFolderPath = System.IO.Path.Combine(work_directoryPath, "backup");
                 Directory.CreateDirectory(backupFolderPath);
@@ -51,7 +51,7 @@ namespace DigiRakuBL
                 List<License> importible_licenses = new List<License>();
                 List<long> not_importible_image_file_ids = new List<long>();
 
-                using (ScannedDataDAO default_dao = new ScannedDataDAO(ssDbConnectionString, BaseDAO.DBType.SQLITE, false))
+                using (ScannedDataDAO default_dao = new ScannedDataDAO(ssDbConnectionString, BaseDAO.DBType.SQLite, false))
                 {
                     default_dao.ConnectionOpen();
                     try
@@ -65,7 +65,7 @@ namespace DigiRakuBL
                         DataTable indi_table;
                         // If importFilePath is already rooted, Path.Combine returns it unchanged
                         // and rootSaveDirectoryPath is ignored.
-                        using (ScannedDataDAO import_dao = new ScannedDataDAO(CreateScannedDataConnectionString(System.IO.Path.Combine(rootSaveDirectoryPath, importFilePath)), BaseDAO.DBType.SQLITE, false))
+                        using (ScannedDataDAO import_dao = new ScannedDataDAO(CreateScannedDataConnectionString(System.IO.Path.Combine(rootSaveDirectoryPath, importFilePath)), BaseDAO.DBType.SQLite, false))
                         {
                             //読み込み用のテーブル
                             clear_table = import_dao.GetChangedScannedDataCell_forOnlineDistributedScoring();
@@ -130,7 +130,7 @@ namespace DigiRakuBL
                     // The working state goes back to Idle whether or not the import succeeded.
                     // Errors here are only logged, so they never replace an exception already
                     // raised by the import.
-                    WorkingUserForDigitalScoring.UpdateOnlineSetUserIDWorkingState(ssDbConnectionString, BaseDAO.DBType.SQLITE, importFolderID, WorkingStateOnline.Idle, dataUnitID);
+                    WorkingUserForDigitalScoring.UpdateOnlineSetUserIDWorkingState(ssDbConnectionString, BaseDAO.DBType.SQLite, importFolderID, WorkingStateOnline.Idle, dataUnitID);
                     //作業フォルダを削除
                     Microsoft.VisualBasic.FileIO.FileSystem.DeleteDirectory(work_directoryPath, Microsoft.VisualBasic.FileIO.UIOption.OnlyErrorDialogs, Microsoft.VisualBasic.FileIO.RecycleOption.DeletePermanently);
 
@@ -186,7 +186,7 @@ namespace DigiRakuBL
 
         public static void CreateOnlineData(string connectionString)
         {
-            using (ScannedDataDAO default_dao = new ScannedDataDAO(connectionString, BaseDAO.DBType.SQLITE, false))
+            using (ScannedDataDAO default_dao = new ScannedDataDAO(connectionString, BaseDAO.DBType.SQLite, false))
             {
                 //コピー先にテーブルの作成
                 default_dao.CreateCopyTable_OnlineScoringScannedDataCell();

@@ -77,7 +77,7 @@ namespace DigiRakuBL
             this.useDistributedScoring = useDistributedScoring;
             // The individual results and the administrator table must be loaded before CreateTable
             // runs below, because building the merge table reads both.
-            using (ScannedDataDAO sdDao = new ScannedDataDAO(scorerEntity.ConnectionString, Core.BaseDAO.DBType.Server, false))
+            using (ScannedDataDAO sdDao = new ScannedDataDAO(scorerEntity.ConnectionString, Core.BaseDAO.DBType.SQLite, false))
             {
                 //個別採点結果をdictに書き込む。
                 GetIndividualCellValue(sdDao, this.scorerEntity.DataUnitID, useDistributedScoring);
@@ -86,7 +86,7 @@ namespace DigiRakuBL
                 individualCellValueAdminTable = sdDao.GetIndividualCellValueAdministrator(this.scorerEntity.DataUnitID);
             }
 
-            using (Question questionDao = new Question(this.scannedDataEntity.GetConnectionString(), Core.BaseDAO.DBType.Server))
+            using (Question questionDao = new Question(this.scannedDataEntity.GetConnectionString(), Core.BaseDAO.DBType.SQLite))
             {
                 questionGroupDt = questionDao.GetQUESTIONTABLEGROUPOWNER(this.scorerEntity.DataUnitID.ToString());
             }
@@ -140,7 +140,7 @@ namespace DigiRakuBL
         /// </summary>
         public void SaveIndividualCellValue()
         {
-            using (ScannedDataDAO sdDao = new ScannedDataDAO(scorerEntity.ConnectionString, Core.BaseDAO.DBType.Server, false))
+            using (ScannedDataDAO sdDao = new ScannedDataDAO(scorerEntity.ConnectionString, Core.BaseDAO.DBType.SQLite, false))
             {
                 List<string> queryList = new List<string>();
 

@@ -268,7 +268,7 @@ namespace DigitalScoring
             // The cell values are written once, after every question has been cleared.
             scannedDataEntity.UpdateDataBase();
 
-            using (var questionDAO = new Question(connectionStringScannedData, BaseDAO.DBType.PostgreSQL))
+            using (var questionDAO = new Question(connectionStringScannedData, BaseDAO.DBType.SQLite))
             {
                 foreach (var questionID in questionIDs)
                 {
@@ -324,7 +324,7 @@ namespace DigitalScoring
 
         public static bool? CheckUseDistributedScoring(string connectionString, long dataUnitID)
         {
-            using (var dao = new DataUnitDAO(connectionString, BaseDAO.DBType.PostgreSQL))
+            using (var dao = new DataUnitDAO(connectionString, BaseDAO.DBType.SQLite))
             {
                 return dao.CheckUseDistributedScoring(dataUnitID);
             }
@@ -332,7 +332,7 @@ namespace DigitalScoring
 
         public static void UnSetUseDistributedScoring(string connectionString, long dataUnitID)
         {
-            using (var dao = new DataUnitDAO(connectionString, BaseDAO.DBType.PostgreSQL))
+            using (var dao = new DataUnitDAO(connectionString, BaseDAO.DBType.SQLite))
             {
                 dao.UnSetUseDistributedScoring(dataUnitID);
             }
@@ -340,7 +340,7 @@ namespace DigitalScoring
 
         public static bool? CheckIsPermitNotScoring(string connectionString, long dataUnitID)
         {
-            using (var dao = new DataUnitDAO(connectionString, BaseDAO.DBType.PostgreSQL))
+            using (var dao = new DataUnitDAO(connectionString, BaseDAO.DBType.SQLite))
             {
                 return dao.CheckIsPermitNotScoring(dataUnitID);
             }
@@ -348,7 +348,7 @@ namespace DigitalScoring
 
         public static void InsertDataUnitOption(string connectionString, long dataUnitID, string dataunitOptionName, string dataUnitOptionType)
         {
-            using (var dao = new DataUnitDAO(connectionString, BaseDAO.DBType.PostgreSQL))
+            using (var dao = new DataUnitDAO(connectionString, BaseDAO.DBType.SQLite))
             {
                 dao.InsertDataUnitOption(dataUnitID, dataunitOptionName, dataUnitOptionType);
             }
@@ -356,7 +356,7 @@ namespace DigitalScoring
 
         public static void UpdateDataUnitOption(string connectionString, long dataUnitID, string dataunitOptionName, string newDataUnitOptionType)
         {
-            using (var dao = new DataUnitDAO(connectionString, BaseDAO.DBType.PostgreSQL))
+            using (var dao = new DataUnitDAO(connectionString, BaseDAO.DBType.SQLite))
             {
                 dao.UpdateDataUnitOption(dataUnitID, dataunitOptionName, newDataUnitOptionType);
             }

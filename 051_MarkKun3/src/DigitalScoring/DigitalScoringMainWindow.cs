@@ -111,7 +111,7 @@ namespace DigitalScoring
             // 作業状況削除
             if (setWorkingState)
             {
-                WorkingUser.RemoveOnlineWorkingState(settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense());
+                WorkingUser.RemoveOnlineWorkingState(settingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense());
             }
 
             // A saved admin path means the session was switched to offline data. The admin folder
@@ -318,7 +318,7 @@ namespace DigitalScoring
             License license = License.GetLicense();
             if (license.IsRegistedLicense)
             {
-                DataFolderUserEntity dataFolderUserEntity = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, false);
+                DataFolderUserEntity dataFolderUserEntity = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, Core.BaseDAO.DBType.SQLite, false);
                 License administratorLicense = dataFolderUserEntity.GetAdministratorLicense();
                 // Exporting a whole exam is allowed only for the administrator and only when the
                 // exam has child tests.
@@ -363,7 +363,7 @@ namespace DigitalScoring
             if (markKunSetting.isVisibleBtnAnswerSettingT)
             {
                 MenuItem item1 = getMenuItem("正解配点登録", new System.Windows.RoutedEventHandler(this.QuestionSetting_Click));
-                using (CommonXDAO.DataUnitDAO DAO = new CommonXDAO.DataUnitDAO(settingConnectionString, Core.BaseDAO.DBType.MSSQL2012))
+                using (CommonXDAO.DataUnitDAO DAO = new CommonXDAO.DataUnitDAO(settingConnectionString, Core.BaseDAO.DBType.SQLite))
                 {
                     // インストール済データの判定
                     bool isPreinstallData = DAO.CheckIsPreInstallData(testData.id);
@@ -478,7 +478,7 @@ namespace DigitalScoring
             License license = License.GetLicense();
             if (license.IsRegistedLicense)
             {
-                DataFolderUserEntity dataFolderUserEntity = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, false);
+                DataFolderUserEntity dataFolderUserEntity = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, Core.BaseDAO.DBType.SQLite, false);
                 License administratorLicense = dataFolderUserEntity.GetAdministratorLicense();
                 if (license.IsAdministrator(administratorLicense))
                 {
@@ -584,7 +584,7 @@ namespace DigitalScoring
             License license = License.GetLicense();
             if (license.IsRegistedLicense)
             {
-                DataFolderUserEntity dataFolderUserEntity = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, false);
+                DataFolderUserEntity dataFolderUserEntity = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, Core.BaseDAO.DBType.SQLite, false);
                 License administratorLicense = dataFolderUserEntity.GetAdministratorLicense();
                 if (license.IsAdministrator(administratorLicense))
                 {
@@ -626,7 +626,7 @@ namespace DigitalScoring
             MarkKun3.DigitalScoringMainWindowModel.SetUcFolderButtonsEnabled(settingConnectionString, this.ucFolder);
 
             // 作業状況設定
-            WorkingUserForDigitalScoring.UpdateWorkingState(settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), Definition.Enums.WorkingState.Selecting);
+            WorkingUserForDigitalScoring.UpdateWorkingState(settingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingState.Selecting);
             // This flag tells closing and folder changes that an online working state exists and
             // must be removed.
             setWorkingState = true;
@@ -645,7 +645,7 @@ namespace DigitalScoring
 
             if (license.IsRegistedLicense)
             {
-                DataFolderUserEntity dataFolderUserEntity = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, false);
+                DataFolderUserEntity dataFolderUserEntity = DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, Core.BaseDAO.DBType.SQLite, false);
                 License administratorLicense = dataFolderUserEntity.GetAdministratorLicense();
                 if (license.IsAdministrator(administratorLicense))
                 {
@@ -722,7 +722,7 @@ namespace DigitalScoring
             // Kamoku types are loaded once and cached on the window for later exams.
             if (this.kamokuTypesDt == null)
             {
-                using (CommonXDAO.SheetInfoDAO sheetInfoDAO = new CommonXDAO.SheetInfoDAO(sheetInfoConnectionString, Core.BaseDAO.DBType.MSSQL2012))
+                using (CommonXDAO.SheetInfoDAO sheetInfoDAO = new CommonXDAO.SheetInfoDAO(sheetInfoConnectionString, Core.BaseDAO.DBType.SQLite))
                 {
                     this.kamokuTypesDt = sheetInfoDAO.GetKamokuTypes();
                 }
@@ -818,7 +818,7 @@ namespace DigitalScoring
             w.isFrameLess = selectItem.IsFrameLess;
 
             // 採点者使用可能か確認
-            if (!WorkingUser.CheckSubuserStartableScoring(w.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), dataUnitID))
+            if (!WorkingUser.CheckSubuserStartableScoring(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), dataUnitID))
             {
                 return;
             }
@@ -826,12 +826,12 @@ namespace DigitalScoring
             License license = License.GetLicense();
             if (license.IsRegistedLicense)
             {
-                DataFolderUserEntity dataFolderUserEntity = DataFolderUserEntity.GetDataFolderUserEntity(w.settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, false);
+                DataFolderUserEntity dataFolderUserEntity = DataFolderUserEntity.GetDataFolderUserEntity(w.settingConnectionString, Core.BaseDAO.DBType.SQLite, false);
                 // Sub-scorers, meaning non-administrators, must also pass the pre-scorer-setting
                 // check.
                 if (!dataFolderUserEntity.CheckUserIsAdministrator(License.GetLicense()))
                 {
-                    if (!WorkingUser.CheckSubuserStartableScoring_PreScorerSetting(w.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), dataUnitID))
+                    if (!WorkingUser.CheckSubuserStartableScoring_PreScorerSetting(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), dataUnitID))
                     {
                         return;
                     }
@@ -849,7 +849,7 @@ namespace DigitalScoring
             }
 
             // 作業状況設定
-            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), Definition.Enums.WorkingState.Scoring, dataUnitID);
+            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingState.Scoring, dataUnitID);
 
             Definition.DownloadDataEntity_GGLCLSRM downloadDataEntity_GGLCLSRM = null;
             try
@@ -881,13 +881,13 @@ namespace DigitalScoring
 
             // These checks query w.dataunitEntity, which still points at the main DB because the
             // connection switch happens later, inside the try.
-            if (!Definition.QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(w.dataunitEntity.ConnectionString, selectItem.id, Core.BaseDAO.DBType.MSSQL2012))
+            if (!Definition.QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(w.dataunitEntity.ConnectionString, selectItem.id, Core.BaseDAO.DBType.SQLite))
             {
                 MessageBox.Show("正解・配点が登録されていません。", Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), System.Windows.MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
-            if (!Definition.ScannedDataEntityUseDataUnit.GetExistReadSheet(w.dataunitEntity.ConnectionString, selectItem.id, Core.BaseDAO.DBType.MSSQL2012))
+            if (!Definition.ScannedDataEntityUseDataUnit.GetExistReadSheet(w.dataunitEntity.ConnectionString, selectItem.id, Core.BaseDAO.DBType.SQLite))
             {
                 MessageBox.Show("シートが読み取られていません。", Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), System.Windows.MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
@@ -896,14 +896,14 @@ namespace DigitalScoring
             if (license.IsRegistedLicense)
             {
                 // ユーザーの採点設定を反映させる
-                DataFolderUserEntity dataFolderUserEntity = DataFolderUserEntity.GetDataFolderUserEntity(w.settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, false);
+                DataFolderUserEntity dataFolderUserEntity = DataFolderUserEntity.GetDataFolderUserEntity(w.settingConnectionString, Core.BaseDAO.DBType.SQLite, false);
                 if (!dataFolderUserEntity.CheckUserIsAdministrator(License.GetLicense()))
                 {
                     // For sub-scorers, pending pre-scorer rows are converted now, with the state
                     // left at Scoring.
                     string[] preSheetType = { w.dataunitEntity.GetOptionValue(selectItem.id, "SheetType") };
-                    Definition.SheetInfoEntity preSheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, preSheetType, Core.BaseDAO.DBType.MSSQL2012);
-                    Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, selectItem.id, preSheetInfoEntity, preSheetType[0], Core.BaseDAO.DBType.MSSQL2012);
+                    Definition.SheetInfoEntity preSheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, preSheetType, Core.BaseDAO.DBType.SQLite);
+                    Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, selectItem.id, preSheetInfoEntity, preSheetType[0], Core.BaseDAO.DBType.SQLite);
                     ConvertPreScorerTableToScorerSetting(w.settingConnectionString, selectItem.id, preQuestionSetting_Entity, Definition.Enums.WorkingState.Scoring);
                 }
             }
@@ -924,7 +924,7 @@ namespace DigitalScoring
                 // DB変更
                 checkOnlineScorerAndSetSettingConnectionString(w, dataUnitID);
 
-                long namelistParentId = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(selectItem.id, w.dataunitEntity, w.dataunitEntity.ConnectionString, Core.BaseDAO.DBType.MSSQL2012);
+                long namelistParentId = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(selectItem.id, w.dataunitEntity, w.dataunitEntity.ConnectionString, Core.BaseDAO.DBType.SQLite);
 
                 long dataUnitId = selectItem.id;
                 string testName = selectItem.name;
@@ -963,7 +963,7 @@ namespace DigitalScoring
                 
                 if (downloadDataEntity_GGLCLSRM != null && downloadDataEntity_GGLCLSRM.dataunitOptionValue_isUsedNamelist_GoogleClassroom)
                 {
-                    FormCorrectingForDigitalScoring w_fcs = new FormCorrectingForDigitalScoring(dataUnitId, testName, settingConnStr, sheetInfoConnStr, readSettingConnStr, customSheetDirPath, sheetTypes, currentSaveDirPath, examDataunitIds, Core.BaseDAO.DBType.MSSQL2012, Core.BaseDAO.DBType.MSSQL2012, namelistParentId, settingConnStr, settingConnStr, Core.BaseDAO.DBType.MSSQL2012, Convert.ToBoolean(isVisible), downloadDataEntity_GGLCLSRM, DigitalScoringMainWindow.VersionImageCorrectionWindow, isDigiRakuQuestionnaire, w.isFrameLess);
+                    FormCorrectingForDigitalScoring w_fcs = new FormCorrectingForDigitalScoring(dataUnitId, testName, settingConnStr, sheetInfoConnStr, readSettingConnStr, customSheetDirPath, sheetTypes, currentSaveDirPath, examDataunitIds, Core.BaseDAO.DBType.SQLite, Core.BaseDAO.DBType.SQLite, namelistParentId, settingConnStr, settingConnStr, Core.BaseDAO.DBType.SQLite, Convert.ToBoolean(isVisible), downloadDataEntity_GGLCLSRM, DigitalScoringMainWindow.VersionImageCorrectionWindow, isDigiRakuQuestionnaire, w.isFrameLess);
                     w_fcs.ShowDialog();
 
                     if (Directory.Exists(w.rootSaveDirectoryPath))
@@ -975,7 +975,7 @@ namespace DigitalScoring
                 }
                 else
                 {
-                    FormCorrectingForDigitalScoring w_fcs = new FormCorrectingForDigitalScoring(dataUnitId, testName, settingConnStr, sheetInfoConnStr, readSettingConnStr, customSheetDirPath, sheetTypes, currentSaveDirPath, examDataunitIds, Core.BaseDAO.DBType.MSSQL2012, Core.BaseDAO.DBType.MSSQL2012, namelistParentId, settingConnStr, settingConnStr, Core.BaseDAO.DBType.MSSQL2012, Convert.ToBoolean(isVisible), null, DigitalScoringMainWindow.VersionImageCorrectionWindow, isDigiRakuQuestionnaire, selectItem.IsFrameLess);
+                    FormCorrectingForDigitalScoring w_fcs = new FormCorrectingForDigitalScoring(dataUnitId, testName, settingConnStr, sheetInfoConnStr, readSettingConnStr, customSheetDirPath, sheetTypes, currentSaveDirPath, examDataunitIds, Core.BaseDAO.DBType.SQLite, Core.BaseDAO.DBType.SQLite, namelistParentId, settingConnStr, settingConnStr, Core.BaseDAO.DBType.SQLite, Convert.ToBoolean(isVisible), null, DigitalScoringMainWindow.VersionImageCorrectionWindow, isDigiRakuQuestionnaire, selectItem.IsFrameLess);
                     w_fcs.ShowDialog();
                     if (Directory.Exists(w.rootSaveDirectoryPath))
                     {
@@ -997,7 +997,7 @@ namespace DigitalScoring
                 }
 
                 // 作業状況設定
-                WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), Definition.Enums.WorkingState.Selecting);
+                WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingState.Selecting);
             }
         }
 
@@ -1007,8 +1007,8 @@ namespace DigitalScoring
             {
                 // DB変更　セットする
                 w.settingConnectionString = MarkKun3.MainModel.SetScannedDataConnectionString(w.rootSaveDirectoryPath);
-                w.dataunitEntity = new Definition.DataunitEntity(MarkKun3.MainModel.SetScannedDataConnectionString(w.rootSaveDirectoryPath), Core.BaseDAO.DBType.MSSQL2012);
-                WorkingUserForDigitalScoring.UpdateOnlineWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), Definition.Enums.WorkingStateOnline.Selecting, testId);
+                w.dataunitEntity = new Definition.DataunitEntity(MarkKun3.MainModel.SetScannedDataConnectionString(w.rootSaveDirectoryPath), Core.BaseDAO.DBType.SQLite);
+                WorkingUserForDigitalScoring.UpdateOnlineWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingStateOnline.Selecting, testId);
             }
         }
 
@@ -1044,11 +1044,11 @@ namespace DigitalScoring
                 return;
             }
 
-            Definition.SheetInfoEntity sheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, sheetTypes, Core.BaseDAO.DBType.MSSQL2012);
-            long namelistParentDuId = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(test.id, w.dataunitEntity, w.dataunitEntity.ConnectionString, Core.BaseDAO.DBType.MSSQL2012);
+            Definition.SheetInfoEntity sheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, sheetTypes, Core.BaseDAO.DBType.SQLite);
+            long namelistParentDuId = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(test.id, w.dataunitEntity, w.dataunitEntity.ConnectionString, Core.BaseDAO.DBType.SQLite);
 
             Definition.ScorerEntity scorerEntity = new Definition.ScorerEntity(w.settingConnectionString, test.id);
-            Definition.DataFolderUserEntity dataFolderUserEntity = Definition.DataFolderUserEntity.GetDataFolderUserEntity(w.settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, false);
+            Definition.DataFolderUserEntity dataFolderUserEntity = Definition.DataFolderUserEntity.GetDataFolderUserEntity(w.settingConnectionString, Core.BaseDAO.DBType.SQLite, false);
 
             long dataUnitID = test.id;
             List<long> examDataunitIds = new List<long>();
@@ -1078,7 +1078,7 @@ namespace DigitalScoring
 
             bool isDigiRakuQuestionnaire = (test.testType == MarkKun3.TestData.EnumTestType.questionnaire);
 
-            Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, test.id, sheetInfoEntity, sheetTypes[0], Core.BaseDAO.DBType.MSSQL2012);
+            Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, test.id, sheetInfoEntity, sheetTypes[0], Core.BaseDAO.DBType.SQLite);
             // A scorer busy with pre-scorer settings aborts before conversion, so another user's
             // pending rows are not converted mid-edit.
             if (!checkExistsPreScorerSetting(w.settingConnectionString, test.id)) { return; }
@@ -1099,15 +1099,15 @@ namespace DigitalScoring
                 {
                     // The entity is built inside the loading ring, and scannedData is null until
                     // ShowDialog returns. The lines after the using rely on that order.
-                    scannedData = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(w.settingConnectionString, test.id, Core.BaseDAO.DBType.MSSQL2012, true, test.IsFrameLess, false);
+                    scannedData = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(w.settingConnectionString, test.id, Core.BaseDAO.DBType.SQLite, true, test.IsFrameLess, false);
 
                     if (downloadDataEntity_GGLCLSRM != null && downloadDataEntity_GGLCLSRM.dataunitOptionValue_isUsedNamelist_GoogleClassroom)
                     {
-                        confirmer = new CommonConfirmerIF.ScoringConfirmerGCR_IF(currentSaveDirPath, scannedData, sheetInfoEntity, sheetTypes, test.id, namelistParentDuId, w.settingConnectionString, w.settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, dataFolderUserEntity, examDataunitIds, isDigiRakuQuestionnaire, downloadDataEntity_GGLCLSRM);
+                        confirmer = new CommonConfirmerIF.ScoringConfirmerGCR_IF(currentSaveDirPath, scannedData, sheetInfoEntity, sheetTypes, test.id, namelistParentDuId, w.settingConnectionString, w.settingConnectionString, Core.BaseDAO.DBType.SQLite, dataFolderUserEntity, examDataunitIds, isDigiRakuQuestionnaire, downloadDataEntity_GGLCLSRM);
                     }
                     else
                     {
-                        confirmer = new CommonConfirmerIF.ScoringConfirmerIF(currentSaveDirPath, scannedData, sheetInfoEntity, sheetTypes, test.id, namelistParentDuId, w.settingConnectionString, w.settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, dataFolderUserEntity, examDataunitIds, isDigiRakuQuestionnaire);
+                        confirmer = new CommonConfirmerIF.ScoringConfirmerIF(currentSaveDirPath, scannedData, sheetInfoEntity, sheetTypes, test.id, namelistParentDuId, w.settingConnectionString, w.settingConnectionString, Core.BaseDAO.DBType.SQLite, dataFolderUserEntity, examDataunitIds, isDigiRakuQuestionnaire);
                     }
 
                     // PPの採点者マージ
@@ -1187,7 +1187,7 @@ namespace DigitalScoring
                     {
                         // The read count is queried for the exam id, not the child test, so every
                         // child sees the same count.
-                        if (Definition.ScannedDataEntityUseDataUnit.GetReadCount(w.SettingConnectionString, selectItem.id, Core.BaseDAO.DBType.MSSQL2012) > 0
+                        if (Definition.ScannedDataEntityUseDataUnit.GetReadCount(w.SettingConnectionString, selectItem.id, Core.BaseDAO.DBType.SQLite) > 0
                             && (testData.IsFrameLess && !testData.IsCombineTest && !checkLockSheet(w.SettingConnectionString, testData)))
                         {
                             // A lock failure returns before the pruning at the end of the case, so
@@ -1201,11 +1201,11 @@ namespace DigitalScoring
                     }
                     foreach (MarkKun3.TestData testData in selectItem.children)
                     {
-                        if (Definition.ScannedDataEntityUseDataUnit.GetReadCount(w.SettingConnectionString, selectItem.id, Core.BaseDAO.DBType.MSSQL2012) > 0)
+                        if (Definition.ScannedDataEntityUseDataUnit.GetReadCount(w.SettingConnectionString, selectItem.id, Core.BaseDAO.DBType.SQLite) > 0)
                         {
                             string[] preSheetType = { w.dataunitEntity.GetOptionValue(testData.id, "SheetType") };
-                            Definition.SheetInfoEntity preSheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, preSheetType, Core.BaseDAO.DBType.MSSQL2012);
-                            Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, testData.id, preSheetInfoEntity, preSheetType[0], Core.BaseDAO.DBType.MSSQL2012);
+                            Definition.SheetInfoEntity preSheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, preSheetType, Core.BaseDAO.DBType.SQLite);
+                            Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, testData.id, preSheetInfoEntity, preSheetType[0], Core.BaseDAO.DBType.SQLite);
                             ConvertPreScorerTableToScorerSetting(w.settingConnectionString, testData.id, preQuestionSetting_Entity);
 
                             if (!ScoringMerge(testData, w))
@@ -1234,8 +1234,8 @@ namespace DigitalScoring
 
                         if (!checkExistsPreScorerSetting(w.SettingConnectionString, selectItem.id)) { return; }
                         string[] preSheetType = { w.dataunitEntity.GetOptionValue(selectItem.id, "SheetType") };
-                        Definition.SheetInfoEntity preSheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, preSheetType, Core.BaseDAO.DBType.MSSQL2012);
-                        Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, selectItem.id, preSheetInfoEntity, preSheetType[0], Core.BaseDAO.DBType.MSSQL2012);
+                        Definition.SheetInfoEntity preSheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, preSheetType, Core.BaseDAO.DBType.SQLite);
+                        Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, selectItem.id, preSheetInfoEntity, preSheetType[0], Core.BaseDAO.DBType.SQLite);
                         ConvertPreScorerTableToScorerSetting(w.settingConnectionString, selectItem.id, preQuestionSetting_Entity);
 
                         w.isFrameLess = selectItem.IsFrameLess;
@@ -1319,7 +1319,7 @@ namespace DigitalScoring
                 Directory.CreateDirectory(currentSaveDirPath);
             }
 
-            CommonSettingIF.ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(usesSheetTypes, connStringScannedData, testId, sheetInfoConnectionString, customSheetDirectoryPath, Core.BaseDAO.DBType.MSSQL2012, Core.BaseDAO.DBType.MSSQL2012);
+            CommonSettingIF.ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(usesSheetTypes, connStringScannedData, testId, sheetInfoConnectionString, customSheetDirectoryPath, Core.BaseDAO.DBType.SQLite, Core.BaseDAO.DBType.SQLite);
 
             // SN-0431/SN-0431Rは同じシート
             string sheetTypeId = w.dataunitEntity.GetOptionValue(test.id, "sheetType");
@@ -1335,12 +1335,12 @@ namespace DigitalScoring
                 combineSheetTypes = new string[] { sheetTypeId };
             }
 
-            Definition.SheetInfoEntity sheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, combineSheetTypes, Core.BaseDAO.DBType.MSSQL2012);
-            Definition.ScannedDataEntity scannedDataEntity = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, testId, Core.BaseDAO.DBType.MSSQL2012, true, test.IsFrameLess, false);
-            Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, test.id, sheetInfoEntity, sheetTypeName, Core.BaseDAO.DBType.MSSQL2012);
-            long namelistParentDuId = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(test.id, w.dataunitEntity, w.dataunitEntity.ConnectionString, Core.BaseDAO.DBType.MSSQL2012);
+            Definition.SheetInfoEntity sheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, combineSheetTypes, Core.BaseDAO.DBType.SQLite);
+            Definition.ScannedDataEntity scannedDataEntity = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, testId, Core.BaseDAO.DBType.SQLite, true, test.IsFrameLess, false);
+            Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, test.id, sheetInfoEntity, sheetTypeName, Core.BaseDAO.DBType.SQLite);
+            long namelistParentDuId = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(test.id, w.dataunitEntity, w.dataunitEntity.ConnectionString, Core.BaseDAO.DBType.SQLite);
             Definition.NamelistEntity namelistEntity = new Definition.NamelistEntity(w.dataunitEntity.ConnectionString,
-                namelistParentDuId, null, Core.BaseDAO.DBType.MSSQL2012);
+                namelistParentDuId, null, Core.BaseDAO.DBType.SQLite);
 
             MarkKun3.CombineImportWindow cw = new MarkKun3.CombineImportWindow(
                 sheetInfoEntity, scannedDataEntity, preQuestionSetting_Entity, namelistEntity);
@@ -1410,11 +1410,11 @@ namespace DigitalScoring
                 return;
             }
 
-            Definition.SheetInfoEntity sheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(sheetInfoConnectionString, customSheetDirectoryPath, sheetTypes, Core.BaseDAO.DBType.MSSQL2012);
-            long namelistParentDuId = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(test.id, dataunitEntity, dataunitEntity.ConnectionString, Core.BaseDAO.DBType.MSSQL2012);
+            Definition.SheetInfoEntity sheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(sheetInfoConnectionString, customSheetDirectoryPath, sheetTypes, Core.BaseDAO.DBType.SQLite);
+            long namelistParentDuId = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(test.id, dataunitEntity, dataunitEntity.ConnectionString, Core.BaseDAO.DBType.SQLite);
 
             Definition.ScorerEntity scorerEntity = new Definition.ScorerEntity(settingConnectionString, test.id);
-            Definition.DataFolderUserEntity dataFolderUserEntity = Definition.DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, false);
+            Definition.DataFolderUserEntity dataFolderUserEntity = Definition.DataFolderUserEntity.GetDataFolderUserEntity(settingConnectionString, Core.BaseDAO.DBType.SQLite, false);
 
             long dataUnitID = test.id;
             List<long> examDataunitIds = new List<long>();
@@ -1444,7 +1444,7 @@ namespace DigitalScoring
 
             bool isDigiRakuQuestionnaire = (test.testType == MarkKun3.TestData.EnumTestType.questionnaire);
 
-            Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(settingConnectionString, test.id, sheetInfoEntity, sheetTypes[0], Core.BaseDAO.DBType.MSSQL2012);
+            Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(settingConnectionString, test.id, sheetInfoEntity, sheetTypes[0], Core.BaseDAO.DBType.SQLite);
             if (!checkExistsPreScorerSetting(settingConnectionString, test.id)) { return; }
             ConvertPreScorerTableToScorerSetting(settingConnectionString, dataUnitID, preQuestionSetting_Entity);
             if (test.IsFrameLess && !checkLockSheet(SettingConnectionString, test))
@@ -1460,17 +1460,17 @@ namespace DigitalScoring
             using (Core.FormLoadingRing formLoading =
                 new Core.FormLoadingRing((sender2, e2) =>
                 {
-                    scannedData = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(dataunitEntity.ConnectionString, test.id, Core.BaseDAO.DBType.MSSQL2012, true, test.IsFrameLess, false);
+                    scannedData = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(dataunitEntity.ConnectionString, test.id, Core.BaseDAO.DBType.SQLite, true, test.IsFrameLess, false);
 
                     if (downloadDataEntity_GGLCLSRM != null && downloadDataEntity_GGLCLSRM.dataunitOptionValue_isUsedNamelist_GoogleClassroom)
                     {
                         // Unlike the result window path, the questionnaire flag is hard-coded to
                         // true here.
-                        confirmer = new CommonConfirmerIF.ScoringConfirmerGCR_IF(currentSaveDirPath, scannedData, sheetInfoEntity, sheetTypes, test.id, namelistParentDuId, dataunitEntity.ConnectionString, dataunitEntity.ConnectionString, Core.BaseDAO.DBType.MSSQL2012, dataFolderUserEntity, examDataunitIds, true, downloadDataEntity_GGLCLSRM);
+                        confirmer = new CommonConfirmerIF.ScoringConfirmerGCR_IF(currentSaveDirPath, scannedData, sheetInfoEntity, sheetTypes, test.id, namelistParentDuId, dataunitEntity.ConnectionString, dataunitEntity.ConnectionString, Core.BaseDAO.DBType.SQLite, dataFolderUserEntity, examDataunitIds, true, downloadDataEntity_GGLCLSRM);
                     }
                     else
                     {
-                        confirmer = new CommonConfirmerIF.ScoringConfirmerIF(currentSaveDirPath, scannedData, sheetInfoEntity, sheetTypes, test.id, namelistParentDuId, dataunitEntity.ConnectionString, dataunitEntity.ConnectionString, Core.BaseDAO.DBType.MSSQL2012, dataFolderUserEntity, examDataunitIds, true);
+                        confirmer = new CommonConfirmerIF.ScoringConfirmerIF(currentSaveDirPath, scannedData, sheetInfoEntity, sheetTypes, test.id, namelistParentDuId, dataunitEntity.ConnectionString, dataunitEntity.ConnectionString, Core.BaseDAO.DBType.SQLite, dataFolderUserEntity, examDataunitIds, true);
                     }
 
                     // PPの採点者マージ
@@ -1519,15 +1519,15 @@ namespace DigitalScoring
                 using (Core.FormLoadingRing formLoading =
                 new Core.FormLoadingRing((sender2, e2) =>
                 {
-                    scannedData = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(dataunitEntity.ConnectionString, test.id, Core.BaseDAO.DBType.MSSQL2012, true, test.IsFrameLess, false);
+                    scannedData = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(dataunitEntity.ConnectionString, test.id, Core.BaseDAO.DBType.SQLite, true, test.IsFrameLess, false);
 
                     if (downloadDataEntity_GGLCLSRM != null && downloadDataEntity_GGLCLSRM.dataunitOptionValue_isUsedNamelist_GoogleClassroom)
                     {
-                        confirmer = new CommonConfirmerIF.ScoringConfirmerGCR_IF(currentSaveDirPath, scannedData, sheetInfoEntity, sheetTypes, test.id, namelistParentDuId, dataunitEntity.ConnectionString, dataunitEntity.ConnectionString, Core.BaseDAO.DBType.MSSQL2012, dataFolderUserEntity, examDataunitIds, true, downloadDataEntity_GGLCLSRM);
+                        confirmer = new CommonConfirmerIF.ScoringConfirmerGCR_IF(currentSaveDirPath, scannedData, sheetInfoEntity, sheetTypes, test.id, namelistParentDuId, dataunitEntity.ConnectionString, dataunitEntity.ConnectionString, Core.BaseDAO.DBType.SQLite, dataFolderUserEntity, examDataunitIds, true, downloadDataEntity_GGLCLSRM);
                     }
                     else
                     {
-                        confirmer = new CommonConfirmerIF.ScoringConfirmerIF(currentSaveDirPath, scannedData, sheetInfoEntity, sheetTypes, test.id, namelistParentDuId, dataunitEntity.ConnectionString, dataunitEntity.ConnectionString, Core.BaseDAO.DBType.MSSQL2012, dataFolderUserEntity, examDataunitIds, true);
+                        confirmer = new CommonConfirmerIF.ScoringConfirmerIF(currentSaveDirPath, scannedData, sheetInfoEntity, sheetTypes, test.id, namelistParentDuId, dataunitEntity.ConnectionString, dataunitEntity.ConnectionString, Core.BaseDAO.DBType.SQLite, dataFolderUserEntity, examDataunitIds, true);
                     }
                 }))
                 {
@@ -1592,7 +1592,7 @@ namespace DigitalScoring
                     using (Core.FormLoadingRing formLoading =
                         new Core.FormLoadingRing((sender2, e2) =>
                         {
-                            Definition.NamelistEntity namelistEntity = new Definition.NamelistEntity(dataunitEntity.ConnectionString, namelistParentDuId, null, Core.BaseDAO.DBType.MSSQL2012);
+                            Definition.NamelistEntity namelistEntity = new Definition.NamelistEntity(dataunitEntity.ConnectionString, namelistParentDuId, null, Core.BaseDAO.DBType.SQLite);
                             cmnTest.Output(sfd.FileName, sourceTable, preQuestionSetting_Entity, namelistEntity);
                         }))
                     {
@@ -1624,7 +1624,7 @@ namespace DigitalScoring
             {
                 MarkKun3.TestData test = ucTvData.tvData.SelectedItem as MarkKun3.TestData;
 
-                Definition.ScannedDataEntity scannedData = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(settingConnectionString, test.id, Core.BaseDAO.DBType.MSSQL2012, true, test.IsFrameLess, false);
+                Definition.ScannedDataEntity scannedData = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(settingConnectionString, test.id, Core.BaseDAO.DBType.SQLite, true, test.IsFrameLess, false);
                 scannedData.DeleteCombineData();
                 SetStatusOfTest(test);
 
@@ -1658,15 +1658,15 @@ namespace DigitalScoring
             string[] sheetTypes = { w.dataunitEntity.GetOptionValue(test.id, "sheetType") };
             string currentSaveDirPath = MarkKun3.DirectoryPathGetter.GetCurrentSaveDirectoryPath(test.id);
 
-            Definition.SheetInfoEntity sheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, sheetTypes, Core.BaseDAO.DBType.MSSQL2012);
-            long namelistParentDuId = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(test.id, w.dataunitEntity, w.dataunitEntity.ConnectionString, Core.BaseDAO.DBType.MSSQL2012);
+            Definition.SheetInfoEntity sheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, sheetTypes, Core.BaseDAO.DBType.SQLite);
+            long namelistParentDuId = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(test.id, w.dataunitEntity, w.dataunitEntity.ConnectionString, Core.BaseDAO.DBType.SQLite);
 
             // Pending online files are always merged here, whatever the distributed-scoring
             // setting.
             onlineMergDataCheckAndMerge(test.id, w);
-            Definition.ScannedDataEntity scannedData = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(w.settingConnectionString, test.id, Core.BaseDAO.DBType.MSSQL2012, true, test.IsFrameLess, false);
+            Definition.ScannedDataEntity scannedData = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(w.settingConnectionString, test.id, Core.BaseDAO.DBType.SQLite, true, test.IsFrameLess, false);
             Definition.ScorerEntity scorerEntity = new Definition.ScorerEntity(w.settingConnectionString, test.id);
-            Definition.DataFolderUserEntity dataFolderUserEntity = Definition.DataFolderUserEntity.GetDataFolderUserEntity(w.settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, false);
+            Definition.DataFolderUserEntity dataFolderUserEntity = Definition.DataFolderUserEntity.GetDataFolderUserEntity(w.settingConnectionString, Core.BaseDAO.DBType.SQLite, false);
 
             long dataUnitID = test.id;
             List<long> examDataunitIds = new List<long>();
@@ -1701,7 +1701,7 @@ namespace DigitalScoring
                 {
                     bool isDigiRakuQuestionnaire = (test.testType == MarkKun3.TestData.EnumTestType.questionnaire);
 
-                    confirmer = new CommonConfirmerIF.ScoringConfirmerIF(currentSaveDirPath, scannedData, sheetInfoEntity, sheetTypes, test.id, namelistParentDuId, w.settingConnectionString, w.settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, dataFolderUserEntity, examDataunitIds, isDigiRakuQuestionnaire);
+                    confirmer = new CommonConfirmerIF.ScoringConfirmerIF(currentSaveDirPath, scannedData, sheetInfoEntity, sheetTypes, test.id, namelistParentDuId, w.settingConnectionString, w.settingConnectionString, Core.BaseDAO.DBType.SQLite, dataFolderUserEntity, examDataunitIds, isDigiRakuQuestionnaire);
                     var useDistributedScoring = DigitalScoringIF.CheckUseDistributedScoring(w.settingConnectionString, dataUnitID);
 
                     // PPの採点者マージ
@@ -1756,13 +1756,13 @@ namespace DigitalScoring
             long dataUnitID = selectItem.id;
 
             // 採点者使用可能か確認
-            if (!WorkingUser.CheckSubuserStartableScoring(w.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), dataUnitID))
+            if (!WorkingUser.CheckSubuserStartableScoring(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), dataUnitID))
             {
                 return;
             }
 
             // Unlike CorrectData2, the pre-scorer check here applies to administrators too.
-            if (!WorkingUser.CheckSubuserStartableScoring_PreScorerSetting(w.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), dataUnitID))
+            if (!WorkingUser.CheckSubuserStartableScoring_PreScorerSetting(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), dataUnitID))
             {
                 return;
             }
@@ -1777,7 +1777,7 @@ namespace DigitalScoring
                 return;
             }
 
-            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), global::Definition.Enums.WorkingState.Scoring, dataUnitID);
+            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.Scoring, dataUnitID);
 
             Definition.DownloadDataEntity_GGLCLSRM downloadDataEntity_GGLCLSRM = null;
             try
@@ -1807,13 +1807,13 @@ namespace DigitalScoring
                 MarkKun3.MainWindow.RegistNamelistProperties(selectItem, w);
             }
 
-            if (!Definition.QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(w.dataunitEntity.ConnectionString, selectItem.id, Core.BaseDAO.DBType.MSSQL2012))
+            if (!Definition.QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(w.dataunitEntity.ConnectionString, selectItem.id, Core.BaseDAO.DBType.SQLite))
             {
                 MessageBox.Show("正解・配点が登録されていません。", Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), System.Windows.MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
-            if (!Definition.ScannedDataEntityUseDataUnit.GetExistReadSheet(w.dataunitEntity.ConnectionString, selectItem.id, Core.BaseDAO.DBType.MSSQL2012))
+            if (!Definition.ScannedDataEntityUseDataUnit.GetExistReadSheet(w.dataunitEntity.ConnectionString, selectItem.id, Core.BaseDAO.DBType.SQLite))
             {
                 MessageBox.Show("シートが読み取られていません。", Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), System.Windows.MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
@@ -1821,8 +1821,8 @@ namespace DigitalScoring
 
             //作業開始
             string[] sheetType = { w.dataunitEntity.GetOptionValue(selectItem.id, "SheetType") };
-            Definition.SheetInfoEntity sheetinfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, sheetType, Core.BaseDAO.DBType.MSSQL2012);
-            Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, selectItem.id, sheetinfoEntity, sheetType[0], Core.BaseDAO.DBType.MSSQL2012);
+            Definition.SheetInfoEntity sheetinfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, sheetType, Core.BaseDAO.DBType.SQLite);
+            Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, selectItem.id, sheetinfoEntity, sheetType[0], Core.BaseDAO.DBType.SQLite);
             ConvertPreScorerTableToScorerSetting(w.settingConnectionString, selectItem.id, preQuestionSetting_Entity, Definition.Enums.WorkingState.Scoring);
 
             if (!MarkKun3.MainModel.CheckUserCorrectableTest(w.dataunitEntity.ConnectionString, selectItem.id))
@@ -1837,7 +1837,7 @@ namespace DigitalScoring
 
                 // DB変更
                 checkOnlineScorerAndSetSettingConnectionString(w, dataUnitID);
-                long namelistParentId = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(selectItem.id, w.dataunitEntity, w.dataunitEntity.ConnectionString, Core.BaseDAO.DBType.MSSQL2012);
+                long namelistParentId = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(selectItem.id, w.dataunitEntity, w.dataunitEntity.ConnectionString, Core.BaseDAO.DBType.SQLite);
 
                 long dataUnitId = selectItem.id;
                 string testName = selectItem.name;
@@ -1873,7 +1873,7 @@ namespace DigitalScoring
 
                 // An empty or whitespace option means hidden. Other non-boolean text makes
                 // Convert.ToBoolean throw.
-                FormCorrectingForDigitalScoring w_fcs = new FormCorrectingForDigitalScoring(dataUnitId, testName, settingConnStr, sheetInfoConnStr, readSettingConnStr, customSheetDirPath, sheetType, currentSaveDirPath, examDataunitIds, Core.BaseDAO.DBType.MSSQL2012, Core.BaseDAO.DBType.MSSQL2012, namelistParentId, settingConnStr, settingConnStr, Core.BaseDAO.DBType.MSSQL2012, !string.IsNullOrWhiteSpace(isVisibleStudentInfo) && Convert.ToBoolean(isVisibleStudentInfo), downloadDataEntity_GGLCLSRM, DigitalScoringMainWindow.VersionImageCorrectionWindow, isDigiRakuQuestionnaire, selectItem.IsFrameLess);
+                FormCorrectingForDigitalScoring w_fcs = new FormCorrectingForDigitalScoring(dataUnitId, testName, settingConnStr, sheetInfoConnStr, readSettingConnStr, customSheetDirPath, sheetType, currentSaveDirPath, examDataunitIds, Core.BaseDAO.DBType.SQLite, Core.BaseDAO.DBType.SQLite, namelistParentId, settingConnStr, settingConnStr, Core.BaseDAO.DBType.SQLite, !string.IsNullOrWhiteSpace(isVisibleStudentInfo) && Convert.ToBoolean(isVisibleStudentInfo), downloadDataEntity_GGLCLSRM, DigitalScoringMainWindow.VersionImageCorrectionWindow, isDigiRakuQuestionnaire, selectItem.IsFrameLess);
                 // The window opens directly in scoring mode rather than in data review.
                 w_fcs.StartScoringWithLoad = true;
                 w_fcs.ShowDialog();
@@ -1893,7 +1893,7 @@ namespace DigitalScoring
                 {
                     ReturnConnectionString(w, dataUnitID);
                 }
-                WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), Definition.Enums.WorkingState.Selecting);
+                WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingState.Selecting);
             }
         }
 
@@ -1906,7 +1906,7 @@ namespace DigitalScoring
             MarkKun3.TestData selectItem = w.ucTvData.tvData.SelectedItem as MarkKun3.TestData;
             long dataUnitID = selectItem.id;
 
-            if (!WorkingUser.CheckCallableQuestionSettingWindow(w.settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), dataUnitID))
+            if (!WorkingUser.CheckCallableQuestionSettingWindow(w.settingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), dataUnitID))
             {
                 return;
             }
@@ -1917,22 +1917,22 @@ namespace DigitalScoring
                 onlineMergDataCheckAndMerge(dataUnitID, w);
             }
 
-            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), global::Definition.Enums.WorkingState.SetScorer, dataUnitID);
+            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.SetScorer, dataUnitID);
 
             //採点コンテロールの設定
             MarkKun3.MainWindow.RegistNamelistProperties(selectItem, w);
 
-            if (!Definition.QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(w.dataunitEntity.ConnectionString, selectItem.id, Core.BaseDAO.DBType.MSSQL2012))
+            if (!Definition.QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(w.dataunitEntity.ConnectionString, selectItem.id, Core.BaseDAO.DBType.SQLite))
             {
                 MessageBox.Show("正解・配点が登録されていません。", Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), System.Windows.MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
             string[] sheetType = { w.dataunitEntity.GetOptionValue(selectItem.id, "SheetType") };
-            Definition.SheetInfoEntity sheetinfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, sheetType, Core.BaseDAO.DBType.MSSQL2012);
-            Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, selectItem.id, sheetinfoEntity, sheetType[0], Core.BaseDAO.DBType.MSSQL2012);
+            Definition.SheetInfoEntity sheetinfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, sheetType, Core.BaseDAO.DBType.SQLite);
+            Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, selectItem.id, sheetinfoEntity, sheetType[0], Core.BaseDAO.DBType.SQLite);
 
-            if (!Definition.ScannedDataEntityUseDataUnit.GetExistReadSheet(w.dataunitEntity.ConnectionString, selectItem.id, Core.BaseDAO.DBType.MSSQL2012))
+            if (!Definition.ScannedDataEntityUseDataUnit.GetExistReadSheet(w.dataunitEntity.ConnectionString, selectItem.id, Core.BaseDAO.DBType.SQLite))
             {
                 // With no sheets read, the pre-assignment window is still allowed for distributed
                 // scoring or the standard edition.
@@ -1964,7 +1964,7 @@ namespace DigitalScoring
                 w.SetStatusOfTest(selectItem);
 
                 // 作業状況設定
-                WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), Definition.Enums.WorkingState.Selecting);
+                WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingState.Selecting);
             }
 
             // バックアップ
@@ -1985,30 +1985,30 @@ namespace DigitalScoring
             long dataUnitID = test.id;
 
             // 採点者使用可能か確認
-            if (!WorkingUser.CheckSubuserStartableScoring(w.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), dataUnitID))
+            if (!WorkingUser.CheckSubuserStartableScoring(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), dataUnitID))
             {
                 return;
             }
 
             if (!checkExistsPreScorerSetting(w.SettingConnectionString, dataUnitID)) { return; }
-            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), global::Definition.Enums.WorkingState.Scoring, dataUnitID);
+            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.Scoring, dataUnitID);
 
             //採点コンテロールの設定
             MarkKun3.MainWindow.RegistNamelistProperties(test, w);
 
-            if (!Definition.QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(w.dataunitEntity.ConnectionString, test.id, Core.BaseDAO.DBType.MSSQL2012))
+            if (!Definition.QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(w.dataunitEntity.ConnectionString, test.id, Core.BaseDAO.DBType.SQLite))
             {
                 MessageBox.Show("正解・配点が登録されていません。", Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), System.Windows.MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
-            if (!Definition.ScannedDataEntityUseDataUnit.GetExistReadSheet(w.dataunitEntity.ConnectionString, test.id, Core.BaseDAO.DBType.MSSQL2012))
+            if (!Definition.ScannedDataEntityUseDataUnit.GetExistReadSheet(w.dataunitEntity.ConnectionString, test.id, Core.BaseDAO.DBType.SQLite))
             {
                 MessageBox.Show("シートが読み取られていません。", Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), System.Windows.MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
-            long namelistParentDuId = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(test.id, w.dataunitEntity, w.dataunitEntity.ConnectionString, Core.BaseDAO.DBType.MSSQL2012);
+            long namelistParentDuId = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(test.id, w.dataunitEntity, w.dataunitEntity.ConnectionString, Core.BaseDAO.DBType.SQLite);
 
             long dataUnitId = test.id;
             string connStringScannedData = w.settingConnectionString;
@@ -2039,8 +2039,8 @@ namespace DigitalScoring
                 }
             }
 
-            Definition.SheetInfoEntity sheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(sheetInfoConnectionString, customSheetDirectoryPath, sheetTypes, Core.BaseDAO.DBType.MSSQL2012);
-            Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, test.id, sheetInfoEntity, sheetTypes[0], Core.BaseDAO.DBType.MSSQL2012);
+            Definition.SheetInfoEntity sheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(sheetInfoConnectionString, customSheetDirectoryPath, sheetTypes, Core.BaseDAO.DBType.SQLite);
+            Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, test.id, sheetInfoEntity, sheetTypes[0], Core.BaseDAO.DBType.SQLite);
             ConvertPreScorerTableToScorerSetting(w.settingConnectionString, test.id, preQuestionSetting_Entity, Definition.Enums.WorkingState.Scoring);
 
             var useDistributedScoring = DigitalScoringIF.CheckUseDistributedScoring(w.settingConnectionString, dataUnitID);
@@ -2058,13 +2058,13 @@ namespace DigitalScoring
             using (Core.FormLoadingRing formLoading =
                 new Core.FormLoadingRing((sender2, e2) =>
                 {
-                    scannedData = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, dataUnitId, Core.BaseDAO.DBType.MSSQL2012, true, test.IsFrameLess, false);
+                    scannedData = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connStringScannedData, dataUnitId, Core.BaseDAO.DBType.SQLite, true, test.IsFrameLess, false);
                     scorerEntity = new Definition.ScorerEntity(connStringScannedData, dataUnitId);
-                    dataFolderUserEntity = Definition.DataFolderUserEntity.GetDataFolderUserEntity(connStringScannedData, Core.BaseDAO.DBType.MSSQL2012, false);
+                    dataFolderUserEntity = Definition.DataFolderUserEntity.GetDataFolderUserEntity(connStringScannedData, Core.BaseDAO.DBType.SQLite, false);
 
                     bool isDigiRakuQuestionnaire = (test.testType == MarkKun3.TestData.EnumTestType.questionnaire);
 
-                    confirmer = new CommonConfirmerIF.ScoringConfirmerIF(currentSaveDirPath, scannedData, sheetInfoEntity, sheetTypes, dataUnitId, namelistParentDuId, connStringScannedData, connStringScannedData, Core.BaseDAO.DBType.MSSQL2012, dataFolderUserEntity, examDataunitIds, isDigiRakuQuestionnaire);
+                    confirmer = new CommonConfirmerIF.ScoringConfirmerIF(currentSaveDirPath, scannedData, sheetInfoEntity, sheetTypes, dataUnitId, namelistParentDuId, connStringScannedData, connStringScannedData, Core.BaseDAO.DBType.SQLite, dataFolderUserEntity, examDataunitIds, isDigiRakuQuestionnaire);
 
                     // PPの採点者マージ
                     mergeIfForDigirakuForm = new DigiRakuIF.ScoringMergeIF(scannedData, scorerEntity, confirmer, useDistributedScoring);
@@ -2087,7 +2087,7 @@ namespace DigitalScoring
 
             w.SetStatusOfTest(test);
 
-            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), global::Definition.Enums.WorkingState.Selecting);
+            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.Selecting);
         }
 
         protected override void SelectionChanged(object sender, RoutedPropertyChangedEventArgs<Object> e)
@@ -2190,7 +2190,7 @@ namespace DigitalScoring
                 case MarkKun3.TestData.EnumTestType.test:
                     // Tests and subjects are checked directly, while containers are deletable only
                     // if every child is. An empty container counts as deletable.
-                    return WorkingUser.CheckDeletableDataunit(connectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), test.id);
+                    return WorkingUser.CheckDeletableDataunit(connectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), test.id);
 
                 default:
                     ret = true;
@@ -2213,15 +2213,15 @@ namespace DigitalScoring
                 MarkKun3.TestData selectItem = ucTvData.tvData.SelectedItem as MarkKun3.TestData;
                 long dataUnitID = selectItem.id;
 
-                if (!WorkingUser.CheckCallableQuestionSettingWindow(this.settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), dataUnitID))
+                if (!WorkingUser.CheckCallableQuestionSettingWindow(this.settingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), dataUnitID))
                 {
                     return;
                 }
-                WorkingUserForDigitalScoring.UpdateWorkingState(this.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), global::Definition.Enums.WorkingState.SetScorer, dataUnitID);
+                WorkingUserForDigitalScoring.UpdateWorkingState(this.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.SetScorer, dataUnitID);
                 base.QuestionSetting_Click(sender, e);
                 // If the base handler throws, the state is left as SetScorer, because the reset is
                 // not in a finally.
-                WorkingUserForDigitalScoring.UpdateWorkingState(this.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), global::Definition.Enums.WorkingState.Selecting);
+                WorkingUserForDigitalScoring.UpdateWorkingState(this.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.Selecting);
             }
             catch (Exception ex)
             {
@@ -2245,13 +2245,13 @@ namespace DigitalScoring
                 MarkKun3.TestData selectItem = ucTvData.tvData.SelectedItem as MarkKun3.TestData;
                 long dataUnitID = selectItem.id;
 
-                if (!WorkingUser.CheckStartableReadSheet(this.settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), dataUnitID))
+                if (!WorkingUser.CheckStartableReadSheet(this.settingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), dataUnitID))
                 {
                     return;
                 }
-                WorkingUserForDigitalScoring.UpdateWorkingState(this.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), global::Definition.Enums.WorkingState.Reading, dataUnitID);
+                WorkingUserForDigitalScoring.UpdateWorkingState(this.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.Reading, dataUnitID);
                 base.ReadSheet_Click(sender, e);
-                WorkingUserForDigitalScoring.UpdateWorkingState(this.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), global::Definition.Enums.WorkingState.Selecting);
+                WorkingUserForDigitalScoring.UpdateWorkingState(this.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.Selecting);
             }
             catch (Exception ex)
             {
@@ -2311,7 +2311,7 @@ namespace DigitalScoring
                         // 作業状況削除
                         if (this.setWorkingState)
                         {
-                            WorkingUser.RemoveOnlineWorkingState(this.settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, userId);
+                            WorkingUser.RemoveOnlineWorkingState(this.settingConnectionString, Core.BaseDAO.DBType.SQLite, userId);
                             this.setWorkingState = false;
                         }
 
@@ -2339,7 +2339,7 @@ namespace DigitalScoring
                         // 作業状況削除
                         if (this.setWorkingState)
                         {
-                            WorkingUser.RemoveOnlineWorkingState(this.settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense());
+                            WorkingUser.RemoveOnlineWorkingState(this.settingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense());
                             this.setWorkingState = false;
                         }
                     }
@@ -2389,7 +2389,7 @@ namespace DigitalScoring
         private void MenuItem_SUBUSER_Click(object sender, RoutedEventArgs e)
         {
             try {
-                if (MarkKun3.DigitalScoringMainWindowModel.ShowSubuserWindow(this, settingConnectionString, Core.BaseDAO.DBType.MSSQL2012).GetValueOrDefault())
+                if (MarkKun3.DigitalScoringMainWindowModel.ShowSubuserWindow(this, settingConnectionString, Core.BaseDAO.DBType.SQLite).GetValueOrDefault())
                 {
                     SetUpWindow();
                 }
@@ -2413,7 +2413,7 @@ namespace DigitalScoring
         {
             try
             {
-                MarkKun3.DigitalScoringMainWindowModel.ShowWorkingUserWindow(this, settingConnectionString, Core.BaseDAO.DBType.MSSQL2012);
+                MarkKun3.DigitalScoringMainWindowModel.ShowWorkingUserWindow(this, settingConnectionString, Core.BaseDAO.DBType.SQLite);
             }
             catch (Exception ex)
             {
@@ -2545,7 +2545,7 @@ namespace DigitalScoring
                     MarkKun3.DigitalScoringMainWindowModel.isScreenChanged = true;
                     // The online working state is removed before the connection switches to the
                     // offline DB.
-                    if (setWorkingState) WorkingUser.RemoveOnlineWorkingState(settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense());
+                    if (setWorkingState) WorkingUser.RemoveOnlineWorkingState(settingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense());
                     settingConnectionString = MarkKun3.MainModel.SetScannedDataConnectionString(Core.ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", ""));
 
                     rootSaveDirectoryPath = Core.ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", "");
@@ -2832,7 +2832,7 @@ namespace DigitalScoring
 
             // 作業状態を作成
             long currentUserId = authority.UserID;
-            if (WorkingUserForDigitalScoring.CheckExistSameIdUser(connStr, Core.BaseDAO.DBType.MSSQL2012, currentUserId))
+            if (WorkingUserForDigitalScoring.CheckExistSameIdUser(connStr, Core.BaseDAO.DBType.SQLite, currentUserId))
             {
                 string userName;
                 // User id 0 is treated as the administrator when building the warning text.
@@ -2881,7 +2881,7 @@ namespace DigitalScoring
             using (Core.FormLoadingRing formLoading =
                 new Core.FormLoadingRing((sender2, e2) =>
                 {
-                    DataRow[] workingDataRows = WorkingUserForDigitalScoring.CheckExistsOnlineScoringGradedWorkingUserForDataUnitID_PP(w.settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), dataUnitID);
+                    DataRow[] workingDataRows = WorkingUserForDigitalScoring.CheckExistsOnlineScoringGradedWorkingUserForDataUnitID_PP(w.settingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), dataUnitID);
                     if (workingDataRows.Count<DataRow>() > 0)
                     {
                         // IDs are zero-padded to 5 digits, or 7 digits under a LicenseForPP
@@ -2911,7 +2911,7 @@ namespace DigitalScoring
 
         private static void onlineDbMergedFileDelete(string onlineDBFile, long dataFolderUserId, DigitalScoringMainWindow w, long dataUnitId)
         {
-            WorkingUser.RemoveOnlineWorkingStateUserOneTest(w.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, dataFolderUserId, dataUnitId);
+            WorkingUser.RemoveOnlineWorkingStateUserOneTest(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, dataFolderUserId, dataUnitId);
 
             // ファイル消去
             try
@@ -2935,7 +2935,7 @@ namespace DigitalScoring
             if (WorkingUserForDigitalScoring.CheckSubUserAndNotOfflineScoring(w.license, MarkKun3.DigitalScoringMainWindowModel.OnlineOrOffline))
             {
                 // PP分散採点対応
-                long onlineWorkingStateId = WorkingUserForDigitalScoring.UpdateOnlineWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), Definition.Enums.WorkingStateOnline.Scoring, testId);
+                long onlineWorkingStateId = WorkingUserForDigitalScoring.UpdateOnlineWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingStateOnline.Scoring, testId);
                 // The padding width must match the one in onlineMergDataCheckAndMerge: 5 digits,
                 // or 7 under LicenseForPP. For example, test 12 with state id 3 under LicenseForPP
                 // gives "12_0000003".
@@ -2947,7 +2947,7 @@ namespace DigitalScoring
                 // the scorer's own online DB. ReturnConnectionString must run afterwards to point
                 // them back at the data folder DB.
                 w.settingConnectionString = "Data Source=" + onlineDbDir + ";Cache=Shared;PRAGMA journal_mode=WAL;";
-                w.dataunitEntity = new Definition.DataunitEntity("Data Source=" + onlineDbDir + ";Cache=Shared;PRAGMA journal_mode=WAL;", Core.BaseDAO.DBType.MSSQL2012);
+                w.dataunitEntity = new Definition.DataunitEntity("Data Source=" + onlineDbDir + ";Cache=Shared;PRAGMA journal_mode=WAL;", Core.BaseDAO.DBType.SQLite);
                 // The online data is created through the connection string that was just switched,
                 // so the order of these lines matters.
                 DigiRakuIF.OnlineDistributedScoringIF.CreateOnlineData(w.SettingConnectionString);
@@ -2968,7 +2968,7 @@ namespace DigitalScoring
             if (WorkingUserForDigitalScoring.CheckSubUserAndNotOfflineScoring(w.license, MarkKun3.DigitalScoringMainWindowModel.OnlineOrOffline))
             {
                 // マージ処理中か。
-                if (WorkingUserForDigitalScoring.CheckExistsOnlineScoringMerging_PP(w.settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), testId).Count<DataRow>() > 0)
+                if (WorkingUserForDigitalScoring.CheckExistsOnlineScoringMerging_PP(w.settingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), testId).Count<DataRow>() > 0)
                 {
                     System.Windows.MessageBox.Show("管理者が作業中です。作業終了までお待ち下さい。", Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
                     return false;
@@ -2987,7 +2987,7 @@ namespace DigitalScoring
             // The online or offline mode is decided only for Scan-application licenses. For
             // others, OnlineOrOffline keeps its previous static value.
             if ((license.Application == Definition.License.Enums.Application.Scan)){
-                using (CommonXDAO.ScannedDataDAO DAO = new CommonXDAO.ScannedDataDAO(settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, false))
+                using (CommonXDAO.ScannedDataDAO DAO = new CommonXDAO.ScannedDataDAO(settingConnectionString, Core.BaseDAO.DBType.SQLite, false))
                 {
 
                     // The info table is created before it is read, so data folders that lack the
@@ -3031,7 +3031,7 @@ namespace DigitalScoring
                             if (preScorerDataTable.Rows.Count > 0)
                             {
                                 // 作業状況更新
-                                WorkingUserForDigitalScoring.UpdateWorkingState(settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), global::Definition.Enums.WorkingState.ConvertingPreScorerTable, testId);
+                                WorkingUserForDigitalScoring.UpdateWorkingState(settingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.ConvertingPreScorerTable, testId);
                                 DigiRakuIF.ScorerIF scorerIF = new DigiRakuIF.ScorerIF(settingConnectionString, testId);
                                 DataTable convertedAdvancedScorerDataTable = scorerIF.PreScorerSettingConvertToScorerSetting(questionSettingEntity);
 
@@ -3044,7 +3044,7 @@ namespace DigitalScoring
                     finally
                     {
                         // 作業状況更新
-                        WorkingUserForDigitalScoring.UpdateWorkingState(settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, License.GetLicense(), workingState, testId);
+                        WorkingUserForDigitalScoring.UpdateWorkingState(settingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), workingState, testId);
                     }
                 }))
             {
@@ -3069,12 +3069,12 @@ namespace DigitalScoring
                 bool isScorerWorking;
                 if (DigiRakuCore.LicenseForPP.IsLicenseForPP())
                 {
-                    isScorerWorking = WorkingUserForDigitalScoring.CheckExistsPreScorerSettingWorkingUser_PP(settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, scorer.DataFolderUserID, dataUnitID);
+                    isScorerWorking = WorkingUserForDigitalScoring.CheckExistsPreScorerSettingWorkingUser_PP(settingConnectionString, Core.BaseDAO.DBType.SQLite, scorer.DataFolderUserID, dataUnitID);
                 }
                 else
                 {
                     License scorerLicense = new License(scorer.LicenseCode);
-                    isScorerWorking = WorkingUserForDigitalScoring.CheckExistsPreScorerSettingWorkingUser(settingConnectionString, Core.BaseDAO.DBType.MSSQL2012, scorerLicense, dataUnitID);
+                    isScorerWorking = WorkingUserForDigitalScoring.CheckExistsPreScorerSettingWorkingUser(settingConnectionString, Core.BaseDAO.DBType.SQLite, scorerLicense, dataUnitID);
                 }
                 if (isScorerWorking)
                 {
@@ -3126,7 +3126,7 @@ namespace DigitalScoring
             using (Core.FormLoadingRing formLoading =
                 new Core.FormLoadingRing((sender2, e2) =>
                 {
-                    using (CommonXDAO.ScannedDataDAO scannedDataDAO = new CommonXDAO.ScannedDataDAO(connStringScannedData, Core.BaseDAO.DBType.MSSQL2012, false))
+                    using (CommonXDAO.ScannedDataDAO scannedDataDAO = new CommonXDAO.ScannedDataDAO(connStringScannedData, Core.BaseDAO.DBType.SQLite, false))
                     {
                         DataTable frameLessDT = scannedDataDAO.GetFrameLessLockSheet(test.id);
                         DataTable imageFileDT = scannedDataDAO.GetImageFileByParentDataUnitID(test.id);
