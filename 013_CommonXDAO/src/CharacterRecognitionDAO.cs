@@ -6,7 +6,7 @@ using System.IO;
 using System.Reflection;
 
 using Core;
-using Core.CharacterRecognition;
+using static Core.CharacterRecognition;
 
 namespace CommonXDAO
 {

@@ -1979,7 +1979,7 @@ namespace CommonXDAO {
 		/// <summary>
 		/// GroupIDの変更に伴ってScannedDataCellも更新する
 		/// </summary>
-		public void UpdateScannedDataCell_GroupID_many(DataRow[] groupsRows, long imageFileOrderNumber, DataRow[] scannedDataCellRows, string columnName) {
+		public void UpdateScannedDataCell_GroupID_many(DataRow[] groupsRows, long imageFileOrderNumber, DataRow[] scannedDataCellRows, string columnName = "groupID") {
 			var query = this.xc.GetStringBy("UpdateScannedDataCell_GroupID");
 
 			var buf = "";

@@ -1,10 +1,7 @@
 using System.Timers;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Core.Outline;
-using Core.SplitDivision;
 using Tategaki;
-using Definition.Entities;
 using Definition;
 using Core;
 

@@ -616,7 +616,7 @@ namespace DigiRakuCore
                         rect.Y = Convert.ToDouble(stampData.GetProperty("RectY_mm"));
                         rect.Width = Convert.ToDouble(stampData.GetProperty("RectWidth_mm"));
                         rect.Height = Convert.ToDouble(stampData.GetProperty("RectHeight_mm"));
-                        var info = new SheetImageInfo(filePath, rect: rect);
+                        var info = new SheetImageInfo(filePath, "", rect, 96, 96, SheetImageInfo.Type.Type1, "", false, false);
                         var imgLocationX= Convert.ToDouble(stampData.GetProperty("X"));
                         var imgLocationY = Convert.ToDouble(stampData.GetProperty("Y"));
                         var imageRemark= stampData.GetProperty("Remark");
@@ -683,7 +683,7 @@ namespace DigiRakuCore
                             rect.Y = Convert.ToDouble(stampData.GetProperty("RectY_mm"));
                             rect.Width = Convert.ToDouble(stampData.GetProperty("RectWidth_mm"));
                             rect.Height = Convert.ToDouble(stampData.GetProperty("RectHeight_mm"));
-                            var info = new SheetImageInfo(imageFilePath, rect: rect);
+                            var info = new SheetImageInfo(imageFilePath, "", rect, 96, 96, SheetImageInfo.Type.Type1, "", false, false);
                             var imgLocationX = Convert.ToDouble(stampData.GetProperty("X"));
                             var imgLocationY = Convert.ToDouble(stampData.GetProperty("Y"));
                             var imageRemark = stampData.GetProperty("Remark");
@@ -779,13 +779,13 @@ namespace DigiRakuCore
             {
                 if (sheetImageInfo.Rect_mm.IntersectsWith(IntersectRect))
                 {
-                    sheetImage.Source = imageInfo.CreateImageSource_Red(tmpRotateEnum, isHandWriteLoaded: isHandWriteLoaded, scaleHorizontal: scaleHorizontal,
+                    sheetImage.Source = imageInfo.CreateImageSource_Red(tmpRotateEnum, isHandWriteLoaeded: isHandWriteLoaded, scaleHorizontal: scaleHorizontal,
                         scaleVertical: scaleVertical);
                 }
             }
             else
             {
-                sheetImage.Source = imageInfo.CreateImageSource_Red(tmpRotateEnum, isHandWriteLoaded: isHandWriteLoaded, scaleHorizontal: scaleHorizontal,
+                sheetImage.Source = imageInfo.CreateImageSource_Red(tmpRotateEnum, isHandWriteLoaeded: isHandWriteLoaded, scaleHorizontal: scaleHorizontal,
                     scaleVertical: scaleVertical);
             }
             sheetImage.HorizontalAlignment = HorizontalAlignment.Left;
