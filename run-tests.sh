@@ -1,0 +1,20 @@
+#!/usr/bin/env bash
+# Builds the program and its tests, runs every test under Mono (Windows Forms under Xvfb) and
+# prints "N passed, N failed". Exit code: non-zero when the build or any test fails.
+set -uo pipefail
+cd "$(dirname "$0")"
+dotnet build tests/MarkKun3.Tests/MarkKun3.Tests.csproj -c Release -v q -nologo || { echo "0 passed, 0 failed (build failed)"; exit 1; }
+packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: *//')
+runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+log=$(mktemp)
+MONO_IOMAP=all xvfb-run -a mono "$runner" tests/MarkKun3.Tests/bin/Release/net48/MarkKun3.Tests.dll -noshadow -nologo 2>&1 | tee "$log"
+rc=${PIPESTATUS[0]}
+summary=$(grep -E 'Total: [0-9]+' "$log" | tail -1)
+total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$summary")
+failed=$(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$summary")
+errors=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$summary")
+skipped=$(sed -E 's/.*Skipped: ([0-9]+).*/\1/' <<<"$summary")
+rm -f "$log"
+if [ -z "$summary" ]; then echo "0 passed, 0 failed (the runner printed no summary)"; exit 1; fi
+echo "$((total - failed - skipped)) passed, $((failed + errors)) failed"
+[ "$rc" -eq 0 ] && [ "$failed" -eq 0 ] && [ "$errors" -eq 0 ]
