@@ -7,7 +7,7 @@ dotnet build tests/MarkKun3.Tests/MarkKun3.Tests.csproj -c Release -v q -nologo 
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: *//')
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 log=$(mktemp)
-MONO_IOMAP=all xvfb-run -a mono "$runner" tests/MarkKun3.Tests/bin/Release/net48/MarkKun3.Tests.dll -noshadow -nologo 2>&1 | tee "$log"
+MONO_IOMAP=all xvfb-run -a mono "$runner" tests/MarkKun3.Tests/bin/Release/net48/MarkKun3.Tests.dll -noshadow -noappdomain -nologo 2>&1 | tee "$log"
 rc=${PIPESTATUS[0]}
 summary=$(grep -E 'Total: [0-9]+' "$log" | tail -1)
 total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$summary")
