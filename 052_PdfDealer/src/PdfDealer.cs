@@ -45,7 +45,9 @@ namespace PdfDealer
                         doc.Open();
 
                         // Each picture is re-encoded as JPEG before being placed.
-                        var img = Image.GetInstance(image, ImageFormat.Jpeg);
+                        var jpeg = new MemoryStream();
+                        image.Save(jpeg, ImageFormat.Jpeg);
+                        var img = Image.GetInstance(jpeg.ToArray());
                         img.SetAbsolutePosition(0, 0);
                         // Scales width and height separately so the picture fills the whole page;
                         // the aspect ratio is not kept. For example, a 1000-pixel-wide image on a
@@ -222,7 +224,7 @@ namespace PdfDealer
             for (int i = 0; i < dirFileInfo.Count; i++)
             {
                 // Joins the directory and file name with a backslash, which assumes Windows paths.
-                soucesFileList.Add(dirInfo + @"\" + dirFileInfo[i]);
+                soucesFileList.Add(dirInfo + @"\" + dirFileInfo[i].Name);
             }
 
 
@@ -322,7 +324,7 @@ namespace PdfDealer
 
             for (int i = 0; i < dirFileInfo.Count; i++)
             {
-                soucesFileList.Add(dirInfo + @"\" + dirFileInfo[i]);
+                soucesFileList.Add(dirInfo + @"\" + dirFileInfo[i].Name);
             }
 
 
@@ -472,7 +474,7 @@ namespace PdfDealer
 
             for (int i = 0; i < dirFileInfo.Count; i++)
             {
-                soucesFileList.Add(dirInfo + @"\" + dirFileInfo[i]);
+                soucesFileList.Add(dirInfo + @"\" + dirFileInfo[i].Name);
             }
 
             using (System.IO.FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.Write))
