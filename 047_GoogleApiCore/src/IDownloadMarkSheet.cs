@@ -1,6 +1,5 @@
 using Definition;
 using Google.Apis.Classroom.v1;
-using Google.Apis.Classroom.v1.Data;
 using Google.Apis.Drive.v3;
 
 namespace GoogleApiCore

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net.Http;
 using System.IO;
 using Core;
-using Microsoft.Graph.CallRecords;
 
 namespace GraphAPI
 {
