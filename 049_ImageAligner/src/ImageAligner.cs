@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using OpenCvSharp;
 using OpenCvSharp.Quality;
+using Size = OpenCvSharp.Size;
 
 namespace ImageAligner
 {
