@@ -7,6 +7,8 @@ dotnet build tests/MarkKun3.Tests/MarkKun3.Tests.csproj -c Release -v q -nologo 
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: *//')
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 log=$(mktemp)
+# OpenCV's native library carries its own JPEG code: the system one is loaded first for System.Drawing.
+export LD_PRELOAD=/usr/lib/x86_64-linux-gnu/libjpeg.so.62
 MONO_IOMAP=all xvfb-run -a mono "$runner" tests/MarkKun3.Tests/bin/Release/net48/MarkKun3.Tests.dll -noshadow -noappdomain -nologo 2>&1 | tee "$log"
 rc=${PIPESTATUS[0]}
 summary=$(grep -E 'Total: [0-9]+' "$log" | tail -1)
