@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using Core.CharacterRecognition;
-using Core.BaseDAO;
+using static Core.CharacterRecognition;
+using static Core.BaseDAO;
 using CommonXDAO;
 
 namespace Definition

@@ -1,4 +1,3 @@
-using CommonXDAO.Agent.Sql;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;

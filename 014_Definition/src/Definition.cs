@@ -13,7 +13,6 @@ using System.Windows.Forms;
 using Microsoft.VisualBasic.CompilerServices;
 
 using Core;
-using Core.Extensions;
 
 namespace Definition
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using CommonXDAO;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 
 namespace Definition
 {

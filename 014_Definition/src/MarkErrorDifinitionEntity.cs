@@ -5,7 +5,7 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using Core;
-using Enums;
+using static Definition.Enums;
 
 namespace Definition
 {

@@ -1,4 +1,4 @@
-using Enums;
+using static Definition.Enums;
 using Core;
 
 namespace Definition

@@ -4,11 +4,11 @@ using System.Data;
 using System.Linq;
 using System.IO;
 using Core;
-using Enums;
+using static Definition.Enums;
 using CommonXDAO;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using static Definition.ReadSettingEntity;
-using Attribute = Enums.Attribute;
+using Attribute = Definition.Enums.Attribute;
 
 namespace Definition
 {

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Enums;
-using Attribute = Enums.Attribute;
+using static Definition.Enums;
+using Attribute = Definition.Enums.Attribute;
 
 namespace Definition
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using Core;
-using Enums;
+using static Definition.Enums;
 using CommonXDAO;
 
 namespace Definition

@@ -4,7 +4,7 @@ namespace Definition
     using System.Collections.Generic;
     using System.Data;
     using System.Linq;
-    using Enums;
+    using static Definition.Enums;
 
     /// <summary>
     /// 読込データ編集用エンティティ

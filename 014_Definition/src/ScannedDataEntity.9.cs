@@ -7,8 +7,8 @@ using System.Data;
 using System.Text.RegularExpressions;
 using CommonXDAO;
 using Core;
-using Enums;
-using Attribute = Enums.Attribute;
+using static Definition.Enums;
+using Attribute = Definition.Enums.Attribute;
 
 namespace Definition
 {

@@ -6,7 +6,7 @@ using System.Data;
 
 using CommonXDAO;
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 
 namespace Definition
 {

@@ -1,10 +1,7 @@
 using System.Windows.Forms;
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using Core.Exceptions;
-using Core.Utilities;
-using Core.IO;
-using Core.OutputFileFormatDefinition;
 using CommonXDAO;
 
 namespace Definition

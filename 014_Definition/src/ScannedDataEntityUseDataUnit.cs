@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using CommonXDAO;
 using Core;
-using Core.FormatDAO;
 using DBType = Core.BaseDAO.DBType;
 
 namespace Definition

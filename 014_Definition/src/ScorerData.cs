@@ -1,4 +1,3 @@
-using CommonXDAO.Agent.Sql;
 using System.Net.NetworkInformation;
 using static Definition.Enums;
 

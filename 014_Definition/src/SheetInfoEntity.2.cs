@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Linq.Expressions;
-using Enums;
+using static Definition.Enums;
 
 namespace Definition
 {

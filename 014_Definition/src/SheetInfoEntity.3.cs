@@ -10,19 +10,9 @@ namespace Definition
     /// or part rows on their Int64 ID columns, so those columns must hold Int64 values or
     /// Field&lt;Int64&gt; throws.
     /// </summary>
-    public class SheetInfoEntity
+    public partial class SheetInfoEntity
     {
-        
-        private DataTable sheet { get; set; }
-        private DataTable sheetPage { get; set; }
-        private DataTable identifier { get; set; }
-        private DataTable part { get; set; }
-        private DataTable markCategory { get; set; }
-        private DataTable markArea {get;set;}
-        private DataTable markUnit { get; set; }
-        private DataTable mapMarkCategoryPart { get; set; }
-        private DataTable mapSheetPageAdjustPoint { get; set; }
-        private DataTable optionValue { get; set; }
+        // The table properties (sheet, sheetPage, ... optionValue) are declared once, in SheetInfoEntity.cs.
 
 
         /// <summary>

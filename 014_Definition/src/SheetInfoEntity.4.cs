@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using Enums;
+using static Definition.Enums;
 
 namespace Definition {
     public partial class SheetInfoEntity {

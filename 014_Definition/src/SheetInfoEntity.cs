@@ -1,6 +1,6 @@
 using CommonXDAO;
 using Core;
-using Enums;
+using static Definition.Enums;
 
 using System;
 using System.Collections.Generic;

@@ -1,13 +1,10 @@
 using System;
-using Definition.DataunitEntity;
-using Definition.SheetAndEntry;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using CommonXDAO;
 using Core;
 using Definition.License;
-using Definition.Message;
 using System.IO;
 
 namespace Definition.QuestionSetting
@@ -420,7 +417,7 @@ namespace Definition.QuestionSetting
             DbType = dbType;
             PointAllocation = 0;
 
-            var dataunitEntity = new DataunitEntity.DataunitEntity(connectionString, Core.BaseDAO.DBType.SQLite);
+            var dataunitEntity = new DataunitEntity(connectionString, Core.BaseDAO.DBType.SQLite);
             bool kamokuIsJikosaiten = dataunitEntity.KamokuIsJikosaitenn(parentId);
 
             using (var qDao = new CommonXDAO.Question(connectionString, Core.BaseDAO.DBType.SQLite))
@@ -577,7 +574,7 @@ namespace Definition.QuestionSetting
             {
                 DataRow destDr = dt.NewRow();
 
-                string optionName = (string)optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_OptionName()];
+                string optionName = (string)optionDr[DataunitEntity.GetColumnName_OptionTable_OptionName()];
                 // Fixed options are copied as they are. Other options are kept only when named
                 // bigQuestion1 up to bigQuestionN, where N is the count of setting strings, and
                 // everything else is dropped.
@@ -586,10 +583,10 @@ namespace Definition.QuestionSetting
                     case "isBigQuestionChoice":
                     case "answerQuestionCount":
                     case "perfectScore":
-                        destDr[columnName_bigQuestionSetting_ID] = optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_ID()];
-                        destDr[columnName_bigQuestionSetting_optionName] = optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_OptionName()];
-                        destDr[columnName_bigQuestionSetting_optionValue] = optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_OptionValue()];
-                        destDr[columnName_bigQuestionSetting_ParentID] = optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_ParentID()];
+                        destDr[columnName_bigQuestionSetting_ID] = optionDr[DataunitEntity.GetColumnName_OptionTable_ID()];
+                        destDr[columnName_bigQuestionSetting_optionName] = optionDr[DataunitEntity.GetColumnName_OptionTable_OptionName()];
+                        destDr[columnName_bigQuestionSetting_optionValue] = optionDr[DataunitEntity.GetColumnName_OptionTable_OptionValue()];
+                        destDr[columnName_bigQuestionSetting_ParentID] = optionDr[DataunitEntity.GetColumnName_OptionTable_ParentID()];
                         dt.Rows.Add(destDr);
                         break;
                     default:
@@ -597,10 +594,10 @@ namespace Definition.QuestionSetting
                         {
                             if (optionName == bigQuestion + (iSetting + 1))
                             {
-                                destDr[columnName_bigQuestionSetting_ID] = optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_ID()];
-                                destDr[columnName_bigQuestionSetting_optionName] = optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_OptionName()];
-                                destDr[columnName_bigQuestionSetting_optionValue] = optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_OptionValue()];
-                                destDr[columnName_bigQuestionSetting_ParentID] = optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_ParentID()];
+                                destDr[columnName_bigQuestionSetting_ID] = optionDr[DataunitEntity.GetColumnName_OptionTable_ID()];
+                                destDr[columnName_bigQuestionSetting_optionName] = optionDr[DataunitEntity.GetColumnName_OptionTable_OptionName()];
+                                destDr[columnName_bigQuestionSetting_optionValue] = optionDr[DataunitEntity.GetColumnName_OptionTable_OptionValue()];
+                                destDr[columnName_bigQuestionSetting_ParentID] = optionDr[DataunitEntity.GetColumnName_OptionTable_ParentID()];
                                 // Each setting is "start-end" with 1-based category numbers.
                                 // Example: "3-5" takes rows 2 and 4 of categroyChoicesDt as the
                                 // start and end names. A number outside the table throws, and a
@@ -635,7 +632,7 @@ namespace Definition.QuestionSetting
             if (dtOption.Rows.Count > 0)
             {
                 // The option value is parsed as int. With no such option the type is 番号.
-                this.questionNameType = (QuestionNameConverter.QuestionNameTypeEnum)int.Parse(dtOption.Rows[0][DataunitEntity.DataunitEntity.GetColumnName_OptionTable_OptionValue()].ToString());
+                this.questionNameType = (QuestionNameConverter.QuestionNameTypeEnum)int.Parse(dtOption.Rows[0][DataunitEntity.GetColumnName_OptionTable_OptionValue()].ToString());
             }
             else
             {
@@ -1334,12 +1331,12 @@ namespace Definition.QuestionSetting
                 var bigQuestionSettingDt = dataset.Tables[tableName_BigQuestionSetting];
                 foreach (DataRow optionDr in bigQuestionSettingDt.Rows)
                 {
-                    var optionName = (string)optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_OptionName()];
+                    var optionName = (string)optionDr[DataunitEntity.GetColumnName_OptionTable_OptionName()];
                     // A perfectScore option replaces the per-question sum entirely and ends the
                     // method. Without that row, the loop below adds up the questions.
                     if (optionName == "perfectScore")
                     {
-                        this.PointAllocation = decimal.Parse(optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_OptionValue()].ToString());
+                        this.PointAllocation = decimal.Parse(optionDr[DataunitEntity.GetColumnName_OptionTable_OptionValue()].ToString());
                         return;
                     }
                 }

@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using CommonXDAO;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using static Definition.QuestionSetting.questionSettingDisplayDtCreator;
 namespace Definition.QuestionSetting {
 	/// <summary>
