@@ -198,8 +198,8 @@ namespace Definition
 
                 // Keeps a group only if its first mark category has the MarkGroup bit set and the
                 // DecisionGroup bit clear; groups with no category are skipped.
-                if (markCategories.Count() > 0 && (markCategories.First().Field<Int64>("markGroupType") & (long)MarkGroupDetailType.MarkGroup) == (long)MarkGroupDetailType.MarkGroup  //マークグループかどうか
-                     && ((markCategories.First().Field<Int64>("markGroupType") & (long)MarkGroupDetailType.DecisionGroup) != (long)MarkGroupDetailType.DecisionGroup))
+                if (markCategories.Count() > 0 && (markCategories.First().Field<Int64>("markGroupType") & (long)Enums.MarkGroupType.answer) == (long)Enums.MarkGroupType.answer  //マークグループかどうか
+                     && ((markCategories.First().Field<Int64>("markGroupType") & (long)Enums.MarkGroupType.scoring) != (long)Enums.MarkGroupType.scoring))
                 {
                     useGroups.Add(row);
                 }

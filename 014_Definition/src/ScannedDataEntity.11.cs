@@ -50,7 +50,7 @@ namespace Definition
             // the rest are ordered by image order number.
             var allRows = scannedDataSet.Tables["FrameLessLockSheetImageFileAll"].AsEnumerable().Where(imgFile =>
                    imgFile.Field<long>("readErrorType") == 0 && 
-                   imgFile.Field<long>("sheetImageType") != (long)LockSheetImageType.LockReadQR).OrderBy(imgFile => imgFile.Field<long>("imageFileOrderNumber"));
+                   imgFile.Field<long>("sheetImageType") != (long)Enums.sheetImageType.correctAnswer).OrderBy(imgFile => imgFile.Field<long>("imageFileOrderNumber"));
             return allRows.ToArray();
         }
 

@@ -304,7 +304,7 @@ namespace Definition
         public DataRow[] GetUsedGroups()
         {
             var query2 = from gp in scannedDataSet.Tables["Groups"].AsEnumerable()
-                             join isUsed in scannedDataSet.Tables["IsUsed"].AsEnumerable().Where(isUsed => isUsed.Field<long>("attribute") == (long)IsUsedAttribute.Group)
+                             join isUsed in scannedDataSet.Tables["IsUsed"].AsEnumerable().Where(isUsed => isUsed.Field<long>("attribute") == (long)Enums.Attribute.Group)
                             on gp.Field<long>("groupID") equals isUsed.Field<long>("targetID")
                              into gj
                              from gp2 in gj.DefaultIfEmpty() // produce outer join

@@ -99,7 +99,7 @@ namespace Definition
                 .Join(scannedDataSet.Tables["OptionValue"].AsEnumerable(),
                 gp1 => gp1.Field<long>("groupID"), kintaiSheetGroup1 => kintaiSheetGroup1.Field<long>("targetID"),
                 (gp1, kintaiSheetGroup1) => new { gp1 = gp1, kintaiSheetGroup1 = kintaiSheetGroup1 })
-                .Where(c => c.kintaiSheetGroup1.Field<long>("attribute") == (long)Enums.Attribute.MarkGroup && c.kintaiSheetGroup1.Field<string>("optionName") == "kintaiSheetGroup")
+                .Where(c => c.kintaiSheetGroup1.Field<long>("attribute") == (long)Enums.Attribute.Group && c.kintaiSheetGroup1.Field<string>("optionName") == "kintaiSheetGroup")
                 .Join(scannedDataSet.Tables["OptionValue"].AsEnumerable(),
                 c => c.kintaiSheetGroup1.Field<string>("optionValue"), kintaiSheetGroup2 => kintaiSheetGroup2.Field<string>("optionValue"),
                 (c, kintaiSheetGroup2) => new { kintaiSheetGroup1 = c, kintaiSheetGroup2 = kintaiSheetGroup2 })

@@ -141,7 +141,7 @@ namespace Definition
         public string[] getMarkCategoryCommentExists()
         {
             var dataset = from r in this.scannedDataSet.Tables["MarkCategory"].AsEnumerable()
-                          where r.Field<Int64>("readType") == (long)eRead.ocr && r.Field<Int64>("markGroupType") == (long)MarkGroupType.comment
+                          where r.Field<Int64>("readType") == (long)ReadType.tesseract && r.Field<Int64>("markGroupType") == (long)MarkGroupType.message
                           select r.Field<string>("displayName");
 
             return dataset.Distinct().ToArray();

@@ -81,7 +81,7 @@ namespace Definition
                 var newIsUsedID = this.GenerateIsUsedID();
                 DataRow newDr = GetNewIsUsedRow();
                 newDr.SetField("isUsedID", (long)newIsUsedID);
-                newDr.SetField("attribute", (long)Enums.Attribute.fileName);
+                newDr.SetField("attribute", (long)Enums.Attribute.ImageFile);
                 newDr.SetField("targetID", dr.Field<long>("imageFileOrderNumber"));
                 newDr.SetField("isUsed", false.ToString());
 
@@ -469,8 +469,8 @@ namespace Definition
         public int GetSheetCount()
         {
             //総ページ数、OCR対象グループの作成
-            var hashListMax = from imgFile in (from imgFile in scannedDataSet.Tables["ImageFile"].AsEnumerable() where imgFile.Field<long>("readErrorType") == 0 && imgFile.Field<long>("sheetImageType") == (int)HyoushiStruct.SheetImageType.Front && imgFile.Field<long>("pageNumber") == 1 select imgFile)
-                              join sub in (from isUsed in scannedDataSet.Tables["IsUsed"].AsEnumerable().Where(isUsed => isUsed.Field<long>("attribute") == (int)Enums.Attribute.fileName) select isUsed)
+            var hashListMax = from imgFile in (from imgFile in scannedDataSet.Tables["ImageFile"].AsEnumerable() where imgFile.Field<long>("readErrorType") == 0 && imgFile.Field<long>("sheetImageType") == (int)Enums.sheetImageType.read && imgFile.Field<long>("pageNumber") == 1 select imgFile)
+                              join sub in (from isUsed in scannedDataSet.Tables["IsUsed"].AsEnumerable().Where(isUsed => isUsed.Field<long>("attribute") == (int)Enums.Attribute.ImageFile) select isUsed)
                                   on imgFile.Field<long>("imageFileOrderNumber") equals sub.Field<long>("targetID")
                                   into g
                               from sub in g.DefaultIfEmpty()
@@ -488,12 +488,12 @@ namespace Definition
         public Dictionary<Enums.MarkUnitType, double> GetThreshold(int imageFileOrderNumber)
         {
             //OptionValueに書き込まれている閾値情報の取得
-            var retRows = from row1 in scannedDataSet.Tables["OptionValue"].AsEnumerable().Where(row1 => row1.Field<long>("attribute") == (long)Enums.Attribute.imageFile).Where(row1 => row1.Field<long>("targetID") == imageFileOrderNumber)
+            var retRows = from row1 in scannedDataSet.Tables["OptionValue"].AsEnumerable().Where(row1 => row1.Field<long>("attribute") == (long)Enums.Attribute.ImageFile).Where(row1 => row1.Field<long>("targetID") == imageFileOrderNumber)
                           join row2 in scannedDataSet.Tables["OptionValue"].AsEnumerable()
                           on row1.Field<long>("optionValueID") equals row2.Field<long>("targetID")
                           select new { row1, row2 };
 
-            var retRowsFilter = from c in retRows.Where(c => c.row2.Field<long>("attribute") == (int)Enums.Attribute.copyrightID)
+            var retRowsFilter = from c in retRows.Where(c => c.row2.Field<long>("attribute") == (int)Enums.Attribute.OptionValue)
                                 select c.row2;
 
             Dictionary<Enums.MarkUnitType, double> thresholdValues = new Dictionary<Enums.MarkUnitType, double>();
@@ -512,18 +512,18 @@ namespace Definition
         {
             // The IDs collected here are image-file option rows that carry a "licenseCode" child;
             // those rows are excluded below so only threshold rows remain.
-            var retRows2 = scannedDataSet.Tables["OptionValue"].AsEnumerable().Where(row1 => row1.Field<long>("attribute") == (long)Enums.Attribute.copyrightID).Where(row1 => row1.Field<string>("optionName") == "licenseCode");
+            var retRows2 = scannedDataSet.Tables["OptionValue"].AsEnumerable().Where(row1 => row1.Field<long>("attribute") == (long)Enums.Attribute.OptionValue).Where(row1 => row1.Field<string>("optionName") == "licenseCode");
 
             var hoge = retRows2.Select(row1 => row1.Field<long>("targetID"));
             //OptionValueに書き込まれている閾値情報の取得
-            var retRows = from row1 in scannedDataSet.Tables["OptionValue"].AsEnumerable().Where(row1 => row1.Field<long>("attribute") == (long)Enums.Attribute.imageFile).Where(row1 => imageFileOrderNumbers.Contains((int)row1.Field<long>("targetID"))).Where(row1 => !hoge.Contains(row1.Field<long>("optionValueID")))
+            var retRows = from row1 in scannedDataSet.Tables["OptionValue"].AsEnumerable().Where(row1 => row1.Field<long>("attribute") == (long)Enums.Attribute.ImageFile).Where(row1 => imageFileOrderNumbers.Contains((int)row1.Field<long>("targetID"))).Where(row1 => !hoge.Contains(row1.Field<long>("optionValueID")))
                           join row2 in scannedDataSet.Tables["OptionValue"].AsEnumerable()
                           on row1.Field<long>("optionValueID") equals row2.Field<long>("targetID")
                           select new { row1, row2 };
 
             // Only single-digit option names are accepted, so each name parses to one MarkUnitType
             // value; other child rows under the same parent are skipped.
-            var retRowsFilter = from c in retRows.Where(c => c.row2.Field<long>("attribute") == (int)Enums.Attribute.copyrightID
+            var retRowsFilter = from c in retRows.Where(c => c.row2.Field<long>("attribute") == (int)Enums.Attribute.OptionValue
             && System.Text.RegularExpressions.Regex.IsMatch(c.row2.Field<string>("optionName"), "^[0-9]$"))
                                 select c.row2;
 

@@ -470,7 +470,7 @@ namespace Definition
 
             //読み飛ばし行、エラーを除外
             prunedImageFiles = prunedImageFiles.Where((imageFile) =>
-                imageFile.Field<long>("readErrorType") == (long)ReadErrorType.None);
+                imageFile.Field<long>("readErrorType") == (long)ReadErrorType.NoError);
 
 
             //シート単位で応答するページ数を満たしていないシートを返す必要がある。
@@ -674,7 +674,7 @@ namespace Definition
                     row.SetField<string>("cellValue", "");
                     // The cell state is set to UnInput along with the empty value, so cleared
                     // cells count as not yet entered.
-                    row.SetField<long>("cellState", (long)CellState.UnInput);
+                    row.SetField<long>("cellState", (long)CorrectStateType.raw);
                 }
             }
         }

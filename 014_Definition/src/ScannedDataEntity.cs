@@ -291,7 +291,7 @@ namespace Definition
                 foreach (var i in InsertScoringTagIDList)
                 {
                     //要素をDataTableに書き込み
-                    scannedDataSet.Tables["OptionValue"].Rows.Add(i, 0, 0, Definition.Enums.Attribute.ScoringTag.ToString(), "");
+                    scannedDataSet.Tables["OptionValue"].Rows.Add(i, 0, 0, "ScoringTag", "");
                 }
             }
         }
@@ -338,11 +338,11 @@ namespace Definition
             {
                 // cellState is stored as Int64 but compared through int, so the enum values must
                 // fit in the int range for this match to hold.
-                if ((int)row.Field<Int64>("cellState") == (int)(Enums.cellState.NeedCorrecting))
+                if ((int)row.Field<Int64>("cellState") == (int)(Enums.CorrectStateType.corrected))
                 {
                     // Cells still marked NeedCorrecting are written back as Confirmed; no
                     // NeedCorrecting state ever reaches the database from this entity.
-                    row.SetField<Int64>("cellState", (int)(Enums.cellState.Confirmed));
+                    row.SetField<Int64>("cellState", (int)(Enums.CorrectStateType.corrected_saved));
                 }
             }
         }
@@ -395,7 +395,7 @@ namespace Definition
                          where categories.Count() > 0
                          join scannedDataPage in ds.Tables["ScannedDataPage"].AsEnumerable()
                             on gp.Field<long>("scannedDataPageID") equals scannedDataPage.Field<long>("scannedDataPageID")
-                         where gp.Field<long>("correctType") != (long)(Enums.correctType.FreeComment)
+                         where gp.Field<long>("correctType") != (long)(Enums.CorrectType.noCorrect)
                          where ds.Tables["ImageFile"].AsEnumerable().Any(
                                         c => c.Field<long>("scannedDataPageID") == scannedDataPage.Field<long>("scannedDataPageID")
                                     )

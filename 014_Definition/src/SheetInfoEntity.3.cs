@@ -187,7 +187,7 @@ namespace Definition
 
         public DataRow GetFrameLessgradeClassNumbePartDr(int pageNumber, int partID, int sheetPageID)
         {
-            var partDrs = this.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.prefix);
+            var partDrs = this.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.gradeClassNumber);
             // Returns null when partID is not one of this page's prefix parts.
             return partDrs.AsEnumerable().Where(r => r.Field<Int64>("ID") == partID).FirstOrDefault();
         }
@@ -195,12 +195,12 @@ namespace Definition
 
         public IEnumerable<DataRow> GetFrameLessgradeClassNumbePartDr(int pageNumber, int sheetPageID)
         {
-            var result = this.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.prefix);
+            var result = this.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.gradeClassNumber);
             return result;
         }
         public IEnumerable<DataRow> GetFrameLessCategoryScorePartDr(int pageNumber, int sheetPageID)
         {
-            var result = this.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.prefix);
+            var result = this.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.gradeClassNumber);
             return result;
         }
         /// <summary>
@@ -245,9 +245,9 @@ namespace Definition
                             // Only categories with the key bit set and both the frame and choice
                             // bits clear pass. A category that combines key with frame or choice
                             // is left out.
-                            return ((markGroupType & (Int32)Enums.MarkGroupType.key) == (Int32)Enums.MarkGroupType.key)
-                                    && ((markGroupType & (Int32)Enums.MarkGroupType.frame) != (Int32)Enums.MarkGroupType.frame)
-                                    && ((markGroupType & (Int32)Enums.MarkGroupType.choice) != (Int32)Enums.MarkGroupType.choice)
+                            return ((markGroupType & (Int32)Enums.MarkGroupType.number) == (Int32)Enums.MarkGroupType.number)
+                                    && ((markGroupType & (Int32)Enums.MarkGroupType.freeField) != (Int32)Enums.MarkGroupType.freeField)
+                                    && ((markGroupType & (Int32)Enums.MarkGroupType.answer) != (Int32)Enums.MarkGroupType.answer)
                                     && category.Field<Int64>("sheetPageID") == targetSheetPageID;
                         }).Join(
                         mapMarkCategoryPart.AsEnumerable(),

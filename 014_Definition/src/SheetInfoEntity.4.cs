@@ -110,25 +110,25 @@ namespace Definition {
             // row are evaluated, so a non-numeric or out-of-range value in a markErrorType row
             // throws FormatException or OverflowException instead of being skipped.
             var result = from row1 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
-                         where row1.Field<long>("attribute") == (long)Enums.Attribute.MarkError
+                         where row1.Field<long>("attribute") == (long)Enums.Attribute.Sheet
                          && row1.Field<string>("optionName") == "markErrorType"
                          && row1.Field<long>("targetID") == sheetID
                          && Int32.Parse(row1.Field<string>("optionValue")) == markErrorType
                          join row2 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                          on row1.Field<Int64>("optionValueID") equals row2.Field<Int64>("targetID")
-                         where row2.Field<long>("attribute") == (long)Enums.Attribute.MarkErrorName
+                         where row2.Field<long>("attribute") == (long)Enums.Attribute.OptionValue
                          && row2.Field<string>("optionName") == "errorName"
                          join row3 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                          on row1.Field<Int64>("optionValueID") equals row3.Field<Int64>("targetID")
-                         where row3.Field<long>("attribute") == (long)Enums.Attribute.MarkErrorName
+                         where row3.Field<long>("attribute") == (long)Enums.Attribute.OptionValue
                          && row3.Field<string>("optionName") == "cellColor"
                          join row4 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                          on row1.Field<Int64>("optionValueID") equals row4.Field<Int64>("targetID")
-                         where row4.Field<long>("attribute") == (long)Enums.Attribute.MarkErrorName
+                         where row4.Field<long>("attribute") == (long)Enums.Attribute.OptionValue
                          && row4.Field<string>("optionName") == "cellColorChecked"
                          join row5 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                          on row1.Field<Int64>("optionValueID") equals row5.Field<Int64>("targetID")
-                         where row5.Field<long>("attribute") == (long)Enums.Attribute.MarkErrorName
+                         where row5.Field<long>("attribute") == (long)Enums.Attribute.OptionValue
                          && row5.Field<string>("optionName") == "judgeType"
                          select new {
                              errorName = row2.Field<string>("optionValue"),
@@ -162,24 +162,24 @@ namespace Definition {
                          where sheet.Field<string>("type") == sheetType
                          join row1 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                          on sheet.Field<long>("ID") equals row1.Field<long>("targetID")
-                         where row1.Field<long>("attribute") == (long)Enums.Attribute.MarkError
+                         where row1.Field<long>("attribute") == (long)Enums.Attribute.Sheet
                          && row1.Field<string>("optionName") == "markErrorType"
                          && Int32.Parse(row1.Field<string>("optionValue")) == markErrorType
                          join row2 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                          on row1.Field<Int64>("optionValueID") equals row2.Field<Int64>("targetID")
-                         where row2.Field<long>("attribute") == (long)Enums.Attribute.MarkErrorName
+                         where row2.Field<long>("attribute") == (long)Enums.Attribute.OptionValue
                          && row2.Field<string>("optionName") == "errorName"
                          join row3 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                          on row1.Field<Int64>("optionValueID") equals row3.Field<Int64>("targetID")
-                         where row3.Field<long>("attribute") == (long)Enums.Attribute.MarkErrorName
+                         where row3.Field<long>("attribute") == (long)Enums.Attribute.OptionValue
                          && row3.Field<string>("optionName") == "cellColor"
                          join row4 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                          on row1.Field<Int64>("optionValueID") equals row4.Field<Int64>("targetID")
-                         where row4.Field<long>("attribute") == (long)Enums.Attribute.MarkErrorName
+                         where row4.Field<long>("attribute") == (long)Enums.Attribute.OptionValue
                          && row4.Field<string>("optionName") == "cellColorChecked"
                          join row5 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                          on row1.Field<Int64>("optionValueID") equals row5.Field<Int64>("targetID")
-                         where row5.Field<long>("attribute") == (long)Enums.Attribute.MarkErrorName
+                         where row5.Field<long>("attribute") == (long)Enums.Attribute.OptionValue
                          && row5.Field<string>("optionName") == "judgeType"
                          select new {
                              errorName = row2.Field<string>("optionValue"),

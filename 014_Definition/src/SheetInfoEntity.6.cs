@@ -35,8 +35,8 @@ namespace Definition
                     int markGroupType = int.Parse(markCategoryRow["markGroupType"].ToString());
 
                     //////計算用のマークグループ///////
-                    bool isCalcMarkGroup = (markGroupType & (int)Enums.MarkGroupType.count) == (int)Enums.MarkGroupType.count
-                                            || (markGroupType & (int)Enums.MarkGroupType.total) == (int)Enums.MarkGroupType.total;
+                    bool isCalcMarkGroup = (markGroupType & (int)Enums.MarkGroupType.answer) == (int)Enums.MarkGroupType.answer
+                                            || (markGroupType & (int)Enums.MarkGroupType.scoring) == (int)Enums.MarkGroupType.scoring;
 
                     if (isCalcMarkGroup)
                     {
@@ -268,7 +268,7 @@ namespace Definition
         public DataRow[] GetFreeFieldMarkCategories()
         {
             var query = markCategory.AsEnumerable()
-                        .Where(row => (row.Field<long>("markGroupType") & (long)Enums.MarkGroupType.readFreeFieldValue) == (long)Enums.MarkGroupType.readFreeFieldValue)
+                        .Where(row => (row.Field<long>("markGroupType") & (long)Enums.MarkGroupType.freeField) == (long)Enums.MarkGroupType.freeField)
                         .OrderBy(row => row.Field<long>("ID"));
 
             return query.ToArray();
@@ -401,8 +401,8 @@ namespace Definition
             bool result = false;
 
             var query = markCategory.AsEnumerable()
-                        .Where(c => (c.Field<long>("markGroupType") & (long)Enums.MarkGroupType.count) == (long)Enums.MarkGroupType.count
-                                 || (c.Field<long>("markGroupType") & (long)Enums.MarkGroupType.total) == (long)Enums.MarkGroupType.total);
+                        .Where(c => (c.Field<long>("markGroupType") & (long)Enums.MarkGroupType.answer) == (long)Enums.MarkGroupType.answer
+                                 || (c.Field<long>("markGroupType") & (long)Enums.MarkGroupType.scoring) == (long)Enums.MarkGroupType.scoring);
 
             // This is true if any category in the loaded data has a count or total flag. No
             // category is picked out.

@@ -33,6 +33,26 @@ namespace Definition
         private const string columnName_MarkCategoryAndChoicesDt_MarkGroupType = "マークグループタイプ";
         private const string columnName_MarkCategoryAndChoicesDt_Choices = "選択肢";
 
+        public static string GetColumnName_SheetTypeAndKeyTypeDt_KeyType()
+        {
+            return columnName_SheetTypeAndKeyTypeDt_KeyType;
+        }
+
+        public static string GetColumnName_MarkCategoryAndChoicesDt_MarkCategoryName()
+        {
+            return columnName_MarkCategoryAndChoicesDt_MarkCategoryName;
+        }
+
+        public static string GetColumnName_MarkCategoryAndChoicesDt_MarkGroupType()
+        {
+            return columnName_MarkCategoryAndChoicesDt_MarkGroupType;
+        }
+
+        public static string GetColumnName_MarkCategoryAndChoicesDt_Choices()
+        {
+            return columnName_MarkCategoryAndChoicesDt_Choices;
+        }
+
         #endregion
 
         #region Tables
@@ -552,7 +572,7 @@ namespace Definition
                 // one of the loaded pages as parentSheetPageID. The stored optionValue is a
                 // string, so it is parsed; a non-numeric value throws.
                 partIDs.AddRange(from row in dtOptionValue.AsEnumerable()
-                                 where row.Field<long>("attribute") == (long)OptionAttribute.ParentSheetPageID && row.Field<string>("optionName") == "parentSheetPageID"
+                                 where row.Field<long>("attribute") == (long)Enums.Attribute.Part && row.Field<string>("optionName") == "parentSheetPageID"
                                  where sheetPageIDs.Contains(long.Parse(row.Field<string>("optionValue")))
                                  select row.Field<long>("targetID"));
                 DataTable dtPart = dao.GetPart(partIDs);

@@ -1604,7 +1604,7 @@ namespace Definition.QuestionSetting
                 dr[columnName_displayTable_CorrectAnswer] = "";
 
                 var markGroupType = int.Parse(cRow[SheetInfoEntity.GetColumnName_MarkCategoryAndChoicesDt_MarkGroupType()].ToString());
-                bool isDigi = (markGroupType & (int)Enums.GroupType.DrCom) == (int)Enums.GroupType.DrCom;
+                bool isDigi = (markGroupType & (int)Enums.MarkGroupType.digitalScoring) == (int)Enums.MarkGroupType.digitalScoring;
                 if (isDigi)
                 {
                     // Digital-scoring questions keep "correct,partial" in the score cell, which
@@ -1653,7 +1653,7 @@ namespace Definition.QuestionSetting
             if (markGroups.Any())
             {
                 var markGroup = int.Parse(markGroups.First());
-                result = (markGroup & (int)Enums.GroupType.DrCom) == (int)Enums.GroupType.DrCom ? true : false;
+                result = (markGroup & (int)Enums.MarkGroupType.digitalScoring) == (int)Enums.MarkGroupType.digitalScoring ? true : false;
             }
             return result;
         }
@@ -2130,7 +2130,7 @@ namespace Definition.QuestionSetting
 
             // The flag test requires every bit of DrCom to be set. A group type holding only part
             // of a multi-bit flag does not match.
-            return (groupType & (int)Enums.GroupType.DrCom) == (int)Enums.GroupType.DrCom;
+            return (groupType & (int)Enums.MarkGroupType.digitalScoring) == (int)Enums.MarkGroupType.digitalScoring;
         }
 
         public bool CheckWritingScoreMarkCategory(string questionName)
@@ -2138,7 +2138,7 @@ namespace Definition.QuestionSetting
             DataRow cRow = this.GetDataRowFromMarkCategoryDt(questionName);
             var groupType = int.Parse(cRow[SheetInfoEntity.GetColumnName_MarkCategoryAndChoicesDt_MarkGroupType()].ToString());
 
-            return (groupType & (int)Enums.GroupType.WritingScore) == (int)Enums.GroupType.WritingScore;
+            return (groupType & (int)Enums.MarkGroupType.scoreMark) == (int)Enums.MarkGroupType.scoreMark;
         }
 
         public bool CheckWritingScoreMarkAddCategory(string questionName)
@@ -2146,7 +2146,7 @@ namespace Definition.QuestionSetting
             DataRow cRow = this.GetDataRowFromMarkCategoryDt(questionName);
             var groupType = int.Parse(cRow[SheetInfoEntity.GetColumnName_MarkCategoryAndChoicesDt_MarkGroupType()].ToString());
 
-            return (groupType & (int)Enums.GroupType.WritingScoreAdd) == (int)Enums.GroupType.WritingScoreAdd;
+            return (groupType & (int)Enums.MarkGroupType.scoreMarkAdd) == (int)Enums.MarkGroupType.scoreMarkAdd;
         }
 
         public bool CheckWritingNumMarkCategory(string questionName)
@@ -2154,7 +2154,7 @@ namespace Definition.QuestionSetting
             DataRow cRow = this.GetDataRowFromMarkCategoryDt(questionName);
             var groupType = int.Parse(cRow[SheetInfoEntity.GetColumnName_MarkCategoryAndChoicesDt_MarkGroupType()].ToString());
 
-            return (groupType & (int)Enums.GroupType.WritingNum) == (int)Enums.GroupType.WritingNum;
+            return (groupType & (int)Enums.MarkGroupType.numMark) == (int)Enums.MarkGroupType.numMark;
         }
 
         /// <summary>
@@ -2939,7 +2939,7 @@ namespace Definition.QuestionSetting
             if (categoryItem != null)
             {
                 int groupType = int.Parse(categoryItem["markGroupType"].ToString());
-                if ((groupType & (int)Enums.GroupType.DrCom) == (int)Enums.GroupType.DrCom)
+                if ((groupType & (int)Enums.MarkGroupType.digitalScoring) == (int)Enums.MarkGroupType.digitalScoring)
                 {
                     result = true;
                 }

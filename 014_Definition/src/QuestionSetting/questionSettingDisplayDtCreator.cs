@@ -75,7 +75,7 @@ namespace Definition.QuestionSetting
                 // markType
                 bool isDigitalScoringQuestion = (markType & 512) == 512;
                 // Score（数値レイアウトエディットエリアの項目） は、手入力/ 読み込んだ答えを採用するの内容を持っていない あるいは、自己採点項目ではない場合、入力を可にする。
-                bool experimentalChangeableScoreDisplay = ((markType & 16) == 16 && GetScoringType(questionDt, i, isDigitalScoringQuestion, kamokuIsJikosaitenn) != (long) Definition.Enums.ScoringType.CorrectAnswerEntry && GetScoringType(questionDt, i, isDigitalScoringQuestion, kamokuIsJikosaitenn) != (long) Definition.Enums.ScoringType.SoAnswerAccept);
+                bool experimentalChangeableScoreDisplay = ((markType & 16) == 16 && GetScoringType(questionDt, i, isDigitalScoringQuestion, kamokuIsJikosaitenn) != (long) QuestionSettingEntity.ScoringTypeEnum.pointAddition && GetScoringType(questionDt, i, isDigitalScoringQuestion, kamokuIsJikosaitenn) != (long) QuestionSettingEntity.ScoringTypeEnum.pointDeduction);
                 // 得点の取得
                 row[QuestionSettingEntity.GetColumnName_displayTable_Score()] = GetScore(questionDt, i, experimentalChangeableScoreDisplay);
                 // 減点の取得
@@ -178,7 +178,7 @@ namespace Definition.QuestionSetting
                 // markType
                 bool isDigitalScoringQuestion = (markType & 512) == 512;
                 // Score（数値レイアウトエディットエリアの項目） は、手入力 / 読み込んだ答えを採用するの内容を持っていない あるいは、自己採点項目ではない場合、入力を可にする。
-                bool experimentalChangeableScoreDisplay = ((markType & 16) == 16 && GetScoringType(questionDt, i, isDigitalScoringQuestion,kamokuIsJikosaitenn) != (long)Definition.Enums.ScoringType.CorrectAnswerEntry && GetScoringType(questionDt, i, isDigitalScoringQuestion,kamokuIsJikosaitenn) != (long)Definition.Enums.ScoringType.SoAnswerAccept);
+                bool experimentalChangeableScoreDisplay = ((markType & 16) == 16 && GetScoringType(questionDt, i, isDigitalScoringQuestion,kamokuIsJikosaitenn) != (long)QuestionSettingEntity.ScoringTypeEnum.pointAddition && GetScoringType(questionDt, i, isDigitalScoringQuestion,kamokuIsJikosaitenn) != (long)QuestionSettingEntity.ScoringTypeEnum.pointDeduction);
                 // 得点の取得
                 row[QuestionSettingEntity.GetColumnName_displayTable_Score()] = GetScore(questionDt, i, experimentalChangeableScoreDisplay);
                 // 減点の取得
@@ -246,7 +246,7 @@ namespace Definition.QuestionSetting
             {
                 // The option is compared as text against the enum's numeric value. For example, an
                 // enum value of 1 must be stored as "1".
-                if (option[0] == ((int)Definition.Enums.QuestionNameType.Katakana).ToString())
+                if (option[0] == ((int)QuestionNameConverter.QuestionNameTypeEnum.Katakana).ToString())
                 {
                     // カタカナ変換後の設問と表示される列
                     displayDt.Columns.Add(QuestionSettingEntity.GetColumnName_displayTable_QuestionNameKatakana());
@@ -320,7 +320,7 @@ namespace Definition.QuestionSetting
                 // markType
                 bool isDigitalScoringQuestion = (markType & 512) == 512;
                 // Score（数値レイアウトエディットエリアの項目） は、手入力 / 読み込んだ答えを採用するの内容を持っていない あるいは、自己採点項目ではない場合、入力を可にする。
-                bool experimentalChangeableScoreDisplay = ((markType & 16) == 16 && GetScoringType(questionDt, i, isDigitalScoringQuestion, kamokuIsJikosaitenn) != (long)Definition.Enums.ScoringType.CorrectAnswerEntry && GetScoringType(questionDt, i, isDigitalScoringQuestion, kamokuIsJikosaitenn) != (long)Definition.Enums.ScoringType.SoAnswerAccept);
+                bool experimentalChangeableScoreDisplay = ((markType & 16) == 16 && GetScoringType(questionDt, i, isDigitalScoringQuestion, kamokuIsJikosaitenn) != (long)QuestionSettingEntity.ScoringTypeEnum.pointAddition && GetScoringType(questionDt, i, isDigitalScoringQuestion, kamokuIsJikosaitenn) != (long)QuestionSettingEntity.ScoringTypeEnum.pointDeduction);
                 // 得点の取得
                 row[QuestionSettingEntity.GetColumnName_displayTable_Score()] = 1;
                 // 減点の取得
@@ -379,7 +379,7 @@ namespace Definition.QuestionSetting
             string[] option = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Sheet, (int)sheetID, "questionNameType");
             if (option.Length > 0)
             {
-                if (option[0] == ((int)Definition.Enums.QuestionNameType.Katakana).ToString())
+                if (option[0] == ((int)QuestionNameConverter.QuestionNameTypeEnum.Katakana).ToString())
                 {
                     // カタカナ変換後の設問と表示される列
                     displayDt.Columns.Add(QuestionSettingEntity.GetColumnName_displayTable_QuestionNameKatakana());
@@ -580,7 +580,7 @@ namespace Definition.QuestionSetting
             // has no row for this index.
             if(isMarkScore && kamokuIsJikosaitenn)
             {
-                return (long)Definition.Enums.ScoringType.SelfScoring;
+                return (long)QuestionSettingEntity.ScoringTypeEnum.markScore;
             }
 
             if (questionDt.Rows.Count <= rowIndex)
