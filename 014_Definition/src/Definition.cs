@@ -1060,7 +1060,7 @@ namespace Definition
 			using (var scannedDataDao = new ScannedDataDAO(connectionString, Core.BaseDAO.DBType.SQLite, false))
 			{
 				//テーブルが無ければ生成
-				var isCreated = scannedDataDao.CreateTableUseMonochromeImage();
+				scannedDataDao.CreateTableUseMonochromeImage();
 
 				//テーブル読取
 				this.useMonochromeImageTable = scannedDataDao.GetUseMonochromeImageTable(parentID);

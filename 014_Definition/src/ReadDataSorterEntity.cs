@@ -73,7 +73,7 @@ namespace Definition
                         //マーク一覧データを取得しデータ更新を行う
                         var srcGroups = sourceScannedDataEntity.GetScannedDataCellRows(sheetOrderNumber);
 
-                        scannedDataDAO.UpdateScannedDataCell_GroupID_many(destGroups, sheetOrderNumber, srcGroups);
+                        scannedDataDAO.UpdateScannedDataCell_GroupID_many(destGroups, sheetOrderNumber, srcGroups, "groupID");
                     }
 
                     //画像ファイルをザ所定のフォルダに保存する
@@ -164,7 +164,7 @@ namespace Definition
                                 //マーク一覧データを取得しデータ更新を行う
                                 var srcGroups = sourceScannedDataEntity.GetScannedDataCellRows(imageFileOrderNumber);
 
-                                scannedDataDAO.UpdateScannedDataCell_GroupID_many(destGroups, imageFileOrderNumber, srcGroups);
+                                scannedDataDAO.UpdateScannedDataCell_GroupID_many(destGroups, imageFileOrderNumber, srcGroups, "groupID");
                             }
 
                             // Only when the destination already held sheets (old max of 1 or more)
@@ -297,7 +297,7 @@ namespace Definition
                                     //マーク一覧データを取得しデータ更新を行う
                                     var srcGroups = sourceScannedDataEntity.GetScannedDataCellRows(imageFileOrderNumber);
 
-                                    scannedDataDAO.UpdateScannedDataCell_GroupID_many(destGroups, imageFileOrderNumber, srcGroups);
+                                    scannedDataDAO.UpdateScannedDataCell_GroupID_many(destGroups, imageFileOrderNumber, srcGroups, "groupID");
                                 }
 
                                 if (sheetOrderNumberMax > 1)

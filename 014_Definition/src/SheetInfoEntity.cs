@@ -657,6 +657,54 @@ namespace Definition
 
         #region GetData
 
+        /// <summary>
+        /// One row per loaded sheet: its ID, its type and its key type. The key type is the OR of
+        /// the number (1) and grade-class-number (4) bits found in the markGroupType of the sheet's
+        /// categories, so 1 is a number-only sheet, 4 or 5 a grade/class/number sheet.
+        /// </summary>
+        public DataTable GetSheettypenameAndKeyTypeDt()
+        {
+            DataTable dataTable = new DataTable();
+            dataTable.Columns.Add(columnName_SheetTypeAndKeyTypeDt_SheetId, typeof(long));
+            dataTable.Columns.Add(columnName_SheetTypeAndKeyTypeDt_Sheettypename, typeof(string));
+            dataTable.Columns.Add(columnName_SheetTypeAndKeyTypeDt_KeyType, typeof(long));
+
+            long keyBits = (long)(MarkGroupType.number | MarkGroupType.gradeClassNumber);
+            foreach (DataRow sheetRow in this.sheet.Rows)
+            {
+                long sheetID = Convert.ToInt64(sheetRow["ID"]);
+                long[] sheetPageIDs = this.sheetPage.AsEnumerable()
+                    .Where(page => Convert.ToInt64(page["sheetID"]) == sheetID)
+                    .Select(page => Convert.ToInt64(page["ID"])).ToArray();
+                long keyType = this.markCategory.AsEnumerable()
+                    .Where(category => sheetPageIDs.Contains(Convert.ToInt64(category["sheetPageID"])))
+                    .Aggregate(0L, (bits, category) => bits | (Convert.ToInt64(category["markGroupType"]) & keyBits));
+
+                DataRow row = dataTable.NewRow();
+                row[columnName_SheetTypeAndKeyTypeDt_SheetId] = sheetID;
+                row[columnName_SheetTypeAndKeyTypeDt_Sheettypename] = sheetRow["type"].ToString();
+                row[columnName_SheetTypeAndKeyTypeDt_KeyType] = keyType;
+                dataTable.Rows.Add(row);
+            }
+            return dataTable;
+        }
+
+        /// <summary>
+        /// 作図エリア情報。A custom sheet brings its DrawArea table in its definition file; a standard
+        /// sheet's areas are read from the sheet information database.
+        /// </summary>
+        public DataTable GetDrawAreaDt(string sheetType)
+        {
+            if (this.drawArea != null)
+            {
+                return this.drawArea;
+            }
+            using (var dao = new SheetInfoDAO(this.connectionString, BaseDAO.DBType.SQLite))
+            {
+                return dao.GetDrawArea(sheetType);
+            }
+        }
+
         public DataRow[] GetSheets()
         {
             return this.sheet.Select();

@@ -1949,11 +1949,11 @@ namespace Definition.QuestionSetting
             var answerType = CharacterRecognition.GetCharacterRecognitionType(questionAnswerList[0]);
             // A vertical recognition type on the first answer rules out both the match options and
             // the consecution option.
-            if (answerType == CharacterRecognition.CharacterRecognitionTypeEnum.vertical)
+            if (answerType == CharacterRecognition.CharacterRecognitionTypeEnum.None)
             {
                 isMatchAnswer = false;
             }
-            if (answerType == CharacterRecognition.CharacterRecognitionTypeEnum.vertical)
+            if (answerType == CharacterRecognition.CharacterRecognitionTypeEnum.None)
             {
                 isConsecutionAnswer = false;
             }
@@ -2004,7 +2004,7 @@ namespace Definition.QuestionSetting
 
                 if (isConsecutionAnswer)
                 {
-                    if (CharacterRecognition.GetCharacterRecognitionType(questionAnswerList[i]) == CharacterRecognition.CharacterRecognitionTypeEnum.vertical)
+                    if (CharacterRecognition.GetCharacterRecognitionType(questionAnswerList[i]) == CharacterRecognition.CharacterRecognitionTypeEnum.None)
                     {
                         isConsecutionAnswer = false;
                     }
