@@ -294,6 +294,12 @@ namespace Definition.QuestionSetting
         public Core.BaseDAO.DBType DbType { get; private set; }
 
         /// <summary>
+        /// The DB type question settings are kept in. Every data file is SQLite, so the windows
+        /// that open a subject pass this.
+        /// </summary>
+        public static readonly Core.BaseDAO.DBType DBType = Core.BaseDAO.DBType.SQLite;
+
+        /// <summary>
         /// Splits score cells such as "8,3" into correct and partial parts, and "10,5,0" into
         /// allowed scores.
         /// </summary>
