@@ -10,10 +10,10 @@ namespace CommonConfirmerBL
             // read type share the pass-through converter.
             switch (readType)
             {
-                case ReadType.DigitalMark:
+                case ReadType.digitalMark:
                     return new CellValueConverterDigitalMark();
-                case ReadType.Handwritten:
-                case ReadType.OCR:
+                case ReadType.digitalScoring:
+                case ReadType.tesseract:
                 default:
                     return new CellValueConverter();
             }

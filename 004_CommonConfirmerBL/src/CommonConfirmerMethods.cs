@@ -63,7 +63,7 @@ namespace CommonConfirmerBL
             {
                 var targetSheet = sheetInfoEntity.GetSheet(useSheetTypes.First());
                 var targetVendorId = targetSheet.Field<long>("ID");
-                return sheetInfoEntity.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.SheetColumn, (int)targetVendorId, "CustomReport");
+                return sheetInfoEntity.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.Group, (int)targetVendorId, "CustomReport");
             }
             else
             {

@@ -236,7 +236,7 @@ namespace CommonConfirmerBL
         {
             //groupset_marktypeが0x0201:513と0x0080:128の場合は
             //カラム名を列挙する
-            IEnumerable<string> columnNames = scannedDataEntity.GetColumnNamesByMarkGroupType((MarkGroupType)0x0201, MarkGroupType.数量_併記なし);
+            IEnumerable<string> columnNames = scannedDataEntity.GetColumnNamesByMarkGroupType((MarkGroupType)0x0201, MarkGroupType.numMark);
             foreach (string columnName in columnNames)
             {
                 //カラムごとにgroup一行を取得
@@ -250,9 +250,9 @@ namespace CommonConfirmerBL
                         switch (readType)
                         {
                             //バーコードの場合、設定された長さから開始文字と終了文字列の長さを引く
-                            case ReadType.NW7:
-                            case ReadType.CODE39:
-                            case ReadType.CODE128:
+                            case ReadType.barcode_NW7:
+                            case ReadType.barcode_CODE39:
+                            case ReadType.barcode_CODE39:
                                 DataRow markCategoryBarcodeNW7Row = sheetInfoEntity.GetMarkCategoryBarcodeNW7(Convert.ToInt32(markCategoryRow["markCategoryID"]));
                                 int maxDigitForBarcode = Convert.ToInt32(markCategoryBarcodeNW7Row["decordedStringLength"] == DBNull.Value ? 0 : Convert.ToInt32(markCategoryBarcodeNW7Row["decordedStringLength"]));
                                 if (maxDigitForBarcode > 0)
@@ -281,7 +281,7 @@ namespace CommonConfirmerBL
                                 }
                                 break;
 
-                            case ReadType.QRCODE:
+                            case ReadType.qrcode:
                                 DataRow markCategoryQRcodeRow = sheetInfoEntity.GetMarkCategoryQRcode(Convert.ToInt32(markCategoryRow["markCategoryID"]));
                                 int maxDigitForQRcode = Convert.ToInt32(markCategoryQRcodeRow["decodedStringLength"] == DBNull.Value ? 0 : Convert.ToInt32(markCategoryQRcodeRow["decodedStringLength"]));
                                 if (maxDigitForQRcode > 0)
@@ -350,9 +350,9 @@ namespace CommonConfirmerBL
                     {
                         MarkGroupType markGroupType = (MarkGroupType)Convert.ToInt64(markCategoryRow.Field<object>("markGroupType"));
                         ReadType readType = ((ReadType)Convert.ToInt64(markCategoryRow.Field<object>("readType")));
-                        if ((markGroupType & MarkGroupType._４科備考) == MarkGroupType._４科備考)
+                        if ((markGroupType & MarkGroupType.message) == MarkGroupType.message)
                         {
-                            if ((markGroupType & MarkGroupType._４科一致係数) == MarkGroupType._４科一致係数)
+                            if ((markGroupType & MarkGroupType.scoring) == MarkGroupType.scoring)
                             {
                                 // Later remark columns use the most recent coefficient column seen
                                 // in this loop. So the order of columns from GetColumnDisplayNames
@@ -385,18 +385,18 @@ namespace CommonConfirmerBL
 
                             }
                         }
-                        else if ((markGroupType & MarkGroupType.手書き数字自由回答) == MarkGroupType.手書き数字自由回答)
+                        else if ((markGroupType & MarkGroupType.numMark) == MarkGroupType.numMark)
                         {
                             CorrectType correctType = sheetInfoEntity.GetMarkCategoryCorrectType(columnName);
                             switch (correctType)
                             {
-                                case CorrectType.MemoCorrectOnly:
+                                case CorrectType.textBox:
                                     string parentColumnName = sheetInfoEntity.GetParentColumnNameForFreeField(columnName);
                                     markErrorSettingEntity.SetBlankFreeField(columnName, parentColumnName, true, "記述欄未入力エラー");
 
                                     break;
 
-                                case CorrectType.Normal:
+                                case CorrectType.checkBox:
                                     break;
 
                                 default:
@@ -411,7 +411,7 @@ namespace CommonConfirmerBL
                         {
                             // Scoring-mark columns get their own error names and a format rule.
                             // Other mark columns get blank and multi-mark rules instead.
-                            if (readType == ReadType.EXPLANATION)
+                            if (readType == ReadType.tesseract)
                             {
                                 //空欄エラー
                                 markErrorSettingEntity.SetNoMarkError(columnName, true, "採点マーク空欄エラー");
@@ -513,12 +513,12 @@ namespace CommonConfirmerBL
                     DataRow[] markCategory = scannedDataEntity.GetMarkCategory((int)localGroupCategoryRow.Field<long>("groupID"));
                     // Only groups whose first mark category is of the SW read type are examined,
                     // and within them only categories that have a checkAttribute option.
-                    if (markCategory.Count() > 0 && (int)ReadType.SW == (int)(markCategory.First().Field<long>("readType")))
+                    if (markCategory.Count() > 0 && (int)ReadType.markArea == (int)(markCategory.First().Field<long>("readType")))
                     {
                         for (int j = 0; j < markCategory.Length; j++)
                         {
                             int iMarkCategory = (int)markCategory[j].Field<long>("markCategoryID");
-                            string[] checkValues = scannedDataEntity.GetOptionValue(Definition.Enums.Attribute.TemplateReadSetting, iMarkCategory, "checkAttribute");
+                            string[] checkValues = scannedDataEntity.GetOptionValue(Definition.Enums.Attribute.Sheet, iMarkCategory, "checkAttribute");
                             if (checkValues.Count() > 0)
                             {
                                 string localCellCheckName = markCategory[j].Field<string>("displayName");
@@ -734,7 +734,7 @@ namespace CommonConfirmerBL
             return saveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(
                 imageFileRow,
                 currentSaveDirectoryPath,
-                scannedDataEntity, ReadErrorType.NotError, SheetSaveDirectoryPathCreator.FileType.Image);
+                scannedDataEntity, ReadErrorType.NoError, SheetSaveDirectoryPathCreator.FileType.Image);
         }
 
         /// <summary>
@@ -817,7 +817,7 @@ namespace CommonConfirmerBL
                 scannedDataEntity.GetCorrectState(sheetOrderNumber, columnDisplayName);
 
             // Cells that are not correction targets are grey, whatever error they hold.
-            if (correctState == CorrectStateType.NonCorrectTarget)
+            if (correctState == CorrectStateType.notChanged)
             {
                 return Color.LightGray;
             }
@@ -843,11 +843,11 @@ namespace CommonConfirmerBL
             {
                 switch (correctState)
                 {
-                    case CorrectStateType.TrulyCorrect:
+                    case CorrectStateType.confirmed:
                         return Color.White;
 
-                    case CorrectStateType.AutoCorrect:
-                        if ((markGroupType & MarkGroupType.記述欄付き) == MarkGroupType.記述欄付き)
+                    case CorrectStateType.corrected:
+                        if ((markGroupType & MarkGroupType.digitalScoring) == MarkGroupType.digitalScoring)
                         {
                             return Color.FromArgb(173, 216, 230);
                         }
@@ -856,8 +856,7 @@ namespace CommonConfirmerBL
                             return Color.White;
                         }
 
-                    case CorrectStateType.KeyCorrect:
-                    case CorrectStateType.ManualCorrect:
+                    case CorrectStateType.corrected:
                         return Color.FromArgb(173, 216, 230);
                 }
 
@@ -880,12 +879,11 @@ namespace CommonConfirmerBL
                     {
                         switch (correctState)
                         {
-                            case CorrectStateType.TrulyCorrect:
+                            case CorrectStateType.confirmed:
                                 return markErrorRow.Field<Color>("cellColor");
 
-                            case CorrectStateType.KeyCorrect:
-                            case CorrectStateType.ManualCorrect:
-                            case CorrectStateType.AutoCorrect:
+                            case CorrectStateType.corrected:
+                            case CorrectStateType.corrected:
                                 return markErrorRow.Field<Color>("cellColorChecked");
                         }
                     }
@@ -894,12 +892,11 @@ namespace CommonConfirmerBL
                         //そのエラーがチェックされていない場合
                         switch (correctState)
                         {
-                            case CorrectStateType.TrulyCorrect:
-                            case CorrectStateType.AutoCorrect:
+                            case CorrectStateType.confirmed:
+                            case CorrectStateType.corrected:
                                 return Color.White;
 
-                            case CorrectStateType.KeyCorrect:
-                            case CorrectStateType.ManualCorrect:
+                            case CorrectStateType.corrected:
                                 return Color.FromArgb(173, 216, 230);
                         }
                     }
@@ -950,17 +947,16 @@ namespace CommonConfirmerBL
             switch (judgeType)
             {
                 //マーク単独で判定できるエラーをチェック
-                case ErrorJudgeType.NoMark:
-                case ErrorJudgeType.MultiMark:
-                case ErrorJudgeType.MarkCount:
-                case ErrorJudgeType.MarkDigit:
-                case ErrorJudgeType.MarkRange:
-                case ErrorJudgeType.MarkFormat:
-                case ErrorJudgeType.MuitiSelectionForDigitalMark:
-                case ErrorJudgeType.MatchValue:
-                case ErrorJudgeType.QRMarkDigit:
-                case ErrorJudgeType.MarkedByTheseGroups:
-                case ErrorJudgeType.MarkDigit2:   //記述欄用
+                case ErrorJudgeType.noMarkError:
+                case ErrorJudgeType.multiMarkError:
+                case ErrorJudgeType.markCountError:
+                case ErrorJudgeType.markDigitError:
+                case ErrorJudgeType.markRangeError:
+                case ErrorJudgeType.markFormatError:
+                case ErrorJudgeType.multiSelectionForDigitalMark:
+                case ErrorJudgeType.matchValueError:
+                case ErrorJudgeType.markErrorRequirement:
+                case ErrorJudgeType.markDigitErrorForDescriptionType:   //記述欄用
                     foreach (string colName in columnNames)
                     {
                         if (!sourceTable.Columns.Contains(colName))
@@ -985,7 +981,7 @@ namespace CommonConfirmerBL
                         switch (judgeType)
                         {
                             //空欄チェック
-                            case ErrorJudgeType.NoMark:
+                            case ErrorJudgeType.noMarkError:
                                 // NoMark, MultiMark, MarkCount, MarkRange, MatchValue and the
                                 // digital multi-selection check read cellValue from
                                 // scannedDataEntity. MarkDigit, MarkDigit2 and MarkFormat read
@@ -998,7 +994,7 @@ namespace CommonConfirmerBL
                                 break;
 
                             //複数マークチェック
-                            case ErrorJudgeType.MultiMark:
+                            case ErrorJudgeType.multiMarkError:
                                 if (CheckMultiMarkError(cellValue))
                                 {
                                     result.Add(markErrorSetting);
@@ -1007,7 +1003,7 @@ namespace CommonConfirmerBL
                                 break;
 
                             //マーク数チェック
-                            case ErrorJudgeType.MarkCount:
+                            case ErrorJudgeType.markCountError:
                                 int minMarkCount = int.Parse(markErrorSetting.GetOptionValue("MinMarkCount"));
                                 int maxMarkCount = int.Parse(markErrorSetting.GetOptionValue("MaxMarkCount"));
                                 if (CheckMarkCountError(cellValue, minMarkCount, maxMarkCount))
@@ -1018,7 +1014,7 @@ namespace CommonConfirmerBL
                                 break;
 
                             //マーク桁チェック
-                            case ErrorJudgeType.MarkDigit:
+                            case ErrorJudgeType.markDigitError:
                                 int minMarkDigit = int.Parse(markErrorSetting.GetOptionValue("MinMarkDigit"));
                                 int maxMarkDigit = int.Parse(markErrorSetting.GetOptionValue("MaxMarkDigit"));
                                 if (CheckMarkDigitError(decodedValue, minMarkDigit, maxMarkDigit))
@@ -1028,7 +1024,7 @@ namespace CommonConfirmerBL
                                 }
                                 break;
 
-                            case ErrorJudgeType.MarkDigit2:
+                            case ErrorJudgeType.markDigitErrorForDescriptionType:
                                 int minMarkDigit1 = int.Parse(markErrorSetting.GetOptionValue("MinMarkDigit"));
                                 int maxMarkDigit1 = int.Parse(markErrorSetting.GetOptionValue("MaxMarkDigit"));
                                 if (CheckMarkDigitErrorForDescriptionType(decodedValue, minMarkDigit1, maxMarkDigit1))
@@ -1039,7 +1035,7 @@ namespace CommonConfirmerBL
                                 break;
 
                             //マーク範囲チェック
-                            case ErrorJudgeType.MarkRange:
+                            case ErrorJudgeType.markRangeError:
                                 int minMarkRange = int.Parse(markErrorSetting.GetOptionValue("MinMarkRange"));
                                 int maxMarkRange = int.Parse(markErrorSetting.GetOptionValue("MaxMarkRange"));
                                 if (CheckMarkRangeError(cellValue, minMarkRange, maxMarkRange))
@@ -1050,7 +1046,7 @@ namespace CommonConfirmerBL
                                 break;
 
                             //マークの書式エラー
-                            case ErrorJudgeType.MarkFormat:
+                            case ErrorJudgeType.markFormatError:
                                 string regexPattern = markErrorSetting.GetOptionValue("RegexPattern");
                                 // A format error needs two failures. The raw value must fail the
                                 // pattern, and then the value passed through
@@ -1075,7 +1071,7 @@ namespace CommonConfirmerBL
                                 break;
 
                             //マークマッチ値チェック
-                            case ErrorJudgeType.MatchValue:
+                            case ErrorJudgeType.matchValueError:
                                 string matchValue;
                                 try
                                 {
@@ -1093,7 +1089,7 @@ namespace CommonConfirmerBL
                                 }
                                 break;
 
-                            case ErrorJudgeType.MuitiSelectionForDigitalMark:
+                            case ErrorJudgeType.multiSelectionForDigitalMark:
                                 if (CheckMultiSelectionForDigitalMark(cellValue))
                                 {
                                     result.Add(markErrorSetting);
@@ -1109,7 +1105,7 @@ namespace CommonConfirmerBL
                     break;
 
                 //重複エラー
-                case ErrorJudgeType.Duplication:
+                case ErrorJudgeType.duplicationError:
                     DataRow row = sourceTable.Rows[rowIndex];
                     // The duplication check looks at the whole row's "key" column, not at the
                     // target columns.
@@ -1121,7 +1117,7 @@ namespace CommonConfirmerBL
                     break;
 
                 //ある他の列の値によって、指定の列にマークが書かれていないかいるかをチェックする
-                case ErrorJudgeType.RequirementCheck:
+                case ErrorJudgeType.markErrorRequirement:
                     string targetColName = markErrorSetting.GetOptionValue("RequirementTargetColumnName");
                     string targetValue = markErrorSetting.GetOptionValue("RequirementTargetValue");
 
@@ -1165,7 +1161,7 @@ namespace CommonConfirmerBL
 
                     break;
 
-                case ErrorJudgeType.CounterpartMarkRequirementCheck:
+                case ErrorJudgeType.markErrorRequirement:
                     var requirementTargetColumnName = markErrorSetting.GetOptionValue("RequirementTargetColumnName");
                     var requirementTargetValue = markErrorSetting.GetOptionValue("RequirementTargetValue");
 
@@ -1204,7 +1200,7 @@ namespace CommonConfirmerBL
                     }
                     break;
 
-                case ErrorJudgeType.NoMark2:
+                case ErrorJudgeType.blankFreeField:
                     foreach (var colName in columnNames)
                     {
                         if (!sourceTable.Columns.Contains(colName))
@@ -1225,7 +1221,7 @@ namespace CommonConfirmerBL
                         // NoMark2 only tests cells still in the TrulyCorrect state. Any corrected
                         // cell passes even if it is blank.
                         var cellState = (CorrectStateType)Convert.ToInt64(cell1["cellState"]);
-                        if (cellState == CorrectStateType.TrulyCorrect)
+                        if (cellState == CorrectStateType.confirmed)
                         {
                             if (CheckNoMarkError(cellValue, correctType))
                             {
@@ -1300,7 +1296,7 @@ namespace CommonConfirmerBL
             }
             // For MemoCorrectOnly columns, half-width and full-width question marks are removed
             // first. So a value such as "??" counts as blank.
-            if (correctType == CorrectType.MemoCorrectOnly)
+            if (correctType == CorrectType.textBox)
             {
                 cellValue = cellValue.Replace("？", "").Replace("?", "");
             }
@@ -1487,9 +1483,9 @@ namespace CommonConfirmerBL
             CorrectStateType state = (CorrectStateType)scannedDataCell.Field<long>("cellState");
 
             //データベース書き換え
-            if (state == CorrectStateType.TrulyCorrect)
+            if (state == CorrectStateType.confirmed)
             {
-                scannedDataEntity.SetCellState(columnDisplayName, sheetOrderNumber, CorrectStateType.AutoCorrect);
+                scannedDataEntity.SetCellState(columnDisplayName, sheetOrderNumber, CorrectStateType.corrected);
             }
         }
 
@@ -1538,8 +1534,8 @@ namespace CommonConfirmerBL
             sw1 = new Stopwatch();
             sw2 = new Stopwatch();
             sw3 = new Stopwatch();
-            long checkErrorTypeFlag = GetCheckErrorTypeFromErrorCountTable(errorPatternTable, ErrorJudgeType.NoMark);
-            long checkErrorTypeFlag1 = GetCheckErrorTypeFromErrorCountTable(errorPatternTable, ErrorJudgeType.MarkedByTheseGroups);
+            long checkErrorTypeFlag = GetCheckErrorTypeFromErrorCountTable(errorPatternTable, ErrorJudgeType.noMarkError);
+            long checkErrorTypeFlag1 = GetCheckErrorTypeFromErrorCountTable(errorPatternTable, ErrorJudgeType.markErrorRequirement);
             // Only checked error types whose judge type is NoMark or MarkedByTheseGroups are
             // gathered.
             IEnumerable<MarkErrorCell> markErrortypeDataRows = GetMarkErrorRows(checkErrorTypeFlag | checkErrorTypeFlag1);
@@ -1636,7 +1632,7 @@ namespace CommonConfirmerBL
         public IEnumerable<PicturePanelItemBase> GetNoMarkImagesForKintai(
             bool checkCheckedError, DataTable errorPatternTable, EventHandler pictureBoxDoubleClickEvent)
         {
-            long checkErrorTypeFlag = GetCheckErrorTypeFromErrorCountTable(errorPatternTable, ErrorJudgeType.NoMark);
+            long checkErrorTypeFlag = GetCheckErrorTypeFromErrorCountTable(errorPatternTable, ErrorJudgeType.noMarkError);
             IEnumerable<MarkErrorCell> markErrortypeDataRows = GetMarkErrorRows(checkErrorTypeFlag);
 
 
@@ -1729,7 +1725,7 @@ namespace CommonConfirmerBL
         /// <param name="judgeErrorType"></param>
         /// <returns></returns>
         private int GetCheckErrorTypeFromErrorCountTable(DataTable errorCountTable,
-            ErrorJudgeType judgeErrorType = ErrorJudgeType.All)
+            ErrorJudgeType judgeErrorType = ErrorJudgeType.allError)
         {
             // Flags are combined with OR from rows that are checked and whose judgeType shares a
             // bit with judgeErrorType.
@@ -2033,7 +2029,7 @@ namespace CommonConfirmerBL
                 DataRow sheetPageRow = sheetInfoEntity.GetSheetPage(scannedDataPageRow.Field<string>("identifierValue"));
                 //紙面定義id
                 int sheetPageID = Convert.ToInt32(sheetPageRow.Field<object>("ID"));
-                IEnumerable<DataRow> partRows = sheetInfoEntity.GetParts(sheetPageID, PartTypeEnum.FreePart);
+                IEnumerable<DataRow> partRows = sheetInfoEntity.GetParts(sheetPageID, PartTypeEnum.freePart);
 
 
                 foreach (DataRow partRow in partRows)
@@ -2077,7 +2073,7 @@ namespace CommonConfirmerBL
                     //紙面定義id
                     int sheetPageID = Convert.ToInt32(sheetPageRow.Field<object>("ID"));
                     //紙面定義に紐づく部分情報一覧
-                    IEnumerable<DataRow> partRows = sheetInfoEntity.GetParts(sheetPageID, PartTypeEnum.FreePart);
+                    IEnumerable<DataRow> partRows = sheetInfoEntity.GetParts(sheetPageID, PartTypeEnum.freePart);
                     foreach (DataRow partRow in partRows)
                     {
                         //端数部分情報(部分情報名)
@@ -2215,7 +2211,7 @@ namespace CommonConfirmerBL
                 //紙面番号
                 int sheetPageID = Convert.ToInt32(sheetPageRow.Field<object>("ID"));
                 //紙面定義に紐づく部分情報一覧
-                IEnumerable<DataRow> partRows = sheetInfoEntity.GetParts(sheetPageID, PartTypeEnum.FreePart);
+                IEnumerable<DataRow> partRows = sheetInfoEntity.GetParts(sheetPageID, PartTypeEnum.freePart);
                 // Returns true at the first page that has a free part, and false when there are no
                 // pages.
                 if (partRows.Any())
@@ -2246,7 +2242,7 @@ namespace CommonConfirmerBL
                 //シート番号
                 int sheetPageID = Convert.ToInt32(sheetPageRow.Field<object>("sheetID"));
                 //シートIDからフリーコメント情報取得
-                IEnumerable<string> freeCommentValue = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.FreeComment, sheetPageID, "freeComment");
+                IEnumerable<string> freeCommentValue = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.freeFormat, sheetPageID, "freeComment");
                 //falseがあったら終了
                 if (freeCommentValue.Contains("TRUE"))
                 {

@@ -67,11 +67,11 @@ namespace CommonConfirmerBL
             foreach (var row in deletedRows)
             {
 
-                DataRow[] sheetOrderNumRow = scannedDataEntity.GetOptionValue(Definition.Enums.Attribute.None, 0, "kintaiDeletedSheetOrderNumber", row.Item1.ToString());
+                DataRow[] sheetOrderNumRow = scannedDataEntity.GetOptionValue(Definition.Enums.Attribute.none, 0, "kintaiDeletedSheetOrderNumber", row.Item1.ToString());
                 DataRow SheetOrderNumDatarow;
                 if (sheetOrderNumRow.Length == 0)
                 {
-                    SheetOrderNumDatarow = scannedDataEntity.AddOptionValue(Definition.Enums.Attribute.None, 0, "kintaiDeletedSheetOrderNumber", row.Item1.ToString());
+                    SheetOrderNumDatarow = scannedDataEntity.AddOptionValue(Definition.Enums.Attribute.none, 0, "kintaiDeletedSheetOrderNumber", row.Item1.ToString());
                 }
                 else
                 {

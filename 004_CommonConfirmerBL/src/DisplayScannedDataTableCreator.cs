@@ -72,7 +72,7 @@ namespace CommonConfirmerBL
                     // Only groups whose mark category is used for foldering are copied. Cells of
                     // other groups stay DBNull.
                     IEnumerable<DataRow> categoryRowCollection = scannedDataEntity.GetMarkCategory((int)cellRow.Field<long>("groupID"))
-                        .Where(r => scannedDataEntity.GetIsUsed(Enums.Attribute.foldering, Convert.ToInt32(r.Field<object>("markCategoryID"))));
+                        .Where(r => scannedDataEntity.GetIsUsed(Enums.Attribute.ImageFile, Convert.ToInt32(r.Field<object>("markCategoryID"))));
 
                     if (categoryRowCollection.Count() > 0)
                     {
@@ -717,7 +717,7 @@ namespace CommonConfirmerBL
                 displayScannedDataTable.Columns.Add(keyColumnDisplayName, typeof(string));
             }
 
-            IEnumerable<string> columnDisplayNames_except = scannedDataEntity.GetColumnDisplayNamesAns_MarkGroupType(false, MarkGroupType.ansSelect);
+            IEnumerable<string> columnDisplayNames_except = scannedDataEntity.GetColumnDisplayNamesAns_MarkGroupType(false, MarkGroupType.answer);
             tempColumnDisplayNames.AddRange(columnDisplayNames_except);
 
             foreach (var columnDisplayName in columnDisplayNames_except)
@@ -1579,7 +1579,7 @@ namespace CommonConfirmerBL
         public static DataTable CreateDisplayAttendanceValue(ScannedDataEntity scannedDataEntity, Namelist nameList)
         {
             IList<string> columnDisplayNames = scannedDataEntity.GetColumnDisplayNames(true);
-            IEnumerable<string> questionnaireColumnNames = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.write, MarkGroupType.none);
+            IEnumerable<string> questionnaireColumnNames = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.digitalScoring, MarkGroupType.none);
 
             DataTable displayScannedDataTable = new DataTable();
 
@@ -1715,7 +1715,7 @@ namespace CommonConfirmerBL
         public static DataTable CreateDisplayNumberValue(ScannedDataEntity scannedDataEntity, NamelistEntity namelistEntity)
         {
             IList<string> columnDisplayNames = namelistEntity.PropertyDt.AsEnumerable().Where(x => x.Field<string>("ISKEY") == "True").Select((x) => x.Field<string>("propertyName")).ToList();
-            IEnumerable<string> questionnaireColumnNames = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.write, MarkGroupType.none);
+            IEnumerable<string> questionnaireColumnNames = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.digitalScoring, MarkGroupType.none);
 
             DataTable displayScannedDataTable = new DataTable();
 
@@ -1930,7 +1930,7 @@ namespace CommonConfirmerBL
             string outputValue = sourceValue;
 
 
-            switch (markGroupType & MarkGroupType.positionMark)
+            switch (markGroupType & MarkGroupType.page)
             {
                 // With no position mark, '?' is trimmed from both ends, and the trimmed text is
                 // kept only if its length fits the digit range. For example, "??123?" with min 3
@@ -1950,11 +1950,11 @@ namespace CommonConfirmerBL
                     }
                 // A right-aligned field pads unread digits on the right, so only trailing '?' are
                 // removed, with no length check: "12??" becomes "12".
-                case MarkGroupType.rightLine:
+                case MarkGroupType.alignedRight:
                     outputValue = outputValue.TrimEnd(new char[] { '?' });
                     return outputValue;
                 // A left-aligned field is the mirror case: "??12" becomes "12".
-                case MarkGroupType.leftLine:
+                case MarkGroupType.alignedLeft:
                     outputValue = outputValue.TrimStart(new char[] { '?' });
                     return outputValue;
                 // Any other combination of position bits leaves the value exactly as read.
@@ -2003,7 +2003,7 @@ namespace CommonConfirmerBL
                 // GetGroup2 must own at least one category.
                 DataRow markCategoryRow = scannedDataEntity.GetMarkCategory(groupID).First();
                 MarkGroupType markGroupType = (MarkGroupType)Convert.ToInt64(markCategoryRow["markGroupType"]);
-                switch (markGroupType & MarkGroupType.positionMark)
+                switch (markGroupType & MarkGroupType.page)
                 {
                     case MarkGroupType.none:
                         outputValue = outputValue.Trim(new char[] { '?' });
@@ -2017,10 +2017,10 @@ namespace CommonConfirmerBL
                         {
                             return sourceValue;
                         }
-                    case MarkGroupType.rightLine:
+                    case MarkGroupType.alignedRight:
                         outputValue = outputValue.TrimEnd(new char[] { '?' });
                         return outputValue;
-                    case MarkGroupType.leftLine:
+                    case MarkGroupType.alignedLeft:
                         outputValue = outputValue.TrimStart(new char[] { '?' });
                         return outputValue;
                     default:
@@ -2073,11 +2073,11 @@ namespace CommonConfirmerBL
                         MarkGroupType markGroupType = (MarkGroupType)int.Parse(m["markGroupType"].ToString());
                         // Both flags are checked with bit masks because markGroupType and
                         // correctType can carry several flags at once.
-                        if ((markGroupType & MarkGroupType.autoSelectHand) == MarkGroupType.autoSelectHand)
+                        if ((markGroupType & MarkGroupType.digitalScoring) == MarkGroupType.digitalScoring)
                         {
                             //解答欄に適用した上で判別
                             CorrectType correctType = (CorrectType)int.Parse(m["correctType"].ToString());
-                            if ((correctType & CorrectType.answerSelectReason) == CorrectType.answerSelectReason)
+                            if ((correctType & CorrectType.textBox) == CorrectType.textBox)
                             {
                                 string columnName = m["displayName"].ToString();
 

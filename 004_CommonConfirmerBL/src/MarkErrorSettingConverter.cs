@@ -23,7 +23,7 @@ namespace CommonConfirmerBL
 		/// </summary>
 		public static void MarkErrorSettingConvert(Namelist nameList, QuestionSetting questionSetting, string columnName,
 													IGetSetMarkErrorSetting iMarkErrorSetting, SheetInfoEntity sheetInfoEntity,
-													DataTable dataunitOptionDt, Enums.useErrorSettingMode UseErrorSettingMode = Enums.useErrorSettingMode.NONE)
+													DataTable dataunitOptionDt, Enums.useErrorSettingMode UseErrorSettingMode = Enums.useErrorSettingMode.normal)
 		{
 			// MarkGroupTypeを取得する
 			var markGroupType = sheetInfoEntity.GetMarkGroupType(columnName);
@@ -37,12 +37,12 @@ namespace CommonConfirmerBL
 			if (useMark)
 			{
 				// 選挙名簿管理システム作成の場合
-				if ((markGroupType & MarkGroupType.ElectionManager)
-						== MarkGroupType.ElectionManager)
+				if ((markGroupType & MarkGroupType.electionMark)
+						== MarkGroupType.electionMark)
 				{
 					// 手書きの場合
-					if ((markGroupType & MarkGroupType.handwritten)
-						== MarkGroupType.handwritten)
+					if ((markGroupType & MarkGroupType.digitalScoring)
+						== MarkGroupType.digitalScoring)
 					{
 						// 名簿を使用していなければ処理を分岐する。
 						if (nameList.CheckContainsNamelistProperty(columnName))
@@ -91,8 +91,8 @@ namespace CommonConfirmerBL
 					}
 				}
 				// 名簿リストの処理
-				else if ((markGroupType & MarkGroupType.handwritten)
-						== MarkGroupType.handwritten)
+				else if ((markGroupType & MarkGroupType.digitalScoring)
+						== MarkGroupType.digitalScoring)
 				{
 					// 名簿を使用していなければ処理を分岐する。
 					if (nameList.CheckContainsNamelistProperty(columnName))
@@ -107,43 +107,43 @@ namespace CommonConfirmerBL
 																sheetInfoEntity);
 					}
 				}
-				else if ((markGroupType & MarkGroupType.Question)
-					== MarkGroupType.Question)
+				else if ((markGroupType & MarkGroupType.answer)
+					== MarkGroupType.answer)
 				{
 					// 設問の場合
 					questionSetting.ConvertMarkErrorSetting(columnName, iMarkErrorSetting, UseErrorSettingMode);
 				}
-				else if ((markGroupType & MarkGroupType.Kana)
-					== MarkGroupType.Kana)
+				else if ((markGroupType & MarkGroupType.kana)
+					== MarkGroupType.kana)
 				{
 					// カナ分類の場合
 					ConvertMarkErrorSetting_Kana(columnName, iMarkErrorSetting, sheetInfoEntity, UseErrorSettingMode);
 				}
-				else if ((markGroupType & MarkGroupType.MarkMissmach)
-					== MarkGroupType.MarkMissmach)
+				else if ((markGroupType & MarkGroupType.markMissmach)
+					== MarkGroupType.markMissmach)
 				{
 					// マーク不一致分類の場合
 					ConvertMarkErrorSetting_MarkMissmach(columnName, iMarkErrorSetting, sheetInfoEntity, dataunitOptionDt, UseErrorSettingMode);
 				}
-				else if ((markGroupType & MarkGroupType.Attendance)
-					== MarkGroupType.Attendance)
+				else if ((markGroupType & MarkGroupType.attendance)
+					== MarkGroupType.attendance)
 				{
 					// 出欠分類の場合
 					ConvertMarkErrorSetting_Attendance(columnName, iMarkErrorSetting, UseErrorSettingMode);
 				}
-				else if ((markGroupType & MarkGroupType.Answer)
-					== MarkGroupType.Answer)
+				else if ((markGroupType & MarkGroupType.answer)
+					== MarkGroupType.answer)
 				{
 					// マーク分類の場合
 					ConvertMarkErrorSetting_Answer(columnName, iMarkErrorSetting, sheetInfoEntity, UseErrorSettingMode);
 				}
-				else if ((markGroupType & MarkGroupType.System)
-					== MarkGroupType.System)
+				else if ((markGroupType & MarkGroupType.schoolCode)
+					== MarkGroupType.schoolCode)
 				{
 					//処理なし
 				}
-				else if ((markGroupType & MarkGroupType.FreeField)
-					== MarkGroupType.FreeField)
+				else if ((markGroupType & MarkGroupType.freeField)
+					== MarkGroupType.freeField)
 				{
 					//記述欄の場合
 					ConvertMarkErrorSetting_FreeField(columnName, iMarkErrorSetting, sheetInfoEntity);
@@ -176,39 +176,39 @@ namespace CommonConfirmerBL
 			if (useMark)
 			{
 				// 名簿リストの処理
-				if ((markGroupType & MarkGroupType.handwritten)
-						== MarkGroupType.handwritten)
+				if ((markGroupType & MarkGroupType.digitalScoring)
+						== MarkGroupType.digitalScoring)
 				{
 					// There is no CheckContainsNamelistProperty test here, so handwritten columns
 					// outside the name list also take the name list conversion.
 					nameList.ConvertMarkErrorSetting(columnName, iMarkErrorSetting);
 				}
-				else if ((markGroupType & MarkGroupType.Question)
-					== MarkGroupType.Question)
+				else if ((markGroupType & MarkGroupType.answer)
+					== MarkGroupType.answer)
 				{
 					// 設問の場合
-					questionSetting.ConvertMarkErrorSetting(columnName, iMarkErrorSetting, Enums.useErrorSettingMode.NONE);
+					questionSetting.ConvertMarkErrorSetting(columnName, iMarkErrorSetting, Enums.useErrorSettingMode.normal);
 				}
-				else if ((markGroupType & MarkGroupType.Kana)
-					== MarkGroupType.Kana)
+				else if ((markGroupType & MarkGroupType.kana)
+					== MarkGroupType.kana)
 				{
 					// カナ分類の場合
 					ConvertMarkErrorSetting_Kana(columnName, iMarkErrorSetting, sheetInfoEntity);
 				}
-				else if ((markGroupType & MarkGroupType.MarkMissmach)
-					== MarkGroupType.MarkMissmach)
+				else if ((markGroupType & MarkGroupType.markMissmach)
+					== MarkGroupType.markMissmach)
 				{
 					// マーク不一致分類の場合
 					ConvertMarkErrorSetting_MarkMissmach(columnName, iMarkErrorSetting, sheetInfoEntity, dataunitOptionDt);
 				}
-				else if ((markGroupType & MarkGroupType.Answer)
-					== MarkGroupType.Answer)
+				else if ((markGroupType & MarkGroupType.answer)
+					== MarkGroupType.answer)
 				{
 					// マーク分類の場合
 					ConvertMarkErrorSetting_Answer(columnName, iMarkErrorSetting, sheetInfoEntity);
 				}
-				else if ((markGroupType & MarkGroupType.System)
-					== MarkGroupType.System)
+				else if ((markGroupType & MarkGroupType.schoolCode)
+					== MarkGroupType.schoolCode)
 				{
 					//処理なし
 				}
@@ -242,33 +242,33 @@ namespace CommonConfirmerBL
 				// Flags are tested in this fixed order and the first match wins, so a group type
 				// carrying several flags gets only the first branch's checks. Reordering these
 				// branches changes which checks a combined type receives.
-				if ((markGroupType & MarkGroupType.Question)
-					== MarkGroupType.Question)
+				if ((markGroupType & MarkGroupType.answer)
+					== MarkGroupType.answer)
 				{
 					// 設問の場合
-					questionSetting.ConvertMarkErrorSetting(columnName, iMarkErrorSetting, Enums.useErrorSettingMode.NONE);
+					questionSetting.ConvertMarkErrorSetting(columnName, iMarkErrorSetting, Enums.useErrorSettingMode.normal);
 				}
-				else if ((markGroupType & MarkGroupType.Kana)
-					== MarkGroupType.Kana)
+				else if ((markGroupType & MarkGroupType.kana)
+					== MarkGroupType.kana)
 				{
 					// カナ分類の場合
-					ConvertMarkErrorSetting_Kana(columnName, iMarkErrorSetting, sheetInfoEntity, Enums.useErrorSettingMode.NONE);
+					ConvertMarkErrorSetting_Kana(columnName, iMarkErrorSetting, sheetInfoEntity, Enums.useErrorSettingMode.normal);
 				}
-				else if ((markGroupType & MarkGroupType.MarkMissmach)
-					== MarkGroupType.MarkMissmach)
+				else if ((markGroupType & MarkGroupType.markMissmach)
+					== MarkGroupType.markMissmach)
 				{
 					// マーク不一致分類の場合
 					ConvertMarkErrorSetting_MarkMissmach(columnName, iMarkErrorSetting, sheetInfoEntity, 
-															dataunitOptionDt, Enums.useErrorSettingMode.NONE);
+															dataunitOptionDt, Enums.useErrorSettingMode.normal);
 				}
-				else if ((markGroupType & MarkGroupType.Answer)
-					== MarkGroupType.Answer)
+				else if ((markGroupType & MarkGroupType.answer)
+					== MarkGroupType.answer)
 				{
 					// マーク分類の場合
-					ConvertMarkErrorSetting_Answer(columnName, iMarkErrorSetting, sheetInfoEntity, Enums.useErrorSettingMode.NONE);
+					ConvertMarkErrorSetting_Answer(columnName, iMarkErrorSetting, sheetInfoEntity, Enums.useErrorSettingMode.normal);
 				}
-				else if ((markGroupType & MarkGroupType.System)
-					== MarkGroupType.System)
+				else if ((markGroupType & MarkGroupType.schoolCode)
+					== MarkGroupType.schoolCode)
 				{
 					//処理なし
 				}
@@ -312,24 +312,24 @@ namespace CommonConfirmerBL
 			if (useMark)
 			{
 				// 数字登録の場合
-				if ((markGroupType & MarkGroupType.KensakuNum_Mark)
-					== MarkGroupType.KensakuNum_Mark)
+				if ((markGroupType & MarkGroupType.numMark)
+					== MarkGroupType.numMark)
 				{
 					// The number check uses its own fixed format and digit range instead of the
 					// category format.
 					ConvertMarkErrorSetting_numMark(columnName, iMarkErrorSetting, sheetInfoEntity);
 				}
-				else if ((markGroupType & MarkGroupType.Question)
-					== MarkGroupType.Question)
+				else if ((markGroupType & MarkGroupType.answer)
+					== MarkGroupType.answer)
 				{
 					// マーク分類の場合
-					ConvertMarkErrorSetting_Answer(columnName, iMarkErrorSetting, sheetInfoEntity, Enums.useErrorSettingMode.NONE);
+					ConvertMarkErrorSetting_Answer(columnName, iMarkErrorSetting, sheetInfoEntity, Enums.useErrorSettingMode.normal);
 				}
-				else if ((markGroupType & MarkGroupType.Kana)
-					== MarkGroupType.Kana)
+				else if ((markGroupType & MarkGroupType.kana)
+					== MarkGroupType.kana)
 				{
 					// カナ分類の場合
-					ConvertMarkErrorSetting_Kana(columnName, iMarkErrorSetting, sheetInfoEntity, Enums.useErrorSettingMode.NONE);
+					ConvertMarkErrorSetting_Kana(columnName, iMarkErrorSetting, sheetInfoEntity, Enums.useErrorSettingMode.normal);
 				}
 				else
 				{
@@ -345,10 +345,10 @@ namespace CommonConfirmerBL
 		/// <param name="columnName"></param>
 		/// <param name="iMarkErrorSetting"></param>
 		private static void ConvertMarkErrorSetting_Kana(string columnName, IGetSetMarkErrorSetting iMarkErrorSetting, 
-											SheetInfoEntity sheetInfoEntity, Enums.useErrorSettingMode UseErrorSettingMode = Enums.useErrorSettingMode.NONE)
+											SheetInfoEntity sheetInfoEntity, Enums.useErrorSettingMode UseErrorSettingMode = Enums.useErrorSettingMode.normal)
 		{
 			// In any mode other than NONE, kana columns get no checks at all.
-			if(UseErrorSettingMode == Enums.useErrorSettingMode.NONE)
+			if(UseErrorSettingMode == Enums.useErrorSettingMode.normal)
 			{ 
 				// 空欄エラー
 				iMarkErrorSetting.SetNoMarkError(columnName, true, "空欄エラー");
@@ -370,17 +370,17 @@ namespace CommonConfirmerBL
 		/// <param name="columnName"></param>
 		/// <param name="iMarkErrorSetting"></param>
 		private static void ConvertMarkErrorSetting_Answer(string columnName, IGetSetMarkErrorSetting iMarkErrorSetting,
-													SheetInfoEntity sheetInfoEntity, Enums.useErrorSettingMode UseErrorSettingMode = Enums.useErrorSettingMode.NONE)
+													SheetInfoEntity sheetInfoEntity, Enums.useErrorSettingMode UseErrorSettingMode = Enums.useErrorSettingMode.normal)
 		{
 			// NonCorrect gets all four checks and Standard only blank and multi-mark. Safety gets
 			// none, and any other value throws.
 			var correctType = sheetInfoEntity.GetMarkCategoryCorrectType(columnName);
 			switch (correctType)
 			{
-				case CorrectType.NonCorrect:
+				case CorrectType.noCorrect:
 					// 　自動読取項目の場合
 
-					if (UseErrorSettingMode == Enums.useErrorSettingMode.NONE)
+					if (UseErrorSettingMode == Enums.useErrorSettingMode.normal)
 					{
 						// 	空欄エラー
 						iMarkErrorSetting.SetNoMarkError(columnName, true, "空欄エラー");
@@ -401,9 +401,9 @@ namespace CommonConfirmerBL
 
 					break;
 
-				case CorrectType.Standard:
+				case CorrectType.checkBox:
 					// 全国共通の場合
-					if (UseErrorSettingMode == Enums.useErrorSettingMode.NONE)
+					if (UseErrorSettingMode == Enums.useErrorSettingMode.normal)
 					{
 						// 	空欄エラー
 						iMarkErrorSetting.SetNoMarkError(columnName, true, "空欄エラー");
@@ -414,7 +414,7 @@ namespace CommonConfirmerBL
 
 					break;
 
-				case CorrectType.Safety:
+				case CorrectType.noCorrect:
 					// 安全委の場合の処理はなし
 
 					break;
@@ -436,7 +436,7 @@ namespace CommonConfirmerBL
 			var correctType = sheetInfoEntity.GetMarkCategoryCorrectType(columnName);
 			switch (correctType)
 			{
-				case CorrectType.NonCorrect:
+				case CorrectType.noCorrect:
 					// 　非照合確認項目の場合
 					var parent = sheetInfoEntity.GetParentColumnNameForFreeField(columnName);
 					// 記述欄未入力
@@ -444,7 +444,7 @@ namespace CommonConfirmerBL
 
 					break;
 
-				case CorrectType.Safety:
+				case CorrectType.noCorrect:
 					// (何もしない)
 					break;
 				default:
@@ -466,7 +466,7 @@ namespace CommonConfirmerBL
 
 			switch (correctType)
 			{
-				case CorrectType.Standard:
+				case CorrectType.checkBox:
 					// 白票
 					iMarkErrorSetting.SetNoMarkError(columnName, true, "白票");
 
@@ -494,7 +494,7 @@ namespace CommonConfirmerBL
 
 			switch (correctType)
 			{
-				case CorrectType.Standard:
+				case CorrectType.checkBox:
 					// 白票
 					iMarkErrorSetting.SetNoMarkError(columnName, true, "白票");
 
@@ -515,9 +515,9 @@ namespace CommonConfirmerBL
 		/// <param name="columnName"></param>
 		/// <param name="iMarkErrorSetting"></param>
 		private static void ConvertMarkErrorSetting_MarkMissmach(string columnName, IGetSetMarkErrorSetting iMarkErrorSetting,
-													SheetInfoEntity sheetInfoEntity, DataTable dataunitOptionDt, Enums.useErrorSettingMode UseErrorSettingMode = Enums.useErrorSettingMode.NONE)
+													SheetInfoEntity sheetInfoEntity, DataTable dataunitOptionDt, Enums.useErrorSettingMode UseErrorSettingMode = Enums.useErrorSettingMode.normal)
 		{
-			if (UseErrorSettingMode == Enums.useErrorSettingMode.NONE)
+			if (UseErrorSettingMode == Enums.useErrorSettingMode.normal)
 			{
 				// When the option table has no row for this column, or its value is empty, the
 				// mismatch check is replaced by blank and multi-mark checks.
@@ -543,7 +543,7 @@ namespace CommonConfirmerBL
 		/// </summary>
 		/// <param name="columnName"></param>
 		/// <param name="iMarkErrorSetting"></param>
-		private static void ConvertMarkErrorSetting_Attendance(string columnName, IGetSetMarkErrorSetting iMarkErrorSetting, Enums.useErrorSettingMode UseErrorSettingMode = Enums.useErrorSettingMode.NONE)
+		private static void ConvertMarkErrorSetting_Attendance(string columnName, IGetSetMarkErrorSetting iMarkErrorSetting, Enums.useErrorSettingMode UseErrorSettingMode = Enums.useErrorSettingMode.normal)
 		{
 			// マルチマークエラー
 			iMarkErrorSetting.SetMultiMarkError(columnName, true, "マルチマークエラー");

@@ -341,7 +341,7 @@ namespace CommonConfirmerBL
 
                 // The roster check is always switched on.
                 bool checkNameList = true;
-                string nameListError = MarkErrorDisplayName.MarkErrorTypeToString(Definition.Enums.ErrorJudgeType.NameList_Error);
+                string nameListError = MarkErrorDisplayName.MarkErrorTypeToString(Definition.Enums.ErrorJudgeType.nameListError);
                 iMarkErrorSetting.SetNameListError(keyColumnNameList, checkNameList, nameListError);
 
                 string appName = Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", "");

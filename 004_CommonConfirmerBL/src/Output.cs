@@ -981,7 +981,7 @@ namespace CommonConfirmerBL
             // For each category listed here, if its display column is absent, the columns of the
             // categories linked to it are removed from dt. The name is read from the fifth field
             // of the first row.
-            string[] _markCategoryIds = scannedDataEntity.GetIsUsedFalse(Definition.Enums.Attribute.Use);
+            string[] _markCategoryIds = scannedDataEntity.GetIsUsedFalse(Definition.Enums.Attribute.IsUsed);
                 foreach (string markCategoryId in _markCategoryIds)
                 {
                     DataRow[] _markCategoryToCategoryIds =  scannedDataEntity.GetMarkCategoryToCategoryID(int.Parse(markCategoryId));

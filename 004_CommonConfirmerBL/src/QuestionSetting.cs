@@ -202,7 +202,7 @@ namespace CommonConfirmerBL
         {
           Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum scoreingType = GetScoringTypeEnum(questionSettingEntity, currQuestionName);
           // These three types are left out of a user's own total even when the scorer ID matches.
-          if (scoreingType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.なしor縦横合計行or縦横合計列 && scoreingType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.未採点 && scoreingType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.設問合計)
+          if (scoreingType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.none && scoreingType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.none && scoreingType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.markScoreAdd)
           {
             // This requires the entity to be a QuestionSettingEntityWithScorer, because the "as"
             // cast yields null for any other entity type.
@@ -306,7 +306,7 @@ namespace CommonConfirmerBL
     public static Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum GetScoringTypeEnum(Definition.QuestionSetting.QuestionSettingEntity questionSettingEntity, string questionName, out string parentQuestionName)
     {
       parentQuestionName = "";
-      Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum scoreingType = Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.なしor縦横合計行or縦横合計列;
+      Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum scoreingType = Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.none;
       string scoreStr = "";
       // The question must exist among the current rows, because dv[0] throws on an empty view. The
       // scoring type is stored as integer text.
@@ -317,36 +317,17 @@ namespace CommonConfirmerBL
       }
       switch (scoreingType)
       {
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.なしor縦横合計行or縦横合計列:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.客観択一式:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.客観択一式_満点1点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ドロップ択一式_満点1点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ドロップ択一式_部分点1点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ドロップ択一式_部分点2点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.マークシート型択一式:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PDF付_択一式:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.客観多肢選択式_満点1点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.客観多肢選択式:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.計算用設問:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ドロップ多肢選択式_満点1点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.未採点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.選択採点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ドロップ多肢選択式_部分点1点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.デジタルマーク:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.画像記述式:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.自由記述式:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.自由記述式画像:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.マークシート型数値記入:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.マークシート型数値記入_正答数取得用1点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.マークシート型数値記入_正答数取得用0点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ドロップ択一式_正答数取得用1点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ドロップ多肢選択式_正答数取得用1点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.設問合計:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.手動採点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.手動採点PDF付き:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.レーダーグラフ用:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.集計したい:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.合計見直し用:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.none:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.markScoreAdd:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.numMark:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.Skip:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.markScoreAdd:
           return scoreingType;
 
         // An OCR設問 row has no scoring type of its own. It inherits the type of the nearest non-OCR
@@ -354,7 +335,7 @@ namespace CommonConfirmerBL
         // Q1 (客観択一式), Q2 (OCR設問), Q3 (OCR設問), asking for Q3 returns 客観択一式 with parentQuestionName
         // "Q1". The outer search starts at the last row, so when several rows share the name, the
         // lowest one is used.
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.OCR設問:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
           for (int i = questionSettingEntity.DisplayQuestionSettingDt.Rows.Count - 1; i >= 0; i--)
           {
             DataRow dr = questionSettingEntity.DisplayQuestionSettingDt.Rows[i];
@@ -364,7 +345,7 @@ namespace CommonConfirmerBL
               dr = questionSettingEntity.DisplayQuestionSettingDt.Rows[n];
               scoreingType = (Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum)int.Parse(dr[Definition.QuestionSetting.QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
               parentQuestionName = dr[Definition.QuestionSetting.QuestionSettingEntity.GetColumnName_displayTable_QuestionName()].ToString();
-              while (scoreingType == Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.OCR設問)
+              while (scoreingType == Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser)
               {
                 n = n - 1;
                 dr = questionSettingEntity.DisplayQuestionSettingDt.Rows[n];
@@ -379,7 +360,7 @@ namespace CommonConfirmerBL
         // OCR設問ドロップ式1点 keeps its type only when the score text parses to a decimal above zero.
         // "0", blank or non-numeric text turns it into なしor縦横合計行or縦横合計列. Point totals then skip
         // the question, and ConvertMarkErrorSetting throws, because it has no case for that type.
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.OCR設問ドロップ式1点:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
           decimal point = 0;
           if (decimal.TryParse(scoreStr, out point) && point > 0)
           {
@@ -387,9 +368,9 @@ namespace CommonConfirmerBL
           }
           else
           {
-            return Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.なしor縦横合計行or縦横合計列;
+            return Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.none;
           }
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.択一正答数取得用_満点1点:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
           return scoreingType;
         // Every enum member must be listed in this switch. A member added later throws here until
         // it is given a case.
@@ -404,7 +385,7 @@ namespace CommonConfirmerBL
     /// </summary>
     /// <param name="questionName">設問名</param>
     /// <param name="iMarkErrorSetting">代入対象</param>
-    public void ConvertMarkErrorSetting(string questionName, Definition.IGetSetMarkErrorSetting iMarkErrorSetting,Definition.Enums.useErrorSettingMode UseErrorSettingMode = Definition.Enums.useErrorSettingMode.none)
+    public void ConvertMarkErrorSetting(string questionName, Definition.IGetSetMarkErrorSetting iMarkErrorSetting,Definition.Enums.useErrorSettingMode UseErrorSettingMode = Definition.Enums.useErrorSettingMode.normal)
     {
       Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum scoreingType = GetScoringTypeEnum(this.questionSettingEntity, questionName);
       Definition.QuestionSetting.BigQuestionSetting bigQuesttionSetting = this.questionSettingEntity.BigQuestionSetting;
@@ -413,15 +394,11 @@ namespace CommonConfirmerBL
       // 計算用設問, 未採点 and 設問合計 never get checks, in any mode.
       switch (scoreingType)
       {
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.客観択一式:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.客観択一式_満点1点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ドロップ択一式_満点1点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ドロップ択一式_部分点1点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ドロップ択一式_部分点2点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.マークシート型択一式:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PDF付_択一式:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
 
-          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.none)
+          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             // This applies when the question belongs to the big-question choice range. The blank
             // check then receives the answer count and the start and end question names.
@@ -438,8 +415,8 @@ namespace CommonConfirmerBL
           }
           break;
 
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.客観多肢選択式_満点1点:
-          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.none)
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
+          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             if (bigQuesttionSetting.isBigQuestionChoice && bigQuesttionSetting.targetQuestionNameList.Contains(questionName))
             {
@@ -463,8 +440,8 @@ namespace CommonConfirmerBL
           }
           break;
 
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.客観多肢選択式:
-          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.none)
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             if (bigQuesttionSetting.isBigQuestionChoice && bigQuesttionSetting.targetQuestionNameList.Contains(questionName))
             {
@@ -486,8 +463,8 @@ namespace CommonConfirmerBL
           }
           break;
 
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ドロップ多肢選択式_満点1点:
-          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.none)
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
+          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             if (bigQuesttionSetting.isBigQuestionChoice && bigQuesttionSetting.targetQuestionNameList.Contains(questionName))
             {
@@ -500,13 +477,13 @@ namespace CommonConfirmerBL
           }
           break;
 
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.計算用設問:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.未採点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.設問合計:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.markScoreAdd:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.none:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.markScoreAdd:
           break;
 
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.選択採点:
-          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.none)
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
+          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             if (bigQuesttionSetting.isBigQuestionChoice && bigQuesttionSetting.targetQuestionNameList.Contains(questionName))
             {
@@ -535,8 +512,8 @@ namespace CommonConfirmerBL
           }
           break;
 
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ドロップ多肢選択式_部分点1点:
-          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.none)
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
+          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             // This branch sets a count check with a range of 0 to 0 and sets no blank check.
             int minMarkCounnt = 0;
@@ -544,8 +521,8 @@ namespace CommonConfirmerBL
             iMarkErrorSetting.SetMarkCountError(questionName, minMarkCounnt, maxMarkCounnt, "選択数不一致エラー");
           }
           break;
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.デジタルマーク:
-          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.none)
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.numMark:
+          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             if (bigQuesttionSetting.isBigQuestionChoice && bigQuesttionSetting.targetQuestionNameList.Contains(questionName))
             {
@@ -560,22 +537,16 @@ namespace CommonConfirmerBL
             iMarkErrorSetting.SetDigitalMarkMultiSelectionError(questionName, true, "複数候補エラー");
           }
           break;
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.画像記述式:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.自由記述式:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.自由記述式画像:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.手動採点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.手動採点PDF付き:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.レーダーグラフ用:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.集計したい:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.合計見直し用:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.択一正答数取得用_満点1点:
-          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.none)
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.Skip:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
+          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             iMarkErrorSetting.SetNotScoringError(questionName, true, "未採点");
           }
           break;
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.マークシート型数値記入:
-          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.none)
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.numMark:
+          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             // This is the same as the digital-mark format, but '.' and '/' are also allowed.
             iMarkErrorSetting.SetFormatError(questionName, "^[0-9０-９./]+$", "フォーマットエラー");
@@ -583,8 +554,8 @@ namespace CommonConfirmerBL
             iMarkErrorSetting.SetDigitalMarkMultiSelectionError(questionName, true, "複数候補エラー");
           }
           break;
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.OCR設問ドロップ式1点:
-          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.none)
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             if (bigQuesttionSetting.isBigQuestionChoice && bigQuesttionSetting.targetQuestionNameList.Contains(questionName))
             {
@@ -599,9 +570,8 @@ namespace CommonConfirmerBL
             iMarkErrorSetting.SetFormatError(questionName, "^[0-9０-９.|]+$", "フォーマットエラー");
           }
           break;
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ドロップ択一式_正答数取得用1点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ドロップ多肢選択式_正答数取得用1点:
-          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.none)
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             // This lookup uses the literal column names "設問", "配点" and "減点" rather than the
             // column-name accessors. The blank check is set only when 配点 converts to exactly 1.
@@ -613,10 +583,10 @@ namespace CommonConfirmerBL
             }
             switch (scoreingType)
             {
-              case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ドロップ択一式_正答数取得用1点:
+              case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                 iMarkErrorSetting.SetMultiMarkError(questionName, true, "マルチマークエラー");
                 break;
-              case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ドロップ多肢選択式_正答数取得用1点:
+              case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
                 // 減点 holds "min|max". For example, "1|3" allows 1 to 3 marks. An unparsable
                 // minimum becomes 0 and an unparsable maximum becomes 100. Text that does not
                 // split into exactly two parts sets no count check.
@@ -633,9 +603,8 @@ namespace CommonConfirmerBL
             }
           }
           break;
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.マークシート型数値記入_正答数取得用1点:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.マークシート型数値記入_正答数取得用0点:
-          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.none)
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.numMark:
+          if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             DataRow dr = this.questionSettingEntity.DisplayQuestionSettingDt.AsEnumerable().Where(r => r["設問"].ToString() == questionName).FirstOrDefault();
             var multi = Convert.ToInt32(dr["配点"]) == (int)1;

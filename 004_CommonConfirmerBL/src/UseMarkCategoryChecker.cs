@@ -23,20 +23,20 @@ namespace CommonConfirmerBL
             string markCategoryName, MarkGroupType markGroupType)
         {
             // 選挙名簿
-            if ((markGroupType & MarkGroupType.ElectionManagement) == MarkGroupType.ElectionManagement)
+            if ((markGroupType & MarkGroupType.electionMark) == MarkGroupType.electionMark)
             {
                 // 正誤のため
-                if ((markGroupType & MarkGroupType.Namelist) == MarkGroupType.Namelist)
+                if ((markGroupType & MarkGroupType.number) == MarkGroupType.number)
                     return CheckUseMarkCategory_ElectionManagement(namelistEntity, markCategoryName);
                 else
                     return true;
             }
 
             // 名簿の場合
-            if ((markGroupType & MarkGroupType.Namelist) == MarkGroupType.Namelist)
+            if ((markGroupType & MarkGroupType.number) == MarkGroupType.number)
             {
                 // 即時照合
-                if ((markGroupType & MarkGroupType.OnDemand) == MarkGroupType.OnDemand)
+                if ((markGroupType & MarkGroupType.message) == MarkGroupType.message)
                 {
                     // On-demand collation shows marks for every roster item, with no key-column
                     // check.
@@ -46,25 +46,25 @@ namespace CommonConfirmerBL
             }
 
             // 答案設定 
-            if ((markGroupType & MarkGroupType.QuestionSetting) == MarkGroupType.QuestionSetting)
+            if ((markGroupType & MarkGroupType.answer) == MarkGroupType.answer)
             {
                 return CheckUseMarkCategory(questionSettingEntity, markCategoryName);
             }
 
             // 支局名簿管理
-            if ((markGroupType & MarkGroupType.BranchChief) == MarkGroupType.BranchChief)
+            if ((markGroupType & MarkGroupType.electionMark) == MarkGroupType.electionMark)
                 return true;
 
             // 前倒しGCR
-            if ((markGroupType & MarkGroupType.PastSubstitutionGCR) == MarkGroupType.PastSubstitutionGCR)
+            if ((markGroupType & MarkGroupType.gradeClassNumber) == MarkGroupType.gradeClassNumber)
                 return true;
 
             // 発表確認用
-            if ((markGroupType & MarkGroupType.ExpertConfirmation) == MarkGroupType.ExpertConfirmation)
+            if ((markGroupType & MarkGroupType.scoring) == MarkGroupType.scoring)
                 return true;
 
             // 自動登録確認
-            if ((markGroupType & MarkGroupType.AutoRegister) == MarkGroupType.AutoRegister)
+            if ((markGroupType & MarkGroupType.number) == MarkGroupType.number)
                 return true;
 
             // Throws for any combination without a handled flag, so a new group type must be added
@@ -83,24 +83,24 @@ namespace CommonConfirmerBL
             DataFolderUserEntity dataFolderUserEntity, string markCategoryName, MarkGroupType markGroupType)
         {
             // 名簿の場合
-            if ((markGroupType & MarkGroupType.Namelist) == MarkGroupType.Namelist)
+            if ((markGroupType & MarkGroupType.number) == MarkGroupType.number)
             {
                 // On re-correction, Namelist is tested before QuestionSetting, so the roster rule
                 // wins when both flags are set.
                 return CheckUseMarkCategory(namelistEntity, markCategoryName);
             }
             // 答案設定の場合
-            if ((markGroupType & MarkGroupType.QuestionSetting) == MarkGroupType.QuestionSetting)
+            if ((markGroupType & MarkGroupType.answer) == MarkGroupType.answer)
             {
                 return CheckUseMarkCategory(questionSettingEntity, markCategoryName, dataFolderUserEntity);
             }
 
             // 支局名簿管理
-            if ((markGroupType & MarkGroupType.BranchChief) == MarkGroupType.BranchChief)
+            if ((markGroupType & MarkGroupType.electionMark) == MarkGroupType.electionMark)
                 return false;
 
             // 前倒しGCR
-            if ((markGroupType & MarkGroupType.PastSubstitutionGCR) == MarkGroupType.PastSubstitutionGCR)
+            if ((markGroupType & MarkGroupType.gradeClassNumber) == MarkGroupType.gradeClassNumber)
                 return true;
 
             // OnDemand, election, expert confirmation and auto-register flags on their own reach
@@ -118,24 +118,24 @@ namespace CommonConfirmerBL
             DataFolderUserEntity dataFolderUserEntity, string markCategoryName, MarkGroupType markGroupType)
         {
             // 名簿
-            if ((markGroupType & MarkGroupType.Namelist) == MarkGroupType.Namelist)
+            if ((markGroupType & MarkGroupType.number) == MarkGroupType.number)
             {
                 // For GCR re-correction, roster items never get marks.
                 return false;
             }
 
             // 答案設定
-            if ((markGroupType & MarkGroupType.QuestionSetting) == MarkGroupType.QuestionSetting)
+            if ((markGroupType & MarkGroupType.answer) == MarkGroupType.answer)
             {
                 return CheckUseMarkCategory(questionSettingEntity, markCategoryName, dataFolderUserEntity);
             }
 
             // 支局名簿管理
-            if ((markGroupType & MarkGroupType.BranchChief) == MarkGroupType.BranchChief)
+            if ((markGroupType & MarkGroupType.electionMark) == MarkGroupType.electionMark)
                 return false;
 
             // 前倒しGCR
-            if ((markGroupType & MarkGroupType.PastSubstitutionGCR) == MarkGroupType.PastSubstitutionGCR)
+            if ((markGroupType & MarkGroupType.gradeClassNumber) == MarkGroupType.gradeClassNumber)
                 return true;
 
             throw new NotImplementedException();
@@ -150,23 +150,23 @@ namespace CommonConfirmerBL
         public static bool CheckUseMarkCategory(string markCategoryName, MarkGroupType markGroupType)
         {
             // 名簿の場合
-            if ((markGroupType & MarkGroupType.Namelist) == MarkGroupType.Namelist)
+            if ((markGroupType & MarkGroupType.number) == MarkGroupType.number)
             {
                 return false;
             }
 
             // 答案設定の場合
-            if ((markGroupType & MarkGroupType.QuestionSetting) == MarkGroupType.QuestionSetting)
+            if ((markGroupType & MarkGroupType.answer) == MarkGroupType.answer)
             {
                 return true;
             }
 
             // 支局名簿管理
-            if ((markGroupType & MarkGroupType.BranchChief) == MarkGroupType.BranchChief)
+            if ((markGroupType & MarkGroupType.electionMark) == MarkGroupType.electionMark)
                 return false;
 
             // 前倒しGCR
-            if ((markGroupType & MarkGroupType.PastSubstitutionGCR) == MarkGroupType.PastSubstitutionGCR)
+            if ((markGroupType & MarkGroupType.gradeClassNumber) == MarkGroupType.gradeClassNumber)
                 return false;
 
             // Unlike the overloads above, unknown flags give false instead of throwing.
@@ -186,9 +186,9 @@ namespace CommonConfirmerBL
             // used for the scorer check instead.
             Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum scoringTypeEnum = QuestionSetting.GetScoringTypeEnum(questionSettingEntity, markCategoryName, out realName);
             // やらない、手修正だけ、部分問題集計（合計)の場合は使用しない。
-            if ((scoringTypeEnum != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.NoConfigure)
-                && (scoringTypeEnum != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ManualCorrcttionOnly)
-                && (scoringTypeEnum != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PartTotalInTotal))
+            if ((scoringTypeEnum != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.none)
+                && (scoringTypeEnum != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.Skip)
+                && (scoringTypeEnum != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.repeat))
             {
                 //管理者権限の人はだれでも使える。
                 if (datafolderUserEntity.CheckUserIsAdministrator(License.GetLicense()))
@@ -221,9 +221,9 @@ namespace CommonConfirmerBL
         {
             Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum scoringTypeEnum = QuestionSetting.GetScoringTypeEnum(questionSettingEntity, markCategoryName);
 
-            return (scoringTypeEnum != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.NoConfigure)
-                    && (scoringTypeEnum != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ManualCorrcttionOnly)
-                    && (scoringTypeEnum != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PartTotalInTotal);
+            return (scoringTypeEnum != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.none)
+                    && (scoringTypeEnum != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.Skip)
+                    && (scoringTypeEnum != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.repeat);
         }
 
         /// <summary>

@@ -15,10 +15,10 @@ namespace CommonConfirmerBL
         {
             switch (correctType)
             {
-                case CorrectType.Merge:
-                case CorrectType.Normal:
+                case CorrectType.textBox:
+                case CorrectType.checkBox:
                     return true;
-                case CorrectType.Collate:
+                case CorrectType.checkBox:
                     return false;
                 default:
                     throw new ArgumentOutOfRangeException();

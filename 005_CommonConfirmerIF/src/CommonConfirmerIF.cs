@@ -282,7 +282,7 @@ namespace CommonConfirmerIF
         /// 誤読判定を行う
         /// </summary>
         /// <returns></returns>
-        public Tuple<int, string>[] GetMarkErrors(bool checkCheckedError, DataTable errorPatternTable, ErrorJudgeType judgeErrorType = ErrorJudgeType.ALL)
+        public Tuple<int, string>[] GetMarkErrors(bool checkCheckedError, DataTable errorPatternTable, ErrorJudgeType judgeErrorType = ErrorJudgeType.allError)
         {
             return correctingManager.GetMarkErrors(checkCheckedError, errorPatternTable,judgeErrorType);
         }

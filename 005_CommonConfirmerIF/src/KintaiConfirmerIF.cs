@@ -16,7 +16,7 @@ namespace CommonConfirmerIF
     public class KintaiConfirmerIF : CommonConfirmerIF
     {
         public KintaiConfirmerIF(string currentSaveDirectoryPath, ScannedDataEntity scannedDataEntity, SheetInfoEntity sheetInfoEntity, IEnumerable<string> sheetTypes,
-            attendanceSetting target = attendanceSetting.MONTH, XControler xControlerAttedanceSetting = null)
+            attendanceSetting target = attendanceSetting.export, XControler xControlerAttedanceSetting = null)
         {
             this.correctingManager = new CorrectingManagerForKintai(currentSaveDirectoryPath, scannedDataEntity, sheetInfoEntity, sheetTypes, target, xControlerAttedanceSetting);
         }

@@ -455,10 +455,9 @@ namespace CommonConfirmerIF
                 switch (scoringType)
                 {
                     // Only additive and deductive scoring types carry a bracketed marker.
-                    case QuestionSettingEntity.ScoringTypeEnum.Addition:
-                    case QuestionSettingEntity.ScoringTypeEnum.Deduction:
-                    case QuestionSettingEntity.ScoringTypeEnum.Addition_Integer:
-                    case QuestionSettingEntity.ScoringTypeEnum.Addition_X100:
+                    case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
+                    case QuestionSettingEntity.ScoringTypeEnum.pointDeduction:
+                    case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
                         // Keeps the text before the first '['; for example "12[+3]" becomes "12"
                         // and "[5]" becomes an empty string.
                         if (cellValue.Contains('[')) cellValue = cellValue.Substring(0, cellValue.IndexOf('['));

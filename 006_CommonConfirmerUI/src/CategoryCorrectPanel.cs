@@ -61,7 +61,7 @@ namespace CommonConfirmerUI
             String correctTypeMatrix = markCategory.Field<String>("correctTypeMatrix");
             switch (correctType)
             {
-                case Definition.Enums.CorrectType.CheckBox:
+                case Definition.Enums.CorrectType.checkBox:
                     Panel checkBoxPanel = CreateCheckBoxPanel(correctTypeMatrix, markValues, pictureBoxPanel.Size, addAttendanceMarkValues);
                     // A matrix containing "縦" lays the check boxes out top to bottom, so they go
                     // to the right of the image; otherwise they go below it. This overrides the
@@ -74,7 +74,7 @@ namespace CommonConfirmerUI
                     this.Controls.Add(checkBoxPanel);
                     break;
 
-                case Definition.Enums.CorrectType.TextBox:
+                case Definition.Enums.CorrectType.textBox:
                     Int64 markGroupType = markCategory.Field<Int64>("markGroupType");
                     Panel textBoxPanel;
                     // With no picture boxes there is no image to align with, so a text box of
@@ -133,7 +133,7 @@ namespace CommonConfirmerUI
                 // parent page, not from imageFile. That image is looked up by the same sheet order
                 // number and the parent page number, must sit in the same folder as filePath, and
                 // is rotated by the parent page's sheetAngle.
-                string parentSheetPageIDStr = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.PART, Convert.ToInt32(part["ID"]), "parentSheetPageID").FirstOrDefault();
+                string parentSheetPageIDStr = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Part, Convert.ToInt32(part["ID"]), "parentSheetPageID").FirstOrDefault();
                 if (!String.IsNullOrEmpty(parentSheetPageIDStr))
                 {
                     int? parentSheetPageID = Convert.ToInt32(parentSheetPageIDStr);
@@ -376,7 +376,7 @@ namespace CommonConfirmerUI
 
         protected virtual Panel CreateCheckBoxPanel(String correctTypeMatrix, String[] markValues, Size pixBoxSize,String[] addAttendanceMarkValues)
         {
-            var orientation = Definition.Enums.Orientation.LeftToRight;
+            var orientation = Definition.Enums.Orientation.Horizontal;
             List<CheckBoxV> checkBoxes = new List<CheckBoxV>();
 
             // The matrix has the form "direction_counts", for example "横_3+2": "横" or "縦" before
@@ -387,10 +387,10 @@ namespace CommonConfirmerUI
             switch (matrixSplitByTypeAndSpacing[0])
             {
                 case "横":
-                    orientation = Definition.Enums.Orientation.LeftToRight;
+                    orientation = Definition.Enums.Orientation.Horizontal;
                     break;
                 case "縦":
-                    orientation = Definition.Enums.Orientation.TopToBottom;
+                    orientation = Definition.Enums.Orientation.Vertical;
                     break;
             }
             var matrixes = matrixSplitByTypeAndSpacing[1].Split('+');
@@ -398,7 +398,7 @@ namespace CommonConfirmerUI
             var markValueIndex = 0;
             int width;
             int height;
-            if (orientation == Definition.Enums.Orientation.LeftToRight)
+            if (orientation == Definition.Enums.Orientation.Horizontal)
             {
                 System.Windows.Forms.Orientation cOrientation;
                 if (matrixes.Length == 1)
@@ -526,7 +526,7 @@ namespace CommonConfirmerUI
             Definition.Enums.CorrectType correctType = (Definition.Enums.CorrectType)markCategory.Field<Int64>("correctType");
             switch (correctType)
             {
-                case Definition.Enums.CorrectType.CheckBox:
+                case Definition.Enums.CorrectType.checkBox:
                     List<string> checkBoxCell = new List<string>();
                     // Values are split on both the half-width and the full-width bar, while
                     // GetCategoryValue joins them with the half-width bar only.
@@ -547,7 +547,7 @@ namespace CommonConfirmerUI
                         }
                     }
                     break;
-                case Definition.Enums.CorrectType.TextBox:
+                case Definition.Enums.CorrectType.textBox:
                     foreach (Control control in Controls)
                     {
                         foreach (Control subControl in control.Controls)
@@ -568,11 +568,11 @@ namespace CommonConfirmerUI
             Definition.Enums.CorrectType correctType = (Definition.Enums.CorrectType)markCategory.Field<Int64>("correctType");
             switch (correctType)
             {
-                case Definition.Enums.CorrectType.CheckBox:
+                case Definition.Enums.CorrectType.checkBox:
                     IEnumerable<string> checkBoxCell = GetCellValueFromCheckBox(this);
                     checkBoxCell = checkBoxCell.Reverse();
                     return Core.StringControler.ConcatStrings("|", checkBoxCell);
-                case Definition.Enums.CorrectType.TextBox:
+                case Definition.Enums.CorrectType.textBox:
                     // Returns the first text box found, or an empty string when there is none.
                     return GetCellValueFromTextBox(this).DefaultIfEmpty(string.Empty).First();
             }

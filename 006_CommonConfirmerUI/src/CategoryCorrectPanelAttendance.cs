@@ -41,7 +41,7 @@ namespace CommonConfirmerUI
             var correctTypeMatrix = markCategory.Field<string>("correctTypeMatrix");
             switch (correctType)
             {
-                case Definition.Enums.CorrectType.CheckBox:
+                case Definition.Enums.CorrectType.checkBox:
                     var categoryPanel = this.CreateCheckBoxPanel(correctTypeMatrix, markValues, pictureBoxPanel.Size, addAttendanceMarkValues);
                     // A vertical layout puts the checkbox panel to the right of the images; any
                     // other matrix places it below them.
@@ -56,7 +56,7 @@ namespace CommonConfirmerUI
                     Controls.Add(categoryPanel);
                     break;
 
-                case Definition.Enums.CorrectType.TextBox:
+                case Definition.Enums.CorrectType.textBox:
 
                     var width = markCategory.Field<long>("markGroupType");
                     Panel textboxPanel;
@@ -103,7 +103,7 @@ namespace CommonConfirmerUI
                 DataRow part = parts.ElementAt(i);
                 // A part with a parentSheetPageID option is cut from that parent page's image file
                 // and angle instead of the current one.
-                string dr = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.対象部品ID, Convert.ToInt32(part["ID"]), "parentSheetPageID").FirstOrDefault();
+                string dr = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Part, Convert.ToInt32(part["ID"]), "parentSheetPageID").FirstOrDefault();
                 // 親属性があるならそちらの情報を優先する
                 if (!string.IsNullOrEmpty(dr))
                 {
@@ -274,16 +274,16 @@ namespace CommonConfirmerUI
         protected override Panel CreateCheckBoxPanel(string correctTypeMatrix, string[] markValues, Size pixBoxSize, string[] addAttendanceMarkValues)
         {
             List<CheckBoxV> checkBoxList = new List<CheckBoxV>();
-            var orientation = Definition.Enums.Orientation.Side;
+            var orientation = Definition.Enums.Orientation.Horizontal;
             var correctTypeMatrices = correctTypeMatrix.Split('_');
             switch (correctTypeMatrices[0])
             {
                 case "横":
-                    orientation = Definition.Enums.Orientation.Side;
+                    orientation = Definition.Enums.Orientation.Horizontal;
                     break;
 
                 case "縦":
-                    orientation = Definition.Enums.Orientation.Vertically;
+                    orientation = Definition.Enums.Orientation.Vertical;
                     break;
 
                 default:
@@ -295,7 +295,7 @@ namespace CommonConfirmerUI
             int markValueCount = 0;
             int width, height;
 
-            if (orientation == Definition.Enums.Orientation.Side)
+            if (orientation == Definition.Enums.Orientation.Horizontal)
             {//横
                 System.Windows.Forms.Orientation orientation2;
                 if (splitCorrectTypeMatrix.Length == 1)
@@ -463,7 +463,7 @@ namespace CommonConfirmerUI
             var correctType = (Definition.Enums.CorrectType)(int)markCategory.Field<long>("correctType");
             switch (correctType)
             {
-                case Definition.Enums.CorrectType.CheckBox:
+                case Definition.Enums.CorrectType.checkBox:
                     var cellValueList = new List<string>();
                     // Both the ASCII "|" and the full-width "｜" separate values; any checkbox
                     // whose text matches one of them is checked.
@@ -483,7 +483,7 @@ namespace CommonConfirmerUI
                     }
                     break;
 
-                case Definition.Enums.CorrectType.TextBox:
+                case Definition.Enums.CorrectType.textBox:
                     foreach (Control c in this.Controls)
                     {
                         foreach (Control control in c.Controls)
@@ -511,7 +511,7 @@ namespace CommonConfirmerUI
             var correctType = (Definition.Enums.CorrectType)(int)markCategory.Field<long>("correctType");
             switch (correctType)
             {
-                case Definition.Enums.CorrectType.CheckBox:
+                case Definition.Enums.CorrectType.checkBox:
                     IEnumerable<string> result = GetCellValueFromCheckBox(this);
                     // GetCellValueFromCheckBox walks Controls in panel order, which
                     // CreateCheckBoxPanel reversed; reversing here restores the markValues order
@@ -519,7 +519,7 @@ namespace CommonConfirmerUI
                     result = result.Reverse();
                     return StringControler.ConcatStrings("|", result);
 
-                case Definition.Enums.CorrectType.TextBox:
+                case Definition.Enums.CorrectType.textBox:
                     // Yields "" when no text box exists.
                     return GetCellValueFromTextBox(this).DefaultIfEmpty(string.Empty).First();
             }

@@ -65,7 +65,7 @@ namespace CommonConfirmerUI
             // empty, but the cell value is still set below.
             switch ((Definition.Enums.CorrectType)(long)markCategory.Field<long>("correctType"))//正答タイプ
             {
-                case Definition.Enums.CorrectType.SELECT_ONE_ONLY:
+                case Definition.Enums.CorrectType.checkBox:
 
                     pictureBoxPanel = CreatePictureBoxPanel(imageFile, filePath, filePathsAndAngleForWhole, parts, angle, markCategory, scannedDataEntity, sheetInfoEntity);
 
@@ -78,7 +78,7 @@ namespace CommonConfirmerUI
                     Controls.Add(pictureBoxPanel);
 
                     break;
-                case Definition.Enums.CorrectType.FILL_IN_THE_BLANK:
+                case Definition.Enums.CorrectType.textBox:
 
                     var partDispWidth = (int)parts.First().Field<long>("dispWidth");
                     var markGroupType = markCategory.Field<long>("markGroupType");

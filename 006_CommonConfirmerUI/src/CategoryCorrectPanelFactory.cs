@@ -22,12 +22,7 @@ namespace CommonConfirmerUI
 
             switch (eReadType)
             {
-                case ReadType.SELECTION_MARK:
-                case ReadType.ATTENDANCE:
-                case ReadType.SELECTION_AND_NUMBER:
-                case ReadType.SELECTION_AND_PICTURE:
-                case ReadType.HIDDEN_SELECTION_AND_NUMBER:
-                case ReadType.HIDDEN_SELECTION_AND_PICTURE:
+                case ReadType.markArea:
                 // Any read type not listed here, including unknown values, falls through to the
                 // selection panels. Only DigitalMarkSheetNumber gets the digital-mark panel.
                 default:
@@ -43,7 +38,7 @@ namespace CommonConfirmerUI
                         return new CategoryCorrectPanelAttendance(imageFile, filePath, filePathsAndAngleForWhole, parts, markCategory, markValues, angle, cellValue, scannedDataEntity, sheetInfoEntity, displayCellValue, addAttendanceMarkValues);
                     }
 
-                case ReadType.DigitalMarkSheetNumber:
+                case ReadType.digitalMark:
                     return new CategoryCorrectPanelDigitalMark(imageFile, filePath, filePathsAndAngleForWhole, parts, markCategory, markValues, angle, cellValue, scannedDataEntity, sheetInfoEntity, displayCellValue);
 
             }

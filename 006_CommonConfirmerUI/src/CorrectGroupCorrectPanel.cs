@@ -188,7 +188,7 @@ namespace CommonConfirmerUI
 
             // この回答用紙に結合された画像がない場合、用紙画像をfilePathsに入れる。
             // 結合された画像がある場合は、それをfilePathsに入れる
-            var comboPathIDs = scannedDataEntity.GetOptionValue(Definition.Enums.Attribute.ImageFileCombination, imageFileOrderNumber, "parentImage");
+            var comboPathIDs = scannedDataEntity.GetOptionValue(Definition.Enums.Attribute.ImageFile, imageFileOrderNumber, "parentImage");
             IEnumerable<Tuple<string, int>> filePathsAndAngleForWhole;
             // Images combined with this sheet image take the place of the sheet's own image files
             // in the whole-sheet view. Each entry pairs a path with the angle of its scanned page.

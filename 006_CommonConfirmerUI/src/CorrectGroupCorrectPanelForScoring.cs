@@ -86,7 +86,7 @@ namespace CommonConfirmerUI
                 // panel, and a panel is emitted only when the name changes. This relies on
                 // columnDisplayNames listing a group's columns next to each other; the same name
                 // split by another column yields two panels.
-                if ((markGroupType & MarkGroupType.CIRCLE_NONE) == MarkGroupType.CIRCLE_NONE)
+                if ((markGroupType & MarkGroupType.none) == MarkGroupType.none)
                 {
                     String groupName = markGroupRow.Field<string>("markGroupName");
                     if (groupName != preGroupName && nameGroupRows.Count > 0)
@@ -110,7 +110,7 @@ namespace CommonConfirmerUI
                         ruby.Add(ruby_v);
                     }
                 }
-                else if ((markGroupType & MarkGroupType.CIRCLE_HISSSEKI) == MarkGroupType.CIRCLE_HISSSEKI)
+                else if ((markGroupType & MarkGroupType.digitalScoring) == MarkGroupType.digitalScoring)
                 {
                     //出欠
                     string[] options = new string[] { "出席", "病欠", "欠席" };

@@ -156,7 +156,7 @@ namespace CommonConfirmerUI
 					else
 					{
 						markErrorNumber = 0;
-						judgeType = ErrorJudgeType.Inconsistency;
+						judgeType = ErrorJudgeType.matchValueError;
 					}
 
 					pnlCorrect.Controls.Add(CreateCorrectPanel(sourceTable, sheetOrderNumber, columnName,
@@ -361,7 +361,7 @@ namespace CommonConfirmerUI
 				.Select(g => g.Field<string>("displayName"))
 				.ToArray();
 
-			if (errorType == ErrorJudgeType.Duplication)
+			if (errorType == ErrorJudgeType.duplicationError)
 			{
 				var basePanel = new Panel();
 				basePanel.AutoSize = true;
@@ -423,7 +423,7 @@ namespace CommonConfirmerUI
 		{
 			// The image directory is always resolved as an OK file with read error type OK.
 			return sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(imageFileRow, currentSaveDirectoryPath,
-				commonConfirmerIF.GetScannedDataEntity(), ReadErrorType.OK, SheetSaveDirectoryPathCreator.FileType.OKFile);
+				commonConfirmerIF.GetScannedDataEntity(), ReadErrorType.NoError, SheetSaveDirectoryPathCreator.FileType.OKFile);
 		}
 
 		/// <summary>
@@ -459,7 +459,7 @@ namespace CommonConfirmerUI
 			// written.
 			shownCellList = new List<Tuple<int, string>>();
 
-			if (errorJudgeType == ErrorJudgeType.Duplication)
+			if (errorJudgeType == ErrorJudgeType.duplicationError)
 			{
 				var sheetOrderNumbers = commonConfirmerIF.GetDuplicationRowSheetOrderNumber(sourceTable, sheetOrderNumber);
 
@@ -520,7 +520,7 @@ namespace CommonConfirmerUI
 							long markGroupType = Convert.ToInt64(markCategoryRow.Field<object>("markGroupType"));
 							// This is a bit test, so any mark category that includes the Attendant
 							// flag qualifies, even when other flags are set too.
-							if ((markGroupType & (long)MarkGroupType.Attendant) == (long)MarkGroupType.Attendant)
+							if ((markGroupType & (long)MarkGroupType.attendance) == (long)MarkGroupType.attendance)
 							{
 								// 記載がなかった場合は出席とする
 								if (string.IsNullOrEmpty(srcString))

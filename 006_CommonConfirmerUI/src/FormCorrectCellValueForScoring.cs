@@ -71,7 +71,7 @@ namespace CommonConfirmerUI
                 .Select(g => g.Field<string>("displayName"))
                 .ToArray();
 
-            if (errorType == ErrorJudgeType.DUPLICATION_ERROR)
+            if (errorType == ErrorJudgeType.duplicationError)
             {
                 var panel = new Panel
                 {
@@ -156,7 +156,7 @@ namespace CommonConfirmerUI
             // Rebuilt on every save so it lists only the sheets and columns shown in this form,
             // one entry per column of the correction group for each sheet.
             shownCellList = new List<Tuple<int, string>>();
-            if (errorJudgeType == ErrorJudgeType.DUPLICATION_ERROR)
+            if (errorJudgeType == ErrorJudgeType.duplicationError)
             {
                 var sheetOrderNumberList = commonConfirmerIF.GetDuplicationRowSheetOrderNumber(sourceTable, sheetOrderNumber);
                 var addNameListOrderNumbers = new List<int>();

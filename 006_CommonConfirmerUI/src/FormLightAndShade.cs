@@ -182,13 +182,13 @@ namespace CommonConfirmerUI
 				double tickValue = 0.0;
 				switch (key)
 				{
-					case MarkUnitType.Oval:
+					case MarkUnitType.oval:
 						tickValue = TICKVALUE_OVAL;
 						break;
-					case MarkUnitType.Check:
+					case MarkUnitType.check:
 						tickValue = TICKVALUE_CHECK;
 						break;
-					case MarkUnitType.Digital:
+					case MarkUnitType.digital:
 						tickValue = TICKVALUE_DIGITAL;
 						break;
 				}
@@ -213,13 +213,13 @@ namespace CommonConfirmerUI
 				string item = "";
 				switch (markUnitType)
 				{
-					case MarkUnitType.Oval:
+					case MarkUnitType.oval:
 						item = "楕円マーク";
 						break;
-					case MarkUnitType.Check:
+					case MarkUnitType.check:
 						item = "チェックマーク";
 						break;
-					case MarkUnitType.Digital:
+					case MarkUnitType.digital:
 						item = "デジタルマーク";
 						break;
 				}
@@ -236,13 +236,13 @@ namespace CommonConfirmerUI
 			{
 				switch (markUnitType)
 				{
-					case MarkUnitType.Oval:
+					case MarkUnitType.oval:
 						dictionary.Add(markUnitType, ConfigControler.GetAppConfigValue("ThresholdOval", 0.0));
 						break;
-					case MarkUnitType.Check:
+					case MarkUnitType.check:
 						dictionary.Add(markUnitType, ConfigControler.GetAppConfigValue("ThresholdCheck", 0.0));
 						break;
-					case MarkUnitType.Digital:
+					case MarkUnitType.digital:
 						dictionary.Add(markUnitType, ConfigControler.GetAppConfigValue("ThresholdDigital", 0.0));
 						break;
 					default:
@@ -255,17 +255,17 @@ namespace CommonConfirmerUI
 		private MarkUnitType getDropDownListStr()
 		{
 			string text = cmbMarkUnitType.Text;
-			MarkUnitType result = MarkUnitType.Oval;
+			MarkUnitType result = MarkUnitType.oval;
 			switch (text)
 			{
 				case "楕円マーク":
-					result = MarkUnitType.Oval;
+					result = MarkUnitType.oval;
 					break;
 				case "チェックマーク":
-					result = MarkUnitType.Check;
+					result = MarkUnitType.check;
 					break;
 				case "デジタルマーク":
-					result = MarkUnitType.Digital;
+					result = MarkUnitType.digital;
 					break;
 			}
 			return result;

@@ -71,7 +71,7 @@ namespace CommonConfirmerUI
 
 			// Parent image entries are image order numbers stored as strings, so Int32.Parse
 			// throws on any non-numeric entry.
-			string[] parentImages = scannedDataEntity.GetOptionValue(Definition.Enums.Attribute.Others, imageOrderNum, "parentImage");
+			string[] parentImages = scannedDataEntity.GetOptionValue(Definition.Enums.Attribute.none, imageOrderNum, "parentImage");
 			IEnumerable<Tuple<string, int>> parentImagePath;
 			if (parentImages.Length > 0)
 			{
@@ -88,7 +88,7 @@ namespace CommonConfirmerUI
 					string parentImageFileDirectoryPath = sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(parentImageFileRow,
 																						currentSaveDirectoryPath,
 																						scannedDataEntity,
-																						ReadErrorType.None,
+																						ReadErrorType.NoError,
 																						SheetSaveDirectoryPathCreator.FileType.IMAGE);
 					string parentImage = Path.Combine(parentImageFileDirectoryPath, parentImageFileRow.Field<string>("fileName"));
 					// Each entry in this branch carries the sheet definition angle.

@@ -297,14 +297,14 @@ namespace CommonConfirmerUI
             switch (correctType[0])
             {
                 case "横":
-                    oriOrientation = Orientation.Landscape;
+                    oriOrientation = Orientation.Horizontal;
                     break;
                 case "縦":
                     oriOrientation = Orientation.Vertical;
                     break;
                 // An unknown orientation prefix falls back to landscape.
                 default:
-                    oriOrientation = Orientation.Landscape;
+                    oriOrientation = Orientation.Horizontal;
                     break;
             }
 
@@ -315,7 +315,7 @@ namespace CommonConfirmerUI
             var vi = 0;
 
             // 横の場合
-            if (oriOrientation == Orientation.Landscape)
+            if (oriOrientation == Orientation.Horizontal)
             {
                 var maxCount = 0;
                 for (var i = 0; i < matrix.Length; i++)
@@ -417,7 +417,7 @@ namespace CommonConfirmerUI
 
             switch (correctType)
             {
-                case CorrectType.MatricsCheckBox:
+                case CorrectType.checkBox:
 
                         // The values of the ticked boxes are collected in control order, reversed
                         // back to layout order, and joined with "|". If nothing is ticked, the
@@ -426,7 +426,7 @@ namespace CommonConfirmerUI
                         ls = ls.Reverse();
                         return StringControler.ConcatStrings("|", ls);
 
-                case CorrectType.Text:
+                case CorrectType.textBox:
                         // Only the first text box is read. Its wide characters are converted to
                         // narrow ones using the Japanese locale (1041). With no text box at all,
                         // an empty string is converted instead.

@@ -220,13 +220,13 @@ namespace CommonConfirmerUI
             switch (matrixInfo[0])
             {
                 case "横":
-                    ot = Definition.Enums.Orientation.Horizonal;
+                    ot = Definition.Enums.Orientation.Horizontal;
                     break;
                 case "縦":
                     ot = Definition.Enums.Orientation.Vertical;
                     break;
                 default:
-                    ot = Definition.Enums.Orientation.Horizonal;
+                    ot = Definition.Enums.Orientation.Horizontal;
                     break;
             }
             var matrix = matrixInfo[1].Split('+');
@@ -234,7 +234,7 @@ namespace CommonConfirmerUI
             int maxMatrix = 0;
 
             //column or row のそれぞれ長さの内、どれが最大になるか
-            if (ot == Definition.Enums.Orientation.Horizonal)
+            if (ot == Definition.Enums.Orientation.Horizontal)
             {
                 for (int i = 0; i < matrix.Length; i++)
                 {

@@ -37,15 +37,11 @@ namespace CommonConfirmerUI
             {
                 // Only the digital mark type gets candidate radio buttons; this panel also takes
                 // the raw cellValues, which contain the parenthesized candidates.
-                case ReadType.DigitalMark:
+                case ReadType.digitalMark:
                     return new UcGradeClassNumCorrectPanelDigitalMark(imageFile, filePath, filePathsAndAngleForWhole, parts, markCategorys, angle, scannedDataEntity, sheetInfoEntity, displayCellValues,cellValues);
-                case ReadType.Matrix:
-                case ReadType.MatrixVFirst:
-                case ReadType.SurveySheetMultiple:
-                case ReadType.SurveySheetSingle:
-                case ReadType.SurveySheetLineColor:
-                case ReadType.SurveySheetLineColorFirstSheet:
-                case ReadType.GradeWithDescriptionMarkSheet:
+                case ReadType.markArea:
+                case ReadType.questionnaire:
+                case ReadType.digitalScoring:
                 // The listed types and any unknown value fall back to the base panel, which
                 // receives no cellValues.
                 default:

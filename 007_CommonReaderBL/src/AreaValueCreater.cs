@@ -33,17 +33,17 @@ namespace CommonReaderBL
                     return new AreaValueCreaterNormal1();
                 case MarkAreaValueType.Normal2:
                     return new AreaValueCreaterNormal2();
-                case MarkAreaValueType.DigitalMark:
+                case MarkAreaValueType.digitalMark:
                     return new AreaValueCreaterDigitalMark();
-                case MarkAreaValueType.Kana:
+                case MarkAreaValueType.kana:
                     return new AreaValueCreaterKana();
-                case MarkAreaValueType.Kana2:
+                case MarkAreaValueType.kana2:
                     return new AreaValueCreaterKana2();
-                case MarkAreaValueType.Kana3:
+                case MarkAreaValueType.kana3:
                     return new AreaValueCreaterKana3();
-                case MarkAreaValueType.Kana4:
+                case MarkAreaValueType.kana4:
                     return new AreaValueCreaterKana4();
-                case MarkAreaValueType.FreeTable:
+                case MarkAreaValueType.freeField:
                     return new AreaValueCreatorFreeField();
                 default:
                     throw new ArgumentException();

@@ -59,7 +59,7 @@ namespace CommonReaderBL
                     List<int> list = new List<int>();
                     switch (BarcodeDirection)
                     {
-                        case BarcodeDirection.Right_To_Left:
+                        case BarcodeDirection.toLeft:
 
                             // The line starts 3 mm before the found start and runs 3 mm past the
                             // width, so bars right at the edge are not cut off.
@@ -86,7 +86,7 @@ namespace CommonReaderBL
                             }
                             break;
 
-                        case BarcodeDirection.Bottom_To_Top:
+                        case BarcodeDirection.toTop:
 
                             int _x1 = (int)ImageControler.ConvertMillimeterToPixel(_startPoint.Value.X + Width / 6 * i, horizontalResolution);
 
@@ -219,7 +219,7 @@ namespace CommonReaderBL
                                 decordedString = "";
                             }
                             break;
-                        case BarcodeType.CODE39CheckDigit:
+                        case BarcodeType.CODE39_CheckDigit:
                             decordedString = BarcodeCODE39Decorder.Decord(decordedStringLength, t, true);
                             if (decordedString.Contains("?") || decordedString.Contains("？"))//"?"ともある
                             {
@@ -339,7 +339,7 @@ namespace CommonReaderBL
             {
                 switch (BcDirection)
                 {
-                    case BarcodeDirection.Right_To_Left:
+                    case BarcodeDirection.toLeft:
                         //カウント開始ポイントを決める。
                         double sY;
                         switch (j)
@@ -375,7 +375,7 @@ namespace CommonReaderBL
                         }
                         break;
 
-                    case BarcodeDirection.Bottom_To_Top:
+                    case BarcodeDirection.toTop:
                         //カウント開始ポイントを決める。
                         double sX;
                         switch (j)

@@ -17,27 +17,26 @@ namespace CommonReaderBL
             // already stored for the image.
             switch(readType)
             {
-                case Definition.Enums.ReadType.回答:
+                case Definition.Enums.ReadType.markArea:
                     return new CategoryValueCreatorForMarkArea();
-                case Definition.Enums.ReadType.BarcodeNW7:
-                case Definition.Enums.ReadType.BarcodeNW7_2:
-                case Definition.Enums.ReadType.Barcode_CODE39:
-                case Definition.Enums.ReadType.Barcode_CODE39チェックデジットあり:
-                case Definition.Enums.ReadType.QRコード:
+                case Definition.Enums.ReadType.barcode_NW7:
+                case Definition.Enums.ReadType.barcode_CODE39:
+                case Definition.Enums.ReadType.barcode_CODE39_checkDigit:
+                case Definition.Enums.ReadType.qrcode:
                     return new CategoryValueCreatorForBarcodeNW7();
-                case Definition.Enums.ReadType.カタカナ:
+                case Definition.Enums.ReadType.kana:
                     return new CategoryValueCreatorForKana();
-                case Definition.Enums.ReadType.ハメ:
+                case Definition.Enums.ReadType.markArea:
                     return new CategoryValueCreatorForMarkArea();
-                case Definition.Enums.ReadType.記述式:
+                case Definition.Enums.ReadType.digitalScoring:
                     return new CategoryValueCreatorForScoreMark();
-                case Definition.Enums.ReadType.フォルダ名:
+                case Definition.Enums.ReadType.folderName:
                     return new CategoryValueCreatorForFolderName();
-                case Definition.Enums.ReadType.カタカナ_２:
+                case Definition.Enums.ReadType.kana2:
                     return new CategoryValueCreatorForKana2();
-                case Definition.Enums.ReadType.空白:
+                case Definition.Enums.ReadType.noRead:
                     return new CategoryValueCreatorForNoRead();
-                case Definition.Enums.ReadType.デジタル記述式:
+                case Definition.Enums.ReadType.digitalScoring:
                     return new CategoryValueCreatorForDigitalScoring();
                 // Unlisted read types return null, so callers must check for null before use.
                 default:

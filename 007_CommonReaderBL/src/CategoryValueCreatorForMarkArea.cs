@@ -47,8 +47,8 @@ namespace CommonReaderBL
                 ret += areaValue;
 
                 // マーク欄か否か
-                if ((int)(areaType & Definition.Enums.MarkAreaValueType.MarkArea) ==
-                    (int)Definition.Enums.MarkAreaValueType.MarkArea)
+                if ((int)(areaType & Definition.Enums.MarkAreaValueType.Normal1) ==
+                    (int)Definition.Enums.MarkAreaValueType.Normal1)
                     isMarkTypeArea = true;
             }
 
@@ -61,11 +61,11 @@ namespace CommonReaderBL
             Definition.Enums.MarkGroupType markGroupType = (Definition.Enums.MarkGroupType)category.Field<long>("markGroupType");
 
             // マークを含む数字であるとき
-            if (isMarkTypeArea || (markGroupType & Definition.Enums.MarkGroupType.Normal) == Definition.Enums.MarkGroupType.Normal)
+            if (isMarkTypeArea || (markGroupType & Definition.Enums.MarkGroupType.answer) == Definition.Enums.MarkGroupType.answer)
                 ret = ReplaceNoMarkDigit(ret, insertZero, zero);
 
             // カテゴリーに出欠が含まれるかチェック
-            if ((Convert.ToInt64(category.Field<object>("markGroupType")) & (long)Definition.Enums.MarkGroupType.Absence) == (long)Definition.Enums.MarkGroupType.Absence)
+            if ((Convert.ToInt64(category.Field<object>("markGroupType")) & (long)Definition.Enums.MarkGroupType.attendance) == (long)Definition.Enums.MarkGroupType.attendance)
             {
                 // On an absence category an empty result means nothing was marked, which is shown
                 // as present ("出席"); '?' or any other text stays.

@@ -55,10 +55,10 @@ namespace CommonReaderBL
                 DataRow cell = scannedDataEntity.GetScannedDataCell(sheetOrderNumber, column);
                 // A missing cell counts as Raw, so it is always created, even when only raw cells
                 // are to be overwritten.
-                CorrectStateType cellState = cell == null ? CorrectStateType.Raw :
+                CorrectStateType cellState = cell == null ? CorrectStateType.raw :
                     (CorrectStateType)Convert.ToInt32(cell.Field<object>("cellState"));
                 // With onlyRawCell set, cells already in any other state keep their value.
-                if (!onlyRawCell || cellState == CorrectStateType.Raw)
+                if (!onlyRawCell || cellState == CorrectStateType.raw)
                 {
                     // このクラスで値を作る
                     string val = GetCellValue(
@@ -125,8 +125,8 @@ namespace CommonReaderBL
 
                     // AddGrName groups are never recomputed; their stored value is used even when
                     // the cell is Raw.
-                    if ((!onlyRawCell || cellState == CorrectStateType.Raw) &&
-                        (groupType & MarkGroupType.AddGrName) == 0)
+                    if ((!onlyRawCell || cellState == CorrectStateType.raw) &&
+                        (groupType & MarkGroupType.gradeClassNumber) == 0)
                     {
                         cellValue = GetCellValue(
                             groupID,
@@ -145,7 +145,7 @@ namespace CommonReaderBL
 
                         switch (readType)
                         {
-                            case ReadType.RegistrationQuery:
+                            case ReadType.questionnaire:
                                 cellValue = DigiRakuIF.ScoringCriteriaIF.CreateDisplayCellValue(cellValue);
                                 break;
                         }
@@ -324,7 +324,7 @@ namespace CommonReaderBL
                             MarkGroupType markGroupType = (MarkGroupType)Convert.ToInt64(
                                 markCategoryRows[0]["markGroupType"]);
                             // Groups carrying the Record flag are never overwritten here.
-                            if ((markGroupType & MarkGroupType.Record) != MarkGroupType.Record)
+                            if ((markGroupType & MarkGroupType.scoring) != MarkGroupType.scoring)
                             {
                                 string cellValue = cellValuesTable.Rows[0].Field<string>(dataColumn.ColumnName);
                                 dictCellValues.Add(dataColumn.ColumnName, cellValue);

@@ -57,11 +57,11 @@ namespace CommonReaderBL
                 DataRow resultTemp = sheetInfoEntity.GetSheet(sheetType);
 
                 long sheetId = resultTemp.Field<long>("ID");
-                string[] colValue = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.QUESTION_NAME_TYPE, (int)sheetId, "questionNameType");
+                string[] colValue = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Sheet, (int)sheetId, "questionNameType");
                 if (colValue.Length > 0)
                 {
                     // int.Parse throws if the stored option is not numeric.
-                    if (int.Parse(colValue[0]) == (int)Definition.Enums.QuestionNameType.Katakana)
+                    if (int.Parse(colValue[0]) == (int)Definition.QuestionSetting.QuestionNameConverter.QuestionNameTypeEnum.Katakana)
                     {
                         foreach (DataColumn col in dt.Columns)
                         {
@@ -284,22 +284,22 @@ namespace CommonReaderBL
             {
                 switch (type)
                 {
-                    case MarkUnitType.OVAL:
+                    case MarkUnitType.oval:
                         double ovalThreshold = double.Parse(ConfigControler.GetUserConfigOrApplicationConfigValue(
                             InputParamKinds.ThresholdOval.ToString(), 0d.ToString()));
-                        rtn.Add(MarkUnitType.OVAL, ovalThreshold);
+                        rtn.Add(MarkUnitType.oval, ovalThreshold);
 
                         break;
-                    case MarkUnitType.CHECK:
+                    case MarkUnitType.check:
                         double checkThreshold = double.Parse(ConfigControler.GetUserConfigOrApplicationConfigValue(
                             InputParamKinds.ThresholdCheck.ToString(), 0d.ToString()));
-                        rtn.Add(MarkUnitType.CHECK, checkThreshold);
+                        rtn.Add(MarkUnitType.check, checkThreshold);
 
                         break;
-                    case MarkUnitType.DIGITAL:
+                    case MarkUnitType.digital:
                         double mojiThreshold = double.Parse(ConfigControler.GetUserConfigOrApplicationConfigValue(
                             InputParamKinds.ThresholdDigital.ToString(), 0d.ToString()));
-                        rtn.Add(MarkUnitType.DIGITAL, mojiThreshold);
+                        rtn.Add(MarkUnitType.digital, mojiThreshold);
 
                         break;
 
@@ -334,10 +334,10 @@ namespace CommonReaderBL
                 DataRow resultTemp = sheetInfoEntity.GetSheet(sheetType);
 
                 long sheetId = resultTemp.Field<long>("ID");
-                string[] colValue = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.QUESTION_NAME_TYPE, (int)sheetId, "questionNameType");
+                string[] colValue = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Sheet, (int)sheetId, "questionNameType");
                 if (colValue.Length > 0)
                 {
-                    if (int.Parse(colValue[0]) == (int)Definition.Enums.QuestionNameType.Katakana)
+                    if (int.Parse(colValue[0]) == (int)Definition.QuestionSetting.QuestionNameConverter.QuestionNameTypeEnum.Katakana)
                     {
                         foreach (DataColumn col in dt.Columns)
                         {

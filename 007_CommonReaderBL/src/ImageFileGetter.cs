@@ -300,14 +300,14 @@ namespace CommonReaderBL
                 List<ImageFilesSortItem> wList = new List<ImageFilesSortItem>();
                 switch (actualSortItems[0])
                 {
-                    case ImageFilesSortItem.fileNameInt:
-                        wList.Add(ImageFilesSortItem.fileNameInt);
-                        wList.Add(ImageFilesSortItem.LastWriteTime);
+                    case ImageFilesSortItem.fileName:
+                        wList.Add(ImageFilesSortItem.fileName);
+                        wList.Add(ImageFilesSortItem.lastWriteTime);
                         actualSortItems = wList.ToArray();
                         break;
-                    case ImageFilesSortItem.LastWriteTime:
-                        wList.Add(ImageFilesSortItem.LastWriteTime);
-                        wList.Add(ImageFilesSortItem.fileNameInt);
+                    case ImageFilesSortItem.lastWriteTime:
+                        wList.Add(ImageFilesSortItem.lastWriteTime);
+                        wList.Add(ImageFilesSortItem.fileName);
                         actualSortItems = wList.ToArray();
                         break;
 
@@ -324,10 +324,10 @@ namespace CommonReaderBL
 
                 switch (actualSortItems[i])
                 {
-                    case ImageFilesSortItem.fileNameInt:
+                    case ImageFilesSortItem.fileName:
                         sortString += ImageFilesSortItem.fileNameInt.ToString();
                         break;
-                    case ImageFilesSortItem.LastWriteTime:
+                    case ImageFilesSortItem.lastWriteTime:
                         sortString += ImageFilesSortItem.LastWriteTime.ToString();
                         break;
                 }

@@ -23,32 +23,32 @@ namespace CommonReaderBL
 
             switch (readType)
             {
-                case ReadType.NoRead:
+                case ReadType.noRead:
                     return new MarkCategoryJudgeNoRead();
-                case ReadType.Normal:
+                case ReadType.markArea:
                     return new MarkCategoryJudgeMarkArea();
-                case ReadType.Basyu:
+                case ReadType.markArea:
                     return new MarkCategoryJudgeMarkArea();
-                case ReadType.Kana:
+                case ReadType.kana:
                     return new MarkCategoryJudgeMarkArea();
-                case ReadType.Barcode:
+                case ReadType.barcode_NW7:
                     return new MarkCategoryJudgeBarcodeNW7();
-                case ReadType.DigitalMark:
+                case ReadType.digitalMark:
                     return new MarkCategoryJudgeDigitalMark();
-                case ReadType.DigitalMark2:
+                case ReadType.digitalMark:
                     return new MarkCategoryJudgeTesseract();
-                case ReadType.BarcodeCODE39:
+                case ReadType.barcode_CODE39:
                     return new MarkCategoryJudgeBarcodeCODE39();
-                case ReadType.QrCode:
+                case ReadType.qrcode:
                     return new MarkCategoryJudgeQRcode();
-                case ReadType.FreeField:
+                case ReadType.tesseract:
                     return new MarkCategoryJudgeMarkArea();
-                case ReadType.Kana2:
+                case ReadType.kana2:
                     return new MarkCategoryJudgeMarkArea();
-                case ReadType.BarcodeCODE39_CheckDigit:
+                case ReadType.barcode_CODE39_checkDigit:
                     return new MarkCategoryJudgeBarcodeCODE39_CheckDigit();
                 // BarcodeNW7_CheckDigit is routed to the mark-area judge, not to a barcode judge.
-                case ReadType.BarcodeNW7_CheckDigit:
+                case ReadType.barcode_NW7:
                     return new MarkCategoryJudgeMarkArea();
                 default:
                     throw new System.ArgumentException();

@@ -12,7 +12,7 @@ namespace CommonReaderBL
         /// </summary>
         public override void GetJudgeValue(System.Data.DataRow imageFileRow, int markCategoryID, ScannedDataEntity scannedDataEntity, SheetInfoEntity sheetInfoEntity, ReadSettingEntity readSettingEntity, byte[] byteArray, uint offBits, int bmpWidth, int bmpHeight, float horizontalResolution, float verticalResolution, LocationAdjuster locationAdjuster, bool isDebugMode)
         {
-            string identifierString = BarCodeReader.ReadBarcode(imageFileRow, markCategoryID, scannedDataEntity, sheetInfoEntity, readSettingEntity, byteArray, offBits, bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, Definition.Enums.BarcodeType.Barcode_NW7, isDebugMode);
+            string identifierString = BarCodeReader.ReadBarcode(imageFileRow, markCategoryID, scannedDataEntity, sheetInfoEntity, readSettingEntity, byteArray, offBits, bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, Definition.Enums.BarcodeType.NW7, isDebugMode);
             scannedDataEntity.AddBarcodeValue(markCategoryID, (int)imageFileRow.Field<long>("imageFileOrderNumber"), identifierString);
 
 

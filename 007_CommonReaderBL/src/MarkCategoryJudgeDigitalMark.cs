@@ -152,20 +152,20 @@ namespace CommonReaderBL {
 			//シート角度の計算
 			int Angle = sheetInfoEntity.getSheetAngleFromCategoryID(markCategoryID);
 			//シートの方向
-			digitalMarkDirection sheetDir = digitalMarkDirection.Horizonal;
+			digitalMarkDirection sheetDir = digitalMarkDirection.ヨコ棒;
 			// Only 90, -90 and 270 give a vertical layout. Any other angle, including ones not
 			// listed, keeps the Horizonal default.
 			switch (Angle) {
 				case 0:
-					sheetDir = digitalMarkDirection.Horizonal;
+					sheetDir = digitalMarkDirection.ヨコ棒;
 					break;
 				case -90:
 				case 90:
 				case 270:
-					sheetDir = digitalMarkDirection.Vertical;
+					sheetDir = digitalMarkDirection.タテ棒;
 					break;
 				case 180:
-					sheetDir = digitalMarkDirection.Horizonal;
+					sheetDir = digitalMarkDirection.ヨコ棒;
 					break;
 			}
 			//GetMarkAreasInMarkCategoryをもとに並び順を指定
@@ -291,7 +291,7 @@ namespace CommonReaderBL {
 					// スキャンデータに単位値情報を追加
 					scannedDataEntity.AddUnitValue(unitValue);
 					// オプション情報に判断結果を追加
-					scannedDataEntity.AddOptionValue(Definition.Enums.Attribute.UnitValueJudgeDetail,(int)unitValue.UnitValueID, "FindPeakFlag", FindPeakFlag);
+					scannedDataEntity.AddOptionValue(Definition.Enums.Attribute.UnitValue,(int)unitValue.UnitValueID, "FindPeakFlag", FindPeakFlag);
 
 
 					//DataTableに追加
@@ -437,7 +437,7 @@ namespace CommonReaderBL {
 			// The long bars 1, 4 and 7 run across the reading direction and 2, 3, 5 and 6 run
 			// along it. Which list holds which group swaps with orientation.
 			switch (dmDirection) {
-				case digitalMarkDirection.Vertical:
+				case digitalMarkDirection.タテ棒:
 					//１と４と７
 					tableXList = markUnits.Where(u => u.Field<string>("markValue") == "1"
 													|| u.Field<string>("markValue") == "4"
@@ -451,7 +451,7 @@ namespace CommonReaderBL {
 													|| u.Field<string>("markValue") == "6").ToList<DataRow>();
 					break;
 
-				case digitalMarkDirection.Horizonal:
+				case digitalMarkDirection.ヨコ棒:
 					//１と４と７
 					tableYList = markUnits.Where(u => u.Field<string>("markValue") == "1"
 													|| u.Field<string>("markValue") == "4"
@@ -497,7 +497,7 @@ namespace CommonReaderBL {
 					}
 				} else {
 					switch (dmDirection) {
-						case digitalMarkDirection.Vertical:
+						case digitalMarkDirection.タテ棒:
 							switch (drRow.Field<string>("markValue")) {
 								//終点
 								case "1":
@@ -516,7 +516,7 @@ namespace CommonReaderBL {
 									break;
 							}
 							break;
-						case digitalMarkDirection.Horizonal:
+						case digitalMarkDirection.ヨコ棒:
 							switch (drRow.Field<string>("markValue")) {
 								//始点
 								case "1":
@@ -542,8 +542,8 @@ namespace CommonReaderBL {
 			}
 			// Keys are orientation. Horizonal maps to tableYList and Vertical to tableXList,
 			// whatever the sheet direction.
-			DataRowXYList.Add(digitalMarkDirection.Horizonal, tableYList);
-			DataRowXYList.Add(digitalMarkDirection.Vertical, tableXList);
+			DataRowXYList.Add(digitalMarkDirection.ヨコ棒, tableYList);
+			DataRowXYList.Add(digitalMarkDirection.タテ棒, tableXList);
 
 			//検索範囲
 			Stopwatch testsw = new Stopwatch();
@@ -605,9 +605,9 @@ namespace CommonReaderBL {
 				string nowRowMarkVal = nowRow.Field<string>("markValue");
 				bool xFlag = false;
 				digitalMarkDirection tmpDmDir = (digitalMarkDirection)nowRow.Field<Int16>("dmDir");
-				if (tmpDmDir == digitalMarkDirection.Vertical) {
+				if (tmpDmDir == digitalMarkDirection.タテ棒) {
 					xFlag = false;
-				} else if (tmpDmDir == digitalMarkDirection.Horizonal) {
+				} else if (tmpDmDir == digitalMarkDirection.ヨコ棒) {
 					xFlag = true;
 				}
 
@@ -635,7 +635,7 @@ namespace CommonReaderBL {
                                             FirstsDr = ivDr;
                                         } else {
                                             switch (tmpDmDir) {
-                                                case digitalMarkDirection.Vertical:
+                                                case digitalMarkDirection.タテ棒:
                                                     // For vertical bars this keeps the larger Y as the
                                                     // start-side neighbour. For horizontal bars the
                                                     // smaller X is kept.
@@ -643,7 +643,7 @@ namespace CommonReaderBL {
                                                         FirstsDr = ivDr;
                                                     }
                                                     break;
-                                                case digitalMarkDirection.Horizonal:
+                                                case digitalMarkDirection.ヨコ棒:
                                                     if (FirstsDr.Field<double>("X") > ivDr.Field<double>("X")) {
                                                         FirstsDr = ivDr;
                                                     }
@@ -657,12 +657,12 @@ namespace CommonReaderBL {
                                             LastsDr = ivDr;
                                         } else {
                                             switch (tmpDmDir) {
-                                                case digitalMarkDirection.Vertical:
+                                                case digitalMarkDirection.タテ棒:
                                                     if (LastsDr.Field<double>("Y") > ivDr.Field<double>("Y")) {
                                                         LastsDr = ivDr;
                                                     }
                                                     break;
-                                                case digitalMarkDirection.Horizonal:
+                                                case digitalMarkDirection.ヨコ棒:
                                                     if (LastsDr.Field<double>("X") < ivDr.Field<double>("X")) {
                                                         LastsDr = ivDr;
                                                     }
@@ -679,12 +679,12 @@ namespace CommonReaderBL {
                                              FirstsDr = ivDr;
                                         } else {
                                             switch (tmpDmDir) {
-                                                case digitalMarkDirection.Vertical:
+                                                case digitalMarkDirection.タテ棒:
                                                     if (FirstsDr.Field<double>("Y") < ivDr.Field<double>("Y")) {
                                                         FirstsDr = ivDr;
                                                     }
                                                     break;
-                                                case digitalMarkDirection.Horizonal:
+                                                case digitalMarkDirection.ヨコ棒:
                                                     if (FirstsDr.Field<double>("X") > ivDr.Field<double>("X")) {
                                                         FirstsDr = ivDr;
                                                     }
@@ -698,12 +698,12 @@ namespace CommonReaderBL {
                                             LastsDr = ivDr;
                                         } else {
                                             switch (tmpDmDir) {
-                                                case digitalMarkDirection.Vertical:
+                                                case digitalMarkDirection.タテ棒:
                                                     if (LastsDr.Field<double>("Y") > ivDr.Field<double>("Y")) {
                                                         LastsDr = ivDr;
                                                     }
                                                     break;
-                                                case digitalMarkDirection.Horizonal:
+                                                case digitalMarkDirection.ヨコ棒:
                                                     if (LastsDr.Field<double>("X") < ivDr.Field<double>("X")) {
                                                         LastsDr = ivDr;
                                                     }
@@ -771,9 +771,9 @@ namespace CommonReaderBL {
 				string nowRowMarkVal = nowRow.markValue;
 				bool xFlag = false;
 				digitalMarkDirection tmpDmDir = (digitalMarkDirection)nowRow.dmDir;
-				if (tmpDmDir == digitalMarkDirection.Vertical) {
+				if (tmpDmDir == digitalMarkDirection.タテ棒) {
 					xFlag = false;
-				} else if (tmpDmDir == digitalMarkDirection.Horizonal) {
+				} else if (tmpDmDir == digitalMarkDirection.ヨコ棒) {
 					xFlag = true;
 				}
 
@@ -797,12 +797,12 @@ namespace CommonReaderBL {
                                             FirstsDr = ivDr;
                                         } else {
                                             switch (tmpDmDir) {
-                                                case digitalMarkDirection.Vertical:
+                                                case digitalMarkDirection.タテ棒:
                                                     if (FirstsDr.Y < ivDr.Y) {
                                                         FirstsDr = ivDr;
                                                     }
                                                     break;
-                                                case digitalMarkDirection.Horizonal:
+                                                case digitalMarkDirection.ヨコ棒:
                                                     if (FirstsDr.X > ivDr.X) {
                                                         FirstsDr = ivDr;
                                                     }
@@ -816,12 +816,12 @@ namespace CommonReaderBL {
                                             LastsDr = ivDr;
                                         } else {
                                             switch (tmpDmDir) {
-                                                case digitalMarkDirection.Vertical:
+                                                case digitalMarkDirection.タテ棒:
                                                     if (LastsDr.Y > ivDr.Y) {
                                                         LastsDr = ivDr;
                                                     }
                                                     break;
-                                                case digitalMarkDirection.Horizonal:
+                                                case digitalMarkDirection.ヨコ棒:
                                                     if (LastsDr.X < ivDr.X) {
                                                         LastsDr = ivDr;
                                                     }
@@ -838,12 +838,12 @@ namespace CommonReaderBL {
                                             FirstsDr = ivDr;
                                         } else {
                                             switch (tmpDmDir) {
-                                                case digitalMarkDirection.Vertical:
+                                                case digitalMarkDirection.タテ棒:
                                                     if (FirstsDr.Y < ivDr.Y) {
                                                         FirstsDr = ivDr;
                                                     }
                                                     break;
-                                                case digitalMarkDirection.Horizonal:
+                                                case digitalMarkDirection.ヨコ棒:
                                                     if (FirstsDr.X > ivDr.X) {
                                                         FirstsDr = ivDr;
                                                     }
@@ -857,12 +857,12 @@ namespace CommonReaderBL {
                                             LastsDr = ivDr;
                                         } else {
                                             switch (tmpDmDir) {
-                                                case digitalMarkDirection.Vertical:
+                                                case digitalMarkDirection.タテ棒:
                                                     if (LastsDr.Y > ivDr.Y) {
                                                         LastsDr = ivDr;
                                                     }
                                                     break;
-                                                case digitalMarkDirection.Horizonal:
+                                                case digitalMarkDirection.ヨコ棒:
                                                     if (LastsDr.X < ivDr.X) {
                                                         LastsDr = ivDr;
                                                     }
@@ -1174,7 +1174,7 @@ namespace CommonReaderBL {
 			double disp2 = 0;
 			DataRow[] ivSegmentPositionRow = new DataRow[] { };
 			switch (tmpDmDir) {
-				case digitalMarkDirection.Vertical:
+				case digitalMarkDirection.タテ棒:
 					//ピクセルをmmに変換		
 					disp2 = (double)ImageControler.ConvertPixelToMillimeter((double)fixNum, verticalResolution);
 					//ターゲットに割り当て
@@ -1189,7 +1189,7 @@ namespace CommonReaderBL {
 					}
 					break;
 
-				case digitalMarkDirection.Horizonal:
+				case digitalMarkDirection.ヨコ棒:
 					//隣のセルと重なっていたら
                     if (markValueIs4) {
 						// For segment 4 the shift moves one pixel away from the neighbour's side,
@@ -1229,7 +1229,7 @@ namespace CommonReaderBL {
 			DataRow[] ssegmentPositionRow = new DataRow[] { };
 			DataRow[] bsegmentPositionRow = new DataRow[] { };
 			switch (tmpDmDir) {
-				case digitalMarkDirection.Vertical:
+				case digitalMarkDirection.タテ棒:
 					// The gap between the two neighbours along the bar axis, in millimetres.
 					double distanceMM = Math.Abs((double)sDr.Field<double>("Y") - (double)bDr.Field<double>("Y"));
 					// The segment shrinks to the gap minus one pixel only when the gap is narrower
@@ -1262,7 +1262,7 @@ namespace CommonReaderBL {
 					}
 					break;
 
-				case digitalMarkDirection.Horizonal:
+				case digitalMarkDirection.ヨコ棒:
 					double distanceMM2 = Math.Abs((double)sDr.Field<double>("X") - (double)bDr.Field<double>("X"));
 
 					// The width fits when the gap is wider than half a pixel. It then shrinks by
@@ -1304,7 +1304,7 @@ namespace CommonReaderBL {
 			int fixNum = Convert.ToInt32(ivDr.move);
 			double disp2 = 0;
 			switch (tmpDmDir) {
-				case digitalMarkDirection.Vertical:
+				case digitalMarkDirection.タテ棒:
 					//ピクセルをmmに変換		
 					disp2 = (double)ImageControler.ConvertPixelToMillimeter((double)fixNum, verticalResolution);
 					//ターゲットに割り当て
@@ -1315,7 +1315,7 @@ namespace CommonReaderBL {
 					}
 					break;
 
-				case digitalMarkDirection.Horizonal:
+				case digitalMarkDirection.ヨコ棒:
 					//隣のセルと重なっていたら
 					if (markValueIs4) {
 						// Same segment-4 rule as the DataTable version: one pixel away from the
@@ -1354,7 +1354,7 @@ namespace CommonReaderBL {
 																			float horizontalResolution, float verticalResolution, LocationAdjuster locationAdjuster,int Angle) {
 
 			switch (tmpDmDir) {
-				case digitalMarkDirection.Vertical:
+				case digitalMarkDirection.タテ棒:
 					double distanceMM = Math.Abs((double)sDr.Y- (double)bDr.Y);
 					// Same fit-or-centre rule as fixToInvolvedSegmentCountIs2. In this version an
 					// unfound segment gets no cross-axis shift.
@@ -1379,7 +1379,7 @@ namespace CommonReaderBL {
 					var bsegmentPositionRow = from sq in nSegmentPositonDt where sq.markValue == bDr.markValue select sq;
 					break;
 
-				case digitalMarkDirection.Horizonal:
+				case digitalMarkDirection.ヨコ棒:
 					double distanceMM2 = Math.Abs((double)sDr.X - (double)bDr.X);
 
 					if ((double)targetDr.W > distanceMM2 && (double)ImageControler.ConvertMillimeterToPixel(distanceMM2, horizontalResolution) > 0.5) {
@@ -1413,7 +1413,7 @@ namespace CommonReaderBL {
 			//ヒストグラム分ループ
 			for (int j = 0; !(j > peakXYList.Count - 1); j++) {
 				digitalMarkHistgramDirection tmpKey = peakXYList.Keys[j];
-				digitalMarkDirection tmpMarkDir = digitalMarkDirection.Vertical;
+				digitalMarkDirection tmpMarkDir = digitalMarkDirection.タテ棒;
 				// markValues already taken in this histogram. Pre-seeded entries exclude segments
 				// that belong to the other half-range.
 				List<string> targetMarkValue = new List<string>();
@@ -1423,21 +1423,21 @@ namespace CommonReaderBL {
 
 				//シートの方向によって
                 switch (sheetDir) {
-                    case digitalMarkDirection.Vertical:
+                    case digitalMarkDirection.タテ棒:
                         switch (tmpKey) {
-                            case digitalMarkHistgramDirection.DigitalMarkHistogram_Y:
-                            case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket_diag:
-                            case digitalMarkHistgramDirection.DigitalMarkHistogram_X:
-                                tmpMarkDir = digitalMarkDirection.Vertical;
+                            case digitalMarkHistgramDirection.Y軸方向:
+                            case digitalMarkHistgramDirection.Y軸方向右半分:
+                            case digitalMarkHistgramDirection.X軸方向:
+                                tmpMarkDir = digitalMarkDirection.タテ棒;
                                 //3つ取得する
                                 dispMoveLimit = 3;
                                 break;
-                            case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket:
-                                tmpMarkDir = digitalMarkDirection.Horizonal;
+                            case digitalMarkHistgramDirection.X軸方向下半分:
+                                tmpMarkDir = digitalMarkDirection.ヨコ棒;
                                 dispMoveLimit = 2;
                                 break;
-                            case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_X:
-                                tmpMarkDir = digitalMarkDirection.Horizonal;
+                            case digitalMarkHistgramDirection.X軸方向上半分:
+                                tmpMarkDir = digitalMarkDirection.ヨコ棒;
                                 if (Angle == 90) {
                                     targetMarkValue.Add("2");
                                     targetMarkValue.Add("3");
@@ -1447,8 +1447,8 @@ namespace CommonReaderBL {
                                 }
                                 dispMoveLimit = 2;
                                 break;
-                            case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_Y:
-                                tmpMarkDir = digitalMarkDirection.Horizonal;
+                            case digitalMarkHistgramDirection.Y軸方向左半分:
+                                tmpMarkDir = digitalMarkDirection.ヨコ棒;
                                 if (Angle == 90) {
                                     targetMarkValue.Add("5");
                                     targetMarkValue.Add("6");
@@ -1460,21 +1460,21 @@ namespace CommonReaderBL {
                                 break;
                         }
 						break;
-					case digitalMarkDirection.Horizonal:
+					case digitalMarkDirection.ヨコ棒:
 						switch (tmpKey) {
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket:
-								tmpMarkDir = digitalMarkDirection.Horizonal;
+							case digitalMarkHistgramDirection.X軸方向下半分:
+								tmpMarkDir = digitalMarkDirection.ヨコ棒;
 								//3つ取得する
 								dispMoveLimit = 3;
 								break;
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket_diag:
-								tmpMarkDir = digitalMarkDirection.Vertical;
+							case digitalMarkHistgramDirection.Y軸方向右半分:
+								tmpMarkDir = digitalMarkDirection.タテ棒;
 								targetMarkValue.Add("5");
 								targetMarkValue.Add("6");
 								dispMoveLimit = 2;
 								break;
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_X:
-								tmpMarkDir = digitalMarkDirection.Vertical;
+							case digitalMarkHistgramDirection.X軸方向:
+								tmpMarkDir = digitalMarkDirection.タテ棒;
 								targetMarkValue.Add("2");
 								targetMarkValue.Add("3");
 								dispMoveLimit = 2;
@@ -1503,22 +1503,22 @@ namespace CommonReaderBL {
 				// Peaks farther than 70% of the unit's size in pixels from a layout position are
 				// not matched to it. Only the first unit in the list sets the size.
 				switch (sheetDir) {
-					case digitalMarkDirection.Vertical:
+					case digitalMarkDirection.タテ棒:
 						switch (tmpMarkDir) {
-							case digitalMarkDirection.Horizonal:
+							case digitalMarkDirection.ヨコ棒:
 								baseW = ImageControler.ConvertMillimeterToPixel(markUnitDataRow[0].Field<double>("height"), verticalResolution) * 0.7;
 								break;
-							case digitalMarkDirection.Vertical:
+							case digitalMarkDirection.タテ棒:
 								baseW = ImageControler.ConvertMillimeterToPixel(markUnitDataRow[0].Field<double>("width"), horizontalResolution) * 0.7;
 								break;
 						}
 						break;
-					case digitalMarkDirection.Horizonal:
+					case digitalMarkDirection.ヨコ棒:
 						switch (tmpMarkDir) {
-							case digitalMarkDirection.Horizonal:
+							case digitalMarkDirection.ヨコ棒:
 								baseW = ImageControler.ConvertMillimeterToPixel(markUnitDataRow[0].Field<double>("height"), verticalResolution) * 0.7;
 								break;
-							case digitalMarkDirection.Vertical:
+							case digitalMarkDirection.タテ棒:
 								baseW = ImageControler.ConvertMillimeterToPixel(markUnitDataRow[0].Field<double>("width"), horizontalResolution) * 0.7;
 								break;
 						}
@@ -1535,7 +1535,7 @@ namespace CommonReaderBL {
 						string fixFlag = peakDataTable[i].fixFlag;
 
 						switch (tmpMarkDir) {
-							case digitalMarkDirection.Vertical:
+							case digitalMarkDirection.タテ棒:
 								// A peak x of 1 is column sX+1, so targetXY is that column plus 1.
 								// The conversion below subtracts 1 and adds 0.5 for the pixel
 								// centre. Example: sX 100, x 5 gives column 105, targetXY 106,
@@ -1543,7 +1543,7 @@ namespace CommonReaderBL {
 								targetXY = Convert.ToInt32(peakDataTable[i].x) + printDscX + 1;
 								break;
 
-							case digitalMarkDirection.Horizonal:
+							case digitalMarkDirection.ヨコ棒:
 								targetXY = Convert.ToInt32(peakDataTable[i].x) + printDscY + 1;
 								break;
 
@@ -1569,7 +1569,7 @@ namespace CommonReaderBL {
 								double disp2Cnt = 0;
 
 								switch (tmpMarkDir) {
-									case digitalMarkDirection.Vertical:
+									case digitalMarkDirection.タテ棒:
 										int tmpPositionX = Convert.ToInt32(ImageControler.ConvertMillimeterToPixel((double)adjustRect.X, horizontalResolution));
 										eachPosition = targetXY - tmpPositionX;
 										// disp2Cnt is the cross-axis distance in pixels between
@@ -1578,7 +1578,7 @@ namespace CommonReaderBL {
 										disp2Cnt = printDscY - (bmpHeight - (Convert.ToInt32(ImageControler.ConvertMillimeterToPixel((double)adjustRect.Y, verticalResolution))) - 1);
 										break;
 
-									case digitalMarkDirection.Horizonal:
+									case digitalMarkDirection.ヨコ棒:
 										// Bitmap rows are bottom-up, so millimetre Y becomes row
 										// bmpHeight - px - 1. Example: bmpHeight 1000 and 79 px
 										// give row 920.
@@ -1618,7 +1618,7 @@ namespace CommonReaderBL {
 							int nowDisp = markunitSQ.disp;
 							outRect.markValue = nowMarkValue;
 							switch (tmpMarkDir) {
-								case digitalMarkDirection.Vertical:
+								case digitalMarkDirection.タテ棒:
 									if (fixFlag == true.ToString()) {
 										// A confirmed peak sets the position from the image.
 										// "doubt" averages the image and layout positions. "False"
@@ -1631,7 +1631,7 @@ namespace CommonReaderBL {
 									}
 									outRect.Y = markunitSQ.Y;
 									break;
-								case digitalMarkDirection.Horizonal:
+								case digitalMarkDirection.ヨコ棒:
 									outRect.X = markunitSQ.X;
 									if (fixFlag == true.ToString()) {
 										outRect.Y = ImageControler.ConvertPixelToMillimeter(bmpHeight - targetXY - 1 + 0.5, verticalResolution);
@@ -1684,9 +1684,9 @@ namespace CommonReaderBL {
 									double setItenbefore = 0;
 									double setItenafter = 0;
 									switch (tmpKey) {
-										case digitalMarkHistgramDirection.DigitalMarkHistogram_Y:
-										case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket_diag:
-										case digitalMarkHistgramDirection.DigitalMarkHistogram_X:
+										case digitalMarkHistgramDirection.Y軸方向:
+										case digitalMarkHistgramDirection.Y軸方向右半分:
+										case digitalMarkHistgramDirection.X軸方向:
 											setItenbefore = (double)lastmarkValueDtSQ.First().X + beforeReset;
 											setItenafter = outRect.X - afterReset;
 
@@ -1695,9 +1695,9 @@ namespace CommonReaderBL {
 											}
 											break;
 
-										case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket:
-										case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_X:
-										case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_Y:
+										case digitalMarkHistgramDirection.X軸方向下半分:
+										case digitalMarkHistgramDirection.X軸方向上半分:
+										case digitalMarkHistgramDirection.Y軸方向左半分:
 											//ずれる前のY座標+0.5セル後ろまで
 											setItenbefore = (double)lastmarkValueDtSQ.First().Y + 0.5 + beforeReset;
 											//ずれた座標が0.5セルの所より後ろになったらだめ
@@ -1801,27 +1801,27 @@ namespace CommonReaderBL {
 			//ヒストグラム分ループ
 			for (int j = 0; !(j > peakXYList.Count - 1); j++) {
 				digitalMarkHistgramDirection tmpKey = peakXYList.Keys[j];
-				digitalMarkDirection tmpMarkDir = digitalMarkDirection.Vertical;
+				digitalMarkDirection tmpMarkDir = digitalMarkDirection.タテ棒;
 				List<string> targetMarkValue = new List<string>();
 				int dispMoveLimit = 0;
 
 
 				switch (sheetDir) {
-					case digitalMarkDirection.Vertical:
+					case digitalMarkDirection.タテ棒:
 						switch (tmpKey) {
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Y:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket_diag:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_X:
-								tmpMarkDir = digitalMarkDirection.Vertical;
+							case digitalMarkHistgramDirection.Y軸方向:
+							case digitalMarkHistgramDirection.Y軸方向右半分:
+							case digitalMarkHistgramDirection.X軸方向:
+								tmpMarkDir = digitalMarkDirection.タテ棒;
 								//3つ取得する
 								dispMoveLimit = 3;
 								break;
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket:
-								tmpMarkDir = digitalMarkDirection.Horizonal;
+							case digitalMarkHistgramDirection.X軸方向下半分:
+								tmpMarkDir = digitalMarkDirection.ヨコ棒;
 								dispMoveLimit = 2;
 								break;
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_X:
-								tmpMarkDir = digitalMarkDirection.Horizonal;
+							case digitalMarkHistgramDirection.X軸方向上半分:
+								tmpMarkDir = digitalMarkDirection.ヨコ棒;
 								if(Angle==90){
 									targetMarkValue.Add("2");
 									targetMarkValue.Add("3");
@@ -1832,8 +1832,8 @@ namespace CommonReaderBL {
 
 								dispMoveLimit = 2;
 								break;
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_Y:
-								tmpMarkDir = digitalMarkDirection.Horizonal;
+							case digitalMarkHistgramDirection.Y軸方向左半分:
+								tmpMarkDir = digitalMarkDirection.ヨコ棒;
 								if(Angle==90){
 									targetMarkValue.Add("5");
 									targetMarkValue.Add("6");
@@ -1846,21 +1846,21 @@ namespace CommonReaderBL {
 								break;
 						}
 						break;
-					case digitalMarkDirection.Horizonal:
+					case digitalMarkDirection.ヨコ棒:
 						switch (tmpKey) {
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket:
-								tmpMarkDir = digitalMarkDirection.Horizonal;
+							case digitalMarkHistgramDirection.X軸方向下半分:
+								tmpMarkDir = digitalMarkDirection.ヨコ棒;
 								//3つ取得する
 								dispMoveLimit = 3;
 								break;
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket_diag:
-								tmpMarkDir = digitalMarkDirection.Vertical;
+							case digitalMarkHistgramDirection.Y軸方向右半分:
+								tmpMarkDir = digitalMarkDirection.タテ棒;
 								targetMarkValue.Add("5");
 								targetMarkValue.Add("6");
 								dispMoveLimit = 2;
 								break;
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_X:
-								tmpMarkDir = digitalMarkDirection.Vertical;
+							case digitalMarkHistgramDirection.X軸方向:
+								tmpMarkDir = digitalMarkDirection.タテ棒;
 								targetMarkValue.Add("2");
 								targetMarkValue.Add("3");
 								dispMoveLimit = 2;
@@ -1885,22 +1885,22 @@ namespace CommonReaderBL {
 				List<DataRow> markUnitDataRow = markUnitXYList[tmpMarkDir];
 				double baseW = 0.0;
 				switch (sheetDir) {
-					case digitalMarkDirection.Vertical:
+					case digitalMarkDirection.タテ棒:
 						switch (tmpMarkDir) {
-							case digitalMarkDirection.Horizonal:
+							case digitalMarkDirection.ヨコ棒:
 								baseW = ImageControler.ConvertMillimeterToPixel(markUnitDataRow[0].Field<double>("height"), verticalResolution) * 1.5;
 								break;
-							case digitalMarkDirection.Vertical:
+							case digitalMarkDirection.タテ棒:
 								baseW = ImageControler.ConvertMillimeterToPixel(markUnitDataRow[0].Field<double>("width"), horizontalResolution) * 1.5;
 								break;
 						}
 						break;
-					case digitalMarkDirection.Horizonal:
+					case digitalMarkDirection.ヨコ棒:
 						switch (tmpMarkDir) {
-							case digitalMarkDirection.Horizonal:
+							case digitalMarkDirection.ヨコ棒:
 								baseW = ImageControler.ConvertMillimeterToPixel(markUnitDataRow[0].Field<double>("height"), verticalResolution) * 1.3;
 								break;
-							case digitalMarkDirection.Vertical:
+							case digitalMarkDirection.タテ棒:
 								baseW = ImageControler.ConvertMillimeterToPixel(markUnitDataRow[0].Field<double>("width"), horizontalResolution) * 0.8;
 								break;
 						}
@@ -1920,11 +1920,11 @@ namespace CommonReaderBL {
 						string fixFlag = peakDataTable.Rows[i].Field<string>("fixFlag");
 
 						switch (tmpMarkDir) {
-							case digitalMarkDirection.Vertical:
+							case digitalMarkDirection.タテ棒:
 								targetXY = Convert.ToInt32(peakDataTable.Rows[i].Field<short>("x")) + printDscX + 1;
 								break;
 
-							case digitalMarkDirection.Horizonal:
+							case digitalMarkDirection.ヨコ棒:
 								targetXY = Convert.ToInt32(peakDataTable.Rows[i].Field<short>("x")) + printDscY + 1;
 								break;
 
@@ -1950,13 +1950,13 @@ namespace CommonReaderBL {
 								double disp2Cnt = 0;
 
 								switch (tmpMarkDir) {
-									case digitalMarkDirection.Vertical:
+									case digitalMarkDirection.タテ棒:
 										int tmpPositionX = Convert.ToInt32(ImageControler.ConvertMillimeterToPixel((double)adjustRect.X, horizontalResolution));
 										eachPosition = targetXY - tmpPositionX;
 										disp2Cnt = printDscY - (bmpHeight - (Convert.ToInt32(ImageControler.ConvertMillimeterToPixel((double)adjustRect.Y, verticalResolution))) - 1);
 										break;
 
-									case digitalMarkDirection.Horizonal:
+									case digitalMarkDirection.ヨコ棒:
 										int tenpPositionY = bmpHeight - (Convert.ToInt32(ImageControler.ConvertMillimeterToPixel((double)adjustRect.Y, verticalResolution))) - 1;
 										eachPosition = tenpPositionY - targetXY;
 										disp2Cnt = printDscX - (Convert.ToInt32(ImageControler.ConvertMillimeterToPixel((double)adjustRect.X, horizontalResolution)));
@@ -1990,7 +1990,7 @@ namespace CommonReaderBL {
 							int nowDisp = candidateDt.Rows[c].Field<Int16>("disp");
 							increDskewResult["markValue"] = nowMarkValue;
 							switch (tmpMarkDir) {
-								case digitalMarkDirection.Vertical:
+								case digitalMarkDirection.タテ棒:
 									if (fixFlag == true.ToString()) {
 										increDskewResult["X"] = ImageControler.ConvertPixelToMillimeter(targetXY - 1 + 0.5, horizontalResolution);
 									} else if (fixFlag == "doubt") {
@@ -2000,7 +2000,7 @@ namespace CommonReaderBL {
 									}
 									increDskewResult["Y"] = candidateDt.Rows[0].Field<double>("Y");
 									break;
-								case digitalMarkDirection.Horizonal:
+								case digitalMarkDirection.ヨコ棒:
 									increDskewResult["X"] = candidateDt.Rows[c].Field<double>("X");
 									if (fixFlag == true.ToString()) {
 										increDskewResult["Y"] = ImageControler.ConvertPixelToMillimeter(bmpHeight - targetXY - 1 + 0.5, verticalResolution);
@@ -2055,9 +2055,9 @@ namespace CommonReaderBL {
 									double setItenbefore = 0;
 									double setItenafter = 0;
 									switch (tmpKey) {
-										case digitalMarkHistgramDirection.DigitalMarkHistogram_Y:
-										case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket_diag:
-										case digitalMarkHistgramDirection.DigitalMarkHistogram_X:
+										case digitalMarkHistgramDirection.Y軸方向:
+										case digitalMarkHistgramDirection.Y軸方向右半分:
+										case digitalMarkHistgramDirection.X軸方向:
 											setItenbefore = (double)ngDv[0]["X"] + beforeReset;
 											setItenafter = (double)increDskewResult["X"] - afterReset;
 
@@ -2067,9 +2067,9 @@ namespace CommonReaderBL {
 
 											break;
 
-										case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket:
-										case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_X:
-										case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_Y:
+										case digitalMarkHistgramDirection.X軸方向下半分:
+										case digitalMarkHistgramDirection.X軸方向上半分:
+										case digitalMarkHistgramDirection.Y軸方向左半分:
 											//ずれる前のY座標+0.5セル後ろまで
 											setItenbefore = (double)ngDv[0]["Y"] + 0.5 + beforeReset;
 											//ずれた座標が0.5セルの所より後ろになったらだめ
@@ -2156,7 +2156,7 @@ namespace CommonReaderBL {
 			SortedList<digitalMarkHistgramDirection, DataTable> retPeakXYList = new SortedList<digitalMarkHistgramDirection, DataTable>();
 			for (int i = 0; !(i > histList.Count - 1); i++) {
 				digitalMarkHistgramDirection key = histList.Keys[i];
-				digitalMarkDirection tDir = digitalMarkDirection.Vertical;
+				digitalMarkDirection tDir = digitalMarkDirection.タテ棒;
 				int senCnt = 0;// t枠
 				List<DataRow> markUnitXYList = new List<DataRow>();
 				double senbaba = 0;
@@ -2166,13 +2166,13 @@ namespace CommonReaderBL {
 
 				switch (sheetDirection) {
 
-					case digitalMarkDirection.Vertical:
+					case digitalMarkDirection.タテ棒:
 
 						switch (key) {
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Y:
-								tDir = digitalMarkDirection.Horizonal;
+							case digitalMarkHistgramDirection.Y軸方向:
+								tDir = digitalMarkDirection.ヨコ棒;
 								senCnt = 4;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Horizonal];
+								wList = DataRowXYList[digitalMarkDirection.ヨコ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("width"), horizontalResolution) * 0.5;
 								senbaba = 1000;
 								// When the median of this histogram is above 300, the peak bar is
@@ -2186,13 +2186,13 @@ namespace CommonReaderBL {
 								markUnitXYList = DataRowXYList[tDir];
 								break;
 
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket_diag:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_X:
-								tDir = digitalMarkDirection.Vertical;
+							case digitalMarkHistgramDirection.Y軸方向右半分:
+							case digitalMarkHistgramDirection.X軸方向:
+								tDir = digitalMarkDirection.タテ棒;
 								senCnt = 3;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Vertical];
+								wList = DataRowXYList[digitalMarkDirection.タテ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("width"), horizontalResolution) * 0.5;
-								wList = DataRowXYList[digitalMarkDirection.Vertical];
+								wList = DataRowXYList[digitalMarkDirection.タテ棒];
 								senbaba = 600;
 								if (midHistList[key] > 250) {
 									senbaba = midHistList[key];
@@ -2200,10 +2200,10 @@ namespace CommonReaderBL {
 								}
 								markUnitXYList = DataRowXYList[tDir];
 								break;
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket:
-								tDir = digitalMarkDirection.Horizonal;
+							case digitalMarkHistgramDirection.X軸方向下半分:
+								tDir = digitalMarkDirection.ヨコ棒;
 								senCnt = 4;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Horizonal];
+								wList = DataRowXYList[digitalMarkDirection.ヨコ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("width"), verticalResolution) * 0.5;
 								senbaba = 1000;
 								if (midHistList[key] > 300) {
@@ -2213,11 +2213,11 @@ namespace CommonReaderBL {
 								markUnitXYList = DataRowXYList[tDir];
 								break;
 
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_X:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_Y:
-								tDir = digitalMarkDirection.Vertical;
+							case digitalMarkHistgramDirection.X軸方向上半分:
+							case digitalMarkHistgramDirection.Y軸方向左半分:
+								tDir = digitalMarkDirection.タテ棒;
 								senCnt = 3;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Vertical];
+								wList = DataRowXYList[digitalMarkDirection.タテ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("width"), verticalResolution) * 0.5;
 								senbaba = 600;
 								if (midHistList[key] > 250) {
@@ -2228,16 +2228,16 @@ namespace CommonReaderBL {
 								break;
 						}
 						break;
-					case digitalMarkDirection.Horizonal:
+					case digitalMarkDirection.ヨコ棒:
 						switch (key) {
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Y:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket_diag:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_X:
-								tDir = digitalMarkDirection.Vertical;
+							case digitalMarkHistgramDirection.Y軸方向:
+							case digitalMarkHistgramDirection.Y軸方向右半分:
+							case digitalMarkHistgramDirection.X軸方向:
+								tDir = digitalMarkDirection.タテ棒;
 								senCnt = 3;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Vertical];
+								wList = DataRowXYList[digitalMarkDirection.タテ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("height"), verticalResolution) * 0.5;
-								wList = DataRowXYList[digitalMarkDirection.Horizonal];
+								wList = DataRowXYList[digitalMarkDirection.ヨコ棒];
 								senbaba = 600;
 								if (midHistList[key] > 250) {
 									senbaba = midHistList[key];
@@ -2246,14 +2246,14 @@ namespace CommonReaderBL {
 								markUnitXYList = DataRowXYList[tDir];
 								break;
 
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_X:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_Y:
-								tDir = digitalMarkDirection.Horizonal;
+							case digitalMarkHistgramDirection.X軸方向下半分:
+							case digitalMarkHistgramDirection.X軸方向上半分:
+							case digitalMarkHistgramDirection.Y軸方向左半分:
+								tDir = digitalMarkDirection.ヨコ棒;
 								senCnt = 4;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Horizonal];
+								wList = DataRowXYList[digitalMarkDirection.ヨコ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("width"), horizontalResolution) * 0.5;
-								wList = DataRowXYList[digitalMarkDirection.Vertical];
+								wList = DataRowXYList[digitalMarkDirection.タテ棒];
 								senbaba = 1000;
 								if (midHistList[key] > 300) {
 									senbaba = midHistList[key];
@@ -2439,7 +2439,7 @@ namespace CommonReaderBL {
 			SortedList<digitalMarkHistgramDirection, List<peak>> retPeakXYList = new SortedList<digitalMarkHistgramDirection, List<peak>>();
 			for (int i = 0; !(i > histList.Count - 1); i++) {
 				digitalMarkHistgramDirection key = histList.Keys[i];
-				digitalMarkDirection tDir = digitalMarkDirection.Vertical;
+				digitalMarkDirection tDir = digitalMarkDirection.タテ棒;
 				int senCnt = 0;// t枠
 				List<DataRow> markUnitXYList = new List<DataRow>();
 				double senbaba = 0;
@@ -2449,13 +2449,13 @@ namespace CommonReaderBL {
 
 				switch (sheetDirection) {
 
-					case digitalMarkDirection.Vertical:
+					case digitalMarkDirection.タテ棒:
 
 						switch (key) {
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Y:
-								tDir = digitalMarkDirection.Horizonal;
+							case digitalMarkHistgramDirection.Y軸方向:
+								tDir = digitalMarkDirection.ヨコ棒;
 								senCnt = 4;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Horizonal];
+								wList = DataRowXYList[digitalMarkDirection.ヨコ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("width"), horizontalResolution) * 0.5;
 								senbaba = 1000;
 								if (midHistList[key] > 300) {
@@ -2466,13 +2466,13 @@ namespace CommonReaderBL {
 								markUnitXYList = DataRowXYList[tDir];
 								break;
 
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket_diag:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_X:
-								tDir = digitalMarkDirection.Vertical;
+							case digitalMarkHistgramDirection.Y軸方向右半分:
+							case digitalMarkHistgramDirection.X軸方向:
+								tDir = digitalMarkDirection.タテ棒;
 								senCnt = 3;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Vertical];
+								wList = DataRowXYList[digitalMarkDirection.タテ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("width"), horizontalResolution) * 0.5;
-								wList = DataRowXYList[digitalMarkDirection.Vertical];
+								wList = DataRowXYList[digitalMarkDirection.タテ棒];
 								senbaba = 600;
 								if (midHistList[key] > 250) {
 									senbaba = midHistList[key];
@@ -2480,10 +2480,10 @@ namespace CommonReaderBL {
 								}
 								markUnitXYList = DataRowXYList[tDir];
 								break;
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket:
-								tDir = digitalMarkDirection.Horizonal;
+							case digitalMarkHistgramDirection.X軸方向下半分:
+								tDir = digitalMarkDirection.ヨコ棒;
 								senCnt = 4;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Horizonal];
+								wList = DataRowXYList[digitalMarkDirection.ヨコ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("width"), verticalResolution) * 0.5;
 								senbaba = 1000;
 								if (midHistList[key] > 300) {
@@ -2493,11 +2493,11 @@ namespace CommonReaderBL {
 								markUnitXYList = DataRowXYList[tDir];
 								break;
 
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_X:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_Y:
-								tDir = digitalMarkDirection.Vertical;
+							case digitalMarkHistgramDirection.X軸方向上半分:
+							case digitalMarkHistgramDirection.Y軸方向左半分:
+								tDir = digitalMarkDirection.タテ棒;
 								senCnt = 3;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Vertical];
+								wList = DataRowXYList[digitalMarkDirection.タテ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("width"), verticalResolution) * 0.5;
 								senbaba = 600;
 								if (midHistList[key] > 250) {
@@ -2508,16 +2508,16 @@ namespace CommonReaderBL {
 								break;
 						}
 						break;
-					case digitalMarkDirection.Horizonal:
+					case digitalMarkDirection.ヨコ棒:
 						switch (key) {
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Y:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket_diag:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_X:
-								tDir = digitalMarkDirection.Vertical;
+							case digitalMarkHistgramDirection.Y軸方向:
+							case digitalMarkHistgramDirection.Y軸方向右半分:
+							case digitalMarkHistgramDirection.X軸方向:
+								tDir = digitalMarkDirection.タテ棒;
 								senCnt = 3;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Vertical];
+								wList = DataRowXYList[digitalMarkDirection.タテ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("height"), verticalResolution) * 0.5;
-								wList = DataRowXYList[digitalMarkDirection.Horizonal];
+								wList = DataRowXYList[digitalMarkDirection.ヨコ棒];
 								senbaba = 600;
 								if (midHistList[key] > 250) {
 									senbaba = midHistList[key];
@@ -2526,14 +2526,14 @@ namespace CommonReaderBL {
 								markUnitXYList = DataRowXYList[tDir];
 								break;
 
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_X:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_Y:
-								tDir = digitalMarkDirection.Horizonal;
+							case digitalMarkHistgramDirection.X軸方向下半分:
+							case digitalMarkHistgramDirection.X軸方向上半分:
+							case digitalMarkHistgramDirection.Y軸方向左半分:
+								tDir = digitalMarkDirection.ヨコ棒;
 								senCnt = 4;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Horizonal];
+								wList = DataRowXYList[digitalMarkDirection.ヨコ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("width"), horizontalResolution) * 0.5;
-								wList = DataRowXYList[digitalMarkDirection.Vertical];
+								wList = DataRowXYList[digitalMarkDirection.タテ棒];
 								senbaba = 1000;
 								if (midHistList[key] > 300) {
 									senbaba = midHistList[key];
@@ -2690,7 +2690,7 @@ namespace CommonReaderBL {
 			SortedList<digitalMarkHistgramDirection, List<peak>> retPeakXYList = new SortedList<digitalMarkHistgramDirection, List<peak>>();
 			for (int i = 0; !(i > histList.Count - 1); i++) {
 				digitalMarkHistgramDirection key = histList.Keys[i];
-				digitalMarkDirection tDir = digitalMarkDirection.Vertical;
+				digitalMarkDirection tDir = digitalMarkDirection.タテ棒;
 				int senCnt = 0;// t枠
 				List<DataRow> markUnitXYList = new List<DataRow>();
 				double enableW = 0;
@@ -2708,12 +2708,12 @@ namespace CommonReaderBL {
 				var hentaiSQ = new List<peak>();
 
 				switch (sheetDirection) {
-					case digitalMarkDirection.Vertical:
+					case digitalMarkDirection.タテ棒:
 						switch (key) {
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Y:
-								tDir = digitalMarkDirection.Horizonal;
+							case digitalMarkHistgramDirection.Y軸方向:
+								tDir = digitalMarkDirection.ヨコ棒;
 								senCnt = 4;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Horizonal];
+								wList = DataRowXYList[digitalMarkDirection.ヨコ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("width"), horizontalResolution) * 0.5;//横幅
 								// Example: median 1200 is above 1000, so enableW = 2000 and the
 								// second bar = 1600. A median of 900 keeps 1700 and 1360.
@@ -2725,13 +2725,13 @@ namespace CommonReaderBL {
 								markUnitXYList = DataRowXYList[tDir];
 								break;
 
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket_diag:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_X:
-								tDir = digitalMarkDirection.Vertical;
+							case digitalMarkHistgramDirection.Y軸方向右半分:
+							case digitalMarkHistgramDirection.X軸方向:
+								tDir = digitalMarkDirection.タテ棒;
 								senCnt = 3;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Vertical];
+								wList = DataRowXYList[digitalMarkDirection.タテ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("width"), horizontalResolution) * 0.5;
-								wList = DataRowXYList[digitalMarkDirection.Vertical];
+								wList = DataRowXYList[digitalMarkDirection.タテ棒];
 								enableW = 1500;
 								if (tmpHist > 800) {
 									enableW = tmpHist;
@@ -2739,10 +2739,10 @@ namespace CommonReaderBL {
 								}
 								markUnitXYList = DataRowXYList[tDir];
 								break;
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket:
-								tDir = digitalMarkDirection.Horizonal;
+							case digitalMarkHistgramDirection.X軸方向下半分:
+								tDir = digitalMarkDirection.ヨコ棒;
 								senCnt = 4;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Horizonal];
+								wList = DataRowXYList[digitalMarkDirection.ヨコ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("width"), verticalResolution) * 0.5;
 								enableW = 1700;
 								if (tmpHist > 1000) {
@@ -2752,11 +2752,11 @@ namespace CommonReaderBL {
 								markUnitXYList = DataRowXYList[tDir];
 								break;
 
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_X:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_Y:
-								tDir = digitalMarkDirection.Vertical;
+							case digitalMarkHistgramDirection.X軸方向上半分:
+							case digitalMarkHistgramDirection.Y軸方向左半分:
+								tDir = digitalMarkDirection.タテ棒;
 								senCnt = 3;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Vertical];
+								wList = DataRowXYList[digitalMarkDirection.タテ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("width"), verticalResolution) * 0.5;
 								enableW = 1500;
 								if (tmpHist > 800) {
@@ -2767,16 +2767,16 @@ namespace CommonReaderBL {
 								break;
 						}
 						break;
-					case digitalMarkDirection.Horizonal:
+					case digitalMarkDirection.ヨコ棒:
 						switch (key) {
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Y:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket_diag:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_X:
-								tDir = digitalMarkDirection.Vertical;
+							case digitalMarkHistgramDirection.Y軸方向:
+							case digitalMarkHistgramDirection.Y軸方向右半分:
+							case digitalMarkHistgramDirection.X軸方向:
+								tDir = digitalMarkDirection.タテ棒;
 								senCnt = 3;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Vertical];
+								wList = DataRowXYList[digitalMarkDirection.タテ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("width"), horizontalResolution) * 0.5;
-								wList = DataRowXYList[digitalMarkDirection.Horizonal];
+								wList = DataRowXYList[digitalMarkDirection.ヨコ棒];
 								enableW = 1700;
 								if (tmpHist > 1000) {
 									enableW = tmpHist;
@@ -2785,14 +2785,14 @@ namespace CommonReaderBL {
 								markUnitXYList = DataRowXYList[tDir];
 								break;
 
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_X:
-							case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_Y:
-								tDir = digitalMarkDirection.Horizonal;
+							case digitalMarkHistgramDirection.X軸方向下半分:
+							case digitalMarkHistgramDirection.X軸方向上半分:
+							case digitalMarkHistgramDirection.Y軸方向左半分:
+								tDir = digitalMarkDirection.ヨコ棒;
 								senCnt = 4;//子枠の数
-								wList = DataRowXYList[digitalMarkDirection.Horizonal];
+								wList = DataRowXYList[digitalMarkDirection.ヨコ棒];
 								baseW = ImageControler.ConvertMillimeterToPixel(wList[0].Field<double>("height"), verticalResolution) * 0.5;
-								wList = DataRowXYList[digitalMarkDirection.Vertical];
+								wList = DataRowXYList[digitalMarkDirection.タテ棒];
 								enableW = 1500;
 								if (tmpHist > 800) {
 									enableW = tmpHist;
@@ -2921,30 +2921,30 @@ namespace CommonReaderBL {
 			var outRect = new histSearchArea();
 
 			switch (dmDirection) {
-				case digitalMarkDirection.Vertical:
+				case digitalMarkDirection.タテ棒:
 					//始点から終点まで
-					outRect = getHistSearchAreaTableDr_Test(bmpHeight, horizontalResolution, verticalResolution,sXY_mm.X, eXY_mm.Y, eXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.DigitalMarkHistogram_Y);
+					outRect = getHistSearchAreaTableDr_Test(bmpHeight, horizontalResolution, verticalResolution,sXY_mm.X, eXY_mm.Y, eXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.Y軸方向);
 					retList.Add(outRect);
 
 					//始点から中間点まで
-					outRect = getHistSearchAreaTableDr_Test(bmpHeight, horizontalResolution, verticalResolution,sXY_mm.X, eXY_mm.Y, midXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_Y);
+					outRect = getHistSearchAreaTableDr_Test(bmpHeight, horizontalResolution, verticalResolution,sXY_mm.X, eXY_mm.Y, midXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.Y軸方向左半分);
 					retList.Add(outRect);
 
 					//中間点から終点まで
-					outRect = getHistSearchAreaTableDr_Test(bmpHeight, horizontalResolution, verticalResolution,midXY_mm.X, eXY_mm.Y, eXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_X);
+					outRect = getHistSearchAreaTableDr_Test(bmpHeight, horizontalResolution, verticalResolution,midXY_mm.X, eXY_mm.Y, eXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.X軸方向上半分);
 					retList.Add(outRect);
 					break;
-				case digitalMarkDirection.Horizonal:
+				case digitalMarkDirection.ヨコ棒:
 					//始点から終点まで
-					outRect = getHistSearchAreaTableDr_Test(bmpHeight, horizontalResolution, verticalResolution,sXY_mm.X, eXY_mm.Y, eXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket);
+					outRect = getHistSearchAreaTableDr_Test(bmpHeight, horizontalResolution, verticalResolution,sXY_mm.X, eXY_mm.Y, eXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.X軸方向下半分);
 					retList.Add(outRect);
 
 					//中間点まで
-					outRect = getHistSearchAreaTableDr_Test(bmpHeight, horizontalResolution, verticalResolution,sXY_mm.X, eXY_mm.Y, eXY_mm.X, midXY_mm.Y, digitalMarkHistgramDirection.DigitalMarkHistogram_X);
+					outRect = getHistSearchAreaTableDr_Test(bmpHeight, horizontalResolution, verticalResolution,sXY_mm.X, eXY_mm.Y, eXY_mm.X, midXY_mm.Y, digitalMarkHistgramDirection.X軸方向);
 					retList.Add(outRect);
 
 					//中間点から
-					outRect = getHistSearchAreaTableDr_Test(bmpHeight, horizontalResolution, verticalResolution,sXY_mm.X, midXY_mm.Y, eXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket_diag);
+					outRect = getHistSearchAreaTableDr_Test(bmpHeight, horizontalResolution, verticalResolution,sXY_mm.X, midXY_mm.Y, eXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.Y軸方向右半分);
 					retList.Add(outRect);
 					break;
 			}
@@ -2964,36 +2964,36 @@ namespace CommonReaderBL {
 
 			DataRow outRect;
 			switch (dmDirection) {
-				case digitalMarkDirection.Vertical:
+				case digitalMarkDirection.タテ棒:
 					//始点から終点まで
 					outRect = histSearchAreaDt.NewRow();
-					outRect = getHistSearchAreaTableDr(bmpHeight, horizontalResolution, verticalResolution, outRect, sXY_mm.X, eXY_mm.Y, eXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.DigitalMarkHistogram_Y);
+					outRect = getHistSearchAreaTableDr(bmpHeight, horizontalResolution, verticalResolution, outRect, sXY_mm.X, eXY_mm.Y, eXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.Y軸方向);
 					histSearchAreaDt.Rows.Add(outRect);
 
 					//始点から中間点まで
 					outRect = histSearchAreaDt.NewRow();
-					outRect = getHistSearchAreaTableDr(bmpHeight, horizontalResolution, verticalResolution, outRect, sXY_mm.X, eXY_mm.Y, midXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_Y);
+					outRect = getHistSearchAreaTableDr(bmpHeight, horizontalResolution, verticalResolution, outRect, sXY_mm.X, eXY_mm.Y, midXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.Y軸方向左半分);
 					histSearchAreaDt.Rows.Add(outRect);
 
 					//中間点から終点まで
 					outRect = histSearchAreaDt.NewRow();
-					outRect = getHistSearchAreaTableDr(bmpHeight, horizontalResolution, verticalResolution, outRect, midXY_mm.X, eXY_mm.Y, eXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_X);
+					outRect = getHistSearchAreaTableDr(bmpHeight, horizontalResolution, verticalResolution, outRect, midXY_mm.X, eXY_mm.Y, eXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.X軸方向上半分);
 					histSearchAreaDt.Rows.Add(outRect);
 					break;
-				case digitalMarkDirection.Horizonal:
+				case digitalMarkDirection.ヨコ棒:
 					//始点から終点まで
 					outRect = histSearchAreaDt.NewRow();
-					outRect = getHistSearchAreaTableDr(bmpHeight, horizontalResolution, verticalResolution, outRect, sXY_mm.X, eXY_mm.Y, eXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket);
+					outRect = getHistSearchAreaTableDr(bmpHeight, horizontalResolution, verticalResolution, outRect, sXY_mm.X, eXY_mm.Y, eXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.X軸方向下半分);
 					histSearchAreaDt.Rows.Add(outRect);
 
 					//中間点まで
 					outRect = histSearchAreaDt.NewRow();
-					outRect = getHistSearchAreaTableDr(bmpHeight, horizontalResolution, verticalResolution, outRect, sXY_mm.X, eXY_mm.Y, eXY_mm.X, midXY_mm.Y, digitalMarkHistgramDirection.DigitalMarkHistogram_X);
+					outRect = getHistSearchAreaTableDr(bmpHeight, horizontalResolution, verticalResolution, outRect, sXY_mm.X, eXY_mm.Y, eXY_mm.X, midXY_mm.Y, digitalMarkHistgramDirection.X軸方向);
 					histSearchAreaDt.Rows.Add(outRect);
 
 					//中間点から
 					outRect = histSearchAreaDt.NewRow();
-					outRect = getHistSearchAreaTableDr(bmpHeight, horizontalResolution, verticalResolution, outRect, sXY_mm.X, midXY_mm.Y, eXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket_diag);
+					outRect = getHistSearchAreaTableDr(bmpHeight, horizontalResolution, verticalResolution, outRect, sXY_mm.X, midXY_mm.Y, eXY_mm.X, sXY_mm.Y, digitalMarkHistgramDirection.Y軸方向右半分);
 					histSearchAreaDt.Rows.Add(outRect);
 					break;
 			}
@@ -3137,9 +3137,9 @@ namespace CommonReaderBL {
 			int[] dbHistArray = new int[0];
 			int hstcnt = 0;
 			switch (dmdir) {
-				case digitalMarkHistgramDirection.DigitalMarkHistogram_Y:
-				case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket_diag:
-				case digitalMarkHistgramDirection.DigitalMarkHistogram_X:
+				case digitalMarkHistgramDirection.Y軸方向:
+				case digitalMarkHistgramDirection.Y軸方向右半分:
+				case digitalMarkHistgramDirection.X軸方向:
 					//X方向に1列ずつ積分値を取る
 					Array.Resize(ref dbHistArray, endX - startX);
 					for (int x = startX; !(x > endX - 1); x++) {
@@ -3154,9 +3154,9 @@ namespace CommonReaderBL {
 						hstcnt++;
 					}
 					break;
-				case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket:
-				case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_X:
-				case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_Y:
+				case digitalMarkHistgramDirection.X軸方向下半分:
+				case digitalMarkHistgramDirection.X軸方向上半分:
+				case digitalMarkHistgramDirection.Y軸方向左半分:
 					//Y方向に1行ずつ積分値を取る
 					Array.Resize(ref dbHistArray, endY - startY);
 					for (int y = startY; !(y > endY - 1); y++) {
@@ -3183,9 +3183,9 @@ namespace CommonReaderBL {
 			List<peak> dbHistArray = new List<peak>();
 			int hstcnt = 0;
 			switch (dmdir) {
-				case digitalMarkHistgramDirection.DigitalMarkHistogram_Y:
-				case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket_diag:
-				case digitalMarkHistgramDirection.DigitalMarkHistogram_X:
+				case digitalMarkHistgramDirection.Y軸方向:
+				case digitalMarkHistgramDirection.Y軸方向右半分:
+				case digitalMarkHistgramDirection.X軸方向:
 					//X方向に3列ずつ積分値を取る
 					for (int x = startX + 1; !(x > endX - 2); x++) {
 						var tmpPeak=new peak();
@@ -3202,9 +3202,9 @@ namespace CommonReaderBL {
 						hstcnt++;
 					}
 					break;
-				case digitalMarkHistgramDirection.DigitalMarkHistogram_clear_hyakket:
-				case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_X:
-				case digitalMarkHistgramDirection.DigitalMarkHistogram_Diag_Y:
+				case digitalMarkHistgramDirection.X軸方向下半分:
+				case digitalMarkHistgramDirection.X軸方向上半分:
+				case digitalMarkHistgramDirection.Y軸方向左半分:
 					//Y方向に3行ずつ積分値を取る
 					for (int y = startY + 1; !(y > endY - 2); y++) {
 						var tmpPeak=new peak();
@@ -3278,7 +3278,7 @@ namespace CommonReaderBL {
 				markUnits2 = sheetInfoEntity.GetMarkUnits((int)markArea2.Field<Int64>("ID"));
 
 				switch (dmDirection) {
-					case digitalMarkDirection.Horizonal:
+					case digitalMarkDirection.ヨコ棒:
 						// Horizontal layouts use the second unit and the second-to-last unit. Each
 						// area needs at least two units.
 						DataRow MarkUnit1 = markUnits1[1];
@@ -3303,7 +3303,7 @@ namespace CommonReaderBL {
 						tmpRet.Y = tmpRet.Y + tmpRet.Height + tmpRet.Width;
 						break;
 
-					case digitalMarkDirection.Vertical:
+					case digitalMarkDirection.タテ棒:
 						MarkUnit1 = markUnits1[markUnits1.Length - 1];
 						MarkUnit2 = markUnits2[0];
 						ret = new RectangleF((float)MarkUnit1.Field<double>("x"),
@@ -3471,9 +3471,9 @@ namespace CommonReaderBL {
 			markUnits1 = sheetInfoEntity.GetMarkUnits((int)markArea1.Field<Int64>("ID"));
 
 			switch (dmDirection) {
-				case digitalMarkDirection.Horizonal:
+				case digitalMarkDirection.ヨコ棒:
 					break;
-				case digitalMarkDirection.Vertical:
+				case digitalMarkDirection.タテ棒:
 					DataRow MarkUnit1 = markUnits1[markUnits1.Length-1];
 					DataRow MarkUnit2 = markUnits1[0];
 

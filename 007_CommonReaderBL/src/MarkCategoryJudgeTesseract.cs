@@ -124,14 +124,14 @@ namespace CommonReaderBL
             RectangleF rotatedRect = new RectangleF();
             switch (angle)
             {
-                case Angle.deg0:
+                case Angle.degrees0:
                     rotatedRect = pixRect;
                     break;
-                case Angle.deg90:
+                case Angle.degrees90:
                     throw new NotImplementedException("テストしてないよ。");
-                case Angle.deg180:
+                case Angle.degrees180:
                     throw new NotImplementedException("テストしてないよ。");
-                case Angle.deg270:
+                case Angle.degrees270:
                     throw new NotImplementedException("テストしてないよ。");
                 default:
                     throw new NotImplementedException();
@@ -148,14 +148,14 @@ namespace CommonReaderBL
         {
             switch (angle)
             {
-                case Angle.deg0:
+                case Angle.degrees0:
                     //何もしない。
                     break;
-                case Angle.deg90:
+                case Angle.degrees90:
                     throw new NotImplementedException("テストしてないよ。");
-                case Angle.deg180:
+                case Angle.degrees180:
                     throw new NotImplementedException("テストしてないよ。");
-                case Angle.deg270:
+                case Angle.degrees270:
                     throw new NotImplementedException("テストしてないよ。");
                 default:
                     throw new NotImplementedException();

@@ -34,16 +34,16 @@ namespace CommonReaderBL
     {
       switch (unitType)
       {
-        case MarkUnitType.Oval:
+        case MarkUnitType.oval:
           return new MarkUnitJudge_oval();
-        case MarkUnitType.Check:
+        case MarkUnitType.check:
           return new MarkUnitJudge_check();
-        case MarkUnitType.Segment:
+        case MarkUnitType.digital:
           return new MarkUnitJudge_segment();
-        case MarkUnitType.FreeField:
+        case MarkUnitType.freeField:
           // ★ フリーフィールドは判定 ★//
           return new MarkUnitJudge_FreeField();
-        case MarkUnitType.NonMarkArea:
+        case MarkUnitType.freeField:
           // ★ 無判定 ★//
           break;
       }

@@ -304,7 +304,7 @@ namespace CommonReaderBL
         {
             //B = Black の略
             double unitJudgeValueForB = unitValue.JudgeValue;
-            double thresholdForB = threshold[Enums.MarkUnitType.mark_checkItems];
+            double thresholdForB = threshold[Enums.MarkUnitType.check];
             // A unit counts as marked only when its score is strictly above the threshold.
             if (CheckUnitMarked(unitJudgeValueForB, thresholdForB))
             {

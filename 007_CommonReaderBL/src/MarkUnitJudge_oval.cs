@@ -522,7 +522,7 @@ namespace CommonReaderBL
             //判定値
             double judgeValue = unitValue.JudgeValue;
             //しきい値
-            double thresholdValue = threshold[(MarkUnitType)(int)MarkUnitType.RECTANGLE];
+            double thresholdValue = threshold[(MarkUnitType)(int)MarkUnitType.check];
             //ユニットが記入済か
             if (CheckUnitMarked(judgeValue, thresholdValue))
             {

@@ -118,7 +118,7 @@ namespace CommonReaderBL
         dvY = peakXYDv.Y;
         switch (dmDirection)
         {
-          case digitalMarkDirection.FirstLine:
+          case digitalMarkDirection.ヨコ棒:
             unitHeight = peakXYDv.H;
             if (isDebugMode)
             {
@@ -131,7 +131,7 @@ namespace CommonReaderBL
               DebugImageCreator.debugImageCreator.DrawRectangle(Color.Red, Convert.ToInt32(segDotX), Convert.ToInt32(segDotY), Convert.ToInt32(segDotWidth), Convert.ToInt32(segDotHeight));
             }
             break;
-          case digitalMarkDirection.DefinedArea:
+          case digitalMarkDirection.タテ棒:
             unitWidth = peakXYDv.W;
             if (isDebugMode)
             {
@@ -167,7 +167,7 @@ namespace CommonReaderBL
     /// </summary>
     private digitalMarkDirection getDigitalMarkDirection(string markValue, int Angle)
     {
-      digitalMarkDirection dmDirection = digitalMarkDirection.DefinedArea;
+      digitalMarkDirection dmDirection = digitalMarkDirection.タテ棒;
       switch (markValue)
       {
         case "1":
@@ -177,12 +177,12 @@ namespace CommonReaderBL
           {
             case 0:
             case 180:
-              dmDirection = digitalMarkDirection.DefinedArea;
+              dmDirection = digitalMarkDirection.タテ棒;
               break;
             case 90:
             case 270:
             case -90:
-              dmDirection = digitalMarkDirection.FirstLine;
+              dmDirection = digitalMarkDirection.ヨコ棒;
               break;
           }
           break;
@@ -194,12 +194,12 @@ namespace CommonReaderBL
           {
             case 0:
             case 180:
-              dmDirection = digitalMarkDirection.FirstLine;
+              dmDirection = digitalMarkDirection.ヨコ棒;
               break;
             case 90:
             case 270:
             case -90:
-              dmDirection = digitalMarkDirection.DefinedArea;
+              dmDirection = digitalMarkDirection.タテ棒;
               break;
           }
           break;
@@ -244,7 +244,7 @@ namespace CommonReaderBL
       int Mdata_Pd = 0;
       switch (dmDirection)
       {
-        case digitalMarkDirection.DefinedArea:
+        case digitalMarkDirection.タテ棒:
           // Moves 0.5 mm in from the start of the stroke, because 1 mm is taken off the length
           // below.
           unitX_pixel += Convert.ToInt32(ImageControler.ConvertMillimeterToPixel(0.5d, horizontalResolution));
@@ -327,7 +327,7 @@ namespace CommonReaderBL
           unitY_pixel = bestUnitY_pixel;
           break;
 
-        case digitalMarkDirection.FirstLine:
+        case digitalMarkDirection.ヨコ棒:
           // Starts 0.5 mm plus one row inside the stroke end, because 0.8 mm is taken off the
           // length.
           unitY_pixel -= Convert.ToInt32(ImageControler.ConvertMillimeterToPixel(0.5d, verticalResolution) + 1);

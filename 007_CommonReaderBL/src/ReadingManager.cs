@@ -339,10 +339,10 @@ namespace CommonReaderBL
             {
                 switch (readSettingEntity.GetConnectScanSnapMode())
                 {
-                    case Definition.Enums.ConnectScanSnapMode.全自動:
+                    case Definition.Enums.ConnectScanSnapMode.autoScan:
                         setStartStopButtonEnableAction(false);
                         break;
-                    case Definition.Enums.ConnectScanSnapMode.手動:
+                    case Definition.Enums.ConnectScanSnapMode.scanSettingOnly:
                         ScanSnapConnectorBL.ScanSettingWriter scanSettingWriter = new ScanSnapConnectorBL.ScanSettingWriter();
                         scanSettingWriter.WriteSetting(readSettingEntity.GetWatchDirectoryPath(), ss.label, Assembly.GetEntryAssembly().Location, new ClassNameGetter().GetClassName(readingForm.Text), sheetSideCount, ss.ifVersion);
                         break;
@@ -355,7 +355,7 @@ namespace CommonReaderBL
             // パターン・クオリティ設定の「スキャナ配信・記述式」設置に伴って作成した判定
             switch (sheetReadingMode_DownloadSheet)
             {
-                case Definition.Enums.readSheettype_DownloadSheet.Noarl:
+                case Definition.Enums.readSheettype_DownloadSheet.normal:
                     tokenSource = new CancellationTokenSource();
                     // The worker starts before TWAIN is set up so it is already polling the watch
                     // folder when the first scanned page arrives.
@@ -367,7 +367,7 @@ namespace CommonReaderBL
                     }
                     break;
                 //ダウンロードしたシートのデータを取得する
-                case Definition.Enums.readSheettype_DownloadSheet.DownloadSheet:
+                case Definition.Enums.readSheettype_DownloadSheet.GoogleClassroomSheet:
                     // Download reading repeats by itself, so start/stop stays disabled until it
                     // ends.
                     setStartStopButtonEnableAction(false);      //スキャナ配信・選択式、スキャナ配信・記述式の読み取り、は自動繰り返しとなるので、スタート・ストップボタンを無効化しておく
@@ -467,7 +467,7 @@ namespace CommonReaderBL
         {
             return !entity.GetUsesTwainScanner()
                 && readSettingEntity.GetConnectScanSnap()
-                && readSettingEntity.GetConnectScanSnapMode() == Definition.Enums.ConnectScanSnapMode.全自動;
+                && readSettingEntity.GetConnectScanSnapMode() == Definition.Enums.ConnectScanSnapMode.autoScan;
         }
 
         //画像補正準備
@@ -544,7 +544,7 @@ namespace CommonReaderBL
                 var imageFileGetter = new ImageFileGetter();
 
                 #region 画像補正準備
-                if (scannedDataEntity.isFrameLess && sheetReadingMode == Definition.Enums.readSheettype.Noarl)
+                if (scannedDataEntity.isFrameLess && sheetReadingMode == Definition.Enums.readSheettype.normal)
                 {
                     imageAlignerInfoList = PreparationImageAligner();
                 }
@@ -608,15 +608,15 @@ namespace CommonReaderBL
                     switch (this.sheetReadingMode)
                     {
                         //パターン選択
-                        case Definition.Enums.readSheettype.Handwritten:
-                        case Definition.Enums.readSheettype.Message:
+                        case Definition.Enums.readSheettype.freeFormatCorrectSheet:
+                        case Definition.Enums.readSheettype.normal:
                             // sheetImageType is a bit set: handwritten and message modes add 4,
                             // section mode adds 4 and 8 (value | 12); other modes leave the value
                             // as it is.
                             imageFileRow.SetField<long>("sheetImageType", imageFileRow.Field<long>("sheetImageType") | 4L);
                             break;
                         //区画選択
-                        case Definition.Enums.readSheettype.Kukaku:
+                        case Definition.Enums.readSheettype.normal:
                             imageFileRow.SetField<long>("sheetImageType", imageFileRow.Field<long>("sheetImageType") | 4L | 8L);
                             break;
                     }
@@ -1116,7 +1116,7 @@ namespace CommonReaderBL
                 var imageFileGetter = new ImageFileGetter();
 
                 #region 画像補正準備
-                if (scannedDataEntity.isFrameLess && sheetReadingMode == Definition.Enums.readSheettype.Noarl)
+                if (scannedDataEntity.isFrameLess && sheetReadingMode == Definition.Enums.readSheettype.normal)
                 {
                     imageAlignerInfoList = PreparationImageAligner();
                 }
@@ -1217,12 +1217,12 @@ namespace CommonReaderBL
                     switch (sheetReadingMode)
                     {
                         //パターン選択
-                        case Definition.Enums.readSheettype.Handwritten:
-                        case Definition.Enums.readSheettype.Message:
+                        case Definition.Enums.readSheettype.freeFormatCorrectSheet:
+                        case Definition.Enums.readSheettype.normal:
                             imageFileRow.SetField<long>("sheetImageType", imageFileRow.Field<long>("sheetImageType") | 4L);
                             break;
                         //区画選択
-                        case Definition.Enums.readSheettype.Kukaku:
+                        case Definition.Enums.readSheettype.normal:
                             imageFileRow.SetField<long>("sheetImageType", imageFileRow.Field<long>("sheetImageType") | 4L | 8L);
                             break;
                     }
@@ -1730,7 +1730,7 @@ namespace CommonReaderBL
             //シートが足りてないのをエラー扱いにする
             foreach (var row in readErrorPageSheet)
             {
-                row.SetField<long>("readErrorType", (long)Definition.Enums.ReadErrorType.NotEnoughPageSheet);
+                row.SetField<long>("readErrorType", (long)Definition.Enums.ReadErrorType.PageError);
             }
 
             return readErrorPageSheet;
@@ -1998,7 +1998,7 @@ namespace CommonReaderBL
 
             // A page-2 image flagged as missing pages on a two-page, two-sided sheet means page 2
             // arrived with no page 1 before it, which is taken as back side read first.
-            if (readErrorType == Definition.Enums.ReadErrorType.NotEnoughPageSheet && pageNumber == 2)
+            if (readErrorType == Definition.Enums.ReadErrorType.PageError && pageNumber == 2)
             {
                 //取得したシート用紙種別ページ
                 var scannedDataPageID = Convert.ToInt32(targetImageFileRow.Field<object>("scannedDataPageID"));

@@ -92,7 +92,7 @@ namespace CommonReaderBL
 
             // Judging only runs on pages that were read without error. Empty readers from
             // ReadOneSheetPage never reach the null byte array.
-            if (readErrorType == ReadErrorType.なし)
+            if (readErrorType == ReadErrorType.NoError)
             {
                 try
                 {
@@ -113,8 +113,8 @@ namespace CommonReaderBL
                     }
                     logfile = Path.Combine(logfile, "Log");
                     Core.OutputException.OutputExceptionFile(ex, logfile, true);
-                    imageFileRow.SetField<long>("readErrorType", (long)ReadErrorType.許容外のエラー);
-                    readErrorType = ReadErrorType.許容外のエラー;
+                    imageFileRow.SetField<long>("readErrorType", (long)ReadErrorType.SheetTypeError);
+                    readErrorType = ReadErrorType.SheetTypeError;
                 }
             }
 
@@ -140,7 +140,7 @@ namespace CommonReaderBL
 
             try
             {
-                if (readErrorType == ReadErrorType.なし)
+                if (readErrorType == ReadErrorType.NoError)
                 {
                     // Recognition runs only when this page has handwriting groups, and uses the
                     // line-removed image built from the temporary file.
@@ -171,7 +171,7 @@ namespace CommonReaderBL
                 Core.OutputException.OutputExceptionFile(ex, logfile, true);
                 // The local readErrorType is not updated here, but counting reads the row, so this
                 // error is still counted.
-                imageFileRow.SetField<long>("readErrorType", (long)ReadErrorType.許容外のエラー);
+                imageFileRow.SetField<long>("readErrorType", (long)ReadErrorType.SheetTypeError);
             }
 
 
@@ -191,8 +191,8 @@ namespace CommonReaderBL
                 }
                 logfile = Path.Combine(logfile, "Log");
                 Core.OutputException.OutputExceptionFile(ex, logfile, true);
-                imageFileRow.SetField<long>("readErrorType", (long)ReadErrorType.画像ファイルの移動失敗);
-                readErrorType = ReadErrorType.画像ファイルの移動失敗;
+                imageFileRow.SetField<long>("readErrorType", (long)ReadErrorType.FailureMoveImageFile);
+                readErrorType = ReadErrorType.FailureMoveImageFile;
             }
 
             GetReadCount(out successCount, out ErrorImageFileRows, imageFileRow, scannedDataEntity, CountSuccsessCount, baseSheetType);
@@ -246,24 +246,24 @@ namespace CommonReaderBL
                 switch (markUnitType)
                 {
                     //丸
-                    case MarkUnitType.丸:
+                    case MarkUnitType.oval:
                         {
                             double thresholdOval = double.Parse(Core.ConfigControler.GetUserConfigOrApplicationConfigValue("ThresholdOval", 0.ToString()));
-                            thresholds.Add(MarkUnitType.丸, thresholdOval);
+                            thresholds.Add(MarkUnitType.oval, thresholdOval);
                         }
                         break;
                     //チェック
-                    case MarkUnitType.チェック:
+                    case MarkUnitType.check:
                         {
                             double thresholdCheck = double.Parse(Core.ConfigControler.GetUserConfigOrApplicationConfigValue("ThresholdCheck", 0.ToString()));
-                            thresholds.Add(MarkUnitType.チェック, thresholdCheck);
+                            thresholds.Add(MarkUnitType.check, thresholdCheck);
                         }
                         break;
                     //デジタル
-                    case MarkUnitType.デジタル:
+                    case MarkUnitType.digital:
                         {
                             double thresholdDigital = double.Parse(Core.ConfigControler.GetUserConfigOrApplicationConfigValue("ThresholdDigital", 0.ToString()));
-                            thresholds.Add(MarkUnitType.デジタル, thresholdDigital);
+                            thresholds.Add(MarkUnitType.digital, thresholdDigital);
                         }
                         break;
                 }
@@ -416,7 +416,7 @@ namespace CommonReaderBL
 
             ReadErrorType readErrorType;
 
-            readErrorType = ReadErrorType.なし;
+            readErrorType = ReadErrorType.NoError;
             try
             {
                 var tmpdir = "";
@@ -482,7 +482,7 @@ namespace CommonReaderBL
                 }
                 logfile = Path.Combine(logfile, "Log");
                 Core.OutputException.OutputExceptionFile(ex, logfile, true);
-                imageFileRow.SetField<long>("readErrorType", (long)ReadErrorType.許容外のエラー);
+                imageFileRow.SetField<long>("readErrorType", (long)ReadErrorType.SheetTypeError);
                 // The page link is still set on failure, so later pages see this one as errored
                 // and start a new sheet.
                 SetPage(ref imageFileRow, scannedDataEntity);
@@ -550,7 +550,7 @@ namespace CommonReaderBL
             readErrorType = (ReadErrorType)Convert.ToInt32(imageFileRow.Field<long>("readErrorType"));
 
 
-            if (readErrorType != ReadErrorType.なし)
+            if (readErrorType != ReadErrorType.NoError)
             {
                 return NewSheetPageReader();
             }
@@ -593,7 +593,7 @@ namespace CommonReaderBL
 
             ReadErrorType readErrorType;
 
-            readErrorType = ReadErrorType.なし;
+            readErrorType = ReadErrorType.NoError;
 
             try
             {
@@ -618,7 +618,7 @@ namespace CommonReaderBL
                 }
                 logfile = Path.Combine(logfile, "Log");
                 Core.OutputException.OutputExceptionFile(ex, logfile, true);
-                imageFileRow.SetField<long>("readErrorType", (long)ReadErrorType.許容外のエラー);
+                imageFileRow.SetField<long>("readErrorType", (long)ReadErrorType.SheetTypeError);
                 SetPage(ref imageFileRow, scannedDataEntity);
                 return new SheetPageReader[] { NewSheetPageReader() };
             }
@@ -638,7 +638,7 @@ namespace CommonReaderBL
             readErrorType = (ReadErrorType)Convert.ToInt32(imageFileRow.Field<long>("readErrorType"));
 
 
-            if (readErrorType != ReadErrorType.なし)
+            if (readErrorType != ReadErrorType.NoError)
             {
                 return new SheetPageReader[] { NewSheetPageReader() };
             }
@@ -701,7 +701,7 @@ namespace CommonReaderBL
 
             var dt = ScannedDataEntity.GetSheetPage();
             int currrentScannedDataPageID = 0;
-            ReadErrorType readErrorType = ReadErrorType.なし;
+            ReadErrorType readErrorType = ReadErrorType.NoError;
             AdjustPointReadResult adjustPointReadResult = AdjustPointReadResult.NotExist;
 
             var identifierValue = "";
@@ -820,13 +820,13 @@ namespace CommonReaderBL
                 switch (adjustPointReadResult)
                 {
                     case AdjustPointReadResult.NotExist:
-                        readErrorType = ReadErrorType.識別子情報抽出エラー;
+                        readErrorType = ReadErrorType.AdjustPointError;
                         break;
                     case AdjustPointReadResult.Exist:
-                        readErrorType = ReadErrorType.識別子情報抽出エラー;
+                        readErrorType = ReadErrorType.AdjustPointError;
                         break;
                     case AdjustPointReadResult.Enough:
-                        readErrorType = ReadErrorType.筆跡情報抽出エラー;
+                        readErrorType = ReadErrorType.ImageConversionError;
                         break;
                     default:
                         // This throw only happens if a new AdjustPointReadResult value is added
@@ -1043,7 +1043,7 @@ namespace CommonReaderBL
             //前の画像ファイルがNULLであったら
             if (sourceImageFile == null)
             {
-                if (ecode == ReadErrorType.なし)
+                if (ecode == ReadErrorType.NoError)
                 {
                     //情報取得
                     var currentDataPage = scannedDataEntity.GetScannedDataPage(
@@ -1057,7 +1057,7 @@ namespace CommonReaderBL
 
                     if (sourcePageNumber != 1)
                     {
-                        ecode = ReadErrorType.もうひとつ前に連続した画像が存在しなくて隣接関係確定できない;
+                        ecode = ReadErrorType.PageError;
                     }
                 }
                 else
@@ -1069,7 +1069,7 @@ namespace CommonReaderBL
             }
             else
             {
-                if (ecode == ReadErrorType.なし)
+                if (ecode == ReadErrorType.NoError)
                 {
                     var currentDataPage = scannedDataEntity.GetScannedDataPage(
                         (int)currentImageFile.Field<long>(
@@ -1084,7 +1084,7 @@ namespace CommonReaderBL
 
                     // A previous page that is unresolved or failed cannot anchor this one. The
                     // current page then opens a new sheet and must itself be page 1.
-                    if (sourceDataPage == null || sorceReadErrorType != ReadErrorType.なし)
+                    if (sourceDataPage == null || sorceReadErrorType != ReadErrorType.NoError)
                     {
 
                         //セットオーダー番号生成
@@ -1093,7 +1093,7 @@ namespace CommonReaderBL
                         sourcePageNumber = (int)(currentDataPage.Field<long>("pageNumber"));
                         if (sourcePageNumber != 1)
                         {
-                            ecode = ReadErrorType.もうひとつ前に連続した画像が存在しなくて隣接関係確定できない;
+                            ecode = ReadErrorType.PageError;
                         }
                     }
                     else
@@ -1169,7 +1169,7 @@ namespace CommonReaderBL
                     currentPageNumber == prevPageNumber + 1)
                 {
                     currentSheetOrderNumber = prevSheetOrderNumber;
-                    return ReadErrorType.なし;
+                    return ReadErrorType.NoError;
                 }
                 else
                 {
@@ -1179,11 +1179,11 @@ namespace CommonReaderBL
 
                     if (currentPageNumber == 1)
                     {
-                        return ReadErrorType.なし;
+                        return ReadErrorType.NoError;
                     }
                     else
                     {
-                        return ReadErrorType.もうひとつ前に連続した画像が存在しなくて隣接関係確定できない;
+                        return ReadErrorType.PageError;
                     }
                 }
             }
@@ -1195,11 +1195,11 @@ namespace CommonReaderBL
 
                 if (currentPageNumber == 1)
                 {
-                    return ReadErrorType.なし;
+                    return ReadErrorType.NoError;
                 }
                 else
                 {
-                    return ReadErrorType.もうひとつ前に連続した画像が存在しなくて隣接関係確定できない;
+                    return ReadErrorType.PageError;
                 }
             }
         }
@@ -1289,7 +1289,7 @@ namespace CommonReaderBL
                 imageFileRow.Field<long>("readErrorType"));
             switch (ecode)
             {
-                case ReadErrorType.なし:
+                case ReadErrorType.NoError:
                     DataRow dr = scannedDataEntity.GetScannedDataPage(
                         System.Convert.ToInt32(imageFileRow["scannedDataPageID"]));
                     var pagenum = System.Convert.ToInt32(imageFileRow["pageNumber"]);
@@ -1306,7 +1306,7 @@ namespace CommonReaderBL
                     }
                     ErrorImageFileRows = new DataRow[0];
                     break;
-                case ReadErrorType.OCR機能無効:
+                case ReadErrorType.SheetTypeError:
                     ErrorImageFileRows = new DataRow[0];
                     break;
                 default:
@@ -1343,7 +1343,7 @@ namespace CommonReaderBL
                 if (markRows.Count() > 0)
                 {
                     var markGroupType = (MarkGroupType)Convert.ToInt64(markRows[0]["markGroupType"]);
-                    if ((markGroupType & MarkGroupType.文字認識) == MarkGroupType.文字認識)
+                    if ((markGroupType & MarkGroupType.kana) == MarkGroupType.kana)
                     {
                         var markRow = sheetInfoEntity.GetSheetPage(Convert.ToInt32(markRows[0]["sheetPageID"]));
                         if (Convert.ToInt32(markRow["pageNumber"]) == Convert.ToInt32(imageFileRow["pageNumber"]))
@@ -1404,16 +1404,16 @@ namespace CommonReaderBL
                             var result = chrvalue.ToString();
                             switch (scoringType)
                             {
-                                case QuestionSettingEntity.ScoringTypeEnum.手入力項目:
+                                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                                     csDr["cellValue"] = "○";
                                     break;
-                                case QuestionSettingEntity.ScoringTypeEnum.選択式通常項目A:
+                                case QuestionSettingEntity.ScoringTypeEnum.normal:
                                     if (csDr["cellValue"].ToString() != "") csDr["cellValue"] = "○";
                                     break;
-                                case QuestionSettingEntity.ScoringTypeEnum.数値控除項目A:
+                                case QuestionSettingEntity.ScoringTypeEnum.numMark:
                                     if (csDr["cellValue"].ToString() == "") csDr["cellValue"] = "○";
                                     break;
-                                case QuestionSettingEntity.ScoringTypeEnum.単一正答設定項目:
+                                case QuestionSettingEntity.ScoringTypeEnum.normal:
                                     if (!values0.Contains(result) && (!values0.Contains("")))
                                         csDr["cellValue"] = "×";
                                     else
@@ -1427,8 +1427,8 @@ namespace CommonReaderBL
                                         if (values0.Contains("")) values0.Remove("");
 
                                     break;
-                                case QuestionSettingEntity.ScoringTypeEnum.複数正解項目A:
-                                case QuestionSettingEntity.ScoringTypeEnum.複数正解項目AB:
+                                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
                                     if (!values0.Contains(result) && (!values0.Contains("")))
                                         csDr["cellValue"] = "×";
                                     else
@@ -1441,7 +1441,7 @@ namespace CommonReaderBL
                                     else
                                         if (values0.Contains("")) values0.Remove("");
                                     break;
-                                case QuestionSettingEntity.ScoringTypeEnum.複数選択B:
+                                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
                                     csDr["cellValue"] = "○";
                                     if (values0[answerIndex] != result && (!values0.Contains("")))
                                     {
@@ -1449,7 +1449,7 @@ namespace CommonReaderBL
                                     }
                                     answerIndex++;
                                     break;
-                                case QuestionSettingEntity.ScoringTypeEnum.angouBase:
+                                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                                     // The first answer holds comma-separated candidates, and any
                                     // exact match scores ○.
                                     var kouhos = values0[0].Split(',');
@@ -1463,9 +1463,7 @@ namespace CommonReaderBL
                                         }
                                     }
                                     break;
-                                case QuestionSettingEntity.ScoringTypeEnum.anger:
-                                case QuestionSettingEntity.ScoringTypeEnum.jinzai:
-                                case QuestionSettingEntity.ScoringTypeEnum.シート種別:
+                                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                                     break;
                                 default:
                                     break;
@@ -1731,8 +1729,8 @@ namespace CommonReaderBL
                             switch ((scoringType))
                             {
                                 //入力項目または数値控除
-                                case QuestionSettingEntity.ScoringTypeEnum.手入力項目B:
-                                case QuestionSettingEntity.ScoringTypeEnum.数値控除項目B:
+                                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                                case QuestionSettingEntity.ScoringTypeEnum.numMark:
                                     var csDr = scannedDataEntity.GetScannedDataCell((int)scannedDataPageID,
                                         crPart.QuestionName);
                                     csDr["cellValue"] = result;
@@ -1764,13 +1762,13 @@ namespace CommonReaderBL
                                 var scoringType = (QuestionSettingEntity.ScoringTypeEnum)Convert.ToInt32(qDr["SCORINGTYPE"]);
                                 switch ((scoringType))
                                 {
-                                    case QuestionSettingEntity.ScoringTypeEnum.手入力項目B:
-                                    case QuestionSettingEntity.ScoringTypeEnum.数値控除項目B:
+                                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                                    case QuestionSettingEntity.ScoringTypeEnum.numMark:
                                         var csDr = scannedDataEntity.GetScannedDataCell((int)scannedDataPageID,
                                             crPart.QuestionName);
                                         csDr["cellValue"] = "";
                                         break;
-                                    case QuestionSettingEntity.ScoringTypeEnum.複数正解項目B:
+                                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
                                         var csDr2 = scannedDataEntity.GetScannedDataCell((int)scannedDataPageID,
                                             crPart.QuestionName);
                                         if (csDr2["cellValue"].ToString() == "×") csDr2["cellValue"] = "";

@@ -40,7 +40,7 @@ namespace CommonReaderIF
             BaseDAO.DBType readSettingDbType = BaseDAO.DBType.SQLite,
             BaseDAO.DBType sheetInfoDbType = BaseDAO.DBType.SQLite,
             int readCountLimit = 0,
-            readSheettype sheetReadingMode = readSheettype.AutoReading)
+            readSheettype sheetReadingMode = readSheettype.normal)
         {
             // All reading state and device handling belong to ReadingManager. This class only
             // forwards calls to it.
@@ -67,8 +67,8 @@ namespace CommonReaderIF
             BaseDAO.DBType readSettingDbType,
             BaseDAO.DBType sheetInfoDbType,
             int readCountLimit = 0,
-            readSheettype sheetReadingMode = readSheettype.AutoReading,
-            readSheettype_DownloadSheet sheetReadingMode_DownloadSheet = readSheettype_DownloadSheet.AutoReading,
+            readSheettype sheetReadingMode = readSheettype.normal,
+            readSheettype_DownloadSheet sheetReadingMode_DownloadSheet = readSheettype_DownloadSheet.normal,
             DownloadDataEntity_GGLCLSRM downloadDataEntity_GGLCLSRM = null,
             Boolean isFrameLess = false,
             List<string> FrameLessSheetRead = null)

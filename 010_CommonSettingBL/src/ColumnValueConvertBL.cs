@@ -101,7 +101,7 @@ namespace CommonSettingBL
         {
             // Several groups can share a display name, so names are collected in first-seen order
             // with duplicates dropped.
-            var targetRows = scannedDataEntity.GetGroups(Enums.MarkGroupType.Number);
+            var targetRows = scannedDataEntity.GetGroups(Enums.MarkGroupType.number);
             var columns = new List<string>();
 
             foreach (var row in targetRows)

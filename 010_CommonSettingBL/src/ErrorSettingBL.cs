@@ -105,9 +105,9 @@ namespace CommonSettingBL
             foreach (DataRow row in targetRows)
             {
                 var groupID = Convert.ToInt32(row.Field<object>("groupID"));
-                // Mark checks are stored with TargetTable.None, separate from key-table
+                // Mark checks are stored with TargetTable.group, separate from key-table
                 // duplication settings for the same group.
-                this.AddErrorSetting(groupID, markErrorType, isCheckError, Enums.TargetTable.None, errorOptions);
+                this.AddErrorSetting(groupID, markErrorType, isCheckError, Enums.TargetTable.group, errorOptions);
             }
         }
 
@@ -117,7 +117,7 @@ namespace CommonSettingBL
             var groupIDs = this.scannedDataEntity.GetKeyCorrectGroupIDs();
             foreach (var groupID in groupIDs)
             {
-                this.AddErrorSetting(groupID, Enums.ErrorJudgeType.Duplication, isCheckError, Enums.TargetTable.KeyErrorDefinition);
+                this.AddErrorSetting(groupID, Enums.ErrorJudgeType.duplicationError, isCheckError, Enums.TargetTable.group);
             }
         }
 
@@ -130,13 +130,13 @@ namespace CommonSettingBL
             var groupIDs = this.scannedDataEntity.GetKeyCorrectGroupIDs();
             if (groupIDs.Length != 0)
             {
-                var row = this.scannedDataEntity.GetMarkErrorDefinition(groupIDs.First(), Enums.TargetTable.KeyErrorDefinition);
+                var row = this.scannedDataEntity.GetMarkErrorDefinition(groupIDs.First(), Enums.TargetTable.group);
                 if (row == null)
                 {
                     return false;
                 }
                 var columnError = Convert.ToInt32(row.Field<object>("checkError"));
-                if ((columnError & (int)Enums.ErrorJudgeType.Duplication) == (int)Enums.ErrorJudgeType.Duplication)
+                if ((columnError & (int)Enums.ErrorJudgeType.duplicationError) == (int)Enums.ErrorJudgeType.duplicationError)
                     return true;
                 else
                     return false;

@@ -76,7 +76,7 @@ namespace CommonSettingBL
                     foreach (var markUnitRow in markUnitsRows)
                     {
                         var markUnitID = Convert.ToInt32(markUnitRow.Field<object>("ID"));
-                        var markUnitIsUsed = scannedDataEntity.GetIsUsed(Enums.Attribute.Units, markUnitID);
+                        var markUnitIsUsed = scannedDataEntity.GetIsUsed(Enums.Attribute.MarkUnit, markUnitID);
                         var markValue = markUnitRow.Field<string>("markValue");
                         // If a unit's markValue is not among the sheet's mark values for this
                         // identifier, SetField throws because the column is missing.
@@ -134,7 +134,7 @@ namespace CommonSettingBL
                                 // for example 12 becomes "１２".
                                 var newVlaue = Strings.StrConv(orderNumberOfGroup.ToString(), VbStrConv.Wide, 1041);
                                 orderNumberOfGroup++;
-                                scannedDataEntity.SetOptionValue(Enums.Attribute.Units, Convert.ToInt32(row2.Field<object>("ID")), "markValue", newVlaue);
+                                scannedDataEntity.SetOptionValue(Enums.Attribute.MarkUnit, Convert.ToInt32(row2.Field<object>("ID")), "markValue", newVlaue);
                             }
                         }
                     }
@@ -151,7 +151,7 @@ namespace CommonSettingBL
                         // units get １ to ４ and ５ to ８.
                         var newVlaue = Strings.StrConv(orderNumberOfGroup.ToString(), VbStrConv.Wide, 1041);
                         orderNumberOfGroup++;
-                        scannedDataEntity.SetOptionValue(Enums.Attribute.Units, Convert.ToInt32(row3.Field<object>("ID")), "markValue", newVlaue);
+                        scannedDataEntity.SetOptionValue(Enums.Attribute.MarkUnit, Convert.ToInt32(row3.Field<object>("ID")), "markValue", newVlaue);
                     }
                 }
                 var currentGroupID = Convert.ToInt32(markCategory.Field<object>("markCategoryID"));
@@ -170,7 +170,7 @@ namespace CommonSettingBL
                     var markUnitID = Convert.ToInt32(markUnit.Field<object>("ID"));
                     var markValue = markUnit.Field<string>("markValue");
                     var usedInMarkUnit =  Convert.ToBoolean(row.Field<object>(markValue));
-                    scannedDataEntity.SetIsUsed(Enums.Attribute.Units, markUnitID, usedInMarkUnit);
+                    scannedDataEntity.SetIsUsed(Enums.Attribute.MarkUnit, markUnitID, usedInMarkUnit);
                 }
             }
         }
@@ -218,10 +218,9 @@ namespace CommonSettingBL
                 var markCategoryReadType = (Enums.ReadType)Convert.ToInt64(markCategory.Field<object>("readType"));
                 switch (markCategoryReadType)
                 {
-                    case Enums.ReadType.Checkbox:
-                    case Enums.ReadType.NumberCheckbox:
-                    case Enums.ReadType.BarCode:
-                    case Enums.ReadType.QRCode:
+                    case Enums.ReadType.markArea:
+                    case Enums.ReadType.barcode_NW7:
+                    case Enums.ReadType.qrcode:
                         var categoryID = Convert.ToInt32(markCategory.Field<object>("markCategoryID"));
                         var categoryIsUsed = scannedDataEntity.GetIsUsed(Enums.Attribute.MarkCategory, categoryID);
                         var newRow = results.NewRow();
@@ -242,14 +241,14 @@ namespace CommonSettingBL
                             }
                             // The digit is 1-based in area order.
                             newRow1.SetField("digit", (i + 1).ToString());
-                            var areaIsUsed = scannedDataEntity.GetIsUsed(Enums.Attribute.Area, areaID);
+                            var areaIsUsed = scannedDataEntity.GetIsUsed(Enums.Attribute.MarkArea, areaID);
                             newRow1.SetField("areaIsUsed", areaIsUsed.ToString());
 
                             var markUnits = sheetInfoEntity.GetMarkUnits(areaID);
                             foreach (var markUnit in markUnits)
                             {
                                 var markUnitID = Convert.ToInt32(markUnit.Field<object>("ID"));
-                                var markUnitIsUsed = scannedDataEntity.GetIsUsed(Enums.Attribute.Units, markUnitID);
+                                var markUnitIsUsed = scannedDataEntity.GetIsUsed(Enums.Attribute.MarkUnit, markUnitID);
                                 var markValue = markUnit.Field<string>("markValue");
                                 newRow1.SetField(markValue, markUnitIsUsed.ToString());
                             }
@@ -271,7 +270,7 @@ namespace CommonSettingBL
             var groupIsUsed = scannedDataEntity.GetIsUsed(Enums.Attribute.Group, groupID);
             var markCategory = scannedDataEntity.GetMarkCategory(groupID).First();
             // readType is read as long here, so any other stored type throws the cast.
-            if (markCategory != null && Convert.ToInt32(markCategory.Field<long>("readType")) == (int)Enums.ReadType.DigitalBarCode)
+            if (markCategory != null && Convert.ToInt32(markCategory.Field<long>("readType")) == (int)Enums.ReadType.digitalMark)
             {
                 r = true;
             }
@@ -298,10 +297,9 @@ namespace CommonSettingBL
                 var markCategoryReadType = (Enums.ReadType)Convert.ToInt64(markCategory.Field<object>("readType"));
                 switch (markCategoryReadType)
                 {
-                    case Enums.ReadType.Checkbox:
-                    case Enums.ReadType.NumberCheckbox:
-                    case Enums.ReadType.BarCode:
-                    case Enums.ReadType.QRCode:
+                    case Enums.ReadType.markArea:
+                    case Enums.ReadType.barcode_NW7:
+                    case Enums.ReadType.qrcode:
                         var row11 = dataTable.Rows[dataTableIndex];
                         var categoryIsUsed = Convert.ToBoolean(row11.Field<object>("areaIsUsed"));
                         scannedDataEntity.SetIsUsed(Enums.Attribute.MarkCategory, markCategoryID, categoryIsUsed);
@@ -318,7 +316,7 @@ namespace CommonSettingBL
                             var areaID = Convert.ToInt32(area.Field<object>("ID"));
                             var row1 = dataTable.Rows[i + dataTableIndex];
                             var areaIsUsed = Convert.ToBoolean(row1.Field<object>("areaIsUsed"));
-                            scannedDataEntity.SetIsUsed(Enums.Attribute.Area, areaID, areaIsUsed);
+                            scannedDataEntity.SetIsUsed(Enums.Attribute.MarkArea, areaID, areaIsUsed);
                             if (areaIsUsed) markCategoryIsUsed = true;
 
                             var markUnits = sheetInfoEntity.GetMarkUnits(areaID);
@@ -327,7 +325,7 @@ namespace CommonSettingBL
                                 var markUnitID = Convert.ToInt32(markUnit.Field<object>("ID"));
                                 var markValue = markUnit.Field<string>("markValue");
                                 var markUnitIsUsed = Convert.ToBoolean(row1.Field<object>(markValue));
-                                scannedDataEntity.SetIsUsed(Enums.Attribute.Units, markUnitID, markUnitIsUsed);
+                                scannedDataEntity.SetIsUsed(Enums.Attribute.MarkUnit, markUnitID, markUnitIsUsed);
                             }
                         }
                         scannedDataEntity.SetIsUsed(Enums.Attribute.MarkCategory, markCategoryID, markCategoryIsUsed);

@@ -232,9 +232,9 @@ namespace CommonSettingBL
                     int correctGroupID;
                     // IgnoredOutputCls with Key opens a new correct group but adds no duplication
                     // check. Without Key, the category joins the previous category's group.
-                    if ((groupType & MarkGroupType.IgnoredOutputCls) == MarkGroupType.IgnoredOutputCls)
+                    if ((groupType & MarkGroupType.errorExcluded) == MarkGroupType.errorExcluded)
                     {
-                        if ((groupType & MarkGroupType.Key) == MarkGroupType.Key)
+                        if ((groupType & MarkGroupType.number) == MarkGroupType.number)
                         {
                             correctGroupID = scannedDataEntity.GenerateCorrectGroupID();
                             //正誤区分の初期値を取得して設定
@@ -245,8 +245,8 @@ namespace CommonSettingBL
                             correctGroupID = (int)beforeCorrectGroupID;
                         }
                     }
-                    else if ((groupType & MarkGroupType.Key) == MarkGroupType.Key
-                     && markCategoryIndex > 0 && ((MarkGroupType)(markCategories[markCategoryIndex - 1].Field<long>("markGroupType")) & MarkGroupType.Key) == MarkGroupType.Key
+                    else if ((groupType & MarkGroupType.number) == MarkGroupType.number
+                     && markCategoryIndex > 0 && ((MarkGroupType)(markCategories[markCategoryIndex - 1].Field<long>("markGroupType")) & MarkGroupType.number) == MarkGroupType.number
                      && markCategory.Field<string>("markGroupName") == markCategories[markCategoryIndex - 1].Field<string>("markGroupName"))
                     {
                         correctGroupID = (int)beforeCorrectGroupID;
@@ -259,7 +259,7 @@ namespace CommonSettingBL
                         //正誤区分の初期値を取得して設定
                         SetDefaultValue_CorrectGroup(ref scannedDataEntity, correctGroupID);
 
-                        if ((groupType & MarkGroupType.Key) == MarkGroupType.Key)
+                        if ((groupType & MarkGroupType.number) == MarkGroupType.number)
                         {
                             //読み取り区分の初期値を取得して設定
                             SetDefaultValue_ColumnError_DuplicationError(ref scannedDataEntity, sheetInfoEntity, correctGroupID);
@@ -405,7 +405,7 @@ namespace CommonSettingBL
             MarkGroupType markGroupType = (MarkGroupType)Convert.ToInt64(markCategory.Field<object>("markGroupType"));
 
             // Only Key categories count as key groups, and OMRService or Partial clears the flag.
-            bool isCorrectGroup = (MarkGroupType.Key & markGroupType) == MarkGroupType.Key && !((MarkGroupType.OMRService & markGroupType) == MarkGroupType.OMRService) && !((MarkGroupType.Partial & markGroupType) == MarkGroupType.Partial);
+            bool isCorrectGroup = (MarkGroupType.number & markGroupType) == MarkGroupType.number && !((MarkGroupType.answer & markGroupType) == MarkGroupType.answer) && !((MarkGroupType.scoring & markGroupType) == MarkGroupType.scoring);
 
             isKey = isCorrectGroup;
 
@@ -420,7 +420,7 @@ namespace CommonSettingBL
             row.SetField("isKey", isKey.ToString());
             row.SetField("orderNumber", markCategory.Field<long>("orderNumber"));
             row.SetField("displayName", markCategory.Field<string>("displayName"));
-            if ((MarkGroupType.Sections & markGroupType) == MarkGroupType.Sections)
+            if ((MarkGroupType.page & markGroupType) == MarkGroupType.page)
             {
                 // The Sections flag forces correctType 1 on the group. The category row below
                 // still copies the category's own correctType.
@@ -547,22 +547,22 @@ namespace CommonSettingBL
             int columnErrorID = scannedDataEntity.GenerateColumnErrorID();
 
             // エラーチェックを設定する
-            Definition.Enums.ErrorJudgeType errorEnum = Definition.Enums.ErrorJudgeType.None;
+            Definition.Enums.ErrorJudgeType errorEnum = Definition.Enums.ErrorJudgeType.noError;
             // 必須回答未設定列間違い判定
-            if ((MarkGroupType.Assessment & markGroupType) == MarkGroupType.Assessment)
+            if ((MarkGroupType.scoring & markGroupType) == MarkGroupType.scoring)
             {
                 // Assessment groups get both reset-error checks.
-                errorEnum |= ErrorJudgeType.StudentApproveScoreSectionValResetErr;
-                errorEnum |= ErrorJudgeType.ReviewApproveScoreSectionValResetErr;
+                errorEnum |= ErrorJudgeType.notScoring;
+                errorEnum |= ErrorJudgeType.notScoring;
             }
             // 複数回答列間違い判定
-            if ((MarkGroupType.Key & markGroupType) == MarkGroupType.Key || (MarkGroupType.PointKey & markGroupType) == MarkGroupType.PointKey)
+            if ((MarkGroupType.number & markGroupType) == MarkGroupType.number || (MarkGroupType.scoreMark & markGroupType) == MarkGroupType.scoreMark)
             {
-                errorEnum |= ErrorJudgeType.MultiResponseColumnErr;
+                errorEnum |= ErrorJudgeType.multiMarkError;
                 // readType 4 adds a second multi-response check on top of the general one.
                 if (markCategory.Field<long>("readType") == 4)
                 {
-                    errorEnum |= ErrorJudgeType.MultiResponseColumnForOMRServiceErr;
+                    errorEnum |= ErrorJudgeType.multiMarkError;
                 }
                 // The minimum and maximum digit counts are both set to the number of mark areas.
                 // For example, 3 areas store "3" and "3".
@@ -570,14 +570,14 @@ namespace CommonSettingBL
                 SetDefaultValue_ColumnErrorOption(ref scannedDataEntity, columnErrorID, "maxMarkDigit", markAreaMax.ToString());
                 SetDefaultValue_ColumnErrorOption(ref scannedDataEntity, columnErrorID, "minMarkDigit", markAreaMax.ToString());
                 // m_columnErrorのwrongColTypeMatrixに配置越え検知判定を一旦設定(以前読み込んだ帳票情報のデータが設定に残るので、空なら明示的上書き)
-                errorEnum |= ErrorJudgeType.DifferentQuestionType;
+                errorEnum |= ErrorJudgeType.markFormatError;
                 string markFormat = markCategory.Field<string>("markFormat");
                 // The mark format is stored as an option even when it is null or empty, so it
                 // overwrites anything left from earlier form data.
                 SetDefaultValue_ColumnErrorOption(ref scannedDataEntity, columnErrorID, "markFormat", markFormat);
             }
             // 列間違い判定の設定がある場合、m_columnErrorに設定する
-            if (errorEnum != Definition.Enums.ErrorJudgeType.None)
+            if (errorEnum != Definition.Enums.ErrorJudgeType.noError)
             {
                 // The option rows above are already written under this columnErrorID, so error row
                 // and options share one ID.
@@ -617,13 +617,13 @@ namespace CommonSettingBL
             int columnErrorID = scannedDataEntity.GenerateColumnErrorID();
 
             // エラーチェックを設定する
-            Definition.Enums.ErrorJudgeType errorEnum = Definition.Enums.ErrorJudgeType.None;
+            Definition.Enums.ErrorJudgeType errorEnum = Definition.Enums.ErrorJudgeType.noError;
 
             // 正誤に対し、エラー重複警告を出力する設定を行う
-            errorEnum |= ErrorJudgeType.CorrectErrorDuplicationErr;
+            errorEnum |= ErrorJudgeType.duplicationError;
 
             // 列間違い判定の設定がある場合、m_columnErrorに設定する
-            if (errorEnum != ErrorJudgeType.None)
+            if (errorEnum != ErrorJudgeType.noError)
             {
                 DataRow row = scannedDataEntity.GetNewColumnErrorRow();
                 row.SetField("columnErrorID", columnErrorID);

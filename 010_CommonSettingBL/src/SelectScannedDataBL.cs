@@ -158,12 +158,12 @@ namespace CommonSettingBL
                           on r.sheetPageRow["ID"] equals MarkCategoryRow["sheetPageID"]
                           select new { r.sheetPageRow, r.sheetRow, MarkCategoryRow }
                     into r
-                          where Convert.ToInt64(r.MarkCategoryRow["markGroupType"]) == (long)Enums.MarkGroupType.MarkSheet
-                          || Convert.ToInt64(r.MarkCategoryRow["markGroupType"]) == (long)Enums.MarkGroupType.ScoringPassFailTable
+                          where Convert.ToInt64(r.MarkCategoryRow["markGroupType"]) == (long)Enums.MarkGroupType.answer
+                          || Convert.ToInt64(r.MarkCategoryRow["markGroupType"]) == (long)Enums.MarkGroupType.scoring
                           select new { sheetrow = r.sheetRow, groupType = Convert.ToInt64(r.MarkCategoryRow["markGroupType"]) }
                     );
 
-            // データIDの中からDefinition.Enums.MarkGroupType.MarkSheet」と「Definition.Enums.MarkGroupType.ScoringPassFailTable」を取得して、様式定義ファイルにそれを追加する
+            // データIDの中からDefinition.Enums.MarkGroupType.answer」と「Definition.Enums.MarkGroupType.scoring」を取得して、様式定義ファイルにそれを追加する
             foreach (var value in values)
             {
                 // This writes "markGroupType" in lowercase, not the added "MarkGroupType" column.
@@ -182,7 +182,7 @@ namespace CommonSettingBL
                                  on r.sheetPageRow["ID"] equals MarkCategoryRow["sheetPageID"]
                                  select new { r.sheetPageRow, r.sheetRow, MarkCategoryRow }
                     into r
-                                 where ((Enums.MarkGroupType)r.MarkCategoryRow["markGroupType"] & Enums.MarkGroupType.Scoring) == Enums.MarkGroupType.Scoring
+                                 where ((Enums.MarkGroupType)r.MarkCategoryRow["markGroupType"] & Enums.MarkGroupType.scoring) == Enums.MarkGroupType.scoring
                                  select new { sheetrow = r.sheetRow, groupType = Convert.ToInt64(r.MarkCategoryRow["markGroupType"]) }
                     );
 

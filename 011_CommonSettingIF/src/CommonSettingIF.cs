@@ -185,7 +185,7 @@ namespace CommonSettingIF
                 // throws rather than saving.
                 switch (this.readSettingDealer.GetConnectScanSnapMode())
                 {
-                    case Definition.Enums.ConnectScanSnapMode.AutoScan:
+                    case Definition.Enums.ConnectScanSnapMode.autoScan:
                         //ScanSnap Managerが自動スキャン未対応の場合は、対応バージョンにアップデートを促すダイアログを表示
                         if (!ScanSnapInfoGetter.GetSupportedAutoScan())
                         {
@@ -196,7 +196,7 @@ namespace CommonSettingIF
                             return false;
                         }
                         break;
-                    case Definition.Enums.ConnectScanSnapMode.OnlySetting:
+                    case Definition.Enums.ConnectScanSnapMode.scanSettingOnly:
                         //レジストリに設定ファイルへのパスを書き込む機能が未対応の場合は、対応バージョンにアップデートを促すダイアログを表示
                         if (!ScanSnapInfoGetter.GetSupportedAutoScanSettingOnly())
                         {
@@ -287,7 +287,7 @@ namespace CommonSettingIF
         {
             // Any mode other than AutoScan, including OnlySetting, reads as false.
             Enums.ConnectScanSnapMode connectScanSnapMode = this.readSettingDealer.GetConnectScanSnapMode();
-            return connectScanSnapMode == Enums.ConnectScanSnapMode.AutoScan;
+            return connectScanSnapMode == Enums.ConnectScanSnapMode.autoScan;
         }
         /// <summary>
         /// MainForm読込時に「スキャナ選択」ウィンドウを開くか（行うか）取得する
@@ -514,10 +514,10 @@ namespace CommonSettingIF
         public void SetConnectScanSnapMode(bool autoScan)
         {
             // true maps to AutoScan and false to OnlySetting, matching GetAutoScan.
-            Enums.ConnectScanSnapMode connectScanSnapMode = Enums.ConnectScanSnapMode.AutoScan;
+            Enums.ConnectScanSnapMode connectScanSnapMode = Enums.ConnectScanSnapMode.autoScan;
             if (!autoScan)
             {
-                connectScanSnapMode = Enums.ConnectScanSnapMode.OnlySetting;
+                connectScanSnapMode = Enums.ConnectScanSnapMode.scanSettingOnly;
             }
 
             this.readSettingDealer.SetConnectScanSnapMode(connectScanSnapMode);
@@ -709,7 +709,7 @@ namespace CommonSettingIF
                 {
                     // TWAIN users get no dialog. Only the mode is stored, so it is ready if
                     // integration is enabled later.
-                    this.readSettingDealer.SetConnectScanSnapMode(Definition.Enums.ConnectScanSnapMode.AutoScan);
+                    this.readSettingDealer.SetConnectScanSnapMode(Definition.Enums.ConnectScanSnapMode.autoScan);
                     this.readSettingDealer.SaveSetting();
                 }
                 else
@@ -722,7 +722,7 @@ namespace CommonSettingIF
                         {
                             // The mode is switched and saved before the dialog, so it stays
                             // AutoScan even if the user declines.
-                            this.readSettingDealer.SetConnectScanSnapMode(Definition.Enums.ConnectScanSnapMode.AutoScan);
+                            this.readSettingDealer.SetConnectScanSnapMode(Definition.Enums.ConnectScanSnapMode.autoScan);
                             this.readSettingDealer.SaveSetting();
 
                             //案内ダイアログを表示し、自動スキャン設定に変更するかの確認
@@ -750,7 +750,7 @@ namespace CommonSettingIF
                     {
                         // Runs when integration is currently off. The mode is saved as AutoScan
                         // before the confirmed check, so this happens on every start.
-                        this.readSettingDealer.SetConnectScanSnapMode(Definition.Enums.ConnectScanSnapMode.AutoScan);
+                        this.readSettingDealer.SetConnectScanSnapMode(Definition.Enums.ConnectScanSnapMode.autoScan);
                         this.readSettingDealer.SaveSetting();
 
                         //案内ダイアログを表示し、自動スキャン設定に変更するかの確認
@@ -882,7 +882,7 @@ namespace CommonSettingIF
                         // Both flags are set together, so integration and AutoScan mode are saved
                         // in one write.
                         this.readSettingDealer.SetConnectScanSnap(true);
-                        this.readSettingDealer.SetConnectScanSnapMode(Definition.Enums.ConnectScanSnapMode.AutoScan);
+                        this.readSettingDealer.SetConnectScanSnapMode(Definition.Enums.ConnectScanSnapMode.autoScan);
                         this.readSettingDealer.SaveSetting();
                     }
                     else{

@@ -18,12 +18,12 @@ namespace CommonSettingIF
 
         public void SetNoMarkErrorSetting(bool isCheck)
         {
-            errorSettingBL.SetMarkErrorSetting(Enums.MarkGroupType.BASE, Enums.ErrorJudgeType.NoMark, isCheck);
+            errorSettingBL.SetMarkErrorSetting(Enums.MarkGroupType.none, Enums.ErrorJudgeType.noMarkError, isCheck);
         }
 
         public void SetMultiMarkErrorSetting(bool isCheck)
         {
-            errorSettingBL.SetMarkErrorSetting(Enums.MarkGroupType.BASE, Enums.ErrorJudgeType.MultiMark, isCheck);
+            errorSettingBL.SetMarkErrorSetting(Enums.MarkGroupType.none, Enums.ErrorJudgeType.multiMarkError, isCheck);
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace CommonSettingIF
             args.Add("minMarkCount", minMarkCount.ToString());
             args.Add("maxMarkCount", maxMarkCount.ToString());
 
-            errorSettingBL.SetMarkErrorSetting(Enums.MarkGroupType.BASE, Enums.ErrorJudgeType.MarkCount, isCheck, args);
+            errorSettingBL.SetMarkErrorSetting(Enums.MarkGroupType.none, Enums.ErrorJudgeType.markCountError, isCheck, args);
         }
        
         /// <summary>
@@ -49,7 +49,7 @@ namespace CommonSettingIF
             args.Add("minMarkDigit", minMarkDigit.ToString());
             args.Add("maxMarkDigit", maxMarkDigit.ToString());
             
-            errorSettingBL.AddErrorSetting(groupID, Enums.ErrorJudgeType.Digit, isCheck, Enums.TargetTable.EMT, args);
+            errorSettingBL.AddErrorSetting(groupID, Enums.ErrorJudgeType.markDigitError, isCheck, Enums.TargetTable.group, args);
         }
        
         public void SetDuplicationErrorSetting(bool isCheck)

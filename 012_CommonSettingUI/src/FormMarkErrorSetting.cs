@@ -59,7 +59,7 @@ namespace CommonSettingUI
         {
             // ScoreMark is passed here and again for the score-mark tab, so both tests look at it.
             if (scannedDataEntity.GetColumnNamesByMarkGroupType(
-                MarkGroupType.Numbering, MarkGroupType.ScoreMark).Count() > 0)
+                MarkGroupType.number, MarkGroupType.scoreMark).Count() > 0)
             {
                 ((ISetScannedDataEntity)ucMarkErrorSettingNumber1).SetValueEntityToControl(scannedDataEntity, markErrorSettingEntity, sheetInfoEntity);
             }
@@ -72,7 +72,7 @@ namespace CommonSettingUI
             }
 
             if (scannedDataEntity.GetColumnNamesByMarkGroupType(
-                MarkGroupType.Answer, MarkGroupType.AnswerConfirm).Count() > 0)
+                MarkGroupType.answer, MarkGroupType.answer).Count() > 0)
             {
                 ((ISetScannedDataEntity)ucMarkErrorSettingAnswer1).SetValueEntityToControl(scannedDataEntity, markErrorSettingEntity, sheetInfoEntity);
             }
@@ -82,7 +82,7 @@ namespace CommonSettingUI
             }
 
             if (scannedDataEntity.GetColumnNamesByMarkGroupType(
-                MarkGroupType.ScoreMark, MarkGroupType.NONE).Count() > 0)
+                MarkGroupType.scoreMark, MarkGroupType.none).Count() > 0)
             {
                 ((ISetScannedDataEntity)ucMarkErrorSettingScoreMark1).SetValueEntityToControl(scannedDataEntity, markErrorSettingEntity, sheetInfoEntity);
             }
@@ -146,7 +146,7 @@ namespace CommonSettingUI
             }
             //記述欄
             if (scannedDataEntity.GetColumnNamesByMarkGroupType(
-                MarkGroupType.NumericFree, MarkGroupType.NONE).Count() > 0)
+                MarkGroupType.numMark, MarkGroupType.none).Count() > 0)
             {
                 var columnNames = scannedDataEntity.GetColumnDisplayNames(false);
                 foreach (var columnName in columnNames)
@@ -163,12 +163,12 @@ namespace CommonSettingUI
                             var readType = (ReadType)Convert.ToInt64(MarkGroupTypeRow.Field<object>("readType"));
                             // This is a bit test, so a category whose type combines NumericFree
                             // with other flags also counts.
-                            if ((MarkGroupTypeDisplayName & MarkGroupType.NumericFree)
-                                == MarkGroupType.NumericFree)
+                            if ((MarkGroupTypeDisplayName & MarkGroupType.numMark)
+                                == MarkGroupType.numMark)
                             {
                                 switch (sheetInfoEntity.GetMarkCategoryCorrectType(columnName))
                                 {
-                                    case CorrectType.Correct:
+                                    case CorrectType.textBox:
                                         string columnNameForOriginal = sheetInfoEntity.GetParentColumnNameForFreeField(columnName);
                                         // The entry is keyed by the free-text column and records
                                         // its parent column from the sheet info. It is enabled
@@ -176,7 +176,7 @@ namespace CommonSettingUI
                                         markErrorSettingEntity.SetBlankFreeField(columnName, columnNameForOriginal, true,"記述欄未入力エラー");
 
                                         break;
-                                    case CorrectType.CorrectFree:
+                                    case CorrectType.textBox:
                                         break;
                                     default:
                                         // Any correct type other than Correct or CorrectFree
@@ -221,7 +221,7 @@ namespace CommonSettingUI
             errorRow.SetField<int>("targetID", groupID);
             errorRow.SetField<int>("targetType", 0);
             errorRow.SetField<int>("orderNumber", 1);
-            errorRow.SetField<int>("checkError", (int)ErrorJudgeType.NumberOfDigitOver);
+            errorRow.SetField<int>("checkError", (int)ErrorJudgeType.markDigitError);
             scannedDataEntity.AddColumnErrorRow(errorRow);
 
             DataRow optionRow = scannedDataEntity.GetNewColumnErrorRow();
@@ -248,7 +248,7 @@ namespace CommonSettingUI
             ErrorJudgeType errorJudgeType = (ErrorJudgeType)Convert.ToInt32(columnErrorRow.Field<object>("checkError"));
             // checkError is a flag set, so the digit check is found even when it is combined with
             // other error types.
-            if ((errorJudgeType & ErrorJudgeType.NumberOfDigitOver) == ErrorJudgeType.NumberOfDigitOver)
+            if ((errorJudgeType & ErrorJudgeType.markDigitError) == ErrorJudgeType.markDigitError)
             {
                 this.ucMarkErrorSettingNumber1.SetDigitErrorIsCheck(true);
                 int columnErrorID = Convert.ToInt32(columnErrorRow.Field<object>("columnErrorID"));
@@ -262,7 +262,7 @@ namespace CommonSettingUI
         private void GetDuplicationError(ScannedDataEntity scannedDataEntity, DataRow columnErrorRow)
         {
             ErrorJudgeType errorJudgeType = (ErrorJudgeType)Convert.ToInt32(columnErrorRow.Field<object>("checkError"));
-            if ((errorJudgeType & ErrorJudgeType.Duplication) == ErrorJudgeType.Duplication)
+            if ((errorJudgeType & ErrorJudgeType.duplicationError) == ErrorJudgeType.duplicationError)
             {
                 this.ucMarkErrorSettingNumber1.SetDuplicationErrorIsCheck(true);
             }else
@@ -272,7 +272,7 @@ namespace CommonSettingUI
         private void GetNoMarkError(ScannedDataEntity scannedDataEntity, DataRow columnErrorRow)
         {
             ErrorJudgeType errorJudgeType = (ErrorJudgeType)Convert.ToInt32(columnErrorRow.Field<object>("checkError"));
-            if ((errorJudgeType & ErrorJudgeType.NoMark) == ErrorJudgeType.NoMark)
+            if ((errorJudgeType & ErrorJudgeType.noMarkError) == ErrorJudgeType.noMarkError)
             {
                 this.ucMarkErrorSettingAnswer1.SetUseNoMarkError(true);
             }else
@@ -288,7 +288,7 @@ namespace CommonSettingUI
             ErrorJudgeType errorJudgeType = (ErrorJudgeType)Convert.ToInt32(columnErrorRow.Field<object>("checkError"));
          
             // 多重イメージエラーチェック
-            if ((errorJudgeType & ErrorJudgeType.MultipleMark) == ErrorJudgeType.MultipleMark)
+            if ((errorJudgeType & ErrorJudgeType.multiMarkError) == ErrorJudgeType.multiMarkError)
             {
                 this.ucMarkErrorSettingAnswer1.SetUseMultiMarkError(true);
             }else
@@ -297,7 +297,7 @@ namespace CommonSettingUI
                 this.ucMarkErrorSettingAnswer1.SetUseMultiMarkError(false);
 
                 // マーク数エラーチェック
-                if ((errorJudgeType & ErrorJudgeType.SingleMarkNonStrict) == ErrorJudgeType.SingleMarkNonStrict)
+                if ((errorJudgeType & ErrorJudgeType.multiMarkError) == ErrorJudgeType.multiMarkError)
                 {
                     this.ucMarkErrorSettingAnswer1.SetUseMarkCountError(true);         
                 }else

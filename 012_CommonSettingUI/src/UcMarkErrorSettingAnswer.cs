@@ -131,8 +131,8 @@ namespace CommonSettingUI
         {
             Definition.MarkErrorDifinitionEntity markErrorDifinitionEntity = markErrorSettingEntity.markErrorDifinitionEntity;
             var columnNames = scannedDataEntity.GetColumnNamesByMarkGroupType(
-              Definition.Enums.MarkGroupType.選択マーク1,
-              Definition.Enums.MarkGroupType.選択マーク2
+              Definition.Enums.MarkGroupType.answer,
+              Definition.Enums.MarkGroupType.answer
               );
 
             // With no answer columns nothing is changed, and answerErrorSettingTable stays null,
@@ -148,8 +148,8 @@ namespace CommonSettingUI
                 }
 
                 //解答カラムのエラー一覧を作成
-                var noMarkErrorNumbers = markErrorDifinitionEntity.GetMarkErrorNumbers(Definition.Enums.ErrorJudgeType.空欄エラー);
-                var markCountErrorNumbers = markErrorDifinitionEntity.GetMarkErrorNumbers(Definition.Enums.ErrorJudgeType.マーク数エラー);
+                var noMarkErrorNumbers = markErrorDifinitionEntity.GetMarkErrorNumbers(Definition.Enums.ErrorJudgeType.noMarkError);
+                var markCountErrorNumbers = markErrorDifinitionEntity.GetMarkErrorNumbers(Definition.Enums.ErrorJudgeType.markCountError);
                 // These queries are deferred, so they run again for each column in the loop below.
                 var allNoMarkErrors = errorDic.Values.SelectMany(val1 => val1.Where(val2 => noMarkErrorNumbers.Contains(val2.MarkErrorNumber)));
                 var allMarkCountErrors = errorDic.Values.SelectMany(val1 => val1.Where(val2 => markCountErrorNumbers.Contains(val2.MarkErrorNumber)));
@@ -207,7 +207,7 @@ namespace CommonSettingUI
                 var columnErrorSettingList = markErrorSettingEntity.GetMarkErrorSettings(firstColumnName);
 
                 //空欄エラー存在
-                bool noMarkErrorExists = columnErrorSettingList.Any(setting => markErrorDifinitionEntity.GetErrorJudgeType(setting.MarkErrorNumber) == Definition.Enums.ErrorJudgeType.空欄エラー);
+                bool noMarkErrorExists = columnErrorSettingList.Any(setting => markErrorDifinitionEntity.GetErrorJudgeType(setting.MarkErrorNumber) == Definition.Enums.ErrorJudgeType.noMarkError);
                 if (noMarkErrorExists)
                 {
                     rbtnUseNoMarkErrorCheck.Checked = true;
@@ -232,7 +232,7 @@ namespace CommonSettingUI
                     radioButton1.Checked = true;
 
                     //複数マークエラー存在
-                    bool multiMarkErrorExists = columnErrorSettingList.Any(setting => markErrorDifinitionEntity.GetErrorJudgeType(setting.MarkErrorNumber) == Definition.Enums.ErrorJudgeType.複数マークエラー);
+                    bool multiMarkErrorExists = columnErrorSettingList.Any(setting => markErrorDifinitionEntity.GetErrorJudgeType(setting.MarkErrorNumber) == Definition.Enums.ErrorJudgeType.multiMarkError);
                     // A multi-mark error in the first column takes precedence over a mark count
                     // error, and the count checkbox is cleared.
                     if (multiMarkErrorExists)
@@ -244,7 +244,7 @@ namespace CommonSettingUI
                     else
                     {
                         //マーク数エラー存在
-                        var markCountErrorSetting = columnErrorSettingList.FirstOrDefault(setting => markErrorDifinitionEntity.GetErrorJudgeType(setting.MarkErrorNumber) == Definition.Enums.ErrorJudgeType.マーク数エラー);
+                        var markCountErrorSetting = columnErrorSettingList.FirstOrDefault(setting => markErrorDifinitionEntity.GetErrorJudgeType(setting.MarkErrorNumber) == Definition.Enums.ErrorJudgeType.markCountError);
                         if (markCountErrorSetting == null)
                         {
                             //マーク数指定なし
@@ -276,8 +276,8 @@ namespace CommonSettingUI
         public void SetValueControlToEntity(ref Definition.ScannedDataEntity scannedDataEntity, Definition.MarkErrorSettingEntity markErrorSettingEntity)
         {
             var columnNames = scannedDataEntity.GetColumnNamesByMarkGroupType(
-              Definition.Enums.MarkGroupType.選択マーク1,
-              Definition.Enums.MarkGroupType.選択マーク2
+              Definition.Enums.MarkGroupType.answer,
+              Definition.Enums.MarkGroupType.answer
               );
 
             //エラー設定

@@ -129,8 +129,8 @@ namespace CommonSettingUI
                                             MarkErrorSettingEntity markErrorSettingEntity,
                                             SheetInfoEntity sheetInfoEntity)
         {
-            IEnumerable<string> futureCourseDisplayNames = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.MemberName,
-                                                                                                            MarkGroupType.None);
+            IEnumerable<string> futureCourseDisplayNames = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.kana,
+                                                                                                            MarkGroupType.none);
             IEnumerable<string> columnDisplayNames = scannedDataEntity.GetColumnDisplayNames(true);
             bool isGouhi = false;
 
@@ -166,12 +166,12 @@ namespace CommonSettingUI
                         switch (type)
                         {
                             // 手書きバーコードNW7
-                            case ReadType.BarCode:
+                            case ReadType.barcode_NW7:
                             // DigitalBarCode is sized from the barcode settings here, while
                             // GetMaxDigit sends it to its default branch.
-                            case ReadType.DigitalBarCode:
+                            case ReadType.digitalMark:
                             // 手書きバーコードMatrix
-                            case ReadType.HandWriteCode:
+                            case ReadType.digitalScoring:
                                 // 設定情報
                                 DataRow markCategoryInfoBarcodeInfo = sheetInfoEntity.GetMarkCategoryBarcodeNW7(Convert.ToInt32(markCategory["markCategoryID"]));
                                 int decordedStringLength = Convert.ToInt32(markCategoryInfoBarcodeInfo["decordedStringLength"] == DBNull.Value ? 0 :Convert.ToInt32(markCategoryInfoBarcodeInfo["decordedStringLength"]));
@@ -198,7 +198,7 @@ namespace CommonSettingUI
                                 }
                                 break;
                             // QRコード
-                            case ReadType.QRCode:
+                            case ReadType.qrcode:
                                 // 設定情報
                                 DataRow markCategoryInfoBarcodeInfo2 = sheetInfoEntity.GetMarkCategoryQRcode(Convert.ToInt32(markCategory["markCategoryID"]));
 
@@ -255,7 +255,7 @@ namespace CommonSettingUI
                 MarkErrorDifinitionEntity markErrorDifinitionEntity = markErrorSettingEntity.markErrorDifinitionEntity;
                 IEnumerable<MarkErrorSetting> digitSettings = markErrorSettingEntity.GetMarkErrorSettings(columnName);
                 // Only the first digit-judge setting of the column is used.
-                MarkErrorSetting digitSetting = digitSettings.FirstOrDefault(setting => markErrorDifinitionEntity.GetErrorJudgeType(setting.MarkErrorNumber) == ErrorJudgeType.Digit);
+                MarkErrorSetting digitSetting = digitSettings.FirstOrDefault(setting => markErrorDifinitionEntity.GetErrorJudgeType(setting.MarkErrorNumber) == ErrorJudgeType.markDigitError);
                 if (digitSetting != null)
                 {
 
@@ -356,7 +356,7 @@ namespace CommonSettingUI
                 {
                     if (columnDisplayNames.Contains(columnName))
                     {
-                        MarkErrorSetting duplicationSetting = digitSettings.FirstOrDefault(setting => markErrorDifinitionEntity.GetErrorJudgeType(setting.MarkErrorNumber) == ErrorJudgeType.Duplication);
+                        MarkErrorSetting duplicationSetting = digitSettings.FirstOrDefault(setting => markErrorDifinitionEntity.GetErrorJudgeType(setting.MarkErrorNumber) == ErrorJudgeType.duplicationError);
                         if (duplicationSetting != null)
                         {
                             rbtnUseDuplicationErrorCheck.Checked = true;
@@ -404,9 +404,9 @@ namespace CommonSettingUI
                     switch (type)
                     {
                         // 手書きバーコードNW7
-                        case ReadType.BarCode:
+                        case ReadType.barcode_NW7:
                         // 手書きバーコードMatrix
-                        case ReadType.HandWriteCode:
+                        case ReadType.digitalScoring:
                            DataRow markCategoryInfoBarcodeInfo = sheetInfoEntity.GetMarkCategoryBarcodeNW7(Convert.ToInt32(markCategory["markCategoryID"]));
                             int decordedStringLength = Convert.ToInt32(markCategoryInfoBarcodeInfo["decordedStringLength"] == DBNull.Value ? 0 : Convert.ToInt32(markCategoryInfoBarcodeInfo["decordedStringLength"]));
                             if (0 < decordedStringLength)
@@ -444,7 +444,7 @@ namespace CommonSettingUI
         {
             // Columns of the FutureCourse group type get no plain digit or format rule here;
             // SetFutureCourseMarkError writes their limits instead.
-            IEnumerable<string> omitColumnNames = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.FutureCourse, MarkGroupType.None);
+            IEnumerable<string> omitColumnNames = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.enquete, MarkGroupType.none);
 
             bool digitErrorIsCheck = rbtnUseDigitErrorCheck.Checked;
 
@@ -478,7 +478,7 @@ namespace CommonSettingUI
                 }
             }
             // 不要な行もあるから、ControlからValueを取得できない。
-            IEnumerable<string> digitalMarksColumnNames = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.MemberName, MarkGroupType.None);
+            IEnumerable<string> digitalMarksColumnNames = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.kana, MarkGroupType.none);
             // Format rules are written for every non-omitted MemberName column, whatever the radio
             // buttons say.
             foreach (string columnName in digitalMarksColumnNames)
@@ -497,7 +497,7 @@ namespace CommonSettingUI
                             // フォーマットの設定
                             markErrorSettingEntity.SetFormatError(columnName, row.Field<string>("markFormat"), "フォーマットエラー");
                             // Multiple-mark errors apply only to DigitMark reads.
-                            if (Convert.ToInt32(row.Field<object>("readType")) == (int)ReadType.DigitMark)
+                            if (Convert.ToInt32(row.Field<object>("readType")) == (int)ReadType.digitalMark)
                             {
                                 // 複数候補エラー
                                 markErrorSettingEntity.SetDigitalMarkMultiSelectionError(columnName, true, "複数候補エラー");
@@ -548,8 +548,8 @@ namespace CommonSettingUI
         {
             MarkErrorSetting digitSetting = markErrorSettingEntity.GetMarkErrorSettings(columnName)
                 .FirstOrDefault(setting => 
-                (markErrorSettingEntity.markErrorDifinitionEntity.GetErrorJudgeType(setting.MarkErrorNumber) == ErrorJudgeType.BranchingOptionCode1) ||
-                (markErrorSettingEntity.markErrorDifinitionEntity.GetErrorJudgeType(setting.MarkErrorNumber) == ErrorJudgeType.BranchingOptionCode2));
+                (markErrorSettingEntity.markErrorDifinitionEntity.GetErrorJudgeType(setting.MarkErrorNumber) == ErrorJudgeType.markErrorRequirement) ||
+                (markErrorSettingEntity.markErrorDifinitionEntity.GetErrorJudgeType(setting.MarkErrorNumber) == ErrorJudgeType.markErrorRequirement2));
             if (digitSetting != null)
             {
                 // 拡張コードで判定する場合
@@ -557,7 +557,7 @@ namespace CommonSettingUI
                 {
                     int markErrorID = Convert.ToInt32(digitSetting.optionValues["RequirementMarkErrorID_False"].ToString());
                     MarkErrorSetting markError = markErrorSettingEntity.GetMarkErrorSetting(markErrorID);
-                    if (markErrorSettingEntity.markErrorDifinitionEntity.GetErrorJudgeType(markError.MarkErrorNumber) == ErrorJudgeType.Digit)
+                    if (markErrorSettingEntity.markErrorDifinitionEntity.GetErrorJudgeType(markError.MarkErrorNumber) == ErrorJudgeType.markDigitError)
                     { 
                         return markError;
                     }
@@ -597,9 +597,9 @@ namespace CommonSettingUI
 
                         // markGroupType is tested as bit flags; a column needs the FutureCourse
                         // bit to be handled at all.
-                        if ((markGroupType & MarkGroupType.FutureCourse) == MarkGroupType.FutureCourse)
+                        if ((markGroupType & MarkGroupType.enquete) == MarkGroupType.enquete)
                         {
-                            if ((markGroupType & MarkGroupType.MemberName) == MarkGroupType.MemberName)
+                            if ((markGroupType & MarkGroupType.kana) == MarkGroupType.kana)
                             {
                                 // 希望コード
                                 colName = displayName;

@@ -69,7 +69,7 @@ namespace CommonSettingUI
 			// マークエラー設定定義情報
 			MarkErrorDifinitionEntity markErrorDifinitionEntity = markErrorSettingEntity.markErrorDifinitionEntity;
 
-			var scoreMarkColumnNames = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.点数ID, MarkGroupType.設問);
+			var scoreMarkColumnNames = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.scoreMark, MarkGroupType.answer);
 			// With no score columns nothing is loaded and the table stays null, so the details
 			// button does nothing.
 			if (scoreMarkColumnNames.Count() > 0)
@@ -83,7 +83,7 @@ namespace CommonSettingUI
 					enabledSettingsDic.Add(columnName, devinedSettingList);
 				}
 				//空欄チェックエラー番号
-				var noMarkErrorNumbers = markErrorDifinitionEntity.GetMarkErrorNumbers(ErrorJudgeType.空欄チェック);
+				var noMarkErrorNumbers = markErrorDifinitionEntity.GetMarkErrorNumbers(ErrorJudgeType.noMarkError);
 				//全対象項目から空欄設定 抜き出す
 				var noMarkErrorSetting = enabledSettingsDic.Values.SelectMany(val1 => val1.Where(val2 => noMarkErrorNumbers.Contains(val2.MarkErrorNumber)));
 				//エラー設定情報から必要列情報取得
@@ -125,7 +125,7 @@ namespace CommonSettingUI
 				var useErrorSettingInfo = markErrorSettingEntity.GetMarkErrorSettings(firstColumn);
 				//空欄チェック
 				bool hasUseErrorSetting = useErrorSettingInfo.Any(setting =>
-(markErrorDifinitionEntity.GetErrorJudgeType(setting.MarkErrorNumber) == ErrorJudgeType.空欄チェック)
+(markErrorDifinitionEntity.GetErrorJudgeType(setting.MarkErrorNumber) == ErrorJudgeType.noMarkError)
 );
 				if (hasUseErrorSetting == true)
 				{
@@ -159,7 +159,7 @@ namespace CommonSettingUI
 		/// <param name="scannedDataEntity">パラメータ</param>
 		public void SetValueControlToEntity(ref ScannedDataEntity scannedDataEntity, MarkErrorSettingEntity markErrorSettingEntity)
 		{
-			IEnumerable<string> scoreMarkColumnName = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.点数ID, MarkGroupType.設問);
+			IEnumerable<string> scoreMarkColumnName = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.scoreMark, MarkGroupType.answer);
 
 			// Only enabling is written. When blank marks are not errors, or a row's NoMarkError is
 			// false, no call is made for that column.

@@ -199,35 +199,35 @@ namespace DigiRakuDAO
                 maxID++;
                 query.Append(string.Format(templateQuery,
                                            maxID,
-                                           (long)Attribute.ScoringTag,
+                                           (long)Attribute.OptionValue,
                                            id,
                                            NAME_FILE_NAME,
                                            EscapeQuote(row[NAME_FILE_NAME].ToString())));
                 maxID++;
                 query.Append(string.Format(templateQuery,
                                            maxID,
-                                           (long)Attribute.ScoringTag,
+                                           (long)Attribute.OptionValue,
                                            id,
                                            NAME_COLUMN_NAME,
                                            EscapeQuote(row[NAME_COLUMN_NAME].ToString())));
                 maxID++;
                 query.Append(string.Format(templateQuery,
                                            maxID,
-                                           (long)Attribute.ScoringTag,
+                                           (long)Attribute.OptionValue,
                                            id,
                                            NAME_LISENCE_NUMBER,
                                            EscapeQuote(row[NAME_LISENCE_NUMBER].ToString())));
                 maxID++;
                 query.Append(string.Format(templateQuery,
                                            maxID,
-                                           (long)Attribute.ScoringTag,
+                                           (long)Attribute.OptionValue,
                                            id,
                                            NAME_COLOR,
                                            EscapeQuote(row[NAME_COLOR].ToString())));
                 maxID++;
                 query.Append(string.Format(templateQuery,
                                            maxID,
-                                           (long)Attribute.ScoringTag,
+                                           (long)Attribute.OptionValue,
                                            id,
                                            "ParentDataUnitID",
                                            this.parentDataUnit.ToString()));
@@ -295,7 +295,7 @@ namespace DigiRakuDAO
 
             // OptionValueテーブルからtargetIDがScoringTagのIDと一致するものを選択
             using (DataTable optionDt = SelectOptionValues(
-                                            Definition.Enums.Attribute.ScoringTag, ids))
+                                            Definition.Enums.Attribute.OptionValue, ids))
             {
                 //　取得したOptionValueにループ
                 LogicalDeleteOptionValue(ids, optionDt);
@@ -310,7 +310,7 @@ namespace DigiRakuDAO
         {
             // 採点タグの登録
             long scoringTagID = InsertOptionValue(
-                Attribute.NONE,
+                Attribute.none,
                 0,
                 NAME_SCORINGTAG,
                 "");
@@ -318,35 +318,35 @@ namespace DigiRakuDAO
 
             // ファイル名の登録
             InsertOptionValue(
-                Attribute.ScoringTag,
+                Attribute.OptionValue,
                 scoringTagID,
                 NAME_FILE_NAME,
                 row.Field<string>(NAME_FILE_NAME));
 
             // カラム名の登録
             InsertOptionValue(
-                Attribute.ScoringTag,
+                Attribute.OptionValue,
                 scoringTagID,
                 NAME_COLUMN_NAME,
                 row.Field<string>(NAME_COLUMN_NAME));
 
             // 免許証番号の登録
             InsertOptionValue(
-                Attribute.ScoringTag,
+                Attribute.OptionValue,
                 scoringTagID,
                 NAME_LISENCE_NUMBER,
                 row.Field<string>(NAME_LISENCE_NUMBER));
 
             // 色の登録
             InsertOptionValue(
-                Attribute.ScoringTag,
+                Attribute.OptionValue,
                 scoringTagID,
                 NAME_COLOR,
                 row.Field<string>(NAME_COLOR));
 
             // 親単位IDの登録
             InsertOptionValue(
-                Attribute.ScoringTag,
+                Attribute.OptionValue,
                 scoringTagID,
                 "ParentDataUnitID",
                 this.parentDataUnit.ToString());
@@ -362,7 +362,7 @@ namespace DigiRakuDAO
             long scoringTagID = Convert.ToInt64(row.Field<object>(NAME_SCORINGTAG_ID));
 
             // OptionValueテーブルの取得
-            using (DataTable optionValueTable = SelectOptionValue(Attribute.ScoringTag, scoringTagID))
+            using (DataTable optionValueTable = SelectOptionValue(Attribute.OptionValue, scoringTagID))
             {
                 // optionValueテーブルの各行に対してループ
                 foreach (DataRow optionRow in optionValueTable.Rows)
@@ -389,7 +389,7 @@ namespace DigiRakuDAO
             long scoringTagID = Convert.ToInt64(row[NAME_SCORINGTAG_ID, DataRowVersion.Original]);
 
             // OptionValueテーブルからtargetIDがScoringTagのIDと一致するものを選択
-            using (DataTable optionValueTable = SelectOptionValue(Attribute.ScoringTag, scoringTagID))
+            using (DataTable optionValueTable = SelectOptionValue(Attribute.OptionValue, scoringTagID))
             {
                 // 取得したOptionValueにループ
                 foreach (DataRow optionRow in optionValueTable.Rows)

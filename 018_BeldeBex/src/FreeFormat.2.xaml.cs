@@ -46,7 +46,7 @@ namespace BeldeBex
                categoryNameListSD != null &&
                !(selectionPageNumber > categoryNameListSD.Count))//念の為、ページ数上限値チェック
             {
-                if (nowSelectedFrameLessWizrd == FreeFormatTabEnum.SetupScoringAnswerForm)
+                if (nowSelectedFrameLessWizrd == FreeFormatTabEnum.QuestionRec)
                 {
                     // The list is cleared and rebuilt so that saving the same tab twice never adds
                     // duplicate names. The new list follows listBox1's display order.
@@ -132,7 +132,7 @@ namespace BeldeBex
                 {
                     switch (nowSelectedFrameLessWizrd)
                     {
-                        case FreeFormatTabEnum.SetupScoringAnswerForm:
+                        case FreeFormatTabEnum.QuestionRec:
                             mem_ucSheetPage.createRectList = mem_ucSheetPage.FrameLessAndSheetManageRecList["①添削解答欄"].CreateRectangles[nowTabIndex + 1];
                             break;
                     }
@@ -230,7 +230,7 @@ namespace BeldeBex
             // message is ⑤ in frame-less mode and ① otherwise.
             if (isFrameLessFirstSheetRead == false &&
                 chkAutoSetupAnswer.IsChecked == true &&
-                nowSelectedFrameLessWizrd != FreeFormatTabEnum.SetupScoringAnswerForm
+                nowSelectedFrameLessWizrd != FreeFormatTabEnum.QuestionRec
             )
             {
                 MessageBox.Show(this, "解答欄自動設定が有効になっているため\r\n画面の右側にある「"
@@ -240,7 +240,7 @@ namespace BeldeBex
             }
 
             // 解答欄自動設定がON　且つ　「添削解答欄」 の場合
-            if (nowSelectedFrameLessWizrd == FreeFormatTabEnum.SetupScoringAnswerForm)
+            if (nowSelectedFrameLessWizrd == FreeFormatTabEnum.QuestionRec)
             {
                 // 解答欄を全て解除するかどうかの確認処理
                 if (chkAutoSetupAnswer.IsChecked == true)
@@ -259,7 +259,7 @@ namespace BeldeBex
             {
                 mem_ucSheetPage = mem_ucSheetPageList[nowTabIndex];
                 mem_ucSheetPage.setSheetPage_turn180(); //描画されている座標を更新する
-                if (nowSelectedFrameLessWizrd != FreeFormatTabEnum.SetupScoringAnswerForm)
+                if (nowSelectedFrameLessWizrd != FreeFormatTabEnum.QuestionRec)
                 {
                     // isTurned is set only when the rotation happens outside the scoring answer
                     // step.
@@ -271,7 +271,7 @@ namespace BeldeBex
                 // 初回表示時は解答欄読み取りを行わない、解答欄自動設定がOFFの場合は解答欄読み取りを行わない
                 if (readCount == 0 &&
                     chkAutoSetupAnswer.IsChecked == true &&
-                    nowSelectedFrameLessWizrd == FreeFormatTabEnum.SetupScoringAnswerForm
+                    nowSelectedFrameLessWizrd == FreeFormatTabEnum.QuestionRec
                     )
                 {
                     string imageSourceFilePath = getImageSourceFilePathToTargetSheetPageNumber(nowTabIndex + 1);
@@ -335,7 +335,7 @@ namespace BeldeBex
 
             if (isFrameLessFirstSheetRead == false &&
                 chkAutoSetupAnswer.IsChecked == true &&
-                nowSelectedFrameLessWizrd != FreeFormatTabEnum.SetupScoringAnswerForm
+                nowSelectedFrameLessWizrd != FreeFormatTabEnum.QuestionRec
             )
             {
                 MessageBox.Show(this, "解答欄自動設定が有効になっているため\r\n画面の右側にある「"
@@ -345,7 +345,7 @@ namespace BeldeBex
             }
 
             // 解答欄自動設定がON　且つ　「添削解答欄」 の場合
-            if (nowSelectedFrameLessWizrd == FreeFormatTabEnum.SetupScoringAnswerForm)
+            if (nowSelectedFrameLessWizrd == FreeFormatTabEnum.QuestionRec)
             {
                 // 解答欄を全て解除するかどうかの確認処理
                 if (chkAutoSetupAnswer.IsChecked == true)
@@ -363,7 +363,7 @@ namespace BeldeBex
                 // This follows the same steps as turnSheetPage but turns the page 90 degrees to
                 // the right. Keep both methods in step when either one changes.
                 mem_ucSheetPage.setSheetPage_turn90(); //描画されている座標を更新する
-                if (nowSelectedFrameLessWizrd != FreeFormatTabEnum.SetupScoringAnswerForm)
+                if (nowSelectedFrameLessWizrd != FreeFormatTabEnum.QuestionRec)
                 {
                     isTurned = true;
                 }
@@ -373,7 +373,7 @@ namespace BeldeBex
                 // 初回表示時は解答欄読み取りを行わない、解答欄自動設定がOFFの場合は解答欄読み取りを行わない
                 if (readCount == 0 &&
                     chkAutoSetupAnswer.IsChecked == true &&
-                    nowSelectedFrameLessWizrd == FreeFormatTabEnum.SetupScoringAnswerForm)
+                    nowSelectedFrameLessWizrd == FreeFormatTabEnum.QuestionRec)
                 {
                     string imageSourceFilePath = getImageSourceFilePathToTargetSheetPageNumber(nowTabIndex + 1);
                     if (imageSourceFilePath.Length > 0 && File.Exists(imageSourceFilePath))
@@ -419,7 +419,7 @@ namespace BeldeBex
         private void btnAnotherTest_Click(object sender, RoutedEventArgs e)
         {
             // Copying from another test is allowed only on the scoring answer step.
-            if (nowSelectedFrameLessWizrd != FreeFormatTabEnum.SetupScoringAnswerForm)
+            if (nowSelectedFrameLessWizrd != FreeFormatTabEnum.QuestionRec)
             {
                 MessageBox.Show(this, "画面の右側にある「"
                 + (isFrameLess ? "⑤" : "①") + "添削解答欄を設定する」を選択してから\r\n操作をしてください。"
@@ -524,7 +524,7 @@ namespace BeldeBex
 
             // Rectangle highlighting is turned off once reading has happened and on the mark
             // answer step.
-            if (readCount > 0 || nowSelectedFrameLessWizrd == FreeFormatTabEnum.MarkAnswerForm)
+            if (readCount > 0 || nowSelectedFrameLessWizrd == FreeFormatTabEnum.QuestionRec)
             {
                 tangleFlag = false;
             }
@@ -576,7 +576,7 @@ namespace BeldeBex
         private void setSelectGroup(ListBoxItem selectLbxItem)
         {
             // Selection, scrolling and recognition apply only on the scoring answer step.
-            if (nowSelectedFrameLessWizrd == FreeFormatTabEnum.SetupScoringAnswerForm)
+            if (nowSelectedFrameLessWizrd == FreeFormatTabEnum.QuestionRec)
             {
                 ListBoxItem listBoxItem = selectLbxItem;
                 listBoxItem.SetValue(Selector.IsSelectedProperty, true);
@@ -593,12 +593,12 @@ namespace BeldeBex
         {
             // On the scoring and mark steps, the rectangle at auto_selectedIndex is selected and
             // numbered after the rectangles on earlier pages.
-            if (nowSelectedFrameLessWizrd == FreeFormatTabEnum.SetupScoringAnswerForm ||
-                nowSelectedFrameLessWizrd == FreeFormatTabEnum.MarkAnswerForm)
+            if (nowSelectedFrameLessWizrd == FreeFormatTabEnum.QuestionRec ||
+                nowSelectedFrameLessWizrd == FreeFormatTabEnum.QuestionRec)
             {
                 bool tangleFlag = true;
 
-                if (readCount > 0 || nowSelectedFrameLessWizrd == FreeFormatTabEnum.MarkAnswerForm)
+                if (readCount > 0 || nowSelectedFrameLessWizrd == FreeFormatTabEnum.QuestionRec)
                 {
                     tangleFlag = false;
                 }
@@ -627,7 +627,7 @@ namespace BeldeBex
             else if (isFrameLess)
             {
                 bool tangleFlag = true;
-                if (readCount > 0 || nowSelectedFrameLessWizrd == FreeFormatTabEnum.MarkAnswerForm)
+                if (readCount > 0 || nowSelectedFrameLessWizrd == FreeFormatTabEnum.QuestionRec)
                 {
                     tangleFlag = false;
                 }
@@ -638,19 +638,19 @@ namespace BeldeBex
                 // step. For any other step the list stays empty.
                 switch (nowSelectedFrameLessWizrd)
                 {
-                    case FreeFormatTabEnum.SetupFrameLessNumber:
+                    case FreeFormatTabEnum.NumberRec:
                         areaRectList = mem_ucSheetPage.FrameLessAndSheetManageRecList["①番号欄を設定する"].CreateRectangles[selectionPageNumber];
                         tempLbx = ucFrameLessNumber.listBoxFrameLess;
                         break;
-                    case FreeFormatTabEnum.SetupFrameLessName:
+                    case FreeFormatTabEnum.NameRec:
                         areaRectList = mem_ucSheetPage.FrameLessAndSheetManageRecList["②氏名欄を設定する"].CreateRectangles[selectionPageNumber];
                         tempLbx = ucFrameLessName.listBoxFrameLess;
                         break;
-                    case FreeFormatTabEnum.SetupFrameLessScore:
+                    case FreeFormatTabEnum.ScoreRec:
                         areaRectList = mem_ucSheetPage.FrameLessAndSheetManageRecList["③合計得点欄を設定する"].CreateRectangles[selectionPageNumber];
                         tempLbx = ucFrameLessScore.listBoxFrameLess;
                         break;
-                    case FreeFormatTabEnum.SetupFrameLessCategory:
+                    case FreeFormatTabEnum.CategoryRec:
                         areaRectList = mem_ucSheetPage.FrameLessAndSheetManageRecList["④分類項目得点欄を設定する"].CreateRectangles[selectionPageNumber];
                         tempLbx = ucFrameLessCategory.listBoxFrameLess;
                         break;
@@ -673,16 +673,16 @@ namespace BeldeBex
         {
             switch (nowSelectedFrameLessWizrd)
             {
-                case FreeFormatTabEnum.SetupFrameLessNumber:
+                case FreeFormatTabEnum.NumberRec:
                     ucFrameLessNumber.listBoxFrameLess.UnselectAll();
                     break;
-                case FreeFormatTabEnum.SetupFrameLessName:
+                case FreeFormatTabEnum.NameRec:
                     ucFrameLessName.listBoxFrameLess.UnselectAll();
                     break;
-                case FreeFormatTabEnum.SetupFrameLessScore:
+                case FreeFormatTabEnum.ScoreRec:
                     ucFrameLessScore.listBoxFrameLess.UnselectAll();
                     break;
-                case FreeFormatTabEnum.SetupFrameLessCategory:
+                case FreeFormatTabEnum.CategoryRec:
                     ucFrameLessCategory.listBoxFrameLess.UnselectAll();
                     break;
             }
@@ -698,7 +698,7 @@ namespace BeldeBex
         public void event_CharacterRecognitionSettingWindow_Open(object sender, EventArgs e)
         {
             //添削解答欄の設定中以外は処理しない
-            if (nowSelectedFrameLessWizrd != FreeFormatTabEnum.SetupScoringAnswerForm)
+            if (nowSelectedFrameLessWizrd != FreeFormatTabEnum.QuestionRec)
             {
                 return;
             }

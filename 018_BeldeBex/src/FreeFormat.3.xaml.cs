@@ -485,7 +485,7 @@ namespace BeldeBex
         {
             // Importing names is allowed only on the 設問割振 step. The step number shown depends on
             // isFrameLess.
-            if (nowSelectedFrameLessWizrd != FreeFormatTabEnum.設問割振)
+            if (nowSelectedFrameLessWizrd != FreeFormatTabEnum.QuestionRec)
             {
                 System.Windows.MessageBox.Show(this
                     , "画面の右側にある「" + (isFrameLess ? "⑤" : "①") + "添削解答欄を設定する」を選択してから\r\n操作をしてください。"
@@ -600,7 +600,7 @@ namespace BeldeBex
         /// </summary>
         protected virtual void MenuItem_SetRotateAngle_Click(object sender, RoutedEventArgs e)
         {
-            if (nowSelectedFrameLessWizrd != FreeFormatTabEnum.設問割振)
+            if (nowSelectedFrameLessWizrd != FreeFormatTabEnum.QuestionRec)
             {
                 System.Windows.MessageBox.Show(this
                     , "画面の右側にある「" + (isFrameLess ? "⑤" : "①") + "添削解答欄を設定する」を選択してから\r\n操作をしてください。"

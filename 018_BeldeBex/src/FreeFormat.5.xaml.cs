@@ -78,7 +78,7 @@ namespace BeldeBex
             #region 枠線分割方向
 
             //分割方向を回転角度から求める ↓=縦, →=横として取る
-            var frameLessCategoryDirection = FrameLessCategoryDirection.Vertical;
+            var frameLessCategoryDirection = FrameLessCategoryDirection.toBottom;
             // The suggested direction always cuts along the longer side on screen. Unrotated, a
             // tall rectangle gets Horizontal, which divides the height. At 90 or 270 the names
             // swap meaning, so a tall rectangle gets Vertical, which there also divides the
@@ -89,17 +89,17 @@ namespace BeldeBex
                 case 90:
                 case -270:
                 case -90:
-                    frameLessCategoryDirection = FrameLessCategoryDirection.Horizontal;
+                    frameLessCategoryDirection = FrameLessCategoryDirection.toRight;
                     if (rectBefore.Height > rectBefore.Width)
                     {
-                        frameLessCategoryDirection = FrameLessCategoryDirection.Vertical;
+                        frameLessCategoryDirection = FrameLessCategoryDirection.toBottom;
                     }
                     break;
 
                 default:
                     if (rectBefore.Height > rectBefore.Width)
                     {
-                        frameLessCategoryDirection = FrameLessCategoryDirection.Horizontal;
+                        frameLessCategoryDirection = FrameLessCategoryDirection.toRight;
                     }
                     break;
             }
@@ -141,7 +141,7 @@ namespace BeldeBex
                                 // 90度の場合
                                 switch (frameLessCategoryDirection)
                                 {
-                                    case FrameLessCategoryDirection.Horizontal:
+                                    case FrameLessCategoryDirection.toRight:
                                         for (int x = 0; x < devideCount; x++)
                                         {
                                             var rect_geometry2 = new Rect();
@@ -153,7 +153,7 @@ namespace BeldeBex
                                             ra.Add(rect_geometry2);
                                         }
                                         break;
-                                    case FrameLessCategoryDirection.Vertical:
+                                    case FrameLessCategoryDirection.toBottom:
                                         for (int x = (devideCount - 1); 0 <= x; x--)
                                         {
                                             var rect_geometry2 = new Rect();
@@ -174,14 +174,14 @@ namespace BeldeBex
                                     var rect_geometry2 = new Rect();
                                     switch (frameLessCategoryDirection)
                                     {
-                                        case FrameLessCategoryDirection.Horizontal:
+                                        case FrameLessCategoryDirection.toRight:
                                             rect_geometry2.Width = rect_geometry.Width;
                                             rect_geometry2.Height = rect_geometry.Height / devideCount;
                                             rect_geometry2.X = rect_geometry.X;
                                             rect_geometry2.Y = rect_geometry.Y + (rect_geometry2.Height * x);
                                             break;
 
-                                        case FrameLessCategoryDirection.Vertical:
+                                        case FrameLessCategoryDirection.toBottom:
                                             rect_geometry2.Width = rect_geometry.Width / devideCount;
                                             rect_geometry2.Height = rect_geometry.Height;
                                             rect_geometry2.X = rect_geometry.X + (rect_geometry2.Width * x);
@@ -196,7 +196,7 @@ namespace BeldeBex
                                 // 270度の場合
                                 switch (frameLessCategoryDirection)
                                 {
-                                    case FrameLessCategoryDirection.Horizontal:
+                                    case FrameLessCategoryDirection.toRight:
                                         for (int x = (devideCount - 1); 0 <= x; x--)
                                         {
                                             var rR = new Rect();
@@ -208,7 +208,7 @@ namespace BeldeBex
                                         }
                                         break;
 
-                                    case FrameLessCategoryDirection.Vertical:
+                                    case FrameLessCategoryDirection.toBottom:
                                         for (int x = 0; x < devideCount; x++)
                                         {
                                             var rR = new Rect();
@@ -228,14 +228,14 @@ namespace BeldeBex
                                     var rR = new Rect();
                                     switch (frameLessCategoryDirection)
                                     {
-                                        case FrameLessCategoryDirection.Horizontal:
+                                        case FrameLessCategoryDirection.toRight:
                                             rR.Width = rect_geometry.Width;
                                             rR.Height = rect_geometry.Height / devideCount;
                                             rR.X = rect_geometry.X;
                                             rR.Y = rect_geometry.Y + (rR.Height * x);
                                             break;
 
-                                        case FrameLessCategoryDirection.Vertical:
+                                        case FrameLessCategoryDirection.toBottom:
                                             rR.Width = rect_geometry.Width / devideCount;
                                             rR.Height = rect_geometry.Height;
                                             rR.X = rect_geometry.X + (rR.Width * x);
@@ -311,7 +311,7 @@ namespace BeldeBex
             var sheetID = getSheetPageID(this.sheetTypes[0], Tab1.SelectedIndex + 1);
 
             //枠線内の文言取得
-            var values = this.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.SHEET_OPTION_ANSWER_MASK, sheetID, "sheetPageAnswerAreaMaxScale");
+            var values = this.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Sheet, sheetID, "sheetPageAnswerAreaMaxScale");
 
             double result = 0.8;
             if (values.Any())
@@ -394,7 +394,7 @@ namespace BeldeBex
             // name, 5 category, 6 ObvirexShueki.
             switch (FreeFormatTabEnum)
             {
-                case FreeFormatTabEnum.GoukeiTokutenran:
+                case FreeFormatTabEnum.ScoreRec:
 
                     this.isFrameLessFirstSheetRead = true;
 
@@ -425,7 +425,7 @@ namespace BeldeBex
 
                     break;
 
-                case FreeFormatTabEnum.BangouKinyuran:
+                case FreeFormatTabEnum.NumberRec:
 
                     this.isFrameLessFirstSheetRead = true;
 
@@ -456,7 +456,7 @@ namespace BeldeBex
 
                     break;
 
-                case FreeFormatTabEnum.ShimeiKinyuran:
+                case FreeFormatTabEnum.NameRec:
                     this.isFrameLessFirstSheetRead = true;
                     #region ウィザード
 
@@ -482,7 +482,7 @@ namespace BeldeBex
 
                     break;
 
-                case FreeFormatTabEnum.KyakkacomokuTokutenran:
+                case FreeFormatTabEnum.CategoryRec:
 
                     this.isFrameLessFirstSheetRead = true;
 
@@ -511,7 +511,7 @@ namespace BeldeBex
 
                     break;
 
-                case FreeFormatTabEnum.ZuikyuShueki:
+                case FreeFormatTabEnum.SectionRec:
 
                     this.isFrameLessFirstSheetRead = false;
 
@@ -548,7 +548,7 @@ namespace BeldeBex
 
                     break;
 
-                case FreeFormatTabEnum.ObvirexShueki:
+                case FreeFormatTabEnum.SectionRec:
 
                     this.isFrameLessFirstSheetRead = false;
 
@@ -592,7 +592,7 @@ namespace BeldeBex
             // Detection runs only before any sheet has been read, with auto setup ticked, and in
             // the question step. An empty or missing path does nothing.
             if (this.readCount == 0 && this.chkAutoSetupAnswer.IsChecked == true
-                   && nowSelectedFrameLessWizrd == FreeFormatTabEnum.ZuikyuShueki)
+                   && nowSelectedFrameLessWizrd == FreeFormatTabEnum.SectionRec)
             {
                 //最初に読み取ったシートを項目記入対象のシートとする
                 var path = getImageSourceFilePathToTargetSheetPageNumber(selectedIndex + 1);
@@ -790,7 +790,7 @@ namespace BeldeBex
                     var oldSelectedWizard = nowSelectedFrameLessWizrd;
 
                     //②添削解答欄を一時的に片付ける
-                    setNowSelectedFrameLessWizrd(FreeFormatTabEnum.ZuikyuShueki);
+                    setNowSelectedFrameLessWizrd(FreeFormatTabEnum.SectionRec);
 
                     if (this.isFrameLess)
                     {
@@ -814,7 +814,7 @@ namespace BeldeBex
 
                     // Marking runs only when coming from another step. oldSelectedWizard was
                     // captured before the switch above.
-                    if (oldSelectedWizard != FreeFormatTabEnum.ZuikyuShueki)
+                    if (oldSelectedWizard != FreeFormatTabEnum.SectionRec)
                     {
                         this.setlbx_createRectItems_TargetSheetPage(selectionPageNumber);
 
@@ -867,7 +867,7 @@ namespace BeldeBex
 
                 case 2:
                     //③合計得点欄を設定する
-                    setNowSelectedFrameLessWizrd(FreeFormatTabEnum.GoukeiTokutenran);
+                    setNowSelectedFrameLessWizrd(FreeFormatTabEnum.ScoreRec);
 
                     // These shapes are added without a Contains check, so nowSelectedRecDelete
                     // must already have taken them off the canvas. A shape still there would make
@@ -883,7 +883,7 @@ namespace BeldeBex
 
                 case 3:
                     //①番号記述欄を設定する
-                    setNowSelectedFrameLessWizrd(FreeFormatTabEnum.BangouKinyuran);
+                    setNowSelectedFrameLessWizrd(FreeFormatTabEnum.NumberRec);
 
                     foreach (createRectangle rectangle in this.mem_ucSheetPage.FrameLessAndSheetManageRecList["①番号欄を設定する"].CreateRectangles[this.selectionPageNumber])
                     {
@@ -894,7 +894,7 @@ namespace BeldeBex
 
                 case 4:
                     //②氏名欄を設定する
-                    setNowSelectedFrameLessWizrd(FreeFormatTabEnum.ShimeiKinyuran);
+                    setNowSelectedFrameLessWizrd(FreeFormatTabEnum.NameRec);
 
                     foreach (createRectangle rectangle in this.mem_ucSheetPage.FrameLessAndSheetManageRecList["②氏名欄を設定する"].CreateRectangles[this.selectionPageNumber])
                     {
@@ -905,7 +905,7 @@ namespace BeldeBex
 
                 case 5:
                     //④分類項目得点欄を設定する
-                    setNowSelectedFrameLessWizrd(FreeFormatTabEnum.KyakkacomokuTokutenran);
+                    setNowSelectedFrameLessWizrd(FreeFormatTabEnum.CategoryRec);
 
                     foreach (createRectangle rectangle in this.mem_ucSheetPage.FrameLessAndSheetManageRecList["④分類項目得点欄を設定する"].CreateRectangles[this.selectionPageNumber])
                     {
@@ -916,7 +916,7 @@ namespace BeldeBex
 
                 case 6:
                     //②添削解答欄を設定する
-                    setNowSelectedFrameLessWizrd(FreeFormatTabEnum.ObvirexShueki);
+                    setNowSelectedFrameLessWizrd(FreeFormatTabEnum.SectionRec);
 
                     if (this.isFrameLess)
                     {
@@ -972,7 +972,7 @@ namespace BeldeBex
 
                 switch (nowSelectedFrameLessWizrd)
                 {
-                    case FreeFormatTabEnum.KyakkacomokuTokutenran:
+                    case FreeFormatTabEnum.CategoryRec:
                         if (this.mem_ucSheetPage.frameLessCreateRectListSD[pageNumber]["④分類項目得点欄を設定する"].CreateRectangles.ContainsKey(pageNumber))
                         {
                             CanCelWizard(this.mem_ucSheetPage.frameLessCreateRectListSD[pageNumber]["④分類項目得点欄を設定する"].CreateRectangles[pageNumber]);
@@ -980,7 +980,7 @@ namespace BeldeBex
                         }
                         break;
 
-                    case FreeFormatTabEnum.BangouKinyuran:
+                    case FreeFormatTabEnum.NumberRec:
                         if (this.mem_ucSheetPage.frameLessCreateRectListSD[pageNumber]["①番号欄を設定する"].CreateRectangles.ContainsKey(pageNumber))
                         {
                             CanCelWizard(this.mem_ucSheetPage.frameLessCreateRectListSD[pageNumber]["①番号欄を設定する"].CreateRectangles[pageNumber]);
@@ -988,7 +988,7 @@ namespace BeldeBex
                         }
                         break;
 
-                    case FreeFormatTabEnum.ShimeiKinyuran:
+                    case FreeFormatTabEnum.NameRec:
                         if (this.mem_ucSheetPage.frameLessCreateRectListSD[pageNumber]["②氏名欄を設定する"].CreateRectangles.ContainsKey(pageNumber))
                         {
                             CanCelWizard(this.mem_ucSheetPage.frameLessCreateRectListSD[pageNumber]["②氏名欄を設定する"].CreateRectangles[pageNumber]);
@@ -996,7 +996,7 @@ namespace BeldeBex
                         }
                         break;
 
-                    case FreeFormatTabEnum.GoukeiTokutenran:
+                    case FreeFormatTabEnum.ScoreRec:
                         if (this.mem_ucSheetPage.frameLessCreateRectListSD[pageNumber]["③合計得点欄を設定する"].CreateRectangles.ContainsKey(pageNumber))
                         {
                             CanCelWizard(this.mem_ucSheetPage.frameLessCreateRectListSD[pageNumber]["③合計得点欄を設定する"].CreateRectangles[pageNumber]);
@@ -1007,7 +1007,7 @@ namespace BeldeBex
             }
 
             // Returns to the question step, which re-enables all tabs.
-            this.sheetSettingWizard(FreeFormatTabEnum.ZuikyuShueki, true);
+            this.sheetSettingWizard(FreeFormatTabEnum.SectionRec, true);
         }
 
         /// <summary>

@@ -35,13 +35,13 @@ namespace BeldeBex
             switch (oldFramelessTabIndex)
             {
                 case 3:
-                    sheetSettingWizard(FreeFormatTabEnum.CreateNameColumn, true);
+                    sheetSettingWizard(FreeFormatTabEnum.NameRec, true);
                     break;
                 case 4:
-                    sheetSettingWizard(FreeFormatTabEnum.CreateScoringColumn, true);
+                    sheetSettingWizard(FreeFormatTabEnum.ScoreRec, true);
                     break;
                 case 2:
-                    sheetSettingWizard(FreeFormatTabEnum.CreateCategoryColumn, true);
+                    sheetSettingWizard(FreeFormatTabEnum.CategoryRec, true);
                     break;
                 case 5:
                     // The last step hides Next and Cancel on all four controls.
@@ -55,7 +55,7 @@ namespace BeldeBex
                     ucFrameLessName.btnNumberCancel.Visibility     = Visibility.Collapsed;
                     ucFrameLessNumber.btnNumberCancel.Visibility   = Visibility.Collapsed;
                     ucFrameLessScore.btnNumberCancel.Visibility    = Visibility.Collapsed;
-                    sheetSettingWizard(FreeFormatTabEnum.CreateDestinationRect, true);
+                    sheetSettingWizard(FreeFormatTabEnum.SectionRec, true);
                     break;
             }
         }
@@ -168,22 +168,22 @@ namespace BeldeBex
                         {
                             switch (nowSelectedFrameLessWizrd)
                             {
-                                case FreeFormatTabEnum.CreateNameColumn:
+                                case FreeFormatTabEnum.NameRec:
                                     // The list-box index must equal the position in
                                     // CreateRectangles and on the canvas. All three are removed at
                                     // the same idx so they stay aligned.
                                     mem_ucSheetPage.FrameLessAndSheetManageRecList["②氏名欄を設定する"].CreateRectangles[selectionPageNumber].RemoveAt(idx);//mmなどのDataTableをmem_ucSheetPage.xxx.remove()したのと同じ
                                     mem_ucSheetPage.removeRectangle(idx);
                                     break;
-                                case FreeFormatTabEnum.CreateNumberColumn:
+                                case FreeFormatTabEnum.NumberRec:
                                     mem_ucSheetPage.FrameLessAndSheetManageRecList["①番号欄を設定する"].CreateRectangles[selectionPageNumber].RemoveAt(idx);
                                     mem_ucSheetPage.removeRectangle(idx);
                                     break;
-                                case FreeFormatTabEnum.CreateScoringColumn:
+                                case FreeFormatTabEnum.ScoreRec:
                                     mem_ucSheetPage.FrameLessAndSheetManageRecList["③合計得点欄を設定する"].CreateRectangles[selectionPageNumber].RemoveAt(idx);
                                     mem_ucSheetPage.removeRectangle(idx);
                                     break;
-                                case FreeFormatTabEnum.CreateCategoryColumn:
+                                case FreeFormatTabEnum.CategoryRec:
                                     mem_ucSheetPage.FrameLessAndSheetManageRecList["④分類項目得点欄を設定する"].CreateRectangles[selectionPageNumber].RemoveAt(idx);
                                     mem_ucSheetPage.removeRectangle(idx);
                                     break;
@@ -355,24 +355,24 @@ namespace BeldeBex
                     // A header not listed below keeps these defaults and is treated as the number
                     // field.
                     int freeFormatTapIndex = 1;
-                    FreeFormatTabEnum tmpNowSelectedFrameLessWizrd = FreeFormatTabEnum.CreateNumberColumn;
+                    FreeFormatTabEnum tmpNowSelectedFrameLessWizrd = FreeFormatTabEnum.NumberRec;
                     switch (items.Header)
                     {
                         case "①番号欄を設定する":
                             freeFormatTapIndex = 1;
-                            tmpNowSelectedFrameLessWizrd = FreeFormatTabEnum.CreateNumberColumn;
+                            tmpNowSelectedFrameLessWizrd = FreeFormatTabEnum.NumberRec;
                             break;
                         case "②氏名欄を設定する":
                             freeFormatTapIndex = 2;
-                            tmpNowSelectedFrameLessWizrd = FreeFormatTabEnum.CreateNameColumn;
+                            tmpNowSelectedFrameLessWizrd = FreeFormatTabEnum.NameRec;
                             break;
                         case "③合計得点欄を設定する":
                             freeFormatTapIndex = 3;
-                            tmpNowSelectedFrameLessWizrd = FreeFormatTabEnum.CreateScoringColumn;
+                            tmpNowSelectedFrameLessWizrd = FreeFormatTabEnum.ScoreRec;
                             break;
                         case "④分類項目得点欄を設定する":
                             freeFormatTapIndex = 4;
-                            tmpNowSelectedFrameLessWizrd = FreeFormatTabEnum.CreateCategoryColumn;
+                            tmpNowSelectedFrameLessWizrd = FreeFormatTabEnum.CategoryRec;
                             // Category is handled separately because a page can hold several
                             // category parts.
                             setNumberAndNameAndScoreRect_CategoryRec(ref tmpUcSheetPage, mapFrameLessPartDt, freeFormatTapIndex, pageNumbe);
@@ -421,26 +421,26 @@ namespace BeldeBex
                         createRect.pageNumber = pageNumbe;
                         createRect.tmpRect = rect;
 
-                        FreeFormatTabEnum tmpNumbeNameScore = FreeFormatTabEnum.CreateNumberColumn;
+                        FreeFormatTabEnum tmpNumbeNameScore = FreeFormatTabEnum.NumberRec;
                         // The selected wizard tab is set to the field's type only for the duration
                         // of the setFrameLessTmpRectListItems call. It is restored right
                         // afterwards, so the caller's current tab is unchanged.
                         tmpNumbeNameScore = nowSelectedFrameLessWizrd;//今操作中のタブを退避
                         switch (tmpNowSelectedFrameLessWizrd)
                         {
-                            case FreeFormatTabEnum.CreateScoringColumn:
-                                nowSelectedFrameLessWizrd = FreeFormatTabEnum.CreateScoringColumn;
+                            case FreeFormatTabEnum.ScoreRec:
+                                nowSelectedFrameLessWizrd = FreeFormatTabEnum.ScoreRec;
                                 tmpUcSheetPage.setFrameLessTmpRectListItems(digiRakuFreeFormatIf, partId, frameLessgradeClassNumbePartDr);
                                 break;
-                            case FreeFormatTabEnum.CreateNumberColumn:
-                                nowSelectedFrameLessWizrd = FreeFormatTabEnum.CreateNumberColumn;
+                            case FreeFormatTabEnum.NumberRec:
+                                nowSelectedFrameLessWizrd = FreeFormatTabEnum.NumberRec;
                                 tmpUcSheetPage.setFrameLessTmpRectListItems(digiRakuFreeFormatIf, partId, frameLessgradeClassNumbePartDr);
                                 break;
-                            case FreeFormatTabEnum.CreateNameColumn:
-                                nowSelectedFrameLessWizrd = FreeFormatTabEnum.CreateNameColumn;
+                            case FreeFormatTabEnum.NameRec:
+                                nowSelectedFrameLessWizrd = FreeFormatTabEnum.NameRec;
                                 tmpUcSheetPage.setFrameLessTmpRectListItems(digiRakuFreeFormatIf, partId, frameLessgradeClassNumbePartDr);
                                 break;
-                            case FreeFormatTabEnum.CreateCategoryColumn:
+                            case FreeFormatTabEnum.CategoryRec:
                                 break;
                         }
                         nowSelectedFrameLessWizrd = tmpNumbeNameScore;//元のタブに戻す
@@ -486,11 +486,11 @@ namespace BeldeBex
                     createRect.pageNumber = pageNumbe;
                     createRect.tmpRect = rect;
 
-                    FreeFormatTabEnum tmpNumbeNameScore = FreeFormatTabEnum.CreateNumberColumn;
+                    FreeFormatTabEnum tmpNumbeNameScore = FreeFormatTabEnum.NumberRec;
                     tmpNumbeNameScore = nowSelectedFrameLessWizrd;//今操作するタブ FreeFormatTabEnum(1,2,3,4)
                     // The current tab is switched to category only around this call and restored
                     // right after.
-                    nowSelectedFrameLessWizrd = FreeFormatTabEnum.CreateCategoryColumn;
+                    nowSelectedFrameLessWizrd = FreeFormatTabEnum.CategoryRec;
                     tmpUcSheetPage.setFrameLessTmpRectListItems(digiRakuFreeFormatIf, partId, frameLessgradeClassNumbePartDr);
                     nowSelectedFrameLessWizrd = tmpNumbeNameScore;
 
@@ -613,9 +613,9 @@ namespace BeldeBex
                             // i. Rows of the three listed Task2 types are left unchanged by these
                             // buttons.
                             Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum scoringType = (Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum)int.Parse(displayQuestionSettingDt.Rows[(i + markQuestionCount)][Definition.QuestionSetting.QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
-                            if (scoringType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.Task2Select1CategoryA_JpNum3 &&
-                                scoringType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.Task2Select1CategoryA_EnNum5 &&
-                                scoringType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.Task2Select2CategoryA_EnNum5)
+                            if (scoringType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal &&
+                                scoringType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal &&
+                                scoringType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal)
                             {
                                 int rowIdx = GetDisplayTableOffsetSD(selectionPageNumber) + i;
                                 // The score cell holds "correct,partial". When it has fewer than

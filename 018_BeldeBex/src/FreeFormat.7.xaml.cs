@@ -89,7 +89,7 @@ namespace BeldeBex
 
 		public static int selectAnswerIndex = 0;
 
-		public static Enums.FreeFormatTabEnum nowSelectedFrameLessWizrd = Enums.FreeFormatTabEnum.Name;
+		public static Enums.FreeFormatTabEnum nowSelectedFrameLessWizrd = Enums.FreeFormatTabEnum.NameRec;
 
 
 		private void btnEditCategory_Click(object sender, RoutedEventArgs e)

@@ -451,7 +451,7 @@ namespace BeldeBex
                 bool REFlag = true;
                 // Inside a group, REFlag is off while reading is under way or the Other tab is
                 // active.
-                if (this.readCount > 0 || nowSelectedFrameLessWizrd == Definition.Enums.FreeFormatTabEnum.Other)
+                if (this.readCount > 0 || nowSelectedFrameLessWizrd == Definition.Enums.FreeFormatTabEnum.SectionRec)
                 {
                     REFlag = false;
                 }

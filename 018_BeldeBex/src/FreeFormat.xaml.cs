@@ -542,7 +542,7 @@ namespace BeldeBex
 
                     // Special question change is turned off once reading has happened or on the
                     // TOUEILIMIT tab.
-                    if (readCount > 0 || nowSelectedFrameLessWizrd == FreeFormatTabEnum.TOUEILIMIT)
+                    if (readCount > 0 || nowSelectedFrameLessWizrd == FreeFormatTabEnum.SectionRec)
                     {
                         specialQuestionChange = false;
                     }
@@ -979,7 +979,7 @@ namespace BeldeBex
             String layoutName = "";
             switch (mem_ucSheetPage.nowSelectedTabEnum)
             {
-                case FreeFormatTabEnum.NUMBER:
+                case FreeFormatTabEnum.NumberRec:
 
                     // Adds one label per rectangle on this page, numbered from Items.Count + 1. An
                     // empty list with three rectangles gives 番号1, 番号2 and 番号3. The indexer throws
@@ -992,7 +992,7 @@ namespace BeldeBex
                     }
 
                     break;
-                case FreeFormatTabEnum.NAME:
+                case FreeFormatTabEnum.NameRec:
 
                     for (int i = 0; i < mem_ucSheetPage.FrameLessAndSheetManageRecList["②氏名欄を設定する"].CreateRectangles[index + 1].Count; i++)
                     {
@@ -1001,7 +1001,7 @@ namespace BeldeBex
                     }
 
                     break;
-                case FreeFormatTabEnum.SCORE:
+                case FreeFormatTabEnum.ScoreRec:
 
                     for (int i = 0; i < mem_ucSheetPage.FrameLessAndSheetManageRecList["③合計得点欄を設定する"].CreateRectangles[index + 1].Count; i++)
                     {
@@ -1010,7 +1010,7 @@ namespace BeldeBex
                     }
                     break;
 
-                case FreeFormatTabEnum.CATEGORY:
+                case FreeFormatTabEnum.CategoryRec:
                     // The category tab renames its items instead of adding new ones.
                     RenameListbox_FrameLessCategory();
 

@@ -229,7 +229,7 @@ namespace BeldeBex
             this.tbkStartPosition.Visibility = Visibility.Collapsed;
             this.rbStartPositionUpRight.Visibility = Visibility.Collapsed;
             this.rbStartPositionUpLeft.Visibility = Visibility.Collapsed;
-            nowSelectedFrameLessWizrd = Definition.Enums.FreeFormatTabEnum.FRAMELESS_5_CATEGORY;
+            nowSelectedFrameLessWizrd = Definition.Enums.FreeFormatTabEnum.CategoryRec;
             foreach (var sheetType in SheetTypes)
             {
                 // For frameless sheets the right-turn button is always shown, and the prefix
@@ -402,7 +402,7 @@ namespace BeldeBex
             // Creates the per-page views, rectangle lists and frameless tab entries. It then locks
             // editing if sheets were already read and applies the questionnaire and frameless
             // layouts.
-            tbcAll.SelectedIndex = (int)Definition.Enums.FreeFormatTabEnum.FRAMELESS_5_CATEGORY;
+            tbcAll.SelectedIndex = (int)Definition.Enums.FreeFormatTabEnum.CategoryRec;
             this.createRectListSD = new SortedDictionary<int, List<createRectangle>>();
             this.frameLessCreateRectListSD = new SortedDictionary<int, SortedDictionary<string, FrameLessRec>>();
             isEditFlag = false;
@@ -460,7 +460,7 @@ namespace BeldeBex
                     // sheet is frameless and the license check passes.
                     switch (item.TabIndex)
                     {
-                        case (int)Definition.Enums.FreeFormatTabEnum.QUESTION:
+                        case (int)Definition.Enums.FreeFormatTabEnum.QuestionRec:
                             if (LicenseForPP.IsLicenseForPP())
                             {
                                 if (sheetPage.createRecListQuestionSD != null)
@@ -470,7 +470,7 @@ namespace BeldeBex
                                 }
                             }
                             break;
-                        case (int)Definition.Enums.FreeFormatTabEnum.FRAMELESS_2_SCORE:
+                        case (int)Definition.Enums.FreeFormatTabEnum.ScoreRec:
                             if (this.isFrameLess && LicenseForPP.IsLicenseForPP() && sheetPage.createRecListScoreSD != null)
                             {
                                 frameLessRec.CreateRectangles.CopyTo(sheetPage.createRecListScoreSD.ToArray(), 0);
@@ -480,7 +480,7 @@ namespace BeldeBex
                                 item.Visibility = Visibility.Collapsed;
                             }
                             break;
-                        case (int)Definition.Enums.FreeFormatTabEnum.FRAMELESS_3_NUMBER:
+                        case (int)Definition.Enums.FreeFormatTabEnum.NumberRec:
                             if (this.isFrameLess && LicenseForPP.IsLicenseForPP() && sheetPage.createRecListNumberSD != null)
                             {
                                 frameLessRec.CreateRectangles.CopyTo(sheetPage.createRecListNumberSD.ToArray(), 0);
@@ -490,7 +490,7 @@ namespace BeldeBex
                                 item.Visibility = Visibility.Collapsed;
                             }
                             break;
-                        case (int)Definition.Enums.FreeFormatTabEnum.FRAMELESS_1_NAME:
+                        case (int)Definition.Enums.FreeFormatTabEnum.NameRec:
                             if (this.isFrameLess && LicenseForPP.IsLicenseForPP() && sheetPage.createRecListNameSD != null)
                             {
                                 frameLessRec.CreateRectangles.CopyTo(sheetPage.createRecListNameSD.ToArray(), 0);
@@ -500,7 +500,7 @@ namespace BeldeBex
                                 item.Visibility = Visibility.Collapsed;
                             }
                             break;
-                        case (int)Definition.Enums.FreeFormatTabEnum.FRAMELESS_5_CATEGORY:
+                        case (int)Definition.Enums.FreeFormatTabEnum.CategoryRec:
                             if (this.isFrameLess && LicenseForPP.IsLicenseForPP() && sheetPage.createRecListScoreSD != null)
                             {
                                 frameLessRec.CreateRectangles.CopyTo(sheetPage.createRecListScoreSD.ToArray(), 0);
@@ -510,7 +510,7 @@ namespace BeldeBex
                                 item.Visibility = Visibility.Collapsed;
                             }
                             break;
-                        case (int)Definition.Enums.FreeFormatTabEnum.SECTION:
+                        case (int)Definition.Enums.FreeFormatTabEnum.SectionRec:
                             if (LicenseForPP.IsLicenseForPP())
                             {
                                 if (sheetPage.createRecListSectionSD != null)
@@ -757,7 +757,7 @@ namespace BeldeBex
 
                 this.tabItemQuestion.Header = "添削解答欄";
             }
-            nowSelectedFrameLessWizrd = Definition.Enums.FreeFormatTabEnum.FRAMELESS_5_CATEGORY;
+            nowSelectedFrameLessWizrd = Definition.Enums.FreeFormatTabEnum.CategoryRec;
             if (this.isFrameLess)
             {
                 this.imgManual.Visibility = Visibility.Visible;

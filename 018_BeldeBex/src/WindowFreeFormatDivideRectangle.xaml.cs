@@ -38,10 +38,10 @@ namespace BeldeBex
             //分割方向の初期選択
             switch (this.frameLessCategoryDirection)
             {
-                case Definition.Enums.FrameLessCategoryDirection.Verticl:
+                case Definition.Enums.FrameLessCategoryDirection.toBottom:
                     rbtToBottom.IsChecked = true;
                     break;
-                case Definition.Enums.FrameLessCategoryDirection.Holizontal:
+                case Definition.Enums.FrameLessCategoryDirection.toRight:
                     rbtToRight.IsChecked = true;
                     break;
                 default:
@@ -64,7 +64,7 @@ namespace BeldeBex
 
                 // The direction is written to the public field before the size check, so the field
                 // keeps the chosen direction even when the split is refused.
-                this.frameLessCategoryDirection = Definition.Enums.FrameLessCategoryDirection.Verticl;
+                this.frameLessCategoryDirection = Definition.Enums.FrameLessCategoryDirection.toBottom;
                 double Height = targetRect.Height;
                 //回転している場合、縦横の大きさを入れ替える
 
@@ -95,7 +95,7 @@ namespace BeldeBex
             }
             else
             {
-                this.frameLessCategoryDirection = Definition.Enums.FrameLessCategoryDirection.Holizontal;
+                this.frameLessCategoryDirection = Definition.Enums.FrameLessCategoryDirection.toRight;
                 double width = targetRect.Width;
                 //回転している場合、縦横の大きさを入れ替える
 

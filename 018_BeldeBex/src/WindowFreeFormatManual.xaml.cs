@@ -68,24 +68,24 @@ namespace BeldeBex
 
             switch (wizard)
             {
-                case FreeFormatTabEnum.Number:
+                case FreeFormatTabEnum.NumberRec:
                     setElementByIdScrollIntoView(number_setting);
-                    this.NowWizard = FreeFormatTabEnum.Number;
+                    this.NowWizard = FreeFormatTabEnum.NumberRec;
                     break;
-                case FreeFormatTabEnum.Name:
+                case FreeFormatTabEnum.NameRec:
                     setElementByIdScrollIntoView(name_setting);
-                    this.NowWizard = FreeFormatTabEnum.Name;
+                    this.NowWizard = FreeFormatTabEnum.NameRec;
                     break;
-                case FreeFormatTabEnum.Score:
+                case FreeFormatTabEnum.ScoreRec:
                     setElementByIdScrollIntoView(score_setting);
-                    this.NowWizard = FreeFormatTabEnum.Score;
+                    this.NowWizard = FreeFormatTabEnum.ScoreRec;
                     break;
-                case FreeFormatTabEnum.Question:
+                case FreeFormatTabEnum.QuestionRec:
                     setElementByIdScrollIntoView(question_setting);
-                    this.NowWizard = FreeFormatTabEnum.Question;
+                    this.NowWizard = FreeFormatTabEnum.QuestionRec;
                     break;
-                case FreeFormatTabEnum.Category:
-                    this.NowWizard = FreeFormatTabEnum.Category;
+                case FreeFormatTabEnum.CategoryRec:
+                    this.NowWizard = FreeFormatTabEnum.CategoryRec;
                     break;
             }
         }
@@ -103,19 +103,19 @@ namespace BeldeBex
                 {
                     switch (this.NowWizard)
                     {
-                        case FreeFormatTabEnum.Number:
+                        case FreeFormatTabEnum.NumberRec:
                             setElementByIdScrollIntoView(number_setting);
                             break;
-                        case FreeFormatTabEnum.Name:
+                        case FreeFormatTabEnum.NameRec:
                             setElementByIdScrollIntoView(name_setting);
                             break;
-                        case FreeFormatTabEnum.Score:
+                        case FreeFormatTabEnum.ScoreRec:
                             setElementByIdScrollIntoView(score_setting);
                             break;
-                        case FreeFormatTabEnum.Question:
+                        case FreeFormatTabEnum.QuestionRec:
                             setElementByIdScrollIntoView(question_setting);
                             break;
-                        case FreeFormatTabEnum.Category:
+                        case FreeFormatTabEnum.CategoryRec:
                             setElementByIdScrollIntoView(category_setting);
                             break;
                     }

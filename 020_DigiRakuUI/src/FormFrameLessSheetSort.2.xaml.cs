@@ -310,14 +310,14 @@ namespace DigiRakuUI
             {
                 switch (windowFramLessSheetRotation.FrameLessSheetWherePage)
                 {
-                    case FrameLessSheetWherePage.one:
-                        rotationMultyPage(windowFramLessSheetRotation, FrameLessSheetWherePage.one);
+                    case FrameLessSheetWherePage.onePage:
+                        rotationMultyPage(windowFramLessSheetRotation, FrameLessSheetWherePage.onePage);
                         break;
-                    case FrameLessSheetWherePage.two:
-                        rotationMultyPage(windowFramLessSheetRotation, FrameLessSheetWherePage.two);
+                    case FrameLessSheetWherePage.twoPage:
+                        rotationMultyPage(windowFramLessSheetRotation, FrameLessSheetWherePage.twoPage);
                         break;
-                    case FrameLessSheetWherePage.both:
-                        rotationMultyPage(windowFramLessSheetRotation, FrameLessSheetWherePage.both);
+                    case FrameLessSheetWherePage.allPage:
+                        rotationMultyPage(windowFramLessSheetRotation, FrameLessSheetWherePage.allPage);
                         break;
                 }
             }
@@ -434,13 +434,13 @@ namespace DigiRakuUI
                 var angle = 0;
                 switch (windowFramLessSheetRotation.RotateEnum)
                 {
-                    case RotateEnum.RotateLeft90Degree:
+                    case RotateEnum.Left90:
                         angle = 90;
                         break;
-                    case RotateEnum.Rotate180Degree:
+                    case RotateEnum.Right180:
                         angle = 180;
                         break;
-                    case RotateEnum.RotateRight90Degree:
+                    case RotateEnum.Right90:
                         angle = 270;
                         break;
                 }
@@ -554,15 +554,15 @@ namespace DigiRakuUI
                     {
                         switch (enumChangePage)
                         {
-                            case FrameLessSheetWherePage.one:
+                            case FrameLessSheetWherePage.onePage:
                                 frameLessFrontSheetListViewItem = this.mainFrameLessBindingItems[i].ImageTumbnailFront;
                                 rotationListviewItem(angle, frameLessFrontSheetListViewItem);
                                 break;
-                            case FrameLessSheetWherePage.two:
+                            case FrameLessSheetWherePage.twoPage:
                                 frameLessBackSheetListViewItem = this.mainFrameLessBindingItems[i].ImageTumbnailBack;
                                 rotationListviewItem(angle, frameLessBackSheetListViewItem);
                                 break;
-                            case FrameLessSheetWherePage.both:
+                            case FrameLessSheetWherePage.allPage:
                                 frameLessFrontSheetListViewItem = this.mainFrameLessBindingItems[i].ImageTumbnailFront;
                                 rotationListviewItem(angle, frameLessFrontSheetListViewItem);
                                 frameLessBackSheetListViewItem = this.mainFrameLessBindingItems[i].ImageTumbnailBack;

@@ -243,7 +243,7 @@ namespace DigiRakuUI
                                 // column 4 for a back sheet.
                                 int rowIndex = (int)(DraggedCellItem.No - 1);
                                 int index = 3;
-                                if (DraggedCellItem.frameLessSheetWherePage == FrameLessSheetWherePage.Back)
+                                if (DraggedCellItem.frameLessSheetWherePage == FrameLessSheetWherePage.twoPage)
                                 {
                                     index = 4;
                                 }
@@ -260,7 +260,7 @@ namespace DigiRakuUI
                                 FrameLessBindingItem sourceFlbItem = getFrameLessBindingItem(DraggedCellItem, false);
                                 FrameLessBindingItem destFlbItem = sdgr.Item as FrameLessBindingItem;
                                 ObservableCollection<FrameLessBindingItem> observableCollection = (ObservableCollection<FrameLessBindingItem>)dataGrid.ItemsSource;
-                                if (DraggedCellItem.frameLessSheetWherePage == FrameLessSheetWherePage.Front)
+                                if (DraggedCellItem.frameLessSheetWherePage == FrameLessSheetWherePage.onePage)
                                 {
                                     //表同士の入れ替え
                                     isDataChanged = true;
@@ -270,7 +270,7 @@ namespace DigiRakuUI
                                     // fifth is the destination's. They bind to parameters whose
                                     // names are the other way round, so reading the method must
                                     // follow position, not name.
-                                    replaceImageTumbnail(ref sourceUc, ref destUc, sourceUc.ImageFileOrderNumber, destUc.ImageFileOrderNumber, FrameLessSheetWherePage.Front, FrameLessSheetWherePage.Front);
+                                    replaceImageTumbnail(ref sourceUc, ref destUc, sourceUc.ImageFileOrderNumber, destUc.ImageFileOrderNumber, FrameLessSheetWherePage.onePage, FrameLessSheetWherePage.onePage);
                                     sourceFlbItem.ImageTumbnailFront = destUc;
                                     destFlbItem.ImageTumbnailFront = sourceUc;
                                     // The rows are re-inserted so the grid picks up the thumbnails
@@ -307,7 +307,7 @@ namespace DigiRakuUI
                                 {
                                     int rowIndex = (int)(DraggedCellItem.No - 1);
                                     int index = 3;
-                                    if (DraggedCellItem.frameLessSheetWherePage == FrameLessSheetWherePage.Back)
+                                    if (DraggedCellItem.frameLessSheetWherePage == FrameLessSheetWherePage.twoPage)
                                     {
                                         index = 4;
                                     }
@@ -320,7 +320,7 @@ namespace DigiRakuUI
                                 FrameLessBindingItem destFlbItem = sdgr.Item as FrameLessBindingItem;
                                 ObservableCollection<FrameLessBindingItem> observableCollection = (ObservableCollection<FrameLessBindingItem>)dataGrid.ItemsSource;
 
-                                if (DraggedCellItem.frameLessSheetWherePage == FrameLessSheetWherePage.Front)
+                                if (DraggedCellItem.frameLessSheetWherePage == FrameLessSheetWherePage.onePage)
                                 {
                                     //表に裏を入れる
                                     isDataChanged = true;
@@ -337,7 +337,7 @@ namespace DigiRakuUI
                                     isDataChanged = true;
                                     UcFrameLessSheetListViewItem sourceUc = DraggedCellItem;
                                     UcFrameLessSheetListViewItem destUc = (sdgr.Item as FrameLessBindingItem).ImageTumbnailBack;
-                                    replaceImageTumbnail(ref sourceUc, ref destUc, sourceUc.ImageFileOrderNumber, destUc.ImageFileOrderNumber, FrameLessSheetWherePage.Back, FrameLessSheetWherePage.Back);
+                                    replaceImageTumbnail(ref sourceUc, ref destUc, sourceUc.ImageFileOrderNumber, destUc.ImageFileOrderNumber, FrameLessSheetWherePage.twoPage, FrameLessSheetWherePage.twoPage);
                                     sourceFlbItem.ImageTumbnailBack = destUc;
                                     destFlbItem.ImageTumbnailBack = sourceUc;
                                     currentIndex = removeAndInsertData(observableCollection, sourceFlbItem, destFlbItem);
@@ -371,7 +371,7 @@ namespace DigiRakuUI
                                 // The destination back is captured before the front swap reassigns
                                 // the row's thumbnails.
                                 UcFrameLessSheetListViewItem destUcBack = (targetItem.Item as FrameLessBindingItem).ImageTumbnailBack;
-                                replaceImageTumbnail(ref sourceUcFront, ref destUcFront, sourceUcFront.ImageFileOrderNumber, destUcFront.ImageFileOrderNumber, FrameLessSheetWherePage.Front, FrameLessSheetWherePage.Front);
+                                replaceImageTumbnail(ref sourceUcFront, ref destUcFront, sourceUcFront.ImageFileOrderNumber, destUcFront.ImageFileOrderNumber, FrameLessSheetWherePage.onePage, FrameLessSheetWherePage.onePage);
                                 sourceFlbItem.ImageTumbnailFront = destUcFront;
                                 destFlbItem.ImageTumbnailFront = sourceUcFront;
                                 int currentIndex = removeAndInsertData(observableCollection, sourceFlbItem, destFlbItem);
@@ -380,7 +380,7 @@ namespace DigiRakuUI
                                 if (sheetPage == 2)
                                 {
                                     UcFrameLessSheetListViewItem sourceUcBack = DraggedItem.ImageTumbnailBack;
-                                    replaceImageTumbnail(ref sourceUcBack, ref destUcBack, sourceUcBack.ImageFileOrderNumber, destUcBack.ImageFileOrderNumber, FrameLessSheetWherePage.Back, FrameLessSheetWherePage.Back);
+                                    replaceImageTumbnail(ref sourceUcBack, ref destUcBack, sourceUcBack.ImageFileOrderNumber, destUcBack.ImageFileOrderNumber, FrameLessSheetWherePage.twoPage, FrameLessSheetWherePage.twoPage);
                                     sourceFlbItem.ImageTumbnailBack = destUcBack;
                                     destFlbItem.ImageTumbnailBack = sourceUcBack;
                                     removeAndInsertData(observableCollection, sourceFlbItem, destFlbItem);
@@ -437,7 +437,7 @@ namespace DigiRakuUI
             int pageNumber = 1;
             if (destImageTumbnail.IsDeleteFalg)
             {
-                if (destWherePage == FrameLessSheetWherePage.Back)
+                if (destWherePage == FrameLessSheetWherePage.twoPage)
                 {
                     pageNumber = 2;
                 }
@@ -445,7 +445,7 @@ namespace DigiRakuUI
             }
             if (sourceImageTumbnail.IsDeleteFalg)
             {
-                if (sourceWherePage == FrameLessSheetWherePage.Back)
+                if (sourceWherePage == FrameLessSheetWherePage.twoPage)
                 {
                     pageNumber = 2;
                 }
@@ -794,7 +794,7 @@ namespace DigiRakuUI
             FrameLessBindingItem flbItem;
             if (isDelete)
             {
-                if (ucListViewItem.frameLessSheetWherePage == FrameLessSheetWherePage.Front)
+                if (ucListViewItem.frameLessSheetWherePage == FrameLessSheetWherePage.onePage)
                 {
                     flbItem = mainFrameLessBindingItems.AsEnumerable().Where((item) => { return item.ImageTumbnailFront.ImageFileOrderNumber == ucListViewItem.ImageFileOrderNumber; }).FirstOrDefault();
                 }

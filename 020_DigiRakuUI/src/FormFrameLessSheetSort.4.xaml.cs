@@ -297,7 +297,7 @@ namespace DigiRakuUI
                 new MouseEventHandler(ClipGrid_MouseEnter);
 
             //ページ設定
-            ucFrameLessSheetListViewItem.frameLessSheetWherePage = Enums.FrameLessSheetWherePage.FRONT_PAGE;
+            ucFrameLessSheetListViewItem.frameLessSheetWherePage = Enums.FrameLessSheetWherePage.onePage;
             // An ImageFileOrderNumber of -1 marks an empty placeholder. setUpDownBtnEnable tests
             // for -1 to disable the move buttons on such rows.
             ucFrameLessSheetListViewItem.ImageFileOrderNumber = -1;
@@ -349,7 +349,7 @@ namespace DigiRakuUI
                     new MouseEventHandler(ClipGrid_MouseEnter);
 
                 //ページ設定
-                backSheet.frameLessSheetWherePage = Enums.FrameLessSheetWherePage.BACK_PAGE;
+                backSheet.frameLessSheetWherePage = Enums.FrameLessSheetWherePage.twoPage;
                 backSheet.ImageFileOrderNumber = -1;
                 backSheet.SheetOrderNumber = -1;
                 setEmptyItem.ImageTumbnailBack = backSheet;
@@ -663,8 +663,8 @@ namespace DigiRakuUI
                 // swapped afterwards and reinserted a second time.
                 replaceImageTumbnail(ref nfiItemFront, ref nsiItemFront,
                                     nfiItemFront.ImageFileOrderNumber, nsiItemFront.ImageFileOrderNumber,
-                                    Enums.FrameLessSheetWherePage.FRONT_PAGE,
-                                    Enums.FrameLessSheetWherePage.FRONT_PAGE);
+                                    Enums.FrameLessSheetWherePage.onePage,
+                                    Enums.FrameLessSheetWherePage.onePage);
 
                 nextItem.ImageTumbnailFront = nsiItemFront;
 
@@ -681,8 +681,8 @@ namespace DigiRakuUI
                     UcFrameLessSheetListViewItem nfiItemBack = nextItem.ImageTumbnailBack;
                     replaceImageTumbnail(ref nfiItemBack, ref nsiItemBack,
                                         nfiItemBack.ImageFileOrderNumber, nsiItemBack.ImageFileOrderNumber,
-                                        Enums.FrameLessSheetWherePage.BACK_PAGE,
-                                        Enums.FrameLessSheetWherePage.BACK_PAGE);
+                                        Enums.FrameLessSheetWherePage.twoPage,
+                                        Enums.FrameLessSheetWherePage.twoPage);
                     nextItem.ImageTumbnailBack = nsiItemBack;
 
                     nowSheetItem.ImageTumbnailBack = nfiItemBack;

@@ -541,7 +541,7 @@ namespace DigiRakuUI
             readSettingEntity.SetWatchDirectoryPath(reScanDirectoryPath);
 
             //読み取り順変更
-            setImageReadingOrder(Definition.Enums.ImageFilesSortItem.ScannedOrder, Definition.Enums.ImageFilesSortItem.ID, readSettingConnectionString);
+            setImageReadingOrder(Definition.Enums.ImageFilesSortItem.lastWriteTime, Definition.Enums.ImageFilesSortItem.fileName, readSettingConnectionString);
             readSettingEntity.UpdateDataBase(readSettingConnectionString, Core.BaseDAO.DBType.SQLite);
 
             //読み取りスタート
@@ -632,13 +632,13 @@ namespace DigiRakuUI
                 Definition.Enums.ImageFilesSortItem[] itemList = new Definition.Enums.ImageFilesSortItem[2];
                 switch (beforeImageFilesSortItems[0])
                 {
-                    case Definition.Enums.ImageFilesSortItem.ScannedOrder:
+                    case Definition.Enums.ImageFilesSortItem.lastWriteTime:
                         itemList[0] = beforeImageFilesSortItems[0];
-                        itemList[1] = Definition.Enums.ImageFilesSortItem.ID;
+                        itemList[1] = Definition.Enums.ImageFilesSortItem.fileName;
                         break;
-                    case Definition.Enums.ImageFilesSortItem.ID:
+                    case Definition.Enums.ImageFilesSortItem.fileName:
                         itemList[0] = beforeImageFilesSortItems[0];
-                        itemList[1] = Definition.Enums.ImageFilesSortItem.ScannedOrder;
+                        itemList[1] = Definition.Enums.ImageFilesSortItem.lastWriteTime;
                         break;
                 }
 
@@ -674,8 +674,8 @@ namespace DigiRakuUI
                 Core.BaseDAO.DBType.SQLite,
                 Core.BaseDAO.DBType.SQLite,
                 reScanDataList.Count,
-                Definition.Enums.readSheettype.First,
-                Definition.Enums.readSheettype_DownloadSheet.HaveNotDownloadSheet, null, true);
+                Definition.Enums.readSheettype.normal,
+                Definition.Enums.readSheettype_DownloadSheet.normal, null, true);
 
                 // The reader dialog opens only when the reader reports a usable watch folder.
                 // Otherwise the re-read does nothing, and the settings are still restored by the
@@ -864,7 +864,7 @@ namespace DigiRakuUI
             // the new page roles after the swap.
             replaceImageTumbnail(ref backItem, ref frontItem,
                                  backItem.ImageFileOrderNumber, frontItem.ImageFileOrderNumber,
-                                 Definition.Enums.FrameLessSheetWherePage.Page2, Definition.Enums.FrameLessSheetWherePage.Page1);
+                                 Definition.Enums.FrameLessSheetWherePage.twoPage, Definition.Enums.FrameLessSheetWherePage.onePage);
         }
     }
 }

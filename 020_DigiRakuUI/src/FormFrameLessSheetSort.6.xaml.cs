@@ -205,7 +205,7 @@ namespace DigiRakuUI
             //サムネイル
             replaceImageTumbnail(ref frontItem, ref backItem,
                 frontItem.ImageFileOrderNumber, backItem.ImageFileOrderNumber,
-                FrameLessSheetWherePage.Front, FrameLessSheetWherePage.Back);
+                FrameLessSheetWherePage.onePage, FrameLessSheetWherePage.twoPage);
         }
 
         /// <summary>
@@ -376,12 +376,12 @@ namespace DigiRakuUI
                 // Only cells of fuzzy-read groups that hold a value or a state are reset; all
                 // other read types keep their results through a recombination.
                 if ((dr.Field<string>("cellValue") != "" ||
-                    dr.Field<long>("cellState") != (long)CorrectStateType.None)
+                    dr.Field<long>("cellState") != (long)CorrectStateType.notChanged)
                     && scannedDataEntity.GetReadType((int)dr.Field<long>("groupID"))
-                     == ReadType.Fuzzy)
+                     == ReadType.markArea)
                 {
                     dr["cellValue"] = "";
-                    dr["cellState"] = CorrectStateType.None;
+                    dr["cellState"] = CorrectStateType.notChanged;
                 }
             }
         }

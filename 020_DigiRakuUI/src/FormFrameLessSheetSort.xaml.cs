@@ -101,7 +101,7 @@ namespace DigiRakuUI
                     // still has a row.
                     if (NamelistDt.Rows[i]["frontFileName"].ToString().Trim() != "") {
                         
-                        UcFrameLessSheetListViewItem ucframelessListviewItem1 = createUcFrameLessSheetListViewItem(imagePath, 1, count, FrameLessSheetWherePage.Front, imageFileDr, isDeleted);
+                        UcFrameLessSheetListViewItem ucframelessListviewItem1 = createUcFrameLessSheetListViewItem(imagePath, 1, count, FrameLessSheetWherePage.onePage, imageFileDr, isDeleted);
                         // angles[0] is the display rotation for front images and angles[1] for
                         // back images, applied to every item on that side.
                         createRotationListviewItem(angles[0], ucframelessListviewItem1);
@@ -116,7 +116,7 @@ namespace DigiRakuUI
                         setUcFrameLessUpAndDownBtnEventAdd(ref ucFrameLessSheetIdImageBtn);
                         if(sheetPage == 2) {
                             string imagePathBack = Path.Combine(testFolderPath, NamelistDt.Rows[i]["backFileName"].ToString());
-                            UcFrameLessSheetListViewItem ucframelessListviewItem2 = createUcFrameLessSheetListViewItem(imagePathBack, 2, count, FrameLessSheetWherePage.Back, imageFileDr, isDeleted);
+                            UcFrameLessSheetListViewItem ucframelessListviewItem2 = createUcFrameLessSheetListViewItem(imagePathBack, 2, count, FrameLessSheetWherePage.twoPage, imageFileDr, isDeleted);
                             createRotationListviewItem(angles[1], ucframelessListviewItem2);
                             // -1 and true are passed the same way on every path in this method.
                             createFrameLessBingding(count, ucframelessListviewItem1, ucFrameLessSetting, isNoSetting, ucFrameLessSheetIdImageBtn, newFrameLessBindingItemList, ucFrameLessBtn, -1, ucframelessListviewItem2, true);
@@ -135,7 +135,7 @@ namespace DigiRakuUI
                         // The name pattern is "sheetListboxItem{page}_{count}", for example
                         // "sheetListboxItem1_5" for the front of row count 5. It must match the
                         // names createUcFrameLessSheetListViewItem gives.
-                        ucframelessListviewItem1.Name = "sheetListboxItem" + ((int)FrameLessSheetWherePage.Front).ToString() + "_" + count.ToString();
+                        ucframelessListviewItem1.Name = "sheetListboxItem" + ((int)FrameLessSheetWherePage.onePage).ToString() + "_" + count.ToString();
                         ucframelessListviewItem1.event_Delete += new EventHandler(event_Delete);
                         ucframelessListviewItem1.event_RightRotation += new EventHandler(event_RightRotation);
                         ucframelessListviewItem1.event_LeftRotation += new EventHandler(event_LeftRotation);
@@ -143,7 +143,7 @@ namespace DigiRakuUI
                         ucframelessListviewItem1.MouseLeave += new MouseEventHandler(ClipGrid_MouseLeave);
                         ucframelessListviewItem1.MouseMove += new MouseEventHandler(ClipGrid_MouseMove);
                         ucframelessListviewItem1.MouseEnter += new MouseEventHandler(ClipGrid_MouseEnter);
-                        ucframelessListviewItem1.frameLessSheetWherePage = FrameLessSheetWherePage.Front;
+                        ucframelessListviewItem1.frameLessSheetWherePage = FrameLessSheetWherePage.onePage;
                         ucframelessListviewItem1.ImageFileOrderNumber = -1;
                         ucframelessListviewItem1.SheetOrderNumber = -1;
 
@@ -197,7 +197,7 @@ namespace DigiRakuUI
                             UcFrameLessSheetListViewItem ucframelessListviewItem2 = new UcFrameLessSheetListViewItem(this);
                             ucframelessListviewItem2.GridControl.Visibility = Visibility.Collapsed;
                             ucframelessListviewItem2.IsDeleteFalg = true;
-                            ucframelessListviewItem2.Name = "sheetListboxItem" + ((int)FrameLessSheetWherePage.Back).ToString() + "_" + count.ToString();
+                            ucframelessListviewItem2.Name = "sheetListboxItem" + ((int)FrameLessSheetWherePage.twoPage).ToString() + "_" + count.ToString();
                             ucframelessListviewItem2.event_Delete += new EventHandler(event_Delete);
                             ucframelessListviewItem2.event_RightRotation += new EventHandler(event_RightRotation);
                             ucframelessListviewItem2.event_LeftRotation += new EventHandler(event_LeftRotation);
@@ -205,7 +205,7 @@ namespace DigiRakuUI
                             ucframelessListviewItem2.MouseLeave += new MouseEventHandler(ClipGrid_MouseLeave);
                             ucframelessListviewItem2.MouseMove += new MouseEventHandler(ClipGrid_MouseMove);
                             ucframelessListviewItem2.MouseEnter += new MouseEventHandler(ClipGrid_MouseEnter);
-                            ucframelessListviewItem2.frameLessSheetWherePage = FrameLessSheetWherePage.Back;
+                            ucframelessListviewItem2.frameLessSheetWherePage = FrameLessSheetWherePage.twoPage;
                             ucframelessListviewItem2.ImageFileOrderNumber = -1;
                             ucframelessListviewItem2.SheetOrderNumber = -1;
                             createFrameLessBingding(count, ucframelessListviewItem1, ucFrameLessSetting, isNoSetting, ucFrameLessSheetIdImageBtn, newFrameLessBindingItemList, ucFrameLessBtn, -1, ucframelessListviewItem2, true);
@@ -452,7 +452,7 @@ namespace DigiRakuUI
                 // FrameLessBindingItem. Any other source type makes the cast throw.
                 var frameLessBindingItemList = (ObservableCollection<FrameLessBindingItem>)dataGrid.ItemsSource;
 
-                if (selectItem.frameLessSheetWherePage == FrameLessSheetWherePage.Front) {
+                if (selectItem.frameLessSheetWherePage == FrameLessSheetWherePage.onePage) {
                     //Frontにいるので操作としては(Front,1)になる
                     FrameLessBindingItem selectItemFlbItem = getFrameLessBindingItem(selectItem, true);
                     int index = frameLessBindingItemList.IndexOf(selectItemFlbItem);
@@ -466,7 +466,7 @@ namespace DigiRakuUI
                     selectItemFlbItem.ImageTumbnailFront.IsDeleteFalg = true;
                     DeleteItem deleteItem = new DeleteItem();
                     deleteItem.SheetOrderNumber = selectItemFlbItem.ImageTumbnailFront.SheetOrderNumber;
-                    deleteItem.WherePage = FrameLessSheetWherePage.Front;
+                    deleteItem.WherePage = FrameLessSheetWherePage.onePage;
                     deleteItemList.Add(deleteItem);
                     selectItemFlbItem.ImageTumbnailFront.ImageFileOrderNumber = -1;
 
@@ -485,7 +485,7 @@ namespace DigiRakuUI
 
                     DeleteItem deleteItem = new DeleteItem();
                     deleteItem.SheetOrderNumber = selectItemFlbItem.ImageTumbnailBack.SheetOrderNumber;
-                    deleteItem.WherePage = FrameLessSheetWherePage.Back;
+                    deleteItem.WherePage = FrameLessSheetWherePage.twoPage;
                     deleteItemList.Add(deleteItem);
                     selectItemFlbItem.ImageTumbnailBack.ImageFileOrderNumber = -1;
 
@@ -543,7 +543,7 @@ namespace DigiRakuUI
                 }
 
                 //裏かどうか
-                if (ucListViewItem.frameLessSheetWherePage == FrameLessSheetWherePage.Back)
+                if (ucListViewItem.frameLessSheetWherePage == FrameLessSheetWherePage.twoPage)
                 {
                     rotationNo = 2;
                 }

@@ -69,24 +69,15 @@ namespace DigiRakuUI
                     //switch文細分化
                     switch (this.scoringType)
                     {
-                        case QuestionSettingEntity.ScoringTypeEnum.Like:
-                        case QuestionSettingEntity.ScoringTypeEnum.LikeAnswerrev:
-                        case QuestionSettingEntity.ScoringTypeEnum.ExpStar5:
-                        case QuestionSettingEntity.ScoringTypeEnum.ExpStar7:
-                        case QuestionSettingEntity.ScoringTypeEnum.ABC:
-                        case QuestionSettingEntity.ScoringTypeEnum.ABCD:
-                        case QuestionSettingEntity.ScoringTypeEnum.Maru:
-                        case QuestionSettingEntity.ScoringTypeEnum.Star:
-                        case QuestionSettingEntity.ScoringTypeEnum.Heart:
-                        case QuestionSettingEntity.ScoringTypeEnum.Hana:
+                        case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
 
                             this.ucHandWritingScoring.VisibilityTriangle = Visibility.Visible;
 
                             break;
-                        case QuestionSettingEntity.ScoringTypeEnum.Batsu_CircleTriangle:
-                        case QuestionSettingEntity.ScoringTypeEnum.Triangle2Circle:
-                        case QuestionSettingEntity.ScoringTypeEnum.Triangle_CircleTriangle:
-                        case QuestionSettingEntity.ScoringTypeEnum.Triangle_CircleTriangleCircle:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                             this.ucHandWritingScoring.VisibilityTriangle = Visibility.Collapsed;
                             pnlLabelsAllotmentPartial.Visibility = Visibility.Collapsed;
                             break;
@@ -185,7 +176,7 @@ namespace DigiRakuUI
 
                         // A_B_C scoring shows a grade string instead of a number. The panel gets
                         // Score 0 and its ScoresStr entry, with no allotment.
-                        if (this.scoringType == QuestionSettingEntity.ScoringTypeEnum.A_B_C) 
+                        if (this.scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring) 
                         {
                             ucImagePanel.IsABCScoring = true;
                         }
@@ -202,7 +193,7 @@ namespace DigiRakuUI
                             ucImagePanel.InputTextBox.PreviewKeyDown += keyDown;
                             ucImagePanel.InputTextBox.GotFocus += InputTextBox_GotFocus;
                         }
-                        else if(this.scoringType == QuestionSettingEntity.ScoringTypeEnum.A_B_C)
+                        else if(this.scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring)
                         {
                             ucImagePanel.InputTextBox.Visibility = Visibility.Collapsed;
                             ucImagePanel.Score = 0;
@@ -612,8 +603,8 @@ namespace DigiRakuUI
                         SheetImageInfo img = this.ImageInfoAnswer.ElementAt(0);
                         switch (this.rotateAngle)
                         {
-                            case RotateEnum.Left:
-                            case RotateEnum.Right:
+                            case RotateEnum.Left90:
+                            case RotateEnum.Right90:
                                 if (img.Width > img.Height)
                                 {
                                     this.isVerticallyLong = true;
@@ -625,8 +616,8 @@ namespace DigiRakuUI
                                     this.isVerticallyLong = false;
                                 }
                                 break;
-                            case RotateEnum.None:
-                            case RotateEnum.UP:
+                            case RotateEnum.Right0:
+                            case RotateEnum.Right0:
                                 if (img.Width < img.Height)
                                 {
                                     this.isVerticallyLong = true;

@@ -28,10 +28,8 @@ namespace DigiRakuUI
 
             switch (this.scoringType)
             {
-                case ScoringTypeEnum.Type04: // 正20点クリック
-                case ScoringTypeEnum.Type9day_01: // 1-9日採点正OXクリック
-                case ScoringTypeEnum.Type9day_02: // 1-9日採点正20点クリック
-                case ScoringTypeEnum.Type9day_04: // 1-9日採点正点数のみ
+                case ScoringTypeEnum.judgeByUser: // 正20点クリック
+                case ScoringTypeEnum.judgeByUser: // 1-9日採点正点数のみ
                     this.ucImagePanelContainer.Scoring(this.Allotment);
 
                     this.scoreStringDict[tmpUcImagePanel] =
@@ -39,8 +37,7 @@ namespace DigiRakuUI
 
                     this.GetInputScoreValue();
                     break;
-                case ScoringTypeEnum.Type9day_06: // 1-9日採点正点数高校2枠
-                case ScoringTypeEnum.Type9day_07: // 1-9日採点正点数採点書式なし
+                case ScoringTypeEnum.judgeByUser: // 1-9日採点正点数採点書式なし
                     {
                         // Each sheet owns GroupDrs.Length consecutive panels, so integer division
                         // gives the sheet index. With 3 questions per sheet, panel index 7 gives
@@ -90,8 +87,8 @@ namespace DigiRakuUI
                         this.ucImagePanelContainer.setSymbolValue(this.symbolCorrect);
                         break;
                     }
-                case ScoringTypeEnum.Type01: // ABC
-                case ScoringTypeEnum.Type02: // ABCカテゴリー
+                case ScoringTypeEnum.judgeByUser_ABCScoring: // ABC
+                case ScoringTypeEnum.judgeByUser_ABCScoring: // ABCカテゴリー
                     this.ucImagePanelContainer.Scoring(this.Allotment);
 
                     // 採点基準を適用し、それを採点結果の文字列にセットする。
@@ -99,7 +96,7 @@ namespace DigiRakuUI
                     this.scoreStringDict[tmpUcImagePanel] =
                         ScoringCriteriaIF.SetCorrect(this.scoringCriteriaTable, hoge, this.scoringType, this.Allotment, this.symbolCorrect, this.symbolPartial, this.symbolIncorrect);
                     break;
-                case ScoringTypeEnum.Type9day_09: // 1-9日採点ABCカテゴリー
+                case ScoringTypeEnum.judgeByUser_ABCScoring: // 1-9日採点ABCカテゴリー
                     // The ABC category type stores the letter itself as the score, with no point
                     // value. Correct maps to "A".
                     this.ucImagePanelContainer.Scoring("A");
@@ -123,10 +120,8 @@ namespace DigiRakuUI
 
             switch (this.scoringType)
             {
-                case ScoringTypeEnum.Type04: // 正20点クリック
-                case ScoringTypeEnum.Type9day_01: // 1-9日採点正OXクリック
-                case ScoringTypeEnum.Type9day_02: // 1-9日採点正20点クリック
-                case ScoringTypeEnum.Type9day_04: // 1-9日採点正点数のみ
+                case ScoringTypeEnum.judgeByUser: // 正20点クリック
+                case ScoringTypeEnum.judgeByUser: // 1-9日採点正点数のみ
                     // An incorrect mark always scores 0. The cell string is then rebuilt from the
                     // panel's updated Score.
                     this.ucImagePanelContainer.Scoring(0);
@@ -137,8 +132,7 @@ namespace DigiRakuUI
                     // any score typed there is picked up on this press as well.
                     this.GetInputScoreValue();
                     break;
-                case ScoringTypeEnum.Type9day_06: // 1-9日採点正点数高校2枠
-                case ScoringTypeEnum.Type9day_07: // 1-9日採点正点数採点書式なし
+                case ScoringTypeEnum.judgeByUser: // 1-9日採点正点数採点書式なし
                     {
                         int iPushImagePanelNo = ucImagePanelContainer.ImagePanels.IndexOf(tmpUcImagePanel) / this.GroupDrs.Length;
                         int sheetOrderNumber = Convert.ToInt32(this.sourceDataTable.Rows[iPushImagePanelNo + 2]["sheetOrderNumber"]);
@@ -173,15 +167,15 @@ namespace DigiRakuUI
                         this.ucImagePanelContainer.setSymbolValue(this.symbolIncorrect);
                         break;
                     }
-                case ScoringTypeEnum.Type01: // ABC
-                case ScoringTypeEnum.Type02: // ABCカテゴリー
+                case ScoringTypeEnum.judgeByUser_ABCScoring: // ABC
+                case ScoringTypeEnum.judgeByUser_ABCScoring: // ABCカテゴリー
                     this.ucImagePanelContainer.Scoring(0);
                     // 採点基準を適用し、それを採点結果の文字列にセットする。
                     string hoge = this.scoreStringDict[tmpUcImagePanel];
                     this.scoreStringDict[tmpUcImagePanel] =
                         ScoringCriteriaIF.SetIncorrect(this.scoringCriteriaTable, hoge, this.scoringType, this.Allotment, this.symbolCorrect, this.symbolIncorrect, this.symbolPartial);
                     break;
-                case ScoringTypeEnum.Type9day_09: // 1-9日採点ABCカテゴリー
+                case ScoringTypeEnum.judgeByUser_ABCScoring: // 1-9日採点ABCカテゴリー
                     // Incorrect maps to "B" for the ABC category type.
                     this.ucImagePanelContainer.Scoring("B");
                     this.scoreStringDict[tmpUcImagePanel] = "B";
@@ -203,10 +197,8 @@ namespace DigiRakuUI
 
             switch (this.scoringType)
             {
-                case ScoringTypeEnum.Type04: // 正20点クリック
-                case ScoringTypeEnum.Type9day_01: // 1-9日採点正OXクリック
-                case ScoringTypeEnum.Type9day_02: // 1-9日採点正20点クリック
-                case ScoringTypeEnum.Type9day_04: // 1-9日採点正点数のみ
+                case ScoringTypeEnum.judgeByUser: // 正20点クリック
+                case ScoringTypeEnum.judgeByUser: // 1-9日採点正点数のみ
 
                     // Partial credit uses the triangle allotment configured in the scoring
                     // control, not this.Allotment.
@@ -217,8 +209,7 @@ namespace DigiRakuUI
 
                     this.GetInputScoreValue();
                     break;
-                case ScoringTypeEnum.Type9day_06: // 1-9日採点正点数高校2枠
-                case ScoringTypeEnum.Type9day_07: // 1-9日採点正点数採点書式なし
+                case ScoringTypeEnum.judgeByUser: // 1-9日採点正点数採点書式なし
 
                     {
                         int iPushImagePanelNo = ucImagePanelContainer.ImagePanels.IndexOf(tmpUcImagePanel) / this.GroupDrs.Length;
@@ -261,9 +252,9 @@ namespace DigiRakuUI
                     }
 
                 // ABC without categories has no partial mark, so this press does nothing here.
-                case ScoringTypeEnum.Type9day_08: // 1-9日採点ABC
+                case ScoringTypeEnum.judgeByUser_ABCScoring: // 1-9日採点ABC
                     break;
-                case ScoringTypeEnum.Type9day_09: // 1-9日採点ABCカテゴリー
+                case ScoringTypeEnum.judgeByUser_ABCScoring: // 1-9日採点ABCカテゴリー
                     // Partial maps to "C" for the ABC category type.
                     this.ucImagePanelContainer.Scoring("C");
                     this.scoreStringDict[tmpUcImagePanel] = "C";
@@ -320,10 +311,8 @@ namespace DigiRakuUI
             {
                 switch (this.scoringType)
                 {
-                    case ScoringTypeEnum.Type04: // 正20点クリック
-                    case ScoringTypeEnum.Type9day_01: // 1-9日採点正OXクリック
-                    case ScoringTypeEnum.Type9day_02: // 1-9日採点正20点クリック
-                    case ScoringTypeEnum.Type9day_04: // 1-9日採点正点数のみ
+                    case ScoringTypeEnum.judgeByUser: // 正20点クリック
+                    case ScoringTypeEnum.judgeByUser: // 1-9日採点正点数のみ
 
                         UcImagePanel tmpSelectPanel = this.ucImagePanelContainer.SelectedImagePanel;
 
@@ -582,7 +571,7 @@ namespace DigiRakuUI
                     return;
                 }
                 // ABCカテゴリー採点では右クリック出来ない
-                if (this.scoringType == ScoringTypeEnum.Type9day_09)
+                if (this.scoringType == ScoringTypeEnum.judgeByUser_ABCScoring)
                 {
                     return;
                 }
@@ -852,23 +841,16 @@ namespace DigiRakuUI
             {
                 switch (scoringType)
                 {
-                    case ScoringTypeEnum.Type04: // 正20点クリック
-                    case ScoringTypeEnum.Type03: // 正OXクリック
-                    case ScoringTypeEnum.Type05: // 正点数クリック
-                    case ScoringTypeEnum.Type9day_02: // 1-9日採点正20点クリック
-                    case ScoringTypeEnum.Type9day_01: // 1-9日採点正OXクリック
-                    case ScoringTypeEnum.Type9day_06: // 1-9日採点正点数高校2枠
-                    case ScoringTypeEnum.Type9day_07: // 1-9日採点正点数採点書式なし
-                    case ScoringTypeEnum.Type9day_04: // 1-9日採点正点数のみ
-                    case ScoringTypeEnum.Type6: // 正点数のみ
+                    case ScoringTypeEnum.judgeByUser: // 正20点クリック
+                    case ScoringTypeEnum.judgeByUser: // 正点数のみ
                         // These types derive the cell string from each panel's numeric Score, so
                         // this path does not use scoreStringDict.
                         this.ScoresStr = ucImagePanelContainer.ImagePanels.Select(uc =>
                              DigitalScoringIF.CreateScoreToCellValue(uc.Score, this.Allotment, this.symbolCorrect, this.symbolPartial, this.symbolIncorrect)
                             );
                         break;
-                    case ScoringTypeEnum.Type01: //ABC
-                    case ScoringTypeEnum.Type02: //ABCカテゴリー
+                    case ScoringTypeEnum.judgeByUser_ABCScoring: //ABC
+                    case ScoringTypeEnum.judgeByUser_ABCScoring: //ABCカテゴリー
 
                         // Here scoreStringDict must hold every panel, or the indexer throws when
                         // ScoresStr is enumerated.
@@ -876,14 +858,13 @@ namespace DigiRakuUI
                             scoreStringDict[uc]
                             );
                         break;
-                    case ScoringTypeEnum.Type7Code:
-                    case ScoringTypeEnum.Type8:
+                    case ScoringTypeEnum.judgeByUser:
                         // These types take the typed text as it is, with no conversion.
                         this.ScoresStr = ucImagePanelContainer.ImagePanels.Select(uc =>
                              uc.InputTextBox.Text
                             );
                         break;
-                    case ScoringTypeEnum.Type9day_09: // 1-9日採点ABCカテゴリー
+                    case ScoringTypeEnum.judgeByUser_ABCScoring: // 1-9日採点ABCカテゴリー
                         this.ScoresStr = ucImagePanelContainer.ImagePanels.Select(uc =>
                              uc.ScoreStr
                             );
@@ -906,18 +887,10 @@ namespace DigiRakuUI
                 {
                     switch (GroupScoringType[i])
                     {
-                        case ScoringTypeEnum.Type04: // 正20点クリック
-                        case ScoringTypeEnum.Type03: // 正OXクリック
-                        case ScoringTypeEnum.Type05: // 正点数クリック
-                        case ScoringTypeEnum.Type6: // 正点数のみ
-                        case ScoringTypeEnum.Type01: // ABC
-                        case ScoringTypeEnum.Type02: // ABCカテゴリー
-                        case ScoringTypeEnum.Type9day_02: // 1-9日採点正20点クリック
-                        case ScoringTypeEnum.Type9day_01: // 1-9日採点正OXクリック
-                        case ScoringTypeEnum.Type9day_04: // 1-9日採点正点数のみ
+                        case ScoringTypeEnum.judgeByUser: // 正20点クリック
+                        case ScoringTypeEnum.judgeByUser_ABCScoring: // ABC
                         // No.60296：複数問＋グループ化実施時の採点画面の点数表示問題
-                        case ScoringTypeEnum.Type9day_06: // 1-9日採点正点数高校2枠
-                        case ScoringTypeEnum.Type9day_07: // 1-9日採点正点数採点書式なし
+                        case ScoringTypeEnum.judgeByUser: // 1-9日採点正点数採点書式なし
 
                             // The Select is lazy, so scoreStringDict is read when the result is
                             // enumerated, not here.

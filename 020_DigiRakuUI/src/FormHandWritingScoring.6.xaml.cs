@@ -383,7 +383,7 @@ namespace DigiRakuUI
 				ucHandWritingScoring.Allotment = Allotment;
 				ucHandWritingScoring.Score = imagePanel.Score;
 			}
-			else if (scoringType == QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ABCscoring)
+			else if (scoringType == QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring)
 			{
 				ucHandWritingScoring.ScoreStr = imagePanel.ScoreStr;
 			}
@@ -461,7 +461,7 @@ namespace DigiRakuUI
 				string symbolIncorrect = this.symbolIncorrect;
 				// In ABC scoring the letters are fixed: A is correct, B is incorrect and C is
 				// partial, whatever symbols are configured.
-				if (scoringType == QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ABCscoring)
+				if (scoringType == QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring)
 				{
 					symbolCorrect = "A";
 					symbolPartial = "C";
@@ -500,7 +500,7 @@ namespace DigiRakuUI
 
 				dialog.PartRect = this.partRects[index];
 				dialog.rotateAngle = this.rotateAngle;
-				if (scoringType == QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ABCscoring)
+				if (scoringType == QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring)
 				{
 					dialog.IsABCscoring = true;
 				}
@@ -518,18 +518,15 @@ namespace DigiRakuUI
 					// scoring keeps the string itself and no numeric score.
 					switch (scoringType)
 					{
-						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.NotUseScoringCriteriaAndImage:
-						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.NotUseScoringCriteria:
-						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.UseScoringCriteria:
-						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.UseScoringCriteriaAndImage:
-						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.OnlyScoringImage:
+						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
 							targetImagePanel.Score = DigitalScoringIF.CreateCellValueToScore(scoreStringDict[targetImagePanel], Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
 
 							break;
-						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.UseScoringCriteriaWithTextInput:
+						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
 							targetImagePanel.Score = ScoringCriteriaIF.GetScoreFromScoreString(scoreStringDict[targetImagePanel], scoringCriteriaTable, Allotment, scoringType);
 							break;
-						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.ABCscoring:
+						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
 							targetImagePanel.ScoreStr = scoreStringDict[targetImagePanel];
 							break;
 						default:
@@ -851,28 +848,28 @@ namespace DigiRakuUI
 				// same side of the answer on screen. An unknown enum value throws.
 				switch (rotateAngle)
 				{
-					case Enums.RotateEnum.Default:
+					case Enums.RotateEnum.Right0:
 						imagePanel.SymbolHorizontalAlignment = HorizontalAlignment.Left;
 						imagePanel.SymbolVerticalAlignment = VerticalAlignment.Top;
 						imagePanel.ScoreHorizontalAlignment = HorizontalAlignment.Left;
 						imagePanel.ScoreVerticalAlignment = VerticalAlignment.Bottom;
 						break;
 
-					case Enums.RotateEnum.Right:
+					case Enums.RotateEnum.Right90:
 						imagePanel.SymbolHorizontalAlignment = HorizontalAlignment.Right;
 						imagePanel.SymbolVerticalAlignment = VerticalAlignment.Top;
 						imagePanel.ScoreHorizontalAlignment = HorizontalAlignment.Left;
 						imagePanel.ScoreVerticalAlignment = VerticalAlignment.Top;
 						break;
 
-					case Enums.RotateEnum.Left:
+					case Enums.RotateEnum.Left90:
 						imagePanel.SymbolHorizontalAlignment = HorizontalAlignment.Left;
 						imagePanel.SymbolVerticalAlignment = VerticalAlignment.Bottom;
 						imagePanel.ScoreHorizontalAlignment = HorizontalAlignment.Right;
 						imagePanel.ScoreVerticalAlignment = VerticalAlignment.Bottom;
 						break;
 
-					case Enums.RotateEnum.Unknown:
+					case Enums.RotateEnum.Right0:
 						imagePanel.SymbolHorizontalAlignment = HorizontalAlignment.Right;
 						imagePanel.SymbolVerticalAlignment = VerticalAlignment.Bottom;
 						imagePanel.ScoreHorizontalAlignment = HorizontalAlignment.Right;

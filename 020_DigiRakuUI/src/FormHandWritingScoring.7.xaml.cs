@@ -87,7 +87,7 @@ namespace DigiRakuUI
             ucScoringTag.KeyTextYellow = "(" + FormSettingKeyBinding.KeyEnumToString(keyScoringTagYellow) + ")";      // 黄タグ
 
             // 移動モードを取得
-            moveMode = (DigitalScoringMoveMode)ConfigControler.GetUserConfigValue<int>("DigitalScoringMoveMode", (int)DigitalScoringMoveMode.Selected);
+            moveMode = (DigitalScoringMoveMode)ConfigControler.GetUserConfigValue<int>("DigitalScoringMoveMode", (int)DigitalScoringMoveMode.SkipScored);
 
             // 解答画像と解説作成領域との間隔が設定ファイルと異なる場合は
             // 解説作成領域を再配置する
@@ -196,16 +196,16 @@ namespace DigiRakuUI
                 // window.
                 switch (rotateAngle)
                 {
-                    case RotateEnum.r0:     // 0度
+                    case RotateEnum.Right0:     // 0度
                         rotateTo = 0;
                         break;
-                    case RotateEnum.r90:    // 90度
+                    case RotateEnum.Right90:    // 90度
                         rotateTo = counterClisewise ? -90 : 90;
                         break;
-                    case RotateEnum.r180:   // 180度
+                    case RotateEnum.Right180:   // 180度
                         rotateTo = 180;
                         break;
-                    case RotateEnum.rm90:   // -90度
+                    case RotateEnum.Left90:   // -90度
                         rotateTo = counterClisewise ? 90 : -90;
                         break;
                     default:                // それ以外
@@ -230,17 +230,17 @@ namespace DigiRakuUI
             // from a panel gets this inverted value, not rotateAngle.
             switch (rotateAngle)
             {
-                case RotateEnum.r0:     // 0度
-                    imgPanel.RotateAngle = RotateEnum.r0;
+                case RotateEnum.Right0:     // 0度
+                    imgPanel.RotateAngle = RotateEnum.Right0;
                     break;
-                case RotateEnum.r90:    // 90度
-                    imgPanel.RotateAngle = RotateEnum.rm90;
+                case RotateEnum.Right90:    // 90度
+                    imgPanel.RotateAngle = RotateEnum.Left90;
                     break;
-                case RotateEnum.r180:   // 180度
-                    imgPanel.RotateAngle = RotateEnum.r180;
+                case RotateEnum.Right180:   // 180度
+                    imgPanel.RotateAngle = RotateEnum.Right180;
                     break;
-                case RotateEnum.rm90:   // -90度
-                    imgPanel.RotateAngle = RotateEnum.r90;
+                case RotateEnum.Left90:   // -90度
+                    imgPanel.RotateAngle = RotateEnum.Right90;
                     break;
                 default:                // それ以外
                     throw new ArgumentException();
@@ -713,13 +713,13 @@ namespace DigiRakuUI
                 // rotated image.
                 switch (rotateAngle)
                 {
-                    case RotateEnum.r0:
-                    case RotateEnum.r180:
+                    case RotateEnum.Right0:
+                    case RotateEnum.Right180:
                         surface_width = imagePanel.Width;
                         surface_height = imagePanel.Height;
                         break;
-                    case RotateEnum.rm90:
-                    case RotateEnum.r90:
+                    case RotateEnum.Left90:
+                    case RotateEnum.Right90:
                         surface_width = imagePanel.Height;
                         surface_height = imagePanel.Width;
                         break;

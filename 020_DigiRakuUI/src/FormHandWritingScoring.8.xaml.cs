@@ -255,14 +255,13 @@ namespace DigiRakuUI
 
                                 switch (GroupScoringType[i])
                                 {
-                                    case QuestionSettingEntity.ScoringTypeEnum.Mark:
+                                    case QuestionSettingEntity.ScoringTypeEnum.normal:
 
                                         targetImagePanelGroup[i].Score = DigitalScoringIF.CreateCellValueToScore(scoreStringDict[targetImagePanelGroup[i]], GroupAllotment[i], GroupSymbolCorrect[i], GroupSymbolPartial[i], GroupSymbolIncorrect[i]);
 
                                         break;
 
-                                    case QuestionSettingEntity.ScoringTypeEnum.PerfectMatchIgnoreOrder:
-                                    case QuestionSettingEntity.ScoringTypeEnum.PerfectMatchInOrder:
+                                    case QuestionSettingEntity.ScoringTypeEnum.normal:
                                         // For match-type groups the score of the whole group is
                                         // computed once, on the first question, from all the
                                         // group's strings. The other questions keep their per-cell
@@ -289,16 +288,14 @@ namespace DigiRakuUI
 
                                         break;
 
-                                    case QuestionSettingEntity.ScoringTypeEnum.Subjectivity:
-                                    case QuestionSettingEntity.ScoringTypeEnum.Essay:
-                                    case QuestionSettingEntity.ScoringTypeEnum.PartialMatchIgnoreOrder:
+                                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                                    case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
 
                                         targetImagePanelGroup[i].Score = DigitalScoringIF.CreateCellValueToScore(scoreStringDict[targetImagePanelGroup[i]], GroupAllotment[i], GroupSymbolCorrect[i], GroupSymbolPartial[i], GroupSymbolIncorrect[i]);
 
                                         break;
 
-                                    case QuestionSettingEntity.ScoringTypeEnum.MathPen:
-                                    case QuestionSettingEntity.ScoringTypeEnum.ArenaRouge:
+                                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
 
                                         // These types are scored through the criteria table rather
                                         // than through the mark symbols.
@@ -600,8 +597,8 @@ namespace DigiRakuUI
 
                     switch (scoringType)
                     {
-                        case QuestionSettingEntity.ScoringTypeEnum.MathPen:
-                        case QuestionSettingEntity.ScoringTypeEnum.ArenaRouge:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                             // For these types the stored cell holds the display form, which
                             // replaces what ChangeCellValue wrote. First() throws if no row has
                             // this sheetOrderNumber.
@@ -729,7 +726,7 @@ namespace DigiRakuUI
 
             switch (scoringType)
             {
-                case QuestionSettingEntity.ScoringTypeEnum.PerfectMatchIgnoreOrder:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
 
                     if (groupCnt == 0)
                     {
@@ -738,7 +735,7 @@ namespace DigiRakuUI
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.PartialMatchIgnoreOrder:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
 
                     if (groupCnt == 0)
                     {
@@ -747,7 +744,7 @@ namespace DigiRakuUI
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.PerfectMatchInOrder:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
 
                     if (groupCnt == 0)
                     {
@@ -759,7 +756,7 @@ namespace DigiRakuUI
                 default:
                     // The mark types show both the full-marks and the partial allotment. MathPen
                     // and ArenaRouge show only full marks.
-                    if (!(scoringType == QuestionSettingEntity.ScoringTypeEnum.MathPen || scoringType == QuestionSettingEntity.ScoringTypeEnum.ArenaRouge))
+                    if (!(scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser))
                     {
                         scoringText = GroupQuestionName[groupCnt] + "　" + "○：" + GroupAllotment[groupCnt].ToString() + "　" + "△：" + GroupAllotmentPartial[groupCnt].ToString() + "　";
                     }

@@ -159,8 +159,8 @@ namespace DigiRakuUI
                         {
                             var result = RecognizeCharacter(filePath, rect_mm, rotateAngle, crType);
                             bool isMatch = false;
-                            if (scoringType == Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.NoOverlap ||
-                                scoringType == Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.NoOverlapAndNoSkip)
+                            if (scoringType == Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR ||
+                                scoringType == Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR)
                             {
                                 // For no-overlap scoring the recognized text must equal one
                                 // remaining group answer exactly, and a match consumes that entry,
@@ -234,19 +234,19 @@ namespace DigiRakuUI
             System.Drawing.RotateFlipType flip = System.Drawing.RotateFlipType.RotateNoneFlipNone;
             switch (rotateAngle)
             {
-                case Enums.RotateEnum.All_0:
+                case Enums.RotateEnum.Right0:
                     rotate = Core.CharacterRecognition.RotateAngleEnum.Right_0;
                     break;
-                case Enums.RotateEnum.All_90:
+                case Enums.RotateEnum.Right90:
                     rotate = Core.CharacterRecognition.RotateAngleEnum.Right_90;
                     break;
-                case Enums.RotateEnum.All_180:
+                case Enums.RotateEnum.Right180:
                     rotate = Core.CharacterRecognition.RotateAngleEnum.Right_180;
                     // Only the 180-degree case sets a flip for recognition; the other angles rely
                     // on the rotate value alone.
                     flip = System.Drawing.RotateFlipType.Rotate180FlipNone;
                     break;
-                case Enums.RotateEnum.All_270:
+                case Enums.RotateEnum.Right270:
                     rotate = Core.CharacterRecognition.RotateAngleEnum.Right_270;
                     break;
                 default:

@@ -343,15 +343,12 @@ namespace DigiRakuUI
 
                     switch (scoringType)
                     {
-                        case ScoringTypeEnum.Circle_MaxMark://●型
-                        case ScoringTypeEnum.Circle_MaxMark_MonoImage_Stamp:
-                        case ScoringTypeEnum.Circle_MaxMark_Stamp:
-                        case ScoringTypeEnum.CheckBox_MaxMark:
+                        case ScoringTypeEnum.judgeByUser://●型
+                        case ScoringTypeEnum.PluralMarkMatchFull:
                             //全角丸ボタン押下時
                             scoreStringDict[ucImagePanel] = DigitalScoringIF.CreateScoreToCellValue(ucImagePanel.Score, Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
                             break;
-                        case ScoringTypeEnum.CircleOX_MaxMark:  //OX型
-                        case ScoringTypeEnum.CircleOX_MaxMark_Stamp:
+                        case ScoringTypeEnum.judgeByUser:
                             //全角丸ボタン押下時
                             scoreStringDict[ucImagePanel] = DigitalScoringIF.CreateScoreToCellValue(ucImagePanel.Score, Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
 
@@ -397,8 +394,7 @@ namespace DigiRakuUI
                             ucImagePanelContainer.Scoring(score, ucDropPanel);
                             ucDropPanel.setSymbolValue(sym);
                             break;
-                        case ScoringTypeEnum.CircleOX_DigitalScoring:   //マークシート処理
-                        case ScoringTypeEnum.CircleOX_DigitalScoring_Partial:
+                        case ScoringTypeEnum.judgeByUser:
                             var cell = scoreStringDict[ucImagePanel];
                             // The current cell string is passed on, so the scoring criteria update
                             // it rather than replacing it.
@@ -465,15 +461,12 @@ namespace DigiRakuUI
             ucImagePanelContainer.ComfirmScoringToNotScoringPanel(uc);
             switch (scoringType)
             {
-                case ScoringTypeEnum.Circle_MaxMark://●型
-                case ScoringTypeEnum.Circle_MaxMark_MonoImage_Stamp:
-                case ScoringTypeEnum.Circle_MaxMark_Stamp:
-                case ScoringTypeEnum.CheckBox_MaxMark:
+                case ScoringTypeEnum.judgeByUser://●型
+                case ScoringTypeEnum.PluralMarkMatchFull:
                     //全角丸ボタン押下時
                     scoreStringDict[uc] = "";
                     break;
-                case ScoringTypeEnum.CircleOX_MaxMark:  //OX型
-                case ScoringTypeEnum.CircleOX_MaxMark_Stamp:
+                case ScoringTypeEnum.judgeByUser:
                     //全角丸ボタン押下時
                     scoreStringDict[uc] = "";
                     // This uses the same block calculation as in NotScoringToScoring: index /
@@ -507,8 +500,7 @@ namespace DigiRakuUI
                     ucImagePanelContainer.Scoring(score, ucDropPanel);
                     ucDropPanel.setSymbolValue(sym);
                     break;
-                case ScoringTypeEnum.CircleOX_DigitalScoring:   //マークシート処理
-                case ScoringTypeEnum.CircleOX_DigitalScoring_Partial:
+                case ScoringTypeEnum.judgeByUser:
                     scoreStringDict[uc] = "";
                     break;
             }
@@ -551,14 +543,12 @@ namespace DigiRakuUI
             ucImagePanelContainer.ComfirmSelectedPanel();
             switch (scoringType)
             {
-                case ScoringTypeEnum.Circle_MaxMark://●型
-                case ScoringTypeEnum.Circle_MaxMark_MonoImage_Stamp:
-                case ScoringTypeEnum.Circle_MaxMark_Stamp:
+                case ScoringTypeEnum.judgeByUser://●型
+                case ScoringTypeEnum.judgeByUser:
                     //全角丸ボタン押下時
                     scoreStringDict[SelectedImagePanel] = "";
                     break;
-                case ScoringTypeEnum.CircleOX_MaxMark:  //OX型
-                case ScoringTypeEnum.CircleOX_MaxMark_Stamp:
+                case ScoringTypeEnum.judgeByUser:
                     //全角丸ボタン押下時
                     scoreStringDict[SelectedImagePanel] = "";
                     // This is the same block-to-sheet mapping as above. The sheet row is always
@@ -586,10 +576,8 @@ namespace DigiRakuUI
                     var score = commonConfirmerIF.getScore(sourceDataTable, sheetNo, questionName, strList);
                     ucImagePanelContainer.Scoring(score, ucDropPanel);
                     break;
-                case ScoringTypeEnum.CircleOX_DigitalScoring:   //マークシート処理
-                case ScoringTypeEnum.CircleOX_DigitalScoring_Partial:
-                case ScoringTypeEnum.CheckBox_MaxMark:
-                case ScoringTypeEnum.OX_MaxMark:
+                case ScoringTypeEnum.PluralMarkMatchFull:
+                case ScoringTypeEnum.judgeByUser:
                     scoreStringDict[SelectedImagePanel] = "";
                     break;
             }
@@ -611,7 +599,7 @@ namespace DigiRakuUI
             if (ucImagePanelContainer.SelectedImagePanel == null) { return; }
             // OX_MaxMark panels are judged by ScoreStr. All other types need both a score and a
             // symbol before the button is shown.
-            if (scoringType == ScoringTypeEnum.OX_MaxMark)
+            if (scoringType == ScoringTypeEnum.judgeByUser)
             {
                 if (ucImagePanelContainer.SelectedImagePanel.ScoreStr == null || ucImagePanelContainer.SelectedImagePanel.ScoreStr == "")
                 {
@@ -822,16 +810,12 @@ namespace DigiRakuUI
                         scoreStringDict[targetImagePanel] = frm.ScoreStr;
                         switch (scoringType)
                         {
-                            case ScoringTypeEnum.Circle_MaxMark://●型
-                            case ScoringTypeEnum.Circle_MaxMark_MonoImage_Stamp:
-                            case ScoringTypeEnum.Circle_MaxMark_Stamp:
-                            case ScoringTypeEnum.CheckBox_MaxMark:
-                            case ScoringTypeEnum.CircleOX_MaxMark:  //OX型
-                            case ScoringTypeEnum.CircleOX_MaxMark_Stamp:
+                            case ScoringTypeEnum.judgeByUser://●型
+                            case ScoringTypeEnum.PluralMarkMatchFull:
+                            case ScoringTypeEnum.judgeByUser:
                                 targetImagePanel.Score = DigitalScoringIF.CreateCellValueToScore(scoreStringDict[targetImagePanel], Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
                                 break;
-                            case ScoringTypeEnum.CircleOX_DigitalScoring:   //マークシート処理
-                            case ScoringTypeEnum.CircleOX_DigitalScoring_Partial:
+                            case ScoringTypeEnum.judgeByUser:
                                 targetImagePanel.Score = DigiRakuIF.ScoringCriteriaIF.GetScoreFromScoreString(scoreStringDict[targetImagePanel], scoringCriteriaTable, Allotment, scoringType);
                                 break;
                         }

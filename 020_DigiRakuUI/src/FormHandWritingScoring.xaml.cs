@@ -107,17 +107,10 @@ namespace DigiRakuUI
             {
                 switch (scoringType)
                 {
-                    case ScoringTypeEnum.MarkList:
-                    case ScoringTypeEnum.MarkListWithIncorrect:
-                    case ScoringTypeEnum.MarkListWithIncorrectAnd120Percent:
-                    case ScoringTypeEnum.MarkListAndPartialScores:
-                    case ScoringTypeEnum.MarkListAndPartialScoresWithIncorrect:
-                    case ScoringTypeEnum.OXTriangle:
-                    case ScoringTypeEnum.OXTriangleAndFreePartialScores:
-                    case ScoringTypeEnum.OXTriangleAndAdditionalPoints:
-                    case ScoringTypeEnum.ScoringOX_3:
-                    case ScoringTypeEnum.ScoringOX_2:
-                    case ScoringTypeEnum.ScoringOX_P:
+                    case ScoringTypeEnum.PluralMarkChoice:
+                    case ScoringTypeEnum.judgeByUser:
+                    case ScoringTypeEnum.pointAddition:
+                    case ScoringTypeEnum.judgeByUser:
                   // Each score string is turned into a Decimal? using the current Allotment and
                   // the three mark symbols, so changing Allotment or the symbols changes every
                   // score the next time this is enumerated. The Select is lazy: nothing is
@@ -127,14 +120,13 @@ namespace DigiRakuUI
                             symbolPartial,
                             symbolIncorrect));
 
-                    case ScoringTypeEnum.ScoringCriteria:
-                    case ScoringTypeEnum.ScoringCriteriaWithIncorrect:
+                    case ScoringTypeEnum.judgeByUser_ABCScoring:
                         // Criteria-based types look the string up in scoringCriteriaTable, so that
                         // table must be set for these types even though the constructor parameter
                         // defaults to null.
                         return ScoresStr.Select(str => ScoringCriteriaIF.GetScoreFromScoreString(str, scoringCriteriaTable, Allotment, scoringType));
 
-                    case ScoringTypeEnum.ABCScoring:
+                    case ScoringTypeEnum.judgeByUser_ABCScoring:
                         return ScoresStr.Select(str => DigitalScoringIF.CreateCellValueToScore(str, Allotment,
                          symbolCorrect,
                          symbolPartial,
@@ -233,19 +225,16 @@ namespace DigiRakuUI
                 // this throws ArgumentOutOfRangeException.
                 switch (GroupScoringType[groupListNowCnt])
                 {
-                    case ScoringTypeEnum.MarkListAndPartialScores:
-                    case ScoringTypeEnum.OXTriangleAndFreePartialScores:
-                    case ScoringTypeEnum.OXTriangleAndAdditionalPoints:
-                    case ScoringTypeEnum.ScoringOX_3:
-                    case ScoringTypeEnum.ScoringOX_2:
-                    case ScoringTypeEnum.ScoringOX_P:
+                    case ScoringTypeEnum.PluralMarkChoice:
+                    case ScoringTypeEnum.judgeByUser:
+                    case ScoringTypeEnum.pointAddition:
+                    case ScoringTypeEnum.judgeByUser:
                         return GroupScoresStr[groupListNowCnt].Select(str => DigitalScoringIF.CreateCellValueToScore(str, GroupAllotment[groupListNowCnt],
                             GroupSymbolCorrect[groupListNowCnt],
                             GroupSymbolPartial[groupListNowCnt],
                             GroupSymbolIncorrect[groupListNowCnt]));
 
-                    case ScoringTypeEnum.ScoringCriteria:
-                    case ScoringTypeEnum.ScoringCriteriaWithIncorrect:
+                    case ScoringTypeEnum.judgeByUser_ABCScoring:
                         return GroupScoresStr[groupListNowCnt].Select(str => ScoringCriteriaIF.GetScoreFromScoreString(str, GroupScoringCriteriaTable[groupListNowCnt], GroupAllotment[groupListNowCnt], GroupScoringType[groupListNowCnt]));
 
                     default:
@@ -519,7 +508,7 @@ namespace DigiRakuUI
         /// </summary>
         private UcImagePanel ucCorrectAnswer = null;
 
-        private DigitalScoringMoveMode moveMode = DigitalScoringMoveMode.RotateAllPanels;
+        private DigitalScoringMoveMode moveMode = DigitalScoringMoveMode.Next;
 
         public Boolean IsGroup = false;
 
@@ -685,7 +674,7 @@ namespace DigiRakuUI
             // file name, so single and group windows share one saved scale.
             ScaleFilePath = System.IO.Path.Combine(ConfigControler.GetUserConfigDirectoryPath(), "HandWritingScoringImageScale2.xml");
             scaleChanged = false;
-            moveMode = DigitalScoringMoveMode.RotateAllPanels;
+            moveMode = DigitalScoringMoveMode.Next;
             GroupScoringType = new List<ScoringTypeEnum>();
             GroupSymbolCorrect = new List<string>();
             GroupSymbolIncorrect = new List<string>();
@@ -728,7 +717,7 @@ namespace DigiRakuUI
             nextAction = NextActionEnum.None;
             inkImageList = null;
             stampImageList = null;
-            rotateAngle = RotateEnum.None;
+            rotateAngle = RotateEnum.Right0;
             ucCorrectAnswer = null;
 
             this.symbolCorrect = symbolCorrect;
@@ -744,7 +733,7 @@ namespace DigiRakuUI
             _needReCreateImage = false;
             ScaleFilePath = System.IO.Path.Combine(ConfigControler.GetUserConfigDirectoryPath(), "HandWritingScoringImageScale2.xml");
             scaleChanged = false;
-            moveMode = DigitalScoringMoveMode.RotateAllPanels;
+            moveMode = DigitalScoringMoveMode.Next;
             this.isDigiRakuQuestionnaire = isDigiRakuQuestionnaire;
             this.ucImagePanelContainer.IsDigiRakuQuestionnaire = isDigiRakuQuestionnaire;
             this.characterRecognitionType = characterRecognitionType;
@@ -752,7 +741,7 @@ namespace DigiRakuUI
             // In ABC scoring the three filter checkboxes are relabelled A, B and C in the circle,
             // cross and triangle order, and the allotment panel is hidden because no point value
             // is shown for this type.
-            if (scoringType == ScoringTypeEnum.ABCScoring)
+            if (scoringType == ScoringTypeEnum.judgeByUser_ABCScoring)
             {
                 this.chkFilterCircle.Content = "A";
                 this.chkFilterCross.Content = "B";

@@ -134,7 +134,7 @@ namespace DigiRakuUI
             double partHeight = PartRect.Height;
             // Width and height are swapped when rotated, so the landscape/portrait test below
             // reflects how the part appears on screen.
-            if(rotateAngle == RotateEnum.Rotate_Minus90 || rotateAngle == RotateEnum.Rotate_90)
+            if(rotateAngle == RotateEnum.Left90 || rotateAngle == RotateEnum.Right90)
             {
                 partWidth = PartRect.Height;
                 partHeight = PartRect.Width;
@@ -144,7 +144,7 @@ namespace DigiRakuUI
             if (InkCanvas1.TextStamps.Any((StampItem stamp) => { return stamp.Remark != null && stamp.Remark.Contains(this.questionName); }))
             {
                 StampItem stamp = GetStandardStamp();
-                if (rotateAngle == RotateEnum.Rotate_Minus90)
+                if (rotateAngle == RotateEnum.Left90)
                 {
                     // Which stamp edge the next position is taken from depends on both the
                     // rotation and whether the part appears wider than it is tall. This places the
@@ -160,7 +160,7 @@ namespace DigiRakuUI
                         partY = stamp.Margin.Top;
                     }
                 }
-                else if(rotateAngle == RotateEnum.Rotate_90)
+                else if(rotateAngle == RotateEnum.Right90)
                 {
                     if (partWidth >= partHeight)
                     {
@@ -246,8 +246,8 @@ namespace DigiRakuUI
             double rotateAngleDouble = (int)rotateAngle;
             switch (rotateAngle)
             {
-                case RotateEnum.Rotate_0:
-                case RotateEnum.Rotate_180:
+                case RotateEnum.Right0:
+                case RotateEnum.Right180:
                     // The user scale (0.01 to 2.0) is a multiple of the fit-to-panel size, not an
                     // absolute zoom. If the part is 400 px wide and the border is 800 px wide, a
                     // user scale of 1.0 gives an applied scale of 2.0. The smaller of the width
@@ -258,8 +258,8 @@ namespace DigiRakuUI
                         maxScale = this.borderImagePanelAnswer.ActualHeight * scale / ImageControler.ConvertMillimeterToPixel(PartRect.Height, 96d);
                     }
                     break;
-                case RotateEnum.Rotate_Minus90:
-                case RotateEnum.Rotate_90:
+                case RotateEnum.Left90:
+                case RotateEnum.Right90:
                     // At 90 or -90 degrees the part is shown on its side, so its height is
                     // compared with the panel width and its width with the panel height.
                     maxScale = this.borderImagePanelAnswer.ActualWidth * scale / ImageControler.ConvertMillimeterToPixel(PartRect.Height, 96d);
@@ -297,17 +297,17 @@ namespace DigiRakuUI
             // stay the same). It presumably draws its own content against the rotated layout.
             switch (rotateAngle)
             {
-                case RotateEnum.Rotate_0:
-                    ucImagePanelAnswer.RotateAngle = RotateEnum.Rotate_0;
+                case RotateEnum.Right0:
+                    ucImagePanelAnswer.RotateAngle = RotateEnum.Right0;
                     break;
-                case RotateEnum.Rotate_90:
-                    ucImagePanelAnswer.RotateAngle = RotateEnum.Rotate_Minus90;
+                case RotateEnum.Right90:
+                    ucImagePanelAnswer.RotateAngle = RotateEnum.Left90;
                     break;
-                case RotateEnum.Rotate_180:
-                    ucImagePanelAnswer.RotateAngle = RotateEnum.Rotate_180;
+                case RotateEnum.Right180:
+                    ucImagePanelAnswer.RotateAngle = RotateEnum.Right180;
                     break;
-                case RotateEnum.Rotate_Minus90:
-                    ucImagePanelAnswer.RotateAngle = RotateEnum.Rotate_90;
+                case RotateEnum.Left90:
+                    ucImagePanelAnswer.RotateAngle = RotateEnum.Right90;
                     break;
                 default:
                     throw new ArgumentException();
@@ -349,8 +349,8 @@ namespace DigiRakuUI
             double rotateAngleDouble = (int)rotateAngle;
             switch (rotateAngle)
             {
-                case RotateEnum.Rotate_0:
-                case RotateEnum.Rotate_180:
+                case RotateEnum.Right0:
+                case RotateEnum.Right180:
                     // The model answer is fitted to its own rendered size rather than PartRect,
                     // but the same user scale and rotation are used as for the answer image.
                     maxScale = this.borderImagePanelCorrectAnswer.ActualWidth * scale / ucImagePanelCorrectAnswer.ActualWidth;
@@ -359,8 +359,8 @@ namespace DigiRakuUI
                         maxScale = this.borderImagePanelCorrectAnswer.ActualHeight * scale / ucImagePanelCorrectAnswer.ActualHeight;
                     }
                     break;
-                case RotateEnum.Rotate_Minus90:
-                case RotateEnum.Rotate_90:
+                case RotateEnum.Left90:
+                case RotateEnum.Right90:
                     maxScale = this.borderImagePanelCorrectAnswer.ActualWidth * scale / ucImagePanelCorrectAnswer.ActualHeight;
                     if (maxScale > this.borderImagePanelCorrectAnswer.ActualHeight * scale / ucImagePanelCorrectAnswer.ActualWidth)
                     {
@@ -387,25 +387,25 @@ namespace DigiRakuUI
             // the score bottom-left.
             switch (rotateAngle)
             {
-                case RotateEnum.Rotate_0:
+                case RotateEnum.Right0:
                     ucImagePanelAnswer.SymbolHorizontalAlignment = HorizontalAlignment.Left;
                     ucImagePanelAnswer.SymbolVerticalAlignment = VerticalAlignment.Top;
                     ucImagePanelAnswer.ScoreHorizontalAlignment = HorizontalAlignment.Left;
                     ucImagePanelAnswer.ScoreVerticalAlignment = VerticalAlignment.Bottom;
                     break;
-                case RotateEnum.Rotate_90:
+                case RotateEnum.Right90:
                     ucImagePanelAnswer.SymbolHorizontalAlignment = HorizontalAlignment.Left;
                     ucImagePanelAnswer.SymbolVerticalAlignment = VerticalAlignment.Bottom;
                     ucImagePanelAnswer.ScoreHorizontalAlignment = HorizontalAlignment.Right;
                     ucImagePanelAnswer.ScoreVerticalAlignment = VerticalAlignment.Bottom;
                     break;
-                case RotateEnum.Rotate_180:
+                case RotateEnum.Right180:
                     ucImagePanelAnswer.SymbolHorizontalAlignment = HorizontalAlignment.Right;
                     ucImagePanelAnswer.SymbolVerticalAlignment = VerticalAlignment.Bottom;
                     ucImagePanelAnswer.ScoreHorizontalAlignment = HorizontalAlignment.Right;
                     ucImagePanelAnswer.ScoreVerticalAlignment = VerticalAlignment.Top;
                     break;
-                case RotateEnum.Rotate_Minus90:
+                case RotateEnum.Left90:
                     ucImagePanelAnswer.SymbolHorizontalAlignment = HorizontalAlignment.Right;
                     ucImagePanelAnswer.SymbolVerticalAlignment = VerticalAlignment.Top;
                     ucImagePanelAnswer.ScoreHorizontalAlignment = HorizontalAlignment.Left;

@@ -249,19 +249,15 @@ namespace DigiRakuUI
 
                 switch (scoringType)
                 {
-                    case QuestionSettingEntity.ScoringTypeEnum.CriteriaWithWrittenScore:
-                    case QuestionSettingEntity.ScoringTypeEnum.CriteriaWithAverageScore:
-                    case QuestionSettingEntity.ScoringTypeEnum.Criteria_BestFour:
-                    case QuestionSettingEntity.ScoringTypeEnum.Decimal_Criteria:
-                    case QuestionSettingEntity.ScoringTypeEnum.CorrectRatio:
-                    case QuestionSettingEntity.ScoringTypeEnum.Cross:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                         // These scoring types do not use the addition and deduction criteria
                         // panel, so it is emptied and disabled.
                         ucPointAdditionAndDeduction.ScoringCriteriaTable = new DataTable();
                         ucPointAdditionAndDeduction.IsEnabled = false;
                         break;
-                    case QuestionSettingEntity.ScoringTypeEnum.PointAddition:
-                    case QuestionSettingEntity.ScoringTypeEnum.PointDeduction:
+                    case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
+                    case QuestionSettingEntity.ScoringTypeEnum.pointDeduction:
                         scoringCriteriaTable = GroupScoringCriteriaTable[SelectedIndex];
                         // The handler is detached while the table and score string are loaded, so
                         // loading them does not raise ValueChanged. It is attached again

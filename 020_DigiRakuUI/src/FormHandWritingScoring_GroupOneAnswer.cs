@@ -146,7 +146,7 @@ namespace DigiRakuUI
 				// because the stamp is turned.
 				switch (rotateAngle)
 				{
-				case Enums.RotateEnum.UpsideDown:
+				case Enums.RotateEnum.Right180:
 					if (bWritingStyle)
 					{
 						nTextPosX = ImageControler.ConvertMillimeterToPixel(PartRect.TopRight.X) - tuple.Item1;
@@ -158,7 +158,7 @@ namespace DigiRakuUI
 						nTextPosY = ImageControler.ConvertMillimeterToPixel(PartRect.TopLeft.Y);
 					}
 					break;
-				case Enums.RotateEnum.Rot90:
+				case Enums.RotateEnum.Right90:
 					if (bWritingStyle)
 					{
 						nTextPosX = ImageControler.ConvertMillimeterToPixel(PartRect.BottomRight.X) - tuple.Item2;
@@ -170,7 +170,7 @@ namespace DigiRakuUI
 						nTextPosY = ImageControler.ConvertMillimeterToPixel(PartRect.TopRight.Y);
 					}
 					break;
-				case Enums.RotateEnum.Rot270:
+				case Enums.RotateEnum.Right270:
 					if (bWritingStyle)
 					{
 						nTextPosX = ImageControler.ConvertMillimeterToPixel(PartRect.TopLeft.X);
@@ -182,7 +182,7 @@ namespace DigiRakuUI
 						nTextPosY = ImageControler.ConvertMillimeterToPixel(PartRect.BottomLeft.Y) - tuple.Item1;
 					}
 					break;
-				case Enums.RotateEnum.Rot0:
+				case Enums.RotateEnum.Right0:
 					if (bWritingStyle)
 					{
 						nTextPosX = ImageControler.ConvertMillimeterToPixel(PartRect.BottomLeft.X);

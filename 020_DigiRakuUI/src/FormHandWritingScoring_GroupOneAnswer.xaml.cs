@@ -75,20 +75,14 @@ namespace DigiRakuUI
                 // through and returns the stored string.
                 switch (scoringType)
                 {
-                    case (ScoringTypeEnum.PointsAdditionAndDeduction):
-                    case (ScoringTypeEnum.ScoreAddition):
+                    case (ScoringTypeEnum.pointDeduction):
+                    case (ScoringTypeEnum.pointAddition):
                         {
                             return ucPointAdditionAndDeduction.ScoreStr;
                         }
-                    case (ScoringTypeEnum.IncorrectCross):
-                    case (ScoringTypeEnum.CorrectCross):
-                    case (ScoringTypeEnum.CorrectCircle):
-                    case (ScoringTypeEnum.Points):
-                    case (ScoringTypeEnum.PointsCorrectDoubleCircle):
-                    case (ScoringTypeEnum.OX4Grade):
-                    case (ScoringTypeEnum.OXSankaku):
-                    case (ScoringTypeEnum.OX7Grade):
-                    case (ScoringTypeEnum.OXSankakuCross):
+                    case (ScoringTypeEnum.judgeByUser):
+                    case (ScoringTypeEnum.judgeByUser_ABCScoring):
+                    case (ScoringTypeEnum.judgeByUser):
                         // This is the reverse of the conversion in SetScore, so a symbol or point
                         // value round-trips through _score.
                         return DigitalScoringIF.CreateScoreToCellValue(_score, Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
@@ -117,13 +111,8 @@ namespace DigiRakuUI
 
             switch (scoringType)
             {
-                case (ScoringTypeEnum.IncorrectCross):
-                case (ScoringTypeEnum.CorrectCross):
-                case (ScoringTypeEnum.CorrectCircle):
-                case (ScoringTypeEnum.Points):
-                case (ScoringTypeEnum.PointsCorrectDoubleCircle):
-                case (ScoringTypeEnum.OXSankaku):
-                case (ScoringTypeEnum.OXSankakuCross):
+                case (ScoringTypeEnum.judgeByUser):
+                case (ScoringTypeEnum.judgeByUser):
                 {
 
                     _score = DigitalScoringIF.CreateCellValueToScore(_scoreStr, Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
@@ -132,8 +121,8 @@ namespace DigiRakuUI
                 // The 4- and 7-grade types also listen to the triangle button. The handler is
                 // removed before it is added, so repeated calls to SetScore leave exactly one
                 // subscription.
-                case (ScoringTypeEnum.OX4Grade):
-                case (ScoringTypeEnum.OX7Grade):
+                case (ScoringTypeEnum.judgeByUser_ABCScoring):
+                case (ScoringTypeEnum.judgeByUser_ABCScoring):
                     // OX３択記号（◎〇△×）
                     _score = DigitalScoringIF.CreateCellValueToScore(_scoreStr, Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
 
@@ -144,8 +133,8 @@ namespace DigiRakuUI
                     break;
                 // The addition and deduction control gets the string first, then _score is derived
                 // from the same string, so the control and the field agree.
-                case (ScoringTypeEnum.PointsAdditionAndDeduction):
-                case (ScoringTypeEnum.ScoreAddition):
+                case (ScoringTypeEnum.pointDeduction):
+                case (ScoringTypeEnum.pointAddition):
                     {
                         ucPointAdditionAndDeduction.ScoreStr = _scoreStr;
                         _score = DigitalScoringIF.CreateCellValueToScore(_scoreStr, Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
@@ -555,7 +544,7 @@ namespace DigiRakuUI
             // The image scale is kept in a per-user file under the user config directory, not
             // beside the program.
             ScaleFilePath = System.IO.Path.Combine(Core.ConfigControler.GetUserConfigDirectoryPath(), "HandWritingScoringImageScale.xml");
-            this.rotateAngle = Definition.Enums.RotateEnum.None;
+            this.rotateAngle = Definition.Enums.RotateEnum.Right0;
 
             this.symbolCorrect = symbolCorrect;
             this.symbolPartial = symbolPartial;
@@ -572,8 +561,8 @@ namespace DigiRakuUI
             // 加減点・加点ならコントロールに採点基準を渡す
             switch (scoringType)
             {
-                case ScoringTypeEnum.PointsAdditionAndDeduction:
-                case ScoringTypeEnum.ScoreAddition:
+                case ScoringTypeEnum.pointDeduction:
+                case ScoringTypeEnum.pointAddition:
                     {
                         // ２重登録防止　一旦削除してから追加
                         ucPointAdditionAndDeduction.ValueChanged -= ucPointAdditionAndDeduction_ValueChanged;

@@ -106,7 +106,7 @@ namespace DigiRakuUI
 
             _scoringCriteriaTable = null;
             _allotment = 0.00m;
-            _scoringType = Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.追加;
+            _scoringType = Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.pointAddition;
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
@@ -194,10 +194,10 @@ namespace DigiRakuUI
 
             switch (this._scoringType)
             {
-                case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.追加:
+                case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.pointAddition:
                     retVal = scoringCriteriaTable.AsEnumerable().Sum(r => Convert.ToDecimal(r.Field<string>("Score")) * r.Field<decimal>("Count"));
                     break;
-                case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.減点:
+                case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.pointDeduction:
                     retVal = this.Allotment;
                     retVal = retVal + scoringCriteriaTable.AsEnumerable().Sum(r => Convert.ToDecimal(r.Field<string>("Score")) * r.Field<decimal>("Count"));
                     break;
@@ -240,7 +240,7 @@ namespace DigiRakuUI
                     {
                         switch(this._scoringType)
                         {
-                            case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.追加:
+                            case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.pointAddition:
                                 foreach(DataRow row in this.ScoringCriteriaTable.Rows)
                                 {
                                     decimal score = Convert.ToDecimal(row.Field<object>("Score"));
@@ -254,7 +254,7 @@ namespace DigiRakuUI
                                     }
                                 }
                                 break;
-                            case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.減点:
+                            case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.pointDeduction:
                                 foreach (DataRow row in this.ScoringCriteriaTable.Rows)
                                 {
                                     row.SetField<decimal>("Count", 0.00m);
@@ -284,7 +284,7 @@ namespace DigiRakuUI
                     {
                         switch (this._scoringType)
                         {
-                            case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.追加:
+                            case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.pointAddition:
                                 foreach (DataRow row in this.ScoringCriteriaTable.Rows)
                                 {
                                     decimal score = Convert.ToDecimal(row.Field<object>("Score"));
@@ -294,7 +294,7 @@ namespace DigiRakuUI
                                     }
                                 }
                                 break;
-                            case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.減点:
+                            case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.pointDeduction:
                                 foreach (DataRow row in this.ScoringCriteriaTable.Rows)
                                 {
                                     // In deduction mode, an incorrect mark is shown by counting
@@ -331,8 +331,8 @@ namespace DigiRakuUI
                     {
                         switch (this._scoringType)
                         {
-                            case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.追加:
-                            case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.減点:
+                            case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.pointAddition:
+                            case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.pointDeduction:
                                 foreach (DataRow row in this.ScoringCriteriaTable.Rows)
                                 {
                                     row.SetField<decimal>("Count", 0.00m);
@@ -408,7 +408,7 @@ namespace DigiRakuUI
 
                     if (!string.IsNullOrWhiteSpace(scoringCriteriaStr))
                     {
-                        if (this.ScoringType == Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.減点)
+                        if (this.ScoringType == Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.pointDeduction)
                         {
                             // In deduction mode a bare "×" is expanded to the "不正解" criterion;
                             // First throws if no row has that text.

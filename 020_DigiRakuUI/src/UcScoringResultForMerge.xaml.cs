@@ -115,25 +115,25 @@ namespace DigiRakuUI {
                     switch (mergeScorerInfo.SheetImageInfo.RotateAngle)
                     {
                         case -270:
-                            rotateAngle = Definition.Enums.RotateEnum.Minus90;
+                            rotateAngle = Definition.Enums.RotateEnum.Left90;
                             break;
                         case -180:
-                            rotateAngle = Definition.Enums.RotateEnum.Plus180;
+                            rotateAngle = Definition.Enums.RotateEnum.Right180;
                             break;
                         case -90:
-                            rotateAngle = Definition.Enums.RotateEnum.Plus90;
+                            rotateAngle = Definition.Enums.RotateEnum.Right90;
                             break;
                         case 0:
-                            rotateAngle = Definition.Enums.RotateEnum.Minus0;
+                            rotateAngle = Definition.Enums.RotateEnum.Right0;
                             break;
                         case 90:
-                            rotateAngle = Definition.Enums.RotateEnum.Minus90;
+                            rotateAngle = Definition.Enums.RotateEnum.Left90;
                             break;
                         case 180:
-                            rotateAngle = Definition.Enums.RotateEnum.Plus180;
+                            rotateAngle = Definition.Enums.RotateEnum.Right180;
                             break;
                         case 270:
-                            rotateAngle = Definition.Enums.RotateEnum.Plus90;
+                            rotateAngle = Definition.Enums.RotateEnum.Right90;
                             break;
                         default:
                             throw new ArgumentException();
@@ -144,16 +144,10 @@ namespace DigiRakuUI {
                     var rotateTransform = new System.Windows.Media.RotateTransform(mergeScorerInfo.SheetImageInfo.RotateAngle, 0, 0);
 
                     switch (_scoringType) {
-                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheet:
-                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.OrderingSentenceBlank:       //ブランク_自動語句_順不同
-                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetFF3W3L:
-                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetFF5W5L:
-                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetWithHaiten:
-                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetWithHaitenCount:
-                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetLarge:
-                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetLargeFF3W3L:
-                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetLargeFF5W5L:
-                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetABC:
+                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
+                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:       //ブランク_自動語句_順不同
+                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.numMark:
+                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                             // The FF3W3L types share one allotment row for every scorer, so all of
                             // them use _haitensList[0]. Every other type needs one row per scorer,
                             // which means _haitensList must have at least as many entries as
@@ -161,8 +155,8 @@ namespace DigiRakuUI {
                             string[] haitens = null;
                             switch (_scoringType)
                             {
-                                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetFF3W3L:
-                                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetLargeFF3W3L:
+                                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
+                                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                                     haitens = _haitensList[0];
                                     break;
                                 default:
@@ -188,8 +182,8 @@ namespace DigiRakuUI {
                                 else {
                                     switch (_scoringType)
                                     {
-                                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetFF3W3L:
-                                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetLargeFF3W3L:
+                                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
+                                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                                             UcImagePanel imgPanel;
                                             createUcImagePanelGroup(out imgPanel, symbolAutoSize, _scoringType, rotateAngle, rotateTransform, null, this._parentWindow, w, mergeScorerInfo);
                                             stackPanel.Children.Add(imgPanel);
@@ -255,8 +249,8 @@ namespace DigiRakuUI {
             // points in the header.
             switch (_scoringType)
             {
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetFF3W3L:
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetLargeFF3W3L:
+                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                     if (_ucImagePanelList.Count > 0)
                     {
                         updateUcImagePanelScoreForAdministrator(sum, scoringResultList);
@@ -310,8 +304,8 @@ namespace DigiRakuUI {
             {
                 switch (_scoringType)
                 {
-                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetFF3W3L:
-                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetLargeFF3W3L:
+                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
+                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                         ucScoringSymbol.lblHaiten.Visibility = System.Windows.Visibility.Hidden;
                         break;
                 }
@@ -364,25 +358,25 @@ namespace DigiRakuUI {
                 switch (_mergeScorerInfoList[0].SheetImageInfo.RotateAngle)
                 {
                     case -270:
-                        rotateAngle = Definition.Enums.RotateEnum.Minus90;
+                        rotateAngle = Definition.Enums.RotateEnum.Left90;
                         break;
                     case -180:
-                        rotateAngle = Definition.Enums.RotateEnum.Plus180;
+                        rotateAngle = Definition.Enums.RotateEnum.Right180;
                         break;
                     case -90:
-                        rotateAngle = Definition.Enums.RotateEnum.Plus90;
+                        rotateAngle = Definition.Enums.RotateEnum.Right90;
                         break;
                     case 0:
-                        rotateAngle = Definition.Enums.RotateEnum.Minus0;
+                        rotateAngle = Definition.Enums.RotateEnum.Right0;
                         break;
                     case 90:
-                        rotateAngle = Definition.Enums.RotateEnum.Minus90;
+                        rotateAngle = Definition.Enums.RotateEnum.Left90;
                         break;
                     case 180:
-                        rotateAngle = Definition.Enums.RotateEnum.Plus180;
+                        rotateAngle = Definition.Enums.RotateEnum.Right180;
                         break;
                     case 270:
-                        rotateAngle = Definition.Enums.RotateEnum.Plus90;
+                        rotateAngle = Definition.Enums.RotateEnum.Right90;
                         break;
                     default:
                         throw new ArgumentException();
@@ -390,15 +384,9 @@ namespace DigiRakuUI {
                 RotateTransform rotateTransform = new System.Windows.Media.RotateTransform(_mergeScorerInfoList[0].SheetImageInfo.RotateAngle, 0, 0);
 
                 switch (_scoringType) {
-                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheet:
-                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetFF3W3L:
-                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetFF5W5L:
-                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetWithHaiten:
-                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetWithHaitenCount:
-                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetLarge:
-                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetLargeFF3W3L:
-                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetLargeFF5W5L:
-                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetABC:
+                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
+                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.numMark:
+                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                         #region setControl
                         // An unscored entry shows "（未採点）" in the header. Only the -9999999 entry
                         // also gets an image and buttons here. Other unscored scorers get neither,
@@ -460,8 +448,8 @@ namespace DigiRakuUI {
                         break;
                     // Essay types show the written text in the header and an image without a
                     // score. Symbol auto-size is forced off for this panel.
-                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.EssayFree:
-                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.EssayLimited:
+                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                         this.groupBox.Header += "採点者：";
                         this.groupBox.Header += sun;
                         this.groupBox.Header += "　";
@@ -512,7 +500,7 @@ namespace DigiRakuUI {
             ucImagePanel = new UcImagePanel(symbolAutoSize, "");
 
             #region
-            if(QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetABC == scoringType)
+            if(QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring == scoringType)
             {
                 ucImagePanel.IsABCScoring = true;
             }
@@ -523,25 +511,25 @@ namespace DigiRakuUI {
             // score bottom-left.
             switch (rotateAngle)
             {
-                case Definition.Enums.RotateEnum.Minus0:
+                case Definition.Enums.RotateEnum.Right0:
                     ucImagePanel.SymbolHorizontalAlignment = HorizontalAlignment.Left;
                     ucImagePanel.SymbolVerticalAlignment = VerticalAlignment.Top;
                     ucImagePanel.ScoreHorizontalAlignment = HorizontalAlignment.Left;
                     ucImagePanel.ScoreVerticalAlignment = VerticalAlignment.Bottom;
                     break;
-                case Definition.Enums.RotateEnum.Minus90:
+                case Definition.Enums.RotateEnum.Left90:
                     ucImagePanel.SymbolHorizontalAlignment = HorizontalAlignment.Right;
                     ucImagePanel.SymbolVerticalAlignment = VerticalAlignment.Top;
                     ucImagePanel.ScoreHorizontalAlignment = HorizontalAlignment.Left;
                     ucImagePanel.ScoreVerticalAlignment = VerticalAlignment.Top;
                     break;
-                case Definition.Enums.RotateEnum.Plus90:
+                case Definition.Enums.RotateEnum.Right90:
                     ucImagePanel.SymbolHorizontalAlignment = HorizontalAlignment.Left;
                     ucImagePanel.SymbolVerticalAlignment = VerticalAlignment.Bottom;
                     ucImagePanel.ScoreHorizontalAlignment = HorizontalAlignment.Right;
                     ucImagePanel.ScoreVerticalAlignment = VerticalAlignment.Bottom;
                     break;
-                case Definition.Enums.RotateEnum.Plus180:
+                case Definition.Enums.RotateEnum.Right180:
                     ucImagePanel.SymbolHorizontalAlignment = HorizontalAlignment.Right;
                     ucImagePanel.SymbolVerticalAlignment = VerticalAlignment.Bottom;
                     ucImagePanel.ScoreHorizontalAlignment = HorizontalAlignment.Right;
@@ -559,7 +547,7 @@ namespace DigiRakuUI {
 
             switch (scoringType)
             {
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetABC:
+                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                     ucImagePanel.ScoreStr = mergeScorerInfo.CellValue;
                     break;
                 default:
@@ -810,7 +798,7 @@ namespace DigiRakuUI {
             ucImagePanel = new UcImagePanel(symbolAutoSize, "");
 
             #region
-            if (QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetABC == scoringType)
+            if (QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring == scoringType)
             {
                 ucImagePanel.IsABCScoring = true;
             }
@@ -822,25 +810,25 @@ namespace DigiRakuUI {
 
             switch (rotateAngle)
             {
-                case Definition.Enums.RotateEnum.Minus0:
+                case Definition.Enums.RotateEnum.Right0:
                     ucImagePanel.SymbolHorizontalAlignment = HorizontalAlignment.Left;
                     ucImagePanel.SymbolVerticalAlignment = VerticalAlignment.Top;
                     ucImagePanel.ScoreHorizontalAlignment = HorizontalAlignment.Left;
                     ucImagePanel.ScoreVerticalAlignment = VerticalAlignment.Bottom;
                     break;
-                case Definition.Enums.RotateEnum.Minus90:
+                case Definition.Enums.RotateEnum.Left90:
                     ucImagePanel.SymbolHorizontalAlignment = HorizontalAlignment.Right;
                     ucImagePanel.SymbolVerticalAlignment = VerticalAlignment.Top;
                     ucImagePanel.ScoreHorizontalAlignment = HorizontalAlignment.Left;
                     ucImagePanel.ScoreVerticalAlignment = VerticalAlignment.Top;
                     break;
-                case Definition.Enums.RotateEnum.Plus90:
+                case Definition.Enums.RotateEnum.Right90:
                     ucImagePanel.SymbolHorizontalAlignment = HorizontalAlignment.Left;
                     ucImagePanel.SymbolVerticalAlignment = VerticalAlignment.Bottom;
                     ucImagePanel.ScoreHorizontalAlignment = HorizontalAlignment.Right;
                     ucImagePanel.ScoreVerticalAlignment = VerticalAlignment.Bottom;
                     break;
-                case Definition.Enums.RotateEnum.Plus180:
+                case Definition.Enums.RotateEnum.Right180:
                     ucImagePanel.SymbolHorizontalAlignment = HorizontalAlignment.Right;
                     ucImagePanel.SymbolVerticalAlignment = VerticalAlignment.Bottom;
                     ucImagePanel.ScoreHorizontalAlignment = HorizontalAlignment.Right;
@@ -855,8 +843,8 @@ namespace DigiRakuUI {
             ucImagePanel.RotateAngle = rotateAngle;
             ucImagePanel.Allotment = mergeScorerInfo.Allotment;
             switch (scoringType) {
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetFF3W3L:
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetLargeFF3W3L:
+                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                     // For the FF3W3L types only the first scorer's panel shows the combined score.
                     // The other scorers show just their symbol, with the score hidden.
                     if (_mergeScorerInfoList.IndexOf(mergeScorerInfo) == 0) {
@@ -869,7 +857,7 @@ namespace DigiRakuUI {
                         ucImagePanel.isVisibleScore = false;
                     }
                     break;
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetABC:
+                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                     ucImagePanel.ScoreStr = mergeScorerInfo.CellValue;
                     break;
                 default:
@@ -1086,25 +1074,25 @@ namespace DigiRakuUI {
                 switch (sheetImageInfo.RotateAngle)
                 {
                     case -270:
-                        rotateAngle = Definition.Enums.RotateEnum.Minus90;
+                        rotateAngle = Definition.Enums.RotateEnum.Left90;
                         break;
                     case -180:
-                        rotateAngle = Definition.Enums.RotateEnum.Plus180;
+                        rotateAngle = Definition.Enums.RotateEnum.Right180;
                         break;
                     case -90:
-                        rotateAngle = Definition.Enums.RotateEnum.Plus90;
+                        rotateAngle = Definition.Enums.RotateEnum.Right90;
                         break;
                     case 0:
-                        rotateAngle = Definition.Enums.RotateEnum.Minus0;
+                        rotateAngle = Definition.Enums.RotateEnum.Right0;
                         break;
                     case 90:
-                        rotateAngle = Definition.Enums.RotateEnum.Minus90;
+                        rotateAngle = Definition.Enums.RotateEnum.Left90;
                         break;
                     case 180:
-                        rotateAngle = Definition.Enums.RotateEnum.Plus180;
+                        rotateAngle = Definition.Enums.RotateEnum.Right180;
                         break;
                     case 270:
-                        rotateAngle = Definition.Enums.RotateEnum.Plus90;
+                        rotateAngle = Definition.Enums.RotateEnum.Right90;
                         break;
                     default:
                         throw new ArgumentException();
@@ -1141,25 +1129,25 @@ namespace DigiRakuUI {
             switch (sheetImageInfo.RotateAngle)
             {
                 case -270:
-                    rotateAngle = Definition.Enums.RotateEnum.Minus90;
+                    rotateAngle = Definition.Enums.RotateEnum.Left90;
                     break;
                 case -180:
-                    rotateAngle = Definition.Enums.RotateEnum.Plus180;
+                    rotateAngle = Definition.Enums.RotateEnum.Right180;
                     break;
                 case -90:
-                    rotateAngle = Definition.Enums.RotateEnum.Plus90;
+                    rotateAngle = Definition.Enums.RotateEnum.Right90;
                     break;
                 case 0:
-                    rotateAngle = Definition.Enums.RotateEnum.Minus0;
+                    rotateAngle = Definition.Enums.RotateEnum.Right0;
                     break;
                 case 90:
-                    rotateAngle = Definition.Enums.RotateEnum.Minus90;
+                    rotateAngle = Definition.Enums.RotateEnum.Left90;
                     break;
                 case 180:
-                    rotateAngle = Definition.Enums.RotateEnum.Plus180;
+                    rotateAngle = Definition.Enums.RotateEnum.Right180;
                     break;
                 case 270:
-                    rotateAngle = Definition.Enums.RotateEnum.Plus90;
+                    rotateAngle = Definition.Enums.RotateEnum.Right90;
                     break;
                 default:
                     throw new ArgumentException();
@@ -1386,8 +1374,8 @@ namespace DigiRakuUI {
             string scoringResult = "";
 
             switch (_scoringType) {
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetFF3W3L:
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetLargeFF3W3L:
+                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                     List<string> targetValueList = new List<string>();
                     foreach(var item in scoringResultList) {
                         targetValueList.Add(item.Item1);
@@ -1463,8 +1451,8 @@ namespace DigiRakuUI {
             scoringResultText = "";
 
             switch (_scoringType) {
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetFF3W3L:
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkSheetLargeFF3W3L:
+                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                     bool isScoring = true;
                     List<string> targetValueList = new List<string>();
                     foreach(MergeScorerInfo mergeScorerInfo in _mergeScorerInfoList) {

@@ -35,31 +35,31 @@ namespace DigiRakuUI
             // If no radio button is checked, RotateEnum keeps whatever value it already had.
             if (rbtn90.IsChecked == true)
             {
-                RotateEnum = RotateEnum.Rotation90;
+                RotateEnum = RotateEnum.Right90;
             }
             else if (rbtn180.IsChecked == true)
             {
-                RotateEnum = RotateEnum.Rotation180;
+                RotateEnum = RotateEnum.Right180;
 
             }
             else if (rbtn270.IsChecked == true)
             {
-                RotateEnum = RotateEnum.Rotation270;
+                RotateEnum = RotateEnum.Right270;
             }
 
             // IsChecked is nullable. A null state matches neither "== true" nor "== false". If
             // both boxes are unchecked, FrameLessSheetWherePage is left unchanged.
             if (cbxOnePage.IsChecked == true && cbxTwoPage.IsChecked == false)
             {
-                FrameLessSheetWherePage = Definition.Enums.FrameLessSheetWherePage.OnlyOne;
+                FrameLessSheetWherePage = Definition.Enums.FrameLessSheetWherePage.onePage;
             }
             else if (cbxOnePage.IsChecked == false && cbxTwoPage.IsChecked == true)
             {
-                FrameLessSheetWherePage = Definition.Enums.FrameLessSheetWherePage.OnlyTwo;
+                FrameLessSheetWherePage = Definition.Enums.FrameLessSheetWherePage.twoPage;
             }
             else if (cbxOnePage.IsChecked == true && cbxTwoPage.IsChecked == true)
             {
-                FrameLessSheetWherePage = Definition.Enums.FrameLessSheetWherePage.OneAndTwo;
+                FrameLessSheetWherePage = Definition.Enums.FrameLessSheetWherePage.allPage;
             }
 
             //閉じる

@@ -68,15 +68,15 @@ namespace DigiRakuUI
             //正答例を先頭に追加
             if (CorrectAnswerSheetImageInfoList != null)
             {
-                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.Parallel_Kousatsu 
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.Parallel_NinchiSaiten 
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.Parallel_NinchiGazou
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.Parallel
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.PrinterRegular_Parallel_Fushou
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.PrinterRegular_Parallel_Kousatsu
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.PrinterRegular_Parallel_NinchiSaiten
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.PrinterRegular_Parallel_NinchiGazou
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.PrinterRegular_Parallel)
+                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser 
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser 
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser)
                 {
                     // Added before any marker group, so the model answer is always the top row.
                     // Only mergeScorerInfoList[0][0] is passed, so an empty first group throws.
@@ -198,15 +198,15 @@ namespace DigiRakuUI
                 rbtn.GroupName = "group1";
 
                 var scoringType = _scoringType;
-                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.Parallel_Kousatsu
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.Parallel_NinchiSaiten
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.Parallel_NinchiGazou
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.Parallel
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.PrinterRegular_Parallel_Fushou
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.PrinterRegular_Parallel_Kousatsu
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.PrinterRegular_Parallel_NinchiSaiten
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.PrinterRegular_Parallel_NinchiGazou
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.PrinterRegular_Parallel
+                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
                     )
                 {
                     // Only the first item of each group decides visibility and the initial check.
@@ -717,11 +717,8 @@ namespace DigiRakuUI
             // Parallel_NinchiGazou and Parallel keep them collapsed.
             switch (scoringType)
             {
-                case QuestionSettingEntity.ScoringTypeEnum.Parallel_NinchiSaiten:
-                case QuestionSettingEntity.ScoringTypeEnum.PrinterRegular_Parallel_Fushou:
-                case QuestionSettingEntity.ScoringTypeEnum.PrinterRegular_Parallel_Kousatsu:
-                case QuestionSettingEntity.ScoringTypeEnum.PrinterRegular_Parallel_NinchiSaiten:
-                case QuestionSettingEntity.ScoringTypeEnum.PrinterRegular_Parallel_NinchiGazou:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     this.btnExtension.Visibility = Visibility.Visible;
                     this.btnShrink.Visibility = Visibility.Visible;
                     this.btnSetMargin.Visibility = Visibility.Visible;

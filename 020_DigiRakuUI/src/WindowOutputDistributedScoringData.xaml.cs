@@ -230,12 +230,12 @@ namespace DigiRakuUI
 								SheetInfoEntity sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(this.sheetInfoConnectionString, this.customSheetDirectoryPath, sheetTypes, Core.BaseDAO.DBType.SQLite);
 								QuestionSettingEntity questionSettingEntity =new QuestionSettingEntityWithScorer(this.scannedDataConnectionString, dataUnitID, sheetInfoEntity, sheetTypes[0], Core.BaseDAO.DBType.SQLite);
 
-								WorkingUserForDigitalScoring.UpdateWorkingState(this.scannedDataConnectionString, Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.PreScorerSetting, dataUnitID);
+								WorkingUserForDigitalScoring.UpdateWorkingState(this.scannedDataConnectionString, Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.preScorerSetting, dataUnitID);
 								ScorerIF scorerSettingIF = new ScorerIF(this.scannedDataConnectionString, dataUnitID);
 								DataTable scorerSettingTable = scorerSettingIF.PreScorerSettingConvertToScorerSetting(questionSettingEntity);
 								scorerSettingIF.UpdateData(scorerSettingTable, null);
 								scorerDAO.DeletePreScorerTableDataUnitID(dataUnitID);
-								WorkingUserForDigitalScoring.UpdateWorkingState(this.scannedDataConnectionString, Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.None, dataUnitID);
+								WorkingUserForDigitalScoring.UpdateWorkingState(this.scannedDataConnectionString, Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.waitingMainWindow, dataUnitID);
 							}
 							// The using block already disposes scorerDAO; this Dispose runs
 							// earlier, on the same object.

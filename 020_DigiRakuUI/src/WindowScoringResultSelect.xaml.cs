@@ -57,17 +57,13 @@ namespace DigiRakuUI
                 // the model answer.
                 switch (_scoringType)
                 {
-                    case QuestionSettingEntity.ScoringTypeEnum.非表示:
-                    case QuestionSettingEntity.ScoringTypeEnum.非表示_スタンプ:
-                    case QuestionSettingEntity.ScoringTypeEnum.通常:
-                    case QuestionSettingEntity.ScoringTypeEnum.期間外表示拒否:
+                    case QuestionSettingEntity.ScoringTypeEnum.none:
+                    case QuestionSettingEntity.ScoringTypeEnum.normal:
+                    case QuestionSettingEntity.ScoringTypeEnum.none:
                         AddCorrectAnswerControl(CorrectAnswerSheetImageInfo, mergeScorerInfoList[0]);
                         break;
-                    case QuestionSettingEntity.ScoringTypeEnum.全てスキップ:
-                    case QuestionSettingEntity.ScoringTypeEnum.全て不記載:
-                    case QuestionSettingEntity.ScoringTypeEnum.納品枚数0枚:
-                    case QuestionSettingEntity.ScoringTypeEnum.機関への訪問:
-                    case QuestionSettingEntity.ScoringTypeEnum.欠時対応:
+                    case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                    case QuestionSettingEntity.ScoringTypeEnum.Skip:
                         throw new ArgumentOutOfRangeException();
                 }
             }
@@ -88,26 +84,16 @@ namespace DigiRakuUI
 
             switch (_scoringType)
             {
-                case QuestionSettingEntity.ScoringTypeEnum.丸秘:
-                case QuestionSettingEntity.ScoringTypeEnum.秘:
-                case QuestionSettingEntity.ScoringTypeEnum.部分点_1:
-                case QuestionSettingEntity.ScoringTypeEnum.部分点_2:
-                case QuestionSettingEntity.ScoringTypeEnum.部分点_3:
-                case QuestionSettingEntity.ScoringTypeEnum.部分点_4:
-                case QuestionSettingEntity.ScoringTypeEnum.部分点_5:
-                case QuestionSettingEntity.ScoringTypeEnum.部分点_6:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.非表示:
-                case QuestionSettingEntity.ScoringTypeEnum.非表示_スタンプ:
-                case QuestionSettingEntity.ScoringTypeEnum.通常:
-                case QuestionSettingEntity.ScoringTypeEnum.期間外表示拒否:
+                case QuestionSettingEntity.ScoringTypeEnum.none:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.none:
                     initialize_Administrator(mergeScorerInfoList[0], haitens);
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.全てスキップ:
-                case QuestionSettingEntity.ScoringTypeEnum.全て不記載:
-                case QuestionSettingEntity.ScoringTypeEnum.納品枚数0枚:
-                case QuestionSettingEntity.ScoringTypeEnum.機関への訪問:
-                case QuestionSettingEntity.ScoringTypeEnum.欠時対応:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     throw new ArgumentOutOfRangeException();
                 default:
                     break;
@@ -129,10 +115,9 @@ namespace DigiRakuUI
 
             switch (_scoringType)
             {
-                case QuestionSettingEntity.ScoringTypeEnum.非表示:
-                case QuestionSettingEntity.ScoringTypeEnum.非表示_スタンプ:
-                case QuestionSettingEntity.ScoringTypeEnum.通常:
-                case QuestionSettingEntity.ScoringTypeEnum.期間外表示拒否:
+                case QuestionSettingEntity.ScoringTypeEnum.none:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.none:
                     // For these types, an entry with no result row keeps a hidden radio button. It
                     // stays unselectable until BtnAdminClick reveals it, but its Checked handler
                     // is still attached so revealing it updates the OK button.
@@ -154,11 +139,8 @@ namespace DigiRakuUI
                     grid.Children.Add(rbtn);
                     Grid.SetColumn(rbtn, 0);
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.全てスキップ:
-                case QuestionSettingEntity.ScoringTypeEnum.全て不記載:
-                case QuestionSettingEntity.ScoringTypeEnum.納品枚数0枚:
-                case QuestionSettingEntity.ScoringTypeEnum.機関への訪問:
-                case QuestionSettingEntity.ScoringTypeEnum.欠時対応:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     throw new ArgumentOutOfRangeException();
                 default:
                     rbtn.Visibility = Visibility.Visible;
@@ -593,12 +575,10 @@ namespace DigiRakuUI
         {
             switch (_scoringType)
             {
-                case QuestionSettingEntity.ScoringTypeEnum.非表示:
-                case QuestionSettingEntity.ScoringTypeEnum.非表示_スタンプ:
-                case QuestionSettingEntity.ScoringTypeEnum.通常:
-                case QuestionSettingEntity.ScoringTypeEnum.期間外表示拒否:
-                case QuestionSettingEntity.ScoringTypeEnum.部分点_1:
-                case QuestionSettingEntity.ScoringTypeEnum.部分点_2:
+                case QuestionSettingEntity.ScoringTypeEnum.none:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     // 全てのボタンを表示
                     btnExtension.Visibility = Visibility.Visible;
                     btnShrink.Visibility = Visibility.Visible;

@@ -317,12 +317,12 @@ namespace DigiRakuUI {
                 ScoringTypeEnum curScoringType = (ScoringTypeEnum)Enum.Parse(typeof(ScoringTypeEnum), row[GetColumnName_displayTable_ScoringType()].ToString());
                 // smcrp rows do not update the remembered type, so each smcrp row is judged by the
                 // last non-smcrp question before it.
-                if (curScoringType != ScoringTypeEnum.smcrp) { //移し替えの場合は保存しておく
+                if (curScoringType != ScoringTypeEnum.Skip) { //移し替えの場合は保存しておく
                     preSelectedScoringType = curScoringType;
                 }
                 
                 // Skipped: type -1, scSelect, and smcrp rows that follow a scSelect question.
-                if((int)curScoringType == -1 || curScoringType == ScoringTypeEnum.scSelect || (curScoringType == ScoringTypeEnum.smcrp && preSelectedScoringType == ScoringTypeEnum.scSelect)) {
+                if((int)curScoringType == -1 || curScoringType == ScoringTypeEnum.Skip || (curScoringType == ScoringTypeEnum.Skip && preSelectedScoringType == ScoringTypeEnum.Skip)) {
                     //採用しない条件
                     continue;
                 }

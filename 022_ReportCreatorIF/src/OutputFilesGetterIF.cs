@@ -84,7 +84,7 @@ namespace ReportCreatorIF
 
             // Only the option rows of the matched sheet's ID are checked, so options that belong
             // to other sheet types never hide the report.
-            DataRow[] dataOptionValue = sheetInfoEntity.GetOptionValueRows(Definition.Enums.Attribute.SHEETNO, System.Convert.ToInt32(dataRow["ID"]));
+            DataRow[] dataOptionValue = sheetInfoEntity.GetOptionValueRows(Definition.Enums.Attribute.Sheet, System.Convert.ToInt32(dataRow["ID"]));
             //出力帳票でない場合
             for (int cnt = 0; cnt < dataOptionValue.Length; cnt++)
             {

@@ -314,7 +314,7 @@ namespace DataFolderBL
             foreach (var row in newDt.AsEnumerable()
               .Where(row => !bool.Parse(row.Field<string>("ISDELETED")))
               .Where(row => row.Field<long>("DATAFOLDERUSERID") == dataFolderUserID)
-              .Where(row => row.Field<long>("WORKINGSTATE") != (long)WorkingState.WORKING_GRADING_OFFLINE))
+              .Where(row => row.Field<long>("WORKINGSTATE") != (long)WorkingState.offlineScoring))
             {
                 row["ISDELETED"] = true.ToString();
                 row["WORKINGSTATE"] = -1L;
@@ -335,7 +335,7 @@ namespace DataFolderBL
             foreach (var row in newDt.AsEnumerable()
               .Where(row => !bool.Parse(row.Field<string>("ISDELETED")))
               .Where(row => row.Field<long>("DATAFOLDERUSERID") == dataFolderUserID)
-              .Where(row => row.Field<long>("WORKINGSTATE") != (long)WorkingState.WORKING_GRADING_OFFLINE))
+              .Where(row => row.Field<long>("WORKINGSTATE") != (long)WorkingState.offlineScoring))
             {
                 row["ISDELETED"] = true.ToString();
                 row["WORKINGSTATE"] = -1L;
@@ -356,7 +356,7 @@ namespace DataFolderBL
               .Where(row => !bool.Parse(row.Field<string>("ISDELETED")))
               .Where(row => row.Field<long>("DATAFOLDERUSERID") == dataFolderUserID)
               .Where(row => row.Field<long>("WORKINGDATAUNITID") == workingDataUnitID)
-              .Where(row => row.Field<long>("WORKINGSTATE") != (long)WorkingState.WORKING_GRADING_OFFLINE))
+              .Where(row => row.Field<long>("WORKINGSTATE") != (long)WorkingState.offlineScoring))
             {
                 row["ISDELETED"] = true.ToString();
                 row["WORKINGSTATE"] = -1L;
@@ -374,19 +374,19 @@ namespace DataFolderBL
         {
             switch (workingState)
             {
-                case WorkingState.END:
+                case WorkingState.exit:
                     return "終了";
-                case WorkingState.WORKING_MAIN:
+                case WorkingState.waitingMainWindow:
                     return "メイン画面待機中";
-                case WorkingState.WORKING_SEAT:
+                case WorkingState.waitingMainWindow:
                     return "採点中";
-                case WorkingState.WORKING_RENAME:
+                case WorkingState.waitingMainWindow:
 					return "シート読み取り中";
-				case WorkingState.WORKING_GRADING:
+				case WorkingState.scoring:
                     return "正解配点設定中";
-                case WorkingState.WORKING_GRADING_OFFLINE:
+                case WorkingState.offlineScoring:
                     return "オフライン採点中";
-                case WorkingState.WORKING_SETTING_SCORER:
+                case WorkingState.preScorerSetting:
                     return "採点者設定中";
             }
 
@@ -417,7 +417,7 @@ namespace DataFolderBL
             return dao.GetWorkingUserJoinDataFolderUserDt().AsEnumerable()
                 .Where(row => !bool.Parse(row.Field<string>("ISDELETED")))
                 .Where(row => Convert.ToInt64(row["DATAFOLDERUSERID"]) == userID)
-                .Where(row => !((int)row.Field<long>("WORKINGSTATE") == (int)WorkingState.WORKING_GRADING_OFFLINE)).Count() > 0;
+                .Where(row => !((int)row.Field<long>("WORKINGSTATE") == (int)WorkingState.offlineScoring)).Count() > 0;
         }
 
         public static bool CheckExistsWorkingUser(ScannedDataDAO dao, string licenseCode, long testID, WorkingState workingState)

@@ -167,13 +167,13 @@ namespace DataunitBL
                     DataRow drSheet = sheetInfoEntity.GetSheet(sheetType);
                     long sheetTypeID = (long)drSheet["ID"];
                     string[] FreeFormatOptionValue = sheetInfoEntity.GetOptionValue(
-                        Enums.Attribute.SHEET, (int)sheetTypeID, "freeFormat");
+                        Enums.Attribute.Sheet, (int)sheetTypeID, "freeFormat");
                     // When the sheet level has no freeFormat option, the page-level option with
                     // the same ID is used instead.
                     if (FreeFormatOptionValue.Length == 0)
                     {
                         FreeFormatOptionValue = sheetInfoEntity.GetOptionValue(
-                        Enums.Attribute.PAGE, (int)sheetTypeID, "freeFormat");
+                        Enums.Attribute.SheetPage, (int)sheetTypeID, "freeFormat");
                     }
 
                     string optionValue = dataunitEntity.GetOptionValue(testID, "isUsed_FrameLessSheet");
@@ -543,18 +543,18 @@ namespace DataunitBL
                                             Convert.ToInt32(mapFrameLessPartDr["FreeFormatTabEnum"].ToString());
                                         switch (currentFreeFormatTabEnum)
                                         {
-                                            case Enums.FreeFormatTabEnum.BangoPage:
+                                            case Enums.FreeFormatTabEnum.NumberRec:
                                                 questionSettingListDr["category_displayCategoryName"] = "①番号欄を設定する"; break;
-                                            case Enums.FreeFormatTabEnum.NamePage:
+                                            case Enums.FreeFormatTabEnum.NameRec:
                                                 questionSettingListDr["category_displayCategoryName"] = "②氏名欄を設定する"; break;
-                                            case Enums.FreeFormatTabEnum.TotalPage:
+                                            case Enums.FreeFormatTabEnum.ScoreRec:
                                                 questionSettingListDr["category_displayCategoryName"] = "③合計得点欄を設定する"; break;
-                                            case Enums.FreeFormatTabEnum.ClassificationPage:
+                                            case Enums.FreeFormatTabEnum.CategoryRec:
                                                 questionSettingListDr["category_displayCategoryName"] = "④分類項目得点欄を設定する"; break;
                                         }
 
                                         DataRow selectedPartDr = null;
-                                        if (currentFreeFormatTabEnum == Enums.FreeFormatTabEnum.ClassificationPage)
+                                        if (currentFreeFormatTabEnum == Enums.FreeFormatTabEnum.CategoryRec)
                                         {
                                             // Classification parts come from the sheet definition.
                                             // The other tabs are looked up among the examinee part

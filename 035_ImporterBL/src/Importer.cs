@@ -327,9 +327,9 @@ namespace ImporterBL
 
             DataRow preSheetRow = sheetInfoEntity.GetSheet( sheetType );
             long sheetID = ( System.Int64 )preSheetRow[ "ID" ];
-            string[] freeText = sheetInfoEntity.GetOptionValue( Attribute.ItemSelected | Attribute.Own | Attribute.AnswerSheet , ( int )sheetID , "freeFormat" );
+            string[] freeText = sheetInfoEntity.GetOptionValue( Attribute.IsUsed | Attribute.Sheet | Attribute.Sheet , ( int )sheetID , "freeFormat" );
             if ( freeText.Length == 0 )
-                freeText = sheetInfoEntity.GetOptionValue( Attribute.None | Attribute.Own | Attribute.AnswerSheet , ( int )sheetID , "freeFormat" );
+                freeText = sheetInfoEntity.GetOptionValue( Attribute.none | Attribute.Sheet | Attribute.Sheet , ( int )sheetID , "freeFormat" );
             // freeText[0] requires the option lookup, or its fallback, to return at least one
             // value. Only the exact string "TRUE" enables character recognition, so "true" or "1"
             // leave it off.
@@ -505,11 +505,10 @@ namespace ImporterBL
                                 {
                                     // These five scoring types need a group value. A blank group
                                     // cell with any of them is rejected.
-                                    case QuestionSettingEntity.ScoringTypeEnum.TextField:
-                                    case QuestionSettingEntity.ScoringTypeEnum.OneSelectionWithPointScore:
-                                    case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionWithPointScore:
-                                    case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionMarkWithPointScore:
-                                    case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionInAFrame:
+                                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                                    case QuestionSettingEntity.ScoringTypeEnum.numMark:
+                                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
                                         isSpecialScoring = true;
                                         break;
                                 }
@@ -554,11 +553,10 @@ namespace ImporterBL
                             bool isSpecialScoring = false;
                             switch ( converted )
                             {
-                                case QuestionSettingEntity.ScoringTypeEnum.TextField:
-                                case QuestionSettingEntity.ScoringTypeEnum.OneSelectionWithPointScore:
-                                case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionWithPointScore:
-                                case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionMarkWithPointScore:
-                                case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionInAFrame:
+                                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                                case QuestionSettingEntity.ScoringTypeEnum.numMark:
+                                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
                                     isSpecialScoring = true;
                                     break;
                             }
@@ -616,9 +614,9 @@ namespace ImporterBL
 
             DataRow preSheetRow = sheetInfoEntity.GetSheet( sheetType );
             long sheetID = ( System.Int64 )preSheetRow[ "ID" ];
-            string[] freeText = sheetInfoEntity.GetOptionValue( Attribute.ItemSelected | Attribute.Own | Attribute.AnswerSheet , ( int )sheetID , "freeFormat" );
+            string[] freeText = sheetInfoEntity.GetOptionValue( Attribute.IsUsed | Attribute.Sheet | Attribute.Sheet , ( int )sheetID , "freeFormat" );
             if ( freeText.Length == 0 )
-                freeText = sheetInfoEntity.GetOptionValue( Attribute.None | Attribute.Own | Attribute.AnswerSheet , ( int )sheetID , "freeFormat" );
+                freeText = sheetInfoEntity.GetOptionValue( Attribute.none | Attribute.Sheet | Attribute.Sheet , ( int )sheetID , "freeFormat" );
             var isEnableCharacterRecognition = freeText[ 0 ] == "TRUE" ? true : false;
 
             using ( var converter = new ImportScoringTypeConverter() )
@@ -744,7 +742,7 @@ namespace ImporterBL
             var scoringTypeEnum = converter.ConvertToScoringTypeEnum( scoringType );
             // UnSetted rows do not overwrite the remembered type. A run of blank rows keeps
             // following the last explicit type.
-            if ( scoringTypeEnum != QuestionSettingEntity.ScoringTypeEnum.UnSetted )
+            if ( scoringTypeEnum != QuestionSettingEntity.ScoringTypeEnum.none )
             {
                 beforeScoringType = scoringTypeEnum;
             }
@@ -761,44 +759,44 @@ namespace ImporterBL
 
             // A blank type on the first row is treated as an ordinary written answer. It becomes
             // MultipleSelectionsRequired when the category has the written-field bit (16) set.
-            if ( i == 0 && scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.UnSetted )
+            if ( i == 0 && scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.none )
             {
-                scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.OrdinaryTextField;
+                scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.judgeByUser;
 
                 // 記述式答案シートで複数回答を採点タイプ未入力で入力した場合に、複数回答として扱う（インポート用ビューにて、MarkGroupType = 016の場合に15を出力する修正をしたことに伴って追加した。マーク判定入力ファイルをテキストファイルで書き出した場合の文言にあわせておく）
                 if ( ( groupType & 16 ) == 16 )
                 {
-                    scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionsRequired;
+                    scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice;
                 }
             }
             //採点タイプ未選択で入力した場合
-            else if ( scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.UnSetted &&
-                      ( beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.OrdinaryTextField ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.UpperLimit ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.MinLimit ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.RangeLimit ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.MultipleRangeLimit ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionsRequired ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.PointAddition ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.PointDeduction ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.CancelQuantityOrMinorNumber ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.Circulation ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.CirculationCancelMinorNumber ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.CirculationNoCancelMinorNumber ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionsNotRequired ) )
+            else if ( scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.none &&
+                      ( beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.normal ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.normal ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.normal ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.pointAddition ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.pointDeduction ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.numMark ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.repeat ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.repeat ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.repeat ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice ) )
             {
-                scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.OrdinaryTextField;
+                scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.judgeByUser;
 
                 // 記述式答案シートで複数回答を採点タイプ未入力で入力した場合に、複数回答として扱う（インポート用ビューにて、MarkGroupType = 016の場合に15を出力する修正をしたことに伴って追加した。マーク判定入力ファイルをテキストファイルで書き出した場合の文言にあわせておく）
                 if ( ( groupType & 16 ) == 16 )
                 {
-                    scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionsRequired;
+                    scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice;
                 }
             }
 
             switch ( scoringTypeEnum )
             {
-                case QuestionSettingEntity.ScoringTypeEnum.OrdinaryTextField:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     //1．配点が空文字であってはならない
                     // 2．配点が数値でなければならない
                     // 3．配点が0以上100以下でなければならない
@@ -819,7 +817,7 @@ namespace ImporterBL
                     }
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.SelectionSentense://選択文（機械採点）
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://選択文（機械採点）
 
                     alertString = CheckScoreError( partialScore );
                     if ( alertString.Length > 0 )
@@ -832,9 +830,8 @@ namespace ImporterBL
                     }
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.OneSelectionEscapeInAFrame://数値マーク択一（枠囲み）
-                case QuestionSettingEntity.ScoringTypeEnum.OneSelectionEscapeInASCII://数値マーク択一（内数）
-                case QuestionSettingEntity.ScoringTypeEnum.OneSelectionInASCII://数値マーク択一（外数字）
+                case QuestionSettingEntity.ScoringTypeEnum.normal://数値マーク択一（枠囲み）
+                case QuestionSettingEntity.ScoringTypeEnum.normal://数値マーク択一（外数字）
 
                     List<DataRow> rowList = GetTargetRowList( scoringTypeEnum , i , dt );
 
@@ -902,8 +899,8 @@ namespace ImporterBL
                     }
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionEscapeInAFrame://数値マーク複数（枠囲み）
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionInAFrame://数値マーク複数（枠囲み不要）
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice://数値マーク複数（枠囲み）
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice://数値マーク複数（枠囲み不要）
 
                     rowList = GetTargetRowList( scoringTypeEnum , i , dt );
 
@@ -1038,7 +1035,7 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionMarkNotRequired:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
 
                     rowList = GetTargetRowList( scoringTypeEnum , i , dt );
 
@@ -1210,8 +1207,7 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.UpperLimit:
-                case QuestionSettingEntity.ScoringTypeEnum.MinLimit:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
 
                     if ( partialScore == "" )
                     {
@@ -1249,7 +1245,7 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.RangeLimit:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
 
                     int scoreCount = 0;
 
@@ -1296,9 +1292,8 @@ namespace ImporterBL
                     }
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.Circulation:
-                case QuestionSettingEntity.ScoringTypeEnum.CirculationCancelMinorNumber:
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionsNotRequired:
+                case QuestionSettingEntity.ScoringTypeEnum.repeat:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
 
                     alertString = CheckScoreError( partialScore );
                     if ( alertString.Length > 0 )
@@ -1359,7 +1354,7 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.CirculationNoCancelMinorNumber:
+                case QuestionSettingEntity.ScoringTypeEnum.repeat:
 
                     postRow2 = i + 1;
 
@@ -1412,7 +1407,7 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleRangeLimit:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
 
                     int groupScoreCount = 0;
 
@@ -1465,12 +1460,12 @@ namespace ImporterBL
                     }
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.UnSetted:
-                case QuestionSettingEntity.ScoringTypeEnum.ProcessedNumberChange:
-                case QuestionSettingEntity.ScoringTypeEnum.ProcessedMinorNumberChange:
+                case QuestionSettingEntity.ScoringTypeEnum.none:
+                case QuestionSettingEntity.ScoringTypeEnum.numMark:
+                case QuestionSettingEntity.ScoringTypeEnum.numMark:
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionsRequired:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
 
                     if ( partialScore == "" )
                     {
@@ -1545,7 +1540,7 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.PointAddition://加点方式
+                case QuestionSettingEntity.ScoringTypeEnum.pointAddition://加点方式
                     //ライセンスチェック：認証がされていなかったらインポートを終了する
                     License license = License.GetLicense();
                     // Point-addition scoring requires a registered licence. The check is made for
@@ -1628,7 +1623,7 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.PointDeduction://減点方式
+                case QuestionSettingEntity.ScoringTypeEnum.pointDeduction://減点方式
                     //ライセンスチェック：認証がされていなかったらインポートを終了する
                     license = License.GetLicense();
                     if ( !license.IsRegistedLicense )
@@ -1706,7 +1701,7 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.CancelQuantityOrMinorNumber:
+                case QuestionSettingEntity.ScoringTypeEnum.numMark:
 
                     if ( partialScore == "" )
                     {
@@ -1792,9 +1787,7 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.OneSelectionWithPointScore://数値マーク択一/部分点（内数）
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionWithPointScore://数値マーク複数/部分点（内数）
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionMarkWithPointScore://マークが（枠囲み不要）/部分点（内数）
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice://マークが（枠囲み不要）/部分点（内数）
 
                     rowList = GetTargetRowList( scoringTypeEnum , i , dt );
 
@@ -1841,7 +1834,7 @@ namespace ImporterBL
                     // Only MultipleSelectionWithPointScore requires exactly two scores. The other
                     // two types accept any number, but each later one must still be below the
                     // first.
-                    if ( scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionWithPointScore )
+                    if ( scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice )
                     {
                         if ( rangePartialScoreArray.Length != 2 )
                         {
@@ -1937,8 +1930,8 @@ namespace ImporterBL
                             // Following rows of the single-choice and multiple-choice partial
                             // types must share the first row's character type. The mark variant
                             // has no such rule.
-                            if ( ( scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.OneSelectionWithPointScore
-                                || scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionWithPointScore )
+                            if ( ( scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.numMark
+                                || scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice )
                                 && 
                                 _beforeCortType != correctType )//2行め以降の正解タイプチェック
                             {
@@ -1990,16 +1983,13 @@ namespace ImporterBL
                 // is rejected.
                 switch ( scoringTypeEnum )
                 {
-                    case QuestionSettingEntity.ScoringTypeEnum.UnSetted://未設定
-                    case QuestionSettingEntity.ScoringTypeEnum.CirculationNoCancelMinorNumber:
-                    case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionsRequired:
-                    case QuestionSettingEntity.ScoringTypeEnum.PointAddition:
-                    case QuestionSettingEntity.ScoringTypeEnum.PointDeduction:
-                    case QuestionSettingEntity.ScoringTypeEnum.CancelQuantityOrMinorNumber:
-                    case QuestionSettingEntity.ScoringTypeEnum.OneSelectionWithPointScore:
-                    case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionWithPointScore:
-                    case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionMarkWithPointScore:
-                    case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionInAFrame:
+                    case QuestionSettingEntity.ScoringTypeEnum.none://未設定
+                    case QuestionSettingEntity.ScoringTypeEnum.repeat:
+                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                    case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
+                    case QuestionSettingEntity.ScoringTypeEnum.pointDeduction:
+                    case QuestionSettingEntity.ScoringTypeEnum.numMark:
+                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
                         IsExceptInTextField = true;
                         break;
                 }
@@ -2019,11 +2009,10 @@ namespace ImporterBL
 
                 switch ( scoringTypeEnum )
                 {
-                    case QuestionSettingEntity.ScoringTypeEnum.UnSetted://未設定
-                    case QuestionSettingEntity.ScoringTypeEnum.Circulation:
-                    case QuestionSettingEntity.ScoringTypeEnum.CirculationNoCancelMinorNumber:
-                    case QuestionSettingEntity.ScoringTypeEnum.ProcessedNumberChange:
-                    case QuestionSettingEntity.ScoringTypeEnum.ProcessedMinorNumberChange:
+                    case QuestionSettingEntity.ScoringTypeEnum.none://未設定
+                    case QuestionSettingEntity.ScoringTypeEnum.repeat:
+                    case QuestionSettingEntity.ScoringTypeEnum.numMark:
+                    case QuestionSettingEntity.ScoringTypeEnum.numMark:
                         IsExceptInMarkField = true;
                         break;
                 }
@@ -2043,10 +2032,9 @@ namespace ImporterBL
 
                 switch ( scoringTypeEnum )
                 {
-                    case QuestionSettingEntity.ScoringTypeEnum.UnSetted://未設定
-                    case QuestionSettingEntity.ScoringTypeEnum.Circulation:
-                    case QuestionSettingEntity.ScoringTypeEnum.CirculationNoCancelMinorNumber:
-                    case QuestionSettingEntity.ScoringTypeEnum.SelectionSentense:
+                    case QuestionSettingEntity.ScoringTypeEnum.none://未設定
+                    case QuestionSettingEntity.ScoringTypeEnum.repeat:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                         IsExceptInMarkField = true;
                         break;
                 }
@@ -2067,15 +2055,10 @@ namespace ImporterBL
 
                 switch ( scoringTypeEnum )
                 {
-                    case QuestionSettingEntity.ScoringTypeEnum.ProcessedNumberChange:
-                    case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionsRequired:
-                    case QuestionSettingEntity.ScoringTypeEnum.SelectionSentense:
-                    case QuestionSettingEntity.ScoringTypeEnum.ProcessedMinorNumberChange:
-                    case QuestionSettingEntity.ScoringTypeEnum.CancelQuantityOrMinorNumber:
-                    case QuestionSettingEntity.ScoringTypeEnum.OneSelectionWithPointScore:
-                    case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionWithPointScore:
-                    case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionMarkWithPointScore:
-                    case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionInAFrame:
+                    case QuestionSettingEntity.ScoringTypeEnum.numMark:
+                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
                         IsExceptInMarkField = true;
                         break;
                 }
@@ -2102,15 +2085,10 @@ namespace ImporterBL
         {
             switch ( scoringType )
             {
-                case QuestionSettingEntity.ScoringTypeEnum.OneSelectionEscapeInAFrame:
-                case QuestionSettingEntity.ScoringTypeEnum.OneSelectionEscapeInASCII:
-                case QuestionSettingEntity.ScoringTypeEnum.OneSelectionInASCII:
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionEscapeInAFrame:
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionMarkNotRequired:
-                case QuestionSettingEntity.ScoringTypeEnum.OneSelectionWithPointScore:
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionWithPointScore:
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionMarkWithPointScore:
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleSelectionInAFrame:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.numMark:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
 
                     List<DataRow> rowList = new List<DataRow>();
 
@@ -2689,7 +2667,7 @@ namespace ImporterBL
             // ｍシートがデジらく版か判定
             var preSheetRow = sheetInfoEntity.GetSheet( sheetType );
             long sheetID = ( System.Int64 )preSheetRow[ "ID" ];
-            string[] bigQuestion = sheetInfoEntity.GetOptionValueOrderByOptionValueID( Attribute.ItemSelected | Attribute.Own | Attribute.AnswerSheet , ( int )sheetID , "bigQuestion" );
+            string[] bigQuestion = sheetInfoEntity.GetOptionValueOrderByOptionValueID( Attribute.IsUsed | Attribute.Sheet | Attribute.Sheet , ( int )sheetID , "bigQuestion" );
             if ( bigQuestion != null && bigQuestion.Length > 0 )
             {
                 // デジらく版の場合はBigQuestion列を削除する
@@ -2844,7 +2822,7 @@ namespace ImporterBL
                 type = ( QuestionnaireTableItem.AnswerTypeEnum )typeIndex;
 
                 //記述シートと記述式マークシートで行われるチェック
-                if ( ( markGroupType & MarkGroupType.WriteCategory ) == MarkGroupType.WriteCategory )
+                if ( ( markGroupType & MarkGroupType.digitalScoring ) == MarkGroupType.digitalScoring )
                 {
                     if ( QuestionnaireTableItem.AnswerTypeEnum.Number == type || QuestionnaireTableItem.AnswerTypeEnum.Character == type )//記述シートでは数字と文字は使用できない
                     {
@@ -2852,8 +2830,8 @@ namespace ImporterBL
                     }
                 }
                 //マーク式記述シートと記述マーク欄
-                else if ( ( markGroupType & MarkGroupType.MarkCategory ) == MarkGroupType.MarkCategory ||
-                          ( markGroupType & MarkGroupType.NewMarkCategory ) == MarkGroupType.NewMarkCategory )
+                else if ( ( markGroupType & MarkGroupType.answer ) == MarkGroupType.answer ||
+                          ( markGroupType & MarkGroupType.answer ) == MarkGroupType.answer )
                 {
                     if ( QuestionnaireTableItem.AnswerTypeEnum.Item == type
                         || QuestionnaireTableItem.AnswerTypeEnum.MultipleSelectionInTable == type

@@ -17,10 +17,10 @@ namespace ScoringResultBL
                 // Columns are removed when the scoring type is deprecate, toiトータル or 点数計算, or when
                 // it is 初期で非表示 and the score text is exactly "0"; a score of "0.0" or blank keeps
                 // the column.
-                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.deprecate ||
-                    scoringType == QuestionSettingEntity.ScoringTypeEnum.toiトータル ||
-                    scoringType == QuestionSettingEntity.ScoringTypeEnum.点数計算 ||
-                    (scoringType == QuestionSettingEntity.ScoringTypeEnum.初期で非表示 && scoreStr == "0"))
+                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.none ||
+                    scoringType == QuestionSettingEntity.ScoringTypeEnum.markScoreAdd ||
+                    scoringType == QuestionSettingEntity.ScoringTypeEnum.markScoreAdd ||
+                    (scoringType == QuestionSettingEntity.ScoringTypeEnum.Skip && scoreStr == "0"))
                 {
                     // DataColumnCollection.Remove throws ArgumentException if the table has no
                     // column with this name, so every such question row must have a matching

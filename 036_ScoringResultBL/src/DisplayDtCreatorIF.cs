@@ -20,10 +20,10 @@ namespace ScoringResultBL
                 string scoreStr = rowTmp[QuestionSettingEntity.GetColumnName_displayTable_Score()].ToString();
                 QuestionSettingEntity.ScoringTypeEnum scoringType = CommonConfirmerBL.QuestionSetting.GetScoringTypeEnum(questionSettingEntity, displayCategoryName);
                 // A score of exactly "0" is what hides an 初期で非表示 column; any other text keeps it.
-                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.deprecate ||
-                    scoringType == QuestionSettingEntity.ScoringTypeEnum.toiトータル ||
-                    scoringType == QuestionSettingEntity.ScoringTypeEnum.点数計算 ||
-                    (scoringType == QuestionSettingEntity.ScoringTypeEnum.初期で非表示 && scoreStr == "0"))
+                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.none ||
+                    scoringType == QuestionSettingEntity.ScoringTypeEnum.markScoreAdd ||
+                    scoringType == QuestionSettingEntity.ScoringTypeEnum.markScoreAdd ||
+                    (scoringType == QuestionSettingEntity.ScoringTypeEnum.Skip && scoreStr == "0"))
                 {
                     // This throws if the column is absent, because no Contains check is made
                     // first.

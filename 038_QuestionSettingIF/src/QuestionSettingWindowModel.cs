@@ -139,11 +139,11 @@ namespace QuestionSettingIF
             readSheettype type;
             if (totalCount == 1)
             {
-                type = readSheettype.WatchFolder;
+                type = readSheettype.normal;
             }
             else
             {
-                type = readSheettype.MultiReading;
+                type = readSheettype.ansAndScoreSheets;
             }
 
             //修正確認の起動
@@ -232,19 +232,19 @@ namespace QuestionSettingIF
                 dr[QuestionSettingEntity.GetColumnName_displayTable_CorrectAnswer()] = correctAnswer.Replace("|", ",");
 
                 //複数回答のときはIDがなくて、RemoveQuestionではずしてもデータベースに保存するときに2:数字とみなして登録しているので
-                QuestionSettingEntity.ScoringTypeEnum qset = QuestionSettingEntity.ScoringTypeEnum.会う1;
+                QuestionSettingEntity.ScoringTypeEnum qset = QuestionSettingEntity.ScoringTypeEnum.normal;
 
                 // A remaining pipe marks a multiple-answer question; without this it would be
                 // saved as a single value.
                 if (correctAnswer.Contains("|"))
                 {
-                    qset = QuestionSettingEntity.ScoringTypeEnum.複数回答;
+                    qset = QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice;
                 }
                 else if (correctAnswer == "" && score == 0)
                 {
                     // A blank answer with a zero score is marked as not matching, so empty
                     // questions do not score.
-                    qset = QuestionSettingEntity.ScoringTypeEnum.会わない;
+                    qset = QuestionSettingEntity.ScoringTypeEnum.Skip;
                 }
                 dr[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)qset;
             }
@@ -279,7 +279,7 @@ namespace QuestionSettingIF
             {
                 // marksheet_signature_Group_masterから id = 問題ID の項目名を引く
                 var questionDataRows = entity.GetMarkCategory((int)key.Field<long>("groupID"))
-                    .Where(r => entity.GetIsUsed(Attribute.問題設定, System.Convert.ToInt32(r.Field<object>("markCategoryID"))));
+                    .Where(r => entity.GetIsUsed(Attribute.QUESTIONTABLE, System.Convert.ToInt32(r.Field<object>("markCategoryID"))));
 
                 if (questionDataRows.Count() > 0)
                 {
@@ -318,7 +318,7 @@ namespace QuestionSettingIF
                 //0点表示しない
                 if (k != 0 && dr[QuestionSettingEntity.GetColumnName_displayTable_CorrectAnswer()].ToString() == "")
                 {
-                    dr[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.会う1;
+                    dr[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.normal;
                 }
             }
         }
@@ -351,7 +351,7 @@ namespace QuestionSettingIF
             //フォーム表示(フォームの中で例外発生時の処理を行う)
             FormReading fr = new FormReading(connectionStringScannedData, this.parentDataunitID, connectionStringReadSetting, connectionStringSheetInfo, CustomSettingDirectory.GetCustomSheetDirectoryPath(),  //読取関連
                 "正解配点シート読み取り", currentSaveDirectoryPath, directoryCreator, DBType.SQLite, DBType.SQLite, DBType.SQLite, //保存関連
-                readCountLimit, readSheettype.MultiReading, readSheettype_DownloadSheet.None, //読取枚数上限・読取シートの種類
+                readCountLimit, readSheettype.ansAndScoreSheets, readSheettype_DownloadSheet.normal, //読取枚数上限・読取シートの種類
                 null, false, null, false);
             // If WatchFolderPath is false, the form is never shown and the method reports zero
             // sheets read.
@@ -403,7 +403,7 @@ namespace QuestionSettingIF
                 //フォーム表示(フォームの中で例外発生時の処理を行う)
                 FormReading fr = new FormReading(connectionStringScannedData, DataunitID, connectionStringReadSetting, connectionStringSheetInfo, CustomSettingDirectory.GetCustomSheetDirectoryPath(),  //読取関連
                     "正解配点シート読み取り", parentCustomSheetDirectoryPath, directoryCreator, DBType.SQLite, DBType.SQLite, DBType.SQLite, //保存関連
-                    readCountLimit, readSheettype.MultiReading, readSheettype_DownloadSheet.None, //読取枚数上限・読取シートの種類
+                    readCountLimit, readSheettype.ansAndScoreSheets, readSheettype_DownloadSheet.normal, //読取枚数上限・読取シートの種類
                     null, false, null, false);
                 if (fr.WatchFolderPath)
                 {

@@ -324,7 +324,7 @@ namespace GalviNex
         public IEnumerable<DataRow> getFreeFormatPartDrArray(int pageNumber)
         {
             int sheetPageID = getSheetPageID(pageNumber);
-            var PartDrArray = sheetInfoEntity.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.FreeDescriptive);
+            var PartDrArray = sheetInfoEntity.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.freeField);
             return PartDrArray;
         }
 
@@ -345,7 +345,7 @@ namespace GalviNex
         public LocationAdjuster getAdjustPoint(int pageNumber, bool reverseFlag)
         {
             int sheetPageID = getSheetPageID(pageNumber);
-            IEnumerable<DataRow> partDrArray = sheetInfoEntity.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.FreeDescriptive);
+            IEnumerable<DataRow> partDrArray = sheetInfoEntity.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.freeField);
             DataRow sheetPage_dr = sheetInfoEntity.GetSheetPage(sheetPageID);
             IEnumerable<DataRow> baseAdjustPoint_drArray = sheetInfoEntity.GetAdjustPoint(sheetPage_dr.Field<object>("identifier").ToString(), sheetPage_dr.Field<long>("SheetID"));
             var iifDrArray = (scannedDataEntity as ScannedDataEntityUseDataUnit).GetCorrectAnswerImageFileNames();
@@ -1388,7 +1388,7 @@ namespace GalviNex
             {
                 DataRow markCategory_dr = markCategory_drArray[i];
                 //自由様式関係はコピーをしない
-                if (markCategory_dr.Field<long>("markGroupType") == (long)Enums.MarkGroupType.FreeDescriptive)
+                if (markCategory_dr.Field<long>("markGroupType") == (long)Enums.MarkGroupType.freeField)
                 {
                     continue;
                 }
@@ -1439,7 +1439,7 @@ namespace GalviNex
                 // of 0, or one above the page count, throws.
                 long baseSheetPageID = baseSheetPageIDList[(int)(row.Field<long>("areaIsFaceSide") - 1)];
                 long newSheetPageID = newSheetPageIDList[(int)(row.Field<long>("areaIsFaceSide") - 1)];
-                createCustomSheetInfoDataSet.AddMarkCategoryRow(NewMarkCategoryID, markCategoryName, row.Field<string>("category_displayCategoryName"), newSheetPageID, (long)Enums.ReadDataType.FreeDescription, orderNumber, "", (long)Enums.MarkCategoryCorrectType.OR_NoCorrect, "", "FALSE", "FALSE", "#65B64E", "回答", (long)Enums.MarkGroupType.FreeDescriptive);
+                createCustomSheetInfoDataSet.AddMarkCategoryRow(NewMarkCategoryID, markCategoryName, row.Field<string>("category_displayCategoryName"), newSheetPageID, (long)Enums.ReadDataType.FreeDescription, orderNumber, "", (long)Enums.MarkCategoryCorrectType.OR_NoCorrect, "", "FALSE", "FALSE", "#65B64E", "回答", (long)Enums.MarkGroupType.freeField);
                 orderNumber++;
 
                 DataRow mapMarkCategoryCombo_dr = categoryIDComboDt.NewRow();
@@ -1491,7 +1491,7 @@ namespace GalviNex
         private void edit_SheetInfoTable_Part(ref CreateCustomSheetInfoDataSet createCustomSheetInfoDataSet, DataSet sheetInfoEntity_ds, long baseSheetPageID, long newSheetPageID, string connStringSheetInfo, BaseDAO.DBType targetDB, DataTable questionSettingDt, List<long> sheetPageAngleList)
         {
             //文字列項目、PartもMarkCategoryとのつながりの変更が必要になるので、afterPartIDに直す
-            Enums.MarkGroupType targetGroupType = Enums.MarkGroupType.ExceptFreeDescriptive;
+            Enums.MarkGroupType targetGroupType = Enums.MarkGroupType.answer;
 
             DataRow sheetPageDr = sheetInfoEntity.GetSheetPage((int)baseSheetPageID);
             long sheetPageAngle = sheetPageDr.Field<long>("sheetAngle");
@@ -1515,7 +1515,7 @@ namespace GalviNex
                 var partDrArray = sheetInfoEntity.GetPartsToTargetCategoryType_convert((int)baseSheetPageID, targetGroupType);
                 // DigiPrint parts are copied along with every non-written-answer part. A part that
                 // appears in both lists is copied twice, under two new IDs.
-                var partDrArrayOther = sheetInfoEntity.GetParts((int)baseSheetPageID, Enums.PartTypeEnum.DigiPrint);
+                var partDrArrayOther = sheetInfoEntity.GetParts((int)baseSheetPageID, Enums.PartTypeEnum.Normal);
                 partDrList.AddRange(partDrArray);
                 partDrList.AddRange(partDrArrayOther);
 
@@ -1688,7 +1688,7 @@ namespace GalviNex
         {
             NewMarkAreaID++;
             // The area's orderNumber is set to its own new ID, not to a small sequence number.
-            createCustomSheetInfoDataSet.AddMarkAreaRow(NewMarkAreaID, markCategoryID, markCategoryName, markCategoryName, NewMarkAreaID, false.ToString(), (long)Enums.MarkAreaValueType.FreeDescription);
+            createCustomSheetInfoDataSet.AddMarkAreaRow(NewMarkAreaID, markCategoryID, markCategoryName, markCategoryName, NewMarkAreaID, false.ToString(), (long)Enums.MarkAreaValueType.freeField);
 
             edit_SheetInfoTable_MarkUnit_FreeFormat(ref createCustomSheetInfoDataSet, questionSettingRow, NewMarkAreaID, locAdjusterList, isCopy);
         }
@@ -1709,7 +1709,7 @@ namespace GalviNex
             }
 
             // The MarkUnit's orderNumber is its own new ID.
-            createCustomSheetInfoDataSet.AddMarkUnitRow(NewMarkUnitID, markAreaID, adjustPartRectangle.X, adjustPartRectangle.Y, adjustPartRectangle.Width, adjustPartRectangle.Height, "", false.ToString(), NewMarkUnitID, (long)Enums.MarkUnitType.FreeDescriptive);
+            createCustomSheetInfoDataSet.AddMarkUnitRow(NewMarkUnitID, markAreaID, adjustPartRectangle.X, adjustPartRectangle.Y, adjustPartRectangle.Width, adjustPartRectangle.Height, "", false.ToString(), NewMarkUnitID, (long)Enums.MarkUnitType.freeField);
         }
         #endregion SheetInfoTable
 

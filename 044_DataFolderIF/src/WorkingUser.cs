@@ -480,12 +480,12 @@ namespace DataFolderIF
                 {
                     // 20200727 update ユーザーで問題を抜いて添付資料の具合にする
                     // 読み取り機能等作業中は作業不可（つまり、他のユーザーが見ている場合と。）
-                    if (DataFolderBL.WorkingUser.CheckExistsWorkingOtherUser(scannedDao, userLicense, testID, WorkingState.ReadingSheet))
+                    if (DataFolderBL.WorkingUser.CheckExistsWorkingOtherUser(scannedDao, userLicense, testID, WorkingState.sheetReading))
                     {
                         MessageBox.Show("管理者がシート読み取り中です。作業終了までお待ち下さい。", ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                         return false;
                     }
-                    if (DataFolderBL.WorkingUser.CheckExistsWorkingOtherUser(scannedDao, userLicense, testID, WorkingState.Scoring))
+                    if (DataFolderBL.WorkingUser.CheckExistsWorkingOtherUser(scannedDao, userLicense, testID, WorkingState.scoring))
                     {
                         MessageBox.Show("管理者が作業中です。作業終了までお待ち下さい。", ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                         return false;
@@ -496,7 +496,7 @@ namespace DataFolderIF
                         long userID = (userLicense as LicenseForPP).Authority.UserID;
                         // Here the check covers the current user's own record rather than other
                         // users, matching the non-PP branch below.
-                        if (DataFolderBL.WorkingUser.CheckExistsWorkingUser_PP(scannedDao, userID, testID, WorkingState.ReadingSheet))
+                        if (DataFolderBL.WorkingUser.CheckExistsWorkingUser_PP(scannedDao, userID, testID, WorkingState.sheetReading))
                         {
                             MessageBox.Show("管理者がシート読み取り中です。作業終了までお待ち下さい。", ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             return false;
@@ -511,7 +511,7 @@ namespace DataFolderIF
                     }
                     else
                     {
-                        if (DataFolderBL.WorkingUser.CheckExistsWorkingUser(scannedDao, userLicense.LicenseCode, testID, WorkingState.ReadingSheet))
+                        if (DataFolderBL.WorkingUser.CheckExistsWorkingUser(scannedDao, userLicense.LicenseCode, testID, WorkingState.sheetReading))
                         {
                             MessageBox.Show("管理者がシート読み取り中です。作業終了までお待ち下さい。", ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             return false;
@@ -543,7 +543,7 @@ namespace DataFolderIF
                 using (ScannedDataDAO scannedDao = new ScannedDataDAO(connectionString, dbType))
                 {
                     // 採点処理は管理者の利用状態を見る
-                    if (DataFolderBL.WorkingUser.CheckExistsWorkingOtherUser(scannedDao, userLicense, testID, WorkingState.ScorerSetting))
+                    if (DataFolderBL.WorkingUser.CheckExistsWorkingOtherUser(scannedDao, userLicense, testID, WorkingState.preScorerSetting))
                     {
                         MessageBox.Show("管理者が操作中です。作業終了までお待ち下さい。", ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                         return false;

@@ -70,7 +70,7 @@ namespace DataFolderIF
 
                         // Offline scoring is an upsert: the row is updated when one exists and
                         // inserted otherwise, and the force-end flag is ignored here.
-                        if (workingState == Definition.Enums.WorkingState.オフライン採点)
+                        if (workingState == Definition.Enums.WorkingState.offlineScoring)
                         {
                             if (DataFolderBL.WorkingUser.ExistsWorkingUser_PP(scannedDataDAO, userID))
                             {
@@ -89,7 +89,7 @@ namespace DataFolderIF
                                 // The update happens only if at least one existing row is not in
                                 // offline scoring. An offline-scoring row is never overwritten by
                                 // a non-offline state.
-                                bool existsWorkingState = rows.Any(row => (Convert.ToInt64(row["WORKINGSTATE"]) != Convert.ToInt64(Definition.Enums.WorkingState.オフライン採点)));
+                                bool existsWorkingState = rows.Any(row => (Convert.ToInt64(row["WORKINGSTATE"]) != Convert.ToInt64(Definition.Enums.WorkingState.offlineScoring)));
                                 if (existsWorkingState)
                                 {
                                     DataFolderBL.WorkingUser.UpdateWorkingUser(scannedDataDAO, userID, workingState, 0);
@@ -113,7 +113,7 @@ namespace DataFolderIF
                     {
                         // Same rules as the PP branch above, keyed by the license instead of a
                         // user ID.
-                        if (workingState == Definition.Enums.WorkingState.オフライン採点)
+                        if (workingState == Definition.Enums.WorkingState.offlineScoring)
                         {
                             if (DataFolderBL.WorkingUser.ExistsWorkingUser(scannedDataDAO, userLicense))
                             {
@@ -129,7 +129,7 @@ namespace DataFolderIF
                             IEnumerable<DataRow> rows = DataFolderBL.WorkingUser.selectWorkingUser(scannedDataDAO, userLicense);
                             if (rows.Count() > 0)
                             {
-                                bool existsWorkingState = rows.Any(row => (Convert.ToInt64(row["WORKINGSTATE"]) != Convert.ToInt64(Definition.Enums.WorkingState.オフライン採点)));
+                                bool existsWorkingState = rows.Any(row => (Convert.ToInt64(row["WORKINGSTATE"]) != Convert.ToInt64(Definition.Enums.WorkingState.offlineScoring)));
                                 if (existsWorkingState)
                                 {
                                     DataFolderBL.WorkingUser.UpdateWorkingUser(scannedDataDAO, userLicense, workingState, 0);
@@ -166,7 +166,7 @@ namespace DataFolderIF
                     {
                         long userID = ((DigiRakuCore.LicenseForPP)userLicense).Authority.UserID;
 
-                        if (workingState == Definition.Enums.WorkingState.オフライン採点)
+                        if (workingState == Definition.Enums.WorkingState.offlineScoring)
                         {
                             if (DataFolderBL.WorkingUser.ExistsWorkingUser_PP(scannedDataDAO, userID))
                             {
@@ -182,7 +182,7 @@ namespace DataFolderIF
                             IEnumerable<DataRow> rows = DataFolderBL.WorkingUser.selectWorkingUser_PP(scannedDataDAO, userID);
                             if (rows.Count() > 0)
                             {
-                                bool existsWorkingState = rows.Any(row => (Convert.ToInt64(row["WORKINGSTATE"]) != Convert.ToInt64(Definition.Enums.WorkingState.オフライン採点)));
+                                bool existsWorkingState = rows.Any(row => (Convert.ToInt64(row["WORKINGSTATE"]) != Convert.ToInt64(Definition.Enums.WorkingState.offlineScoring)));
                                 if (existsWorkingState)
                                 {
                                     DataFolderBL.WorkingUser.UpdateWorkingUser(scannedDataDAO, userID, workingState, dataunitID);
@@ -203,7 +203,7 @@ namespace DataFolderIF
                     }
                     else
                     {
-                        if (workingState == Definition.Enums.WorkingState.オフライン採点)
+                        if (workingState == Definition.Enums.WorkingState.offlineScoring)
                         {
                             if (DataFolderBL.WorkingUser.ExistsWorkingUser(scannedDataDAO, userLicense))
                             {
@@ -219,7 +219,7 @@ namespace DataFolderIF
                             IEnumerable<DataRow> rows = DataFolderBL.WorkingUser.selectWorkingUser(scannedDataDAO, userLicense);
                             if (rows.Count() > 0)
                             {
-                                bool existsWorkingState = rows.Any(row => (Convert.ToInt64(row["WORKINGSTATE"]) != Convert.ToInt64(Definition.Enums.WorkingState.オフライン採点)));
+                                bool existsWorkingState = rows.Any(row => (Convert.ToInt64(row["WORKINGSTATE"]) != Convert.ToInt64(Definition.Enums.WorkingState.offlineScoring)));
                                 if (existsWorkingState)
                                 {
                                     DataFolderBL.WorkingUser.UpdateWorkingUser(scannedDataDAO, userLicense, workingState, dataunitID);
@@ -270,7 +270,7 @@ namespace DataFolderIF
                         // This compares against the offline-scoring value of WorkingState even
                         // though the new state is a WorkingStateOnline. Any row not marked offline
                         // scoring gets updated.
-                        bool existsWorkingState = rows.Any(row => (Convert.ToInt64(row["WORKINGSTATE"]) != Convert.ToInt64(Definition.Enums.WorkingState.オフライン採点)));
+                        bool existsWorkingState = rows.Any(row => (Convert.ToInt64(row["WORKINGSTATE"]) != Convert.ToInt64(Definition.Enums.WorkingState.offlineScoring)));
                         if (existsWorkingState)
                         {
                             DataFolderBL.WorkingUser.UpdateOnlineWorkingUser(scannedDataDAO, userID, workingState, dataunitID);
@@ -299,7 +299,7 @@ namespace DataFolderIF
                 IEnumerable<DataRow> rows = DataFolderBL.WorkingUser.selectOlineWorkingUser_PP(scannedDataDAO, userID, dataunitID);
                 if (rows.Count() > 0)
                 {
-                    bool existsWorkingState = rows.Any(row => (Convert.ToInt64(row["WORKINGSTATE"]) != Convert.ToInt64(Definition.Enums.WorkingState.オフライン採点)));
+                    bool existsWorkingState = rows.Any(row => (Convert.ToInt64(row["WORKINGSTATE"]) != Convert.ToInt64(Definition.Enums.WorkingState.offlineScoring)));
                     if (existsWorkingState)
                     {
                         DataFolderBL.WorkingUser.UpdateOnlineWorkingUser(scannedDataDAO, userID, workingState, dataunitID);
@@ -333,7 +333,7 @@ namespace DataFolderIF
                     // 隴ｰ・ｴ隰ｨ・｣譁絶・郢ｧ・｢郢ｧ蠕後・邵ｺ遶邊ｹ昴・邵ｺ阨ｪ邵ｺ・ｫ邵ｲ讙取｡・ｾｩ闕ｻ髦ｪ蟲讒ｭ邵ｺ繧・ｹ晢ｽｪ竏晄椌挙・ｿ蛟･・守ｸｲ迢暦ｽｼ螟奇ｽｼ・ｲ
                     foreach (long id in dataunitIDList)
                     {
-                        DataFolderBL.WorkingUser.InsertWorkingUser(scannedDataDAO, userLicense, Definition.Enums.WorkingState.オフライン採点, id);
+                        DataFolderBL.WorkingUser.InsertWorkingUser(scannedDataDAO, userLicense, Definition.Enums.WorkingState.offlineScoring, id);
                     }
                 }
             }
@@ -360,7 +360,7 @@ namespace DataFolderIF
                     // 隴ｰ・ｴ隰ｨ・｣譁絶・郢ｧ・｢郢ｧ蠕後・邵ｺ遶邊ｹ昴・邵ｺ阨ｪ邵ｺ・ｫ邵ｲ讙取｡・ｾｩ闕ｻ髦ｪ蟲讒ｭ邵ｺ繧・ｹ晢ｽｪ竏晄椌挙・ｿ蛟･・守ｸｲ迢暦ｽｼ螟奇ｽｼ・ｲ
                     foreach (long id in dataunitIDList)
                     {
-                        DataFolderBL.WorkingUser.InsertWorkingUser(scannedDataDAO, dataFolderUserID, Definition.Enums.WorkingState.オフライン採点, id);
+                        DataFolderBL.WorkingUser.InsertWorkingUser(scannedDataDAO, dataFolderUserID, Definition.Enums.WorkingState.offlineScoring, id);
                     }
                 }
             }

@@ -546,16 +546,16 @@ namespace MarkKun3 {
                 // columns of that type are checked by neither method.
                 var markedRow = CombineTest.GetFreeformatQuestionRow(displayDt, questionName);
                 var markType = (QuestionSettingEntity.ScoringTypeEnum)int.Parse(markedRow[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
-                if (markType == QuestionSettingEntity.ScoringTypeEnum.BirthDateEntry ||
-                    markType == QuestionSettingEntity.ScoringTypeEnum.FreeScoringInput ||
-                    markType == QuestionSettingEntity.ScoringTypeEnum.FreeScoringDimensionInput ||
-                    markType == QuestionSettingEntity.ScoringTypeEnum.FreeScoringMarkAndExternalInput ||
-                    markType == QuestionSettingEntity.ScoringTypeEnum.FreeScoringNameAndExternalInput ||
-                    markType == QuestionSettingEntity.ScoringTypeEnum.FreeScoringNameAndAnswerFileInput ||
-                    markType == QuestionSettingEntity.ScoringTypeEnum.FreeScoringExternalInput ||
-                    markType == QuestionSettingEntity.ScoringTypeEnum.FreeScoringAnswerFileInput ||
-                    markType == QuestionSettingEntity.ScoringTypeEnum.FreeScoringMarkAndAnswerFileInput ||
-                    markType == QuestionSettingEntity.ScoringTypeEnum.AttendanceInput) {
+                if (markType == QuestionSettingEntity.ScoringTypeEnum.numMark ||
+                    markType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser ||
+                    markType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser ||
+                    markType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser ||
+                    markType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser ||
+                    markType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser ||
+                    markType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser ||
+                    markType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser ||
+                    markType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser ||
+                    markType == QuestionSettingEntity.ScoringTypeEnum.Skip) {
                     continue;
                 }
 
@@ -664,15 +664,15 @@ namespace MarkKun3 {
             foreach (var questionName in questionNameList) {
                 var markRow = CombineTest.GetFreeformatQuestionRow(displayDt, questionName);
                 var markType = (QuestionSettingEntity.ScoringTypeEnum)int.Parse(markRow[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
-                if (markType != QuestionSettingEntity.ScoringTypeEnum.FreeScoringInput &&
-                        markType != QuestionSettingEntity.ScoringTypeEnum.FreeScoringDimensionInput &&
-                        markType != QuestionSettingEntity.ScoringTypeEnum.FreeScoringMarkAndExternalInput &&
-                        markType != QuestionSettingEntity.ScoringTypeEnum.FreeScoringNameAndExternalInput &&
-                        markType != QuestionSettingEntity.ScoringTypeEnum.FreeScoringNameAndAnswerFileInput &&
-                        markType != QuestionSettingEntity.ScoringTypeEnum.FreeScoringExternalInput &&
-                        markType != QuestionSettingEntity.ScoringTypeEnum.FreeScoringAnswerFileInput &&
-                        markType != QuestionSettingEntity.ScoringTypeEnum.FreeScoringMarkAndAnswerFileInput &&
-                        markType != QuestionSettingEntity.ScoringTypeEnum.AttendanceInput) {
+                if (markType != QuestionSettingEntity.ScoringTypeEnum.judgeByUser &&
+                        markType != QuestionSettingEntity.ScoringTypeEnum.judgeByUser &&
+                        markType != QuestionSettingEntity.ScoringTypeEnum.judgeByUser &&
+                        markType != QuestionSettingEntity.ScoringTypeEnum.judgeByUser &&
+                        markType != QuestionSettingEntity.ScoringTypeEnum.judgeByUser &&
+                        markType != QuestionSettingEntity.ScoringTypeEnum.judgeByUser &&
+                        markType != QuestionSettingEntity.ScoringTypeEnum.judgeByUser &&
+                        markType != QuestionSettingEntity.ScoringTypeEnum.judgeByUser &&
+                        markType != QuestionSettingEntity.ScoringTypeEnum.Skip) {
                     continue;
                 }
                 // The first comma-separated element of the score setting is taken as the maximum.

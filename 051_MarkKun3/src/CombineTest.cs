@@ -37,7 +37,7 @@ namespace MarkKun3 {
         if(int.Parse(errorRow["errorCount"].ToString()) > 0) {
           // Only grade and too-many/too-few number errors block output; other judge types are
           // ignored even with a positive count.
-          if(errorJudgeType == ErrorJudgeType.GRADE || errorJudgeType == ErrorJudgeType.NUMBER_TOOMANY || errorJudgeType == ErrorJudgeType.NUMBER_LESS || errorJudgeType == ErrorJudgeType.GRADE_GD) {
+          if(errorJudgeType == ErrorJudgeType.notScoring || errorJudgeType == ErrorJudgeType.multiMarkError || errorJudgeType == ErrorJudgeType.noMarkError || errorJudgeType == ErrorJudgeType.notScoring) {
             allErrorTypeName.AppendLine(errorRow["errorTypeName"].ToString());
           }
         }
@@ -53,7 +53,7 @@ namespace MarkKun3 {
     public bool Output_UngradedErrorCheck(DataTable errorTable) {
       // judgeType is tested as a bit flag, so any combined value that includes UNGRADED counts as
       // an ungraded error.
-      return errorTable.AsEnumerable().Where(x => (x.Field<ErrorJudgeType>("judgeType") & ErrorJudgeType.UNGRADED) == ErrorJudgeType.UNGRADED && x.Field<int>("errorCount") > 0).ToList().Count > 0 ? true : false;
+      return errorTable.AsEnumerable().Where(x => (x.Field<ErrorJudgeType>("judgeType") & ErrorJudgeType.notScoring) == ErrorJudgeType.notScoring && x.Field<int>("errorCount") > 0).ToList().Count > 0 ? true : false;
     }
 
     /// <summary>
@@ -110,15 +110,9 @@ namespace MarkKun3 {
           // Only free-format scoring types are turned from symbols into points; every other type
           // is exported as stored.
           switch(scoringType) {
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_TOTAL:
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_DIVISION:
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_MARK_NS:
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_MARK_MS:
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_SCORE_ONLY:
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_4TABLE:
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_4TABLE_NO_PERFECT:
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_5TABLE:
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_5TABLE_ANSWER20:
+            case QuestionSettingEntity.ScoringTypeEnum.markScoreAdd:
+            case QuestionSettingEntity.ScoringTypeEnum.numMark:
+            case QuestionSettingEntity.ScoringTypeEnum.numMark:
 
               //設問データから配点を取得
               string scoreDt = freeformatQuestionRow.Field<string>(QuestionSettingEntity.GetColumnName_displayTable_Score());
@@ -173,13 +167,13 @@ namespace MarkKun3 {
       var scoringType = (QuestionSettingEntity.ScoringTypeEnum)(int)long.Parse(targetRow[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
       // An intermediate mark takes the settings of the nearest earlier non-intermediate question,
       // e.g. rows [Q1, mid, mid] resolve to Q1.
-      if(scoringType == QuestionSettingEntity.ScoringTypeEnum.INTERMEDIATE) {
+      if(scoringType == QuestionSettingEntity.ScoringTypeEnum.Skip) {
         // targetRow is null when no row matches questionName, so callers must pass a name that
         // exists in the settings table.
         int targetRowIndex = questionSettingDt.Rows.IndexOf(targetRow);
         for(int i = targetRowIndex - 1; i >= 0; i--) {
           int scoringType2 = (int)long.Parse(questionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
-          if(scoringType2 != (int)QuestionSettingEntity.ScoringTypeEnum.INTERMEDIATE) {
+          if(scoringType2 != (int)QuestionSettingEntity.ScoringTypeEnum.Skip) {
             return questionSettingDt.Rows[i];
           }
         }
@@ -281,7 +275,7 @@ namespace MarkKun3 {
       // Only the first sheet's questionNameType decides whether katakana question names become
       // numbers.
       long sheetID = dr.Field<long>("ID");
-      string[] questionNameTypes = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.SCANNING_INFO, (int)sheetID, "questionNameType");
+      string[] questionNameTypes = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Sheet, (int)sheetID, "questionNameType");
       if(questionNameTypes.Length > 0 && int.Parse(questionNameTypes[0]) == (int)QUESTION_NAME_TYPE.NUMBER) {
         foreach(DataColumn column in importDt.Columns) {
           if(column.ColumnName != null && column.ColumnName.ToString().Length > 0) {
@@ -330,16 +324,16 @@ namespace MarkKun3 {
           var scoringType = (QuestionSettingEntity.ScoringTypeEnum)(int)long.Parse(freeformatQuestionRow[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
 
           //フリーフォーマットの設問はこの変換をしない
-          if(scoringType != QuestionSettingEntity.ScoringTypeEnum.RECORD
-            && scoringType != QuestionSettingEntity.ScoringTypeEnum.FREE_TOTAL
-            && scoringType != QuestionSettingEntity.ScoringTypeEnum.FREE_DIVISION
-            && scoringType != QuestionSettingEntity.ScoringTypeEnum.FREE_MARK_NS
-            && scoringType != QuestionSettingEntity.ScoringTypeEnum.FREE_MARK_MS
-            && scoringType != QuestionSettingEntity.ScoringTypeEnum.FREE_SCORE_ONLY
-            && scoringType != QuestionSettingEntity.ScoringTypeEnum.FREE_4TABLE
-            && scoringType != QuestionSettingEntity.ScoringTypeEnum.FREE_4TABLE_NO_PERFECT
-            && scoringType != QuestionSettingEntity.ScoringTypeEnum.FREE_5TABLE
-            && scoringType != QuestionSettingEntity.ScoringTypeEnum.FREE_5TABLE_ANSWER20) {
+          if(scoringType != QuestionSettingEntity.ScoringTypeEnum.Skip
+            && scoringType != QuestionSettingEntity.ScoringTypeEnum.markScoreAdd
+            && scoringType != QuestionSettingEntity.ScoringTypeEnum.numMark
+            && scoringType != QuestionSettingEntity.ScoringTypeEnum.numMark
+            && scoringType != QuestionSettingEntity.ScoringTypeEnum.numMark
+            && scoringType != QuestionSettingEntity.ScoringTypeEnum.numMark
+            && scoringType != QuestionSettingEntity.ScoringTypeEnum.numMark
+            && scoringType != QuestionSettingEntity.ScoringTypeEnum.numMark
+            && scoringType != QuestionSettingEntity.ScoringTypeEnum.numMark
+            && scoringType != QuestionSettingEntity.ScoringTypeEnum.numMark) {
             //要素毎にループ
             foreach(DataRow dr in importDt.Rows) {
               // Narrowing to half-width (locale 1041) comes first, so full-width digits and
@@ -401,15 +395,9 @@ namespace MarkKun3 {
           //取得した設問名から採点タイプを取得して
           var scoringType = (QuestionSettingEntity.ScoringTypeEnum)(int)long.Parse(freeformatQuestionRow[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
           switch(scoringType) {
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_TOTAL:
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_DIVISION:
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_MARK_NS:
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_MARK_MS:
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_SCORE_ONLY:
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_4TABLE:
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_4TABLE_NO_PERFECT:
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_5TABLE:
-            case QuestionSettingEntity.ScoringTypeEnum.FREE_5TABLE_ANSWER20:
+            case QuestionSettingEntity.ScoringTypeEnum.markScoreAdd:
+            case QuestionSettingEntity.ScoringTypeEnum.numMark:
+            case QuestionSettingEntity.ScoringTypeEnum.numMark:
 
               //設問データから配点を取得
               string scoreDt = freeformatQuestionRow.Field<string>(QuestionSettingEntity.GetColumnName_displayTable_Score());

@@ -117,7 +117,7 @@ namespace MarkKun3
                     // check above guarantees one of them when its panel is visible.
                     if ((bool)rbtnMath.IsChecked == true)
                     {
-                        priderenSubject = PriderenSubject.Math;
+                        priderenSubject = PriderenSubject.math;
                         prideren_Subject = "数学";
                         str_number_digit = cmbTimes.SelectedIndex.ToString();
                         sheetType = cmbTimes.Text;
@@ -130,14 +130,14 @@ namespace MarkKun3
                     }
                     else if ((bool)rbtnSocial.IsChecked == true)
                     {
-                        priderenSubject = PriderenSubject.Social;
+                        priderenSubject = PriderenSubject.social;
                         prideren_Subject = "社会";
                         str_number_digit = cmbTimes.SelectedIndex.ToString();
                         sheetType = cmbTimes.Text;
                     }
                     else
                     {
-                        priderenSubject = PriderenSubject.Science;
+                        priderenSubject = PriderenSubject.science;
                         prideren_Subject = "理科";
                         // The textbook is the Content of whichever radio button in the textbook
                         // panel is checked. The textbook check above guarantees one when the panel
@@ -260,11 +260,11 @@ namespace MarkKun3
 
                     switch (frameLessSheetSide)
                     {
-                        case FrameLessSheetSide.片面:
+                        case FrameLessSheetSide.SingleSide:
 
                             strTemp = strTemp + "S";
                             break;
-                        case FrameLessSheetSide.両面:
+                        case FrameLessSheetSide.DoubleSide:
 
                             strTemp = strTemp + "D";
                             break;

@@ -518,10 +518,10 @@ namespace MarkKun3
                 Enum.TryParse<FrameLessSheetSide>(dataunitEntity.GetOptionValue2(test.id,"FrameLessSheetSide"), out var eFrameLessSheetSide);
                 switch (eFrameLessSheetSide)
                 {
-                    case FrameLessSheetSide.oneSide:
+                    case FrameLessSheetSide.SingleSide:
                         sbTestInfo.Append("片面）");
                         break;
-                    case FrameLessSheetSide.bothSide:
+                    case FrameLessSheetSide.DoubleSide:
                         sbTestInfo.Append("両面）");
                         break;
                 }

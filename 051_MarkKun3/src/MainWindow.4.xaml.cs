@@ -380,7 +380,7 @@ namespace MarkKun3
             onlineMergDataCheckAndMerge(testData.id, w);
 
             //作業フラグ更新
-            DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.frameless_sort, dataUnitID);
+            DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.sheetReading, dataUnitID);
 
             var sheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, drawFormType, Core.BaseDAO.DBType.SQLite);
             var scannedDataEntity = Definition.ScannedDataEntityUseDataUnit.CreateScannedDataEntity(directoryPathSetting, dataUnitID, Core.BaseDAO.DBType.SQLite, true, true, false);
@@ -442,7 +442,7 @@ namespace MarkKun3
             formFrameLessSheetSort.ShowDialog();
 
             //枠なし化仕分けウィンドウ表示終了後は編集中フラグを戻す
-            DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.none, dataUnitID);
+            DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.waitingMainWindow, dataUnitID);
 
             w.SetStatusOfTest(testData);
 

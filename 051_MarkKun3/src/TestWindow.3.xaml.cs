@@ -47,10 +47,10 @@ namespace MarkKun3
             }
             switch (this.frameLessSheetSide)
             {
-                case FrameLessSheetSide.Single:
+                case FrameLessSheetSide.SingleSide:
                     this.rbtnSingleSide.IsChecked = true;
                     break;
-                case FrameLessSheetSide.Double:
+                case FrameLessSheetSide.DoubleSide:
                     this.rbtnDoubleSide.IsChecked = true;
                     break;
             }

@@ -84,7 +84,7 @@ namespace MarkKun3
             Enum.TryParse<Definition.Enums.PriderenSubject>(subjectRow[DataunitEntity.GetColumnName_OptionTable_OptionValue()].ToString(), out var subjectEnm);
             switch (subjectEnm)
             {
-                case Definition.Enums.PriderenSubject.HistoricSubject:
+                case Definition.Enums.PriderenSubject.social:
                     lblNorderoTestName.Content = "社会";
                     // The label reads as the grade words followed by a full-width space and the
                     // round, e.g. "〇学年 第3回".
@@ -103,7 +103,7 @@ namespace MarkKun3
                     stpNorderoScore.Visibility = Visibility.Hidden;
                     lblNorderoScore.Visibility = Visibility.Hidden;
                     break;
-                case Definition.Enums.PriderenSubject.Math:
+                case Definition.Enums.PriderenSubject.math:
                     lblNorderoTestName.Content = "数学";
                     lblNorderoTestTimes.Content = gradeStr + "　第" + timesStr + "回";
                     lblNorderoTestTimes.SetValue(Grid.RowProperty, 4);
@@ -126,7 +126,7 @@ namespace MarkKun3
                     stpNorderoScore.Visibility = Visibility.Hidden;
                     lblNorderoScore.Visibility = Visibility.Visible;
                     break;
-                case Definition.Enums.PriderenSubject.Science:
+                case Definition.Enums.PriderenSubject.science:
                     lblNorderoTestName.Content = "理科";
                     // Science shows only the grade here. The round is attached to the question
                     // label further down.

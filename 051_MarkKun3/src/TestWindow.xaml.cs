@@ -198,7 +198,7 @@ namespace MarkKun3
                     {
                         // New free-format input starts at A4, one side.
                         frameLessSheetSize = Enums.FrameLessSheetSize.A4;
-                        frameLessSheetSide = Enums.FrameLessSheetSide.OneSide;
+                        frameLessSheetSide = Enums.FrameLessSheetSide.SingleSide;
                         rbtnA4.IsChecked = true;
                         rbtnSingleSide.IsChecked = true;
                     }
@@ -488,8 +488,8 @@ namespace MarkKun3
             Enums.SHEET_APP sheet_App = (Enums.SHEET_APP)int.Parse(Core.ConfigControler.GetAppConfigValue("SHEET_APP", "").ToString());
             // AttachCorrect with a registered license is treated as CombineTest when listing
             // sheets.
-            if (sheet_App == Enums.SHEET_APP.AttachCorrect && Definition.License.License.GetLicense().IsRegistedLicense) {
-                sheet_App = Enums.SHEET_APP.CombineTest;
+            if (sheet_App == Enums.SHEET_APP.MARKKUN3 && Definition.License.License.GetLicense().IsRegistedLicense) {
+                sheet_App = Enums.SHEET_APP.MARKKUN3;
             }
             return sheet_App;
         }

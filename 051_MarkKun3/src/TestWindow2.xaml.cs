@@ -1196,11 +1196,11 @@ namespace MarkKun3
         {
             if ((bool)rbtnSingleSide.IsChecked)
             {
-                frameLessSheetSide = Definition.Enums.FrameLessSheetSide.Single;
+                frameLessSheetSide = Definition.Enums.FrameLessSheetSide.SingleSide;
             }
             if ((bool)rbtnDoubleSide.IsChecked)
             {
-                frameLessSheetSide = Definition.Enums.FrameLessSheetSide.Double;
+                frameLessSheetSide = Definition.Enums.FrameLessSheetSide.DoubleSide;
             }
         }
 

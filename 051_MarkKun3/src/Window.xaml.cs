@@ -776,7 +776,7 @@ namespace MarkKun3
                 {
                     // The working state is set to Scanning while absentees are chosen, and to
                     // Scored after that step finishes.
-                    DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), WorkingState.Scanning, dataunitID);
+                    DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), WorkingState.sheetReading, dataunitID);
                     #region 欠席
                     DataTable namelistBaseProperties = GetNamelistBasePropertiesDt(w, targetData);
                     long namelistParentID = DataunitEntity.GetNamelistParentIDForCorrectData(targetData.id, w.dataunitEntity, w.dataunitEntity.ConnectionString, Core.BaseDAO.DBType.SQLite);
@@ -802,7 +802,7 @@ namespace MarkKun3
                             }
                         }
                     }
-                    DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), WorkingState.Scored, dataunitID);
+                    DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), WorkingState.scoring, dataunitID);
                     #endregion
                 }
             }

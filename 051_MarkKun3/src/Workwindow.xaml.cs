@@ -247,10 +247,10 @@ namespace MarkKun3
             var sheetApp = (Definition.Enums.SHEET_APP)int.Parse(ConfigControler.GetAppConfigValue("SHEET_APP", "").ToString());
 
             // READER is shown the PROFESSIONAL sheet set once a license is registered.
-            if (sheetApp == Enums.SHEET_APP.READER )
+            if (sheetApp == Enums.SHEET_APP.MARKKUN3 )
             {
                 if (Definition.License.License.GetLicense().IsRegistedLicense)// リーダーでライセンス登録をしているならフル版を表示する
-                    sheetApp = Definition.Enums.SHEET_APP.PROFESSIONAL;
+                    sheetApp = Definition.Enums.SHEET_APP.MARKKUN3;
             }
             return sheetApp;
         }

@@ -260,8 +260,8 @@ namespace QuestionSettingBL
 
                 switch (scoringType)
                 {
-                    case QuestionSettingEntity.ScoringTypeEnum.NormalSelect:
-                    case QuestionSettingEntity.ScoringTypeEnum.NormalSelect_NumberCustomable:
+                    case QuestionSettingEntity.ScoringTypeEnum.normal:
+                    case QuestionSettingEntity.ScoringTypeEnum.numMark:
                         string correctAnswerText = questionRow[QuestionSettingEntity.GetColumnName_displayTable_CorrectAnswer()].ToString();
 
                         //正解が空白の場合
@@ -275,24 +275,17 @@ namespace QuestionSettingBL
                             if (score == Decimal.Zero)
                             {
                                 //除外
-                                questionRow[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.NothingOrIllegal;
+                                questionRow[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.none;
                             }
                             else
                             {
                                 //空白
-                                questionRow[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.Blank;
+                                questionRow[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.none;
                             }
                         }
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.Numbering:
-                    case QuestionSettingEntity.ScoringTypeEnum.Yubin:
-                    case QuestionSettingEntity.ScoringTypeEnum.Date:
-                    case QuestionSettingEntity.ScoringTypeEnum.Scan:
-                    case QuestionSettingEntity.ScoringTypeEnum.Phone:
-                    case QuestionSettingEntity.ScoringTypeEnum.PhoneXXX:
-                    case QuestionSettingEntity.ScoringTypeEnum.Money:
-                    case QuestionSettingEntity.ScoringTypeEnum.Time:
+                    case QuestionSettingEntity.ScoringTypeEnum.numMark:
                         // A recognition setting is produced only for rows the entity marks as
                         // digital-scoring questions. Other rows of these types produce nothing.
                         if (questionSettingEntity.isDigitalScoringQuestion(questionRow[QuestionSettingEntity.GetColumnName_displayTable_QuestionName()].ToString()))
@@ -324,7 +317,7 @@ namespace QuestionSettingBL
                 QuestionSettingEntity.ScoringTypeEnum answerType = questionnaireTableItem._answerType;
                 switch (answerType)
                 {
-                    case QuestionSettingEntity.ScoringTypeEnum.AginComputerization:
+                    case QuestionSettingEntity.ScoringTypeEnum.normal:
                         if (string.IsNullOrEmpty(questionnaireTableItem.CharacterRecognitionValue))
                         {
                             switch (questionnaireTableItem._characterRecognitionType)
@@ -375,7 +368,7 @@ namespace QuestionSettingBL
                 QuestionSettingEntity.ScoringTypeEnum answerType = (QuestionSettingEntity.ScoringTypeEnum)int.Parse(questionRow[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
                 switch (answerType)
                 {
-                    case QuestionSettingEntity.ScoringTypeEnum.AginComputerization:
+                    case QuestionSettingEntity.ScoringTypeEnum.normal:
                         CharacterRecognitionSetting characterRecognitionSetting = new CharacterRecognitionSetting();
                         characterRecognitionSetting.QuestionName = questionRow[QuestionSettingEntity.GetColumnName_displayTable_QuestionName()].ToString();
                         characterRecognitionSetting.CharacterRecognitionType = CharacterRecognition.GetCharacterRecognitionType(questionRow[QuestionSettingEntity.GetColumnName_displayTable_CorrectAnswer()].ToString());
@@ -827,8 +820,8 @@ namespace QuestionSettingBL
                 foreach (DataRow questionRow in questionDt.Rows)
                 {
                     QuestionSettingEntity.ScoringTypeEnum scoringType = (QuestionSettingEntity.ScoringTypeEnum)int.Parse(questionRow[QuestionSettingEntity.GetColumnName_QUESTIONTABLE_SCORINGTYPE()].ToString());
-                    if (scoringType == QuestionSettingEntity.ScoringTypeEnum.FreeFormat_noSelect
-                        || scoringType == QuestionSettingEntity.ScoringTypeEnum.FreeFormat_AtLeastOneWrite)
+                    if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                        || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser)
                     {
                         long questionId = (long)questionRow[QuestionSettingEntity.GetColumnName_QUESTIONTABLE_QUESTIONID()];
                         DataTable scoringCriteriaTable = dao.GetScoringCriteria(questionId);

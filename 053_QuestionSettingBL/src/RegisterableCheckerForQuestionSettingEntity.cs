@@ -140,7 +140,7 @@ namespace QuestionSettingBL
             {
                 // int.Parse throws if a row's scoring type cell is empty or not numeric.
                 QuestionSettingEntity.ScoringTypeEnum scoringType = (QuestionSettingEntity.ScoringTypeEnum)int.Parse(dr[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
-                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.ABCPoint || scoringType == QuestionSettingEntity.ScoringTypeEnum.ABCPointAutoMarking)
+                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring)
                 {
                     //配点が全員正解の場合のみ、対象となる
                     string CorrectAnser = dr[QuestionSettingEntity.GetColumnName_displayTable_CorrectAnswer()].ToString();
@@ -177,7 +177,7 @@ namespace QuestionSettingBL
             foreach (DataRow dr in questionSettingDisplayDt.Rows)
             {
                 QuestionSettingEntity.ScoringTypeEnum scoringType = (QuestionSettingEntity.ScoringTypeEnum)int.Parse(dr[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
-                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.ABCPoint || scoringType == QuestionSettingEntity.ScoringTypeEnum.ABCPointAutoMarking)
+                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring)
                 {
                     //配点が全員正解の場合のみ、対象となる
                     string CorrectAnser = dr[QuestionSettingEntity.GetColumnName_displayTable_CorrectAnswer()].ToString();
@@ -215,11 +215,11 @@ namespace QuestionSettingBL
             foreach (DataRow dr in questionSettingDisplayDt.Rows)
             {
                 QuestionSettingEntity.ScoringTypeEnum scoringType = (QuestionSettingEntity.ScoringTypeEnum)int.Parse(dr[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
-                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.MasterCore_Optional
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.ReverseKanaWrite
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.SentenceKanaWritingFisher
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.ExactSentenceKanaWriting
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.MinimumAccurateSentenceKanaWriting){
+                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser){
                     // Both full-width commas are turned into the comma delimiter before splitting.
                     // The first value is the full score and the values after it are partial
                     // scores.

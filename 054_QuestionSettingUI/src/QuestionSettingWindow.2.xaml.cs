@@ -74,7 +74,7 @@ namespace QuestionSettingUI
                 ScoringTypeEnum scoringTypeValue = (ScoringTypeEnum)
                             Enum.Parse(typeof(ScoringTypeEnum),
                                        this.questionSettingEntity.DisplayQuestionSettingDt.Rows[i][ncolumnname].ToString());
-                if (scoringTypeValue != ScoringTypeEnum.Nothing)
+                if (scoringTypeValue != ScoringTypeEnum.none)
                 {
                     bgColor = this.GetBackgroundColor(scoringTypeValue);
                 }
@@ -101,7 +101,7 @@ namespace QuestionSettingUI
                     var dt = templist.Any() ? templist.CopyToDataTable() : null;
 
                     //次の行の採点方式を取得
-                    ScoringTypeEnum rScoringType = ScoringTypeEnum.None;
+                    ScoringTypeEnum rScoringType = ScoringTypeEnum.none;
 
                     //　最後の行では次の行を参照できないのでその例外処理
                     if (i != dataGrid.Items.Count - 1)
@@ -118,11 +118,11 @@ namespace QuestionSettingUI
                     bool existGroup = this.questionSettingEntity.checkExistGroup(questionid);
 
                     // 枠線を書かないもの以外は枠線を書く
-                    if (scoringTypeValue != ScoringTypeEnum.None &&
-                        scoringTypeValue != ScoringTypeEnum.AddAutomaticScoring &&
-                        scoringTypeValue != ScoringTypeEnum.AutomaticScoring &&
-                        scoringTypeValue != ScoringTypeEnum.CorrectAnswerWriting &&
-                        scoringTypeValue != ScoringTypeEnum.Retention &&
+                    if (scoringTypeValue != ScoringTypeEnum.none &&
+                        scoringTypeValue != ScoringTypeEnum.pointAddition &&
+                        scoringTypeValue != ScoringTypeEnum.judgeByUser &&
+                        scoringTypeValue != ScoringTypeEnum.judgeByUser &&
+                        scoringTypeValue != ScoringTypeEnum.Skip &&
                         (int)scoringTypeValue != -1)
                     {
                         for (int k = 0; k < this.dataGrid.Columns.Count; k++)
@@ -148,10 +148,10 @@ namespace QuestionSettingUI
                                 else
                                 {
                                     // 採点単位の先頭行の上側囲み線
-                                    if (scoringTypeValue != ScoringTypeEnum.Nothing &&
-                                        scoringTypeValue != ScoringTypeEnum.Human_Scoring &&
-                                        scoringTypeValue != ScoringTypeEnum.Training &&
-                                        scoringTypeValue != ScoringTypeEnum.TrainingWithScorer)
+                                    if (scoringTypeValue != ScoringTypeEnum.none &&
+                                        scoringTypeValue != ScoringTypeEnum.judgeByUser &&
+                                        scoringTypeValue != ScoringTypeEnum.judgeByUser &&
+                                        scoringTypeValue != ScoringTypeEnum.judgeByUser)
                                     {
                                         // A row that starts a scoring unit gets a 1-unit top line;
                                         // Nothing, Human_Scoring and the training types are
@@ -161,7 +161,7 @@ namespace QuestionSettingUI
                                     }
                                     // それ以外は最終行・次の行が未設定の場合に採点単位の後方囲み線
                                     else if (i == dataGrid.Items.Count - 1 ||
-                                             rScoringType == ScoringTypeEnum.None)
+                                             rScoringType == ScoringTypeEnum.none)
                                     {
                                         // A continuation row closes the frame with a 1-unit bottom
                                         // line when it is the last row or the next row has type
@@ -173,7 +173,7 @@ namespace QuestionSettingUI
                             }
                         }
                     }
-                    else if (scoringTypeValue == ScoringTypeEnum.Retention)
+                    else if (scoringTypeValue == ScoringTypeEnum.Skip)
                     {
                         // 背景色のみ設定する
                         for (int k = 0; k < this.dataGrid.Columns.Count; k++)
@@ -557,7 +557,7 @@ namespace QuestionSettingUI
             DataRow sheetRow = this.sheetInfoEntity.GetSheet(sheetType);
 
             long sheetid = sheetRow.Field<long>("ID");
-            string[] value = this.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.SHEET, (int)sheetid, "questionNameType");
+            string[] value = this.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Sheet, (int)sheetid, "questionNameType");
             if (value.Length >= 1)
             {
                 // The name type choice is offered only when the sheet option's first value is "1";
@@ -596,7 +596,7 @@ namespace QuestionSettingUI
                 //採点方式　自動と記述自動で全角置換え処理
                 bool e1 = this.questionSettingEntity.CheckDegitalScoringMarkCategory(qName);
                 //小数処理がある場合の処理
-                if (e1 && (colVal == ScoringTypeEnum.AutomaticScoring_AnswerType || colVal == ScoringTypeEnum.Automatic_Scoring))
+                if (e1 && (colVal == ScoringTypeEnum.judgeByUser || colVal == ScoringTypeEnum.judgeByUser))
                 {
                     string scoreVal = this.questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_Score()].ToString();
                     // Digital automatic scoring rows drop the decimal part of their score text
@@ -604,9 +604,9 @@ namespace QuestionSettingUI
                     this.questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_Score()] = this.deleteScorePointsAfterComma(scoreVal);
                 }
                 else if (e1 &&
-                         colVal != ScoringTypeEnum.Training &&
-                         colVal != ScoringTypeEnum.TrainingWithScorer &&
-                         colVal != ScoringTypeEnum.Nothing)
+                         colVal != ScoringTypeEnum.judgeByUser &&
+                         colVal != ScoringTypeEnum.judgeByUser &&
+                         colVal != ScoringTypeEnum.none)
                 {
                     string scoreVal = this.questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_Score()].ToString();
                     this.questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_Score()] = QuestionSettingManager.TransformScoreText(scoreVal, qName, this.questionSettingEntity);
@@ -617,8 +617,8 @@ namespace QuestionSettingUI
                 // This check is independent of the digital branch above, so a row matching both
                 // categories is converted twice.
                 if (e2 &&
-                    colVal != ScoringTypeEnum.Training &&
-                    colVal != ScoringTypeEnum.TrainingWithScorer)
+                    colVal != ScoringTypeEnum.judgeByUser &&
+                    colVal != ScoringTypeEnum.judgeByUser)
                 {
                     string scoreVal = this.questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_Score()].ToString();
                     this.questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_Score()] = QuestionSettingManager.TransformScoreText(scoreVal, qName, this.questionSettingEntity);
@@ -646,7 +646,7 @@ namespace QuestionSettingUI
 
                 // Rows of type Nothing belong to the group opened by the row above, and get the
                 // controls of that group's type when it is flushed.
-                if (colVal == ScoringTypeEnum.Nothing) // 採点者の行の組み合わせ方式はすべて採点単位移動
+                if (colVal == ScoringTypeEnum.none) // 採点者の行の組み合わせ方式はすべて採点単位移動
                 {
                     rowGroup.Add(i);
                 }
@@ -661,9 +661,9 @@ namespace QuestionSettingUI
                     // Each category gives its own default type when the row has none (-1 or None):
                     // add category to CorrectAnswerWriting, writing to AutomaticScoring, digital
                     // to AddAutomaticScoring, number to NumberMarking.
-                    if ((int)colVal == -1 || colVal == ScoringTypeEnum.None)
+                    if ((int)colVal == -1 || colVal == ScoringTypeEnum.none)
                     {
-                        lastSelectedType = ScoringTypeEnum.CorrectAnswerWriting;
+                        lastSelectedType = ScoringTypeEnum.judgeByUser;
                     }
                     else
                     {
@@ -680,9 +680,9 @@ namespace QuestionSettingUI
                     }
                     rowGroup.Clear();
 
-                    if ((int)colVal == -1 || colVal == ScoringTypeEnum.None)
+                    if ((int)colVal == -1 || colVal == ScoringTypeEnum.none)
                     {
-                        lastSelectedType = ScoringTypeEnum.AutomaticScoring;
+                        lastSelectedType = ScoringTypeEnum.judgeByUser;
                     }
                     else
                     {
@@ -699,9 +699,9 @@ namespace QuestionSettingUI
                     }
                     rowGroup.Clear();
 
-                    if ((int)colVal == -1 || colVal == ScoringTypeEnum.None)
+                    if ((int)colVal == -1 || colVal == ScoringTypeEnum.none)
                     {
-                        lastSelectedType = ScoringTypeEnum.AddAutomaticScoring;
+                        lastSelectedType = ScoringTypeEnum.pointAddition;
                     }
                     else
                     {
@@ -718,9 +718,9 @@ namespace QuestionSettingUI
                     }
                     rowGroup.Clear();
 
-                    if ((int)colVal == -1 || colVal == ScoringTypeEnum.None)
+                    if ((int)colVal == -1 || colVal == ScoringTypeEnum.none)
                     {
-                        lastSelectedType = ScoringTypeEnum.NumberMarking;
+                        lastSelectedType = ScoringTypeEnum.numMark;
                     }
                     else
                     {
@@ -729,7 +729,7 @@ namespace QuestionSettingUI
 
                     rowGroup.Add(i);
                 }
-                else if ((int)colVal == -1 || colVal == ScoringTypeEnum.None)
+                else if ((int)colVal == -1 || colVal == ScoringTypeEnum.none)
                 {
                     this.SetEnabledTrueComboBox(i);
 

@@ -64,45 +64,35 @@ namespace QuestionSettingUI
 
                 switch (scoreType)
                 {
-                    case QuestionSettingEntity.ScoringTypeEnum.Non:   //解除
-                        CancelScoringType(selectRowIndex, QuestionSettingEntity.ScoringTypeEnum.Non);
+                    case QuestionSettingEntity.ScoringTypeEnum.none:   //解除
+                        CancelScoringType(selectRowIndex, QuestionSettingEntity.ScoringTypeEnum.none);
                         isEdited = true;
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.Tick:  //Tick
-                    case QuestionSettingEntity.ScoringTypeEnum.Tally://正画計点
-                    case QuestionSettingEntity.ScoringTypeEnum.X:     //X
-                    case QuestionSettingEntity.ScoringTypeEnum.Circle://○
-                    case QuestionSettingEntity.ScoringTypeEnum.FiveMarkCategory://五区分
-                    case QuestionSettingEntity.ScoringTypeEnum.TenMarkCategory://十区分
-                    case QuestionSettingEntity.ScoringTypeEnum.MalForeignLanguage://外国語の男性局
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:  //Tick
+                    case QuestionSettingEntity.ScoringTypeEnum.markScoreAdd://正画計点
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring://五区分
+                    case QuestionSettingEntity.ScoringTypeEnum.Skip://外国語の男性局
                         SetScoringTypeControl(scoreType, selectRowIndex);
                         isEdited = true;
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.EssayIncluded://選記出現
-                    case QuestionSettingEntity.ScoringTypeEnum.EssayStandard://選記標準
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://選記標準
                         // These special types do not set isEdited here, unlike the control-setting
                         // cases.
                         SetSpecialScoringType(scoreType, selectRowIndex);
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.Room://ルーム
-                    case QuestionSettingEntity.ScoringTypeEnum.Block://ブロック
-                    case QuestionSettingEntity.ScoringTypeEnum.EmphasisedText://強調文字列
-                    case QuestionSettingEntity.ScoringTypeEnum.FemaleForeignLanguage://外国語の女性局
-                    case QuestionSettingEntity.ScoringTypeEnum.Stamp://スタンプ
+                    case QuestionSettingEntity.ScoringTypeEnum.group://ブロック
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://スタンプ
                         SetSpecialScoringType(scoreType, selectRowIndex);
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.EssayImperfectSize://選記不整
-                    case QuestionSettingEntity.ScoringTypeEnum.EssayImperfectPosition://選記位置
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://選記位置
                         SetScoringCriteria(scoreType, selectRowIndex);
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.StrokeHundredDigit:   // 字画（百の位）
-                    case QuestionSettingEntity.ScoringTypeEnum.StrokeOnesDigit:    // 字画（一の位）
-                    case QuestionSettingEntity.ScoringTypeEnum.StrokeTenDigit:  // 字画（十の位）
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:  // 字画（十の位）
                         // Stroke-digit types apply to every row of the question's group, not just
                         // to the selected rows.
                         selectedRowIndexList = questionSettingEntity.getGroupRowIndex(questionName);
@@ -110,7 +100,7 @@ namespace QuestionSettingUI
                         isEdited = true;
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.StrokeExceed://超過字画
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://超過字画
                         selectedRowIndexList = questionSettingEntity.getGroupRowIndex(questionName);
                         SetSpecialScoringType(scoreType, selectedRowIndexList);
                         break;
@@ -130,9 +120,9 @@ namespace QuestionSettingUI
                     {
                         //全角スラッシュの時、特殊処理の逆を入れる
                         int type = (int)scoreType;
-                        if (i != 0 && scoreType != QuestionSettingEntity.ScoringTypeEnum.Normal)
+                        if (i != 0 && scoreType != QuestionSettingEntity.ScoringTypeEnum.normal)
                         {
-                            type = (int)QuestionSettingEntity.ScoringTypeEnum.Special;
+                            type = (int)QuestionSettingEntity.ScoringTypeEnum.normal;
                         }
 
                         questionSettingEntity.DisplayQuestionSettingDt.Rows[selectRowIndex[i]][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = type;
@@ -195,7 +185,7 @@ namespace QuestionSettingUI
         /// 採点方法解除処理
         /// </summary>
         /// <param name="selectRowIndex"></param>
-        private void CancelScoringType(List<int> selectRowIndex, QuestionSettingEntity.ScoringTypeEnum reenterScoringType = QuestionSettingEntity.ScoringTypeEnum.Non)
+        private void CancelScoringType(List<int> selectRowIndex, QuestionSettingEntity.ScoringTypeEnum reenterScoringType = QuestionSettingEntity.ScoringTypeEnum.none)
         {
 
             //描画情報テーブルを更新
@@ -216,7 +206,7 @@ namespace QuestionSettingUI
                     // If a continuation row was selected, the range is widened back to the block's
                     // first row, so the whole block is cleared and no Special rows are left
                     // orphaned.
-                    if (scoreType == QuestionSettingEntity.ScoringTypeEnum.Special)
+                    if (scoreType == QuestionSettingEntity.ScoringTypeEnum.normal)
                     {
                         startRowIndex = GetStartRowIndexOfScoringType(selectRowIndex[i]);
                     }
@@ -234,7 +224,7 @@ namespace QuestionSettingUI
                         // Clearing a five- or ten-category row first hides its column controls by
                         // running the SeparatorHorizontal layout on that single row, and only then
                         // writes the table values.
-                        SetScoringTypeControl(QuestionSettingEntity.ScoringTypeEnum.SeparatorHorizontal, tmpSelecotRowIndex);
+                        SetScoringTypeControl(QuestionSettingEntity.ScoringTypeEnum.Skip, tmpSelecotRowIndex);
 
                         //解除する
                         questionSettingEntity.DisplayQuestionSettingDt.Rows[rIndex][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)reenterScoringType;
@@ -251,7 +241,7 @@ namespace QuestionSettingUI
                         // Only Stamp rows in the category branch also reset the answer combo box
                         // and the answer, score and deduction values. Other category rows keep
                         // their answer.
-                        if (scoreType == QuestionSettingEntity.ScoringTypeEnum.Stamp)
+                        if (scoreType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser)
                         {
                             FrameworkElement elem = dataGrid.Columns[0].GetCellContent(dataGrid.Items[rIndex]);
                             if (elem != null)
@@ -272,12 +262,12 @@ namespace QuestionSettingUI
                 else
                 {
                     //五区分、十区分以外の場合
-                    if (scoreType != QuestionSettingEntity.ScoringTypeEnum.Non
-                        && scoreType != QuestionSettingEntity.ScoringTypeEnum.Normal)
+                    if (scoreType != QuestionSettingEntity.ScoringTypeEnum.none
+                        && scoreType != QuestionSettingEntity.ScoringTypeEnum.normal)
                     {
                         //解除対象採点方法だった場合
                         int startRowIndex = selectRowIndex[i];
-                        if (scoreType == QuestionSettingEntity.ScoringTypeEnum.Special)
+                        if (scoreType == QuestionSettingEntity.ScoringTypeEnum.normal)
                         {
                             startRowIndex = GetStartRowIndexOfScoringType(selectRowIndex[i]);
                         }
@@ -326,7 +316,7 @@ namespace QuestionSettingUI
 
                 // Special rows are the continuation rows of a multi-row scoring type, shown as a
                 // full-width slash. Only the first row of a block carries the actual type.
-                if (scoreType != QuestionSettingEntity.ScoringTypeEnum.Special)
+                if (scoreType != QuestionSettingEntity.ScoringTypeEnum.normal)
                 {
                     return i;
                 }
@@ -358,7 +348,7 @@ namespace QuestionSettingUI
 
                 // The block ends on the row before the first row that is not Special. A row that
                 // starts a new block therefore stops the scan, just like an unset row.
-                if (scoreType != QuestionSettingEntity.ScoringTypeEnum.Special)
+                if (scoreType != QuestionSettingEntity.ScoringTypeEnum.normal)
                 {
                     return i - 1;
                 }
@@ -401,9 +391,9 @@ namespace QuestionSettingUI
                 switch (scoreType)
                 {
                     // The answer is cleared and locked, while the score stays editable.
-                    case QuestionSettingEntity.ScoringTypeEnum.Circle://○、入力不可
-                    case QuestionSettingEntity.ScoringTypeEnum.FiveMarkCategory://五区分、入力不可
-                    case QuestionSettingEntity.ScoringTypeEnum.TenMarkCategory://十区分、入力不可
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://○、入力不可
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring://五区分、入力不可
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring://十区分、入力不可
                         answerValue = "";
                         answer = ControlType.EnableFale;
                         score = ControlType.EnableTrue;
@@ -412,7 +402,7 @@ namespace QuestionSettingUI
 
                     // The score and the deduction are forced to "0" and locked, and the category
                     // cells are cleared.
-                    case QuestionSettingEntity.ScoringTypeEnum.MalForeignLanguage:
+                    case QuestionSettingEntity.ScoringTypeEnum.Skip:
                         answerValue = "";
                         answer = ControlType.EnableFale;
                         score = ControlType.EnableFale;
@@ -422,7 +412,7 @@ namespace QuestionSettingUI
                         category = ControlType.VisibleFalse;
 
                         break;
-                    case QuestionSettingEntity.ScoringTypeEnum.FemaleForeignLanguage://外国語の女性局
+                    case QuestionSettingEntity.ScoringTypeEnum.Skip://外国語の女性局
                         answer = ControlType.EnableFale;
                         score = ControlType.EnableFale;
                         // The locked score shows the row's current score, so the existing value is
@@ -430,22 +420,19 @@ namespace QuestionSettingUI
                         scoreVale = questionSettingEntity.DisplayQuestionSettingDt.Rows[selectRowIndexList[0]][QuestionSettingEntity.GetColumnName_displayTable_Score()].ToString();
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.Room://ルーム
-                    case QuestionSettingEntity.ScoringTypeEnum.Block://ブロック                    
-                    case QuestionSettingEntity.ScoringTypeEnum.EmphasisedText://強調文字列
+                    case QuestionSettingEntity.ScoringTypeEnum.group://ブロック                    
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://強調文字列
                         answer = ControlType.EnableFale;
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.SeparatorHorizontal://横検数字、入力不可
-                    case QuestionSettingEntity.ScoringTypeEnum.Stamp://スタンプ、入力不可
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://スタンプ、入力不可
                         answer = ControlType.EnableFale;
                         downScoreVale = "";
                         scoreDown = ControlType.VisibleFalse;
 
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.EndOfLine://改行の位置
-                    case QuestionSettingEntity.ScoringTypeEnum.HangingIndentText://ハンギングインデント文字
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://ハンギングインデント文字
                         answerValue = "";
                         answer = ControlType.EnableFale;
                         downScoreVale = "";
@@ -453,8 +440,7 @@ namespace QuestionSettingUI
 
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.EssayImperfectSize://選記不整、配点、減点入力不可
-                    case QuestionSettingEntity.ScoringTypeEnum.EssayImperfectPosition://選記位置
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://選記位置
                         answer = ControlType.EnableFale;
                         score = ControlType.EnableFale;
                         scoreVale = questionSettingEntity.DisplayQuestionSettingDt.Rows[selectRowIndexList[0]][QuestionSettingEntity.GetColumnName_displayTable_Score()].ToString();
@@ -462,7 +448,7 @@ namespace QuestionSettingUI
 
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.Written:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                         answer = ControlType.WriteType;
                         break;
 
@@ -485,10 +471,10 @@ namespace QuestionSettingUI
 
                 SetRowControl(selectRowIndexList[0],answer , answerValue, score, scoreVale, scoreDown, downScoreVale, category, categoryValue, scoreType);
 
-                if(scoreType != QuestionSettingEntity.ScoringTypeEnum.SeparatorHorizontal 
-                   || scoreType != QuestionSettingEntity.ScoringTypeEnum.EndOfLine 
-                   || scoreType != QuestionSettingEntity.ScoringTypeEnum.HangingIndentText
-                   || scoreType != QuestionSettingEntity.ScoringTypeEnum.Stamp)
+                if(scoreType != QuestionSettingEntity.ScoringTypeEnum.Skip 
+                   || scoreType != QuestionSettingEntity.ScoringTypeEnum.Skip 
+                   || scoreType != QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                   || scoreType != QuestionSettingEntity.ScoringTypeEnum.judgeByUser)
                 {
                     questionSettingEntity.DisplayQuestionSettingDt.Rows[selectRowIndexList[0]][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)scoreType;
                 }                
@@ -505,8 +491,8 @@ namespace QuestionSettingUI
 
                     switch (scoreType)
                     {
-                        case QuestionSettingEntity.ScoringTypeEnum.Tick://Tick
-                        case QuestionSettingEntity.ScoringTypeEnum.X://X
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://Tick
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://X
                             // The first row keeps the visible score and category. The rows after
                             // it have these cleared, so the score is counted once for the block.
                             if (i != selectRowIndexList[0])
@@ -517,8 +503,7 @@ namespace QuestionSettingUI
                             }
                             break;
 
-                        case QuestionSettingEntity.ScoringTypeEnum.StrokeHundredDigit://字画の百の位、十の位
-                        case QuestionSettingEntity.ScoringTypeEnum.StrokeTenDigit:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                             if (i != selectRowIndexList[0])
                             {
                                 score = ControlType.VisibleFalse;
@@ -528,7 +513,7 @@ namespace QuestionSettingUI
                             }
                             break;
 
-                        case QuestionSettingEntity.ScoringTypeEnum.Tally://正画計点
+                        case QuestionSettingEntity.ScoringTypeEnum.markScoreAdd://正画計点
                             if (i != selectRowIndexList[0])
                             {
                                 score = ControlType.EnableFale;
@@ -540,7 +525,7 @@ namespace QuestionSettingUI
                             }
                             break;
 
-                        case QuestionSettingEntity.ScoringTypeEnum.StrokeOnesDigit://字画の１の位
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://字画の１の位
                             if (i != selectRowIndexList[0])
                             {
                                 score = ControlType.EnableFale;
@@ -551,9 +536,8 @@ namespace QuestionSettingUI
                             }
                             break;
 
-                        case QuestionSettingEntity.ScoringTypeEnum.Circle://○
-                        case QuestionSettingEntity.ScoringTypeEnum.FiveMarkCategory://五区分
-                        case QuestionSettingEntity.ScoringTypeEnum.TenMarkCategory://十区分
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring://五区分
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring://十区分
                             answerValue = "";
                             answer = ControlType.EnableFale;
 
@@ -566,7 +550,7 @@ namespace QuestionSettingUI
 
                             break;
 
-                        case QuestionSettingEntity.ScoringTypeEnum.MalForeignLanguage://外国語の男性局
+                        case QuestionSettingEntity.ScoringTypeEnum.Skip://外国語の男性局
                             answerValue = "";
                             answer = ControlType.EnableFale;
                             score = ControlType.EnableFale;
@@ -576,8 +560,7 @@ namespace QuestionSettingUI
                             category = ControlType.VisibleFalse;
                             break;
 
-                        case QuestionSettingEntity.ScoringTypeEnum.EndOfLine://改行の位置
-                        case QuestionSettingEntity.ScoringTypeEnum.HangingIndentText://ハンギングインデント文字
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://ハンギングインデント文字
                             answerValue = "";
                             answer = ControlType.EnableFale;
                             scoreDown = ControlType.VisibleFalse;
@@ -592,7 +575,7 @@ namespace QuestionSettingUI
 
                             break;
 
-                        case QuestionSettingEntity.ScoringTypeEnum.EssayStandard://選記標準
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://選記標準
                             answer = ControlType.EnableFale;
                             // Only the first row keeps a score, locked at its current value. The
                             // later rows have their score emptied.
@@ -610,8 +593,7 @@ namespace QuestionSettingUI
                             }
                             break;
 
-                        case QuestionSettingEntity.ScoringTypeEnum.EssayIncluded://選記出現
-                        case QuestionSettingEntity.ScoringTypeEnum.StrokeExceed://超過字画
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://超過字画
                             answer = ControlType.EnableFale;
                             score = ControlType.EnableFale;
                             // Each row's own current score is kept, locked.
@@ -623,8 +605,7 @@ namespace QuestionSettingUI
                             }
                             break;
 
-                        case QuestionSettingEntity.ScoringTypeEnum.SeparatorHorizontal://横検数字
-                        case QuestionSettingEntity.ScoringTypeEnum.Stamp://スタンプ
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://スタンプ
                             answer = ControlType.EnableFale;
                             scoreDown = ControlType.VisibleFalse;
                             scorestring = questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_Score()].ToString();
@@ -635,7 +616,7 @@ namespace QuestionSettingUI
 
                             break;
 
-                        case QuestionSettingEntity.ScoringTypeEnum.Written:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                             answer = ControlType.WriteType;
                             break;
                     }
@@ -648,9 +629,8 @@ namespace QuestionSettingUI
                     switch (scoreType)
                     {
                         //横検数字、改行の位置、ハンギングインデント文字は設定しない
-                        case QuestionSettingEntity.ScoringTypeEnum.SeparatorHorizontal:
-                        case QuestionSettingEntity.ScoringTypeEnum.EndOfLine:
-                        case QuestionSettingEntity.ScoringTypeEnum.HangingIndentText:
+                        case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                             break;
 
                         default:
@@ -664,7 +644,7 @@ namespace QuestionSettingUI
                             else
                             {
                                 //全角スラッシュを表示する
-                                questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.Special;
+                                questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.normal;
                             }
 
                             break;
@@ -718,12 +698,12 @@ namespace QuestionSettingUI
                             // or a stroke type, the locked answer still offers the mark choice
                             // list and stays enabled.
                             if (string.IsNullOrEmpty(questionSettingEntity.DisplayQuestionSettingDt.Rows[rowIndex][QuestionSettingEntity.GetColumnName_displayTable_Choices()].ToString()) == false
-                                && (scoreType == QuestionSettingEntity.ScoringTypeEnum.SeparatorHorizontal
-                                    || scoreType == QuestionSettingEntity.ScoringTypeEnum.EssayIncorrect
-                                    || scoreType == QuestionSettingEntity.ScoringTypeEnum.StrokeTenDigit
-                                    || scoreType == QuestionSettingEntity.ScoringTypeEnum.StrokeHundredDigit
-                                    || scoreType == QuestionSettingEntity.ScoringTypeEnum.StrokeOnesDigit
-                                    || scoreType == QuestionSettingEntity.ScoringTypeEnum.StrokeExceed))
+                                && (scoreType == QuestionSettingEntity.ScoringTypeEnum.Skip
+                                    || scoreType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                                    || scoreType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                                    || scoreType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                                    || scoreType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                                    || scoreType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser))
                             {
                                 combo.ItemsSource = GetMarkValueList(rowIndex);
                                 combo.IsEnabled = true;

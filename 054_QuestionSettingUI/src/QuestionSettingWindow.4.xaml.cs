@@ -31,9 +31,9 @@ namespace QuestionSettingUI
 
 			QuestionSettingEntity.ScoringTypeEnum selectedScoringType = (QuestionSettingEntity.ScoringTypeEnum)Enum.Parse(typeof(QuestionSettingEntity.ScoringTypeEnum), questionSettingEntity.DisplayQuestionSettingDt.Rows[startIndex][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
 
-			if (selectedScoringType != QuestionSettingEntity.ScoringTypeEnum.DEFAULT
-				&& selectedScoringType != QuestionSettingEntity.ScoringTypeEnum.FREE
-				&& selectedScoringType != QuestionSettingEntity.ScoringTypeEnum.DIGIT_SPECIFIC_PATTERN_NUMBER)
+			if (selectedScoringType != QuestionSettingEntity.ScoringTypeEnum.normal
+				&& selectedScoringType != QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+				&& selectedScoringType != QuestionSettingEntity.ScoringTypeEnum.numMark)
 			{
 				if (selectRowIndexList.Count > 0)
 				{
@@ -95,8 +95,8 @@ namespace QuestionSettingUI
 
 			QuestionSettingEntity.ScoringTypeEnum selectedScoringType = (QuestionSettingEntity.ScoringTypeEnum)Enum.Parse(typeof(QuestionSettingEntity.ScoringTypeEnum), questionSettingEntity.DisplayQuestionSettingDt.Rows[startIndex][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
 
-			if (selectedScoringType != QuestionSettingEntity.ScoringTypeEnum.FREE
-				&& selectedScoringType != QuestionSettingEntity.ScoringTypeEnum.DEFAULT)
+			if (selectedScoringType != QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+				&& selectedScoringType != QuestionSettingEntity.ScoringTypeEnum.normal)
 			{
 				if (selectRowIndexList.Count > 0)
 				{
@@ -169,7 +169,7 @@ namespace QuestionSettingUI
 			{
 				if (i > 0)
 				{
-					scoreType = QuestionSettingEntity.ScoringTypeEnum.MULTIPLE;  //複数の選択肢を一括操作する場合は、先頭の行以外を「複数」とする
+					scoreType = QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice;  //複数の選択肢を一括操作する場合は、先頭の行以外を「複数」とする
 				}
 
 				questionSettingEntity.DisplayQuestionSettingDt.Rows[rowIndexList[i]][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = scoreType;
@@ -235,9 +235,9 @@ namespace QuestionSettingUI
 
 			switch (scoringType)
 			{
-				case QuestionSettingEntity.ScoringTypeEnum.DEFAULT:
-				case QuestionSettingEntity.ScoringTypeEnum.TEXTBOX_DIRECT:
-				case QuestionSettingEntity.ScoringTypeEnum.FREE:
+				case QuestionSettingEntity.ScoringTypeEnum.normal:
+				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
 					{
 						if (questionSettingEntity.CheckDegitalScoringMarkCategory(questionname) ||
 							questionSettingEntity.CheckWritingScoreMarkCategory(questionname))
@@ -250,19 +250,17 @@ namespace QuestionSettingUI
 						break;
 					}
 
-				case QuestionSettingEntity.ScoringTypeEnum.OPTICAL_MARK:
+				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
 					break;
 
-				case QuestionSettingEntity.ScoringTypeEnum.MATCH:
+				case QuestionSettingEntity.ScoringTypeEnum.normal:
 					break;
 
-				case QuestionSettingEntity.ScoringTypeEnum.TO_MATCH:
+				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
 					break;
 
-				case QuestionSettingEntity.ScoringTypeEnum.MULTIPLE_LIMIT:
-				case QuestionSettingEntity.ScoringTypeEnum.OPERADO:
-				case QuestionSettingEntity.ScoringTypeEnum.SPECIAL_SCORING:
-				case QuestionSettingEntity.ScoringTypeEnum.SPECIAL_MULTIPLE:
+				case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+				case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
 					{
 						if ((string)e.Column.Header == QuestionSettingEntity.GetColumnName_displayTable_Score())
 						{
@@ -272,37 +270,36 @@ namespace QuestionSettingUI
 						break;
 					}
 
-				case QuestionSettingEntity.ScoringTypeEnum.STRING_INDICATE_OPTION:
+				case QuestionSettingEntity.ScoringTypeEnum.normal:
 					break;
 
-				case QuestionSettingEntity.ScoringTypeEnum.MATCH_CORRECT_ERRORS:
+				case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
 					break;
 
-				case QuestionSettingEntity.ScoringTypeEnum.MULTIPLE_MAXIMUM_POINT:
+				case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
 					break;
 
-				case QuestionSettingEntity.ScoringTypeEnum.SELECT_NUMBER:
+				case QuestionSettingEntity.ScoringTypeEnum.numMark:
 					break;
 
-				case QuestionSettingEntity.ScoringTypeEnum.DISABLED:
+				case QuestionSettingEntity.ScoringTypeEnum.none:
 					{
 						e.Cancel = true;
 
 						break;
 					}
 
-				case QuestionSettingEntity.ScoringTypeEnum.KANJI_PRINT_HANDWRITING:
+				case QuestionSettingEntity.ScoringTypeEnum.Skip:
 					break;
 
-				case QuestionSettingEntity.ScoringTypeEnum.MULTIPLE:
+				case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
 					{
 						e.Cancel = true;
 
 						break;
 					}
 
-				case QuestionSettingEntity.ScoringTypeEnum.QUIZ_LINEAL_CHOICE:
-				case QuestionSettingEntity.ScoringTypeEnum.OPERADO_BASIC:
+				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
 					{
 						if ((string)e.Column.Header == QuestionSettingEntity.GetColumnName_displayTable_ScoreDown()
 							|| (string)e.Column.Header == QuestionSettingEntity.GetColumnName_displayTable_Score())
@@ -313,35 +310,29 @@ namespace QuestionSettingUI
 						break;
 					}
 
-				case QuestionSettingEntity.ScoringTypeEnum.ADD_WRITING:
+				case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
 					break;
 
-				case QuestionSettingEntity.ScoringTypeEnum.POINT_MATCH_PARTIAL:
+				case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
 					break;
 
-				case QuestionSettingEntity.ScoringTypeEnum.MULTIPLE_MATCH:
+				case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
 					break;
 
-				case QuestionSettingEntity.ScoringTypeEnum.POINT_LEDGER_MATCH:
+				case QuestionSettingEntity.ScoringTypeEnum.numMark:
 					break;
 
-				case QuestionSettingEntity.ScoringTypeEnum.MULTIPLE_NON_CATEGORY:
+				case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
 					break;
 
-				case QuestionSettingEntity.ScoringTypeEnum.QUIZ_MULT_BUTTON_NON_CATEGORY:
+				case QuestionSettingEntity.ScoringTypeEnum.normal:
 					break;
 
-				case QuestionSettingEntity.ScoringTypeEnum.WRITING_NON_CATEGORY:
+				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
 					break;
 
-				case QuestionSettingEntity.ScoringTypeEnum.WRITING_SPECIFIC_PATTERN:
-				case QuestionSettingEntity.ScoringTypeEnum.DIGIT_SPECIFIC_PATTERN_NUMBER:
-				case QuestionSettingEntity.ScoringTypeEnum.WARP_RITING:
-				case QuestionSettingEntity.ScoringTypeEnum.DIVIDE_RITING:
-				case QuestionSettingEntity.ScoringTypeEnum.DIGIT_SPECIFIC_PATTERN:
-				case QuestionSettingEntity.ScoringTypeEnum.MATCH_PARTIAL:
-				case QuestionSettingEntity.ScoringTypeEnum.PLUS_POINTS_AND_MINUS_POINTS:
-				case QuestionSettingEntity.ScoringTypeEnum.RESTRICTED_LEDGER_WRITING:
+				case QuestionSettingEntity.ScoringTypeEnum.pointDeduction:
+				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
 					{
 						if ((string)e.Column.Header == QuestionSettingEntity.GetColumnName_displayTable_ScoreDown())
 						{
@@ -507,8 +498,8 @@ namespace QuestionSettingUI
 
 				QuestionSettingEntity.ScoringTypeEnum scoringType = (QuestionSettingEntity.ScoringTypeEnum)Enum.Parse(typeof(QuestionSettingEntity.ScoringTypeEnum), questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
 				string questionname = questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_QuestionName()].ToString();
-				if (scoringType == QuestionSettingEntity.ScoringTypeEnum.DIGIT_SPECIFIC_PATTERN
-					|| scoringType == QuestionSettingEntity.ScoringTypeEnum.PLUS_POINTS_AND_MINUS_POINTS)
+				if (scoringType == QuestionSettingEntity.ScoringTypeEnum.numMark
+					|| scoringType == QuestionSettingEntity.ScoringTypeEnum.pointDeduction)
 				{
 
 					tempScore2 = deleteScorePointsAfterComma(tempScore2);
@@ -520,26 +511,26 @@ namespace QuestionSettingUI
 				}
 				if (rdbScore.IsChecked == true)
 				{
-					if (scoringType != QuestionSettingEntity.ScoringTypeEnum.MULTIPLE
-					&& scoringType != QuestionSettingEntity.ScoringTypeEnum.MULTIPLE_LIMIT
-					&& scoringType != QuestionSettingEntity.ScoringTypeEnum.OPERADO
-					&& scoringType != QuestionSettingEntity.ScoringTypeEnum.SPECIAL_SCORING
-					&& scoringType != QuestionSettingEntity.ScoringTypeEnum.DISABLED
-					&& scoringType != QuestionSettingEntity.ScoringTypeEnum.SPECIAL_MULTIPLE
-					&& scoringType != QuestionSettingEntity.ScoringTypeEnum.OPERADO_BASIC
-					&& scoringType != QuestionSettingEntity.ScoringTypeEnum.QUIZ_LINEAL_CHOICE
-					&& scoringType != QuestionSettingEntity.ScoringTypeEnum.RESTRICTED_LEDGER_WRITING
+					if (scoringType != QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice
+					&& scoringType != QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice
+					&& scoringType != QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+					&& scoringType != QuestionSettingEntity.ScoringTypeEnum.normal
+					&& scoringType != QuestionSettingEntity.ScoringTypeEnum.none
+					&& scoringType != QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice
+					&& scoringType != QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+					&& scoringType != QuestionSettingEntity.ScoringTypeEnum.normal
+					&& scoringType != QuestionSettingEntity.ScoringTypeEnum.judgeByUser
 					)
 					{
-                            if (scoringType == QuestionSettingEntity.ScoringTypeEnum.MATCH
-                               || scoringType == QuestionSettingEntity.ScoringTypeEnum.MATCH_PARTIAL)
+                            if (scoringType == QuestionSettingEntity.ScoringTypeEnum.normal
+                               || scoringType == QuestionSettingEntity.ScoringTypeEnum.MatchPartial)
                             {
                                 setScore_MatchPartial(i, tempScore2);
                             }
                             DataRow dataRow = questionSettingEntity.DisplayQuestionSettingDt.Rows[i];
 							dataRow[QuestionSettingEntity.GetColumnName_displayTable_Score()] = tempScore2;
 
-						if (scoringType == QuestionSettingEntity.ScoringTypeEnum.DEFAULT)
+						if (scoringType == QuestionSettingEntity.ScoringTypeEnum.normal)
 						{
 							bool isDegitalCategory = questionSettingEntity.CheckDegitalScoringMarkCategory(questionname);
 							bool isWritingCategory = questionSettingEntity.CheckWritingScoreMarkCategory(questionname);
@@ -554,44 +545,44 @@ namespace QuestionSettingUI
 
 									if (tempScore2 == "0,0")
 									{
-										intHensyu1 = (int)QuestionSettingEntity.ScoringTypeEnum.DEFAULT;
+										intHensyu1 = (int)QuestionSettingEntity.ScoringTypeEnum.normal;
 									}
 									else
 									{
-										intHensyu1 = (int)QuestionSettingEntity.ScoringTypeEnum.DIGIT_SPECIFIC_PATTERN_NUMBER;
+										intHensyu1 = (int)QuestionSettingEntity.ScoringTypeEnum.numMark;
 									}
 								}
 								if (isWritingCategory)
 								{
-									intHensyu1 = (int)QuestionSettingEntity.ScoringTypeEnum.WRITING_SPECIFIC_PATTERN;
+									intHensyu1 = (int)QuestionSettingEntity.ScoringTypeEnum.judgeByUser;
 								}
 								if (isAddWritingCategory)
 								{
-									intHensyu1 = (int)QuestionSettingEntity.ScoringTypeEnum.WARP_RITING;
+									intHensyu1 = (int)QuestionSettingEntity.ScoringTypeEnum.judgeByUser;
 								}
 								questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = intHensyu1;
 								}
 							}
-						else if (scoringType == QuestionSettingEntity.ScoringTypeEnum.DIGIT_SPECIFIC_PATTERN_NUMBER)
+						else if (scoringType == QuestionSettingEntity.ScoringTypeEnum.numMark)
 						{
 							if (tempScore2 == "0,0")
 							{
-								questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.DEFAULT;
+								questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.normal;
 							}
 
 						}
-						else if (scoringType == QuestionSettingEntity.ScoringTypeEnum.TEXTBOX_DIRECT)
+						else if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser)
 						{
 							if (tempScore2 == "0")
 							{
-								questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.DEFAULT;
+								questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.normal;
 							}
 						}
 					}
 				}
 				else
 				{
-					if (scoringType != QuestionSettingEntity.ScoringTypeEnum.MULTIPLE
+					if (scoringType != QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice
 						&& !questionSettingEntity.CheckDegitalScoringMarkCategory(questionname)
 						&& !questionSettingEntity.CheckWritingScoreMarkCategory(questionname))
 					{

@@ -145,7 +145,7 @@ namespace QuestionSettingUI
                             {
                                 System.Data.DataRow sheet = this.sheetInfoEntity.GetSheet(this.sheetType);
                                 long id = sheet.Field<Int64>("ID");
-                                string[] val = this.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.sheet, (int)id, "questionNameType");
+                                string[] val = this.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Sheet, (int)id, "questionNameType");
                                 // Katakana question names are converted to numbers only when the
                                 // sheet option "questionNameType" is "1". Names containing "_"
                                 // would not convert correctly otherwise.
@@ -306,8 +306,8 @@ namespace QuestionSettingUI
                         QuestionSettingEntity.ScoringTypeEnum scoringType = isc.ConvertToScoringTypeEnum(row[i].ToString());
                         switch (scoringType)
                         {
-                            case QuestionSettingEntity.ScoringTypeEnum.OneOfFiveElemination:
-                            case QuestionSettingEntity.ScoringTypeEnum.RelativeRateScoring:
+                            case QuestionSettingEntity.ScoringTypeEnum.MatchFull:
+                            case QuestionSettingEntity.ScoringTypeEnum.MatchFull:
                                 // For these two scoring types, only the part before the first
                                 // comma is kept. Non-numeric or non-positive points become "0".
                                 row[i - 1] = deleteScorePointsAfterComma(row[i-1].ToString());
@@ -694,12 +694,12 @@ namespace QuestionSettingUI
                         System.Data.DataTable preScorerTableDt = scorerDao.GetPreScorerTable(this.parentId.ToString());
                             if (preScorerTableDt.Rows.Count > 0)
                             {
-                                DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(this.connectionString, DBType.SQLite, License.GetLicense(), WorkingState.editing_PreScanData, this.parentId);
+                                DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(this.connectionString, DBType.SQLite, License.GetLicense(), WorkingState.questionSetting, this.parentId);
                                 ScorerIF scorerIF = new ScorerIF(this.connectionString, this.parentId);
                                 DataTable preScoringTableConvert = scorerIF.PreScorerSettingConvertToScorerSetting(this.questionSettingEntity);
                                 scorerIF.UpdateData(preScoringTableConvert, null);
                                 scorerDao.DeletePreScorerTableDataUnitID(this.parentId);
-                                DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(this.connectionString, DBType.SQLite, License.GetLicense(), WorkingState.waiting_PreScanData, this.parentId);
+                                DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(this.connectionString, DBType.SQLite, License.GetLicense(), WorkingState.waitingMainWindow, this.parentId);
                             }
                         scorerDao.Dispose();
                     }
@@ -773,7 +773,7 @@ namespace QuestionSettingUI
                 /* 採点タイプが項目名称時は対象外として処理しないようにする */
                 QuestionSettingEntity.ScoringTypeEnum scoringType = (QuestionSettingEntity.ScoringTypeEnum)Enum.Parse(typeof(QuestionSettingEntity.ScoringTypeEnum),questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
                 // Item-name and total rows never receive a category value.
-                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.ItemNameAndTotalScore || scoringType == QuestionSettingEntity.ScoringTypeEnum.Total) continue;
+                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.markScoreAdd || scoringType == QuestionSettingEntity.ScoringTypeEnum.markScoreAdd) continue;
 
                 questionSettingEntity.DisplayQuestionSettingDt.Rows[i][sColumnName] = sText;
             }
@@ -872,7 +872,7 @@ namespace QuestionSettingUI
                             int questionTypeIndex = -1;
                             System.Data.DataRow sheet = this.sheetInfoEntity.GetSheet(this.sheetType);
                             long id = sheet.Field<Int64>("ID");
-                            string[] val = this.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.sheet, (int)id, "questionNameType");
+                            string[] val = this.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Sheet, (int)id, "questionNameType");
                             // The question-name type is exported only when the sheet option is
                             // "1". Otherwise -1 is passed.
                             if (val.Length > 0 && val[0] == "1")

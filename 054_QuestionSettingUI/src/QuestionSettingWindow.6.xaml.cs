@@ -121,7 +121,7 @@ namespace QuestionSettingUI
                 QuestionSettingEntity.ScoringTypeEnum scienceCheck = (QuestionSettingEntity.ScoringTypeEnum)Enum.Parse(typeof(QuestionSettingEntity.ScoringTypeEnum), questionSettingEntity.DisplayQuestionSettingDt.Rows[e.Row.GetIndex()][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
                 // Science types hold more than one value separated by commas. For these, the score
                 // parts after the commas are removed instead of running the general transform.
-                if (scienceCheck == QuestionSettingEntity.ScoringTypeEnum.Science || scienceCheck == QuestionSettingEntity.ScoringTypeEnum.ScienceEquation)
+                if (scienceCheck == QuestionSettingEntity.ScoringTypeEnum.Skip || scienceCheck == QuestionSettingEntity.ScoringTypeEnum.normal)
                 {
                     //科学の場合は、科学配点の処理を行う。
 
@@ -167,12 +167,12 @@ namespace QuestionSettingUI
                 {// 配点
                     // Only the score column, and not the score-down column, is copied down through
                     // the comma-separated continuation rows.
-                    if (scienceCheck == QuestionSettingEntity.ScoringTypeEnum.CommaSeparationMatch || scienceCheck == QuestionSettingEntity.ScoringTypeEnum.CommaSeparationMatchPartial)
+                    if (scienceCheck == QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull || scienceCheck == QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial)
                     {
                         //同数複数かんまの場合は、同数複数かんま配点を、以下の行すべてにつける
                         setScore_MatchPartial(e.Row.GetIndex(), textBox.Text);
                     }
-                    if (scienceCheck == QuestionSettingEntity.ScoringTypeEnum.NoScoring)
+                    if (scienceCheck == QuestionSettingEntity.ScoringTypeEnum.Skip)
                     {
                         //採点対象外の場合で、配点が未入力の場合は、
                         //採点タイプは、手入力か科学を合わせて表示しているような場合なので
@@ -191,11 +191,11 @@ namespace QuestionSettingUI
                                 // scored and any other pair means Digital.
                                 if (textBox.Text == "0,0") // デジタル採点は配点が"0,0"
                                 {
-                                    valuateType = (int)QuestionSettingEntity.ScoringTypeEnum.NoScoring;
+                                    valuateType = (int)QuestionSettingEntity.ScoringTypeEnum.Skip;
                                 }
                                 else
                                 {
-                                    valuateType = (int)QuestionSettingEntity.ScoringTypeEnum.Digital;
+                                    valuateType = (int)QuestionSettingEntity.ScoringTypeEnum.judgeByUser;
                                 }
                             }
                             else
@@ -204,7 +204,7 @@ namespace QuestionSettingUI
                                 // score is "0" and it has no correct answer.
                                 if ((textBox.Text == "0") && (correctAnswer.Length == 0))
                                 {
-                                    valuateType = (int)QuestionSettingEntity.ScoringTypeEnum.NoScoring;
+                                    valuateType = (int)QuestionSettingEntity.ScoringTypeEnum.Skip;
                                 }
                             }
                             questionSettingEntity.DisplayQuestionSettingDt.Rows[e.Row.GetIndex()][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = valuateType;
@@ -228,7 +228,7 @@ namespace QuestionSettingUI
             // stops at the first row of any other type. For example, a match row at index 4
             // followed by continuation rows 5 and 6 and a normal row 7 writes the score into rows
             // 5 and 6 only.
-            while (lines == QuestionSettingEntity.ScoringTypeEnum.CommaSeparationContinuation)
+            while (lines == QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR)
             {
                 questionSettingEntity.DisplayQuestionSettingDt.Rows[rowIndex][QuestionSettingEntity.GetColumnName_displayTable_Score()] = scoreText;
 
@@ -283,12 +283,10 @@ namespace QuestionSettingUI
                 QuestionSettingEntity.ScoringTypeEnum currentScoringType = (QuestionSettingEntity.ScoringTypeEnum)Enum.Parse(typeof(QuestionSettingEntity.ScoringTypeEnum), questionSettingEntity.DisplayQuestionSettingDt.Rows[rowIndex][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
                 switch (currentScoringType)
                 {
-                    case QuestionSettingEntity.ScoringTypeEnum.NoScoring:
-                    case QuestionSettingEntity.ScoringTypeEnum.Blank:
-                    case QuestionSettingEntity.ScoringTypeEnum.ManualInput:
-                    case QuestionSettingEntity.ScoringTypeEnum.Digital:
-                    case QuestionSettingEntity.ScoringTypeEnum.WritingScore:
-                    case QuestionSettingEntity.ScoringTypeEnum.DigitalWritingScore:
+                    case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                    case QuestionSettingEntity.ScoringTypeEnum.none:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                         break;
 
                     default:
@@ -307,16 +305,12 @@ namespace QuestionSettingUI
                     QuestionSettingEntity.ScoringTypeEnum startType = (QuestionSettingEntity.ScoringTypeEnum)Enum.Parse(typeof(QuestionSettingEntity.ScoringTypeEnum), questionSettingEntity.DisplayQuestionSettingDt.Rows[startIndex][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
                     switch (startType)
                     {
-                        case QuestionSettingEntity.ScoringTypeEnum.CommaSeparation:
-                        case QuestionSettingEntity.ScoringTypeEnum.CommaSeparationPartial:
-                        case QuestionSettingEntity.ScoringTypeEnum.CommaSeparationOrderFree:
-                        case QuestionSettingEntity.ScoringTypeEnum.CommaSeparationOrderFreePartial:
-                        case QuestionSettingEntity.ScoringTypeEnum.FreeItem:
-                        case QuestionSettingEntity.ScoringTypeEnum.FreeItemPartial:
-                        case QuestionSettingEntity.ScoringTypeEnum.TextBox:
-                        case QuestionSettingEntity.ScoringTypeEnum.TextBoxPartial:
-                        case QuestionSettingEntity.ScoringTypeEnum.ScoreSheetPartial:
-                        case QuestionSettingEntity.ScoringTypeEnum.ScoreSheet:
+                        case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                        case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
+                        case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                        case QuestionSettingEntity.ScoringTypeEnum.numMark:
                             contextMenu.Items.Add(GetMenuItem(scoringType.GetScoringTypeDisplayName(startType), new RoutedEventHandler(Drawing_Click), scoringType.GetScoringTypeColor(startType)));
                             break;
 
@@ -335,9 +329,9 @@ namespace QuestionSettingUI
                         QuestionSettingEntity.ScoringTypeEnum contextType = (QuestionSettingEntity.ScoringTypeEnum)Enum.Parse(typeof(QuestionSettingEntity.ScoringTypeEnum), questionSettingEntity.DisplayQuestionSettingDt.Rows[selectedRowIndexList[0]][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
                         switch (contextType)
                         {
-                            case QuestionSettingEntity.ScoringTypeEnum.CommaSeparation:
-                            case QuestionSettingEntity.ScoringTypeEnum.CommaSeparationPartial:
-                            case QuestionSettingEntity.ScoringTypeEnum.ScoreSheet:
+                            case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                            case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
+                            case QuestionSettingEntity.ScoringTypeEnum.numMark:
                                 contextMenu.Items.Add(GetMenuItem(scoringType.GetScoringTypeDisplayName(contextType), new RoutedEventHandler(Drawing_Click), scoringType.GetScoringTypeColor(contextType)));
                                 break;
                         }
@@ -507,11 +501,11 @@ namespace QuestionSettingUI
             // The fixed-format option is looked up first, and the free-format option is used only
             // when the fixed one has no value. This same order is used again in
             // btnReadSheet_Click.
-            string[] options = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Type_MarkOptions_FixedFormat, (Int32)sheetCategoryId, "freeFormat");
+            string[] options = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.MarkCategory, (Int32)sheetCategoryId, "freeFormat");
 
             if (options.Length == 0)
             {
-                options = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Type_MarkOptions_FreeFormat, (Int32)sheetCategoryId, "freeFormat");
+                options = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.freeFormat, (Int32)sheetCategoryId, "freeFormat");
             }
 
             IEnumerable<DataRow> scoreMarkCategories = sheetInfoEntity.GetMarkCategories_Scoring();
@@ -589,11 +583,11 @@ namespace QuestionSettingUI
         {
             DataRow sheet = sheetInfoEntity.GetSheet(sheetType);
             long sheetCategoryId = (long)sheet["ID"];
-            string[] options = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Type_MarkOptions_FixedFormat, (Int32)sheetCategoryId, "freeFormat");
+            string[] options = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.MarkCategory, (Int32)sheetCategoryId, "freeFormat");
 
             if (options.Length == 0)
             {
-                options = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Type_MarkOptions_FreeFormat, (int)sheetCategoryId, "freeFormat");
+                options = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.freeFormat, (int)sheetCategoryId, "freeFormat");
             }
 
             IEnumerable<DataRow> scoreMarkCategories = sheetInfoEntity.GetMarkCategories_Scoring();
@@ -755,7 +749,7 @@ namespace QuestionSettingUI
             // the scoring mark database.
             ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(sheetTypes_read, _connectionString, _parentId, _connectionStringCommon, _appArgument, DBType.SQLite, DBType.SQLite, false);
 
-            FormReading formReading = (new FormReading(_connectionString, _parentId, _connectString, _connectionStringCommon, _appArgument, _strAppMode, currentSaveDirecrotyPath2, saveDirectoryPathCreator, DBType.SQLite, DBType.SQLite, DBType.SQLite, readCountLimit, readSheettype.BasicScoreSheet, readSheettype_DownloadSheet.Undefined, null, false, null, false));
+            FormReading formReading = (new FormReading(_connectionString, _parentId, _connectString, _connectionStringCommon, _appArgument, _strAppMode, currentSaveDirecrotyPath2, saveDirectoryPathCreator, DBType.SQLite, DBType.SQLite, DBType.SQLite, readCountLimit, readSheettype.ansAndScoreSheets, readSheettype_DownloadSheet.normal, null, false, null, false));
 
             // When the watch folder is not available, the dialog is never shown and the read
             // counts as failed.

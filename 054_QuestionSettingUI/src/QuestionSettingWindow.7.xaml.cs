@@ -99,7 +99,7 @@ namespace QuestionSettingUI
 								// Each listed question is reset to no scoring before saving, so
 								// the saved settings no longer carry special scoring on free-text
 								// areas.
-								this.CancelScoringType(deleteIndexList, ScoringTypeEnum.None);
+								this.CancelScoringType(deleteIndexList, ScoringTypeEnum.none);
 							}
 							// The grid, scoring-type controls and total score are redrawn so they
 							// show the cleared scoring before the save runs.
@@ -176,7 +176,7 @@ namespace QuestionSettingUI
 					// The conversion fills list with the questions whose special scoring no longer
 					// applies. Their Digital scoring is cancelled here so the central settings and
 					// the free-text side stay consistent.
-					this.CancelScoringType(list, ScoringTypeEnum.Digital);
+					this.CancelScoringType(list, ScoringTypeEnum.judgeByUser);
                 }
 
 				//添削解答の理由選択がデジタル＋自由記述ならば、それをなしに変える。
@@ -442,12 +442,12 @@ namespace QuestionSettingUI
                 ScoringTypeEnum scoringType = (ScoringTypeEnum)Enum.Parse(typeof(ScoringTypeEnum), row[GetColumnName_displayTable_ScoringType()].ToString());
                 // Entering an answer or a score on an unscored question switches it on. For
                 // example, an answer of "A" with any score gives Normal.
-                if (scoringType == ScoringTypeEnum.None)
+                if (scoringType == ScoringTypeEnum.none)
 				{
 					string answer = row[GetColumnName_displayTable_CorrectAnswer()].ToString();
 					if (row[GetColumnName_displayTable_Score()].ToString().Length > 0 || answer.Length > 0)
 					{
-						var type = ScoringTypeEnum.Normal;
+						var type = ScoringTypeEnum.normal;
 						if (this.questionSettingEntity.CheckDegitalScoringMarkCategory(((AnswerBox)sender).QuestionName))
 						{
 							// For digital mark categories the score is a two-part value. "0,0"
@@ -455,11 +455,11 @@ namespace QuestionSettingUI
 							// value turns on Digital scoring.
 							if (row[GetColumnName_displayTable_Score()].ToString() == "0,0")
 							{
-								type = ScoringTypeEnum.None;
+								type = ScoringTypeEnum.none;
 							}
 							else
 							{
-								type = ScoringTypeEnum.Digital;
+								type = ScoringTypeEnum.judgeByUser;
 							}
 						}
 						else
@@ -468,18 +468,18 @@ namespace QuestionSettingUI
 							// answer is empty.
 							if (row[GetColumnName_displayTable_Score()].ToString() == "0" && (answer.Length == 0))
 							{
-								type = ScoringTypeEnum.None;
+								type = ScoringTypeEnum.none;
 							}
 						}
 						row[GetColumnName_displayTable_ScoringType()] = (int)type;
 					}
 				}
-				else if (scoringType == ScoringTypeEnum.Digital)
+				else if (scoringType == ScoringTypeEnum.judgeByUser)
 				{
 					// A Digital question whose score becomes "0,0" is switched back to no scoring.
 					if (row[GetColumnName_displayTable_Score()].ToString() == "0,0")
 					{
-						row[GetColumnName_displayTable_ScoringType()] = (int)ScoringTypeEnum.None;
+						row[GetColumnName_displayTable_ScoringType()] = (int)ScoringTypeEnum.none;
 					}
 				}
 
@@ -569,7 +569,7 @@ namespace QuestionSettingUI
             var sheetQuestionNameType = this.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Sheet, (int)sheetId, "questionNameType");
             // The selected index is stored only when the sheet's own option is Katakana. Otherwise
             // -1 is stored, so the sheet-level setting takes priority.
-            if (sheetQuestionNameType.Length > 0 && sheetQuestionNameType[0] == ((int)SheetInfoEntity.QuestionNameTypeEnum.Katakana).ToString())
+            if (sheetQuestionNameType.Length > 0 && sheetQuestionNameType[0] == ((int)Definition.QuestionSetting.QuestionNameConverter.QuestionNameTypeEnum.Katakana).ToString())
 			{
 				questionNameType = cmbQuestionNameType.SelectedIndex;
 			}

@@ -75,7 +75,7 @@ namespace QuestionSettingUI
                 }
 
                 int questionNameType = -1;
-                string[] questionNameTypeOption = co.cn.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.SheetOption, (int)sheetId, "questionNameType");
+                string[] questionNameTypeOption = co.cn.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Sheet, (int)sheetId, "questionNameType");
                 // The combo box choice is used only when the sheet option is exactly "1";
                 // otherwise -1 is passed to mean no question name type.
                 if (questionNameTypeOption.Length != 0 && questionNameTypeOption[0] == "1")
@@ -93,7 +93,7 @@ namespace QuestionSettingUI
                     // Sheet page IDs are looked up with one-based page numbers while the loop
                     // index stays zero-based.
                     int sheetPageId = co.cn.getSheetPageID(page + 1);
-                    partsByPage.Add(page, co.cn.sheetInfoEntity.GetPartsToTargetCategoryType(sheetPageId, MarkGroupType.CharacterRecognition));
+                    partsByPage.Add(page, co.cn.sheetInfoEntity.GetPartsToTargetCategoryType(sheetPageId, MarkGroupType.kana));
 
                     DataRow[] markCategories = co.cn.sheetInfoEntity.GetMarkCategories(sheetPageId);
                     List<string> categoryNames = new List<string>();
@@ -101,7 +101,7 @@ namespace QuestionSettingUI
                     {
                         // Null rows and categories of other group types are skipped, so a page may
                         // end up with an empty name list.
-                        if (category != null && category.Field<long>("markGroupType") == (long)MarkGroupType.CharacterRecognition)
+                        if (category != null && category.Field<long>("markGroupType") == (long)MarkGroupType.kana)
                         {
                             categoryNames.Add(category.Field<string>("displayName"));
                         }

@@ -466,7 +466,7 @@ namespace QuestionSettingUI
 
                         if (dispQuestionNumberList.Count > 0)
                         {
-                            CancelScoringType(dispQuestionNumberList, QuestionSettingEntity.ScoringTypeEnum.Mixed);
+                            CancelScoringType(dispQuestionNumberList, QuestionSettingEntity.ScoringTypeEnum.normal);
                         }
 
                         // Stored question rows for this parent are cleared so the save below

@@ -334,7 +334,7 @@ namespace QuestionSettingUI
 
             DataRow sheetRow = sheetInfoEntity.GetSheet(sheetType);
             Int64 sheetId = DataRowExtensions.Field<Int64>(sheetRow, "ID");
-            string[] bigQuestionArray = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Attribute.MultiResultSheet, (int)sheetId, "bigQuestion");
+            string[] bigQuestionArray = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Attribute.Sheet, (int)sheetId, "bigQuestion");
             // The big-question control is added only when the sheet defines at least one
             // bigQuestion option value.
             if (bigQuestionArray != null && bigQuestionArray.Length > 0)
@@ -364,7 +364,7 @@ namespace QuestionSettingUI
                 // both cases.
                 questionSettingEntity.DisplayQuestionSettingDt.Columns[QuestionSettingEntityWithScorer.GetColumnName_displayTable_Scorer()].ColumnMapping = MappingType.Hidden;
             }
-            String[] markers = sheetInfoEntity.GetOptionValue(Attribute.MultiResultSheet, (int)sheetId, "questionNameType");
+            String[] markers = sheetInfoEntity.GetOptionValue(Attribute.Sheet, (int)sheetId, "questionNameType");
             if (markers.Length > 0)
             {
                 if (ucSelectQuestion != null)

@@ -80,7 +80,7 @@ namespace QuestionSettingUI
 
             switch (this.scoringType)
             {
-                case ScoringTypeEnum.加点方式:
+                case ScoringTypeEnum.pointAddition:
                     this.lblScoringPatternName.Content = "加点方式";
 
                     // In 加点方式 the allocation is the sum of the positive criterion scores and is
@@ -88,7 +88,7 @@ namespace QuestionSettingUI
                     this.tbxPointAllocation.IsEnabled = false;
                     break;
 
-                case ScoringTypeEnum.減点方式:
+                case ScoringTypeEnum.pointDeduction:
                     this.lblScoringPatternName.Content = "減点方式";
 
                     // DefaultView.Count leaves out deleted rows. The fixed row is added only when
@@ -163,7 +163,7 @@ namespace QuestionSettingUI
             dgScoringCriteria.Columns[2].Width = 60;
             dgScoringCriteria.Columns[3].Visibility = Visibility.Collapsed;         // 採点基準ID     
 
-            if (this.scoringType == ScoringTypeEnum.減点方式)
+            if (this.scoringType == ScoringTypeEnum.pointDeduction)
             {
                 // Cell backgrounds are set directly on the generated row containers. Scrolling
                 // reuses or creates containers, so the colours are redrawn on every scroll.
@@ -219,7 +219,7 @@ namespace QuestionSettingUI
         private void DrawingDataGrid()
         {
             // 最初に全行をトランスペアレントに設定
-            if (this.scoringType == ScoringTypeEnum.減点方式)
+            if (this.scoringType == ScoringTypeEnum.pointDeduction)
             {
                 for (int i = 0; i < this.dgScoringCriteria.Items.Count; i++)
                 {
@@ -260,7 +260,7 @@ namespace QuestionSettingUI
         /// </summary>
         private void ChangeSelectedCellBackgroundColor()
         {
-            if (this.scoringType == ScoringTypeEnum.減点方式)
+            if (this.scoringType == ScoringTypeEnum.pointDeduction)
             {
                 // 選択中の行が有る時にだけ実行
                 if (dgScoringCriteria.SelectedCells.Count > 0)
@@ -318,7 +318,7 @@ namespace QuestionSettingUI
             }
 
             // 1行目(最初の採点基準)は削除できない。
-            if (this.scoringType == ScoringTypeEnum.減点方式 && selecteIndex == 0)
+            if (this.scoringType == ScoringTypeEnum.pointDeduction && selecteIndex == 0)
             {
                 btnDelete.IsEnabled = false;
             }
@@ -340,11 +340,11 @@ namespace QuestionSettingUI
             // fixed.
             switch (this.scoringType)
             {
-                case ScoringTypeEnum.加点方式:
+                case ScoringTypeEnum.pointAddition:
                     // 一行目から並び替え
                     return 0;
 
-                case ScoringTypeEnum.減点方式:
+                case ScoringTypeEnum.pointDeduction:
                     // 二行目から並び替え
                     return 1;
 
@@ -595,14 +595,14 @@ namespace QuestionSettingUI
                     {
                         switch (this.scoringType)
                         {
-                            case ScoringTypeEnum.加点方式:
+                            case ScoringTypeEnum.pointAddition:
                                 if (_score <= 0)
                                 {
                                     return "点数には0より大きい数値を入力してください。";
                                 }
                                 break;
 
-                            case ScoringTypeEnum.減点方式:
+                            case ScoringTypeEnum.pointDeduction:
                                 if (_score >= 0)
                                 {
                                     return "点数には0より小さい数値を入力してください。";
@@ -630,14 +630,14 @@ namespace QuestionSettingUI
 
             switch (this.scoringType)
             {
-                case ScoringTypeEnum.加点方式:
+                case ScoringTypeEnum.pointAddition:
                     if (correctScoringCriteriaCount < 1)
                     {
                         return "採点基準を一つ以上設定してください。";
                     }
                     break;
 
-                case ScoringTypeEnum.減点方式:
+                case ScoringTypeEnum.pointDeduction:
                     if (correctScoringCriteriaCount < 2)
                     {
                         return "採点基準を一つ以上設定してください。";
@@ -717,7 +717,7 @@ namespace QuestionSettingUI
                     questionRowDt.Rows[i][GetColumnName_displayTable_Score()] = "";
 
                     // 採点タイプ設定
-                    questionRowDt.Rows[i][GetColumnName_displayTable_ScoringType()] = (int)ScoringTypeEnum.なし;
+                    questionRowDt.Rows[i][GetColumnName_displayTable_ScoringType()] = (int)ScoringTypeEnum.none;
                 }
             }
         }
@@ -781,7 +781,7 @@ namespace QuestionSettingUI
         private void paTextChanged()
         {
             // 減点方式の時は1行目が基準点
-            if (scoringType == ScoringTypeEnum.減点方式)
+            if (scoringType == ScoringTypeEnum.pointDeduction)
             {
                 // 正答は必ず1行目なので、大元の配点を正答の値に設定
                 foreach (DataRow row in this.scoringCriteriaDt.Rows)
@@ -902,7 +902,7 @@ namespace QuestionSettingUI
 
                 switch (this.scoringType)
                 {
-                    case ScoringTypeEnum.加点方式:
+                    case ScoringTypeEnum.pointAddition:
                         if (validatePoint < 0)
                         {
                             // In 加点方式 the score is forced positive and written with a "+", so -5
@@ -917,7 +917,7 @@ namespace QuestionSettingUI
 
                         break;
 
-                    case ScoringTypeEnum.減点方式:
+                    case ScoringTypeEnum.pointDeduction:
                         if (validatePoint > 0)
                         {
                             // In 減点方式 the score is forced negative, so 5 becomes -5.
@@ -943,7 +943,7 @@ namespace QuestionSettingUI
             textbox.Text = tessString;
 
             // 加点方式の時は配点を再計算
-            if (this.scoringType == ScoringTypeEnum.加点方式)
+            if (this.scoringType == ScoringTypeEnum.pointAddition)
             {
                 int selectedIndex = e.Row.GetIndex();
                 // The edited value is not yet in the row, so the new value is added in directly
@@ -999,7 +999,7 @@ namespace QuestionSettingUI
         private void dgScoringCriteria_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
         {
             // Row 0 of 減点方式 is the fixed 不正解 row. Its score comes only from the allocation.
-            if (this.scoringType == ScoringTypeEnum.減点方式 && e.Row.GetIndex() == 0)
+            if (this.scoringType == ScoringTypeEnum.pointDeduction && e.Row.GetIndex() == 0)
             {
                 e.Cancel = true;
             }
@@ -1052,7 +1052,7 @@ namespace QuestionSettingUI
 
             // 減点方式では削除した場合にこの行が必要ない。なぜなら正解答は必ず１行目に存在する正解の行に設定されているから。
             // そのため、加点方式の時のみ次の処理を行う必要がある。
-            if (this.scoringType == ScoringTypeEnum.加点方式)
+            if (this.scoringType == ScoringTypeEnum.pointAddition)
             {
                 // Index -1 matches no row, so this is the sum of all positive scores. This
                 // assignment goes through TextChanged, but paTextChanged does nothing in 加点方式.

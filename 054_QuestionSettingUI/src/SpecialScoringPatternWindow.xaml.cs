@@ -112,38 +112,38 @@ namespace QuestionSettingUI {
                     btnRemoveScoringPattern.IsEnabled = true;
                     break;
                 case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
-                case QuestionSettingEntity.ScoringTypeEnum.CorrectJudgeByUser_MarkmatchND:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
                     lblScoringPattern.Content = "順不同部分一致";
                     lblOrderAgreement.Content = "不要";
                     lblNecessityMarkCount.Content = "個数別配点";
                     tbxExplanation.Text = "「1～5の中から正しいものを二つ選びなさい」というような問題において、連続する複数のマーク欄を用いて解答させる場合。正解と一致した個数に応じて得点を与える。正解の並び順は異なってもよい";
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.CorrectJudgeByUser_MarkMatchPerfect:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
                     lblScoringPattern.Content = "複数マーク択一";
                     lblOrderAgreement.Content = "不要";
                     lblNecessityMarkCount.Content = "一か所";
                     tbxExplanation.Text = "「1～5の中から正しいものを一つ選びなさい」というような設問において正解が複数ある場合。解答マークは一つのみ。解答マークがマークの正解マークのどれか一つと一致すれば正答とする。";
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.CorrectJudgeByUser_MarkMatchND:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
                     //特設設問の特殊対応
                     lblScoringPattern.Content = "複数正解択一";
                     lblOrderAgreement.Content = "不要";
                     lblNecessityMarkCount.Content = "一か所";
                     tbxExplanation.Text = "「1～5の中から正しいものを一つ選びなさい」というような設問において正解が複数ある場合。正解は一つのみ。回答が正解のどれか一つと一致すれば正答とする。";
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.MarkmatchPerfect:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
                     lblScoringPattern.Content = "複数マーク全一致";
                     lblOrderAgreement.Content = "必要";
                     lblNecessityMarkCount.Content = "すべて";
                     tbxExplanation.Text = "「1～5の中から正しいものを二つ選びなさい」というような問題において、一つのマーク欄を用いて解答させる場合。正解と解答が過不足なく全て一致した場合にのみ正解とする。";
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.MarkmatchND:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
                     lblScoringPattern.Content = "複数マーク部分一致";
                     lblOrderAgreement.Content = "必要";
                     lblNecessityMarkCount.Content = "個数別配点";
                     tbxExplanation.Text = "「1～5の中から正しいものを二つ選びなさい」というような問題において、一つのマーク欄を用いて解答させる場合。解答マークのうち正解マークと一致した数に応じて得点を与える。";
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.MarkmatchOR:
+                case QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR:
                     lblScoringPattern.Content = "マーク一致OR";
                     lblOrderAgreement.Content = "必要";
                     lblNecessityMarkCount.Content = "すべて";
@@ -242,7 +242,7 @@ namespace QuestionSettingUI {
                     pointDt.Rows.Add(mcorDr);
                     break;
                 case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
-                case QuestionSettingEntity.ScoringTypeEnum.CorrectJudgeByUser_MarkmatchND:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
                     //正答数は解答マークの数だけ存在
                     for (var i = 0; i < rowDt.Rows.Count; i++) {
                         var pmmpDr = pointDt.NewRow();
@@ -253,35 +253,35 @@ namespace QuestionSettingUI {
                         pointDt.Rows.Add(pmmpDr);
                     }
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.CorrectJudgeByUser_MarkMatchPerfect:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
                     //正答数は解答マークの数に関わらず 1 つ
                     var cjbumpDr = pointDt.NewRow();
                     cjbumpDr[0] = 1;
                     cjbumpDr[1] = 0;
                     pointDt.Rows.Add(cjbumpDr);
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.MarkmatchPerfect:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
                     //正答マークの列数だけ存在
                     var mmpDr = pointDt.NewRow();
                     mmpDr[0] = 0;
                     mmpDr[1] = 0;
                     pointDt.Rows.Add(mmpDr);
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.MarkmatchND:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
                     //正答マークの列数だけ存在
                     var mmndDr = pointDt.NewRow();
                     mmndDr[0] = 0;
                     mmndDr[1] = 0;
                     pointDt.Rows.Add(mmndDr);
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.MarkmatchOR:
+                case QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR:
                     //正答マークの列数だけ存在
                     var morDr = pointDt.NewRow();
                     morDr[0] = 0;
                     morDr[1] = 0;
                     pointDt.Rows.Add(morDr);
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.CorrectJudgeByUser_MarkMatchND:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
                     //特設設問の特殊対応
                     var cjbumndDr = pointDt.NewRow();
                     cjbumndDr[0] = 1;
@@ -321,11 +321,10 @@ namespace QuestionSettingUI {
             // differ.
             QuestionSettingEntity.ScoringTypeEnum rowScoringType = (QuestionSettingEntity.ScoringTypeEnum)Enum.Parse(typeof(QuestionSettingEntity.ScoringTypeEnum), rowDt.Rows[0][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
             switch (rowScoringType) {
-                case QuestionSettingEntity.ScoringTypeEnum.Symbol:
-                case QuestionSettingEntity.ScoringTypeEnum.Knozkak:
-                case QuestionSettingEntity.ScoringTypeEnum.Benchmark:
-                case QuestionSettingEntity.ScoringTypeEnum.MatchND:
-                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionPerfect:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
                     //部分一致不可のため、なにもしない
                     break;
                 case QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR:
@@ -333,18 +332,18 @@ namespace QuestionSettingUI {
                     SetCorrectPatternDtForMatchConsecutionOR();
                     break;
                 case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
-                case QuestionSettingEntity.ScoringTypeEnum.CorrectJudgeByUser_MarkmatchND:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
                     //順不同部分一致
                     SetCorrectMarkDt();
                     SetPointDt();
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.CorrectJudgeByUser_MarkMatchPerfect:
-                case QuestionSettingEntity.ScoringTypeEnum.CorrectJudgeByUser_MarkMatchND:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
                     //複数マーク択一、複数正解択一
                     SetCorrectMarkDt();
                     SetPointDt();
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.MarkmatchPerfect:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
                     //複数マーク全一致
                     SetCorrectMarkDt();
                     // The correct count shown is the number of marks set on the first question
@@ -352,12 +351,12 @@ namespace QuestionSettingUI {
                     pointDt.Rows[0][0] = GetMarkCount(0);
                     SetPointDt();
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.MarkmatchND:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
                     //複数マーク部分一致
                     SetCorrectMarkDt();
                     SetPointDtForPluralMarkMatchPartial();
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.MarkmatchOR:
+                case QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR:
                     //マーク一致OR
                     SetCorrectPatternDtForMarkMatchOR();
                     break;
@@ -546,12 +545,11 @@ namespace QuestionSettingUI {
                     SetPointToRowDtForOR();
                     SetScoringTypeToRowDt(scoringType);
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.CorrectJudgeByUser_MarkmatchND:
-                case QuestionSettingEntity.ScoringTypeEnum.CorrectJudgeByUser_MarkMatchPerfect:
-                case QuestionSettingEntity.ScoringTypeEnum.MarkmatchPerfect:
-                case QuestionSettingEntity.ScoringTypeEnum.CorrectJudgeByUser_MarkMatchND:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
                 case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
-                case QuestionSettingEntity.ScoringTypeEnum.CorrectJudgeByUser_MatchND:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
                     //部分一致、複数マーク択一(特設の自動採点用)、特設を除く順不同で全一致、
                     //面接の手動採点、順不同で全一致、順不同部分一致
                     if (!SetCorrectToRowDt()) {
@@ -560,7 +558,7 @@ namespace QuestionSettingUI {
                     SetPointToRowDt();
                     SetScoringTypeToRowDt(scoringType);
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.MarkmatchND:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
                     //複数マーク部分一致
                     if (!SetCorrectToRowDt()) {
                         return;
@@ -568,7 +566,7 @@ namespace QuestionSettingUI {
                     SetPointToRowDtForPluralMarkMatchPartial();
                     SetScoringTypeToRowDt(scoringType);
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.MarkmatchOR:
+                case QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR:
                     //マーク一致OR
                     if (!SetCorrectToRowDtForMarkMatchOR()) {
                         return;
@@ -755,7 +753,7 @@ namespace QuestionSettingUI {
                 }
                 else {
                     //2問目以降はパーシャルを設定
-                    rowDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.Partial;
+                    rowDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.MatchPartial;
                 }
             }
         }
@@ -806,16 +804,16 @@ namespace QuestionSettingUI {
                 switch (scoringType) {
                     case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
                     case QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR:
-                    case QuestionSettingEntity.ScoringTypeEnum.CorrectJudgeByUser_MarkmatchND:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
                         //順不同部分一致、連続一致ORでは、１解答マークのみの選択のため、マーク選択時の個数処理を行う
                         ProcessNoMultiMark(rowIndex, columnIndex);
                         break;
-                    case QuestionSettingEntity.ScoringTypeEnum.MarkmatchPerfect:
-                    case QuestionSettingEntity.ScoringTypeEnum.MarkmatchOR:
+                    case QuestionSettingEntity.ScoringTypeEnum.normal:
+                    case QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR:
                         //複数マーク全一致、マーク一致ORでは、正答数を更新する
                         pointDt.Rows[0][0] = GetMarkCount(rowIndex);
                         break;
-                    case QuestionSettingEntity.ScoringTypeEnum.MarkmatchND:
+                    case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
                         //複数マーク部分一致では、個別配点のDataTableを更新する
                         var count = GetMarkCount(rowIndex);
                         // The score rows are rebuilt to one row per marked choice in the clicked
@@ -1024,7 +1022,7 @@ namespace QuestionSettingUI {
                 // The text is converted to narrow (half-width) characters using the Japanese
                 // locale 1041, so full-width digits typed through an IME can be parsed.
                 var text = Strings.StrConv(dataGridComboBox.Text, VbStrConv.Narrow, 1041);
-                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.CorrectJudgeByUser_MarkMatchND) {
+                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial) {
                     // For this type the text keeps its comma pair form and is passed to
                     // TransformScoreText instead of the single-number check below.
                     dataGridComboBox.Text = QuestionSettingManager.TransformScoreText(text, true);

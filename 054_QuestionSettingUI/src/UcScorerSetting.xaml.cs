@@ -101,7 +101,7 @@ namespace QuestionSettingUI
 
                 // Rows with CORRECTCHECK keep their current scorer, so assigning over a range
                 // never gives them one.
-                if (scoringType != QuestionSettingEntity.ScoringTypeEnum.CORRECTCHECK)
+                if (scoringType != QuestionSettingEntity.ScoringTypeEnum.judgeByUser)
                 {
                     questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntityWithScorer.GetColumnName_displayTable_Scorer()] = scorer;
                 }

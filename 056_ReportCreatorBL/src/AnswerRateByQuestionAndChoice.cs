@@ -75,7 +75,7 @@ namespace ReportCreatorBL
             SheetInfoEntity sheetInfoEntity = resultDataFactory_All.GetSheetInfoEntity(testID);
             string sheetNum = resultDataFactory_All.dataunitEntity.getSheetNum(testID);
             DataRow sheetDr = sheetInfoEntity.GetSheet(sheetNum);
-            string[] markSheetBigQuestionExists = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.シートの大問, (int)sheetDr.Field<long>("ID"), "bigQuestion");
+            string[] markSheetBigQuestionExists = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.QUESTIONTABLE, (int)sheetDr.Field<long>("ID"), "bigQuestion");
             if (markSheetBigQuestionExists.Length > 0) isBigQuestion = true;
 
             for (int i = 0; i < questionDs_List.Count; i++)
@@ -136,7 +136,7 @@ namespace ReportCreatorBL
             SheetInfoEntity sheetInfoEntity = resultDataFactory_All.GetSheetInfoEntity(testID);
             string sheetNum = resultDataFactory_All.dataunitEntity.getSheetNum(testID);
             DataRow sheetDr = sheetInfoEntity.GetSheet(sheetNum);
-            string[] markSheetBigQuestionExists = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.シートの大問, (int)sheetDr.Field<long>("ID"), "bigQuestion");
+            string[] markSheetBigQuestionExists = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.QUESTIONTABLE, (int)sheetDr.Field<long>("ID"), "bigQuestion");
             if (markSheetBigQuestionExists.Length > 0) isBigQuestion = true;
 
 
@@ -194,7 +194,7 @@ namespace ReportCreatorBL
             SheetInfoEntity sheetInfoEntity = resultDataFactory_All.GetSheetInfoEntity(testID);
             string sheetNum = resultDataFactory_All.dataunitEntity.getSheetNum(testID);
             DataRow sheetDr = sheetInfoEntity.GetSheet(sheetNum);
-            string[] markSheetBigQuestionExists = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.シートの大問, (int)sheetDr.Field<long>("ID"), "bigQuestion");
+            string[] markSheetBigQuestionExists = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.QUESTIONTABLE, (int)sheetDr.Field<long>("ID"), "bigQuestion");
             if (markSheetBigQuestionExists.Length > 0) isBigQuestion = true;
 
 
@@ -270,23 +270,23 @@ namespace ReportCreatorBL
 
             switch (scoringType)
             {
-                case QuestionSettingEntity.ScoringTypeEnum.単一正解:
-                case QuestionSettingEntity.ScoringTypeEnum.記述問題:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     // Single and written answers show only the first cell of the first
                     // correct-answer row.
                     return correctAnswerDt.Rows[0]["correctAnswer0"].ToString();
 
-                case QuestionSettingEntity.ScoringTypeEnum.全員正解:
+                case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
                     return "全員正解";
 
-                case QuestionSettingEntity.ScoringTypeEnum.全員正解で見かけ上の正解率はそのまま集計:
+                case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
                     return "解答者全員正解";
 
-                case QuestionSettingEntity.ScoringTypeEnum.不採点_空欄ならば正のポイント:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     return "空欄正解";
 
-                case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_1つでも間違いがあったら不正解:
-                case QuestionSettingEntity.ScoringTypeEnum.いずれか1つの選択肢がマークされている質問_ほかの行にも同じマークがあったら不正解:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
                     string correctAnswer1 = "";
                     // The cells of the first row are joined with no separator.
                     for (int i = 0; i < correctAnswerDt.Columns.Count; i++)
@@ -295,8 +295,7 @@ namespace ReportCreatorBL
                     }
                     return correctAnswer1;
 
-                case QuestionSettingEntity.ScoringTypeEnum.横に他方は一致している:
-                case QuestionSettingEntity.ScoringTypeEnum.横に他方は一致していない:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
                     string correctAnswer2 = "";
                     for (int i = 0; i < correctAnswerDt.Rows.Count; i++)
                     {
@@ -306,14 +305,9 @@ namespace ReportCreatorBL
                     }
                     return correctAnswer2;
 
-                case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする:
-                case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_いずれか1つ正解:
-                case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_いずれか2つ以上正解:
-                case QuestionSettingEntity.ScoringTypeEnum.複数_回答を1つのマークとし見た目上の正解率はそのまま集計:
-                case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_正解率60から80パーセント:
-                case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_正解率40から60パーセント:
-                case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_正解率20から40パーセント:
-                case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_80パーセント以上一致:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
                     string correctAnswer3 = "";
                     for (int i = 0; i < correctAnswerDt.Rows.Count; i++)
                     {
@@ -326,7 +320,7 @@ namespace ReportCreatorBL
 
                     return correctAnswer3;
 
-                case QuestionSettingEntity.ScoringTypeEnum.問題提出ボタン:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     string correctAnswer4 = "";
                     for (int i = 0; i < correctAnswerDt.Columns.Count; i++)
                     {
@@ -338,7 +332,7 @@ namespace ReportCreatorBL
                     }
                     return correctAnswer4;
 
-                case QuestionSettingEntity.ScoringTypeEnum.縦に全箇所正解:
+                case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
                     string correctAnswer5 = "";
                     for (int i = 0; i < correctAnswerDt.Columns.Count; i++)
                     {
@@ -353,16 +347,14 @@ namespace ReportCreatorBL
                     }
                     return correctAnswer5;
 
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートタイプA:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                     string correctAnswer16 = correctAnswerDt.Rows[0][0].ToString();
                     // An empty correct answer is shown as "-" so the cell is not blank.
                     if (correctAnswer16 == "") correctAnswer16 = "-";
 
                     return correctAnswer16;
 
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートタイプB:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートタイプC:
-                case QuestionSettingEntity.ScoringTypeEnum.事前アンケート:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                     return "-";
 
                 default:
@@ -408,9 +400,9 @@ namespace ReportCreatorBL
 
                 switch (scoringTypeEnum)
                 {
-                    case QuestionSettingEntity.ScoringTypeEnum.単一正解:
-                    case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_1つでも間違いがあったら不正解:
-                    case QuestionSettingEntity.ScoringTypeEnum.記述問題:
+                    case QuestionSettingEntity.ScoringTypeEnum.normal:
+                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                         // An examinee whose scoring cell is not a boolean is left out of every
                         // count for this question.
                         if (!bool.TryParse(errataDr[questionNamelist[0]].ToString(), out isCorrect)) continue;//採点が不定ならスルー
@@ -431,10 +423,8 @@ namespace ReportCreatorBL
                             }
                         }
                         break;
-                    case QuestionSettingEntity.ScoringTypeEnum.アンケートタイプA:
-                    case QuestionSettingEntity.ScoringTypeEnum.アンケートタイプB:
-                    case QuestionSettingEntity.ScoringTypeEnum.アンケートタイプC:
-                    case QuestionSettingEntity.ScoringTypeEnum.いずれか1つの選択肢がマークされている質問_ほかの行にも同じマークがあったら不正解:
+                    case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
+                    case QuestionSettingEntity.ScoringTypeEnum.normal:
 
                         // "Neither" is accepted as well as a boolean. In that case TryParse leaves
                         // isCorrect false.
@@ -454,10 +444,8 @@ namespace ReportCreatorBL
                         break;
 
 
-                    case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_正解率60から80パーセント:
-                    case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_正解率40から60パーセント:
-                    case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_正解率20から40パーセント:
-                    case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_80パーセント以上一致:
+                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
+                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
                         foreach (string categoryName in questionNamelist)
                         {
                             // The loop stops at the first false part, leaving isCorrect false. If
@@ -515,9 +503,7 @@ namespace ReportCreatorBL
                             }
                         }
                         break;
-                    case QuestionSettingEntity.ScoringTypeEnum.横に他方は一致している:
-                    case QuestionSettingEntity.ScoringTypeEnum.横に他方は一致していない:
-                    case QuestionSettingEntity.ScoringTypeEnum.問題提出ボタン:
+                    case QuestionSettingEntity.ScoringTypeEnum.Skip:
                         if (!bool.TryParse(errataDr[questionNamelist[0]].ToString(), out isCorrect)) continue;//採点が不定ならスルー
 
                         foreach (DataRow dr in markValueDt.Rows)
@@ -531,14 +517,9 @@ namespace ReportCreatorBL
                             }
                         }
                         break;
-                    case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする:
-                    case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_いずれか1つ正解:
-                    case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_いずれか2つ以上正解:
-                    case QuestionSettingEntity.ScoringTypeEnum.複数_回答を1つのマークとし見た目上の正解率はそのまま集計:
-                    case QuestionSettingEntity.ScoringTypeEnum.縦に全箇所正解:
-                    case QuestionSettingEntity.ScoringTypeEnum.全員正解:
-                    case QuestionSettingEntity.ScoringTypeEnum.全員正解で見かけ上の正解率はそのまま集計:
-                    case QuestionSettingEntity.ScoringTypeEnum.不採点_空欄ならば正のポイント:
+                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                    case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
+                    case QuestionSettingEntity.ScoringTypeEnum.Skip:
                         foreach (string categoryName in questionNamelist)
                         {
                             if (bool.TryParse(errataDr[categoryName].ToString(), out isCorrect))
@@ -596,7 +577,7 @@ namespace ReportCreatorBL
                             }
                         }
                         break;
-                    case QuestionSettingEntity.ScoringTypeEnum.事前アンケート:
+                    case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                         foreach (DataRow dr in markValueDt.Rows)
                         {
                             if (long.Parse(dr[NamelistEntity.GetColumnName_displayDt_Id()].ToString()) == displayDt_Id)
@@ -734,15 +715,10 @@ namespace ReportCreatorBL
 
             switch (scoreTypeEnum)
             {
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートタイプA:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートタイプB:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートタイプC:
-                case QuestionSettingEntity.ScoringTypeEnum.いずれか1つの選択肢がマークされている質問_ほかの行にも同じマークがあったら不正解:
-                case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_正解率60から80パーセント:
-                case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_正解率40から60パーセント:
-                case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_正解率20から40パーセント:
-                case QuestionSettingEntity.ScoringTypeEnum.複数_複数マークで1問とする_80パーセント以上一致:
-                case QuestionSettingEntity.ScoringTypeEnum.事前アンケート:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                     // For these types the blank and error columns show "-" instead of numbers,
                     // although non still includes both.
                     dr2[columnName_Nomark] = "-";

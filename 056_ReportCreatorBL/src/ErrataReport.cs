@@ -50,9 +50,9 @@ namespace ReportCreatorBL
                 {
                     // These types do not appear on the errata sheet. Their row and any following
                     // Cluster rows are skipped together, so no number is produced for any of them.
-                    case QuestionSettingEntity.ScoringTypeEnum.NonScoring:
-                    case QuestionSettingEntity.ScoringTypeEnum.ScoringABC:
-                    case QuestionSettingEntity.ScoringTypeEnum.Record:
+                    case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                    case QuestionSettingEntity.ScoringTypeEnum.Skip:
                         // Example: a Record row at 3 followed by Cluster rows 4 and 5 and an
                         // ordinary row at 6 returns 3, so the loop resumes at row 6.
                         row += sameScoringTypeQuestionCount(qEntity.DisplayQuestionSettingDt, row);
@@ -95,7 +95,7 @@ namespace ReportCreatorBL
 
                 switch (scoringTypeEnum)
                 {
-                    case QuestionSettingEntity.ScoringTypeEnum.Cluster:
+                    case QuestionSettingEntity.ScoringTypeEnum.group:
                         sameCount += 1;
                         row += 1;
                         continue;
@@ -197,8 +197,8 @@ namespace ReportCreatorBL
             // named in a later case, such as ScoringLevel, LongSentence and ShortSentence.
             switch (scoringTypeEnum)
             {
-                case QuestionSettingEntity.ScoringTypeEnum.NonScoring:
-                case QuestionSettingEntity.ScoringTypeEnum.ScoringABC:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                     return errataValueList;
 
                 default:
@@ -244,8 +244,7 @@ namespace ReportCreatorBL
 
                 // Each sub-question is marked on its own. An entry that does not parse as a
                 // boolean, including a blank one, is shown as a hyphen.
-                case QuestionSettingEntity.ScoringTypeEnum.ScoringA:
-                case QuestionSettingEntity.ScoringTypeEnum.ScoringB:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                     int i = 0;
                     while (i < questionNamelist.Count)
                     {
@@ -269,7 +268,7 @@ namespace ReportCreatorBL
                     }
                     return errataValueList;
 
-                case QuestionSettingEntity.ScoringTypeEnum.NumberSelection:
+                case QuestionSettingEntity.ScoringTypeEnum.numMark:
 
                     string errataValue = "";
 
@@ -330,11 +329,9 @@ namespace ReportCreatorBL
                     errataValueList.Add(errataValue);
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.AttitudeTable:
-                case QuestionSettingEntity.ScoringTypeEnum.AttitudeSlider:
-                case QuestionSettingEntity.ScoringTypeEnum.AttitudeFreeCells:
-                case QuestionSettingEntity.ScoringTypeEnum.CheckBoxQuestion:
-                case QuestionSettingEntity.ScoringTypeEnum.ExtraScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
 
                     // For these types, null means the entry is not a boolean. A blank entry shows
                     // nothing, and any other text shows △.
@@ -373,9 +370,8 @@ namespace ReportCreatorBL
                     }
                     return errataValueList;
 
-                case QuestionSettingEntity.ScoringTypeEnum.MCAS:
-                case QuestionSettingEntity.ScoringTypeEnum.ScoringWithPartialScore:
-                case QuestionSettingEntity.ScoringTypeEnum.PointSelection:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.numMark:
 
                     // For MCAS, partial score and point selection types, null with a blank entry
                     // shows a hyphen.
@@ -431,7 +427,7 @@ namespace ReportCreatorBL
 
 
                 // Record questions show each sub-question's raw mark value, not a judgement.
-                case QuestionSettingEntity.ScoringTypeEnum.Record:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
 
                     int j = 0;
                     while (j < questionNamelist.Count)
@@ -464,15 +460,14 @@ namespace ReportCreatorBL
             // as a boolean.
             switch (scoringTypeEnum)
             {
-                case QuestionSettingEntity.ScoringTypeEnum.NonScoring:
-                case QuestionSettingEntity.ScoringTypeEnum.ScoringABC:
-                case QuestionSettingEntity.ScoringTypeEnum.Record:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     // Types that are not scored are never counted as correct.
                     return false;
 
-                case QuestionSettingEntity.ScoringTypeEnum.CheckBoxQuestion:
-                case QuestionSettingEntity.ScoringTypeEnum.MCAS:
-                case QuestionSettingEntity.ScoringTypeEnum.PointSelection:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.numMark:
                 default:
                     
                     bool boolCB;
@@ -485,13 +480,10 @@ namespace ReportCreatorBL
                         return null;
                     }
 
-                case QuestionSettingEntity.ScoringTypeEnum.ScoringA:
-                case QuestionSettingEntity.ScoringTypeEnum.ScoringB:
-                case QuestionSettingEntity.ScoringTypeEnum.ScoringLevel:
-                case QuestionSettingEntity.ScoringTypeEnum.ScoringWithPartialScore:
-                case QuestionSettingEntity.ScoringTypeEnum.ExtraScoring:
-                case QuestionSettingEntity.ScoringTypeEnum.LongSentence:
-                case QuestionSettingEntity.ScoringTypeEnum.ShortSentence:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
 
                     // All sub-questions must be true for the set to count. The first false entry
                     // ends the check. A skipped sub-question makes the whole set null, and
@@ -514,7 +506,7 @@ namespace ReportCreatorBL
                     }
                     return correct;
 
-                case QuestionSettingEntity.ScoringTypeEnum.NumberSelection:
+                case QuestionSettingEntity.ScoringTypeEnum.numMark:
                     bool skip_ns = skipColumnNameList.Contains(questionNamelist[0]);
                     if (skip_ns)
                     {
@@ -528,9 +520,8 @@ namespace ReportCreatorBL
                     string correctValue = correctAnswerDt.Rows[0][0].ToString();
                     return errataValue == correctValue;
 
-                case QuestionSettingEntity.ScoringTypeEnum.AttitudeTable:
-                case QuestionSettingEntity.ScoringTypeEnum.AttitudeSlider:
-                case QuestionSettingEntity.ScoringTypeEnum.AttitudeFreeCells:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                     // boolCB is declared in the default section, and C# lets later sections of the
                     // same switch use it.
                     if (bool.TryParse(errataDr[questionNamelist[0]].ToString(), out boolCB))
@@ -1146,24 +1137,16 @@ namespace ReportCreatorBL
 
             switch (scoringTypeEnum)
             {
-                case QuestionSettingEntity.ScoringTypeEnum.NonScoring:
-                case QuestionSettingEntity.ScoringTypeEnum.ScoringABC:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                     return correctAnswerCountList;
 
-                case QuestionSettingEntity.ScoringTypeEnum.ScoringA:
-                case QuestionSettingEntity.ScoringTypeEnum.ScoringB:
-                case QuestionSettingEntity.ScoringTypeEnum.ScoringLevel:
-                case QuestionSettingEntity.ScoringTypeEnum.NumberSelection:
-                case QuestionSettingEntity.ScoringTypeEnum.CheckBoxQuestion:
-                case QuestionSettingEntity.ScoringTypeEnum.MCAS:
-                case QuestionSettingEntity.ScoringTypeEnum.ScoringWithPartialScore:
-                case QuestionSettingEntity.ScoringTypeEnum.PointSelection:
-                case QuestionSettingEntity.ScoringTypeEnum.ExtraScoring:
-                case QuestionSettingEntity.ScoringTypeEnum.LongSentence:
-                case QuestionSettingEntity.ScoringTypeEnum.ShortSentence:
-                case QuestionSettingEntity.ScoringTypeEnum.AttitudeTable:
-                case QuestionSettingEntity.ScoringTypeEnum.AttitudeSlider:
-                case QuestionSettingEntity.ScoringTypeEnum.AttitudeFreeCells:
+                case QuestionSettingEntity.ScoringTypeEnum.numMark:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                 default:
 
                     {

@@ -157,12 +157,12 @@ namespace ReportCreatorBL
             switch (scoringType)
             {
 
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
                     // These single types keep one correct answer, always read from row 0 whatever
                     // the member position.
                     return correctAnswerDt.Rows[0][0].ToString();
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一SPI:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
                     // The member position picks the correct-answer row, so the row order of
                     // correctAnswerDt must follow questionNameList. For a group of three with
                     // answers a, b and c, the cells read "(a", "b" and "c)". A group of one gets
@@ -175,8 +175,7 @@ namespace ReportCreatorBL
                     if (index == 0) c = "(" + c;
                     if (index == questionNameList.Count - 1) c = c + ")";
                     return c;
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二SPI:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二部分点の取り方はリオ:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
                     // This follows the same scheme as the branch above but uses braces. For
                     // example, a group of two shows "{a" and "b}".
                     int index3 = questionNameList.IndexOf(questionName);
@@ -185,7 +184,7 @@ namespace ReportCreatorBL
                     if (index3 == 0) c3 = "{" + c3;
                     if (index3 == questionNameList.Count - 1) c3 = c3 + "}";
                     return c3;
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一部分点の取り方はリオ:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
                     // This follows the same scheme but uses angle brackets 〈 〉.
                     int index4 = questionNameList.IndexOf(questionName);
                     string c4 = correctAnswerDt.Rows[index4][0].ToString();
@@ -193,7 +192,7 @@ namespace ReportCreatorBL
                     if (index4 == 0) c4 = "〈" + c4;
                     if (index4 == questionNameList.Count - 1) c4 = c4 + "〉";
                     return c4;
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き複数択一式:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                     // When the examinee's errata cell parses as true, the examinee's own mark is
                     // shown as the correct answer. When it parses as false, the first
                     // correct-answer row is shown. When it is not "True" or "False", the result is
@@ -209,8 +208,8 @@ namespace ReportCreatorBL
                         return item1;
                     }
                     return correctAnswerDt.Rows[0][0].ToString();
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価複数択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価複数択二式:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                     string c7 = "";
                     // Joins every correct-answer row and then drops the "|" separators. For
                     // example, rows "A|" and "B" give "AB".
@@ -220,7 +219,7 @@ namespace ReportCreatorBL
                     }
                     return c7.Replace("|", "");
 
-                case QuestionSettingEntity.ScoringTypeEnum.模範回答スコアー付き重み付き評価複数択一式:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                     // A true errata cell shows the examinee's mark and a false one shows row 0.
                     // Both have "|" removed.
                     string item2 = markRow[questionName].ToString();
@@ -235,7 +234,7 @@ namespace ReportCreatorBL
                     }
                     return correctAnswerDt.Rows[0][0].ToString().Replace("|", "");
 
-                case QuestionSettingEntity.ScoringTypeEnum.記述式コメント登録式:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     // The cell is the examinee's mark when the errata cell is true, otherwise the
                     // correct-answer row at the member position. It is then bracketed with [ ]
                     // across the group in the same way as the other grouped types.
@@ -259,20 +258,13 @@ namespace ReportCreatorBL
                     if (index5 == 0) c5 = "[" + c5;
                     if (index5 == questionNameList.Count - 1) c5 = c5 + "]";
                     return c5;
-                case QuestionSettingEntity.ScoringTypeEnum.任意項目:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     return ReportItemCreator.AllCorrectAnswerString();
-                case QuestionSettingEntity.ScoringTypeEnum.自由設定イエスノー付き任意項目:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     return ReportItemCreator.AnswerningCorrectAnswersString();
-                case QuestionSettingEntity.ScoringTypeEnum.得点加算はしない_参照項目用:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     return ReportItemCreator.NoMarkString(); ;
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き単一択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き重み付き評価単一択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価単一択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き単一択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択一部分点付き:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択一部分点の取り方はリオ:
-                case QuestionSettingEntity.ScoringTypeEnum.インテリ海:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     // These types print "‐" in place of a correct answer.
                     return "‐";;
                 default:
@@ -356,22 +348,17 @@ namespace ReportCreatorBL
             switch (scoringType)
             {
 
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
                     return correctAnswerDt.Rows[0][0].ToString();
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一SPI:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二SPI:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一部分点の取り方はリオ:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二部分点の取り方はリオ:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択一部分点付き:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択一部分点の取り方はリオ:
-                case QuestionSettingEntity.ScoringTypeEnum.インテリ海:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     int index = questionNameList.IndexOf(questionName);
                     string c = correctAnswerDt.Rows[index][0].ToString();
                     if (c == "") c = ReportItemCreator.AllCorrectAnswerString();
                     return c;
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き複数択一式:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                     // With no mark row for the examinee, the examinee-mark branch is skipped and
                     // the first correct answer is shown.
                     if (markRow != null)
@@ -388,8 +375,8 @@ namespace ReportCreatorBL
                         }
                     }
                     return correctAnswerDt.Rows[0][0].ToString();
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価複数択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価複数択二式:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                     string c7 = "";
                     for (int i = 0; i < correctAnswerDt.Rows.Count; i++)
                     {
@@ -397,7 +384,7 @@ namespace ReportCreatorBL
                     }
                     return c7.Replace("|", "");
 
-                case QuestionSettingEntity.ScoringTypeEnum.模範回答スコアー付き重み付き評価複数択一式:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                     {
                         if (markRow != null)
                         {
@@ -415,7 +402,7 @@ namespace ReportCreatorBL
                         return correctAnswerDt.Rows[0][0].ToString().Replace("|", "");
                     }
 
-                case QuestionSettingEntity.ScoringTypeEnum.記述式コメント登録式:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     int index5 = questionNameList.IndexOf(questionName);
                     string c5 = "";
                     // With no mark row, the correct answer at the member position is used
@@ -444,14 +431,13 @@ namespace ReportCreatorBL
                     }
                     if (c5 == "") c5 = ReportItemCreator.AllCorrectAnswerString();
                     return c5;
-                case QuestionSettingEntity.ScoringTypeEnum.任意項目:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     return "＃";
-                case QuestionSettingEntity.ScoringTypeEnum.自由設定イエスノー付き任意項目:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     return "＊";
-                case QuestionSettingEntity.ScoringTypeEnum.得点加算はしない_参照項目用:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     return ReportItemCreator.NoMarkString(); ;
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き単一択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き単一択二式:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                     {
                         // For these survey types an empty correct answer is shown as "‐" rather
                         // than the all-correct text.
@@ -460,11 +446,9 @@ namespace ReportCreatorBL
                         if (c16 == "") c16 = "‐";
                         return c16;
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き重み付き評価単一択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価単一択二式:
                 // 任意項目得点0 is listed only here and in the later methods. In GetCorrectAnswer it
                 // reaches the default branch and throws.
-                case QuestionSettingEntity.ScoringTypeEnum.任意項目得点0:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     return "‐";;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -544,14 +528,10 @@ namespace ReportCreatorBL
             switch (scoringType)
             {
 
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き単一択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き重み付き評価単一択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価単一択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き単一択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択一部分点付き:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択一部分点の取り方はリオ:
-                case QuestionSettingEntity.ScoringTypeEnum.インテリ海:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     // The score cell may hold a comma list, and only the first entry is shown. For
                     // example, "3,2,1" gives "3" and an empty cell gives "".
                     string item6 = scoreDt.Rows[0][1].ToString();
@@ -643,11 +623,10 @@ namespace ReportCreatorBL
             switch (scoringType)
             {
 
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
                     return scoreDt.Rows[0][1].ToString();
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一SPI:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択一部分点付き:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     {
                         int index = questionNameList.IndexOf(questionName);
                         // Only the first member of the group carries the points, and the other
@@ -662,10 +641,8 @@ namespace ReportCreatorBL
                         if (c == "") c = ReportItemCreator.AllCorrectAnswerString();
                         return "(" + c + ")";
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二SPI:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二部分点の取り方はリオ:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.インテリ海:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     {
                         int index3 = questionNameList.IndexOf(questionName);
                         if (index3 != 0)
@@ -676,8 +653,7 @@ namespace ReportCreatorBL
                         if (c3 == "") c3 = ReportItemCreator.AllCorrectAnswerString();
                         return "{" + c3 + "}";
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一部分点の取り方はリオ:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択一部分点の取り方はリオ:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     {
                         int index4 = questionNameList.IndexOf(questionName);
                         if (index4 != 0)
@@ -688,7 +664,7 @@ namespace ReportCreatorBL
                         if (c4 == "") c4 = ReportItemCreator.AllCorrectAnswerString();
                         return "〈" + c4 + "〉";
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き複数択一式:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                     if (markRow != null)
                     {
                         string item1 = markRow[questionName].ToString();
@@ -704,8 +680,8 @@ namespace ReportCreatorBL
                     }
                     return scoreDt.Rows[0][1].ToString();
 
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価複数択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価複数択二式:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                     // Joins column 1 of every score row with commas and then removes "|". For
                     // example, rows "3", "2" and "1" give "3,2,1".
                     string c7 = scoreDt.Rows[0][1].ToString();
@@ -715,7 +691,7 @@ namespace ReportCreatorBL
                     }
                     return c7.Replace("|", "");
 
-                case QuestionSettingEntity.ScoringTypeEnum.模範回答スコアー付き重み付き評価複数択一式:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                     {
                         if (markRow != null)
                         {
@@ -733,7 +709,7 @@ namespace ReportCreatorBL
                         return scoreDt.Rows[0][1].ToString().Replace("|", "");
                     }
 
-                case QuestionSettingEntity.ScoringTypeEnum.記述式コメント登録式:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     {
                         int index5 = questionNameList.IndexOf(questionName);
                         // The value is shown on the first member only and bracketed [ ] as a
@@ -767,9 +743,7 @@ namespace ReportCreatorBL
                         if (c5 == "") c5 = ReportItemCreator.AllCorrectAnswerString();
                         return "[" + c5 + "]";
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.任意項目:
-                case QuestionSettingEntity.ScoringTypeEnum.自由設定イエスノー付き任意項目:
-                case QuestionSettingEntity.ScoringTypeEnum.得点加算はしない_参照項目用:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     {
                         // The first member shows the points, with an empty value shown as the
                         // all-correct text. The other members return "".
@@ -787,7 +761,7 @@ namespace ReportCreatorBL
                     }
                 // The アンケートスコアー付き単一択二式 case comes before the group below, so the examinee's mark
                 // is considered for it first.
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き単一択二式:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                     {
                         if (markRow != null)
                         {
@@ -817,9 +791,7 @@ namespace ReportCreatorBL
                         }
                         return item17;
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き単一択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き重み付き評価単一択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価単一択二式:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                     string item16 = scoreDt.Rows[0][1].ToString();
                     if (string.IsNullOrEmpty(item16))
                     {
@@ -830,7 +802,7 @@ namespace ReportCreatorBL
                         return item16.Substring(0, item16.IndexOf(','));
                     }
                     return item16;
-                case QuestionSettingEntity.ScoringTypeEnum.任意項目得点0:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     // 任意項目得点0 carries no points and prints "‐".
                     return "‐";
                 default:
@@ -1006,17 +978,12 @@ namespace ReportCreatorBL
             switch (scoringType)
             {
 
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一SPI:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二SPI:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一部分点の取り方はリオ:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二部分点の取り方はリオ:
-                case QuestionSettingEntity.ScoringTypeEnum.記述式コメント登録式:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き複数択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.自由設定イエスノー付き任意項目:
-                case QuestionSettingEntity.ScoringTypeEnum.任意項目:
-                case QuestionSettingEntity.ScoringTypeEnum.得点加算はしない_参照項目用:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     {
                         // A "|" in the mark means more than one choice was marked. This check runs
                         // before the empty check.
@@ -1031,9 +998,8 @@ namespace ReportCreatorBL
                         return markValue;
                         
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価複数択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価複数択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.模範回答スコアー付き重み付き評価複数択一式:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                     {
                         if (string.IsNullOrEmpty(markValue))
                         {
@@ -1044,15 +1010,7 @@ namespace ReportCreatorBL
                         return markValue.Replace("|", "");
 
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き単一択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き重み付き評価単一択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価単一択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き単一択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択一部分点付き:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択一部分点の取り方はリオ:
-                case QuestionSettingEntity.ScoringTypeEnum.インテリ海:
-                case QuestionSettingEntity.ScoringTypeEnum.任意項目得点0:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     {
                         if (string.IsNullOrEmpty(markValue))
                         {
@@ -1160,23 +1118,13 @@ namespace ReportCreatorBL
             switch (scoringType)
             {
 
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一SPI:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一部分点の取り方はリオ:
-                case QuestionSettingEntity.ScoringTypeEnum.記述式コメント登録式:
-                case QuestionSettingEntity.ScoringTypeEnum.任意項目:
-                case QuestionSettingEntity.ScoringTypeEnum.自由設定イエスノー付き任意項目:
-                case QuestionSettingEntity.ScoringTypeEnum.得点加算はしない_参照項目用:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き複数択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き重み付き評価単一択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き単一択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き単一択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価単一択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価複数択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.模範回答スコアー付き重み付き評価複数択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択一部分点付き:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択一部分点の取り方はリオ:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     {
                         // Counts are taken over the whole errata table for the question's group,
                         // not only for this examinee. errataRow and markRow are not used by the
@@ -1194,11 +1142,7 @@ namespace ReportCreatorBL
                         }
                         return rate.ToString();
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二SPI:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二部分点の取り方はリオ:
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価複数択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.インテリ海:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     {
                         // For the two-answer types, partially correct results also count against
                         // the rate. The counts for keys 1 up to cnt1 minus 1 are added to the
@@ -1225,7 +1169,7 @@ namespace ReportCreatorBL
 
                         return rate.ToString();
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.任意項目得点0:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     {
                         // 任意項目得点0 has no rate and prints "‐".
                         return "‐";
@@ -1305,7 +1249,7 @@ namespace ReportCreatorBL
             }
             QuestionSettingEntity.ScoringTypeEnum scoringType = QuestionSettingDsListGetter.GetScoringTypeEnum(ds);
             // 任意項目得点0 never gets the mark. This check comes before errataRow is read.
-            if (scoringType == QuestionSettingEntity.ScoringTypeEnum.任意項目得点0)
+            if (scoringType == QuestionSettingEntity.ScoringTypeEnum.Skip)
             {
                 return false;
             }
@@ -1408,24 +1352,13 @@ namespace ReportCreatorBL
             switch (scoringType)
             {
 
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一SPI:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択一部分点の取り方はリオ:
-                case QuestionSettingEntity.ScoringTypeEnum.記述式コメント登録式:
-                case QuestionSettingEntity.ScoringTypeEnum.任意項目:
-                case QuestionSettingEntity.ScoringTypeEnum.自由設定イエスノー付き任意項目:
-                case QuestionSettingEntity.ScoringTypeEnum.得点加算はしない_参照項目用:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き複数択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き重み付き評価単一択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き単一択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.アンケートスコアー付き単一択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価単一択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価複数択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.模範回答スコアー付き重み付き評価複数択一式:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択一部分点付き:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.エッセイ採点マス目付き単一択一部分点の取り方はリオ:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     {
                         int correctCnt = CorrectAnswerCount.GetCorrectAnswerCount(errataTable, questionNameList, true,scoringType);
                         int missCnt = CorrectAnswerCount.GetCorrectAnswerCount(errataTable, questionNameList, false,scoringType);
@@ -1441,10 +1374,7 @@ namespace ReportCreatorBL
                         }
                         break;
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二SPI:
-                case QuestionSettingEntity.ScoringTypeEnum.単一択二部分点の取り方はリオ:
-                case QuestionSettingEntity.ScoringTypeEnum.重み付き評価複数択二式:
-                case QuestionSettingEntity.ScoringTypeEnum.インテリ海:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     {
                         int cnt1 = questionNameList.Count;
                         int correctCnt1 = CorrectAnswerCount.GetCorrectAnswerCount(errataTable, questionNameList, true,scoringType);
@@ -1468,7 +1398,7 @@ namespace ReportCreatorBL
                         }
                         break;
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.任意項目得点0:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     return false;
                 default:
                     throw new ArgumentOutOfRangeException();

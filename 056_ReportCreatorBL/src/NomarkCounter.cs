@@ -18,30 +18,12 @@ namespace ReportCreatorBL
         {
             switch (scoringtypeEnum)
             {
-                case QuestionSettingEntity.ScoringTypeEnum.SingleChoice:
-                case QuestionSettingEntity.ScoringTypeEnum.SingleChoice_SD:
-                case QuestionSettingEntity.ScoringTypeEnum.SingleChoice_HD:
-                case QuestionSettingEntity.ScoringTypeEnum.SingleChoice_ED:
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleChoice:
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleChoice_SD:
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleChoice_HD:
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleChoice_ED:
-                case QuestionSettingEntity.ScoringTypeEnum.CorrectOnly_Pt:
-                case QuestionSettingEntity.ScoringTypeEnum.MistakeOnly_Pt:
-                case QuestionSettingEntity.ScoringTypeEnum.MarkSingleChoice:
-                case QuestionSettingEntity.ScoringTypeEnum.PickupSingleChoice:
-                case QuestionSettingEntity.ScoringTypeEnum.PickupSingleChoice_SD:
-                case QuestionSettingEntity.ScoringTypeEnum.PickupSingleChoice_HD:
-                case QuestionSettingEntity.ScoringTypeEnum.PickupSingleChoice_ED:
-                case QuestionSettingEntity.ScoringTypeEnum.PickupMultipleChoice:
-                case QuestionSettingEntity.ScoringTypeEnum.PickupMultipleChoice_SD:
-                case QuestionSettingEntity.ScoringTypeEnum.PickupMultipleChoice_HD:
-                case QuestionSettingEntity.ScoringTypeEnum.PickupMultipleChoice_ED:
-                case QuestionSettingEntity.ScoringTypeEnum.MotivationFourChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                     return getNomarkAnswerCount(markValueDt, questionNamelist, questionSettingEntity);
-                case QuestionSettingEntity.ScoringTypeEnum.Raw:
-                case QuestionSettingEntity.ScoringTypeEnum.EssayRaw:
-                case QuestionSettingEntity.ScoringTypeEnum.EssayAnum:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     // マークなし 出力対象外
                     return 0;
                 default:

@@ -228,7 +228,7 @@ namespace ReportCreatorBL
             bool b = false;
             string sheetNum = dataUnitEntity.getSheetNum(dataunitId);
             DataRow r_sheet = sheetInfoEntity.GetSheet(sheetNum);
-            string[] bigQuestionRange = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.Attr_BigQuestion, (int)r_sheet.Field<long>("ID"), "bigQuestion");
+            string[] bigQuestionRange = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.QUESTIONTABLE, (int)r_sheet.Field<long>("ID"), "bigQuestion");
             string questionNameType = dataUnitEntity.GetOptionValue(dataunitId, "questionNameType");
 
             try
@@ -1265,24 +1265,24 @@ namespace ReportCreatorBL
             switch (scoringType)
             {
                 // 択一
-                case QuestionSettingEntity.ScoringTypeEnum.Seiseiku_Normal:
-                case QuestionSettingEntity.ScoringTypeEnum.Seiku_abandoned:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     return correctAnswerDt.Rows[0]["correctAnswer0"].ToString();
 
                 // 全員正解 選択肢なし
-                case QuestionSettingEntity.ScoringTypeEnum.Seiseiku_AllCorrect:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
                     return "全員正解";
 
                 // 解答者全員
-                case QuestionSettingEntity.ScoringTypeEnum.Seiseiku_ExaminerAllCorrect:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
                     return "解答者全員正解";
 
                 // 空欄
-                case QuestionSettingEntity.ScoringTypeEnum.Seiseiku_Kuran:
+                case QuestionSettingEntity.ScoringTypeEnum.blankCorrect:
                     return "空欄正解";
 
                 // 数値記入
-                case QuestionSettingEntity.ScoringTypeEnum.Seiseiku_Suuji:
+                case QuestionSettingEntity.ScoringTypeEnum.numMark:
                     string suujiCorrectAnswer = "";
                     for (int i = 0; i < correctAnswerDt.Columns.Count; i++)
                     {
@@ -1292,8 +1292,8 @@ namespace ReportCreatorBL
                     return suujiCorrectAnswer;
 
                 // 多肢
-                case QuestionSettingEntity.ScoringTypeEnum.Seiseiku_Tashi:
-                case QuestionSettingEntity.ScoringTypeEnum.Seiku_Tashi_Points:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
                     string tashiCorrectAnswer = "";
                     for (int i = 0; i < correctAnswerDt.Rows.Count; i++)
                     {
@@ -1303,10 +1303,7 @@ namespace ReportCreatorBL
                     return tashiCorrectAnswer;
 
                 // 複数択一
-                case QuestionSettingEntity.ScoringTypeEnum.Seiseiku_FukusuuTakuitsu:
-                case QuestionSettingEntity.ScoringTypeEnum.PointSeiku_FukusuuTakuitsu:
-                case QuestionSettingEntity.ScoringTypeEnum.PointSeiku_MultipleChoice:
-                case QuestionSettingEntity.ScoringTypeEnum.PointSeiku_SubscriptNumberMultipleChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
 
                     string fukusuuTakuitsuCorrectAnswer = "";
                     for (int i = 0; i < correctAnswerDt.Rows.Count; i++)
@@ -1320,7 +1317,7 @@ namespace ReportCreatorBL
                     return fukusuuTakuitsuCorrectAnswer;
 
                 // 複数列
-                case QuestionSettingEntity.ScoringTypeEnum.Seiseiku_MultiColumn:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
 
                     string multiColumnCorrectAnswer = "";
                     for (int i = 0; i < correctAnswerDt.Columns.Count; i++)
@@ -1336,7 +1333,7 @@ namespace ReportCreatorBL
                     return multiColumnCorrectAnswer;
 
                 // マーク数
-                case QuestionSettingEntity.ScoringTypeEnum.Seiseiku_MarkNum:
+                case QuestionSettingEntity.ScoringTypeEnum.numMark:
 
                     string markSuuCorrectAnswer = "";
                     for (int i = 0; i < correctAnswerDt.Columns.Count; i++)
@@ -1355,12 +1352,7 @@ namespace ReportCreatorBL
                     return markSuuCorrectAnswer;
 
                 // その他または配点のみ
-                case QuestionSettingEntity.ScoringTypeEnum.Seiseiku_Other:
-                case QuestionSettingEntity.ScoringTypeEnum.Seiseiku_Haiten:
-                case QuestionSettingEntity.ScoringTypeEnum.Seiseiku_UnSlash:
-                case QuestionSettingEntity.ScoringTypeEnum.Seiseiku_UnPeriod:
-                case QuestionSettingEntity.ScoringTypeEnum.Seiseiku_WithNoScoring:
-                case QuestionSettingEntity.ScoringTypeEnum.Seiseiku_SelfScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.markScore:
 
                     string correctAnswer = correctAnswerDt.Rows[0][0].ToString();
                     if (correctAnswer == "") { correctAnswer = "-"; }
@@ -1368,8 +1360,7 @@ namespace ReportCreatorBL
                     return correctAnswer;
 
                 // 無採点
-                case QuestionSettingEntity.ScoringTypeEnum.Seiseiku_WithoutMarking:
-                case QuestionSettingEntity.ScoringTypeEnum.Seiseiku_WithoutMarkingByZallatra:
+                case QuestionSettingEntity.ScoringTypeEnum.normal:
 
                     return "-";
             }

@@ -136,7 +136,7 @@ namespace ReportCreatorBL
             bool retBool = false;
             string sheetNum = dataUnitEntity.getSheetNum(dataunitId);
             DataRow sheetInfoRow = sheetInfoEntity.GetSheet(sheetNum);
-            var bigQuestionRange = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.BigQuestion, (int)sheetInfoRow.Field<long>("ID"), "bigQuestion");
+            var bigQuestionRange = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.QUESTIONTABLE, (int)sheetInfoRow.Field<long>("ID"), "bigQuestion");
             var questionNameTypeOptionName = dataUnitEntity.GetOptionValue(dataunitId, "questionNameType");
             try
             {

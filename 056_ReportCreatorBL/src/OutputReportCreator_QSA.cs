@@ -144,7 +144,7 @@ namespace ReportCreatorBL
             bool result = false;
             string sheetNum = dataUnitEntity.getSheetNum(dataunitId);
             DataRow sheetInfo = sheetInfoEntity.GetSheet(sheetNum);
-            string[] questionIdArray = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Enums.Attribute.設問レベル, (int)sheetInfo.Field<long>("ID"), "bigQuestion");
+            string[] questionIdArray = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Enums.Attribute.QUESTIONTABLE, (int)sheetInfo.Field<long>("ID"), "bigQuestion");
             string questionNameType = dataUnitEntity.GetOptionValue(dataunitId, "questionNameType");
 
                         

@@ -68,7 +68,7 @@ namespace ReportCreatorBL
             var currentSheetRow = sheetInfo.GetSheet(sheetNum);
             // The current sheet must exist; a missing sheet row would fail on the ID field.
             string[] arrayBigQuestionChoices =
-                sheetInfo.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.WHOLE_SHEET, (int)currentSheetRow.Field<long>("ID"), "bigQuestion");
+                sheetInfo.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.Sheet, (int)currentSheetRow.Field<long>("ID"), "bigQuestion");
             if (arrayBigQuestionChoices.Length != 0)
             {
                 isBigQuestionChoice = true;
@@ -179,7 +179,7 @@ namespace ReportCreatorBL
             string sheetNum = resultDataFactory_All.dataunitEntity.getSheetNum(testID);
             var currentSheetRow = sheetInfo.GetSheet(sheetNum);
             string[] arrayBigQuestionChoices =
-                sheetInfo.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.WHOLE_SHEET, (int)currentSheetRow.Field<long>("ID"), "bigQuestion");
+                sheetInfo.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.Sheet, (int)currentSheetRow.Field<long>("ID"), "bigQuestion");
             if (arrayBigQuestionChoices.Length != 0)
             {
                 isBigQuestionChoice = true;
@@ -288,7 +288,7 @@ namespace ReportCreatorBL
             string sheetNum = resultDataFactory_All.dataunitEntity.getSheetNum(testID);
             var currentSheetRow = sheetInfo.GetSheet(sheetNum);
             string[] arrayBigQuestionChoices =
-                sheetInfo.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.WHOLE_SHEET, (int)currentSheetRow.Field<long>("ID"), "bigQuestion");
+                sheetInfo.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.Sheet, (int)currentSheetRow.Field<long>("ID"), "bigQuestion");
             if (arrayBigQuestionChoices.Length != 0)
             {
                 isBigQuestionChoice = true;
@@ -507,17 +507,12 @@ namespace ReportCreatorBL
 
             switch (scoringTypeEnum)
             {
-                case QuestionSettingEntity.ScoringTypeEnum.singleChoice:             // 1問1答
-                case QuestionSettingEntity.ScoringTypeEnum.singleChoice2:            // 1問1答
-                case QuestionSettingEntity.ScoringTypeEnum.singleChoice2_OneByOneN:  // 1問1答
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleChoice_markValue: // 特殊複数解答
-                case QuestionSettingEntity.ScoringTypeEnum.correctAnswer_hensa:      // 正答(偏差値通過)
-                case QuestionSettingEntity.ScoringTypeEnum.LineSpecifiedBigQuestionSingleChoice: // 行指定大問1問1答
-                case QuestionSettingEntity.ScoringTypeEnum.CompleteIn1:              // 全員正解
-                case QuestionSettingEntity.ScoringTypeEnum.TestOut:                  // 答者全員正解
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleChoice_separate:  // 複数解答（分離線あり）
-                case QuestionSettingEntity.ScoringTypeEnum.spaceCheck:               // 空欄正解
-                case QuestionSettingEntity.ScoringTypeEnum.BigQuestionSingleChoice:  // 大問1問1答
+                case QuestionSettingEntity.ScoringTypeEnum.normal:             // 1問1答
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice: // 特殊複数解答
+                case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:              // 全員正解
+                case QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers:                  // 答者全員正解
+                case QuestionSettingEntity.ScoringTypeEnum.blankCorrect:               // 空欄正解
+                case QuestionSettingEntity.ScoringTypeEnum.normal:  // 大問1問1答
 
                     // 正答数
                     int correctAnswerCount = CorrectAnswerCount.GetCorrectAnswerCount(errataDt, questionNameElementList, true, scoringTypeEnum);
@@ -549,12 +544,9 @@ namespace ReportCreatorBL
                     break;
 
 
-                case QuestionSettingEntity.ScoringTypeEnum.descriptivetest:                 // 記述問題
-                case QuestionSettingEntity.ScoringTypeEnum.ABCDescriptivetest:              // ABCDの場合
-                case QuestionSettingEntity.ScoringTypeEnum.ABCDescriptivetestLongLong:      // 拡張記述
-                case QuestionSettingEntity.ScoringTypeEnum.verticalDescriptivetest:         // 縦（記述問題）
-                case QuestionSettingEntity.ScoringTypeEnum.BigQuestionDescriptivetest:      // 大問内記述問題
-                case QuestionSettingEntity.ScoringTypeEnum.BigQuestionMarkDescriptivetest:  // 大問内マーク記述問題
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:                 // 記述問題
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:              // ABCDの場合
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:  // 大問内マーク記述問題
                 //正解数 = 正答数 + 誤答数
                 // 正答数
                 int correctAnswerCountInMultipleChoice = CorrectAnswerCount.GetCorrectAnswerCount(errataDt, questionNameElementList, true, scoringTypeEnum);
@@ -584,8 +576,7 @@ namespace ReportCreatorBL
                 break;
 
                 //複数解答
-                case QuestionSettingEntity.ScoringTypeEnum.multipleChoice2:     // 複数解答
-                case QuestionSettingEntity.ScoringTypeEnum.multipleChoice2_sum: // 複数解答正解数
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice: // 複数解答正解数
 
                     // The number of question-name elements is the number of parts, so
                     // partial-correct levels run from 1 to allCount - 1; the all-correct level is
@@ -662,10 +653,9 @@ namespace ReportCreatorBL
                     }
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.tokubanLoss:         // 総失点記述
                 // These types follow the multiple-answer layout but do not subtract a blank count,
                 // so the incorrect count is taken from the errata data unchanged.
-                case QuestionSettingEntity.ScoringTypeEnum.tokubanLossSingle:   // 総失点記述大問1問1答
+                case QuestionSettingEntity.ScoringTypeEnum.normal:   // 総失点記述大問1問1答
                     //複数の場合と同じ処理
                     int allCount_multipleChoice = questionNameElementList.Count;
 
@@ -729,7 +719,7 @@ namespace ReportCreatorBL
                     }
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.LineSpecifiedMultipleChoiceBigQuestionSingleChoice:  // 行指定複数解答大問1問1答
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:  // 行指定複数解答大問1問1答
 
                     // 正解記号の区切り数
                     var correctAnswerDt_bg = QuestionSettingDsListGetter.GetCorrectAnswerDt(questionDs);
@@ -804,7 +794,7 @@ namespace ReportCreatorBL
                     }
                     break;
 
-            case QuestionSettingEntity.ScoringTypeEnum.ignore:
+            case QuestionSettingEntity.ScoringTypeEnum.Skip:
                 break;
 
             default:
@@ -828,20 +818,20 @@ namespace ReportCreatorBL
 
             switch (scoringTypeEnum)
             {
-                case QuestionSettingEntity.ScoringTypeEnum.singleChoice:            // 1問1答
-                case QuestionSettingEntity.ScoringTypeEnum.BigQuestionSingleChoice: // 大問1問1答
+                case QuestionSettingEntity.ScoringTypeEnum.normal:            // 1問1答
+                case QuestionSettingEntity.ScoringTypeEnum.normal: // 大問1問1答
                     returnValue = correctAnswerDt.Rows[0]["correctAnswer0"].ToString();
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.CompleteIn1:             // 全員正解
+                case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:             // 全員正解
                     returnValue = "全員正解";
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.TestOut:                 // 答者全員正解
+                case QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers:                 // 答者全員正解
                     returnValue = "解答者全員正解";
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.spaceCheck:              // 空欄正解
+                case QuestionSettingEntity.ScoringTypeEnum.blankCorrect:              // 空欄正解
                     returnValue = "空欄正解";
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.correctAnswer_hensa:     // 正答(偏差値通過)
+                case QuestionSettingEntity.ScoringTypeEnum.normal:     // 正答(偏差値通過)
                     var hensaCorrectAnswer = "";
                     // For this type every correct-answer column of the first row is concatenated
                     // without a separator.
@@ -851,8 +841,7 @@ namespace ReportCreatorBL
                     }
                     returnValue = hensaCorrectAnswer;
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.LineSpecifiedBigQuestionSingleChoice:                // 行指定大問1問1答
-                case QuestionSettingEntity.ScoringTypeEnum.LineSpecifiedMultipleChoiceBigQuestionSingleChoice:  // 行指定複数解答大問1問1答
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:  // 行指定複数解答大問1問1答
                     var lineSpecified = "";
                     for (int i = 0; i < correctAnswerDt.Rows.Count; i++)
                     {
@@ -860,10 +849,7 @@ namespace ReportCreatorBL
                     }
                     returnValue = lineSpecified;
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.singleChoice2:           // 1問1答
-                case QuestionSettingEntity.ScoringTypeEnum.multipleChoice2:         // 複数解答
-                case QuestionSettingEntity.ScoringTypeEnum.singleChoice2_OneByOneN: // 1問1答
-                case QuestionSettingEntity.ScoringTypeEnum.multipleChoice2_sum:     // 複数解答正解数
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:     // 複数解答正解数
                     var multipleChoice = "";
                     for (int i = 0; i < correctAnswerDt.Rows.Count; i++)
                     {
@@ -878,7 +864,7 @@ namespace ReportCreatorBL
                     returnValue = multipleChoice;
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleChoice_separate:  // 複数解答（分離線あり）
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:  // 複数解答（分離線あり）
                     var multipleChoice_separate = "";
                     for (int i = 0; i < correctAnswerDt.Columns.Count; i++)
                     {
@@ -890,7 +876,7 @@ namespace ReportCreatorBL
                     returnValue = multipleChoice_separate;
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.MultipleChoice_markValue:    // 特殊複数解答
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:    // 特殊複数解答
                     var abcDealer = "";
                     for (int i = 0; i < correctAnswerDt.Columns.Count; i++)
                     {
@@ -904,12 +890,8 @@ namespace ReportCreatorBL
                    returnValue = abcDealer;
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.descriptivetest:                 // 記述問題
-                case QuestionSettingEntity.ScoringTypeEnum.verticalDescriptivetest:         // 縦（記述問題）
-                case QuestionSettingEntity.ScoringTypeEnum.BigQuestionDescriptivetest:      // 大問内記述問題
-                case QuestionSettingEntity.ScoringTypeEnum.tokubanLoss:                     // 総失点記述
-                case QuestionSettingEntity.ScoringTypeEnum.BigQuestionMarkDescriptivetest:  // 大問内マーク記述問題
-                case QuestionSettingEntity.ScoringTypeEnum.tokubanLossSingle:               // 総失点記述大問1問1答
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:                 // 記述問題
+                case QuestionSettingEntity.ScoringTypeEnum.normal:               // 総失点記述大問1問1答
                     // An empty correct-answer cell is shown as "-".
                     var descriptivetestChoiceNumber = correctAnswerDt.Rows[0][0].ToString();
                     if (descriptivetestChoiceNumber == "")
@@ -917,9 +899,8 @@ namespace ReportCreatorBL
                     returnValue = descriptivetestChoiceNumber;
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.ABCDescriptivetest:              // ABCDの場合
-                case QuestionSettingEntity.ScoringTypeEnum.ABCDescriptivetestLongLong:      // 拡張記述
-                case QuestionSettingEntity.ScoringTypeEnum.ignore:                          // 集計しない
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:              // ABCDの場合
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:                          // 集計しない
                     returnValue = "-";
                     break;
 

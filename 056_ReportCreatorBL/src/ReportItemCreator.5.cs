@@ -500,22 +500,13 @@ namespace ReportCreatorBL
                 switch (scoreType)
                 {
                     // Empty and MarkSheetOtherColumn questions contribute no names at all.
-                    case QuestionSettingEntity.ScoringTypeEnum.Empty:
-                    case QuestionSettingEntity.ScoringTypeEnum.MarkSheetOtherColumn:
+                    case QuestionSettingEntity.ScoringTypeEnum.none:
+                    case QuestionSettingEntity.ScoringTypeEnum.normal:
                         {
                             return questionNameList;
                         }
-                    case QuestionSettingEntity.ScoringTypeEnum.FillIn:
-                    case QuestionSettingEntity.ScoringTypeEnum.MarkSheetTout:
-                    case QuestionSettingEntity.ScoringTypeEnum.MultiChoice:
-                    case QuestionSettingEntity.ScoringTypeEnum.MultiFillIn:
-                    case QuestionSettingEntity.ScoringTypeEnum.OneChoice:
-                    case QuestionSettingEntity.ScoringTypeEnum.Paragraph:
-                    case QuestionSettingEntity.ScoringTypeEnum.Sentence:
-                    case QuestionSettingEntity.ScoringTypeEnum.Short:
-                    case QuestionSettingEntity.ScoringTypeEnum.WriteSentence:
-                    case QuestionSettingEntity.ScoringTypeEnum.WriteShort:
-                    case QuestionSettingEntity.ScoringTypeEnum.WriteText:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
                     // Every other scoring type, including any not listed, takes its own name plus
                     // trailing free-input names.
                     default:
@@ -531,7 +522,7 @@ namespace ReportCreatorBL
                                 DataRow wkTargetDR = qse.DisplayQuestionSettingDt.Rows[wkQuestestionNumber - 1];
                                 string wkQname = wkTargetDR[QuestionSettingEntity.GetColumnName_displayTable_QuestionName()].ToString();
                                 QuestionSettingEntity.ScoringTypeEnum wkScoreType = (QuestionSettingEntity.ScoringTypeEnum)int.Parse(wkTargetDR[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
-                                if (wkScoreType == QuestionSettingEntity.ScoringTypeEnum.FreeInputArea)
+                                if (wkScoreType == QuestionSettingEntity.ScoringTypeEnum.Skip)
                                 {
                                     questionNameList.Add(wkQname);
                                     wkQuestestionNumber += 1;

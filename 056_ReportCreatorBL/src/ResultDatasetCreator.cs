@@ -233,11 +233,11 @@ namespace ReportCreatorBL
                             displayScannedDataTable = report.getDisplayTable_addCellValue(DAitemID, namelistResolvedDataunitId, sheetType);
 
                             //Boolean型だった場合に、0-1を〇-◇に直す
-                            var ReadTypeDT = report.getMarkCategory_ReadType(DAitemID, (int)ReadType.BOOLEAN);
+                            var ReadTypeDT = report.getMarkCategory_ReadType(DAitemID, (int)ReadType.markArea);
 
                             if ((ReadTypeDT != null) && (ReadTypeDT.Rows.Count > 0))
                             {
-                                CellValueConverter converter = CellValueConverterFactory.NewCellValueConverter(ReadType.BOOLEAN);
+                                CellValueConverter converter = CellValueConverterFactory.NewCellValueConverter(ReadType.markArea);
                                 foreach (DataRow ReadTypeRaw in ReadTypeDT.Rows)
                                 {
                                     var columnName = ReadTypeRaw.Field<string>("displayName");

@@ -521,7 +521,7 @@ namespace DigitalScoring
             // Remembers the scoring type of the last question handled by the classified and
             // related branches. The Excel記述 case reads it, so question order in questionNamelist
             // matters.
-            QuestionSettingEntity.ScoringTypeEnum scoringType = QuestionSettingEntity.ScoringTypeEnum.None;
+            QuestionSettingEntity.ScoringTypeEnum scoringType = QuestionSettingEntity.ScoringTypeEnum.none;
 
             foreach (string questionName in questionNamelist)
             {
@@ -537,9 +537,8 @@ namespace DigitalScoring
 
                     switch (scoringType2)
                     {
-                        case QuestionSettingEntity.ScoringTypeEnum.Calc10_PartialCalc:
-                        case QuestionSettingEntity.ScoringTypeEnum.Calc10_PartialEachCalc:
-                        case QuestionSettingEntity.ScoringTypeEnum.Calc10_ManualPoint:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                             {
                                 // Uses only the first comma-separated allocation. For "5,3" the
                                 // correct score is 5. An empty score string makes decimal.Parse
@@ -582,11 +581,7 @@ namespace DigitalScoring
                                 break;
                             }
 
-                        case QuestionSettingEntity.ScoringTypeEnum.Calc10_ClassifiedCalc:
-                        case QuestionSettingEntity.ScoringTypeEnum.Calc10_PartialClassifiedCalc:
-                        case QuestionSettingEntity.ScoringTypeEnum.Calc10JHSAlphabet:
-                        case QuestionSettingEntity.ScoringTypeEnum.Calc10JHSNihongo:
-                        case QuestionSettingEntity.ScoringTypeEnum.Calc10_PartialFix:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                             {
                                 List<DataSet> questionSettingDsList = new QuestionSettingDsListGetter().GetQuestionSettingDsList(settingDt, entity.GetQuestionCategoryNameList());
                                 DataSet scoreCalcEntity = null;
@@ -637,13 +632,8 @@ namespace DigitalScoring
                                 break;
                             }
 
-                        case QuestionSettingEntity.ScoringTypeEnum.DelimitDifferentScore:
-                        case QuestionSettingEntity.ScoringTypeEnum.ManualPointClassifiedCalc:
-                        case QuestionSettingEntity.ScoringTypeEnum.PartialManualPointClassifiedCalc:
-                        case QuestionSettingEntity.ScoringTypeEnum.PartialCalc:
-                        case QuestionSettingEntity.ScoringTypeEnum.MatchCalc:
-                        case QuestionSettingEntity.ScoringTypeEnum.Hanso1JHSKanji:
-                        case QuestionSettingEntity.ScoringTypeEnum.MonbukagakusyoSonota:
+                        case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                        case QuestionSettingEntity.ScoringTypeEnum.Skip:
                             {
                                 List<DataSet> questionSettingDsList = new QuestionSettingDsListGetter().GetQuestionSettingDsList(settingDt, entity.GetQuestionCategoryNameList());
                                 DataSet scoreCalcEntity = null;
@@ -690,9 +680,8 @@ namespace DigitalScoring
                                 break;
                             }
 
-                        case QuestionSettingEntity.ScoringTypeEnum.None:
-                        case QuestionSettingEntity.ScoringTypeEnum.KanginHoshu:
-                        case QuestionSettingEntity.ScoringTypeEnum.Kogaku2ChumonPartialSono:
+                        case QuestionSettingEntity.ScoringTypeEnum.none:
+                        case QuestionSettingEntity.ScoringTypeEnum.Skip:
                             {
                                 // These scoring types give no per-question score here, so the
                                 // cells are blanked.
@@ -704,11 +693,11 @@ namespace DigitalScoring
                                 scoringType = scoringType2;
                                 break;
                             }
-                        case QuestionSettingEntity.ScoringTypeEnum.Excel記述:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                             {
                                 //採点結果と同じような最小押しバッグ得点を表示するための処理
-                                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.PartialManualPointClassifiedCalc
-                                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.ManualPointClassifiedCalc)
+                                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
+                                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser)
                                 {
                                     List<DataSet> questionSettingDsList = new QuestionSettingDsListGetter().GetQuestionSettingDsList(settingDt, entity.GetQuestionCategoryNameList());
                                     DataSet scoreCalcEntity = null;

@@ -40,7 +40,7 @@ namespace DigiRakuBL
             try
             {
                 //状態を取り込み中にする
-                WorkingUserForDigitalScoring.UpdateOnlineSetUserIDWorkingState(ssDbConnectionString, BaseDAO.DBType.SQLite, importFolderID, WorkingStateOnline.Importing, dataUnitID);
+                WorkingUserForDigitalScoring.UpdateOnlineSetUserIDWorkingState(ssDbConnectionString, BaseDAO.DBType.SQLite, importFolderID, WorkingStateOnline.onlineMerging, dataUnitID);
                 //バックアップ
                 string backupFolderPath = System.IO.Path.Combine(work_directoryPath, "backup");
                 Directory.CreateDirectory(backupFolderPath);
@@ -130,7 +130,7 @@ namespace DigiRakuBL
                     // The working state goes back to Idle whether or not the import succeeded.
                     // Errors here are only logged, so they never replace an exception already
                     // raised by the import.
-                    WorkingUserForDigitalScoring.UpdateOnlineSetUserIDWorkingState(ssDbConnectionString, BaseDAO.DBType.SQLite, importFolderID, WorkingStateOnline.Idle, dataUnitID);
+                    WorkingUserForDigitalScoring.UpdateOnlineSetUserIDWorkingState(ssDbConnectionString, BaseDAO.DBType.SQLite, importFolderID, WorkingStateOnline.exit, dataUnitID);
                     //作業フォルダを削除
                     Microsoft.VisualBasic.FileIO.FileSystem.DeleteDirectory(work_directoryPath, Microsoft.VisualBasic.FileIO.UIOption.OnlyErrorDialogs, Microsoft.VisualBasic.FileIO.RecycleOption.DeletePermanently);
 

@@ -69,7 +69,7 @@ namespace DigiRakuBL
             if (!string.IsNullOrEmpty(scoreStr))
             {
                 //配点からの減点方式で×だけの場合は不正解の区分を使用
-                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.AllotMentAndCountUse && scoreStr == "×")
+                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_PluralMarkChoice && scoreStr == "×")
                 {
                     // A bare "×" in deduction mode stands for one use of the incorrect criterion.
                     // First() throws if no row has that text.
@@ -115,12 +115,12 @@ namespace DigiRakuBL
             decimal result;
             switch (scoringType)
             {
-                case QuestionSettingEntity.ScoringTypeEnum.JudgeAndCountUse:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     // Score is stored as a string. Scores 2 and -1 used twice and once give 2*2 +
                     // (-1)*1 = 3.
                     result = scoringCriteriaCountTable.AsEnumerable().Sum(r => Convert.ToDecimal(r.Field<string>("Score")) * r.Field<decimal>("Count"));
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.AllotMentAndCountUse:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_PluralMarkChoice:
                     result = allotment;
                     // Deductions apply to the allotment. Allotment 5 with a -2 criterion used
                     // twice gives 5 - 4 = 1.
@@ -208,7 +208,7 @@ namespace DigiRakuBL
 
             switch (scoringType)
             {
-                case QuestionSettingEntity.ScoringTypeEnum.JudgeAndCountUse:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     //正得点がひとつだけ押されている状態にする
                     foreach (DataRow row in table.Rows)
                     {
@@ -226,7 +226,7 @@ namespace DigiRakuBL
                 }
 
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.AllotMentAndCountUse:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_PluralMarkChoice:
                     //全部0になる
                     foreach (DataRow row in table.Rows)
                     {
@@ -255,7 +255,7 @@ namespace DigiRakuBL
             DataTable table = CreateScoringCriteriaCountTable(scoreStr, scoringCriteriaTable, scoringType);
             switch (scoringType)
             {
-                case QuestionSettingEntity.ScoringTypeEnum.JudgeAndCountUse:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     //正得点を押されていない状態にする
                     foreach (DataRow row in table.Rows)
                     {
@@ -266,7 +266,7 @@ namespace DigiRakuBL
                     }
 
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.AllotMentAndCountUse:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_PluralMarkChoice:
                     //不正解の区分を1にする
                     foreach (DataRow row in table.Rows)
                     {

@@ -164,7 +164,7 @@ namespace DigiRakuBL
                         MergeTableItem? item2 = item;
                         // Only cells with no merge error are written back. Conflicting cells keep
                         // their stored rows until an adopted value is chosen.
-                        if ((item2 != null) && ((int)(item.Value.mergeError) == (int)(Enums.MergeErrorEnum.None)))
+                        if ((item2 != null) && ((int)(item.Value.mergeError) == (int)(Enums.MergeErrorEnum.NoError)))
                         {
                             string userSerialNumber = row["userSerialNumber"].ToString();
                             foreach (IndividualCellValueItem merged_someoneItem in item.Value.individualCellValueItemList)
@@ -340,7 +340,7 @@ namespace DigiRakuBL
                     // kept. The conflict counter may rise more than once for the same cell.
                     if (adoptedNum >= 2)
                     {
-                        mergeError |= Enums.MergeErrorEnum.SixnoZaflict;
+                        mergeError |= Enums.MergeErrorEnum.Conflict;
                         ++errorCount_Conflict;
                     }
                 }
@@ -377,7 +377,7 @@ namespace DigiRakuBL
 
                         if (adoptedNum >= 2)
                         {
-                            mergeError |= Enums.MergeErrorEnum.SixnoZaflict;
+                            mergeError |= Enums.MergeErrorEnum.Conflict;
                             ++errorCount_Conflict;
                         }
                     }
@@ -387,7 +387,7 @@ namespace DigiRakuBL
             // Flags are written only when there is no conflict. adoptedComplete is set only when
             // the administrator row is non-null, so the writes to that row are reached only with a
             // row present.
-            if ((mergeError & Enums.MergeErrorEnum.SixnoZaflict) == 0)
+            if ((mergeError & Enums.MergeErrorEnum.Conflict) == 0)
             {
                 bool merged2 = false;
                 if (adoptedComplete)
@@ -503,11 +503,11 @@ namespace DigiRakuBL
                     {
                         // A scorer self-conflict takes priority over a score conflict. Green wins
                         // over yellow when both flags are set.
-                        if ((cell.mergeError & Enums.MergeErrorEnum.ScorerHimselfConflict) != 0)
+                        if ((cell.mergeError & Enums.MergeErrorEnum.Conflict) != 0)
                         {
                             return Colors.Green;
                         }
-                        if ((cell.mergeError & Enums.MergeErrorEnum.SixnoZaflict) != 0)
+                        if ((cell.mergeError & Enums.MergeErrorEnum.Conflict) != 0)
                         {
                             return Colors.Yellow;
                         }
@@ -598,7 +598,7 @@ namespace DigiRakuBL
                 MergeTableItem mergeTableItem = (MergeTableItem)scoringMergeTable.Rows[rowIndex][columnName];
                 // The error is cleared on the copy only. It reaches the table when the copy is
                 // stored back below.
-                mergeTableItem.mergeError = Enums.MergeErrorEnum.None;//エラー消し
+                mergeTableItem.mergeError = Enums.MergeErrorEnum.NoError;//エラー消し
 
                 DataRow individualCellValueAdminRow = null;
                 bool isAdopted = false;
@@ -650,10 +650,10 @@ namespace DigiRakuBL
                         // accepted only when everything is already merged and one value is
                         // adopted. Otherwise an exception is thrown before the table or entity is
                         // updated.
-                        if ((scoringType == QuestionSettingEntity.ScoringTypeEnum.KdOutScore) || (scoringType == QuestionSettingEntity.ScoringTypeEnum.KdPatiScore) || (scoringType == QuestionSettingEntity.ScoringTypeEnum.KdAddScore)
-                            || (scoringType == QuestionSettingEntity.ScoringTypeEnum.KdAddScoreUser)
-                            || (scoringType == QuestionSettingEntity.ScoringTypeEnum.KdPatiScoreAll) || (scoringType == QuestionSettingEntity.ScoringTypeEnum.PatiScoreUser) || (scoringType == QuestionSettingEntity.ScoringTypeEnum.PatiScoreUser2)
-                            || (scoringType == QuestionSettingEntity.ScoringTypeEnum.KdPatiScoreUser))
+                        if ((scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser) || (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser) || (scoringType == QuestionSettingEntity.ScoringTypeEnum.pointAddition)
+                            || (scoringType == QuestionSettingEntity.ScoringTypeEnum.pointAddition)
+                            || (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser) || (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser) || (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser)
+                            || (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser))
                         {
                             //取り消し線、○、×、-（マーク組み入れ済み）の場合
                             if (!allMerged || !isAdopted)
@@ -729,7 +729,7 @@ namespace DigiRakuBL
 
                 string SaveImageFileDirectoryPath =
                     new SheetSaveDirectoryPathCreatorForScoring().CreateSaveImageFileDirectoryPath(
-                        imageFileRow, currentSaveDirectoryPath, scannedDataEntity, Enums.ReadErrorType.None,
+                        imageFileRow, currentSaveDirectoryPath, scannedDataEntity, Enums.ReadErrorType.NoError,
                         SheetSaveDirectoryPathCreator.FileType.ForImage);
 
                 string fileName = Path.Combine(SaveImageFileDirectoryPath, imageFileRow["fileName"].ToString());
@@ -812,7 +812,7 @@ namespace DigiRakuBL
             #region 画像情報の取得
             string SaveImageFileDirectoryPath =
                         new SheetSaveDirectoryPathCreatorForScoring().CreateSaveImageFileDirectoryPath(
-                            answerFileNameData, currentSaveDirectoryPath, scannedDataEntity, Enums.ReadErrorType.None,
+                            answerFileNameData, currentSaveDirectoryPath, scannedDataEntity, Enums.ReadErrorType.NoError,
                             SheetSaveDirectoryPathCreator.FileType.ForImage);
             var fileName = Path.Combine(SaveImageFileDirectoryPath, answerFileNameData.Field<string>("fileName"));
 
@@ -935,8 +935,8 @@ namespace DigiRakuBL
                             MergeTableItem cell = (MergeTableItem)scoringMergeTable.Rows[rowIndex][columnName];
                             if (cell.individualCellValueItemList.Count > 0)
                             {
-                                if ((cell.mergeError & Enums.MergeErrorEnum.ScorerHimselfConflict) != 0 ||
-                                    (cell.mergeError & Enums.MergeErrorEnum.SixnoZaflict) != 0)
+                                if ((cell.mergeError & Enums.MergeErrorEnum.Conflict) != 0 ||
+                                    (cell.mergeError & Enums.MergeErrorEnum.Conflict) != 0)
                                 {
                                     Tuple<int, int> item = new Tuple<int, int>(rowIndex, columnIndex);
                                     list.Add(item);

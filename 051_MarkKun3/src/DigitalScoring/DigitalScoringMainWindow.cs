@@ -626,7 +626,7 @@ namespace DigitalScoring
             MarkKun3.DigitalScoringMainWindowModel.SetUcFolderButtonsEnabled(settingConnectionString, this.ucFolder);
 
             // 作業状況設定
-            WorkingUserForDigitalScoring.UpdateWorkingState(settingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingState.Selecting);
+            WorkingUserForDigitalScoring.UpdateWorkingState(settingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingState.waitingMainWindow);
             // This flag tells closing and folder changes that an online working state exists and
             // must be removed.
             setWorkingState = true;
@@ -849,7 +849,7 @@ namespace DigitalScoring
             }
 
             // 作業状況設定
-            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingState.Scoring, dataUnitID);
+            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingState.scoring, dataUnitID);
 
             Definition.DownloadDataEntity_GGLCLSRM downloadDataEntity_GGLCLSRM = null;
             try
@@ -904,7 +904,7 @@ namespace DigitalScoring
                     string[] preSheetType = { w.dataunitEntity.GetOptionValue(selectItem.id, "SheetType") };
                     Definition.SheetInfoEntity preSheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, preSheetType, Core.BaseDAO.DBType.SQLite);
                     Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, selectItem.id, preSheetInfoEntity, preSheetType[0], Core.BaseDAO.DBType.SQLite);
-                    ConvertPreScorerTableToScorerSetting(w.settingConnectionString, selectItem.id, preQuestionSetting_Entity, Definition.Enums.WorkingState.Scoring);
+                    ConvertPreScorerTableToScorerSetting(w.settingConnectionString, selectItem.id, preQuestionSetting_Entity, Definition.Enums.WorkingState.scoring);
                 }
             }
 
@@ -997,7 +997,7 @@ namespace DigitalScoring
                 }
 
                 // 作業状況設定
-                WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingState.Selecting);
+                WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingState.waitingMainWindow);
             }
         }
 
@@ -1008,7 +1008,7 @@ namespace DigitalScoring
                 // DB変更　セットする
                 w.settingConnectionString = MarkKun3.MainModel.SetScannedDataConnectionString(w.rootSaveDirectoryPath);
                 w.dataunitEntity = new Definition.DataunitEntity(MarkKun3.MainModel.SetScannedDataConnectionString(w.rootSaveDirectoryPath), Core.BaseDAO.DBType.SQLite);
-                WorkingUserForDigitalScoring.UpdateOnlineWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingStateOnline.Selecting, testId);
+                WorkingUserForDigitalScoring.UpdateOnlineWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingStateOnline.exit, testId);
             }
         }
 
@@ -1777,7 +1777,7 @@ namespace DigitalScoring
                 return;
             }
 
-            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.Scoring, dataUnitID);
+            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.scoring, dataUnitID);
 
             Definition.DownloadDataEntity_GGLCLSRM downloadDataEntity_GGLCLSRM = null;
             try
@@ -1823,7 +1823,7 @@ namespace DigitalScoring
             string[] sheetType = { w.dataunitEntity.GetOptionValue(selectItem.id, "SheetType") };
             Definition.SheetInfoEntity sheetinfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, sheetType, Core.BaseDAO.DBType.SQLite);
             Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, selectItem.id, sheetinfoEntity, sheetType[0], Core.BaseDAO.DBType.SQLite);
-            ConvertPreScorerTableToScorerSetting(w.settingConnectionString, selectItem.id, preQuestionSetting_Entity, Definition.Enums.WorkingState.Scoring);
+            ConvertPreScorerTableToScorerSetting(w.settingConnectionString, selectItem.id, preQuestionSetting_Entity, Definition.Enums.WorkingState.scoring);
 
             if (!MarkKun3.MainModel.CheckUserCorrectableTest(w.dataunitEntity.ConnectionString, selectItem.id))
             {
@@ -1893,7 +1893,7 @@ namespace DigitalScoring
                 {
                     ReturnConnectionString(w, dataUnitID);
                 }
-                WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingState.Selecting);
+                WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingState.waitingMainWindow);
             }
         }
 
@@ -1917,7 +1917,7 @@ namespace DigitalScoring
                 onlineMergDataCheckAndMerge(dataUnitID, w);
             }
 
-            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.SetScorer, dataUnitID);
+            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.preScorerSetting, dataUnitID);
 
             //採点コンテロールの設定
             MarkKun3.MainWindow.RegistNamelistProperties(selectItem, w);
@@ -1955,7 +1955,7 @@ namespace DigitalScoring
                     return;
                 }
 
-                ConvertPreScorerTableToScorerSetting(w.settingConnectionString, selectItem.id, preQuestionSetting_Entity, Definition.Enums.WorkingState.SetScorer);
+                ConvertPreScorerTableToScorerSetting(w.settingConnectionString, selectItem.id, preQuestionSetting_Entity, Definition.Enums.WorkingState.preScorerSetting);
 
                 DigiRakuUI.WindowSetScorer wss = new DigiRakuUI.WindowSetScorer(w.settingConnectionString, selectItem.id);
                 wss.Owner = w;
@@ -1964,7 +1964,7 @@ namespace DigitalScoring
                 w.SetStatusOfTest(selectItem);
 
                 // 作業状況設定
-                WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingState.Selecting);
+                WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingState.waitingMainWindow);
             }
 
             // バックアップ
@@ -1991,7 +1991,7 @@ namespace DigitalScoring
             }
 
             if (!checkExistsPreScorerSetting(w.SettingConnectionString, dataUnitID)) { return; }
-            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.Scoring, dataUnitID);
+            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.scoring, dataUnitID);
 
             //採点コンテロールの設定
             MarkKun3.MainWindow.RegistNamelistProperties(test, w);
@@ -2041,7 +2041,7 @@ namespace DigitalScoring
 
             Definition.SheetInfoEntity sheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(sheetInfoConnectionString, customSheetDirectoryPath, sheetTypes, Core.BaseDAO.DBType.SQLite);
             Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, test.id, sheetInfoEntity, sheetTypes[0], Core.BaseDAO.DBType.SQLite);
-            ConvertPreScorerTableToScorerSetting(w.settingConnectionString, test.id, preQuestionSetting_Entity, Definition.Enums.WorkingState.Scoring);
+            ConvertPreScorerTableToScorerSetting(w.settingConnectionString, test.id, preQuestionSetting_Entity, Definition.Enums.WorkingState.scoring);
 
             var useDistributedScoring = DigitalScoringIF.CheckUseDistributedScoring(w.settingConnectionString, dataUnitID);
             if (useDistributedScoring == true || useDistributedScoring == null)
@@ -2087,7 +2087,7 @@ namespace DigitalScoring
 
             w.SetStatusOfTest(test);
 
-            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.Selecting);
+            WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.waitingMainWindow);
         }
 
         protected override void SelectionChanged(object sender, RoutedPropertyChangedEventArgs<Object> e)
@@ -2217,11 +2217,11 @@ namespace DigitalScoring
                 {
                     return;
                 }
-                WorkingUserForDigitalScoring.UpdateWorkingState(this.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.SetScorer, dataUnitID);
+                WorkingUserForDigitalScoring.UpdateWorkingState(this.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.preScorerSetting, dataUnitID);
                 base.QuestionSetting_Click(sender, e);
                 // If the base handler throws, the state is left as SetScorer, because the reset is
                 // not in a finally.
-                WorkingUserForDigitalScoring.UpdateWorkingState(this.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.Selecting);
+                WorkingUserForDigitalScoring.UpdateWorkingState(this.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.waitingMainWindow);
             }
             catch (Exception ex)
             {
@@ -2249,9 +2249,9 @@ namespace DigitalScoring
                 {
                     return;
                 }
-                WorkingUserForDigitalScoring.UpdateWorkingState(this.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.Reading, dataUnitID);
+                WorkingUserForDigitalScoring.UpdateWorkingState(this.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.sheetReading, dataUnitID);
                 base.ReadSheet_Click(sender, e);
-                WorkingUserForDigitalScoring.UpdateWorkingState(this.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.Selecting);
+                WorkingUserForDigitalScoring.UpdateWorkingState(this.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.waitingMainWindow);
             }
             catch (Exception ex)
             {
@@ -2935,7 +2935,7 @@ namespace DigitalScoring
             if (WorkingUserForDigitalScoring.CheckSubUserAndNotOfflineScoring(w.license, MarkKun3.DigitalScoringMainWindowModel.OnlineOrOffline))
             {
                 // PP分散採点対応
-                long onlineWorkingStateId = WorkingUserForDigitalScoring.UpdateOnlineWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingStateOnline.Scoring, testId);
+                long onlineWorkingStateId = WorkingUserForDigitalScoring.UpdateOnlineWorkingState(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), Definition.Enums.WorkingStateOnline.onlineScoringGraded, testId);
                 // The padding width must match the one in onlineMergDataCheckAndMerge: 5 digits,
                 // or 7 under LicenseForPP. For example, test 12 with state id 3 under LicenseForPP
                 // gives "12_0000003".
@@ -3015,7 +3015,7 @@ namespace DigitalScoring
         /// <param name="testId"></param>
         /// <param name="questionSettingEntity"></param>
         /// <param name="workingState"></param>
-        private static void ConvertPreScorerTableToScorerSetting(string settingConnectionString, long testId, Definition.QuestionSetting.QuestionSettingEntity questionSettingEntity, Definition.Enums.WorkingState workingState = global::Definition.Enums.WorkingState.Selecting)
+        private static void ConvertPreScorerTableToScorerSetting(string settingConnectionString, long testId, Definition.QuestionSetting.QuestionSettingEntity questionSettingEntity, Definition.Enums.WorkingState workingState = global::Definition.Enums.WorkingState.waitingMainWindow)
         {
             using (Core.FormLoadingRing formLoading =
                 new Core.FormLoadingRing((sender2, e2) =>
@@ -3031,7 +3031,7 @@ namespace DigitalScoring
                             if (preScorerDataTable.Rows.Count > 0)
                             {
                                 // 作業状況更新
-                                WorkingUserForDigitalScoring.UpdateWorkingState(settingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.ConvertingPreScorerTable, testId);
+                                WorkingUserForDigitalScoring.UpdateWorkingState(settingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), global::Definition.Enums.WorkingState.preScorerSetting, testId);
                                 DigiRakuIF.ScorerIF scorerIF = new DigiRakuIF.ScorerIF(settingConnectionString, testId);
                                 DataTable convertedAdvancedScorerDataTable = scorerIF.PreScorerSettingConvertToScorerSetting(questionSettingEntity);
 

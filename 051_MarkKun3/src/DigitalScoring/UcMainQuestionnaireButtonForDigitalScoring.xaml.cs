@@ -201,14 +201,14 @@ namespace DigitalScoring
                 // The state is marked as answer setting for this test before the base window
                 // opens, so other users see it as busy for the whole call.
                 DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString,
-                    Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.AnswerSetting, testtableid);
+                    Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.questionSetting, testtableid);
                 // The base handler runs between the two state writes. The lock lasts as long as
                 // this call does.
                 base.btnAnswerSetting_Click(sender, e);
                 // Resetting to Free takes no test id, so it clears the user's state rather than
                 // one test's.
                 DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString,
-                    Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.Free);
+                    Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.waitingMainWindow);
             }
             catch (Exception ex)
             {
@@ -253,11 +253,11 @@ namespace DigitalScoring
                 // The Readsheet state is recorded with the test id so concurrent users can see
                 // which test is being read.
                 DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString,
-                    Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.Readsheet, testtableid);
+                    Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.sheetReading, testtableid);
                 base.btnRead_Click(sender, e);
                 // Clears the state after the base reading finishes.
                 DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString,
-                    Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.Free);
+                    Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.waitingMainWindow);
             }
             catch (Exception ex)
             {

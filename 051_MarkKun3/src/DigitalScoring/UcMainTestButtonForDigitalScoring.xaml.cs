@@ -199,11 +199,11 @@ namespace DigitalScoring
                 // Marked as answer setting before the base window runs, so other users are blocked
                 // for its duration.
                 DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString,
-                    Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.AnswerSetting, testtableid);
+                    Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.questionSetting, testtableid);
                 base.btnAnswerSetting_Click(sender, e);
                 // Reset to Free after the base handler returns. No test id is passed.
                 DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString,
-                    Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.Free);
+                    Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.waitingMainWindow);
             }
             catch (Exception ex)
             {
@@ -244,10 +244,10 @@ namespace DigitalScoring
 
                 // The Readsheet state is tied to this test while the base reading runs.
                 DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString,
-                    Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.Readsheet, testtableid);
+                    Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.sheetReading, testtableid);
                 base.btnRead_Click(sender, e);
                 DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(w.SettingConnectionString,
-                    Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.Free);
+                    Core.BaseDAO.DBType.SQLite, Definition.License.License.GetLicense(), Definition.Enums.WorkingState.waitingMainWindow);
             }
             catch (Exception ex)
             {
