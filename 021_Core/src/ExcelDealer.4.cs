@@ -1,4 +1,3 @@
-using Core.ErrorManager;
 using Microsoft.Office.Interop.Excel;
 using System;
 using System.Linq;

@@ -227,13 +227,13 @@ namespace Core
         {
             // Each shared field is released before it is reassigned, so the wrapper from an
             // earlier call is not left holding a reference to Excel.
-            this.MRComObject(ref this.xlBooks);           
+            MRComObject(ref this.xlBooks);           
             this.xlBooks = this.xlApp.Workbooks;
-            this.MRComObject(ref this.xlBook2);
+            MRComObject(ref this.xlBook2);
             this.xlBook2 = this.xlBooks.Open(copyFilePath, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
-            this.MRComObject(ref this.xlSheets2);
+            MRComObject(ref this.xlSheets2);
             this.xlSheets2 = this.xlBook2.Sheets;
-            this.MRComObject(ref this.xlSheet2);
+            MRComObject(ref this.xlSheet2);
             this.xlSheet2 = (Excel.Worksheet)this.xlSheets2[(object)1];
             this.xlApp.Visible = true;
             this.xlSheet2.Activate();
@@ -247,12 +247,12 @@ namespace Core
             // made visible and the sheet activated before the copy. The copied picture stays on
             // the clipboard until the Paste call below.
             copyRange.CopyPicture(Microsoft.Office.Interop.Excel.XlPictureAppearance.xlScreen, Microsoft.Office.Interop.Excel.XlCopyPictureFormat.xlPicture);
-            this.MRComObject(ref this.xlSheet);
+            MRComObject(ref this.xlSheet);
             // The paste always targets the first sheet of the workbook behind xlSheets, whatever
             // sheet was active before.
             this.xlSheet = (Excel.Worksheet)this.xlSheets[(object)1];
             this.xlSheet.Activate();
-            this.MRComObject(ref this.pasteRange);
+            MRComObject(ref this.pasteRange);
             // The paste range is a single cell used only as an anchor. The picture keeps the size
             // of the copied block no matter what range is selected.
             this.pasteRange = this.xlSheet.Range[this.xlSheet.Cells[(object)PasteR, (object)PasteC], this.xlSheet.Cells[(object)PasteR, (object)PasteC]];

@@ -1,15 +1,12 @@
 using System;
 using OpenCvSharp;
 using System.Data;
-using OpenCvSharp.Extensions;
 using System.Drawing;
 using Microsoft.Win32;
 using Excel = Microsoft.Office.Interop.Excel;
 using System.Runtime.InteropServices;
 using System.Net.NetworkInformation;
 using ClosedXML.Excel;
-using Database = MelveLorLib.Database;
-using TrialEDTsDialog;
 using System.Windows.Interop;
 using System.Windows;
 

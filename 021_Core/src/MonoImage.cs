@@ -1,4 +1,3 @@
-using ModelCommon;
 using System.Windows;
 using System.IO;
 

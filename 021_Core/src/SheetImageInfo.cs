@@ -318,11 +318,11 @@ namespace Core
         /// 赤数字画像を取得します。
         /// </summary>
         /// <returns></returns>
-        public ImageSource CreateImageSource_Red(double tmpRotateEnum = 0, bool isHandWriteLoaeded = false, double scaleHorizontal = 1.0, double scaleVertical = 1.0)
+        public ImageSource CreateImageSource_Red(double tmpRotateEnum = 0, bool isHandWriteLoaded = false, double scaleHorizontal = 1.0, double scaleVertical = 1.0)
         {
             // Both types take the same path here; the red image always uses Rect_mm without the
             // extension.
-            if (isHandWriteLoaeded)
+            if (isHandWriteLoaded)
             {
                 switch (type)
                 {

@@ -1,4 +1,3 @@
-using MelveLorLib.Configs;
 using System;
 using System.Drawing;
 using System.Windows;
