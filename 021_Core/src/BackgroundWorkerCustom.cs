@@ -39,6 +39,13 @@ namespace Core
             ReportCurrent();
         }
 
+        /// <summary>処理済み件数をvalueにします。全件数は超えません。</summary>
+        public void ReportProgress_SetValue(long value)
+        {
+            currentValue = Math.Min(value, maxValue);
+            ReportCurrent();
+        }
+
         private void ReportCurrent()
         {
             int percent = maxValue > 0 ? (int)(currentValue * 100 / maxValue) : 0;

@@ -30,8 +30,8 @@ namespace Core
 
         #region 単位変換
 
-        /// <summary>ミリメートルを指定解像度(dpi)のピクセル数にします。例: 25.4mm は 300dpi で 300px。</summary>
-        public static double ConvertMillimeterToPixel(double millimeter, double resolution)
+        /// <summary>ミリメートルを指定解像度(dpi、省略時はWPFの96)のピクセル数にします。例: 25.4mm は 300dpi で 300px。</summary>
+        public static double ConvertMillimeterToPixel(double millimeter, double resolution = 96.0)
         {
             return millimeter * resolution / MILLIMETER_PER_INCH;
         }
