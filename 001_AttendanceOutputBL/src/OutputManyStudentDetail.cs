@@ -167,7 +167,7 @@ namespace AttendanceOutputBL
 
 
                             cell.Style.NumberFormat.Format = "@";
-                            cell.Value = perStudentDetailDt.Rows[ i ][ j ];
+                            cell.Value = XLCellValue.FromObject( perStudentDetailDt.Rows[ i ][ j ] );
 
                     }
                     }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using Definition;
 using Core;
-using Core.ExcelDealer;
+using static Core.ExcelDealer;
 using System.IO;
 
 namespace AttendanceOutputIF

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
-using Definition.Enums;
+using static Definition.Enums;
 using Core;
 
 namespace DigiRakuDAO

@@ -8,7 +8,7 @@ using System.Data;
 using System.IO;
 using System.Windows;
 using DataFolderIF;
-using Definition.Enums;
+using static Definition.Enums;
 
 namespace DigiRakuBL
 {

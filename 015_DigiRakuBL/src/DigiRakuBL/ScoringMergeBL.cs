@@ -4,7 +4,6 @@ using Definition;
 using Definition.QuestionSetting;
 using DigiRakuDAO;
 using DigiRakuCore;
-using DigiRakuCore.MarkSetting;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -37,7 +37,7 @@ namespace DigiRakuBL
             var dataRow = scoringTagTable.AsEnumerable().FirstOrDefault(r => r["FileName"].ToString() == fileName);
             if (dataRow == null)
             {
-                return ScoringTagColors.ScoringTagColorEnum.NoTag;
+                return ScoringTagColors.ScoringTagColorEnum.none;
             }
             else
             {
@@ -50,9 +50,9 @@ namespace DigiRakuBL
             var dataRow = scoringTagTable.AsEnumerable().FirstOrDefault(r => r["FileName"].ToString() == fileName);
             if (dataRow == null)
             {
-                // Choosing NoTag for an untagged file adds no row, so the table only gains rows
+                // Choosing none for an untagged file adds no row, so the table only gains rows
                 // for real colours.
-                if(color != ScoringTagColors.ScoringTagColorEnum.NoTag)
+                if(color != ScoringTagColors.ScoringTagColorEnum.none)
                 {
                     var newRow = scoringTagTable.NewRow();
                     newRow["FileName"] = fileName.ToString();
