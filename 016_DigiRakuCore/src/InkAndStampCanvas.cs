@@ -779,13 +779,13 @@ namespace DigiRakuCore
             {
                 if (sheetImageInfo.Rect_mm.IntersectsWith(IntersectRect))
                 {
-                    sheetImage.Source = imageInfo.CreateImageSource_Red(tmpRotateEnum, isHandWriteLoaeded: isHandWriteLoaded, scaleHorizontal: scaleHorizontal,
+                    sheetImage.Source = imageInfo.CreateImageSource_Red(tmpRotateEnum, isHandWriteLoaded: isHandWriteLoaded, scaleHorizontal: scaleHorizontal,
                         scaleVertical: scaleVertical);
                 }
             }
             else
             {
-                sheetImage.Source = imageInfo.CreateImageSource_Red(tmpRotateEnum, isHandWriteLoaeded: isHandWriteLoaded, scaleHorizontal: scaleHorizontal,
+                sheetImage.Source = imageInfo.CreateImageSource_Red(tmpRotateEnum, isHandWriteLoaded: isHandWriteLoaded, scaleHorizontal: scaleHorizontal,
                     scaleVertical: scaleVertical);
             }
             sheetImage.HorizontalAlignment = HorizontalAlignment.Left;
