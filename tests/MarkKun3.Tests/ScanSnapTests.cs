@@ -19,7 +19,10 @@ namespace MarkKun3.Tests
             string exe = Assembly.GetEntryAssembly().Location;
             // The program starts SSRWriter.exe by its bare name from its own folder, where the build puts it.
             Directory.SetCurrentDirectory(Path.GetDirectoryName(typeof(ScanSnapTests).Assembly.Location));
-            Directory.CreateDirectory(Path.GetDirectoryName(ConfigControler.GetUserConfigFilePath(Path.GetFileNameWithoutExtension(exe))));
+            // The user config exists once the program has started (ConfigControler seeds it).
+            string userConfig = ConfigControler.GetUserConfigFilePath(Path.GetFileNameWithoutExtension(exe));
+            Directory.CreateDirectory(Path.GetDirectoryName(userConfig));
+            if (!File.Exists(userConfig)) File.WriteAllText(userConfig, "<?xml version=\"1.0\" encoding=\"utf-8\"?><Settings />");
             string name = SSRegistryKey.CreateRegistryKeyName(exe);
 
             Assert.True(SSRegistryWriter.IF.RunProcess());
