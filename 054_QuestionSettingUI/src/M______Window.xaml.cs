@@ -8,19 +8,12 @@ using System.Linq;
 using System.IO;
 using CommonXDAO;
 using Core;
-using DAO_DB;
-using Definition.XDAO;
 using Definition;
 using Definition.QuestionSetting;
 using QuestionSettingIF;
-using CommonSystemDataSet;
-using CommonSetting;
-using Definition.Enums;
+using static Definition.Enums;
 using DigiRakuIF;
 using System.Windows.Forms;
-using MessageForm = Core.Forms.MessageForm;
-using AlertForm = Core.Forms.AlertForm;
-using ConfirmForm = Core.Forms.ConfirmForm;
 using Microsoft.VisualBasic;
 using System.Windows.Controls.Primitives;
 
@@ -78,7 +71,7 @@ namespace QuestionSettingUI
                 }
             }
 
-            // This holds only the folder name, not a full path. The finally block uses it to clean
+            // This holds the export's TEMP\exp_* working folder. The finally block uses it to clean
             // up, and it stays "" when the dialog is cancelled.
             string sTempFolder = "";
 
@@ -125,82 +118,23 @@ namespace QuestionSettingUI
 				{
 					// ウインドウレスのローディング中リングコントロールを呼出す
 
-					using (FormLoadingRing ring = new FormLoadingRing(
-						(obj, ev) =>
-						{
-						// 正解配点エクスポートファイルを作成
-						string sFileFullPath = sfd.FileName;
-							// The working folder sits next to the chosen file and takes its name
-							// without the extension. For example, C:\out\x.zisp uses C:\out\x.
-							string sDirName = System.IO.Path.GetFileNameWithoutExtension(sFileFullPath);
-							string tmpFolderPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(sFileFullPath), sDirName);
-
-							// This keeps only the name so the finally block can remove exp_*
-							// leftovers under TEMP.
-							sTempFolder = sDirName;
-
-							if (Directory.Exists(tmpFolderPath))
-							{
-								// A folder with the same name already exists, so exp_* entries
-								// left over from an earlier run are removed before reuse.
-								deleteTmpSubFolder(Path.Combine(Path.GetDirectoryName(sFileFullPath)), sDirName, "exp_*");
-							}
-
-							// 指定したパスが存在しない場合はディレクトリを作成
-							if (!Directory.Exists(tmpFolderPath))
-							{
-								Directory.CreateDirectory(tmpFolderPath);
-							}
-
-							// The image subfolder is created even when it stays empty, and its
-							// name comes from app config.
-							string sImageFolderPath = System.IO.Path.Combine(tmpFolderPath, ConfigControler.GetAppConfigValue("ReadDestinationDirectoryNameImage", ""));
-							Directory.CreateDirectory(sImageFolderPath);
-
-							// The scoring data file is named after the archive, with an extension
-							// from app config.
-							string sFilePath = System.IO.Path.Combine(tmpFolderPath, sDirName + ConfigControler.GetAppConfigValue("FileExtensionNameAnswerScoringInfo", ""));
-							// This is set only once the background work reaches this point. The
-							// check after the ring dialog depends on that.
-							sFileName = sFileFullPath;
-
-							// 正解配点データをエクスポート
-							questionSettingEntity.GetExportData(sFilePath);
-
-							// 指定したファイルが存在する場合は、同名のファイルを削除する
-							if (File.Exists(sFileFullPath))
-							{
-								// An existing archive at the target path is removed before a new
-								// one is created.
-								File.Delete(sFileFullPath);
-							}
-
-							// エクスポートファイルを圧縮
-							ZipStorer iZip = ZipStorer.Create(Path.Combine(tmpFolderPath, sfd.FileName), null, false);
-							FormatErrorCheck.ExportZip(iZip, Path.Combine(tmpFolderPath, "exp_" + System.IO.Path.GetFileName(sfd.FileName)), sDirName, "", "");
-							// The archive is disposed before the working folder is deleted, so its
-							// contents are finalized first.
-							iZip.Dispose();
-							if (Directory.Exists(sImageFolderPath))
-							{
-								// The image folder and data file are removed one by one before the
-								// folder itself. The recursive delete below would also cover them.
-								Directory.Delete(sImageFolderPath, true);
-							}
-							if (File.Exists(sFilePath))
-							{
-								File.Delete(sFilePath);
-							}
-
-							// 一時フォルダを削除
-							Directory.Delete(tmpFolderPath, true);
-						}
-						, null))
+					// 正解配点情報(.info)と正解シート画像を一時フォルダに出力し、選択されたファイルへ圧縮する
+					// (インポートして登録が読む形式)。処理本体は n.cp。
+					n exportWorker = new n { co = new co { cn = this }, sfd = sfd };
+					using (FormLoadingRing ring = new FormLoadingRing(exportWorker.cp, null))
 					{
 						// This blocks until the export delegate finishes; the ring is shown while
-						// it runs.
-						ring.ShowDialog();
+						// it runs. The worker's TEMP\exp_* folder is removed in finally below.
+						try
+						{
+							ring.ShowDialog();
+						}
+						finally
+						{
+							sTempFolder = exportWorker.co.sTempFolder ?? "";
+						}
 					}
+					sFileName = exportWorker.sFileName ?? "";
 
                     // An empty value means the export never reached the point of naming the file,
                     // so nothing is saved and no completion message is shown.

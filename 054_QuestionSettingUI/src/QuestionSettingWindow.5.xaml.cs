@@ -12,15 +12,12 @@ using Forms = System.Windows.Forms;
 using QuestionSettingIF;
 using Definition;
 using CommonXDAO;
-using Definition.Enums;
+using static Definition.Enums;
 using Core;
 using Core.Forms;
 using DataunitIF;
 using ImporterUI;
-using Core.Datas;
-using static Definition.ImportEntity.MappingCondition;
 using DataFolderIF;
-using ImporterForm;
 using DigiRakuIF;
 using Definition.License;
 using System.Windows.Controls.Primitives;
@@ -30,7 +27,6 @@ using DBType = Core.BaseDAO.DBType;
 
 
 
-using CommonReaderUI.Common;
 
 namespace QuestionSettingUI
 {

@@ -11,10 +11,8 @@ using Core;
 using Definition;
 using Definition.QuestionSetting;
 using QuestionSettingIF;
-using static CommonSettingIF.CommonSetting;
 using static Definition.QuestionSetting.QuestionSettingEntity;
 using static Definition.QuestionSetting.QuestionSettingEntityWithScorer;
-using static CommonReaderBL.DataSetType.DataSetNameList;
 
 namespace QuestionSettingUI
 {

@@ -2,12 +2,8 @@
 using Core;
 using CommonXDAO;
 using Definition;
-using Definition.DigiFormat;
 using Definition.License;
-using Definition.QuestionGroupSetting;
 using Definition.QuestionSetting;
-using message;
-using Definition.DataUnit.DisplayAnalysis;
 using System;
 using System.Data;
 using System.Windows;
@@ -22,8 +18,6 @@ using Microsoft.Win32;
 using ZipFileManager;
 using DigiRakuIF;
 using DigiRakuFreeFormatIF;
-using DigiRakuFreeFormatIF.CustomSheetUI;
-using Definition.Const;
 
 using System.Windows.Controls.Primitives;
 #endregion // Using Directives

@@ -6,15 +6,14 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Microsoft.Win32;
 using Core;
-using Core.BaseDAO;
-using Core.CharacterRecognition;
+using static Core.BaseDAO;
+using static Core.CharacterRecognition;
 using System.Windows.Controls;
 using QuestionSettingIF;
 using CommonXDAO;
-using Core.CommonEventArgs;
 using System.Windows.Media;
 using DigiRakuFreeFormatIF;
 using System.ComponentModel;
@@ -28,6 +27,13 @@ namespace QuestionSettingUI
     {
         private sealed partial class n
         {
+            /// <summary>出力元の画面と作業フォルダ</summary>
+            internal co co;
+            /// <summary>出力先を選んだダイアログ</summary>
+            internal SaveFileDialog sfd;
+            /// <summary>出力が済んだファイル名（未完了ならnull）</summary>
+            internal string sFileName;
+
             /// <summary>
             /// 正解配点情報の出力処理
             /// </summary>
@@ -190,6 +196,15 @@ namespace QuestionSettingUI
                 // unset when any earlier step throws.
                 sFileName = sfd.FileName;
             }
+        }
+
+        /// <summary>
+        /// 正解配点情報出力の対象画面と作業フォルダ
+        /// </summary>
+        private sealed class co
+        {
+            internal QuestionSettingWindow cn;
+            internal string sTempFolder;
         }
 
         /// <summary>

@@ -9,26 +9,19 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using AccessDataTableDef;
 using CommonReaderBL;
 using CommonReaderUI;
 using CommonSettingIF;
 using CommonXDAO;
 using Core;
 using QuestionSettingIF;
-using Format;
 using ImporterUI;
 using Microsoft.Win32;
-using Definition.Attachment;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.QuestionSetting;
-using Definition.ReadSettingView;
 using Definition;
-using Definition.Format;
 using Microsoft.VisualBasic.Devices;
 using System.Windows.Interop;
-using Definition.DataunitNameEntity;
-using Definition.MasterName;
 
 namespace QuestionSettingUI
 {
