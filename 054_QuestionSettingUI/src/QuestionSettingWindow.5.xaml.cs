@@ -69,7 +69,7 @@ namespace QuestionSettingUI
                     SetDisplayTable_DigiRakuQuestionnaire(ref dispTable, questionnaireTableItemList);
                     viewFlag = false;
                     importEntityList = GetImportList_Questionnaire();
-                    importAlert = ImportFileWindow.ImportAlert.DigirakuQuestionnaire;
+                    importAlert = ImportFileWindow.ImportAlert.questionnaire;
                 }
                 else
                 {
@@ -95,7 +95,7 @@ namespace QuestionSettingUI
                             }
                         }
                     }
-                    importAlert = ImportFileWindow.ImportAlert.PerfectScoreAllocation;
+                    importAlert = ImportFileWindow.ImportAlert.questionSetting;
                     importEntityList = GetImportList(importAlert);
                 }
 
@@ -110,7 +110,7 @@ namespace QuestionSettingUI
                 unusableTitleNameDs.Tables.Add(GetUnusableTitleNameTable());
 
                 ImportFileWindow qsIw = new
-                    ImportFileWindow(importEntityList, false, true, true, viewFlag, ImportFileWindow.ImportFileType.Excel, isFrameLess, importAlert, sheetInfoEntity, sheetType, unusableTitleNameDs, addCategoryFlag, null);
+                    ImportFileWindow(importEntityList, false, true, true, viewFlag, ImportFileWindow.ImportFileType.excel, isFrameLess, importAlert, sheetInfoEntity, sheetType, unusableTitleNameDs, addCategoryFlag, null);
                 qsIw.Owner = this;
                 qsIw.Icon = this.Icon;
                 qsIw.readSheetCount = this.readSheetCount;
@@ -413,7 +413,7 @@ namespace QuestionSettingUI
             List<Definition.ImportEntity.ImportItem> importList = new List<Definition.ImportEntity.ImportItem>();
             // Both alerts use the display-table question-name column as the key. Otherwise "大問" is
             // added only when the big-question selector exists.
-            if (importAlert == ImportFileWindow.ImportAlert.PerfectScoreAllocation || importAlert == ImportFileWindow.ImportAlert.DigirakuQuestionnaire)
+            if (importAlert == ImportFileWindow.ImportAlert.questionSetting || importAlert == ImportFileWindow.ImportAlert.questionnaire)
             {
                 importList.Add(SetImportItem(QuestionSettingEntity.GetColumnName_displayTable_QuestionName(), "", true, true));
             }
@@ -691,7 +691,7 @@ namespace QuestionSettingUI
                             if (preScorerTableDt.Rows.Count > 0)
                             {
                                 DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(this.connectionString, DBType.SQLite, License.GetLicense(), WorkingState.questionSetting, this.parentId);
-                                ScorerIF scorerIF = new ScorerIF(this.connectionString, this.parentId);
+                                DigiRakuIF.ScorerIF scorerIF = new DigiRakuIF.ScorerIF(this.connectionString, this.parentId);
                                 DataTable preScoringTableConvert = scorerIF.PreScorerSettingConvertToScorerSetting(this.questionSettingEntity);
                                 scorerIF.UpdateData(preScoringTableConvert, null);
                                 scorerDao.DeletePreScorerTableDataUnitID(this.parentId);
