@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 
 namespace CommonReaderBL
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Microsoft.VisualBasic;
 
 namespace CommonReaderBL

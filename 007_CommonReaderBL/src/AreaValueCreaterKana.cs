@@ -1,6 +1,6 @@
 using CommonXDAO;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using System.Collections;
 using System.Collections.Generic;
 

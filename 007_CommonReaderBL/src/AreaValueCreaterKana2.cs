@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using System.Text.RegularExpressions;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 
 namespace CommonReaderBL
 {

@@ -10,7 +10,7 @@ namespace CommonReaderBL
 {
     using CommonXDAO;
     using Definition;
-    using Definition.Enums;
+    using static Definition.Enums;
 
     /// <summary>
     /// セルの値ひとつひとつの値を作る

@@ -7,7 +7,7 @@ using System.IO;
 using Core;
 using System.Windows.Forms;
 using System.Data;
-using Definition.Enums;
+using static Definition.Enums;
 
 namespace CommonReaderBL
 {

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Data;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Core;
 
 namespace CommonReaderBL

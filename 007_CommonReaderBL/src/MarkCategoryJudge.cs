@@ -1,7 +1,7 @@
 using System.Data;
 using Core;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 
 namespace CommonReaderBL
 {

@@ -11,7 +11,7 @@ using Definition;
 using Core;
 using System.Collections;
 using System.Drawing;
-using Definition.Enums;
+using static Definition.Enums;
 
 namespace CommonReaderBL {
 	/// <summary>

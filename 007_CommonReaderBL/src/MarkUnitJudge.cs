@@ -1,7 +1,7 @@
 using Definition;
 using System.Collections.Generic;
 using System.Data;
-using Definition.Enums;
+using static Definition.Enums;
 using Core;
 using static CommonReaderBL.MarkCategoryJudgeDigitalMark;
 

@@ -1,9 +1,9 @@
 using System.Drawing;
 using System.Collections.Generic;
 
-using CommonReaderBL.Definition.Enums;
-using CommonReaderBL.Core;
-using CommonReaderBL.Definition;
+using static Definition.Enums;
+using Core;
+using Definition;
 
 
 using System.Data;

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 
 using System.Data;
 
-using CommonReaderBL.Definition.Enums;
-using CommonReaderBL.Core;
-using CommonReaderBL.Definition;
+using static Definition.Enums;
+using Core;
+using Definition;
 
 
 

@@ -17,7 +17,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Rect = System.Windows.Rect;
 using Size = System.Windows.Size;
-using Definition.Enums;
+using static Definition.Enums;
 
 namespace CommonReaderBL
 {
