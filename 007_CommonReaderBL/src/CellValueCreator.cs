@@ -318,7 +318,7 @@ namespace CommonReaderBL
                     {
                         var markCategoryRows = scannedDataEntity.GetMarkCategory(
                             Convert.ToInt32(groupRow["groupID"]));
-                        if (markCategoryRows.Count > 0)
+                        if (markCategoryRows.Length > 0)
                         {
                             //記録されたものは上書きをしない。
                             MarkGroupType markGroupType = (MarkGroupType)Convert.ToInt64(

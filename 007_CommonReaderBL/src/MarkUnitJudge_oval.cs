@@ -557,6 +557,12 @@ namespace CommonReaderBL
             //記入済ならtrue
             return judgeValue > threshold;
         }
+
+        //MarkCategoryJudgeDigitalMark用（セグメントのみ）
+        public override double getSegmentValue(double unitX, double unitY, double unitWidth, double unitHeight, string markValue, float horizontalResolution, float verticalResolution, int bmpWidth, int bmpHeight, integralImage jpgIntegralImg, MarkCategoryJudgeDigitalMark.segmentPosition peakXYDv, int Angle, uint offBits, byte[] byteArray, bool isDebugMode)
+        {
+            throw new System.NotImplementedException();
+        }
     }
 
 }

@@ -12,7 +12,6 @@ using ExtenFile = Core.FileControler;
 using System.Threading.Tasks;
 using System.Threading;
 using System.Reflection;
-using Core.CommonExceptions;
 using Microsoft.VisualBasic;
 using System.Security.Policy;
 using CommonXDAO;
