@@ -44,7 +44,7 @@ namespace CommonReaderBL
 
                 SheetPageReader.sw2.Start();
                 // Any flag string other than "False" counts the unit as a peak.
-                string sFindPeakFlg = scannedDataEntity.GetOptionValueFirst(Definition.Enums.Attribute.OptionValue, (int)unitValue.UnitValueID, "FindPeakFlag");
+                string sFindPeakFlg = scannedDataEntity.GetOptionValueFirst(Definition.Enums.Attribute.UnitValue, (int)unitValue.UnitValueID, "FindPeakFlag");
                 SheetPageReader.sw2.Stop();
                 peakList.Add(sFindPeakFlg);
 
@@ -60,7 +60,7 @@ namespace CommonReaderBL
             SheetPageReader.sw1.Stop();
 
             //20160415 閾値はデジタルマークでは4固定
-            double threshold_ = threshold[MarkUnitType.digital + 1];
+            double threshold_ = threshold[MarkUnitType.digital];
 
             DataTable segmentSettingDt = readSettingEntity.GetSegmentSettingDt();
 

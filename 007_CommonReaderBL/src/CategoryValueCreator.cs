@@ -26,9 +26,9 @@ namespace CommonReaderBL
                     return new CategoryValueCreatorForBarcodeNW7();
                 case Definition.Enums.ReadType.kana:
                     return new CategoryValueCreatorForKana();
-                case Definition.Enums.ReadType.markArea:
+                case Definition.Enums.ReadType.digitalMark:
                     return new CategoryValueCreatorForMarkArea();
-                case Definition.Enums.ReadType.digitalScoring:
+                case Definition.Enums.ReadType.scoreMark:
                     return new CategoryValueCreatorForScoreMark();
                 case Definition.Enums.ReadType.folderName:
                     return new CategoryValueCreatorForFolderName();

@@ -286,19 +286,19 @@ namespace CommonReaderBL
                 {
                     case MarkUnitType.oval:
                         double ovalThreshold = double.Parse(ConfigControler.GetUserConfigOrApplicationConfigValue(
-                            InputParamKinds.ThresholdOval.ToString(), 0d.ToString()));
+                            ConfigKey.ThresholdOval, 0d.ToString()));
                         rtn.Add(MarkUnitType.oval, ovalThreshold);
 
                         break;
                     case MarkUnitType.check:
                         double checkThreshold = double.Parse(ConfigControler.GetUserConfigOrApplicationConfigValue(
-                            InputParamKinds.ThresholdCheck.ToString(), 0d.ToString()));
+                            ConfigKey.ThresholdCheck, 0d.ToString()));
                         rtn.Add(MarkUnitType.check, checkThreshold);
 
                         break;
                     case MarkUnitType.digital:
                         double mojiThreshold = double.Parse(ConfigControler.GetUserConfigOrApplicationConfigValue(
-                            InputParamKinds.ThresholdDigital.ToString(), 0d.ToString()));
+                            ConfigKey.ThresholdDigital, 0d.ToString()));
                         rtn.Add(MarkUnitType.digital, mojiThreshold);
 
                         break;

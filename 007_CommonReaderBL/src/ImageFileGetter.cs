@@ -47,8 +47,8 @@ namespace CommonReaderBL
             DataTable srcTargetFiles = new DataTable();
             srcTargetFiles.Columns.Add("filePath", typeof(string));
             srcTargetFiles.Columns.Add("fileNameString", typeof(string));
-            srcTargetFiles.Columns.Add(ImageFilesSortItem.LastWriteTime.ToString(), typeof(DateTime));
-            srcTargetFiles.Columns.Add(ImageFilesSortItem.fileNameInt.ToString(), typeof(int));
+            srcTargetFiles.Columns.Add(ImageFilesSortItem.lastWriteTime.ToString(), typeof(DateTime));
+            srcTargetFiles.Columns.Add(ImageFilesSortItem.fileName.ToString(), typeof(int));
 
             foreach (string tExtension in targetExtension)
             {
@@ -62,8 +62,8 @@ namespace CommonReaderBL
                     DataRow srcTargetFilesRow = srcTargetFiles.NewRow();
                     srcTargetFilesRow.SetField("filePath", fInfo.FullName);
                     srcTargetFilesRow.SetField("fileNameString", fInfo.Name);
-                    srcTargetFilesRow.SetField(ImageFilesSortItem.LastWriteTime.ToString(), fInfo.LastWriteTime);
-                    srcTargetFilesRow.SetField(ImageFilesSortItem.fileNameInt.ToString(), -1);
+                    srcTargetFilesRow.SetField(ImageFilesSortItem.lastWriteTime.ToString(), fInfo.LastWriteTime);
+                    srcTargetFilesRow.SetField(ImageFilesSortItem.fileName.ToString(), -1);
                     srcTargetFiles.Rows.Add(srcTargetFilesRow);
                 }
             }
@@ -87,7 +87,7 @@ namespace CommonReaderBL
                 string fileNameString = fileInfo["fileNameString"].ToString();
                 // The rank replaces the placeholder -1 set during collection. Every collected name
                 // is in the list, so IndexOf never returns -1 here.
-                fileInfo[ImageFilesSortItem.fileNameInt.ToString()] = fileNameStringByLogicalNumberString.IndexOf(fileNameString);
+                fileInfo[ImageFilesSortItem.fileName.ToString()] = fileNameStringByLogicalNumberString.IndexOf(fileNameString);
             }
             //ファイル名でソートするための番号 付与終了▲その１
             if (srcTargetFiles.Rows.Count == 0)
@@ -122,7 +122,7 @@ namespace CommonReaderBL
                 imageFileRow.SetField<long>("readErrorType", 0);
                 imageFileRow.SetField<string>("originalFileName", filePath.Name);
                 imageFileRow.SetField<string>("fileName", filePath.Name);
-                imageFileRow.SetField<long>("sheetImageType", (long)SheetImageTypeEnum.MarkSheetImage);
+                imageFileRow.SetField<long>("sheetImageType", (long)sheetImageType.read);
 
                 //オリジナル画像行をスキャンデータに追加する
                 scannedDataEntity.AddImageFileRow(imageFileRow);
@@ -159,8 +159,8 @@ namespace CommonReaderBL
             DataTable srcTargetFiles = new DataTable();
             srcTargetFiles.Columns.Add("filePath", typeof(string));
             srcTargetFiles.Columns.Add("fileNameString", typeof(string));
-            srcTargetFiles.Columns.Add(ImageFilesSortItem.LastWriteTime.ToString(), typeof(DateTime));
-            srcTargetFiles.Columns.Add(ImageFilesSortItem.fileNameInt.ToString(), typeof(int));
+            srcTargetFiles.Columns.Add(ImageFilesSortItem.lastWriteTime.ToString(), typeof(DateTime));
+            srcTargetFiles.Columns.Add(ImageFilesSortItem.fileName.ToString(), typeof(int));
 
             foreach (string tExtension in targetExtension)
             {
@@ -172,8 +172,8 @@ namespace CommonReaderBL
                     DataRow srcTargetFilesRow = srcTargetFiles.NewRow();
                     srcTargetFilesRow.SetField("filePath", fInfo.FullName);
                     srcTargetFilesRow.SetField("fileNameString", fInfo.Name);
-                    srcTargetFilesRow.SetField(ImageFilesSortItem.LastWriteTime.ToString(), fInfo.LastWriteTime);
-                    srcTargetFilesRow.SetField(ImageFilesSortItem.fileNameInt.ToString(), -1);
+                    srcTargetFilesRow.SetField(ImageFilesSortItem.lastWriteTime.ToString(), fInfo.LastWriteTime);
+                    srcTargetFilesRow.SetField(ImageFilesSortItem.fileName.ToString(), -1);
                     srcTargetFiles.Rows.Add(srcTargetFilesRow);
                 }
             }
@@ -191,7 +191,7 @@ namespace CommonReaderBL
             foreach (DataRow fileInfo in srcTargetFiles.Rows)
             {
                 string fileNameString = fileInfo["fileNameString"].ToString();
-                fileInfo[ImageFilesSortItem.fileNameInt.ToString()] = fileNameStringByLogicalNumberString.IndexOf(fileNameString);
+                fileInfo[ImageFilesSortItem.fileName.ToString()] = fileNameStringByLogicalNumberString.IndexOf(fileNameString);
             }
             //ファイル名でソートするための番号 付与終了▲
             if (srcTargetFiles.Rows.Count == 0)
@@ -216,15 +216,15 @@ namespace CommonReaderBL
             DataTable srcTargetFiles = new DataTable();
             srcTargetFiles.Columns.Add("filePath", typeof(string));
             srcTargetFiles.Columns.Add("fileNameString", typeof(string));
-            srcTargetFiles.Columns.Add(ImageFilesSortItem.LastWriteTime.ToString(), typeof(DateTime));
-            srcTargetFiles.Columns.Add(ImageFilesSortItem.fileNameInt.ToString(), typeof(int));
+            srcTargetFiles.Columns.Add(ImageFilesSortItem.lastWriteTime.ToString(), typeof(DateTime));
+            srcTargetFiles.Columns.Add(ImageFilesSortItem.fileName.ToString(), typeof(int));
 
             FileInfo fInfo = new FileInfo(filePath);
             DataRow srcTargetFilesRow = srcTargetFiles.NewRow();
             srcTargetFilesRow.SetField("filePath", fInfo.FullName);
             srcTargetFilesRow.SetField("fileNameString", fInfo.Name);
-            srcTargetFilesRow.SetField(ImageFilesSortItem.LastWriteTime.ToString(), fInfo.LastWriteTime);
-            srcTargetFilesRow.SetField(ImageFilesSortItem.fileNameInt.ToString(), -1);
+            srcTargetFilesRow.SetField(ImageFilesSortItem.lastWriteTime.ToString(), fInfo.LastWriteTime);
+            srcTargetFilesRow.SetField(ImageFilesSortItem.fileName.ToString(), -1);
             srcTargetFiles.Rows.Add(srcTargetFilesRow);
 
             //ファイル名でソートするための番号 付与開始
@@ -241,7 +241,7 @@ namespace CommonReaderBL
             foreach (DataRow fileInfo in srcTargetFiles.Rows)
             {
                 string fileNameString = fileInfo["fileNameString"].ToString();
-                fileInfo[ImageFilesSortItem.fileNameInt.ToString()] = fileNameStringByLogicalNumberString.IndexOf(fileNameString);
+                fileInfo[ImageFilesSortItem.fileName.ToString()] = fileNameStringByLogicalNumberString.IndexOf(fileNameString);
             }
             //ファイル名でソートするための番号 付与終了
             if (srcTargetFiles.Rows.Count == 0)
@@ -278,7 +278,7 @@ namespace CommonReaderBL
                 imageFileRow.SetField<string>("identifierValue", "");
                 imageFileRow.SetField<long>("readImageMode", 0);
                 imageFileRow.SetField<long>("readErrorType", 0);
-                imageFileRow.SetField<long>("sheetImageType", (long)SheetImageTypeEnum.MarkSheetImage);
+                imageFileRow.SetField<long>("sheetImageType", (long)sheetImageType.read);
                 imageFileRow.SetField<string>("originalFileName", row["originalFileName"].ToString());
                 imageFileRow.SetField<string>("fileName", row["fileName"].ToString());
 
@@ -325,10 +325,10 @@ namespace CommonReaderBL
                 switch (actualSortItems[i])
                 {
                     case ImageFilesSortItem.fileName:
-                        sortString += ImageFilesSortItem.fileNameInt.ToString();
+                        sortString += ImageFilesSortItem.fileName.ToString();
                         break;
                     case ImageFilesSortItem.lastWriteTime:
-                        sortString += ImageFilesSortItem.LastWriteTime.ToString();
+                        sortString += ImageFilesSortItem.lastWriteTime.ToString();
                         break;
                 }
             }
@@ -362,7 +362,7 @@ namespace CommonReaderBL
             imageFileRow.SetField<string>("identifierValue", "");
             imageFileRow.SetField<long>("readImageMode", 0);
             imageFileRow.SetField<long>("readErrorType", 0);
-            imageFileRow.SetField<long>("sheetImageType", (long)SheetImageTypeEnum.MarkSheetImage);
+            imageFileRow.SetField<long>("sheetImageType", (long)sheetImageType.read);
 
 
             // This assumes imageFilePath starts with watchDirectoryPath. For example,

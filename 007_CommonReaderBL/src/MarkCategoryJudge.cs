@@ -27,7 +27,7 @@ namespace CommonReaderBL
                     return new MarkCategoryJudgeNoRead();
                 case ReadType.markArea:
                     return new MarkCategoryJudgeMarkArea();
-                case ReadType.markArea:
+                case ReadType.scoreMark:
                     return new MarkCategoryJudgeMarkArea();
                 case ReadType.kana:
                     return new MarkCategoryJudgeMarkArea();
@@ -35,21 +35,18 @@ namespace CommonReaderBL
                     return new MarkCategoryJudgeBarcodeNW7();
                 case ReadType.digitalMark:
                     return new MarkCategoryJudgeDigitalMark();
-                case ReadType.digitalMark:
+                case ReadType.tesseract:
                     return new MarkCategoryJudgeTesseract();
                 case ReadType.barcode_CODE39:
                     return new MarkCategoryJudgeBarcodeCODE39();
                 case ReadType.qrcode:
                     return new MarkCategoryJudgeQRcode();
-                case ReadType.tesseract:
+                case ReadType.digitalScoring:
                     return new MarkCategoryJudgeMarkArea();
                 case ReadType.kana2:
                     return new MarkCategoryJudgeMarkArea();
                 case ReadType.barcode_CODE39_checkDigit:
                     return new MarkCategoryJudgeBarcodeCODE39_CheckDigit();
-                // BarcodeNW7_CheckDigit is routed to the mark-area judge, not to a barcode judge.
-                case ReadType.barcode_NW7:
-                    return new MarkCategoryJudgeMarkArea();
                 default:
                     throw new System.ArgumentException();
             }

@@ -27,8 +27,8 @@ namespace CommonReaderBL
                                           , integralImage jpgIntegralImg, segmentPosition peakXYDv , int Angle, uint offBits, byte[] byteArray, bool isDebugMode);
 
     /// <summary>
-    /// Returns null for NonMarkArea and for any type not listed here, so callers must check for
-    /// null before use.
+    /// Returns null for any type not listed here (a unit that is not judged), so callers must
+    /// check for null before use.
     /// </summary>
     public static MarkUnitJudge NewMarkUnitJudge(MarkUnitType unitType)
     {
@@ -43,9 +43,6 @@ namespace CommonReaderBL
         case MarkUnitType.freeField:
           // ★ フリーフィールドは判定 ★//
           return new MarkUnitJudge_FreeField();
-        case MarkUnitType.freeField:
-          // ★ 無判定 ★//
-          break;
       }
       return null;
     }

@@ -522,7 +522,7 @@ namespace CommonReaderBL
             //判定値
             double judgeValue = unitValue.JudgeValue;
             //しきい値
-            double thresholdValue = threshold[(MarkUnitType)(int)MarkUnitType.check];
+            double thresholdValue = threshold[(MarkUnitType)(int)MarkUnitType.oval];
             //ユニットが記入済か
             if (CheckUnitMarked(judgeValue, thresholdValue))
             {

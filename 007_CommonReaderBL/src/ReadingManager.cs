@@ -486,7 +486,7 @@ namespace CommonReaderBL
                 {
                     SheetSaveDirectoryPathCreator sheetSaveDirectoryPathCreator = new SheetSaveDirectoryPathCreatorForScoring();
 
-                    saveDirectory = sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(sheetPage, currentSaveDirectoryPath, scannedDataEntity, Definition.Enums.ReadErrorType.NoError, SheetSaveDirectoryPathCreator.FileType.OriginalTIF);
+                    saveDirectory = sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(sheetPage, currentSaveDirectoryPath, scannedDataEntity, Definition.Enums.ReadErrorType.NoError, SheetSaveDirectoryPathCreator.FileType.Image);
 
                     var sourcePath = IOPath.Combine(saveDirectory, sheetPage.Field<string>("fileName"));
                     //画像ファイルをテンポラリフォルダにコピー
@@ -607,15 +607,15 @@ namespace CommonReaderBL
                     switch (this.sheetReadingMode)
                     {
                         //パターン選択
-                        case Definition.Enums.readSheettype.freeFormatCorrectSheet:
-                        case Definition.Enums.readSheettype.normal:
+                        case Definition.Enums.readSheettype.AnswerSheet:
+                        case Definition.Enums.readSheettype.ansAndScoreSheets:
                             // sheetImageType is a bit set: handwritten and message modes add 4,
                             // section mode adds 4 and 8 (value | 12); other modes leave the value
                             // as it is.
                             imageFileRow.SetField<long>("sheetImageType", imageFileRow.Field<long>("sheetImageType") | 4L);
                             break;
                         //区画選択
-                        case Definition.Enums.readSheettype.normal:
+                        case Definition.Enums.readSheettype.freeFormatCorrectSheet:
                             imageFileRow.SetField<long>("sheetImageType", imageFileRow.Field<long>("sheetImageType") | 4L | 8L);
                             break;
                     }
@@ -870,7 +870,7 @@ namespace CommonReaderBL
                             case ".pdf":
                                 string destRootFolder_pdf;
                                 Definition.Enums.ReadErrorType nowRtype_pdf = (Definition.Enums.ReadErrorType)imageFileRow.Field<long>("readErrorType");
-                                destRootFolder_pdf = sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(imageFileRow, currentSaveDirectoryPath, scannedDataEntity, nowRtype_pdf, SheetSaveDirectoryPathCreator.FileType.Pdf);
+                                destRootFolder_pdf = sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(imageFileRow, currentSaveDirectoryPath, scannedDataEntity, nowRtype_pdf, SheetSaveDirectoryPathCreator.FileType.PDF);
 
                                 var allowOverwriteImageFile_pdf = readSettingEntity.GetAllowOverwriteImageFile();
                                 //リネームした画像を番号フォルダに格納
@@ -886,9 +886,9 @@ namespace CommonReaderBL
                             case ".zip":
                                 string destRootFolder_zip;
                                 Definition.Enums.ReadErrorType nowRtype_zip = (Definition.Enums.ReadErrorType)imageFileRow.Field<long>("readErrorType");
-                                // ZIP containers are filed under the Error file type, PDFs under
-                                // the Pdf file type.
-                                destRootFolder_zip = sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(imageFileRow, currentSaveDirectoryPath, scannedDataEntity, nowRtype_zip, SheetSaveDirectoryPathCreator.FileType.Error);
+                                // ZIP containers are filed under the Zip file type, PDFs under
+                                // the PDF file type.
+                                destRootFolder_zip = sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(imageFileRow, currentSaveDirectoryPath, scannedDataEntity, nowRtype_zip, SheetSaveDirectoryPathCreator.FileType.Zip);
 
                                 var allowOverwriteImageFile_zip = readSettingEntity.GetAllowOverwriteImageFile();
                                 //リネームした画像を番号フォルダに格納
@@ -1216,12 +1216,12 @@ namespace CommonReaderBL
                     switch (sheetReadingMode)
                     {
                         //パターン選択
-                        case Definition.Enums.readSheettype.freeFormatCorrectSheet:
-                        case Definition.Enums.readSheettype.normal:
+                        case Definition.Enums.readSheettype.AnswerSheet:
+                        case Definition.Enums.readSheettype.ansAndScoreSheets:
                             imageFileRow.SetField<long>("sheetImageType", imageFileRow.Field<long>("sheetImageType") | 4L);
                             break;
                         //区画選択
-                        case Definition.Enums.readSheettype.normal:
+                        case Definition.Enums.readSheettype.freeFormatCorrectSheet:
                             imageFileRow.SetField<long>("sheetImageType", imageFileRow.Field<long>("sheetImageType") | 4L | 8L);
                             break;
                     }
@@ -1439,7 +1439,7 @@ namespace CommonReaderBL
                             case ".pdf":
                                 string destRootFolder_pdf;
                                 Definition.Enums.ReadErrorType nowRtype_pdf = (Definition.Enums.ReadErrorType)imageFileRow.Field<long>("readErrorType");
-                                destRootFolder_pdf = sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(imageFileRow, currentSaveDirectoryPath, scannedDataEntity, nowRtype_pdf, SheetSaveDirectoryPathCreator.FileType.Pdf);
+                                destRootFolder_pdf = sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(imageFileRow, currentSaveDirectoryPath, scannedDataEntity, nowRtype_pdf, SheetSaveDirectoryPathCreator.FileType.PDF);
 
                                 var allowOverwriteImageFile_pdf = readSettingEntity.GetAllowOverwriteImageFile();
 
@@ -1455,7 +1455,7 @@ namespace CommonReaderBL
                             case ".zip":
                                 string destRootFolder_zip;
                                 Definition.Enums.ReadErrorType nowRtype_zip = (Definition.Enums.ReadErrorType)imageFileRow.Field<long>("readErrorType");
-                                destRootFolder_zip = sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(imageFileRow, currentSaveDirectoryPath, scannedDataEntity, nowRtype_zip, SheetSaveDirectoryPathCreator.FileType.Error);
+                                destRootFolder_zip = sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(imageFileRow, currentSaveDirectoryPath, scannedDataEntity, nowRtype_zip, SheetSaveDirectoryPathCreator.FileType.Zip);
 
                                 var allowOverwriteImageFile_zip = readSettingEntity.GetAllowOverwriteImageFile();
 

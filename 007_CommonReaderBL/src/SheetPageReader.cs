@@ -119,7 +119,7 @@ namespace CommonReaderBL
 
             // The save folder is chosen from the error state, so an error from judging sends the
             // image to the error location.
-            var sheetSaveDirectoryPath = sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(imageFileRow, currentSaveDirectoryPath, scannedDataEntity, readErrorType, SheetSaveDirectoryPathCreator.FileType.ImageFile);
+            var sheetSaveDirectoryPath = sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(imageFileRow, currentSaveDirectoryPath, scannedDataEntity, readErrorType, SheetSaveDirectoryPathCreator.FileType.Image);
             var monoImageSaveDirectoryPath = System.IO.Path.Combine(Path.GetDirectoryName(sheetSaveDirectoryPath), "MonoImage2");
 
             var fileName = imageFileRow.Field<string>("fileName");
@@ -502,7 +502,7 @@ namespace CommonReaderBL
             // Alignment runs only for frameless, normal-type pages with the aligner turned on. It
             // uses the per-page aligner selected by pageNumber − 1, so pageNumber must already be
             // set by SetPage and must be within the aligner list.
-            if (scannedDataEntity.isFrameLess && (long)imageFileRow["sheetImageType"] == (long)SheetImageType.通常 && readSettingEntity.GetUsesImageAligner())
+            if (scannedDataEntity.isFrameLess && (long)imageFileRow["sheetImageType"] == (long)sheetImageType.read && readSettingEntity.GetUsesImageAligner())
             {
                 try
                 {
@@ -1406,7 +1406,7 @@ namespace CommonReaderBL
                                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                                     csDr["cellValue"] = "○";
                                     break;
-                                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                                case QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR:
                                     if (csDr["cellValue"].ToString() != "") csDr["cellValue"] = "○";
                                     break;
                                 case QuestionSettingEntity.ScoringTypeEnum.numMark:
@@ -1427,7 +1427,6 @@ namespace CommonReaderBL
 
                                     break;
                                 case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
-                                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
                                     if (!values0.Contains(result) && (!values0.Contains("")))
                                         csDr["cellValue"] = "×";
                                     else
@@ -1440,7 +1439,7 @@ namespace CommonReaderBL
                                     else
                                         if (values0.Contains("")) values0.Remove("");
                                     break;
-                                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
                                     csDr["cellValue"] = "○";
                                     if (values0[answerIndex] != result && (!values0.Contains("")))
                                     {
@@ -1448,7 +1447,7 @@ namespace CommonReaderBL
                                     }
                                     answerIndex++;
                                     break;
-                                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                                case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
                                     // The first answer holds comma-separated candidates, and any
                                     // exact match scores ○.
                                     var kouhos = values0[0].Split(',');
@@ -1670,7 +1669,7 @@ namespace CommonReaderBL
                         // Recognition runs only when the question has a recognition type and a
                         // non-blank correct answer configured.
                         var setting = chrsettingdrs.FirstOrDefault(val => val.QuestionName == crPart.QuestionName &&
-                            val.CharacterRecognitionType != Core.CharacterRecognition.CharacterRecognitionTypeEnum.なし &&
+                            val.CharacterRecognitionType != Core.CharacterRecognition.CharacterRecognitionTypeEnum.None &&
                             !string.IsNullOrWhiteSpace(val.CorrectAnswer));
 
                         var monoImageRoate = RotateFlipType.RotateNoneFlipNone;
@@ -1686,17 +1685,17 @@ namespace CommonReaderBL
                             switch (partAngle)
                             {
                                 case 0:
-                                    ang = Core.CharacterRecognition.RotateAngleEnum.ang0;
+                                    ang = Core.CharacterRecognition.RotateAngleEnum.NotRotate;
                                     break;
                                 case -90:
                                 case 270:
-                                    ang = Core.CharacterRecognition.RotateAngleEnum.ang90;
+                                    ang = Core.CharacterRecognition.RotateAngleEnum.Left90;
                                     break;
                                 case 90:
-                                    ang = Core.CharacterRecognition.RotateAngleEnum.ang180;
+                                    ang = Core.CharacterRecognition.RotateAngleEnum.Right90;
                                     break;
                                 case 180:
-                                    ang = Core.CharacterRecognition.RotateAngleEnum.ang270;
+                                    ang = Core.CharacterRecognition.RotateAngleEnum.Right180;
                                     monoImageRoate = RotateFlipType.Rotate180FlipNone;
                                     break;
 
