@@ -17,6 +17,10 @@ namespace MarkKun3.Tests
 {
     public class ReaderTests
     {
+        // Mono's Windows Forms reads the desktop's colours through GTK 2 unless the session is
+        // KDE; OpenCV (loaded by other tests) brings GTK 3, and the two cannot share a process.
+        static ReaderTests() { Environment.SetEnvironmentVariable("DESKTOP_SESSION", "KDE"); }
+
         // The program loads these tables from its scanned-data file; here they are filled in memory.
         class Scanned : ScannedDataEntity
         {
@@ -72,9 +76,11 @@ namespace MarkKun3.Tests
                     if (Array.IndexOf(filled, (int)u[0]) >= 0) g.FillEllipse(Brushes.Black, r);
                     else g.DrawEllipse(new Pen(Color.FromArgb(255, 128, 160)), r);
                 }
+                // Bars two pixels a module, drawn from ZXing's CODE39 pattern for "*A12*".
                 var code = new ZXing.OneD.Code39Writer().encode("A12", ZXing.BarcodeFormat.CODE_39, 0, 1);
+                var bar = Px(12, 32, 0, 10);
                 for (int x = 0; x < code.Width; x++)
-                    if (code[x, 0]) g.FillRectangle(Brushes.Black, Px(12, 32, 0, 10).X + 2 * x, Px(12, 32, 0, 10).Y, 2, Px(0, 0, 0, 10).Height);
+                    if (code[x, 0]) g.FillRectangle(Brushes.Black, bar.X + 2 * x, bar.Y, 2, bar.Height);
             }
             bmp.Save(Path.Combine(temp, "sheet.png"), ImageFormat.Png);
 
@@ -117,8 +123,10 @@ namespace MarkKun3.Tests
                     out var success, out var errors, (a, b) => { }, form, CancellationToken.None, new SheetSaveDirectoryPathCreator(),
                     false, false, false, true, "", null, false);
 
+                // Blank comes out empty and a double mark as "*": what the confirmer's no-mark and
+                // multi-mark error checks look for.
                 Assert.Equal("2", scanned.GetScannedDataCell(1, "Q1")["cellValue"]);
-                Assert.Equal("?", scanned.GetScannedDataCell(1, "Q2")["cellValue"]);
+                Assert.Equal("", scanned.GetScannedDataCell(1, "Q2")["cellValue"]);
                 Assert.Equal("*", scanned.GetScannedDataCell(1, "Q3")["cellValue"]);
                 Assert.Equal("A12", scanned.GetScannedDataCell(1, "Q4")["cellValue"]);
                 Assert.Equal(1, success["T1"]);
