@@ -19,7 +19,6 @@ using Google.Apis.Util.Store;
 using GoogleApiCore;
 using Core;
 using System.Windows.Forms.DataVisualization.Charting;
-using CustomQuestionSetting;
 using Definition.QuestionSetting;
 using System.Threading.Tasks;
 

@@ -1,11 +1,7 @@
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using Definition;
-using Definition.DataSource;
 using Definition.QuestionSetting;
-using Definition.SearchRequirements;
-using Definition.SearchRequirementsSheetInfo;
-using Definition.TableDefinition;
 using Google.Apis.Classroom.v1;
 using Google.Apis.Classroom.v1.Data;
 using Google.Apis.Drive.v3;

@@ -8,7 +8,7 @@ using System.Data.OleDb;
 using System.IO;
 
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using System.Text.RegularExpressions;
 using Definition;
 
@@ -16,10 +16,8 @@ using OfficeOpenXml;
 using OfficeOpenXml.Style;
 using System.Drawing;
 
-using Definition.ReportExportOutput;
 using System.Windows.Controls;
 using Definition.QuestionSetting;
-using Definition.SelectControl;
 
 using GoogleApiCore;
 

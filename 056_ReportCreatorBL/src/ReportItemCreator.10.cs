@@ -1,4 +1,4 @@
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using Definition;
 using Definition.QuestionSetting;
 using System;

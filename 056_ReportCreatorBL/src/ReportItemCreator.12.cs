@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using Definition.QuestionSetting;
-using Definition.MarkSheetDataunit;
 using QuestionSettingBL;
 using Definition;
 

@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Definition;
 using Definition.License;
-using Definition.NamelistUtilizing.NamelistHeaderConverter;
 using Definition.QuestionSetting;
 using Google.Apis.Auth.OAuth2;
 using Google.Apis.Classroom.v1;

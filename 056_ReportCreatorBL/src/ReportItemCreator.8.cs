@@ -1,14 +1,8 @@
 using System;
 using System.Data;
-using JalveLor.StringCS;
 using Definition;
-using Definition.DataDetail;
 using System.Collections.Generic;
-using Definition.NamelistAction;
-using Definition.ResultAction;
 using System.Linq;
-using StaticDefinition;
-using JalveLor.Json;
 
 namespace ReportCreatorBL
 {

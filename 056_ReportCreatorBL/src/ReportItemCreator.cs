@@ -6,7 +6,7 @@ using System.Linq;
 using System.IO;
 
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 
 
 using Definition;

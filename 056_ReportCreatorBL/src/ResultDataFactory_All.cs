@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 
 using Definition;
-using Manager;
 
 
 namespace ReportCreatorBL

@@ -4,12 +4,12 @@ using System.Data;
 using System.Diagnostics;
 using System.Linq;
 
-using Core.BaseDAO;
+using static Core.BaseDAO;
 
 using CommonConfirmerBL;
 
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.QuestionSetting;
 
 

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 
-using Core.BaseDAO;
+using static Core.BaseDAO;
 
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 
 namespace ReportCreatorBL
 {

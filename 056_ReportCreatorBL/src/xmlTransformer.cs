@@ -10,29 +10,12 @@ using System.Data;
 using System.Windows;
 using System.Linq;
 using ReportCreatorBL;
-using ExcelKit;
 using System.Data.SqlClient;
 using CommonConfirmerBL;
-using WELMERIA.Tarigen.ExamAttendanceDAC;
-using WELMERIA.Tarigen.QuestionDAC;
-using WELMERIA.Tarigen.QuestionAnswerDAC;
 using System.Windows.Forms;
 
 using QuestionSettingBL;
-using WELMERIA.Tarigen.ExamFormatDAC;
-using CalculateLogic;
-using excelHelper;
-using CreateReportFileLogic;
-using WELMERIA.Tarigen.TargetRefvalScoreDAC;
-using WELMERIA.Tarigen.ScoreDAC;
-using WELMERIA.Tarigen.RefvalDAC;
-using WELMERIA.Tarigen.ResultDAC;
 using System.Xml.Serialization;
-using WELMERIA.Tarigen.AttrValDAC;
-using WELMERIA.Tarigen.TestTypeDAC;
-using WELMERIA.Tarigen.ExamAnswerDAC;
-using WELMERIA.Tarigen.TestFormatModelsDAC;
-using WELMERIA.Tarigen.TestFormatDAC;
 
 namespace ReportCreatorBL
 {
