@@ -32,7 +32,7 @@ namespace ReportCreatorBL
                 long namelistID = GetNamelistEntityParentDataunitID(dataunitEntity, dataunitID, connectionString_Namelist, dbType);
 
                 List<Definition.NamelistEntity> namelistEntityList = new List<NamelistEntity>();
-                namelistEntityList.Add(new Definition.NamelistEntity(connectionString_Namelist, namelistID, null, dbType));
+                namelistEntityList.Add(new Definition.NamelistEntity(connectionString_Namelist, namelistID, (System.Data.DataTable)null, dbType));
                 return namelistEntityList;
             }
         }
@@ -72,7 +72,7 @@ namespace ReportCreatorBL
             foreach (long testID in testIDList) 
             {
                 // testID自体の名簿情報
-                namelistEntityList.Add(new NamelistEntity(connectionString_Namelist, testID, null, dbType));
+                namelistEntityList.Add(new NamelistEntity(connectionString_Namelist, testID, (System.Data.DataTable)null, dbType));
 
                 // 子の名簿情報
                 List<long> childDataunitIDList = dataunitEntity.GetChildDataunitIdList(testID);

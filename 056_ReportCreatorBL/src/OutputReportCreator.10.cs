@@ -61,7 +61,7 @@ namespace ReportCreatorBL {
 
 					// The fitted size is bounded by the two numbers given; answer cells allow a
 					// smaller minimum than the other cells.
-					setFontSize = pdfCreator.getAdjustmentFontSize(correctAnswerString, 3.7f, 6,PdfDealer.ItextFont.FontFamily.TIMES_ROMAN, (int)PdfDealer.ItextFont.FontStyle.NORMAL, "0, 0, 0");
+					setFontSize = pdfCreator.getAdjustmentFontSize(correctAnswerString, 3.7f, 6,PdfDealer.ItextFont.FontFamily.msmincho, iTextSharp.text.Font.NORMAL, "0, 0, 0");
 
 
 					// The font size is set before the text so the phrase is built with the fitted
@@ -74,7 +74,7 @@ namespace ReportCreatorBL {
 					//背景色の判定処理
 					string collectorAnswer = this.reportItemCreator.GetExamineeAnswerForIndividualReport(CopyDt);
 
-					setFontSize = pdfCreator.getAdjustmentFontSize(collectorAnswer, 5, 6,PdfDealer.ItextFont.FontFamily.TIMES_ROMAN, (int)PdfDealer.ItextFont.FontStyle.NORMAL, "0, 0, 0");
+					setFontSize = pdfCreator.getAdjustmentFontSize(collectorAnswer, 5, 6,PdfDealer.ItextFont.FontFamily.msmincho, iTextSharp.text.Font.NORMAL, "0, 0, 0");
 
 
 
@@ -93,7 +93,7 @@ namespace ReportCreatorBL {
 					//2-3. 得点
 					string answerPoint = this.reportItemCreator.GetAnswerPointForIndividualReport2(CopyDt);
 
-					setFontSize = pdfCreator.getAdjustmentFontSize(answerPoint, 5, 6,PdfDealer.ItextFont.FontFamily.TIMES_ROMAN, (int)PdfDealer.ItextFont.FontStyle.NORMAL, "0, 0, 0");
+					setFontSize = pdfCreator.getAdjustmentFontSize(answerPoint, 5, 6,PdfDealer.ItextFont.FontFamily.msmincho, iTextSharp.text.Font.NORMAL, "0, 0, 0");
 
 
 
@@ -124,7 +124,7 @@ namespace ReportCreatorBL {
 						correctAnswerRate = Math.Round(correctAnswerRateNumeric, 1, MidpointRounding.AwayFromZero).ToString("0.0");
 					}
 
-					setFontSize = pdfCreator.getAdjustmentFontSize(correctAnswerRate, 5, 6,PdfDealer.ItextFont.FontFamily.TIMES_ROMAN, (int)PdfDealer.ItextFont.FontStyle.NORMAL, "0, 0, 0");
+					setFontSize = pdfCreator.getAdjustmentFontSize(correctAnswerRate, 5, 6,PdfDealer.ItextFont.FontFamily.msmincho, iTextSharp.text.Font.NORMAL, "0, 0, 0");
 
 
 

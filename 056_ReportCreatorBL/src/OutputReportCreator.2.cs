@@ -8,9 +8,6 @@ using System.Windows.Forms;
 using CommonConfirmerBL;
 using Core;
 using DigitalScoring;
-using Google.Apis.Classroom.v1;
-using Google.Apis.Classroom.v1.Data;
-using Google.Apis.Util.Store;
 using GoogleApiCore;
 
 namespace ReportCreatorBL

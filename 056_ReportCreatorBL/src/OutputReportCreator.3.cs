@@ -23,7 +23,7 @@ namespace ReportCreatorBL
     System.Data.DataTable summaryTestDt)
         {
             List<PdfDealer.ItextCell> itextCellList = new List<PdfDealer.ItextCell>();
-            pdfCreator.addItextCellList(ref itextCellList, examName, 6, 0, 5, 10, PdfDealer.ItextFont.FontFamily.創英角ｺﾞｼｯｸUB, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1, 0, 0, 0, 0, 0);
+            pdfCreator.addItextCellList(ref itextCellList, examName, 6, 0, 5, 10, PdfDealer.ItextFont.FontFamily.hgpgothic, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1, 0, 0, 0, 0, 0);
 
             // Row 0 of this copy is rewritten over and over as a lookup key (examinee, property
             // slot, category, exam type), so working on a copy leaves the caller's table
@@ -41,12 +41,12 @@ namespace ReportCreatorBL
                 propNameValue += NamelistPropertyNameList[propCounter] + " " + reportItemCreator.GetExamineePropertyValue(dt因子資格等) + "  ";
             }
 
-            float fontSize = pdfCreator.getAdjustmentFontSize(resultStr, 170, 10, PdfDealer.ItextFont.FontFamily.創英角ｺﾞｼｯｸUB, 0, "0, 0, 0");
-            pdfCreator.addItextCellList(ref itextCellList, resultStr, 5.8f, 0, 5, fontSize, PdfDealer.ItextFont.FontFamily.創英角ｺﾞｼｯｸUB, 4, "0, 0, 0", 5, cellColor_white, 0, 1, 1, 0, 0, 0, 0, 0);
+            float fontSize = pdfCreator.getAdjustmentFontSize(resultStr, 170, 10, PdfDealer.ItextFont.FontFamily.hgpgothic, 0, "0, 0, 0");
+            pdfCreator.addItextCellList(ref itextCellList, resultStr, 5.8f, 0, 5, fontSize, PdfDealer.ItextFont.FontFamily.hgpgothic, 4, "0, 0, 0", 5, cellColor_white, 0, 1, 1, 0, 0, 0, 0, 0);
             if (propNameValue != "               ")
             {
-                fontSize = pdfCreator.getAdjustmentFontSize(propNameValue, 170, 10, PdfDealer.ItextFont.FontFamily.創英角ｺﾞｼｯｸUB, 0, "0, 0, 0");
-                pdfCreator.addItextCellList(ref itextCellList, propNameValue, 5.8f, 0, 5, fontSize, PdfDealer.ItextFont.FontFamily.創英角ｺﾞｼｯｸUB, 4, "0, 0, 0", 5, cellColor_white, 0, 1, 1, 0, 0, 0, 0, 0);
+                fontSize = pdfCreator.getAdjustmentFontSize(propNameValue, 170, 10, PdfDealer.ItextFont.FontFamily.hgpgothic, 0, "0, 0, 0");
+                pdfCreator.addItextCellList(ref itextCellList, propNameValue, 5.8f, 0, 5, fontSize, PdfDealer.ItextFont.FontFamily.hgpgothic, 4, "0, 0, 0", 5, cellColor_white, 0, 1, 1, 0, 0, 0, 0, 0);
             }
 
             pdfCreator.SetPdfPTable_iTextCellList(itextCellList, pdfCreator, 6, 13, 170, new float[] { 100 }, 0);
@@ -64,7 +64,7 @@ namespace ReportCreatorBL
             {
                 //科目別結果
                 itextCellList = new List<PdfDealer.ItextCell>();
-                pdfCreator.addItextCellList(ref itextCellList, "教科・科目別結果", 5, 0, 5, 8f, PdfDealer.ItextFont.FontFamily.創英角ｺﾞｼｯｸUB, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1, 0, 0, 0, 0, 0);
+                pdfCreator.addItextCellList(ref itextCellList, "教科・科目別結果", 5, 0, 5, 8f, PdfDealer.ItextFont.FontFamily.hgpgothic, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1, 0, 0, 0, 0, 0);
                 pdfCreator.SetPdfPTable_iTextCellList(itextCellList, pdfCreator, 6, 30.7f, 30, new float[] { 1 }, 0);
 
                 long[] testIdArray = this.reportItemCreator.GetExamineeAttendance_Tests(dt因子資格等);
@@ -88,7 +88,7 @@ namespace ReportCreatorBL
                         if (categoryItemName.Length > 0)
                         {
                             string testGroupName = this.reportItemCreator.getTestGroupName(dt因子資格等, thisTestId);
-                            fontSize = pdfCreator.getAdjustmentFontSize(testGroupName, 18.4f, 8, PdfDealer.ItextFont.FontFamily.創英角ｺﾞｼｯｸUB, 0, "0, 0, 0");
+                            fontSize = pdfCreator.getAdjustmentFontSize(testGroupName, 18.4f, 8, PdfDealer.ItextFont.FontFamily.hgpgothic, 0, "0, 0, 0");
                             // itextCellList_BD is read as a header of 5 cells followed by 12 rows
                             // of 5 cells. Row k starts at 5 + 5k, and its first cell is never
                             // written here. Offsets +1 to +4 are group, subject, full marks and
@@ -96,7 +96,7 @@ namespace ReportCreatorBL
                             itextCellList_BD[(cellNum+1)].cell.Phrase.Font.Size = fontSize;
                             itextCellList_BD[(cellNum + 1)].setTextToCell(testGroupName.ToString());
 
-                            fontSize = pdfCreator.getAdjustmentFontSize(categoryItemName, 27.8f, 8, PdfDealer.ItextFont.FontFamily.創英角ｺﾞｼｯｸUB, 0, "0, 0, 0");
+                            fontSize = pdfCreator.getAdjustmentFontSize(categoryItemName, 27.8f, 8, PdfDealer.ItextFont.FontFamily.hgpgothic, 0, "0, 0, 0");
                             itextCellList_BD[(cellNum + 2)].cell.Phrase.Font.Size = fontSize;
                             itextCellList_BD[(cellNum + 2)].setTextToCell(categoryItemName.ToString());
 
@@ -132,7 +132,7 @@ namespace ReportCreatorBL
                 if (jikosaitenFlag != "-")
                 {
                     List<PdfDealer.ItextCell> thisItextCellList = new List<PdfDealer.ItextCell>();
-                    pdfCreator.addItextCellList(ref thisItextCellList, "自己採点", 8, 1, 5, 8, PdfDealer.ItextFont.FontFamily.創英角ｺﾞｼｯｸUB, 0, "0, 0, 0",
+                    pdfCreator.addItextCellList(ref thisItextCellList, "自己採点", 8, 1, 5, 8, PdfDealer.ItextFont.FontFamily.hgpgothic, 0, "0, 0, 0",
                         6, cellColor_green, 15, 1, 1, 0, 0, 0, 0, 0);
 
                     for (int categoryCounter = 1; categoryCounter <= 12; categoryCounter++)
@@ -151,7 +151,7 @@ namespace ReportCreatorBL
                                 category_cellColor = cellColor_red;
                             }
                         }
-                        pdfCreator.addItextCellList(ref thisItextCellList, categoryItem, 3.7f, 1, 5, 8f, PdfDealer.ItextFont.FontFamily.創英角ｺﾞｼｯｸUB, 0, "0, 0, 0",
+                        pdfCreator.addItextCellList(ref thisItextCellList, categoryItem, 3.7f, 1, 5, 8f, PdfDealer.ItextFont.FontFamily.hgpgothic, 0, "0, 0, 0",
                             6, category_cellColor, 15, 1, 1, 0, 0, 0, 0, 0);
 
                     }
@@ -244,7 +244,7 @@ namespace ReportCreatorBL
                 {
                     //科目別得点率
                     itextCellList = new List<PdfDealer.ItextCell>();
-                    pdfCreator.addItextCellList(ref itextCellList, "科目別得点率", 5, 0, 5, 8f, PdfDealer.ItextFont.FontFamily.創英角ｺﾞｼｯｸUB, 0, "0, 0, 0", 5, -1, 0, 1, 1, 0, 0, 0, 0, 0);
+                    pdfCreator.addItextCellList(ref itextCellList, "科目別得点率", 5, 0, 5, 8f, PdfDealer.ItextFont.FontFamily.hgpgothic, 0, "0, 0, 0", 5, -1, 0, 1, 1, 0, 0, 0, 0, 0);
                     pdfCreator.SetPdfPTable_iTextCellList(itextCellList, pdfCreator, 6, pointY_Title, 80, new float[] { 100 }, 0);
                     pointY_Title = pointY_Title + 5;
 
@@ -262,7 +262,7 @@ namespace ReportCreatorBL
             if (itextCellList_JukenType_list.Any())
             {
                 itextCellList = new List<PdfDealer.ItextCell>();
-                pdfCreator.addItextCellList(ref itextCellList, "受験型別結果", 5, 0, 5, 8f, PdfDealer.ItextFont.FontFamily.創英角ｺﾞｼｯｸUB, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1, 0, 0, 0, 0, 0);
+                pdfCreator.addItextCellList(ref itextCellList, "受験型別結果", 5, 0, 5, 8f, PdfDealer.ItextFont.FontFamily.hgpgothic, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1, 0, 0, 0, 0, 0);
 
                 pdfCreator.SetPdfPTable_iTextCellList(itextCellList, pdfCreator, 6, pointY_Title, 50, new float[] { 1 }, 0);
 
@@ -299,7 +299,7 @@ namespace ReportCreatorBL
                             if (testPatternCategoryTestGroupName.Length > 0)
                             {
                                 //大科目名　科目型名が小さくセット
-                                fontSize = pdfCreator.getAdjustmentFontSize(testPatternCategoryTestGroupName, 36.1f, 8, PdfDealer.ItextFont.FontFamily.創英角ｺﾞｼｯｸUB, 1, "0, 0, 0");
+                                fontSize = pdfCreator.getAdjustmentFontSize(testPatternCategoryTestGroupName, 36.1f, 8, PdfDealer.ItextFont.FontFamily.hgpgothic, 1, "0, 0, 0");
                                 thisItextCellList2[cellNum].cell.Phrase.Font.Size = fontSize;
                                 thisItextCellList2[cellNum].setTextToCell(testPatternCategoryTestGroupName);
 
@@ -349,7 +349,7 @@ namespace ReportCreatorBL
                         }
 
                         //科目型名　小さくセット
-                        fontSize = pdfCreator.getAdjustmentFontSize(testPatternName, 36.1f, 8, PdfDealer.ItextFont.FontFamily.創英角ｺﾞｼｯｸUB, 1, "0, 0, 0");
+                        fontSize = pdfCreator.getAdjustmentFontSize(testPatternName, 36.1f, 8, PdfDealer.ItextFont.FontFamily.hgpgothic, 1, "0, 0, 0");
                         thisItextCellList2[8].cell.Phrase.Font.Size = fontSize;
                         thisItextCellList2[8].setTextToCell(testPatternName);
 

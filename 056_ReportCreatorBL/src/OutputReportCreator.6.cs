@@ -105,7 +105,7 @@ namespace ReportCreatorBL
                     pw.Show();
                     // This pumps pending messages so the window can paint, because the whole run
                     // is on the calling thread.
-                    this.DoEvents();
+                    DoEvents();
 
                     DataSet dsSetting = new DataSet();
                     dsSetting.ReadXml(xmlfilepath);
@@ -214,21 +214,21 @@ namespace ReportCreatorBL
                     string schoolName = reportItemCreator.GetSchoolName(dt_studentData);
 
                     //長ければ小さくする
-                    float schoolNameSize = pdfCreator_pdf.getAdjustmentFontSize(schoolName, 64, 8, ItextFont.FontFamily.MSゴシック);
-                    pdfCreator_pdf.addItextCellList(ref ItextCellList_SchoolNameAndTime, schoolName, 3.5f, 2, 6, schoolNameSize, ItextFont.FontFamily.MSゴシック, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1);
+                    float schoolNameSize = pdfCreator_pdf.getAdjustmentFontSize(schoolName, 64, 8, ItextFont.FontFamily.msgothic);
+                    pdfCreator_pdf.addItextCellList(ref ItextCellList_SchoolNameAndTime, schoolName, 3.5f, 2, 6, schoolNameSize, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1);
                     // DateTime.Parse throws if startDate is missing or unparsable. That aborts the
                     // whole run through the catch block.
-                    pdfCreator_pdf.addItextCellList(ref ItextCellList_SchoolNameAndTime, DateTime.Parse(reportItemCreator.GetTestPropertyValue(DataUnitId, "startDate")).ToString("yyyy年M月d日"), 3.5f, 2, 6, 8, ItextFont.FontFamily.MSゴシック, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1);
+                    pdfCreator_pdf.addItextCellList(ref ItextCellList_SchoolNameAndTime, DateTime.Parse(reportItemCreator.GetTestPropertyValue(DataUnitId, "startDate")).ToString("yyyy年M月d日"), 3.5f, 2, 6, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1);
 
                     //正誤表
                     List<List<ItextCell>> errataTable = createITextCellList_Errata(pdfCreator_pdf, dt_studentData, sheetNum, isSeparatePage, isSplitPage);
 
                     //注釈
                     List<ItextCell> Annotation = new List<ItextCell>();
-                    pdfCreator_pdf.addItextCellList(ref Annotation, "正解…\u3000＊：解答者全員正解\u3000\u3000＃：全員正解\u3000\u3000Ｎ：空欄正解\u3000\u3000‐:記述欄", 3, 0, 5, 8, ItextFont.FontFamily.MSゴシック, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1);
-                    pdfCreator_pdf.addItextCellList(ref Annotation, "配点…\u3000（\u3000）：順不同全一致\u3000\u3000｛\u3000｝：部分一致\u3000\u3000〈\u3000〉：連続一致\u3000\u3000[\u3000]：連続一致OR", 3, 0, 5, 8, ItextFont.FontFamily.MSゴシック, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1);
-                    pdfCreator_pdf.addItextCellList(ref Annotation, "解答…\u3000Ｍ：複数マーク\u3000\u3000Ｎ：ノーマーク  ‐：大問未選択\u3000\u3000\u3000\u3000○：正解\u3000\u3000×：不正解\u3000\u3000△：部分正解\u3000\u3000\u3000\u3000誤答は色が付きます。", 3, 0, 5, 8, ItextFont.FontFamily.MSゴシック, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1);
-                    pdfCreator_pdf.addItextCellList(ref Annotation, "正答率… 誤答でかつ正答率が50.0%以上の場合、色が付きます。", 3, 0, 5, 8, ItextFont.FontFamily.MSゴシック, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1);
+                    pdfCreator_pdf.addItextCellList(ref Annotation, "正解…\u3000＊：解答者全員正解\u3000\u3000＃：全員正解\u3000\u3000Ｎ：空欄正解\u3000\u3000‐:記述欄", 3, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1);
+                    pdfCreator_pdf.addItextCellList(ref Annotation, "配点…\u3000（\u3000）：順不同全一致\u3000\u3000｛\u3000｝：部分一致\u3000\u3000〈\u3000〉：連続一致\u3000\u3000[\u3000]：連続一致OR", 3, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1);
+                    pdfCreator_pdf.addItextCellList(ref Annotation, "解答…\u3000Ｍ：複数マーク\u3000\u3000Ｎ：ノーマーク  ‐：大問未選択\u3000\u3000\u3000\u3000○：正解\u3000\u3000×：不正解\u3000\u3000△：部分正解\u3000\u3000\u3000\u3000誤答は色が付きます。", 3, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1);
+                    pdfCreator_pdf.addItextCellList(ref Annotation, "正答率… 誤答でかつ正答率が50.0%以上の場合、色が付きます。", 3, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1);
 
                     //個人の属性を5個取得する。
                     List<string> namelistPropertyNameList = new List<string>();
@@ -366,7 +366,7 @@ namespace ReportCreatorBL
                             pdfCreator_pdf.Dispose();
 
                             pw.Value += 1;
-                            this.DoEvents();
+                            DoEvents();
 
                             // The copy-and-queue steps run after the PDF is closed. File.Copy
                             // would fail on a locked file and on an existing target.
@@ -607,7 +607,7 @@ namespace ReportCreatorBL
                             pdfCreator_pdf.Dispose();
 
                             pw.Value += 1;
-                            this.DoEvents();
+                            DoEvents();
                         }
                     }
 
@@ -663,16 +663,16 @@ namespace ReportCreatorBL
         {
             List<ItextCell> ItextCellList_BreakDown = new List<ItextCell>();
             //教科、科目、満点、得点
-            pdfCreator.addItextCellList(ref ItextCellList_BreakDown, new string[] { "科目名", "満点", "得点" }, 7.0f, 1, 5, 9, ItextFont.FontFamily.MSゴシック, 0, "0, 0, 0", 5, cellColor_green, 15);
+            pdfCreator.addItextCellList(ref ItextCellList_BreakDown, new string[] { "科目名", "満点", "得点" }, 7.0f, 1, 5, 9, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green, 15);
 
             // The test name's font shrinks from at most 9 to fit a cell width of 42.
-            float nameSize = pdfCreator.getAdjustmentFontSize(testName, 42, 9, ItextFont.FontFamily.MSゴシック);
+            float nameSize = pdfCreator.getAdjustmentFontSize(testName, 42, 9, ItextFont.FontFamily.msgothic);
 
-            pdfCreator.addItextCellList(ref ItextCellList_BreakDown, testName, 7.0f, 1, 5, nameSize, ItextFont.FontFamily.MSゴシック, 0, "0, 0, 0", 5, cellColor_white, 15, 1, 1);
-            pdfCreator.addItextCellList(ref ItextCellList_BreakDown, reportItemCreator.GetPointAllocation_Test(dt).ToString(), 7.0f, 1, 5, 9, ItextFont.FontFamily.MSゴシック, 0, "0, 0, 0", 5, cellColor_white, 15, 1, 1);
+            pdfCreator.addItextCellList(ref ItextCellList_BreakDown, testName, 7.0f, 1, 5, nameSize, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white, 15, 1, 1);
+            pdfCreator.addItextCellList(ref ItextCellList_BreakDown, reportItemCreator.GetPointAllocation_Test(dt).ToString(), 7.0f, 1, 5, 9, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white, 15, 1, 1);
             // A single space leaves the score cell blank in this shared list. The per-student
             // score is not filled in here.
-            pdfCreator.addItextCellList(ref ItextCellList_BreakDown, " ", 7.0f, 1, 5, 9, ItextFont.FontFamily.MSゴシック, 0, "0, 0, 0", 5, cellColor_white, 15, 1, 1);
+            pdfCreator.addItextCellList(ref ItextCellList_BreakDown, " ", 7.0f, 1, 5, 9, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white, 15, 1, 1);
 
             return ItextCellList_BreakDown;
         }
@@ -689,7 +689,7 @@ namespace ReportCreatorBL
             List<ItextCell> ItextCellList_BreakDown = new List<ItextCell>();
 
             //教科、科目、満点、得点
-            pdfCreator.addItextCellList(ref ItextCellList_BreakDown, new string[] { "", "教科名", "科目名", "配点", "得点" }, 8.0f, 1, 5, 9, ItextFont.FontFamily.MSゴシック, 0, "0, 0, 0", 6, cellColor_green, 15);
+            pdfCreator.addItextCellList(ref ItextCellList_BreakDown, new string[] { "", "教科名", "科目名", "配点", "得点" }, 8.0f, 1, 5, 9, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 6, cellColor_green, 15);
 
             //12個の枠を作る
             DataTable dt12 = dt.Copy();
@@ -711,11 +711,11 @@ namespace ReportCreatorBL
             // stay in step with the five header columns.
             for (int i = 1; i <= 12; i++)
             {
-                pdfCreator.addItextCellList(ref ItextCellList_BreakDown, wordNumber[i - 1], 3.7f, 1, 5, 8, ItextFont.FontFamily.MSゴシック, 0, "0, 0, 0", 6, cellColor_green, 15, 1, 1);
-                pdfCreator.addItextCellList(ref ItextCellList_BreakDown, "", 3.7f, 1, 5, 8, ItextFont.FontFamily.MSゴシック, 0, "0, 0, 0", 6, cellColor_green, 15, 1, 1);
-                pdfCreator.addItextCellList(ref ItextCellList_BreakDown, "", 3.7f, 1, 5, 8, ItextFont.FontFamily.MSゴシック, 0, "0, 0, 0", 6, cellColor_green, 15, 1, 1);
-                pdfCreator.addItextCellList(ref ItextCellList_BreakDown, "", 3.7f, 1, 5, 8, ItextFont.FontFamily.MSゴシック, 0, "0, 0, 0", 6, cellColor_white, 15, 1, 1);
-                pdfCreator.addItextCellList(ref ItextCellList_BreakDown, "", 3.7f, 1, 5, 8, ItextFont.FontFamily.MSゴシック, 0, "0, 0, 0", 6, cellColor_white, 15, 1, 1);
+                pdfCreator.addItextCellList(ref ItextCellList_BreakDown, wordNumber[i - 1], 3.7f, 1, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 6, cellColor_green, 15, 1, 1);
+                pdfCreator.addItextCellList(ref ItextCellList_BreakDown, "", 3.7f, 1, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 6, cellColor_green, 15, 1, 1);
+                pdfCreator.addItextCellList(ref ItextCellList_BreakDown, "", 3.7f, 1, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 6, cellColor_green, 15, 1, 1);
+                pdfCreator.addItextCellList(ref ItextCellList_BreakDown, "", 3.7f, 1, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 6, cellColor_white, 15, 1, 1);
+                pdfCreator.addItextCellList(ref ItextCellList_BreakDown, "", 3.7f, 1, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 6, cellColor_white, 15, 1, 1);
             }
 
             return ItextCellList_BreakDown;

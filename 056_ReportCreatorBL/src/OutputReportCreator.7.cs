@@ -30,15 +30,15 @@ namespace ReportCreatorBL
                     // smaller font value (4 instead of 5) to fit the two lines.
                     case "得点率自分":
                         pdfCreator.addItextCellList(ref itextCellList, "得点率\n自分",
-                            7, 1, 4, 8, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 8, cellColor_green, 15, 1, 1);
+                            7, 1, 4, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 8, cellColor_green, 15, 1, 1);
                         break;
                     case "得点率全体平均":
                         pdfCreator.addItextCellList(ref itextCellList, "得点率\n全体平均",
-                            7, 1, 4, 8, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 8, cellColor_green, 15, 1, 1);
+                            7, 1, 4, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 8, cellColor_green, 15, 1, 1);
                         break;
                     default:
                         pdfCreator.addItextCellList(ref itextCellList, outputRow,
-                            7, 1, 5, 9, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 1);
+                            7, 1, 5, 9, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 1);
                         break;
                 }
             }
@@ -46,7 +46,7 @@ namespace ReportCreatorBL
             // Passing the row names as an array adds one white cell per name. This forms the value
             // row under the headers; the same names are passed as text.
             pdfCreator.addItextCellList(ref itextCellList, ChoiceOutputRows.ToArray(),
-                7, 1, 5, 9, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_white, 15, 0, 0);
+                7, 1, 5, 9, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white, 15, 0, 0);
 
             return itextCellList;
         }
@@ -70,15 +70,15 @@ namespace ReportCreatorBL
                 {
                     case "得点率自分":
                         pdfCreator.addItextCellList(ref itextCellList, "得点率\n自分",
-                            8, 1, 5, 8, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 8, cellColor_green, 15, 1, 1);
+                            8, 1, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 8, cellColor_green, 15, 1, 1);
                         break;
                     case "得点率全体平均":
                         pdfCreator.addItextCellList(ref itextCellList, "得点率\n全体平均",
-                            8, 1, 5, 8, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 8, cellColor_green, 15, 1, 1);
+                            8, 1, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 8, cellColor_green, 15, 1, 1);
                         break;
                     default:
                         pdfCreator.addItextCellList(ref itextCellList, outputRow,
-                            8, 1, 5, 9, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 6, cellColor_green, 15, 1, 1);
+                            8, 1, 5, 9, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 6, cellColor_green, 15, 1, 1);
                         break;
                 }
             }
@@ -90,7 +90,7 @@ namespace ReportCreatorBL
                 foreach (string outputRow in ChoiceOutputRows)
                 {
                     pdfCreator.addItextCellList(ref itextCellList, "",
-                        3.7f, 1, 5, 8, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 6, cellColor_white, 15, 1, 1);
+                        3.7f, 1, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 6, cellColor_white, 15, 1, 1);
                 }
             }
             return itextCellList;
@@ -111,7 +111,7 @@ namespace ReportCreatorBL
             List<ItextCell> itextCellList_Result = new List<ItextCell>();
             pdfCreator.addItextCellList(ref itextCellList_Result,
                 new String[] { "受験型名・教科名", "加重", "満点", "得点", "平均点", "得点率", "偏差値", "順位" },
-                3.6f, 1, 5, 8, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_green, 15);
+                3.6f, 1, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green, 15);
 
             // Works on a copy because the loop writes lookup keys into row 0. The caller's table
             // is left unchanged. dt must have at least one row, or Rows[0] throws.
@@ -141,11 +141,11 @@ namespace ReportCreatorBL
                     for (int i = 0; i < 7; i++)
                     {
                         pdfCreator.addItextCellList(ref onejukenTypeItextCellList,
-                            "", 3.6f, 1, 5, 8, ItextFont.FontFamily.ゴシック, underLine, "0, 0, 0", 5, cellColor_green, 15, 1, 1);
+                            "", 3.6f, 1, 5, 8, ItextFont.FontFamily.msgothic, underLine, "0, 0, 0", 5, cellColor_green, 15, 1, 1);
 
                         pdfCreator.addItextCellList(ref onejukenTypeItextCellList,
                             new string[] { "", "", "", "", "", "", "" },
-                            3.6f, 1, 5, 8, ItextFont.FontFamily.ゴシック, underLine, "0, 0, 0", 5, cellColor_white, 15);
+                            3.6f, 1, 5, 8, ItextFont.FontFamily.msgothic, underLine, "0, 0, 0", 5, cellColor_white, 15);
                         // Only the first body row is built with the underline value of 1; every
                         // later row uses 0.
                         if (i == 0) underLine = 0;
@@ -169,18 +169,18 @@ namespace ReportCreatorBL
 
             pdfCreator.addItextCellList(ref itextCellList,
                 "分野別結果",
-                5f, 0, 5, 8, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 8, cellColor_white, 0, 1, 7);
+                5f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 8, cellColor_white, 0, 1, 7);
 
             pdfCreator.addItextCellList(ref itextCellList,
-                "分野名", 7f, 1, 5, 8, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 2);
+                "分野名", 7f, 1, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 2);
 
             pdfCreator.addItextCellList(ref itextCellList,
                 new String[] { "配点", "得点", "平均点" },
-                7, 1, 5, 8, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_green, 15);
+                7, 1, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green, 15);
 
             pdfCreator.addItextCellList(ref itextCellList,
                 new String[] { "得点率\n自分", "得点率\n全体平均" },
-                7, 1, 4, 8, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 8, cellColor_green, 15);
+                7, 1, 4, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 8, cellColor_green, 15);
             
             // The copy lets categoryItemName be overwritten per iteration without touching dt. Row
             // 0 must exist.
@@ -196,7 +196,7 @@ namespace ReportCreatorBL
             {
                 var num = categoryNumString[categoryCnt - 1];
 
-                pdfCreator.addItextCellList(ref itextCellList, num, itemNameHeight, 1, 5, 8, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5,
+                pdfCreator.addItextCellList(ref itextCellList, num, itemNameHeight, 1, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5,
                     cellColor_green, 15, 1, 1);
 
                 // The lookup key has the form "1_" plus the category number, for example "1_5" for
@@ -210,9 +210,9 @@ namespace ReportCreatorBL
                 {
                     //科目名を80%にするか否かの判定
                     float size = pdfCreator.getAdjustmentFontSize(categoryName, 36f, 7f,
-                        ItextFont.FontFamily.ゴシック, 0, "0, 0, 0");
+                        ItextFont.FontFamily.msgothic, 0, "0, 0, 0");
 
-                    pdfCreator.addItextCellList(ref itextCellList, categoryName, itemNameHeight, 1, 5, size, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5,
+                    pdfCreator.addItextCellList(ref itextCellList, categoryName, itemNameHeight, 1, 5, size, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5,
                         cellColor_green, 15, 1, 1);
 
                     decimal pointAllocation = reportItemCreator.GetPointAllocation_Category(dtData);
@@ -220,20 +220,20 @@ namespace ReportCreatorBL
 
                     // The own-score cells are written as a single space and left to be filled
                     // later.
-                    pdfCreator.addItextCellList(ref itextCellList, pointAllocation.ToString(), itemNameHeight, 1, 5, 7, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5,
+                    pdfCreator.addItextCellList(ref itextCellList, pointAllocation.ToString(), itemNameHeight, 1, 5, 7, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5,
                         cellColor_white, 15, 1, 1);
 
-                    pdfCreator.addItextCellList(ref itextCellList, " ", itemNameHeight, 1, 5, 7, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5,
+                    pdfCreator.addItextCellList(ref itextCellList, " ", itemNameHeight, 1, 5, 7, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5,
                         cellColor_white, 15, 1, 1);
 
                     decimal average = reportItemCreator.GetAverage_Category(dtData);
 
                     // Away-from-zero rounding makes a midpoint round up. For example, 7.25 shows
                     // as "7.3", where the default to-even rounding would give "7.2".
-                    pdfCreator.addItextCellList(ref itextCellList, Math.Round(average, 1, MidpointRounding.AwayFromZero).ToString("0.0"), itemNameHeight, 1, 5, 7, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5,
+                    pdfCreator.addItextCellList(ref itextCellList, Math.Round(average, 1, MidpointRounding.AwayFromZero).ToString("0.0"), itemNameHeight, 1, 5, 7, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5,
                         cellColor_white, 15, 1, 1);
 
-                    pdfCreator.addItextCellList(ref itextCellList, " ", itemNameHeight, 1, 5, 7, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5,
+                    pdfCreator.addItextCellList(ref itextCellList, " ", itemNameHeight, 1, 5, 7, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5,
                         cellColor_white, 15, 1, 1);
 
                     decimal rate = 0.0m;
@@ -247,16 +247,16 @@ namespace ReportCreatorBL
                     }
 
                     pdfCreator.addItextCellList(ref itextCellList, Math.Round(rate, 1, MidpointRounding.AwayFromZero).ToString("0.0") + "%",
-                        itemNameHeight, 1, 5, 7, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_white, 15, 1, 1);
+                        itemNameHeight, 1, 5, 7, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white, 15, 1, 1);
                 }
                 else
                 {
-                    pdfCreator.addItextCellList(ref itextCellList, "", itemNameHeight, 1, 5, 7, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5,
+                    pdfCreator.addItextCellList(ref itextCellList, "", itemNameHeight, 1, 5, 7, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5,
                         cellColor_green, 15, 1, 1);
 
                     for(int i=0; i < 5; i++)
                     {
-                        pdfCreator.addItextCellList(ref itextCellList, "", itemNameHeight, 1, 5, 7, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5,
+                        pdfCreator.addItextCellList(ref itextCellList, "", itemNameHeight, 1, 5, 7, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5,
                             cellColor_white, 15, 1, 1);
                     }
                 }
@@ -359,15 +359,15 @@ namespace ReportCreatorBL
             List<ItextCell> header = new List<ItextCell>();
             pdfCreator.addItextCellList(ref header,
                 "解答\n番号",
-                6.9f, 1, 5, 5, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 1);
+                6.9f, 1, 5, 5, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 1);
 
             pdfCreator.addItextCellList(ref header,
                 new String[] { "分\n野", "正\n解", "解\n答", "配\n点" },
-                6.9f, 1, 5, 6, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 6, cellColor_green, 3);
+                6.9f, 1, 5, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 6, cellColor_green, 3);
 
             pdfCreator.addItextCellList(ref header,
                 "正\n答\n率",
-                6.9f, 1, 5, 5, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_green, 11, 1, 1);
+                6.9f, 1, 5, 5, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green, 11, 1, 1);
 
             return header;
         }
@@ -382,19 +382,19 @@ namespace ReportCreatorBL
             List<ItextCell> header = new List<ItextCell>();
             pdfCreator.addItextCellList(ref header,
                 "解答欄",
-                6.9f, 1, 5, 5, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 1);
+                6.9f, 1, 5, 5, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 1);
 
             pdfCreator.addItextCellList(ref header,
                 "採点種別",
-                6.9f, 1, 5, 5, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 1);
+                6.9f, 1, 5, 5, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 1);
 
             pdfCreator.addItextCellList(ref header,
                 new String[] { "分\n野", "正\n解", "解\n答", "配\n点" },
-                6.9f, 1, 5, 6, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 6, cellColor_green, 3);
+                6.9f, 1, 5, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 6, cellColor_green, 3);
 
             pdfCreator.addItextCellList(ref header,
                 "正\n答\n率",
-                6.9f, 1, 5, 5, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_green, 11, 1, 1);
+                6.9f, 1, 5, 5, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green, 11, 1, 1);
 
             return header;
         }
@@ -409,22 +409,22 @@ namespace ReportCreatorBL
             List<ItextCell> header = new List<ItextCell>();
             pdfCreator.addItextCellList(ref header,
                 "得\n点",
-                6.9f, 1, 5, 5, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 1);
+                6.9f, 1, 5, 5, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 1);
 
             pdfCreator.addItextCellList(ref header,
                 "0",
-                6.9f, 1, 5, 6, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 5);
+                6.9f, 1, 5, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 5);
             pdfCreator.addItextCellList(ref header,
                 "1",
-                6.9f, 1, 5, 5, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 1);
+                6.9f, 1, 5, 5, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 1);
 
             pdfCreator.addItextCellList(ref header,
                 new String[] { "分\n野", "正\n解", "解\n答", "配\n点" },
-                6.9f, 1, 5, 6, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 6, cellColor_green, 3);
+                6.9f, 1, 5, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 6, cellColor_green, 3);
 
             pdfCreator.addItextCellList(ref header,
                 "正\n答\n率",
-                6.9f, 1, 5, 5, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_green, 11, 1, 1);
+                6.9f, 1, 5, 5, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green, 11, 1, 1);
 
             return header;
         }
@@ -464,7 +464,7 @@ namespace ReportCreatorBL
                 {
                     pdfCreator.addItextCellList(ref itextCellList,
                                                                 "正誤表",
-                                                                4f, 0, 5, 8, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 7, cellColor_white, 0, 1, 6);
+                                                                4f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 7, cellColor_white, 0, 1, 6);
                 }
 
                 // The header is rebuilt for each block because setTextToCell changes the cell
@@ -504,7 +504,7 @@ namespace ReportCreatorBL
                     }
 
                     pdfCreator.addItextCellList(ref itextCellList,
-                                                questionString, 3.6f, 1, 5, CharacterSize, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_green,
+                                                questionString, 3.6f, 1, 5, CharacterSize, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green,
                                                 12 + ExtraIndex, 1, 1, 0, 0, 0, 0, 2 - ExtraIndex);
         
 
@@ -514,23 +514,23 @@ namespace ReportCreatorBL
                     // empty, and column_data[2] is added twice to fill the fourth column.
                     String[] column_data = new String[3] { GetCategoryNum(reportItemCreator.GetQuestionCategoryNumberForIndividualReport(dtData)), "", "" };
                     pdfCreator.addItextCellList(ref itextCellList,
-                                                column_data[0], 3.6f, 1, 5, 6, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_white,
+                                                column_data[0], 3.6f, 1, 5, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white,
                                                 ExtraIndex, 1, 1, 0, 0, 0, 0, 2 - ExtraIndex);
 
                     pdfCreator.addItextCellList(ref itextCellList,
-                                                column_data[1], 3.6f, 1, 5, 6, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_white,
+                                                column_data[1], 3.6f, 1, 5, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white,
                                                 ExtraIndex, 1, 1, 0, 0, 0, 0, 2 - ExtraIndex);
 
                     pdfCreator.addItextCellList(ref itextCellList,
-                                                column_data[2], 3.6f, 1, 5, 6, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_white,
+                                                column_data[2], 3.6f, 1, 5, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white,
                                                 ExtraIndex, 1, 1, 0, 0, 0, 0, 2 - ExtraIndex);
 
                     pdfCreator.addItextCellList(ref itextCellList,
-                                                column_data[2], 3.6f, 1, 5, 6, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_white,
+                                                column_data[2], 3.6f, 1, 5, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white,
                                                 ExtraIndex, 1, 1, 0, 0, 0, 0, 2 - ExtraIndex);
 
                     pdfCreator.addItextCellList(ref itextCellList,
-                                                "", 3.6f, 1, 5, 6, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_white,
+                                                "", 3.6f, 1, 5, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white,
                                                 ExtraIndex + 8, 1, 1, 0, 0, 0, 0, 2 - ExtraIndex);
 
                     Character++;
@@ -577,7 +577,7 @@ namespace ReportCreatorBL
                 {
                     pdfCreator.addItextCellList(ref itextCellList,
                                                                 "正誤表",
-                                                                4f, 0, 5, 8, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 7, cellColor_white, 0, 1, 7);
+                                                                4f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 7, cellColor_white, 0, 1, 7);
                 }
 
                 if (LargeQuestionNumberIdx > 0)
@@ -609,7 +609,7 @@ namespace ReportCreatorBL
                     }
 
                     pdfCreator.addItextCellList(ref itextCellList,
-                                                questionString, 3.6f, 1, 5, CharacterSize, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_green,
+                                                questionString, 3.6f, 1, 5, CharacterSize, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green,
                                                 12 + ExtraIndex, 1, 1, 0, 0, 0, 0, 2 - ExtraIndex);
 
                     dtData.Rows[0]["QuestionNumber"] = int.Parse(dtData.Rows[0]["QuestionNumber"].ToString()) + 1;
@@ -618,26 +618,26 @@ namespace ReportCreatorBL
                     String[] column_data = new String[9] { "", "", GetCategoryNum(reportItemCreator.GetQuestionCategoryNumberForIndividualReport(dtData)), "", "", "", "", "", "" };
 
                     pdfCreator.addItextCellList(ref itextCellList,
-                                                column_data[0], 3.6f, 1, 5, CharacterSize, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_white,
+                                                column_data[0], 3.6f, 1, 5, CharacterSize, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white,
                                                 12 + ExtraIndex, 1, 1, 0, 0, 0, 0, 2 - ExtraIndex);
                     pdfCreator.addItextCellList(ref itextCellList,
-                                                column_data[2], 3.6f, 1, 5, 6, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_white,
+                                                column_data[2], 3.6f, 1, 5, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white,
                                                 ExtraIndex, 1, 1, 0, 0, 0, 0, 2 - ExtraIndex);
 
                     pdfCreator.addItextCellList(ref itextCellList,
-                                                column_data[3], 3.6f, 1, 5, 6, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_white,
+                                                column_data[3], 3.6f, 1, 5, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white,
                                                 ExtraIndex, 1, 1, 0, 0, 0, 0, 2 - ExtraIndex);
 
                     pdfCreator.addItextCellList(ref itextCellList,
-                                                column_data[4], 3.6f, 1, 5, 6, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_white,
+                                                column_data[4], 3.6f, 1, 5, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white,
                                                 ExtraIndex, 1, 1, 0, 0, 0, 0, 2 - ExtraIndex);
 
                     pdfCreator.addItextCellList(ref itextCellList,
-                                                column_data[5], 3.6f, 1, 5, 6, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_white,
+                                                column_data[5], 3.6f, 1, 5, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white,
                                                 ExtraIndex, 1, 1, 0, 0, 0, 0, 2 - ExtraIndex);
 
                     pdfCreator.addItextCellList(ref itextCellList,
-                                                column_data[6], 3.6f, 1, 5, 6, ItextFont.FontFamily.ゴシック, 0, "0, 0, 0", 5, cellColor_white,
+                                                column_data[6], 3.6f, 1, 5, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white,
                                                 ExtraIndex + 8, 1, 1, 0, 0, 0, 0, 2 - ExtraIndex);
 
                     Character++;

@@ -258,13 +258,13 @@ namespace ReportCreatorBL {
 
             //-------------------
 
-            float fountSize = pdfCreator.getAdjustmentFontSize(nameDisplayString, 170f, 10f, ItextFont.FontFamily.Gothic, 0, "0, 0, 0");
-            pdfCreator.addItextCellList(ref itextCellList_NamelistAndProperty, nameDisplayString, 5.8f, 0, 5, fountSize, ItextFont.FontFamily.Gothic, 4, "0, 0, 0", 5,
+            float fountSize = pdfCreator.getAdjustmentFontSize(nameDisplayString, 170f, 10f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0");
+            pdfCreator.addItextCellList(ref itextCellList_NamelistAndProperty, nameDisplayString, 5.8f, 0, 5, fountSize, ItextFont.FontFamily.msgothic, 4, "0, 0, 0", 5,
                                         cellColor_white, 0, 1, 1, 0, 0, 0, 0, 0);
 
             if (namelistPropertyKeyValueString != "               ") {
-                fountSize = pdfCreator.getAdjustmentFontSize(namelistPropertyKeyValueString, 170f, 10f, ItextFont.FontFamily.Gothic, 0, "0, 0, 0");
-                pdfCreator.addItextCellList(ref itextCellList_NamelistAndProperty, namelistPropertyKeyValueString, 5.8f, 0, 5, fountSize, ItextFont.FontFamily.Gothic, 4, "0, 0, 0", 5,
+                fountSize = pdfCreator.getAdjustmentFontSize(namelistPropertyKeyValueString, 170f, 10f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0");
+                pdfCreator.addItextCellList(ref itextCellList_NamelistAndProperty, namelistPropertyKeyValueString, 5.8f, 0, 5, fountSize, ItextFont.FontFamily.msgothic, 4, "0, 0, 0", 5,
                                                 cellColor_white, 0, 1, 1, 0, 0, 0, 0, 0);
             }
             pdfCreator.SetPdfPTable_iTextCellList(itextCellList_NamelistAndProperty,
@@ -290,13 +290,13 @@ namespace ReportCreatorBL {
             if (jikosaitenTotal != "-") {
                 List<ItextCell> itextCell_jikosaiten = new List<ItextCell>();
 
-                pdfCreator.addItextCellList(ref itextCell_jikosaiten, "自己採点", 7, 1, 5, 9f, ItextFont.FontFamily.Gothic, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 1, 0, 0, 0, 0, 0);
+                pdfCreator.addItextCellList(ref itextCell_jikosaiten, "自己採点", 7, 1, 5, 9f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green, 15, 1, 1, 0, 0, 0, 0, 0);
                 int color = cellColor_white;
                 string jikosaitenScore = reportItemCreator.GetJikoSaitenScore_test(cpDt1);
                 // The self-marked score is compared with the total as text. Any formatting
                 // difference, for example "80" against "80.0", is shown as a mismatch in red.
                 if (total.ToString() != jikosaitenScore) { color = cellColor_red; }
-                pdfCreator.addItextCellList(ref itextCell_jikosaiten, jikosaitenScore, 7, 1, 5, 9f, ItextFont.FontFamily.Gothic, 0, "0, 0, 0", 5, color, 15, 1, 1, 0, 0, 0, 0, 0);
+                pdfCreator.addItextCellList(ref itextCell_jikosaiten, jikosaitenScore, 7, 1, 5, 9f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, color, 15, 1, 1, 0, 0, 0, 0, 0);
 
                 pdfCreator.SetPdfPTable_iTextCellList(itextCell_jikosaiten,
                             pdfCreator, totalX, 32, 14, new float[] { 1 }, 0);
@@ -416,7 +416,7 @@ namespace ReportCreatorBL {
                 //※tdd.140 start
                 if (isCreateChartImage) {
                     itextCellList_NamelistAndProperty = new List<ItextCell>();
-                    pdfCreator.addItextCellList(ref itextCellList_NamelistAndProperty, "分野別得点率グラフ", 5f, 0, 5, 8f, ItextFont.FontFamily.Gothic, 0, "0, 0, 0", 5, -1, 0, 1, 1, 0, 0, 0, 0, 0);
+                    pdfCreator.addItextCellList(ref itextCellList_NamelistAndProperty, "分野別得点率グラフ", 5f, 0, 5, 8f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, -1, 0, 1, 1, 0, 0, 0, 0, 0);
                     pdfCreator.SetPdfPTable_iTextCellList(itextCellList_NamelistAndProperty, pdfCreator, 122, y, 80, new float[] { 100 }, 0);
                     pdfCreator.SetImage(System.IO.Path.Combine(graphDirPath, namelistId + graphName_Category), 80f, 49.4f, 122, y + 5);
                 }
@@ -428,7 +428,7 @@ namespace ReportCreatorBL {
 
 
                 itextCellList_NamelistAndProperty = new List<ItextCell>();
-                pdfCreator.addItextCellList(ref itextCellList_NamelistAndProperty, "度数分布表", 5f, 0, 5, 8f, ItextFont.FontFamily.Gothic, 0, "0, 0, 0", 5, -1, 0, 1, 1, 0, 0, 0, 0, 0);
+                pdfCreator.addItextCellList(ref itextCellList_NamelistAndProperty, "度数分布表", 5f, 0, 5, 8f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, -1, 0, 1, 1, 0, 0, 0, 0, 0);
                 pdfCreator.SetPdfPTable_iTextCellList(itextCellList_NamelistAndProperty, pdfCreator, x, y, 80, new float[] { 100 }, 0);
                 pdfCreator.SetImage(System.IO.Path.Combine(graphDirPath, namelistId + graphName_frequency), 111.2f, 35.4f, x, y + 5);
 
@@ -436,7 +436,7 @@ namespace ReportCreatorBL {
                 if (isOutputChart_Passage && File.Exists( System.IO.Path.Combine(graphDirPath, namelistId + graphName_Passage))) {
 
                     itextCellList_NamelistAndProperty = new List<ItextCell>();
-                    pdfCreator.addItextCellList(ref itextCellList_NamelistAndProperty, "成績推移表", 5f, 0, 5, 8f, ItextFont.FontFamily.Gothic, 0, "0, 0, 0", 5, -1, 0, 1, 1, 0, 0, 0, 0, 0);
+                    pdfCreator.addItextCellList(ref itextCellList_NamelistAndProperty, "成績推移表", 5f, 0, 5, 8f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, -1, 0, 1, 1, 0, 0, 0, 0, 0);
                     pdfCreator.SetPdfPTable_iTextCellList(itextCellList_NamelistAndProperty, pdfCreator, x + 111.2f + 3, y, 80, new float[] { 100 }, 0);
                     pdfCreator.SetImage( System.IO.Path.Combine(graphDirPath, namelistId + graphName_Passage), 80, 35.4f, x + 111.2f + 3, y + 5);
                 }
@@ -628,21 +628,21 @@ namespace ReportCreatorBL {
                     //採点基準
                     string categoryName = reportItemCreator.GetQuestionName(CopyDt);
 
-                    float fountSize = pdfCreator.getAdjustmentFontSize(categoryName, 13, 6, ItextFont.FontFamily.Gothic, 0, "0, 0, 0");
+                    float fountSize = pdfCreator.getAdjustmentFontSize(categoryName, 13, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0");
                     itextCellList_Errata[(cellIdx) - 3].cell.Phrase.Font.Size = fountSize;
                     itextCellList_Errata[(cellIdx) - 3].setTextToCell(categoryName);
 
                     //配点
                     categoryName = reportItemCreator.GetScoringTypeForIndividualReport(CopyDt, correctAnswer);
 
-                    fountSize = pdfCreator.getAdjustmentFontSize(categoryName, 14.5f, 6, ItextFont.FontFamily.Gothic, 0, "0, 0, 0");
+                    fountSize = pdfCreator.getAdjustmentFontSize(categoryName, 14.5f, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0");
                     itextCellList_Errata[(cellIdx) - 2].cell.Phrase.Font.Size = fountSize;
                     itextCellList_Errata[(cellIdx) - 2].setTextToCell(categoryName);
 
                     //正答
                     categoryName = correctAnswer;
 
-                    fountSize = pdfCreator.getAdjustmentFontSize(categoryName, 3.7f, 6, ItextFont.FontFamily.Gothic, 0, "0, 0, 0");
+                    fountSize = pdfCreator.getAdjustmentFontSize(categoryName, 3.7f, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0");
                     itextCellList_Errata[(cellIdx)].cell.Phrase.Font.Size = fountSize;
                     itextCellList_Errata[(cellIdx)].setTextToCell(categoryName);
 
@@ -652,7 +652,7 @@ namespace ReportCreatorBL {
                     //解答
                     string categoryAnswer = reportItemCreator.GetExamineeAnswerForIndividualReport(CopyDt);
 
-                    fountSize = pdfCreator.getAdjustmentFontSize(categoryAnswer, 3.7f, 6, ItextFont.FontFamily.Gothic, 0, "0, 0, 0");
+                    fountSize = pdfCreator.getAdjustmentFontSize(categoryAnswer, 3.7f, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0");
                     itextCellList_Errata[(cellIdx + 1)].cell.Phrase.Font.Size = fountSize;
                     itextCellList_Errata[(cellIdx + 1)].setTextToCell(categoryAnswer);
                     // Red highlighting is suppressed when the answer is the "‐" placeholder, even
@@ -666,7 +666,7 @@ namespace ReportCreatorBL {
                     //得点
                     string point = reportItemCreator.GetAnswerPointForIndividualReport2(CopyDt);
 
-                    fountSize = pdfCreator.getAdjustmentFontSize(point, 5f, 6, ItextFont.FontFamily.Gothic, 0, "0, 0, 0");
+                    fountSize = pdfCreator.getAdjustmentFontSize(point, 5f, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0");
                     itextCellList_Errata[(cellIdx + 2)].cell.Phrase.Font.Size = fountSize;
                     itextCellList_Errata[(cellIdx + 2)].setTextToCell(point);
 
@@ -689,7 +689,7 @@ namespace ReportCreatorBL {
                         correctAnswerRate = Math.Round(correctAnswerRateDouble, 1, MidpointRounding.AwayFromZero).ToString("0.0");
                     }
 
-                    fountSize = pdfCreator.getAdjustmentFontSize(correctAnswerRate, 5f, 6, ItextFont.FontFamily.Gothic, 0, "0, 0, 0");
+                    fountSize = pdfCreator.getAdjustmentFontSize(correctAnswerRate, 5f, 6, ItextFont.FontFamily.msgothic, 0, "0, 0, 0");
                     itextCellList_Errata[(cellIdx + 3)].cell.Phrase.Font.Size = fountSize;
                     itextCellList_Errata[(cellIdx + 3)].setTextToCell(correctAnswerRate);
 

@@ -9,13 +9,6 @@ using System.Drawing;
 using System.Xml;
 using OfficeOpenXml.Drawing.Chart;
 using Definition;
-using Google;
-using Google.Apis.Auth.OAuth2;
-using Google.Apis.Classroom.v1;
-using Google.Apis.Classroom.v1.Data;
-using Google.Apis.Drive.v3;
-using Google.Apis.Services;
-using Google.Apis.Util.Store;
 using GoogleApiCore;
 using Core;
 using System.Windows.Forms.DataVisualization.Charting;
@@ -115,7 +108,7 @@ namespace ReportCreatorBL
                 var outputFileDir_Test = System.IO.Path.Combine(outputFileDir, testName);                
                 // Folder names are made unique among tests in this run, because different tests
                 // can normalize to the same name.
-                outputFileDir_Test = Normalization.editSameFolderName(outputFileDir_Test, outputFileDir_Test, usedOutputFileDirNameList); // 採点者における同名のフォルダ作成エラーの対策
+                outputFileDir_Test = Normalization.editSameFolderName(outputFileDir_Test, outputFileDir_Test, usedOutputFileDirNameList, 2); // 採点者における同名のフォルダ作成エラーの対策
 
                 usedOutputFileDirNameList.Add(outputFileDir_Test);
                 if (!Directory.Exists(outputFileDir_Test))
@@ -232,7 +225,7 @@ namespace ReportCreatorBL
 
                             var resultWorkSheetName_yearClass = yearClassDispName;
                              resultWorkSheetName_yearClass = Normalization.ToSafetyNameExcelWorkSheet(resultWorkSheetName_yearClass);
-                            resultWorkSheetName_yearClass = Normalization.editSameWorkSheetName(resultWorkSheetName_yearClass, resultWorkSheetName_yearClass, exceptWorkSheetName);
+                            resultWorkSheetName_yearClass = Normalization.editSameWorkSheetName(resultWorkSheetName_yearClass, resultWorkSheetName_yearClass, exceptWorkSheetName, 2);
                             exceptWorkSheetName.Add(resultWorkSheetName_yearClass);
                             // Every class sheet is copied from the already filled template sheet.
                             // It inherits the band labels, formulas and chart, and only rows 5 and
@@ -268,7 +261,7 @@ namespace ReportCreatorBL
                             string resultWorkSheetName_property = propertyNameTitle + "（" + propertyValueTitle + "）"; // 属性+属性値の表現
 
                             resultWorkSheetName_property = Normalization.ToSafetyNameExcelWorkSheet(resultWorkSheetName_property);
-                            resultWorkSheetName_property = Normalization.editSameWorkSheetName(resultWorkSheetName_property, resultWorkSheetName_property, exceptWorkSheetName);
+                            resultWorkSheetName_property = Normalization.editSameWorkSheetName(resultWorkSheetName_property, resultWorkSheetName_property, exceptWorkSheetName, 2);
                             exceptWorkSheetName.Add(resultWorkSheetName_property);
                             setValue_PropertyOrYearClass(xlsPackage, condition1Dt_score_property, resultWorkSheetName_property, diffValue, pAllocation, Enum_CorrectType.property, workSheetName);
                         }

@@ -146,7 +146,7 @@ namespace ReportCreatorBL
 
                     // Font size is shrunk to fit the name into the given width, bounded by the 8
                     // passed here; the date cell below uses a fixed 8 instead.
-                    var tantousyokanNameCellSizeTemp = pdf.getAdjustmentFontSize(tantousyokanNameTemp, 64, 8, ItextFont.FontFamily.ＭＳ_ゴシック, 0, "0, 0, 0");
+                    var tantousyokanNameCellSizeTemp = pdf.getAdjustmentFontSize(tantousyokanNameTemp, 64, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0");
                     pdf.addItextCellList(
                                         ref branch4ItextCellList
                                         , tantousyokanNameTemp
@@ -154,7 +154,7 @@ namespace ReportCreatorBL
                                         , 2
                                         , 6 //文字数
                                         , tantousyokanNameCellSizeTemp
-                                        , ItextFont.FontFamily.ＭＳ_ゴシック
+                                        , ItextFont.FontFamily.msgothic
                                         , 0
                                         , "0, 0, 0"
                                         , 5 //余白（文字左右）
@@ -176,7 +176,7 @@ namespace ReportCreatorBL
                                         , 2
                                         , 6 //文字数
                                         , 8
-                                        , ItextFont.FontFamily.ＭＳ_ゴシック
+                                        , ItextFont.FontFamily.msgothic
                                         , 0
                                         , "0, 0, 0"
                                         , 5 //余白（文字左右）
@@ -243,17 +243,17 @@ namespace ReportCreatorBL
                     if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "デジらく採点")
                     {
                         //文言を変更する
-                        pdf.addItextCellList(ref correctionItextCellList, "正解…　＊：解答者全員正解　　＃：全員正解　　Ｎ：空欄正解　　　　‐:記述欄", 3f, 0, 5, 8, ItextFont.FontFamily.ＭＳ_ゴシック, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
-                        pdf.addItextCellList(ref correctionItextCellList, "配点…　（　）：順不同全一致　　｛　｝：部分一致　　〈　〉：連続一致　　[　]：連続一致OR", 3f, 0, 5, 8, ItextFont.FontFamily.ＭＳ_ゴシック, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
-                        pdf.addItextCellList(ref correctionItextCellList, "解答…　Ｍ：複数マーク　　Ｎ：ノーマーク　　‐：大問未選択　　　　○：正解　　×：不正解　　△：部分正解　　　　誤答は色が付きます。", 3f, 0, 5, 8, ItextFont.FontFamily.ＭＳ_ゴシック, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
-                        pdf.addItextCellList(ref correctionItextCellList, "正答率… 誤答でかつ正答率が50.0%以上の場合、色が付きます。", 3f, 0, 5, 8, ItextFont.FontFamily.ＭＳ_ゴシック, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
+                        pdf.addItextCellList(ref correctionItextCellList, "正解…　＊：解答者全員正解　　＃：全員正解　　Ｎ：空欄正解　　　　‐:記述欄", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
+                        pdf.addItextCellList(ref correctionItextCellList, "配点…　（　）：順不同全一致　　｛　｝：部分一致　　〈　〉：連続一致　　[　]：連続一致OR", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
+                        pdf.addItextCellList(ref correctionItextCellList, "解答…　Ｍ：複数マーク　　Ｎ：ノーマーク　　‐：大問未選択　　　　○：正解　　×：不正解　　△：部分正解　　　　誤答は色が付きます。", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
+                        pdf.addItextCellList(ref correctionItextCellList, "正答率… 誤答でかつ正答率が50.0%以上の場合、色が付きます。", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
 
                     }
                     else
                     {
-                        pdf.addItextCellList(ref correctionItextCellList, "正解…　＊：解答者全員正解　　＃：全員正解　　Ｎ：空欄正解　　　　  　　配点…　（　）：順不同全一致　　｛　｝：部分一致　　〈　〉：連続一致　　[　]：連続一致OR", 3f, 0, 5, 8, ItextFont.FontFamily.ＭＳ_ゴシック, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
-                        pdf.addItextCellList(ref correctionItextCellList, "解答…　Ｍ：複数マーク　　Ｎ：ノーマーク  ‐：大問未選択　　　　誤答は色が付きます。", 3f, 0, 5, 8, ItextFont.FontFamily.ＭＳ_ゴシック, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
-                        pdf.addItextCellList(ref correctionItextCellList, "正答率… 誤答でかつ正答率が50.0%以上の場合、色が付きます。", 3f, 0, 5, 8, ItextFont.FontFamily.ＭＳ_ゴシック, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
+                        pdf.addItextCellList(ref correctionItextCellList, "正解…　＊：解答者全員正解　　＃：全員正解　　Ｎ：空欄正解　　　　  　　配点…　（　）：順不同全一致　　｛　｝：部分一致　　〈　〉：連続一致　　[　]：連続一致OR", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
+                        pdf.addItextCellList(ref correctionItextCellList, "解答…　Ｍ：複数マーク　　Ｎ：ノーマーク  ‐：大問未選択　　　　誤答は色が付きます。", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
+                        pdf.addItextCellList(ref correctionItextCellList, "正答率… 誤答でかつ正答率が50.0%以上の場合、色が付きます。", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
 
                     }
 
@@ -340,7 +340,7 @@ namespace ReportCreatorBL
                             foreach (long dataunitId in otherDataunitIdList)
                             {
                                 //読み込みがないものは除外
-                                if (Definition.ScannedDataEntityUseDataUnit.GetReadCount(connectionString_Master, dataunitId) < 1 || !Definition.QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(connectionString_Master, dataunitId))
+                                if (Definition.ScannedDataEntityUseDataUnit.GetReadCount(connectionString_Master, dataunitId, Core.BaseDAO.DBType.SQLite) < 1 || !Definition.QuestionSetting.QuestionSettingEntity.CheckRegistedQuestionSetting(connectionString_Master, dataunitId, Core.BaseDAO.DBType.SQLite))
                                 {
                                     continue;
                                 }

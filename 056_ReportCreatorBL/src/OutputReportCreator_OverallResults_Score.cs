@@ -6,6 +6,7 @@ using OfficeOpenXml;
 using OfficeOpenXml.Style;
 using System.Linq;
 using Definition;
+using QuestionSetting = Definition.QuestionSetting;
 using Core;
 using System.Text.RegularExpressions;
 

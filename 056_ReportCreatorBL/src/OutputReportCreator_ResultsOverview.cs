@@ -16,8 +16,6 @@ using Definition.QuestionSetting;
 using static Definition.ReportUploadDefs;
 
 using GoogleApiCore;
-using Google.Apis.Classroom.v1.Data;
-using Google.Apis.Classroom.v1;
 
 namespace ReportCreatorBL
 {

@@ -466,11 +466,11 @@ namespace ReportCreatorBL
             string testName = reportItemCreator.GetTestName(DataUnitId);
 
             // テスト名
-            SetPdfPTable(testName + "　個人成績表", pdfCreator, 6.5f, 4.3f, 140f, 9f, 0, 5, 10f, ItextFont.FontFamily.HeiseiKakuGo_W5, 1, "0, 0, 0", 16f, locX);
+            SetPdfPTable(testName + "　個人成績表", pdfCreator, 6.5f, 4.3f, 140f, 9f, 0, 5, 10f, ItextFont.FontFamily.msgothic, 1, "0, 0, 0", 16f, locX);
             // 学校名
-            SetPdfPTable(reportItemCreator.getSchoolName(), pdfCreator, 150f, 5f, 50f, 4f, 1, 6, 10f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 1F, locX);
+            SetPdfPTable(reportItemCreator.getSchoolName(), pdfCreator, 150f, 5f, 50f, 4f, 1, 6, 10f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 1F, locX);
             // データ登録日
-            SetPdfPTable(DateTime.Parse(reportItemCreator.GetTestPropertyValue(DataUnitId, "startDate")).ToString("yyyy年M月d日"), pdfCreator, 172f, 10f, 25f, 4f, 2, 6, 10f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 1F, locX);
+            SetPdfPTable(DateTime.Parse(reportItemCreator.GetTestPropertyValue(DataUnitId, "startDate")).ToString("yyyy年M月d日"), pdfCreator, 172f, 10f, 25f, 4f, 2, 6, 10f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 1F, locX);
 
             DataTable dtTest = new DataTable();
             dtTest.Columns.Add("テスト");
@@ -479,19 +479,19 @@ namespace ReportCreatorBL
             dtTest.Rows.Add(row);
             // 配点
             decimal totalPoint = reportItemCreator.GetPointAllocation_Test(dtTest);
-            SetPdfPTable("/ " + totalPoint.ToString(), pdfCreator, 112f, 25f, 6f, 3f, 1, 6, 8f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 1F, locX);
-            SetPdfPTable("/" + totalPoint.ToString(), pdfCreator, 77f, 55f, 7f, 3f, 1, 6, 8f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 1F, locX);
+            SetPdfPTable("/ " + totalPoint.ToString(), pdfCreator, 112f, 25f, 6f, 3f, 1, 6, 8f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 1F, locX);
+            SetPdfPTable("/" + totalPoint.ToString(), pdfCreator, 77f, 55f, 7f, 3f, 1, 6, 8f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 1F, locX);
 
             // 平均点
             decimal average = reportItemCreator.GetAverage_Test(dtTest);
-            SetPdfPTable(Math.Round(average, 1).ToString("0.0"), pdfCreator, 155f, 20.5f, 16.5f, 8f, 1, 5, 18f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 10F, locX);
-            SetPdfPTable(Math.Round(average, 1).ToString("0.0"), pdfCreator, 84.5f, 54, 13f, 3f, 1, 6, 11f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 1F, locX);
+            SetPdfPTable(Math.Round(average, 1).ToString("0.0"), pdfCreator, 155f, 20.5f, 16.5f, 8f, 1, 5, 18f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 10F, locX);
+            SetPdfPTable(Math.Round(average, 1).ToString("0.0"), pdfCreator, 84.5f, 54, 13f, 3f, 1, 6, 11f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 1F, locX);
 
             // 受験者数
-            SetPdfPTable(reportItemCreator.GetExamineeCount_Test(dtTest).ToString(), pdfCreator, 190f, 26f, 5f, 3f, 1, 5, 8f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 1F, locX);
+            SetPdfPTable(reportItemCreator.GetExamineeCount_Test(dtTest).ToString(), pdfCreator, 190f, 26f, 5f, 3f, 1, 5, 8f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 1F, locX);
 
             // 平均点率
-            SetPdfPTable((Math.Round(average / totalPoint * 100, 1).ToString("0.0") + "%"), pdfCreator, 134f, 54, 12.5f, 3f, 1, 6, 11f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 1F, locX);
+            SetPdfPTable((Math.Round(average / totalPoint * 100, 1).ToString("0.0") + "%"), pdfCreator, 134f, 54, 12.5f, 3f, 1, 6, 11f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 1F, locX);
 
             DataTable dtPropertyName = new DataTable();
             dtPropertyName.Columns.Add("ExamineePropertyName");
@@ -500,23 +500,23 @@ namespace ReportCreatorBL
             dtPropertyName.Rows.Add(rowName);
 
             // 属性1
-            SetPdfPTable(reportItemCreator.GetNamelistPropertyName(dtPropertyName), pdfCreator, 6f, 30f, 40f, 3f, 1, 6, 9f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 0F, locX);
+            SetPdfPTable(reportItemCreator.GetNamelistPropertyName(dtPropertyName), pdfCreator, 6f, 30f, 40f, 3f, 1, 6, 9f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 0F, locX);
 
             dtPropertyName.Rows[0][0] = "属性2";
             // 属性2
-            SetPdfPTable(reportItemCreator.GetNamelistPropertyName(dtPropertyName), pdfCreator, 46f, 30f, 35f, 3f, 1, 6, 9f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 0F, locX);
+            SetPdfPTable(reportItemCreator.GetNamelistPropertyName(dtPropertyName), pdfCreator, 46f, 30f, 35f, 3f, 1, 6, 9f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 0F, locX);
 
             dtPropertyName.Rows[0][0] = "属性3";
             // 属性3
-            SetPdfPTable(reportItemCreator.GetNamelistPropertyName(dtPropertyName), pdfCreator, 81f, 30f, 35f, 3f, 1, 6, 9f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 0F, locX);
+            SetPdfPTable(reportItemCreator.GetNamelistPropertyName(dtPropertyName), pdfCreator, 81f, 30f, 35f, 3f, 1, 6, 9f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 0F, locX);
 
             dtPropertyName.Rows[0][0] = "属性4";
             // 属性4
-            SetPdfPTable(reportItemCreator.GetNamelistPropertyName(dtPropertyName), pdfCreator, 116f, 30f, 35f, 3f, 1, 6, 9f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 0F, locX);
+            SetPdfPTable(reportItemCreator.GetNamelistPropertyName(dtPropertyName), pdfCreator, 116f, 30f, 35f, 3f, 1, 6, 9f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 0F, locX);
 
             dtPropertyName.Rows[0][0] = "属性5";
             // 属性5
-            SetPdfPTable(reportItemCreator.GetNamelistPropertyName(dtPropertyName), pdfCreator, 151f, 30f, 35f, 3f, 1, 6, 9f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 0F, locX);
+            SetPdfPTable(reportItemCreator.GetNamelistPropertyName(dtPropertyName), pdfCreator, 151f, 30f, 35f, 3f, 1, 6, 9f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 0F, locX);
         }
 
         /// <summary>
@@ -535,10 +535,10 @@ namespace ReportCreatorBL
             dtExamineeId.Rows.Add(rowID);
             // 受験者番号
             string ExamineeKeyValueString = reportItemCreator.GetExamineeKeyValueString(dtExamineeId);
-            SetPdfPTable(ExamineeKeyValueString, pdfCreator, 7f, 20.5f, 41f, 8f, 1, 5, 12f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 10F, locX);
+            SetPdfPTable(ExamineeKeyValueString, pdfCreator, 7f, 20.5f, 41f, 8f, 1, 5, 12f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 10F, locX);
 
             // 氏名
-            SetPdfPTable(reportItemCreator.GetExamineeName(dtExamineeId), pdfCreator, 50f, 20.5f, 40f, 8f, 1, 5, 12f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 10F, locX);
+            SetPdfPTable(reportItemCreator.GetExamineeName(dtExamineeId), pdfCreator, 50f, 20.5f, 40f, 8f, 1, 5, 12f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 10F, locX);
 
             DataTable dtTest1 = new DataTable();
             dtTest1.Columns.Add("テスト");
@@ -549,21 +549,21 @@ namespace ReportCreatorBL
             dtTest1.Rows.Add(rowTest1);
             // 得点
             decimal examineeScore = reportItemCreator.GetExamineeScore_Test(dtTest1);
-            SetPdfPTable(examineeScore.ToString(), pdfCreator, 91f, 20.5f, 17f, 8f, 2, 5, 18f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 10F, locX);
-            SetPdfPTable(examineeScore.ToString(), pdfCreator, 67f, 54, 10f, 3f, 2, 6, 10f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 1F, locX);
+            SetPdfPTable(examineeScore.ToString(), pdfCreator, 91f, 20.5f, 17f, 8f, 2, 5, 18f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 10F, locX);
+            SetPdfPTable(examineeScore.ToString(), pdfCreator, 67f, 54, 10f, 3f, 2, 6, 10f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 1F, locX);
 
             // 得点率
             double examineeScoreRate = reportItemCreator.GetExamineeScoreRate_Test(dtTest1) * 100;
-            SetPdfPTable(Math.Round(examineeScoreRate, 1).ToString("0.0") + "%", pdfCreator, 120f, 20.5f, 16f, 8f, 1, 5, 18f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 10F, locX);
-            SetPdfPTable(Math.Round(examineeScoreRate, 1).ToString("0.0") + "%", pdfCreator, 119f, 54, 13f, 3f, 1, 6, 11f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 1F, locX);
+            SetPdfPTable(Math.Round(examineeScoreRate, 1).ToString("0.0") + "%", pdfCreator, 120f, 20.5f, 16f, 8f, 1, 5, 18f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 10F, locX);
+            SetPdfPTable(Math.Round(examineeScoreRate, 1).ToString("0.0") + "%", pdfCreator, 119f, 54, 13f, 3f, 1, 6, 11f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 1F, locX);
 
             // 偏差値
             decimal examineeDeviation = reportItemCreator.GetExamineeDeviation_Test(dtTest1);
-            SetPdfPTable(Math.Round(examineeDeviation, 1).ToString("0.0"), pdfCreator, 137f, 20.5f, 16f, 8f, 1, 5, 18f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 10F, locX);
-            SetPdfPTable(Math.Round(examineeDeviation, 1).ToString("0.0"), pdfCreator, 99f, 54, 13f, 3f, 1, 6, 11f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 1F, locX);
+            SetPdfPTable(Math.Round(examineeDeviation, 1).ToString("0.0"), pdfCreator, 137f, 20.5f, 16f, 8f, 1, 5, 18f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 10F, locX);
+            SetPdfPTable(Math.Round(examineeDeviation, 1).ToString("0.0"), pdfCreator, 99f, 54, 13f, 3f, 1, 6, 11f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 1F, locX);
 
             // 順位
-            SetPdfPTable(reportItemCreator.GetExamineeRank_Test(dtTest1).ToString(), pdfCreator, 173f, 20.5f, 14f, 8f, 1, 5, 18f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 10F, locX);
+            SetPdfPTable(reportItemCreator.GetExamineeRank_Test(dtTest1).ToString(), pdfCreator, 173f, 20.5f, 14f, 8f, 1, 5, 18f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 10F, locX);
 
             DataTable dtExaPropName = new DataTable();
             dtExaPropName.Columns.Add("ExamineeId");
@@ -574,23 +574,23 @@ namespace ReportCreatorBL
             exapropnameRow[1] = "属性1";
             dtExaPropName.Rows.Add(exapropnameRow);
             // 受験者属性1
-            SetPdfPTable(reportItemCreator.GetExamineePropertyValue(dtExaPropName), pdfCreator, 6f, 34.5f, 40f, 3f, 1, 6, 9f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 0F, locX);
+            SetPdfPTable(reportItemCreator.GetExamineePropertyValue(dtExaPropName), pdfCreator, 6f, 34.5f, 40f, 3f, 1, 6, 9f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 0F, locX);
 
             dtExaPropName.Rows[0][1] = "属性2";
             // 受験者属性2
-            SetPdfPTable(reportItemCreator.GetExamineePropertyValue(dtExaPropName), pdfCreator, 46f, 34.5f, 35f, 3f, 1, 6, 9f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 0F, locX);
+            SetPdfPTable(reportItemCreator.GetExamineePropertyValue(dtExaPropName), pdfCreator, 46f, 34.5f, 35f, 3f, 1, 6, 9f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 0F, locX);
 
             dtExaPropName.Rows[0][1] = "属性3";
             // 受験者属性3
-            SetPdfPTable(reportItemCreator.GetExamineePropertyValue(dtExaPropName), pdfCreator, 81f, 34.5f, 35f, 3f, 1, 6, 9f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 0F, locX);
+            SetPdfPTable(reportItemCreator.GetExamineePropertyValue(dtExaPropName), pdfCreator, 81f, 34.5f, 35f, 3f, 1, 6, 9f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 0F, locX);
 
             dtExaPropName.Rows[0][1] = "属性4";
             // 受験者属性4
-            SetPdfPTable(reportItemCreator.GetExamineePropertyValue(dtExaPropName), pdfCreator, 116f, 34.5f, 35f, 3f, 1, 6, 9f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 0F, locX);
+            SetPdfPTable(reportItemCreator.GetExamineePropertyValue(dtExaPropName), pdfCreator, 116f, 34.5f, 35f, 3f, 1, 6, 9f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 0F, locX);
 
             dtExaPropName.Rows[0][1] = "属性5";
             // 受験者属性5
-            SetPdfPTable(reportItemCreator.GetExamineePropertyValue(dtExaPropName), pdfCreator, 151f, 34.5f, 35f, 3f, 1, 6, 9f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 0F, locX);
+            SetPdfPTable(reportItemCreator.GetExamineePropertyValue(dtExaPropName), pdfCreator, 151f, 34.5f, 35f, 3f, 1, 6, 9f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 0F, locX);
 
             // 分類のセットここから
             DataTable dtCategory = new DataTable();
@@ -638,25 +638,25 @@ namespace ReportCreatorBL
                 decimal examineeScoreCategory = reportItemCreator.GetExamineeScore_Category(dtExaCategory);
 
                 // 配点
-                SetPdfPTable("/" + totalPointCategory.ToString(), pdfCreator,  77f, locY + 1, 7f,  3f, 1, 6, 8f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 1F, locX);
+                SetPdfPTable("/" + totalPointCategory.ToString(), pdfCreator,  77f, locY + 1, 7f,  3f, 1, 6, 8f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 1F, locX);
                 // 分類名
-                SetPdfPTable(reportItemCreator.GetCategoryItemName(dtCategory), pdfCreator, 12.5f, locY, 53f, 3f, 1, 6, 10f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 0F, locX);
+                SetPdfPTable(reportItemCreator.GetCategoryItemName(dtCategory), pdfCreator, 12.5f, locY, 53f, 3f, 1, 6, 10f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 0F, locX);
                 // 得点
-                SetPdfPTable(examineeScoreCategory.ToString(), pdfCreator, 67f, locY, 10f,  3f, 2, 6, 11f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 0F, locX);
+                SetPdfPTable(examineeScoreCategory.ToString(), pdfCreator, 67f, locY, 10f,  3f, 2, 6, 11f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 0F, locX);
 
                 // 平均得点
                 decimal averageCategory = reportItemCreator.GetAverage_Category_SameFolder_SameTestName(dtCategory);
-                SetPdfPTable(Math.Round(averageCategory, 1).ToString("0.0"), pdfCreator, 84.5f, locY, 12.5f, 3f, 1, 6, 11f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 0F, locX);
+                SetPdfPTable(Math.Round(averageCategory, 1).ToString("0.0"), pdfCreator, 84.5f, locY, 12.5f, 3f, 1, 6, 11f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 0F, locX);
 
                 // 偏差値
                 decimal deviationCategory = reportItemCreator.GetExamineeDeviation_Category_SameFolder_SameTestName(dtExaCategory);
-                SetPdfPTable(Math.Round(deviationCategory, 1).ToString("0.0"), pdfCreator, 99f, locY, 13f, 3f, 1, 6, 11f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 0F, locX);
+                SetPdfPTable(Math.Round(deviationCategory, 1).ToString("0.0"), pdfCreator, 99f, locY, 13f, 3f, 1, 6, 11f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 0F, locX);
 
                 // 得点率
-                SetPdfPTable(Math.Round(examineeScoreCategory / totalPointCategory * 100, 1).ToString("0.0") + "%", pdfCreator, 119f, locY, 13f, 3f, 1, 6, 11f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 0F, locX);
+                SetPdfPTable(Math.Round(examineeScoreCategory / totalPointCategory * 100, 1).ToString("0.0") + "%", pdfCreator, 119f, locY, 13f, 3f, 1, 6, 11f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 0F, locX);
 
                 // 平均点率
-                SetPdfPTable(Math.Round(averageCategory / totalPointCategory * 100, 1).ToString("0.0") + "%", pdfCreator, 134f, locY, 12.5f, 3f, 1, 6, 11f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 1F, locX);
+                SetPdfPTable(Math.Round(averageCategory / totalPointCategory * 100, 1).ToString("0.0") + "%", pdfCreator, 134f, locY, 12.5f, 3f, 1, 6, 11f, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 1F, locX);
                 // Y座標を更新する
                 locY = locY + 4.82f;
             }
@@ -735,15 +735,15 @@ namespace ReportCreatorBL
                         {
                             fontSize1 = 5;
                         }
-                        createItextCellList(ref checkGroupList, str, 4.8f, 1, 5, fontSize1, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 5f, cellColor: 0xCAFF9A);
+                        createItextCellList(ref checkGroupList, str, 4.8f, 1, 5, fontSize1, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, cellColor: 0xCAFF9A);
                     }
                     foreach (string str in checkGroup2List)
                     {
-                        createItextCellList(ref checkGroupList, str, 4.8f, 1, 5, 8, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 5f, cellColor: 0xFFFFFF);
+                        createItextCellList(ref checkGroupList, str, 4.8f, 1, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, cellColor: 0xFFFFFF);
                     }
                     for (int j = 0; j < checkGroup3List.Count; j++)
                     {
-                        createItextCellList(ref checkGroupList, checkGroup3List[j], 4.8f, 1, 5, 8, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 5f, cellColor: 0xFFFFFF);
+                        createItextCellList(ref checkGroupList, checkGroup3List[j], 4.8f, 1, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, cellColor: 0xFFFFFF);
                     }
                     for (int j = 0; j < examineeAnswerList.Count; j++)
                     {
@@ -755,7 +755,7 @@ namespace ReportCreatorBL
                         {
                             aa = 0xFF7C80;
                         }
-                        createItextCellList(ref checkGroupList, examineeAnswerList[j], 4.8f, 1, 5, 8, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 5f, cellColor: aa);
+                        createItextCellList(ref checkGroupList, examineeAnswerList[j], 4.8f, 1, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, cellColor: aa);
                     }
                     for (int j = 0; j < correctAnswerRateList.Count; j++)
                     {
@@ -770,7 +770,7 @@ namespace ReportCreatorBL
                         {
                             str4 = 5;
                         }
-                        createItextCellList(ref checkGroupList, correctAnswerRateList[j], 4.8f, 1, 5, str4, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "0, 0, 0", 5f, cellColor: 0xFFFFFF);
+                        createItextCellList(ref checkGroupList, correctAnswerRateList[j], 4.8f, 1, 5, str4, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, cellColor: 0xFFFFFF);
                     }
 
                     SetPdfPTable(checkGroupList, pdfCreator, 12f, locY, 184f, columnWidths);
@@ -843,7 +843,7 @@ namespace ReportCreatorBL
             {
                 locX2 = locX2 + barHeight * 9;
             }
-            SetPdfPTable("★", pdfCreator, locX2, 75.3f, barHeight, 4f, 1, 5, 10f, ItextFont.FontFamily.HeiseiKakuGo_W5, 0, "255, 0, 0", 0F, locX);
+            SetPdfPTable("★", pdfCreator, locX2, 75.3f, barHeight, 4f, 1, 5, 10f, ItextFont.FontFamily.msgothic, 0, "255, 0, 0", 0F, locX);
             #endregion 
             #endregion
         }

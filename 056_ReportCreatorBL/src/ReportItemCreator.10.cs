@@ -120,7 +120,7 @@ namespace ReportCreatorBL
             // run before the index lookup below.
             this.setOldExamList();
            // 受験回数の情報を取得。(DataTable)
-            long oldExamStep = returnNumOnly(dt.Rows[0][this.GetColumnName_OldExamNum()].ToString());
+            long oldExamStep = returnNumOnly(dt.Rows[0][GetColumnName_OldExamNum()].ToString());
             // This guard is needed because setOldExamList leaves oldExamIDs null when no flagged
             // past exam exists for FolderID.
             if (this.oldExamIDs == null)
@@ -308,7 +308,7 @@ namespace ReportCreatorBL
             this.setOldExamList();
             // 過去の実力判定の受験回取得
             // 受験回のimportRow
-            long oldExamStep = returnNumOnly(dt.Rows[0][this.GetColumnName_OldExamNum()].ToString());
+            long oldExamStep = returnNumOnly(dt.Rows[0][GetColumnName_OldExamNum()].ToString());
             if (this.oldExamIDs == null)
             {
                 return decimal.Zero;
@@ -414,7 +414,7 @@ namespace ReportCreatorBL
             this.setOldExamList();
             // 過去の実力判定の受験回取得
             // 受験回のimportRow
-            long oldExamStep = returnNumOnly(dt.Rows[0][this.GetColumnName_OldExamNum()].ToString());
+            long oldExamStep = returnNumOnly(dt.Rows[0][GetColumnName_OldExamNum()].ToString());
             if (this.oldExamIDs == null)
             {
                 return decimal.Zero;

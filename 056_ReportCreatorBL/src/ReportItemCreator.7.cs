@@ -7,13 +7,6 @@ using System.Windows.Forms;
 using Definition;
 using Definition.License;
 using Definition.QuestionSetting;
-using Google.Apis.Auth.OAuth2;
-using Google.Apis.Classroom.v1;
-using Google.Apis.Classroom.v1.Data;
-using Google.Apis.Drive.v3;
-using Google.Apis.Drive.v3.Data;
-using Google.Apis.Services;
-using Google.Apis.Util.Store;
 
 namespace ReportCreatorBL
 {
@@ -497,9 +490,9 @@ namespace ReportCreatorBL
             DataTable dtClone = dt.Copy();
 
             //きゅんきゅんきゅんってコピー列を追加
-            if (!dtClone.Columns.Contains(this.GetColumnName_examTypeName()))
+            if (!dtClone.Columns.Contains(GetColumnName_examTypeName()))
             {
-                dtClone.Columns.Add(this.GetColumnName_examTypeName());
+                dtClone.Columns.Add(GetColumnName_examTypeName());
             }
 
 
@@ -508,7 +501,7 @@ namespace ReportCreatorBL
             for (int i = 1; !(i > list.Count); i++)
             {
                 //試験種選択っ
-                dtClone.Rows[0][this.GetColumnName_examTypeName()] = i.ToString();
+                dtClone.Rows[0][GetColumnName_examTypeName()] = i.ToString();
 
                 //判別機能窓へっ
                 if (this.GetExamineeIdList_Attending_Exam(dtClone).Contains(long.Parse(examineeId)))

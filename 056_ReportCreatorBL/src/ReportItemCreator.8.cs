@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using Definition;
+using QuestionSetting = Definition.QuestionSetting;
 using System.Collections.Generic;
 using System.Linq;
 
