@@ -58,6 +58,52 @@ namespace ReportCreatorBL
         }
 
         /// <summary>
+        /// For a question of one cell whose correct answer lists several marks ("1|3|4" in the
+        /// first cell of correctAnswerDt): how many examinees with scanned data marked 0, 1, … n of
+        /// those n correct marks (their marks in markValueDt, "|" between marks); every key from 0
+        /// to n is present. Examinees whose errata cell is not True/False are left out.
+        /// </summary>
+        public static Dictionary<int, int> GetCorrectCountDictionary(DataTable errataDt, string questionName, DataTable correctAnswerDt, DataTable markValueDt, QuestionSettingEntity questionSettingEntity)
+        {
+            string delimiter = QuestionSettingEntity.GetDelimiter_Pipe();
+            string[] correctMarks = correctAnswerDt.Rows[0][0].ToString().Split(new[] { delimiter }, System.StringSplitOptions.None);
+            var correctCountDictionary = new Dictionary<int, int>();
+            for (int i = 0; i <= correctMarks.Length; i++)
+            {
+                correctCountDictionary.Add(i, 0);
+            }
+
+            string idColumnName = Definition.NamelistEntity.GetColumnName_displayDt_Id();
+            var questionNameList = new List<string> { questionName };
+            foreach (DataRow errataRow in errataDt.Rows)
+            {
+                if (getRightCount(errataRow, questionNameList) < 0)
+                {
+                    continue;
+                }
+                foreach (DataRow markRow in markValueDt.Rows)
+                {
+                    if (markRow[idColumnName].ToString() != errataRow[idColumnName].ToString())
+                    {
+                        continue;
+                    }
+                    var marks = new List<string>(markRow[questionName].ToString().Split(new[] { delimiter }, System.StringSplitOptions.RemoveEmptyEntries));
+                    int matchCount = 0;
+                    foreach (string correctMark in correctMarks)
+                    {
+                        if (correctMark.Length > 0 && marks.Contains(correctMark))
+                        {
+                            matchCount++;
+                        }
+                    }
+                    correctCountDictionary[matchCount]++;
+                    break;
+                }
+            }
+            return correctCountDictionary;
+        }
+
+        /// <summary>
         /// The number of "True" cells of the row, or -1 when the examinee has no scanned data or a
         /// cell is missing or not True/False.
         /// </summary>

@@ -166,7 +166,7 @@ namespace ReportCreatorBL
                             // point.
                             shioriDict.Add(tmpOutputFilePath, shiori);
 
-                            if (upTypeEnum == Definition.ReportUploadDefs.uploadTypeEnum.Classroom)
+                            if (upTypeEnum == Definition.ReportUploadDefs.uploadTypeEnum.googleClassroom)
                             {
                                 string userID = "";
 
@@ -241,7 +241,7 @@ namespace ReportCreatorBL
                                     });
                                 }
                             }
-                            else if (upTypeEnum == Definition.ReportUploadDefs.uploadTypeEnum.Teams)
+                            else if (upTypeEnum == Definition.ReportUploadDefs.uploadTypeEnum.microsoftTeams)
                             {
                                 //Teams向けアップロード
                                   // ****** 生徒側のフォルダにコピー ******

@@ -80,7 +80,7 @@ namespace ReportCreatorBL
                     // In upload mode only students with a non-empty linked mail address in
                     // AssociateDt are kept. A student without one gets no PDF at all, not even a
                     // local one.
-                    if (upTypeEnum != Definition.ReportUploadDefs.uploadTypeEnum.No_Use)
+                    if (upTypeEnum != Definition.ReportUploadDefs.uploadTypeEnum.none)
                     {
                         namelistIdList = UploaderEntity.AssociateDt.AsEnumerable().Where
                             (associate => namelistIdList.Contains(associate.Field<long>("NAMELISTID")) && associate.Field<string>("メールアドレス_g").Length > 0)
@@ -290,7 +290,7 @@ namespace ReportCreatorBL
                     // This assumes choicePrintOutput exists and has a row. If it doesn't, the
                     // lookup throws and the run is logged as failed. Upload mode forces this
                     // branch even when printing is off.
-                    if (dsSetting.Tables["choicePrintOutput"].Rows[0]["checkCol"].ToString() == "True" || upTypeEnum != Definition.ReportUploadDefs.uploadTypeEnum.No_Use)
+                    if (dsSetting.Tables["choicePrintOutput"].Rows[0]["checkCol"].ToString() == "True" || upTypeEnum != Definition.ReportUploadDefs.uploadTypeEnum.none)
                     {
                         //２．個々人のPDFを作っていく。
 
@@ -370,7 +370,7 @@ namespace ReportCreatorBL
 
                             // The copy-and-queue steps run after the PDF is closed. File.Copy
                             // would fail on a locked file and on an existing target.
-                            if (upTypeEnum == Definition.ReportUploadDefs.uploadTypeEnum.Classroom)
+                            if (upTypeEnum == Definition.ReportUploadDefs.uploadTypeEnum.googleClassroom)
                             {
                                 //----------------Googleクラスルームへのアップロード----------------
                                 string userID = "";
@@ -431,7 +431,7 @@ namespace ReportCreatorBL
                                     });
                                 }
                             }
-                            else if (upTypeEnum == Definition.ReportUploadDefs.uploadTypeEnum.Teams)
+                            else if (upTypeEnum == Definition.ReportUploadDefs.uploadTypeEnum.microsoftTeams)
                             {
                                 //----------------MicrosoftTeamsへのアップロード----------------
 
@@ -491,7 +491,7 @@ namespace ReportCreatorBL
                         pdfDealer.Merge_Report_oneSides(outputMergeDir, outputFilePath_mergePDF, "");
 
                         // 個人成績データをアップロード先へ送信
-                        if (upTypeEnum == Definition.ReportUploadDefs.uploadTypeEnum.Classroom)
+                        if (upTypeEnum == Definition.ReportUploadDefs.uploadTypeEnum.googleClassroom)
                         {
                             //-----------------Googleクラスルームへのアップロード-----------------
                             string folderName_examResultMerge;
@@ -516,7 +516,7 @@ namespace ReportCreatorBL
 
                             UploadTaskList.AddRange(Uploader.GetUploadFileTaskList(copiedPath, folderId, courseId_testProfile, "", ""));
                         }
-                        else if (upTypeEnum == Definition.ReportUploadDefs.uploadTypeEnum.Teams)
+                        else if (upTypeEnum == Definition.ReportUploadDefs.uploadTypeEnum.microsoftTeams)
                         {
                             //-----------------MicrosoftTeamsへのアップロード-----------------
                             outputFileDir_Upload = Path.Combine(outputFileDir, "_upload");

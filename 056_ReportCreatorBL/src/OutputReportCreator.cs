@@ -130,10 +130,10 @@ namespace ReportCreatorBL
             // an uploader entity nothing is uploaded and upTypeEnum stays none.
             if(this.TestFolderDict != null && this.UploaderEntity != null)
             {
-                upTypeEnum = ReportUploadDefs.uploadTypeEnum.Drive;
+                upTypeEnum = ReportUploadDefs.uploadTypeEnum.googleClassroom;
             }else if(this.TestFolderDict == null && this.UploaderEntity != null)
             {
-                upTypeEnum = ReportUploadDefs.uploadTypeEnum.Teams;
+                upTypeEnum = ReportUploadDefs.uploadTypeEnum.microsoftTeams;
             }
             this.UploadTaskList = new List<Task>();
             this.isFrameLess = isFrameLess;
@@ -448,7 +448,7 @@ namespace ReportCreatorBL
                     pdfDealer.Merge(saitenFilePath, outPutFileList.ToArray(),filePathDictionary);
 
                     //全体アップロード
-                    if(upTypeEnum == ReportUploadDefs.uploadTypeEnum.Drive)
+                    if(upTypeEnum == ReportUploadDefs.uploadTypeEnum.googleClassroom)
                     {
                         string fileId = "0";
                         string uploadDir = Path.Combine(outputFileDir, "_upload_採点結果PDF");
@@ -467,7 +467,7 @@ namespace ReportCreatorBL
                         File.Copy(saitenFilePath, filePath);
                         this.UploadTaskList.AddRange(Uploader.GetUploadFileTaskList(filePath, parentId, fileId));
 
-                    }else if(upTypeEnum == ReportUploadDefs.uploadTypeEnum.Teams){
+                    }else if(upTypeEnum == ReportUploadDefs.uploadTypeEnum.microsoftTeams){
                         //アップロードして配布予約をする。
                         //まずは指定場所にファイルをコピーする。
                         string uploadDir = Path.Combine(outputFileDir, "_upload_採点結果PDF");

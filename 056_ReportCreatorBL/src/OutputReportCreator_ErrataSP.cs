@@ -204,7 +204,7 @@ namespace ReportCreatorBL
                     Directory.CreateDirectory(testDir);
                 }
 
-                b = createErrataSPReport_Test(tempfile, testDir, dataunitId, ReportUploadDefs.uploadTypeEnum.None, choiceXmlPass);
+                b = createErrataSPReport_Test(tempfile, testDir, dataunitId, ReportUploadDefs.uploadTypeEnum.none, choiceXmlPass);
                 if (!b)
                 {
                     break;
@@ -423,7 +423,7 @@ namespace ReportCreatorBL
                 #region 書き込み出来た正誤表のアップロード
 
                 // 全体成績資料
-                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.Normal && TestFolderDict != null)
+                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.googleClassroom && TestFolderDict != null)
                 {
                     string tempfolder = Path.Combine(outputFileDir, "upload");
                     if (!Directory.Exists(tempfolder))
@@ -437,7 +437,7 @@ namespace ReportCreatorBL
                     File.Copy(newTestFilePass, from);
                     UploadTaskList.AddRange(Uploader.GetUploadFileTaskList(from, teID, "0", "", ""));
                 }
-                else if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.Teams)
+                else if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.microsoftTeams)
                 {
                     string tempfolder = Path.Combine(outputFileDir, "upload");
                     if (!Directory.Exists(tempfolder))

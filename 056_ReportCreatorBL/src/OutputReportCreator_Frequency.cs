@@ -115,7 +115,7 @@ namespace ReportCreatorBL
                 {
                     Directory.CreateDirectory(outputFileDir_Test);
                 }
-                retResult = createFrequencyReport_Test(tmpFileName_Test, outputFileDir_Test, testDataunitId, diffValue, ReportUploadDefs.uploadTypeEnum.NORMAL, choiceXmlPass);
+                retResult = createFrequencyReport_Test(tmpFileName_Test, outputFileDir_Test, testDataunitId, diffValue, ReportUploadDefs.uploadTypeEnum.none, choiceXmlPass);
                 // The first test that fails stops the rest. The return value reflects only the
                 // last test processed, and false when every test was skipped.
                 if (!retResult)
@@ -277,7 +277,7 @@ namespace ReportCreatorBL
                 }
 
                 // 今回の帳票出力におけるGoogleドライブへアップロードする処理を行う
-                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.UPLOAD && TestFolderDict != null)
+                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.googleClassroom && TestFolderDict != null)
                 {
                     // Assumes the folder dictionary contains the "全体成績資料" key; otherwise the
                     // lookup throws and the method returns false through the catch.
@@ -286,7 +286,7 @@ namespace ReportCreatorBL
                     var averateFolderID = this.Uploader.GetDriveFolderID(DateTime.Parse(reportItemCreator.GetTestPropertyValue(dataunitId, "startDate")).ToString("yyyy年M月d日") + " " + reportItemCreator.GetTestName(dataunitId), ResultFolderID);
                     this.Uploader.isUploadReport_all(outputFilePath, averateFolderID, this.UploadTaskList, "0");
                 }
-                else if(upTypeEnum == ReportUploadDefs.uploadTypeEnum.UPLOAD_TEACHER)
+                else if(upTypeEnum == ReportUploadDefs.uploadTypeEnum.microsoftTeams)
                 {
                     var uploadDir = Path.Combine(outputFileDir, "upload"); // teamsへアップロードするためのディレクトリ
                     if (!Directory.Exists(uploadDir))

@@ -140,7 +140,7 @@ namespace ReportCreatorBL
                 }
                 // Stops at the first test that returns false, so later tests get no report. A test
                 // with no attending examinees also returns false and stops the loop.
-                ret = this.createNotAttendingReport_Test(newFilename, outputDir, testId, ReportUploadDefs.uploadTypeEnum.NONE);
+                ret = this.createNotAttendingReport_Test(newFilename, outputDir, testId, ReportUploadDefs.uploadTypeEnum.none);
                 if (!ret)
                 {
                     break;
@@ -206,7 +206,7 @@ namespace ReportCreatorBL
                 // The whole-results upload happens only when a folder dictionary was supplied. The
                 // dictionary must contain the "全体成績資料" key, or the indexer throws and the error is
                 // logged.
-                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.ALL_VER && TestFolderDict != null)
+                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.googleClassroom && TestFolderDict != null)
                 {
                     // 全体成績資料フォルダ配下に全体レポートをアップロード
                     string indivFolderID = TestFolderDict["全体成績資料"];
@@ -217,7 +217,7 @@ namespace ReportCreatorBL
                             indivFolderID);
                     Uploader.isUploadReport_all(outFilePath, parent_id, UploadTaskList, "0");
                 }
-                else if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.INDIVIDUAL_VER)
+                else if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.microsoftTeams)
                 {
                     // Teamsファイル個別添付
                     string up_dir_path = Path.Combine(outputFileDir, "upload");

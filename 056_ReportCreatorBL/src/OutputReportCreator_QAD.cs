@@ -113,7 +113,7 @@ namespace ReportCreatorBL
                     Directory.CreateDirectory(localOutputFileDir);
                 }
 
-                retBool = createQADReport_Test(localTmpFileName, localOutputFileDir, dataunitId, ReportUploadDefs.uploadTypeEnum.None, choiceXmlPass);
+                retBool = createQADReport_Test(localTmpFileName, localOutputFileDir, dataunitId, ReportUploadDefs.uploadTypeEnum.none, choiceXmlPass);
                 if (!retBool)
                 {
                     // The first subject that fails stops the loop, and that false is returned.
@@ -270,7 +270,7 @@ namespace ReportCreatorBL
                 }
                 // An upload is made only for EachExam with a folder dictionary set. TestFolderDict
                 // must then contain the key "全体成績資料".
-                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.EachExam && this.TestFolderDict != null)
+                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.googleClassroom && this.TestFolderDict != null)
                 {
                     // 科目の全体資料フォルダ
                     var allfolderid = TestFolderDict["全体成績資料"];
@@ -280,7 +280,7 @@ namespace ReportCreatorBL
                     var eachfolderid = this.Uploader.GetDriveFolderID(DateTime.Parse(this.reportItemCreator.GetTestPropertyValue(dataunitId, "startDate")).ToString("yyyy年M月d日") + " " + this.reportItemCreator.GetTestName(dataunitId), allfolderid);
                     Uploader.isUploadReport_all(outPutFilePath, eachfolderid, UploadTaskList, "0");
                 }
-                else if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.ofForm)
+                else if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.microsoftTeams)
                 {
                     // DriveFolderがないときローカルフォルダにコピー
                     string rootCopyDir = System.IO.Path.Combine(outputFileDir, "upload");

@@ -1,5 +1,6 @@
 using Core;
 using Definition;
+using Definition.QuestionSetting;
 using OfficeOpenXml;
 using OfficeOpenXml.DataValidation;
 using OfficeOpenXml.Style;
@@ -267,7 +268,7 @@ namespace ReportCreatorBL
                 }
 
                 // upload
-                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.group
+                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.googleClassroom
                     && TestFolderDict != null)
                 {
                     // If TestFolderDict has no "全体成績資料" key, the lookup throws, the error is
@@ -281,7 +282,7 @@ namespace ReportCreatorBL
                         folderName);
                     Uploader.isUploadReport_all(outputFilePass_ForPackage, targetDriveFolderID, UploadTaskList, "0");
                 }
-                else if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.personal)
+                else if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.microsoftTeams)
                 {
                     //같은 폴더에 upload라는 폴더 만들고 거기에 파일을 복사함.
                     //업로드 폴더 내 모든 파일은 팀즈에서 제출할 수 있도록 함.

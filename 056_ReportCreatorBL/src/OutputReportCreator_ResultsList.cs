@@ -328,7 +328,7 @@ namespace ReportCreatorBL
                 }
 
                 /*テスト内処理終了*/
-                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.GDrive)
+                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.googleClassroom)
                 {
                     //アップロード
                     if (this.TestFolderDict != null)
@@ -345,7 +345,7 @@ namespace ReportCreatorBL
 
                     }
                 }
-                else if(upTypeEnum == ReportUploadDefs.uploadTypeEnum.Teams)
+                else if(upTypeEnum == ReportUploadDefs.uploadTypeEnum.microsoftTeams)
                 {
                     //このレポートは教員のみが閲覧できるためアップロードは教員のみを対象にする
                     string tempTeamsDir = System.IO.Path.Combine(outputFileDir, "upload");
@@ -1736,7 +1736,7 @@ namespace ReportCreatorBL
                 {
                     Directory.CreateDirectory(_outputFileDir);
                 }
-                ret = createResultsList_Test(_tmpFileName, _outputFileDir, _dataunitId, ReportUploadDefs.uploadTypeEnum.None, choiceXmlPass);
+                ret = createResultsList_Test(_tmpFileName, _outputFileDir, _dataunitId, ReportUploadDefs.uploadTypeEnum.none, choiceXmlPass);
                 if (File.Exists(_tmpFileName))
                 {
                     File.Delete(_tmpFileName);

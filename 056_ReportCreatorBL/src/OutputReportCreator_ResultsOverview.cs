@@ -607,7 +607,7 @@ namespace ReportCreatorBL
 
                 // A teacher upload needs the folder dictionary with an entry named 全体成績資料. When
                 // the dictionary is null, nothing is uploaded and the method still succeeds.
-                if (upTypeEnum == uploadTypeEnum.teacher && TestFolderDict != null)
+                if (upTypeEnum == uploadTypeEnum.googleClassroom && TestFolderDict != null)
                 {
                     var parentFolderId = TestFolderDict["全体成績資料"];
                     // The drive folder name is the start date in yyyy年M月d日 form, then a space,
@@ -619,7 +619,7 @@ namespace ReportCreatorBL
                     // the caller must await the list.
                     Uploader.isUploadReport_all(outPutFilePath, driveFolderId, UploadTaskList, "0");
                 }
-                else if (upTypeEnum == uploadTypeEnum.teams)
+                else if (upTypeEnum == uploadTypeEnum.microsoftTeams)
                 {
                     //teamsにファイル配布
                     var outputDir = Path.Combine(outputFileDir, "upload");
@@ -853,7 +853,7 @@ namespace ReportCreatorBL
                 }
                 // Children are always written locally with personalCP, so none of the upload or
                 // hand-out branches run for an exam.
-                functionReturnValue = createResultsOverview_Test(tmpFileNameChild, outputFileTestFolder, childDataunitId, uploadTypeEnum.personalCP, choiceXmlPass);
+                functionReturnValue = createResultsOverview_Test(tmpFileNameChild, outputFileTestFolder, childDataunitId, uploadTypeEnum.none, choiceXmlPass);
                 // createResultsOverview_Test normally deletes the child copy itself. This check
                 // covers any case where the file is still there.
                 if (File.Exists(tmpFileNameChild))
