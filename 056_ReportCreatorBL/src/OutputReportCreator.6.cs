@@ -214,7 +214,7 @@ namespace ReportCreatorBL
                     string schoolName = reportItemCreator.GetSchoolName(dt_studentData);
 
                     //長ければ小さくする
-                    float schoolNameSize = pdfCreator_pdf.getAdjustmentFontSize(schoolName, 64, 8, ItextFont.FontFamily.msgothic);
+                    float schoolNameSize = pdfCreator_pdf.getAdjustmentFontSize(schoolName, 64, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0");
                     pdfCreator_pdf.addItextCellList(ref ItextCellList_SchoolNameAndTime, schoolName, 3.5f, 2, 6, schoolNameSize, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white, 0, 1, 1);
                     // DateTime.Parse throws if startDate is missing or unparsable. That aborts the
                     // whole run through the catch block.
@@ -666,7 +666,7 @@ namespace ReportCreatorBL
             pdfCreator.addItextCellList(ref ItextCellList_BreakDown, new string[] { "科目名", "満点", "得点" }, 7.0f, 1, 5, 9, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_green, 15);
 
             // The test name's font shrinks from at most 9 to fit a cell width of 42.
-            float nameSize = pdfCreator.getAdjustmentFontSize(testName, 42, 9, ItextFont.FontFamily.msgothic);
+            float nameSize = pdfCreator.getAdjustmentFontSize(testName, 42, 9, ItextFont.FontFamily.msgothic, 0, "0, 0, 0");
 
             pdfCreator.addItextCellList(ref ItextCellList_BreakDown, testName, 7.0f, 1, 5, nameSize, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white, 15, 1, 1);
             pdfCreator.addItextCellList(ref ItextCellList_BreakDown, reportItemCreator.GetPointAllocation_Test(dt).ToString(), 7.0f, 1, 5, 9, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5, cellColor_white, 15, 1, 1);
