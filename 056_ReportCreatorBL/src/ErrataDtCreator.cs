@@ -83,7 +83,7 @@ namespace ReportCreatorBL
                             answer_List.Add(scannedRow[scannedColumnName].ToString());
                         }
 
-                        var getErrata = QuestionScorer.IGetErrataFactory.CreateIGetErrata(questionDs);
+                        var getErrata = QuestionSettingBL.QuestionScorer.IGetErrataFactory.CreateIGetErrata(questionDs);
 
                         var errata_List = getErrata.GetErrata(questionDs, answer_List);
 
