@@ -13,7 +13,6 @@ using System.Windows.Forms;
 using Microsoft.VisualBasic.CompilerServices;
 
 using Core;
-using Core.Extensions;
 
 namespace Definition
 {
@@ -1061,7 +1060,7 @@ namespace Definition
 			using (var scannedDataDao = new ScannedDataDAO(connectionString, Core.BaseDAO.DBType.SQLite, false))
 			{
 				//テーブルが無ければ生成
-				var isCreated = scannedDataDao.CreateTableUseMonochromeImage();
+				scannedDataDao.CreateTableUseMonochromeImage();
 
 				//テーブル読取
 				this.useMonochromeImageTable = scannedDataDao.GetUseMonochromeImageTable(parentID);
