@@ -1,65 +1,69 @@
-using System;
 using System.Collections.Generic;
-using System.Data;
 using System.IO;
-using System.Linq;
 using System.Threading.Tasks;
+using Google.Apis.Drive.v3;
+using Google.Apis.Upload;
 using GraphAPI;
 
 namespace GoogleApiCore
 {
     /// <summary>
-    /// 帳票ファイルをGoogleドライブ（クラスルーム）またはTeamsへアップロードする。
-    /// Google Drive has no client here (stubs/Google.Apis.Drive.v3.cs holds only the scope names):
-    /// the drive is a stand-in kept by this uploader, folders and files under generated ids, every
-    /// uploaded file recorded in DtUploadFile (course, file, drive file id, user). Teams uploads go
-    /// through GraphHelper (Microsoft Graph).
+    /// 帳票ファイルをGoogleドライブ（クラスルームの成績資料フォルダ）またはTeamsへアップロードする。
+    /// Drive work goes through the DriveService of the signed-in account; every uploaded file is
+    /// recorded in DtUploadFile (course, file name, drive file id, user). Teams uploads go through
+    /// GraphHelper (Microsoft Graph).
     /// </summary>
     public class ReportUploader
     {
-        private readonly DataTable driveFolderTable;
-        private readonly DtUploadFile dtUploadFile = new DtUploadFile();
-        private readonly object driveLock = new object();
+        private const string mimeType_Folder = "application/vnd.google-apps.folder";
 
-        public ReportUploader()
+        private readonly DriveService driveService;
+        private readonly DtUploadFile dtUploadFile = new DtUploadFile();
+        private readonly object folderLock = new object();
+
+        public ReportUploader(DriveService driveService)
         {
-            driveFolderTable = new DataTable("driveFolder");
-            driveFolderTable.Columns.Add("id");
-            driveFolderTable.Columns.Add("name");
-            driveFolderTable.Columns.Add("parentId");
+            this.driveService = driveService;
         }
 
         /// <summary>
-        /// The id of the folder named folderName under the folder parentFolderId; the folder is
-        /// made when it is not there yet, so the same name under the same parent gives the same id.
+        /// The id of the folder named folderName in the folder parentFolderId; the folder is made
+        /// when it is not there yet, so the same name in the same parent gives the same folder.
         /// </summary>
         public string GetDriveFolderID(string folderName, string parentFolderId)
         {
-            lock (driveLock)
+            lock (folderLock)
             {
-                DataRow found = driveFolderTable.AsEnumerable()
-                    .FirstOrDefault(r => r.Field<string>("name") == folderName && r.Field<string>("parentId") == parentFolderId);
-                if (found != null)
+                FilesResource.ListRequest listRequest = driveService.Files.List();
+                listRequest.Q = "mimeType = '" + mimeType_Folder + "' and trashed = false"
+                    + " and name = '" + escape(folderName) + "' and '" + escape(parentFolderId) + "' in parents";
+                listRequest.Fields = "files(id, name)";
+                var found = listRequest.Execute().Files;
+                if (found != null && found.Count > 0)
                 {
-                    return found.Field<string>("id");
+                    return found[0].Id;
                 }
-                string id = Guid.NewGuid().ToString("N");
-                driveFolderTable.Rows.Add(id, folderName, parentFolderId);
-                return id;
+
+                var folder = new Google.Apis.Drive.v3.Data.File
+                {
+                    Name = folderName,
+                    MimeType = mimeType_Folder,
+                    Parents = new List<string> { parentFolderId },
+                };
+                FilesResource.CreateRequest createRequest = driveService.Files.Create(folder);
+                createRequest.Fields = "id";
+                return createRequest.Execute().Id;
             }
         }
 
         /// <summary>
-        /// Starts the upload of one report file into the drive folder and returns its task (one per
-        /// file) for the caller to wait on. The file is recorded under a new drive file id for the
-        /// course and user ("0" and "" for a report that belongs to no student); a missing file
-        /// fails the task.
+        /// Starts the upload of one report file into the drive folder and returns its task for the
+        /// caller to wait on. The uploaded file is recorded for the course and user ("0" and "" for
+        /// a report that belongs to no student); a failed upload fails the task.
         /// </summary>
         public List<Task> GetUploadFileTaskList(string filePath, string parentFolderId, string courseId, string userId = "", string profileName = "")
         {
-            var taskList = new List<Task>();
-            taskList.Add(Task.Run(() => uploadFile(filePath, parentFolderId, courseId, userId)));
-            return taskList;
+            return new List<Task> { uploadFileAsync(filePath, parentFolderId, courseId, userId) };
         }
 
         /// <summary>
@@ -82,14 +86,40 @@ namespace GoogleApiCore
             return GraphHelper.UpLoadFileAsync(driveId, itemId, fileName, filePath);
         }
 
-        private void uploadFile(string filePath, string parentFolderId, string courseId, string userId)
+        private async Task uploadFileAsync(string filePath, string parentFolderId, string courseId, string userId)
         {
-            if (!File.Exists(filePath))
+            var metadata = new Google.Apis.Drive.v3.Data.File
             {
-                throw new FileNotFoundException("アップロードするファイルがありません。", filePath);
+                Name = Path.GetFileName(filePath),
+                Parents = new List<string> { parentFolderId },
+            };
+            using (var stream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+            {
+                FilesResource.CreateMediaUpload request = driveService.Files.Create(metadata, stream, getMimeType(filePath));
+                request.Fields = "id";
+                IUploadProgress progress = await request.UploadAsync();
+                if (progress.Status != UploadStatus.Completed)
+                {
+                    throw progress.Exception ?? new IOException("アップロードできませんでした。" + filePath);
+                }
+                dtUploadFile.AddRow(courseId, Path.GetFileName(filePath), request.ResponseBody.Id, userId);
             }
-            string driveFileId = Guid.NewGuid().ToString("N");
-            dtUploadFile.AddRow(courseId, Path.GetFileName(filePath), driveFileId, userId);
+        }
+
+        private static string getMimeType(string filePath)
+        {
+            switch (Path.GetExtension(filePath).ToLowerInvariant())
+            {
+                case ".pdf": return "application/pdf";
+                case ".xlsx": return "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet";
+                case ".csv": return "text/csv";
+                default: return "application/octet-stream";
+            }
+        }
+
+        private static string escape(string value)
+        {
+            return (value ?? "").Replace("\\", "\\\\").Replace("'", "\\'");
         }
     }
 }
