@@ -8,6 +8,8 @@ packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: *//
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 log=$(mktemp)
 # OpenCV's native library carries its own JPEG code: the system one is loaded first for System.Drawing.
+# Windows Forms under Mono would load GTK 2, which cannot share a process with the GTK 3 that OpenCV loads.
+export DESKTOP_SESSION=KDE
 export LD_PRELOAD=/usr/lib/x86_64-linux-gnu/libjpeg.so.62
 MONO_IOMAP=all xvfb-run -a mono "$runner" tests/MarkKun3.Tests/bin/Release/net48/MarkKun3.Tests.dll -noshadow -noappdomain -nologo 2>&1 | tee "$log"
 rc=${PIPESTATUS[0]}
