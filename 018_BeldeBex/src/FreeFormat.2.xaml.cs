@@ -10,11 +10,10 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Size = System.Drawing.Size;
 using Definition;
-using Definition.IO;
 using CharacterRecognitionSettingWindow;
-using Definition.Enums;
+using static Definition.Enums;
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using System.Windows.Media;
 using DigiRakuFreeFormatIF;
 using BeldeBex;
@@ -22,11 +21,9 @@ using Point = System.Windows.Point;
 using Rect = System.Windows.Rect;
 using Window = System.Windows.Window;
 using Core.Forms;
-using Core.Building;
 using Definition.QuestionSetting;
 using System.Collections.Concurrent;
 using Microsoft.VisualBasic.Devices;
-using OpenCvSharp.Extensions;
 
 namespace BeldeBex
 {
@@ -150,7 +147,7 @@ namespace BeldeBex
                 {
                     foreach (CharRecSettingItem val in charRecSettingList)
                     {
-                        if (val.CharacterRecognitionType != CharacterRecognitionType.NotRecognize)
+                        if (val.CharacterRecognitionType != CharacterRecognition.CharacterRecognitionTypeEnum.None)
                         {
                             for (int i = 0; i < listBox1.Items.Count; i++)
                             {
@@ -782,7 +779,7 @@ namespace BeldeBex
                             charRecSettingDecision();
 
                             //読取ができる、CharacterRecognitionType.NotRecognizeじゃないとき
-                            if (charRecSetting.CharRecSetting.CharacterRecognitionType != CharacterRecognitionType.NotRecognize)
+                            if (charRecSetting.CharRecSetting.CharacterRecognitionType != CharacterRecognition.CharacterRecognitionTypeEnum.None)
                             {
                                 //文字認識している項目の色付け
                                 categoryListBoxItem.BorderBrush = Brushes.MediumPurple;
@@ -812,7 +809,7 @@ namespace BeldeBex
                             charRecSettingDecision();
 
                             //読取ができる、CharacterRecognitionType.NotRecognizeじゃないとき
-                            if (charRecSetting.CharRecSetting.CharacterRecognitionType != CharacterRecognitionType.NotRecognize)
+                            if (charRecSetting.CharRecSetting.CharacterRecognitionType != CharacterRecognition.CharacterRecognitionTypeEnum.None)
                             {
                                 //文字認識している項目の色付け
                                 categoryListBoxItem.BorderBrush = Brushes.MediumPurple;

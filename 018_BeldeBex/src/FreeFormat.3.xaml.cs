@@ -10,9 +10,8 @@ using Core;
 using Core.Forms;
 using Definition;
 using Definition.QuestionSetting;
-using Definition.OutputSetting;
-using Definition.Enums;
-using Definition.ImportEntity;
+using static Definition.Enums;
+using static Definition.ImportEntity;
 using CharacterRecognitionSettingWindow;
 using DigiRakuFreeFormatIF;
 using ImporterUI;
@@ -495,7 +494,7 @@ namespace BeldeBex
             }
             else
             {
-                CallImportUI(ImportFileWindow.ImportFileType.設問名);
+                CallImportUI(ImportFileWindow.ImportFileType.both);
             }
         }
 
@@ -506,7 +505,7 @@ namespace BeldeBex
             List<ImportItem> importList = GetImportList();
 
             //取込画面起動
-            ImportFileWindow importFileWindow = new ImportFileWindow(importList, false, true, false, false, importFileType, isFrameLess, ImportFileWindow.ImportAlert.全角文字アラート);
+            ImportFileWindow importFileWindow = new ImportFileWindow(importList, false, true, false, false, importFileType, isFrameLess, ImportFileWindow.ImportAlert.questionSetting);
             importFileWindow.Owner = this;
             importFileWindow.Icon = Icon;
             bool? dr = importFileWindow.ShowDialog();
@@ -617,8 +616,8 @@ namespace BeldeBex
         private void CallSettingAreaOrderWindow()
         {
             SettingAreaOrderWindow settingAreaOrderWindow = new SettingAreaOrderWindow(
-                Properties.Settings.Default.AreaOrder_Portrait,
-                Properties.Settings.Default.AreaOrder_LandScape,
+                (settingAreaOrder)Properties.Settings.Default.AreaOrder_Portrait,
+                (settingAreaOrder)Properties.Settings.Default.AreaOrder_LandScape,
                 isDigiRakuQuestionnaire
             );
 

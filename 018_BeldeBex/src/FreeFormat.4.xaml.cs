@@ -12,18 +12,12 @@ using System.Windows.Media;
 using Core;
 using Core.Forms;
 
-using OcrImage;
 using CharacterRecognitionSettingWindow;
 
 
-using DigiRakuFreeFormatIF;
 
-using ImageTest;
 using System.Windows.Media.Animation;
-using OcrImage.Forms;
 using System.Dynamic;
-using Common.CommonClasses;
-using ImporterUI;
 
 namespace BeldeBex
 {

@@ -7,20 +7,11 @@ using System.Windows.Controls;
 using System.IO;
 
 using Definition;
-using Definition.Enums;
-using Definition.CharacterRecognition;
+using static Definition.Enums;
 using Definition.QuestionSetting;
-using Definition.QuestionDataRelational;
-using Definition.AnswerDataRelational;
-using Definition.SheetExtraction;
-using Definition.CheckSheetCatchingReport;
-using Definition.QRCode;
-using Definition.DakPinPoint;
-using Definition.DakSheetFreeFormat;
 
 using Core;
 
-using CommonReaderUI;
 using Core;
 using System.Windows.Input;
 using static BeldeBex.FreeFormat;

@@ -10,16 +10,11 @@ using System.Windows.Shapes;
 using CommonXDAO;
 using Core;
 using Definition;
-using Definition.Enums;
-using DigiRakuFreeFormatIF;
-using CommonSettingIF;
-using DataunitIF;
+using static Definition.Enums;
 using Definition.QuestionSetting;
 using System.Data.SqlClient;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using Definition.SQL;
-using BeldeBex.WindowPages;
 using System.Data.Common;
 
 namespace BeldeBex

@@ -13,21 +13,10 @@ using System.Windows.Threading;
 using Microsoft.VisualBasic;
 using Microsoft.Win32;
 
-using Reader;
-using Reader.Lib;
-using Reader.Lib.Option;
 using Core;
 using Definition;
-using ImagingSolution;
-using Core.Log;
-using Core.CameraAssist;
-using CommonReaderUI.AreaEditorSet;
-using CommonReaderUI.Lib;
-using CommonReaderUI;
 using Definition.QuestionSetting;
 
-using OpenCvSharp.CPlusPlus;
-using Core.Scaning;
 
 namespace BeldeBex
 {

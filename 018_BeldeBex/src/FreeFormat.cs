@@ -335,7 +335,7 @@ namespace BeldeBex
             {
                 foreach (CharacterRecognitionSettingWindow.CharRecSettingItem p in charRecSettingList)
                 {
-                    if (p.CharacterRecognitionType != Core.CharacterRecognition.CharacterRecognitionTypeEnum.Non && p.PageNumber == this.selectionPageNumber && p.TargetIndex == i)
+                    if (p.CharacterRecognitionType != Core.CharacterRecognition.CharacterRecognitionTypeEnum.None && p.PageNumber == this.selectionPageNumber && p.TargetIndex == i)
                     {
                         CategoryItemListBoxItem lbx = (CategoryItemListBoxItem)this.listBox1.Items[i];
                         lbx.BorderBrush = System.Windows.Media.Brushes.MediumPurple;

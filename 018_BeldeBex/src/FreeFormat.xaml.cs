@@ -7,10 +7,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Core;
-using CommonReaderUI;
-using DigiRakuFreeFormatIF;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.QuestionSetting;
 using Input = System.Windows;
 using Microsoft.VisualBasic;
@@ -511,7 +509,7 @@ namespace BeldeBex
         /// リストにアイテムを選択して、枠を塗りつぶす処理
         /// </summary>
         /// <param name="item"></param>
-        private void selectListBoxItem(ListBoxItem item, Boolean isFrameClick)
+        private void selectListBoxItem(ListBoxItem item, Boolean isFrameClick = false)
         {
             int selectedIndex = -1;
             for (int i = 0; i < listBox1.Items.Count; i++)

@@ -6,8 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Threading;
-using DataunitIF;
-using DigiRaku_v2_console;
 using Control = System.Windows.Controls.Control;
 using Point = System.Windows.Point;
 using Window = System.Windows.Window;

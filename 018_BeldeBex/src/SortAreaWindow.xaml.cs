@@ -1,14 +1,10 @@
 using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;
-using DataunitIF;
-using DigiRaku_v2_console;
-using DigiRakuFreeFormatIF;
 using BeldeBex.Properties;
 using System.Drawing.Drawing2D;
 using System.Security.Principal;
 using System.Windows.Threading;
-using ImporterUI;
 using Window = System.Windows.Window;
 using System.Windows.Forms;
 using Image = System.Drawing.Image;

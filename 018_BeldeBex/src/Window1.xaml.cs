@@ -9,17 +9,13 @@ using System.Windows.Input;
 using System.Windows.Media;
 using DigiRakuFreeFormatIF;
 using System.Data;
-using CommonReaderUI;
 using CommonXDAO;
 using Core;
 using Definition;
 using Definition.QuestionSetting;
-using static BeldeBex.CharacterRecognitionSettingWindow;
 using DigiRakuCore;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
-using CommonSettingIF;
-using DigiRakuCore.CommonSetting;
 
 namespace BeldeBex
 {
@@ -685,7 +681,7 @@ namespace BeldeBex
             foreach (var tmp in charRecSettingList)
             {
                 //1つ以上のチェックが入っていたら着色
-                if (tmp.CharacterRecognitionType != (int)CharacterRecognitionType.NoCharacterRecognition)
+                if (tmp.CharacterRecognitionType != CharacterRecognition.CharacterRecognitionTypeEnum.None)
                 {
                     for (int i = 0; i < listBox1.Items.Count; i++)
                     {

@@ -683,8 +683,8 @@ namespace BeldeBex
             {
                 switch (areaOrder)
                 {
-                    case settingAreaOrder.HorizontalTopLeft:
-                    case settingAreaOrder.HorizontalBottomLeft:
+                    case settingAreaOrder.HorizontalLeftToRight:
+                    case settingAreaOrder.HorizontalRightToLeft:
                     case settingAreaOrder.VerticalLeftToRight:
                         //左下
                         return new System.Windows.Point(tmpRect.X + iMargin, tmpRect.Y + tmpRect.Height - iMargin);
@@ -699,8 +699,8 @@ namespace BeldeBex
             {
                 switch (areaOrder)
                 {
-                    case settingAreaOrder.HorizontalTopLeft:
-                    case settingAreaOrder.HorizontalBottomLeft:
+                    case settingAreaOrder.HorizontalLeftToRight:
+                    case settingAreaOrder.HorizontalRightToLeft:
                     case settingAreaOrder.VerticalLeftToRight:
                         //右上
                         return new System.Windows.Point(tmpRect.X + tmpRect.Width - iMargin, tmpRect.Y + iMargin);
@@ -715,8 +715,8 @@ namespace BeldeBex
             {
                 switch (areaOrder)
                 {
-                    case settingAreaOrder.HorizontalTopLeft:
-                    case settingAreaOrder.HorizontalBottomLeft:
+                    case settingAreaOrder.HorizontalLeftToRight:
+                    case settingAreaOrder.HorizontalRightToLeft:
                     case settingAreaOrder.VerticalLeftToRight:
                         //左上
                         return new System.Windows.Point(tmpRect.X + iMargin, tmpRect.Y + iMargin);
@@ -731,8 +731,8 @@ namespace BeldeBex
             {
                 switch (areaOrder)
                 {
-                    case settingAreaOrder.HorizontalTopLeft:
-                    case settingAreaOrder.HorizontalBottomLeft:
+                    case settingAreaOrder.HorizontalLeftToRight:
+                    case settingAreaOrder.HorizontalRightToLeft:
                     case settingAreaOrder.VerticalLeftToRight:
                         //右下
                         return new System.Windows.Point(tmpRect.X + tmpRect.Width - iMargin, tmpRect.Y + tmpRect.Height - iMargin);
