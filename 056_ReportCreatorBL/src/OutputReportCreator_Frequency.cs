@@ -9,17 +9,9 @@ using System.Drawing;
 using System.Xml;
 using OfficeOpenXml.Drawing.Chart;
 using Definition;
-using Google;
-using Google.Apis.Auth.OAuth2;
-using Google.Apis.Classroom.v1;
-using Google.Apis.Classroom.v1.Data;
-using Google.Apis.Drive.v3;
-using Google.Apis.Services;
-using Google.Apis.Util.Store;
 using GoogleApiCore;
 using Core;
 using System.Windows.Forms.DataVisualization.Charting;
-using CustomQuestionSetting;
 using Definition.QuestionSetting;
 using System.Threading.Tasks;
 
@@ -116,14 +108,14 @@ namespace ReportCreatorBL
                 var outputFileDir_Test = System.IO.Path.Combine(outputFileDir, testName);                
                 // Folder names are made unique among tests in this run, because different tests
                 // can normalize to the same name.
-                outputFileDir_Test = Normalization.editSameFolderName(outputFileDir_Test, outputFileDir_Test, usedOutputFileDirNameList); // 採点者における同名のフォルダ作成エラーの対策
+                outputFileDir_Test = Normalization.editSameFolderName(outputFileDir_Test, outputFileDir_Test, usedOutputFileDirNameList, 2); // 採点者における同名のフォルダ作成エラーの対策
 
                 usedOutputFileDirNameList.Add(outputFileDir_Test);
                 if (!Directory.Exists(outputFileDir_Test))
                 {
                     Directory.CreateDirectory(outputFileDir_Test);
                 }
-                retResult = createFrequencyReport_Test(tmpFileName_Test, outputFileDir_Test, testDataunitId, diffValue, ReportUploadDefs.uploadTypeEnum.NORMAL, choiceXmlPass);
+                retResult = createFrequencyReport_Test(tmpFileName_Test, outputFileDir_Test, testDataunitId, diffValue, ReportUploadDefs.uploadTypeEnum.none, choiceXmlPass);
                 // The first test that fails stops the rest. The return value reflects only the
                 // last test processed, and false when every test was skipped.
                 if (!retResult)
@@ -233,7 +225,7 @@ namespace ReportCreatorBL
 
                             var resultWorkSheetName_yearClass = yearClassDispName;
                              resultWorkSheetName_yearClass = Normalization.ToSafetyNameExcelWorkSheet(resultWorkSheetName_yearClass);
-                            resultWorkSheetName_yearClass = Normalization.editSameWorkSheetName(resultWorkSheetName_yearClass, resultWorkSheetName_yearClass, exceptWorkSheetName);
+                            resultWorkSheetName_yearClass = Normalization.editSameWorkSheetName(resultWorkSheetName_yearClass, resultWorkSheetName_yearClass, exceptWorkSheetName, 2);
                             exceptWorkSheetName.Add(resultWorkSheetName_yearClass);
                             // Every class sheet is copied from the already filled template sheet.
                             // It inherits the band labels, formulas and chart, and only rows 5 and
@@ -269,7 +261,7 @@ namespace ReportCreatorBL
                             string resultWorkSheetName_property = propertyNameTitle + "（" + propertyValueTitle + "）"; // 属性+属性値の表現
 
                             resultWorkSheetName_property = Normalization.ToSafetyNameExcelWorkSheet(resultWorkSheetName_property);
-                            resultWorkSheetName_property = Normalization.editSameWorkSheetName(resultWorkSheetName_property, resultWorkSheetName_property, exceptWorkSheetName);
+                            resultWorkSheetName_property = Normalization.editSameWorkSheetName(resultWorkSheetName_property, resultWorkSheetName_property, exceptWorkSheetName, 2);
                             exceptWorkSheetName.Add(resultWorkSheetName_property);
                             setValue_PropertyOrYearClass(xlsPackage, condition1Dt_score_property, resultWorkSheetName_property, diffValue, pAllocation, Enum_CorrectType.property, workSheetName);
                         }
@@ -285,7 +277,7 @@ namespace ReportCreatorBL
                 }
 
                 // 今回の帳票出力におけるGoogleドライブへアップロードする処理を行う
-                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.UPLOAD && TestFolderDict != null)
+                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.googleClassroom && TestFolderDict != null)
                 {
                     // Assumes the folder dictionary contains the "全体成績資料" key; otherwise the
                     // lookup throws and the method returns false through the catch.
@@ -294,7 +286,7 @@ namespace ReportCreatorBL
                     var averateFolderID = this.Uploader.GetDriveFolderID(DateTime.Parse(reportItemCreator.GetTestPropertyValue(dataunitId, "startDate")).ToString("yyyy年M月d日") + " " + reportItemCreator.GetTestName(dataunitId), ResultFolderID);
                     this.Uploader.isUploadReport_all(outputFilePath, averateFolderID, this.UploadTaskList, "0");
                 }
-                else if(upTypeEnum == ReportUploadDefs.uploadTypeEnum.UPLOAD_TEACHER)
+                else if(upTypeEnum == ReportUploadDefs.uploadTypeEnum.microsoftTeams)
                 {
                     var uploadDir = Path.Combine(outputFileDir, "upload"); // teamsへアップロードするためのディレクトリ
                     if (!Directory.Exists(uploadDir))

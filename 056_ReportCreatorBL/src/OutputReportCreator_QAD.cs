@@ -1,15 +1,7 @@
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using Definition;
-using Definition.DataSource;
 using Definition.QuestionSetting;
-using Definition.SearchRequirements;
-using Definition.SearchRequirementsSheetInfo;
-using Definition.TableDefinition;
-using Google.Apis.Classroom.v1;
-using Google.Apis.Classroom.v1.Data;
-using Google.Apis.Drive.v3;
-using Google.Apis.Drive.v3.Data;
 using GoogleApiCore;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
@@ -121,7 +113,7 @@ namespace ReportCreatorBL
                     Directory.CreateDirectory(localOutputFileDir);
                 }
 
-                retBool = createQADReport_Test(localTmpFileName, localOutputFileDir, dataunitId, ReportUploadDefs.uploadTypeEnum.None, choiceXmlPass);
+                retBool = createQADReport_Test(localTmpFileName, localOutputFileDir, dataunitId, ReportUploadDefs.uploadTypeEnum.none, choiceXmlPass);
                 if (!retBool)
                 {
                     // The first subject that fails stops the loop, and that false is returned.
@@ -136,7 +128,7 @@ namespace ReportCreatorBL
             bool retBool = false;
             string sheetNum = dataUnitEntity.getSheetNum(dataunitId);
             DataRow sheetInfoRow = sheetInfoEntity.GetSheet(sheetNum);
-            var bigQuestionRange = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.BigQuestion, (int)sheetInfoRow.Field<long>("ID"), "bigQuestion");
+            var bigQuestionRange = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Definition.Enums.Attribute.QUESTIONTABLE, (int)sheetInfoRow.Field<long>("ID"), "bigQuestion");
             var questionNameTypeOptionName = dataUnitEntity.GetOptionValue(dataunitId, "questionNameType");
             try
             {
@@ -278,7 +270,7 @@ namespace ReportCreatorBL
                 }
                 // An upload is made only for EachExam with a folder dictionary set. TestFolderDict
                 // must then contain the key "全体成績資料".
-                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.EachExam && this.TestFolderDict != null)
+                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.googleClassroom && this.TestFolderDict != null)
                 {
                     // 科目の全体資料フォルダ
                     var allfolderid = TestFolderDict["全体成績資料"];
@@ -288,7 +280,7 @@ namespace ReportCreatorBL
                     var eachfolderid = this.Uploader.GetDriveFolderID(DateTime.Parse(this.reportItemCreator.GetTestPropertyValue(dataunitId, "startDate")).ToString("yyyy年M月d日") + " " + this.reportItemCreator.GetTestName(dataunitId), allfolderid);
                     Uploader.isUploadReport_all(outPutFilePath, eachfolderid, UploadTaskList, "0");
                 }
-                else if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.ofForm)
+                else if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.microsoftTeams)
                 {
                     // DriveFolderがないときローカルフォルダにコピー
                     string rootCopyDir = System.IO.Path.Combine(outputFileDir, "upload");

@@ -8,7 +8,7 @@ using System.Data.OleDb;
 using System.IO;
 
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using System.Text.RegularExpressions;
 using Definition;
 
@@ -16,10 +16,8 @@ using OfficeOpenXml;
 using OfficeOpenXml.Style;
 using System.Drawing;
 
-using Definition.ReportExportOutput;
 using System.Windows.Controls;
 using Definition.QuestionSetting;
-using Definition.SelectControl;
 
 using GoogleApiCore;
 
@@ -330,7 +328,7 @@ namespace ReportCreatorBL
                 }
 
                 /*テスト内処理終了*/
-                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.GDrive)
+                if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.googleClassroom)
                 {
                     //アップロード
                     if (this.TestFolderDict != null)
@@ -347,7 +345,7 @@ namespace ReportCreatorBL
 
                     }
                 }
-                else if(upTypeEnum == ReportUploadDefs.uploadTypeEnum.Teams)
+                else if(upTypeEnum == ReportUploadDefs.uploadTypeEnum.microsoftTeams)
                 {
                     //このレポートは教員のみが閲覧できるためアップロードは教員のみを対象にする
                     string tempTeamsDir = System.IO.Path.Combine(outputFileDir, "upload");
@@ -1738,7 +1736,7 @@ namespace ReportCreatorBL
                 {
                     Directory.CreateDirectory(_outputFileDir);
                 }
-                ret = createResultsList_Test(_tmpFileName, _outputFileDir, _dataunitId, ReportUploadDefs.uploadTypeEnum.None, choiceXmlPass);
+                ret = createResultsList_Test(_tmpFileName, _outputFileDir, _dataunitId, ReportUploadDefs.uploadTypeEnum.none, choiceXmlPass);
                 if (File.Exists(_tmpFileName))
                 {
                     File.Delete(_tmpFileName);
