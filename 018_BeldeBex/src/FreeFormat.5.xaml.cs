@@ -381,8 +381,8 @@ namespace BeldeBex
             // Each field step enables its own tab and disables the previous step's, giving the
             // sequence Question, Number, Name, Score, Category. The question steps re-enable every
             // tab. The oldFramelessTabIndex values must match the TabIndex numbers that
-            // reCreateRec and nowSelectedRecDelete switch on: 1 question, 2 score, 3 number, 4
-            // name, 5 category, 6 ObvirexShueki.
+            // reCreateRec and nowSelectedRecDelete switch on, which are the tabs' TabIndex values:
+            // (int)FreeFormatTabEnum of the tab's step.
             switch (FreeFormatTabEnum)
             {
                 case FreeFormatTabEnum.ScoreRec:
@@ -412,7 +412,7 @@ namespace BeldeBex
                     this.reCreateRec(this.tabItemScore);
                     this.mem_ucSheetPage.SetNowSelectedFrameLessWizrd(FreeFormatTabEnum);
                     FreeFormat.nowSelectedFrameLessWizrd = FreeFormatTabEnum;
-                    FreeFormat.oldFramelessTabIndex = 2;
+                    FreeFormat.oldFramelessTabIndex = (int)FreeFormatTabEnum.ScoreRec;
 
                     break;
 
@@ -440,7 +440,7 @@ namespace BeldeBex
                     this.reCreateRec(this.tabItemNumber);
                     this.mem_ucSheetPage.SetNowSelectedFrameLessWizrd(FreeFormatTabEnum);
                     FreeFormat.nowSelectedFrameLessWizrd = FreeFormatTabEnum;
-                    FreeFormat.oldFramelessTabIndex = 3;
+                    FreeFormat.oldFramelessTabIndex = (int)FreeFormatTabEnum.NumberRec;
 
                     // Of the field steps, only the number step offers the manual.
                     this.checkWizardHelp(FreeFormatTabEnum, "番号", isCorrectSheetReading);
@@ -469,7 +469,7 @@ namespace BeldeBex
                     this.reCreateRec(this.tabItemName);
                     this.mem_ucSheetPage.SetNowSelectedFrameLessWizrd(FreeFormatTabEnum);
                     FreeFormat.nowSelectedFrameLessWizrd = FreeFormatTabEnum;
-                    FreeFormat.oldFramelessTabIndex = 4;
+                    FreeFormat.oldFramelessTabIndex = (int)FreeFormatTabEnum.NameRec;
 
                     break;
 
@@ -498,11 +498,11 @@ namespace BeldeBex
                     this.reCreateRec(this.tabItemCategory);
                     this.mem_ucSheetPage.SetNowSelectedFrameLessWizrd(FreeFormatTabEnum);
                     FreeFormat.nowSelectedFrameLessWizrd = FreeFormatTabEnum;
-                    FreeFormat.oldFramelessTabIndex = 5;
+                    FreeFormat.oldFramelessTabIndex = (int)FreeFormatTabEnum.CategoryRec;
 
                     break;
 
-                case FreeFormatTabEnum.SectionRec:
+                case FreeFormatTabEnum.QuestionRec:
 
                     this.isFrameLessFirstSheetRead = false;
 
@@ -517,7 +517,7 @@ namespace BeldeBex
                     this.reCreateRec(this.tabItemQuestion);
                     this.mem_ucSheetPage.SetNowSelectedFrameLessWizrd(FreeFormatTabEnum);
                     FreeFormat.nowSelectedFrameLessWizrd = FreeFormatTabEnum;
-                    FreeFormat.oldFramelessTabIndex = 1;
+                    FreeFormat.oldFramelessTabIndex = (int)FreeFormatTabEnum.QuestionRec;
 
                     //問題領域検出の列数値がページごとで異なるので対応 (暫定対置)
                     if (isTurned)
@@ -554,7 +554,7 @@ namespace BeldeBex
                     this.reCreateRec(this.tabItemQuestion);
                     this.mem_ucSheetPage.SetNowSelectedFrameLessWizrd(FreeFormatTabEnum);
                     FreeFormat.nowSelectedFrameLessWizrd = FreeFormatTabEnum;
-                    FreeFormat.oldFramelessTabIndex = 6;
+                    FreeFormat.oldFramelessTabIndex = (int)FreeFormatTabEnum.SectionRec;
 
                     //問題領域検出の列数値がページごとで異なるので対応 (暫定対置)
                     if (isTurned)
@@ -583,7 +583,7 @@ namespace BeldeBex
             // Detection runs only before any sheet has been read, with auto setup ticked, and in
             // the question step. An empty or missing path does nothing.
             if (this.readCount == 0 && this.chkAutoSetupAnswer.IsChecked == true
-                   && nowSelectedFrameLessWizrd == FreeFormatTabEnum.SectionRec)
+                   && nowSelectedFrameLessWizrd == FreeFormatTabEnum.QuestionRec)
             {
                 //最初に読み取ったシートを項目記入対象のシートとする
                 var path = getImageSourceFilePathToTargetSheetPageNumber(selectedIndex + 1);
@@ -675,8 +675,8 @@ namespace BeldeBex
         public void frameLessRecAllDelete()
         {
             // The static index is pointed at 1 through Count in turn so nowSelectedRecDelete
-            // clears each tab's list, then it is restored. Values 1 and 6 share one list, and any
-            // index above 6 only reaches ResetTangle.
+            // clears each tab's list, then it is restored. QuestionRec and SectionRec share one
+            // list, and any index past the enum's values only reaches ResetTangle.
             var oldFramelessTabIndex = FreeFormat.oldFramelessTabIndex;
             for (int i = 0; i < this.mem_ucSheetPage.FrameLessAndSheetManageRecList.Count; i++)
             {
@@ -698,8 +698,8 @@ namespace BeldeBex
             // keeps the index valid if removeRectangle drops entries from the same list.
             switch (oldFramelessTabIndex)
             {
-                case 1:
-                case 6:
+                case (int)FreeFormatTabEnum.QuestionRec:
+                case (int)FreeFormatTabEnum.SectionRec:
                     // createRectListSD is written back as the manager's dictionary before
                     // removing, so both refer to the same one.
                     this.mem_ucSheetPage.FrameLessAndSheetManageRecList["①添削解答欄"].CreateRectangles = this.createRectListSD;
@@ -714,7 +714,7 @@ namespace BeldeBex
                         }
                     }
                     break;
-                case 2:
+                case (int)FreeFormatTabEnum.ScoreRec:
                     createRectList = this.mem_ucSheetPage.createRecListScoreSD[this.selectionPageNumber];
                     for (int i = (createRectList.Count - 1); 0 <= i; i--)
                     {
@@ -727,7 +727,7 @@ namespace BeldeBex
                     }
                     break;
 
-                case 3:
+                case (int)FreeFormatTabEnum.NumberRec:
                     createRectList = this.mem_ucSheetPage.createRecListNumberSD[this.selectionPageNumber];
                     for (int i = (createRectList.Count - 1); 0 <= i; i--)
                     {
@@ -739,7 +739,7 @@ namespace BeldeBex
                         }
                     }
                     break;
-                case 4:
+                case (int)FreeFormatTabEnum.NameRec:
                     createRectList = this.mem_ucSheetPage.createRecListNameSD[this.selectionPageNumber];
                     for (int i = (createRectList.Count - 1); 0 <= i; i--)
                     {
@@ -751,7 +751,7 @@ namespace BeldeBex
                         }
                     }
                     break;
-                case 5:
+                case (int)FreeFormatTabEnum.CategoryRec:
                     createRectList = this.mem_ucSheetPage.createRecListCategorySD[this.selectionPageNumber];
                     for (int i = (createRectList.Count - 1); 0 <= i; i--)
                     {
@@ -776,12 +776,12 @@ namespace BeldeBex
         {
             switch (tabItem.TabIndex)
             {
-                case 1:
+                case (int)FreeFormatTabEnum.QuestionRec:
                     //一時変数に退避
                     var oldSelectedWizard = nowSelectedFrameLessWizrd;
 
                     //②添削解答欄を一時的に片付ける
-                    setNowSelectedFrameLessWizrd(FreeFormatTabEnum.SectionRec);
+                    setNowSelectedFrameLessWizrd(FreeFormatTabEnum.QuestionRec);
 
                     if (this.isFrameLess)
                     {
@@ -805,7 +805,7 @@ namespace BeldeBex
 
                     // Marking runs only when coming from another step. oldSelectedWizard was
                     // captured before the switch above.
-                    if (oldSelectedWizard != FreeFormatTabEnum.SectionRec)
+                    if (oldSelectedWizard != FreeFormatTabEnum.QuestionRec)
                     {
                         this.setlbx_createRectItems_TargetSheetPage(selectionPageNumber);
 
@@ -856,7 +856,7 @@ namespace BeldeBex
 
                     break;
 
-                case 2:
+                case (int)FreeFormatTabEnum.ScoreRec:
                     //③合計得点欄を設定する
                     setNowSelectedFrameLessWizrd(FreeFormatTabEnum.ScoreRec);
 
@@ -872,7 +872,7 @@ namespace BeldeBex
 
                     break;
 
-                case 3:
+                case (int)FreeFormatTabEnum.NumberRec:
                     //①番号記述欄を設定する
                     setNowSelectedFrameLessWizrd(FreeFormatTabEnum.NumberRec);
 
@@ -883,7 +883,7 @@ namespace BeldeBex
                     this.mem_ucSheetPage.createRectList = this.mem_ucSheetPage.FrameLessAndSheetManageRecList["①番号欄を設定する"].CreateRectangles[this.selectionPageNumber];
                     break;
 
-                case 4:
+                case (int)FreeFormatTabEnum.NameRec:
                     //②氏名欄を設定する
                     setNowSelectedFrameLessWizrd(FreeFormatTabEnum.NameRec);
 
@@ -894,7 +894,7 @@ namespace BeldeBex
                     this.mem_ucSheetPage.createRectList = this.mem_ucSheetPage.FrameLessAndSheetManageRecList["②氏名欄を設定する"].CreateRectangles[this.selectionPageNumber];
                     break;
 
-                case 5:
+                case (int)FreeFormatTabEnum.CategoryRec:
                     //④分類項目得点欄を設定する
                     setNowSelectedFrameLessWizrd(FreeFormatTabEnum.CategoryRec);
 
@@ -905,7 +905,7 @@ namespace BeldeBex
                     this.mem_ucSheetPage.createRectList = this.mem_ucSheetPage.FrameLessAndSheetManageRecList["④分類項目得点欄を設定する"].CreateRectangles[this.selectionPageNumber];
                     break;
 
-                case 6:
+                case (int)FreeFormatTabEnum.SectionRec:
                     //②添削解答欄を設定する
                     setNowSelectedFrameLessWizrd(FreeFormatTabEnum.SectionRec);
 
@@ -998,7 +998,7 @@ namespace BeldeBex
             }
 
             // Returns to the question step, which re-enables all tabs.
-            this.sheetSettingWizard(FreeFormatTabEnum.SectionRec, true);
+            this.sheetSettingWizard(FreeFormatTabEnum.QuestionRec, true);
         }
 
         /// <summary>

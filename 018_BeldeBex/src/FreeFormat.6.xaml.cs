@@ -29,16 +29,16 @@ namespace BeldeBex
         {
             switch (oldFramelessTabIndex)
             {
-                case 3:
+                case (int)FreeFormatTabEnum.NumberRec:
                     sheetSettingWizard(FreeFormatTabEnum.NameRec, true);
                     break;
-                case 4:
+                case (int)FreeFormatTabEnum.NameRec:
                     sheetSettingWizard(FreeFormatTabEnum.ScoreRec, true);
                     break;
-                case 2:
+                case (int)FreeFormatTabEnum.ScoreRec:
                     sheetSettingWizard(FreeFormatTabEnum.CategoryRec, true);
                     break;
-                case 5:
+                case (int)FreeFormatTabEnum.CategoryRec:
                     // The last step hides Next and Cancel on all four controls.
                     // setWizardController makes them visible again.
                     ucFrameLessCategory.btnNumberNext.Visibility = Visibility.Collapsed;
@@ -50,7 +50,7 @@ namespace BeldeBex
                     ucFrameLessName.btnNumberCancel.Visibility     = Visibility.Collapsed;
                     ucFrameLessNumber.btnNumberCancel.Visibility   = Visibility.Collapsed;
                     ucFrameLessScore.btnNumberCancel.Visibility    = Visibility.Collapsed;
-                    sheetSettingWizard(FreeFormatTabEnum.SectionRec, true);
+                    sheetSettingWizard(FreeFormatTabEnum.QuestionRec, true);
                     break;
             }
         }

@@ -779,7 +779,7 @@ namespace BeldeBex
                     }
                 }
             }
-            oldFramelessTabIndex = 1;
+            oldFramelessTabIndex = (int)Definition.Enums.FreeFormatTabEnum.QuestionRec;
             // Marks the end of setup; everything above runs while this is still false.
             isLoaded = true;
         }
