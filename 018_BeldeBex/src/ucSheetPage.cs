@@ -254,7 +254,7 @@ namespace BeldeBex
             var bitmap = new BitmapImage();
             bitmap.BeginInit();
             bitmap.CacheOption = BitmapCacheOption.OnLoad;
-            bitmap.UriSource = new Uri(Path.GetFullPath(ImageFilePath));
+            bitmap.UriSource = new Uri(System.IO.Path.GetFullPath(ImageFilePath));
             bitmap.EndInit();
             BitmapSource source = bitmap;
             long angle = displayAngle();
