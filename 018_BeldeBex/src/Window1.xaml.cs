@@ -225,7 +225,7 @@ namespace BeldeBex
             this.tbkStartPosition.Visibility = Visibility.Collapsed;
             this.rbStartPositionUpRight.Visibility = Visibility.Collapsed;
             this.rbStartPositionUpLeft.Visibility = Visibility.Collapsed;
-            nowSelectedFrameLessWizrd = Definition.Enums.FreeFormatTabEnum.CategoryRec;
+            nowSelectedFrameLessWizrd = Definition.Enums.FreeFormatTabEnum.QuestionRec;
             foreach (var sheetType in SheetTypes)
             {
                 // For frameless sheets the right-turn button is always shown, and the prefix
@@ -753,7 +753,7 @@ namespace BeldeBex
 
                 this.tabItemQuestion.Header = "添削解答欄";
             }
-            nowSelectedFrameLessWizrd = Definition.Enums.FreeFormatTabEnum.CategoryRec;
+            nowSelectedFrameLessWizrd = Definition.Enums.FreeFormatTabEnum.QuestionRec;
             if (this.isFrameLess)
             {
                 this.imgManual.Visibility = Visibility.Visible;
