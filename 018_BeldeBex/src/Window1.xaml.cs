@@ -9,17 +9,13 @@ using System.Windows.Input;
 using System.Windows.Media;
 using DigiRakuFreeFormatIF;
 using System.Data;
-using CommonReaderUI;
 using CommonXDAO;
 using Core;
 using Definition;
 using Definition.QuestionSetting;
-using static BeldeBex.CharacterRecognitionSettingWindow;
 using DigiRakuCore;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
-using CommonSettingIF;
-using DigiRakuCore.CommonSetting;
 
 namespace BeldeBex
 {
@@ -229,7 +225,7 @@ namespace BeldeBex
             this.tbkStartPosition.Visibility = Visibility.Collapsed;
             this.rbStartPositionUpRight.Visibility = Visibility.Collapsed;
             this.rbStartPositionUpLeft.Visibility = Visibility.Collapsed;
-            nowSelectedFrameLessWizrd = Definition.Enums.FreeFormatTabEnum.CategoryRec;
+            nowSelectedFrameLessWizrd = Definition.Enums.FreeFormatTabEnum.QuestionRec;
             foreach (var sheetType in SheetTypes)
             {
                 // For frameless sheets the right-turn button is always shown, and the prefix
@@ -685,7 +681,7 @@ namespace BeldeBex
             foreach (var tmp in charRecSettingList)
             {
                 //1つ以上のチェックが入っていたら着色
-                if (tmp.CharacterRecognitionType != (int)CharacterRecognitionType.NoCharacterRecognition)
+                if (tmp.CharacterRecognitionType != CharacterRecognition.CharacterRecognitionTypeEnum.None)
                 {
                     for (int i = 0; i < listBox1.Items.Count; i++)
                     {
@@ -757,7 +753,7 @@ namespace BeldeBex
 
                 this.tabItemQuestion.Header = "添削解答欄";
             }
-            nowSelectedFrameLessWizrd = Definition.Enums.FreeFormatTabEnum.CategoryRec;
+            nowSelectedFrameLessWizrd = Definition.Enums.FreeFormatTabEnum.QuestionRec;
             if (this.isFrameLess)
             {
                 this.imgManual.Visibility = Visibility.Visible;
@@ -783,7 +779,7 @@ namespace BeldeBex
                     }
                 }
             }
-            oldFramelessTabIndex = 1;
+            oldFramelessTabIndex = (int)Definition.Enums.FreeFormatTabEnum.QuestionRec;
             // Marks the end of setup; everything above runs while this is still false.
             isLoaded = true;
         }
