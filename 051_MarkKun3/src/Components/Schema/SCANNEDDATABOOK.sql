@@ -5,6 +5,8 @@
 -- Rows of ScannedDataPage, ImageFile, CorrectGroup, ColumnError, IsUsed and OptionValue belong to
 -- a test through an OptionValue row (attribute = Enums.Attribute of the table, targetID = the
 -- row's ID, optionName = 'ParentDataUnitID', optionValue = the test's DATAUNITID).
+-- Tables whose presence the code tests before making them (OfflineDistributedScoringDataInfo, USERINFO,
+-- SCORERINFO, ATTENDANCE, RUNNER, REPORTDATA, ...) are left to their Create queries.
 
 -- Data units (folders, years, subjects, tests, ...)
 CREATE TABLE DATAUNIT (
@@ -264,15 +266,6 @@ CREATE TABLE WORKINGUSERONLINE (
 	WORKINGSTARTTIME TEXT,
 	WORKINGUSERLASTACCESSTIME TEXT,
 	ISDELETED TEXT DEFAULT 'False'
-);
-CREATE TABLE OfflineDistributedScoringDataInfo (
-	ID INTEGER PRIMARY KEY,
-	MAINUSERLICENCECODE TEXT,
-	SUBUSERLICENCECODE TEXT,
-	SUBUSERID TEXT,
-	SUBUSERNAME TEXT,
-	MAINUSEROUTPUTDATE TEXT,
-	SUBUSEROUTPUTDATE TEXT
 );
 
 -- Questions of the tests
