@@ -30,6 +30,7 @@ CREATE TABLE ScannedDataPage (
 	sheetType TEXT,
 	identifierValue TEXT,
 	pageNumber INTEGER,
+	pageCount INTEGER,
 	width REAL,
 	height REAL,
 	angle INTEGER
@@ -52,6 +53,7 @@ CREATE TABLE Groups (
 	scannedDataPageID INTEGER,
 	sheetID INTEGER,
 	displayName TEXT,
+	markCategoryDisplayName TEXT,
 	markGroupName TEXT,
 	markGroupType INTEGER,
 	readType INTEGER,
@@ -74,7 +76,8 @@ CREATE TABLE ColumnError (
 	targetType INTEGER,
 	targetID INTEGER,
 	markErrorType INTEGER,
-	checkError TEXT
+	orderNumber INTEGER,
+	checkError INTEGER
 );
 CREATE TABLE ColumnErrorOption (
 	columnErrorOptionID INTEGER PRIMARY KEY,
@@ -167,7 +170,7 @@ CREATE TABLE BarcodeValue (
 	barcodeValueID INTEGER PRIMARY KEY,
 	imageFileOrderNumber INTEGER,
 	markCategoryID INTEGER,
-	barcodeValue TEXT
+	readValue TEXT
 );
 CREATE TABLE CategoryScore (
 	ID INTEGER PRIMARY KEY,

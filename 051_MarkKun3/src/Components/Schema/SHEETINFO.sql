@@ -180,6 +180,7 @@ CREATE TABLE ScannedDataPage (
 	sheetType TEXT,
 	identifierValue TEXT,
 	pageNumber INTEGER,
+	pageCount INTEGER,
 	width REAL,
 	height REAL,
 	angle INTEGER
@@ -189,6 +190,7 @@ CREATE TABLE Groups (
 	scannedDataPageID INTEGER,
 	sheetID INTEGER,
 	displayName TEXT,
+	markCategoryDisplayName TEXT,
 	markGroupName TEXT,
 	markGroupType INTEGER,
 	readType INTEGER,
@@ -211,7 +213,8 @@ CREATE TABLE ColumnError (
 	targetType INTEGER,
 	targetID INTEGER,
 	markErrorType INTEGER,
-	checkError TEXT
+	orderNumber INTEGER,
+	checkError INTEGER
 );
 CREATE TABLE ColumnErrorOption (
 	columnErrorOptionID INTEGER PRIMARY KEY,
