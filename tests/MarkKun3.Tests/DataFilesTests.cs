@@ -15,7 +15,7 @@ namespace MarkKun3.Tests
 	/// </summary>
 	public class DataFilesTests
 	{
-		private static readonly string outDir = AppDomain.CurrentDomain.BaseDirectory;
+		private static readonly string outDir = Path.GetDirectoryName(typeof(DataFilesTests).Assembly.Location);
 
 		private static string SourceRoot()
 		{
