@@ -1,5 +1,5 @@
 using ScannedDataBL;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 
 namespace ScannedDataIF
 {

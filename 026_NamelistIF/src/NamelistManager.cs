@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using Definition;
 using NamelistEntity = Definition.NamelistEntity;
 

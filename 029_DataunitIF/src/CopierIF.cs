@@ -1,7 +1,7 @@
 using System;
 
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 
 using Definition;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Data;
 
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 
 using Definition;
 using DataunitBL;

@@ -5,6 +5,7 @@ using Definition;
 using Core;
 using System.Linq;
 using System.Linq.Expressions;
+using QuestionSetting = Definition.QuestionSetting;
 
 namespace DataunitBL
 {
@@ -438,7 +439,7 @@ namespace DataunitBL
                 connectionString_Namelist, sourceParentID, dbType_Namelist))
             {
                 using (NamelistEntity namelistEntity = new NamelistEntity(connectionString_Namelist,
-                    sourceParentID, null, dbType_Namelist))
+                    sourceParentID, (DataTable)null, dbType_Namelist))
                 {
                     namelistEntity.Copy(destParentID);
                 }

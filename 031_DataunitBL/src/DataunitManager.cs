@@ -4,7 +4,7 @@ using System.Data;
 using System.Diagnostics;
 using System.Linq;
 using CommonXDAO;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using Definition;
 
 namespace DataunitBL
@@ -440,7 +440,7 @@ namespace DataunitBL
         private static bool TestIsExamChild(long testId, DataunitEntity dataunitEntity)
         {
             var dataunitRows = dataunitEntity.KeyDt.Select(DataunitEntity.GetColumnName_KeyTable_ID() + " = " + testId.ToString());
-            while (dataunitRows.Length == 0)
+            while (dataunitRows.Length > 0)
             {
                 long parentId = long.Parse(dataunitRows[0][DataunitEntity.GetColumnName_KeyTable_ParentID()].ToString());
                 string typeName = dataunitEntity.GetDataunitTypeName(parentId);
@@ -520,28 +520,28 @@ namespace DataunitBL
             DataunitType srcDataunitType = dataunitEntity.GetDataunitType(dataunitID);
             DataunitType dstDataunitType = dataunitEntity.GetDataunitType(targetDataunitID);
             // A root target is always allowed, whatever the source type.
-            if (dstDataunitType == DataunitType.ROOT) return "";
+            if (dstDataunitType == DataunitType.type_minus1) return "";
 
             //移動元の種類コードに対応した移動アルゴリズムを作成する
             switch (srcDataunitType)
             {
                 // Root and test units may sit only under units that are not a test, subject or
                 // total.
-                case DataunitType.ROOT://ルート
-                case DataunitType.TEST://テスト
-                    if (dstDataunitType == DataunitType.TEST ||
-                        dstDataunitType == DataunitType.SUBJECT ||
-                        dstDataunitType == DataunitType.INTEGRATE)
+                case DataunitType.type_minus1://ルート
+                case DataunitType.type3://テスト
+                    if (dstDataunitType == DataunitType.type3 ||
+                        dstDataunitType == DataunitType.type2 ||
+                        dstDataunitType == DataunitType.type5)
                     {
                         DataunitTypeNames dataunitTypeNames = DataunitTypeNames.getInstance();
                         string typeName = dataunitTypeNames.GetTypeName(dstDataunitType);
                         return typeName + "の下には配置できません。";
                     }
                     break;
-                case DataunitType.SUBJECT://科目
-                case DataunitType.INTEGRATE://総合
-                    if (dstDataunitType == DataunitType.SUBJECT ||
-                        dstDataunitType == DataunitType.INTEGRATE)
+                case DataunitType.type2://科目
+                case DataunitType.type5://総合
+                    if (dstDataunitType == DataunitType.type2 ||
+                        dstDataunitType == DataunitType.type5)
                     {
                         DataunitTypeNames dataunitTypeNames = DataunitTypeNames.getInstance();
                         string typeName = dataunitTypeNames.GetTypeName(dstDataunitType);
@@ -563,9 +563,9 @@ namespace DataunitBL
                     }
                     //文字認識詳細設定コードを返還するデータテーブルが一致しない場合移動はできない
                     //nmsScannedDataEntityを作成し他階層を含めて丸ごと取得する方法を選択
-                    ScannedDataEntityUseDataUnit srcNmsScannedData = new ScannedDataEntityUseDataUnit(dataunitEntity.ConnectionString, dataunitID, DBType.SQLite, isNotUsedDataUnit: true);
+                    ScannedDataEntityUseDataUnit srcNmsScannedData = new ScannedDataEntityUseDataUnit(dataunitEntity.ConnectionString, dataunitID, DBType.SQLite);
                     DataTable srcDt = CommonSettingBL.StringConvertSettingBL.GetStringConvertSettingTable(srcNmsScannedData);
-                    ScannedDataEntityUseDataUnit dstNmsScannedData = new ScannedDataEntityUseDataUnit(dataunitEntity.ConnectionString, targetDataunitID, DBType.SQLite, isNotUsedDataUnit: true);
+                    ScannedDataEntityUseDataUnit dstNmsScannedData = new ScannedDataEntityUseDataUnit(dataunitEntity.ConnectionString, targetDataunitID, DBType.SQLite);
                     DataTable dstDt = CommonSettingBL.StringConvertSettingBL.GetStringConvertSettingTable(dstNmsScannedData);
                     // The rows must match in both content and order, because SequenceEqual
                     // compares them in sequence.

@@ -3,7 +3,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Net.NetworkInformation;
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using Definition;
 namespace ScannedDataBL
 {
