@@ -404,9 +404,9 @@ namespace AttendanceOutputUI
 			{
 				dc = displayDt.Columns[str];
 				dc.ExtendedProperties["Visible"] = false.ToString();
-				dc.ColumnName = str + DisplayDtCreatorIF.colName_Rate;
+				dc.ColumnName = str + DisplayDtCreatorIF.get_colName_Rate();
 
-				dc = displayDt.Columns[str + DisplayDtCreatorIF.colName_Per];
+				dc = displayDt.Columns[str + DisplayDtCreatorIF.get_colName_Per()];
 				dc.ExtendedProperties["Visible"] = true.ToString();
 				dc.ColumnName = str;
 			}
@@ -426,9 +426,9 @@ namespace AttendanceOutputUI
 			{
 				dc = displayDt.Columns[str];
 				dc.ExtendedProperties["Visible"] = false.ToString();
-				dc.ColumnName = str + DisplayDtCreatorIF.colName_Per;
+				dc.ColumnName = str + DisplayDtCreatorIF.get_colName_Per();
 
-				dc = displayDt.Columns[str + DisplayDtCreatorIF.colName_Rate];
+				dc = displayDt.Columns[str + DisplayDtCreatorIF.get_colName_Rate()];
 				dc.ExtendedProperties["Visible"] = true.ToString();
 				dc.ColumnName = str;
 			}
@@ -515,7 +515,7 @@ namespace AttendanceOutputUI
 								// mode the displayed column already holds the percent.
 								if (DispRateMode == displayRateModeEnum.rate)
 								{
-									columnName = columnName + DisplayDtCreatorIF.colName_Per;
+									columnName = columnName + DisplayDtCreatorIF.get_colName_Per();
 								}
 
 								// 出欠率取得

@@ -252,19 +252,19 @@ namespace AttendanceOutputUI
             string fillterType = this.ucNewAttFillter.cmbFillterType.Text;
 
             string rowFilter = "";
-            string addAbsenceCountColName = DisplayDtCreatorIF.colName_MaximumAbsenceCount;
-            string addAttendancePercentageColName = DisplayDtCreatorIF.colName_AttendanceRate + DisplayDtCreatorIF.colName_Percent;
+            string addAbsenceCountColName = DisplayDtCreatorIF.get_colName_MaximumAbsenceCount();
+            string addAttendancePercentageColName = DisplayDtCreatorIF.get_colName_AttendanceRate() + DisplayDtCreatorIF.get_colName_Percent();
             // The period choice only changes which columns are compared. Any text other than the
             // two named periods uses the whole-period columns.
             if (fillterType == "30日間")
             {
-                addAbsenceCountColName = DisplayDtCreatorIF.colName_AttendanceRate_30Days + "_" + DisplayDtCreatorIF.colName_MaximumAbsenceCount;
-                addAttendancePercentageColName = DisplayDtCreatorIF.colName_AttendanceRate_30Days + DisplayDtCreatorIF.colName_Percent;
+                addAbsenceCountColName = DisplayDtCreatorIF.get_colName_AttendanceRate_30Days() + "_" + DisplayDtCreatorIF.get_colName_MaximumAbsenceCount();
+                addAttendancePercentageColName = DisplayDtCreatorIF.get_colName_AttendanceRate_30Days() + DisplayDtCreatorIF.get_colName_Percent();
             }
             else if (fillterType == "60日間")
             {
-                addAbsenceCountColName = DisplayDtCreatorIF.colName_AttendanceRate_60Days + "_" + DisplayDtCreatorIF.colName_MaximumAbsenceCount;
-                addAttendancePercentageColName = DisplayDtCreatorIF.colName_AttendanceRate_60Days + DisplayDtCreatorIF.colName_Percent;
+                addAbsenceCountColName = DisplayDtCreatorIF.get_colName_AttendanceRate_60Days() + "_" + DisplayDtCreatorIF.get_colName_MaximumAbsenceCount();
+                addAttendancePercentageColName = DisplayDtCreatorIF.get_colName_AttendanceRate_60Days() + DisplayDtCreatorIF.get_colName_Percent();
             }
 
 
@@ -517,7 +517,7 @@ namespace AttendanceOutputUI
 
             DataRowView drv = ((Button)sender).Tag as DataRowView;
 
-            int studentIndex = drv.Row.Field<int>(DisplayDtCreatorIF.colName_ID);
+            int studentIndex = drv.Row.Field<int>(DisplayDtCreatorIF.get_colName_ID());
 
             // The ID column value is used as a row position in displayDt, not looked up as a key.
             // This holds only while ID matches each row's index in displayDt, including when the
@@ -633,7 +633,7 @@ namespace AttendanceOutputUI
                     DataTable outputDt = displayDt.Copy();
                     removeColumnOutputDt(ref outputDt);
                     // The output flag column is always dropped from files.
-                    outputDt.Columns.Remove(DisplayDtCreatorIF.colName_OutputFlag);
+                    outputDt.Columns.Remove(DisplayDtCreatorIF.get_colName_OutputFlag());
 
                     FileCreator.OutputFile(outputDt, saveFileDiag.FileName, createNumberFormatList(outputDt));
 
@@ -698,14 +698,14 @@ namespace AttendanceOutputUI
             DataTable dt = (DataTable)dgScoringResullt.DataContext;
             // Select is used for its assignment side effect, and ToList forces it to run on every
             // row.
-            var ts = dt.AsEnumerable().Select(r => r[DisplayDtCreatorIF.colName_OutputFlag] = true).ToList();
+            var ts = dt.AsEnumerable().Select(r => r[DisplayDtCreatorIF.get_colName_OutputFlag()] = true).ToList();
 
         }
 
         private void btnNotAllCheck_Click(object sender, RoutedEventArgs e)
         {
             DataTable dt = (DataTable)dgScoringResullt.DataContext;
-            var ts = dt.AsEnumerable().Select(r => r[DisplayDtCreatorIF.colName_OutputFlag] = false).ToList();
+            var ts = dt.AsEnumerable().Select(r => r[DisplayDtCreatorIF.get_colName_OutputFlag()] = false).ToList();
 
         }
 
@@ -715,7 +715,7 @@ namespace AttendanceOutputUI
 
             // Field<bool> throws if any row has a null output flag, so the column must always hold
             // a value.
-            EnumerableRowCollection<DataRow> checkdRows = dt.AsEnumerable().Where(r => r.Field<bool>(DisplayDtCreatorIF.colName_OutputFlag));
+            EnumerableRowCollection<DataRow> checkdRows = dt.AsEnumerable().Where(r => r.Field<bool>(DisplayDtCreatorIF.get_colName_OutputFlag()));
 
             if (checkdRows.Count() > 0)
             {

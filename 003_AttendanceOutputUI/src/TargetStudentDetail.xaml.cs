@@ -419,7 +419,7 @@ namespace AttendanceOutputUI
             foreach (DataRow dr in displayDt.Rows)
             {
                 // The subject ID column must hold a non-null long, or Field<long> throws.
-                long subjectId = dr.Field<long>(DisplayDtCreatorIF.colName_subjectID);
+                long subjectId = dr.Field<long>(DisplayDtCreatorIF.get_colName_subjectID());
                 //科目ごとの設定を取得
                 DataTable subjectAttSettingDt = attendanceSymbolControler.getAttendanceSettingFromLocal(subjectId);
 
@@ -441,7 +441,7 @@ namespace AttendanceOutputUI
         {
             foreach (DataRow dr in displayDt.Rows)
             {
-                long subjectId = dr.Field<long>(DisplayDtCreatorIF.colName_subjectID);
+                long subjectId = dr.Field<long>(DisplayDtCreatorIF.get_colName_subjectID());
                 //科目ごとの設定を取得
                 DataTable subjectAttSettingDt = attendanceSymbolControler.getAttendanceSettingFromLocal(subjectId);
 

@@ -144,7 +144,7 @@ namespace AttendanceOutputUI
 
             // The table row is looked up by the value of the ID column, so that value has to equal
             // the row's position in the table.
-            int idx = dr.Row.Field<int>(DisplayDtCreatorIF.colName_ID);
+            int idx = dr.Row.Field<int>(DisplayDtCreatorIF.get_colName_ID());
 
             DataRow targetRow = displayDt.Rows[idx];
             _W.callStudentDetail(targetRow);
