@@ -1,7 +1,7 @@
 using Definition;
 using System.Collections.Generic;
 using System.Data;
-using Definition.Enums;
+using static Definition.Enums;
 using Core;
 using static CommonReaderBL.MarkCategoryJudgeDigitalMark;
 
@@ -27,25 +27,22 @@ namespace CommonReaderBL
                                           , integralImage jpgIntegralImg, segmentPosition peakXYDv , int Angle, uint offBits, byte[] byteArray, bool isDebugMode);
 
     /// <summary>
-    /// Returns null for NonMarkArea and for any type not listed here, so callers must check for
-    /// null before use.
+    /// Returns null for any type not listed here (a unit that is not judged), so callers must
+    /// check for null before use.
     /// </summary>
     public static MarkUnitJudge NewMarkUnitJudge(MarkUnitType unitType)
     {
       switch (unitType)
       {
-        case MarkUnitType.Oval:
+        case MarkUnitType.oval:
           return new MarkUnitJudge_oval();
-        case MarkUnitType.Check:
+        case MarkUnitType.check:
           return new MarkUnitJudge_check();
-        case MarkUnitType.Segment:
+        case MarkUnitType.digital:
           return new MarkUnitJudge_segment();
-        case MarkUnitType.FreeField:
+        case MarkUnitType.freeField:
           // ★ フリーフィールドは判定 ★//
           return new MarkUnitJudge_FreeField();
-        case MarkUnitType.NonMarkArea:
-          // ★ 無判定 ★//
-          break;
       }
       return null;
     }

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 
 using System.Data;
 
-using CommonReaderBL.Definition.Enums;
-using CommonReaderBL.Core;
-using CommonReaderBL.Definition;
+using static Definition.Enums;
+using Core;
+using Definition;
 
 
 
@@ -522,7 +522,7 @@ namespace CommonReaderBL
             //判定値
             double judgeValue = unitValue.JudgeValue;
             //しきい値
-            double thresholdValue = threshold[(MarkUnitType)(int)MarkUnitType.RECTANGLE];
+            double thresholdValue = threshold[(MarkUnitType)(int)MarkUnitType.oval];
             //ユニットが記入済か
             if (CheckUnitMarked(judgeValue, thresholdValue))
             {
@@ -556,6 +556,12 @@ namespace CommonReaderBL
         {
             //記入済ならtrue
             return judgeValue > threshold;
+        }
+
+        //MarkCategoryJudgeDigitalMark用（セグメントのみ）
+        public override double getSegmentValue(double unitX, double unitY, double unitWidth, double unitHeight, string markValue, float horizontalResolution, float verticalResolution, int bmpWidth, int bmpHeight, integralImage jpgIntegralImg, MarkCategoryJudgeDigitalMark.segmentPosition peakXYDv, int Angle, uint offBits, byte[] byteArray, bool isDebugMode)
+        {
+            throw new System.NotImplementedException();
         }
     }
 

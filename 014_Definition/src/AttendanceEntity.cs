@@ -138,13 +138,19 @@ namespace Definition
         #region 出欠記録の保存・削除
 
         /// <summary>
-        /// 作業（回）の読み取りデータから出欠記録を作り直す。
+        /// 出欠管理の科目の作業（回）の読み取りデータから出欠記録を作り直す。
         /// 出欠マーク列があれば最後に読んだその値、無ければ読み取った枚を「出席」とする。
         /// </summary>
         public void UpdateAttendanceValue(ScannedDataEntity scannedDataEntity, long parentDataUnitID)
         {
             using (AttendanceDAO dao = new AttendanceDAO(ConnectionString, DbType))
             {
+                // 読み取りデータの保存のたびに呼ばれるので、出欠管理の科目の作業でなければ何もしない
+                object parentType = dao.GetParentDataType(parentDataUnitID);
+                if (parentType == null || parentType == DBNull.Value || Convert.ToInt32(parentType) != dataunitType_Subject)
+                {
+                    return;
+                }
                 long subjectID = dao.GetParentID(parentDataUnitID);
 
                 dao.DeleteAttendance_workID(parentDataUnitID);

@@ -1,6 +1,6 @@
 using CommonXDAO;
 using Core;
-using Enums;
+using static Definition.Enums;
 
 using System;
 using System.Collections.Generic;
@@ -32,6 +32,26 @@ namespace Definition
         private const string columnName_MarkCategoryAndChoicesDt_MarkCategoryName = "カテゴリ名";
         private const string columnName_MarkCategoryAndChoicesDt_MarkGroupType = "マークグループタイプ";
         private const string columnName_MarkCategoryAndChoicesDt_Choices = "選択肢";
+
+        public static string GetColumnName_SheetTypeAndKeyTypeDt_KeyType()
+        {
+            return columnName_SheetTypeAndKeyTypeDt_KeyType;
+        }
+
+        public static string GetColumnName_MarkCategoryAndChoicesDt_MarkCategoryName()
+        {
+            return columnName_MarkCategoryAndChoicesDt_MarkCategoryName;
+        }
+
+        public static string GetColumnName_MarkCategoryAndChoicesDt_MarkGroupType()
+        {
+            return columnName_MarkCategoryAndChoicesDt_MarkGroupType;
+        }
+
+        public static string GetColumnName_MarkCategoryAndChoicesDt_Choices()
+        {
+            return columnName_MarkCategoryAndChoicesDt_Choices;
+        }
 
         #endregion
 
@@ -552,7 +572,7 @@ namespace Definition
                 // one of the loaded pages as parentSheetPageID. The stored optionValue is a
                 // string, so it is parsed; a non-numeric value throws.
                 partIDs.AddRange(from row in dtOptionValue.AsEnumerable()
-                                 where row.Field<long>("attribute") == (long)OptionAttribute.ParentSheetPageID && row.Field<string>("optionName") == "parentSheetPageID"
+                                 where row.Field<long>("attribute") == (long)Enums.Attribute.Part && row.Field<string>("optionName") == "parentSheetPageID"
                                  where sheetPageIDs.Contains(long.Parse(row.Field<string>("optionValue")))
                                  select row.Field<long>("targetID"));
                 DataTable dtPart = dao.GetPart(partIDs);
@@ -636,6 +656,54 @@ namespace Definition
         #endregion
 
         #region GetData
+
+        /// <summary>
+        /// One row per loaded sheet: its ID, its type and its key type. The key type is the OR of
+        /// the number (1) and grade-class-number (4) bits found in the markGroupType of the sheet's
+        /// categories, so 1 is a number-only sheet, 4 or 5 a grade/class/number sheet.
+        /// </summary>
+        public DataTable GetSheettypenameAndKeyTypeDt()
+        {
+            DataTable dataTable = new DataTable();
+            dataTable.Columns.Add(columnName_SheetTypeAndKeyTypeDt_SheetId, typeof(long));
+            dataTable.Columns.Add(columnName_SheetTypeAndKeyTypeDt_Sheettypename, typeof(string));
+            dataTable.Columns.Add(columnName_SheetTypeAndKeyTypeDt_KeyType, typeof(long));
+
+            long keyBits = (long)(MarkGroupType.number | MarkGroupType.gradeClassNumber);
+            foreach (DataRow sheetRow in this.sheet.Rows)
+            {
+                long sheetID = Convert.ToInt64(sheetRow["ID"]);
+                long[] sheetPageIDs = this.sheetPage.AsEnumerable()
+                    .Where(page => Convert.ToInt64(page["sheetID"]) == sheetID)
+                    .Select(page => Convert.ToInt64(page["ID"])).ToArray();
+                long keyType = this.markCategory.AsEnumerable()
+                    .Where(category => sheetPageIDs.Contains(Convert.ToInt64(category["sheetPageID"])))
+                    .Aggregate(0L, (bits, category) => bits | (Convert.ToInt64(category["markGroupType"]) & keyBits));
+
+                DataRow row = dataTable.NewRow();
+                row[columnName_SheetTypeAndKeyTypeDt_SheetId] = sheetID;
+                row[columnName_SheetTypeAndKeyTypeDt_Sheettypename] = sheetRow["type"].ToString();
+                row[columnName_SheetTypeAndKeyTypeDt_KeyType] = keyType;
+                dataTable.Rows.Add(row);
+            }
+            return dataTable;
+        }
+
+        /// <summary>
+        /// 作図エリア情報。A custom sheet brings its DrawArea table in its definition file; a standard
+        /// sheet's areas are read from the sheet information database.
+        /// </summary>
+        public DataTable GetDrawAreaDt(string sheetType)
+        {
+            if (this.drawArea != null)
+            {
+                return this.drawArea;
+            }
+            using (var dao = new SheetInfoDAO(this.connectionString, BaseDAO.DBType.SQLite))
+            {
+                return dao.GetDrawArea(sheetType);
+            }
+        }
 
         public DataRow[] GetSheets()
         {

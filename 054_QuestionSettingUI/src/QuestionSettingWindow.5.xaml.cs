@@ -12,15 +12,12 @@ using Forms = System.Windows.Forms;
 using QuestionSettingIF;
 using Definition;
 using CommonXDAO;
-using Definition.Enums;
+using static Definition.Enums;
 using Core;
 using Core.Forms;
 using DataunitIF;
 using ImporterUI;
-using Core.Datas;
-using static Definition.ImportEntity.MappingCondition;
 using DataFolderIF;
-using ImporterForm;
 using DigiRakuIF;
 using Definition.License;
 using System.Windows.Controls.Primitives;
@@ -30,7 +27,6 @@ using DBType = Core.BaseDAO.DBType;
 
 
 
-using CommonReaderUI.Common;
 
 namespace QuestionSettingUI
 {
@@ -73,7 +69,7 @@ namespace QuestionSettingUI
                     SetDisplayTable_DigiRakuQuestionnaire(ref dispTable, questionnaireTableItemList);
                     viewFlag = false;
                     importEntityList = GetImportList_Questionnaire();
-                    importAlert = ImportFileWindow.ImportAlert.DigirakuQuestionnaire;
+                    importAlert = ImportFileWindow.ImportAlert.questionnaire;
                 }
                 else
                 {
@@ -99,7 +95,7 @@ namespace QuestionSettingUI
                             }
                         }
                     }
-                    importAlert = ImportFileWindow.ImportAlert.PerfectScoreAllocation;
+                    importAlert = ImportFileWindow.ImportAlert.questionSetting;
                     importEntityList = GetImportList(importAlert);
                 }
 
@@ -114,7 +110,7 @@ namespace QuestionSettingUI
                 unusableTitleNameDs.Tables.Add(GetUnusableTitleNameTable());
 
                 ImportFileWindow qsIw = new
-                    ImportFileWindow(importEntityList, false, true, true, viewFlag, ImportFileWindow.ImportFileType.Excel, isFrameLess, importAlert, sheetInfoEntity, sheetType, unusableTitleNameDs, addCategoryFlag, null);
+                    ImportFileWindow(importEntityList, false, true, true, viewFlag, ImportFileWindow.ImportFileType.excel, isFrameLess, importAlert, sheetInfoEntity, sheetType, unusableTitleNameDs, addCategoryFlag, null);
                 qsIw.Owner = this;
                 qsIw.Icon = this.Icon;
                 qsIw.readSheetCount = this.readSheetCount;
@@ -145,7 +141,7 @@ namespace QuestionSettingUI
                             {
                                 System.Data.DataRow sheet = this.sheetInfoEntity.GetSheet(this.sheetType);
                                 long id = sheet.Field<Int64>("ID");
-                                string[] val = this.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.sheet, (int)id, "questionNameType");
+                                string[] val = this.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Sheet, (int)id, "questionNameType");
                                 // Katakana question names are converted to numbers only when the
                                 // sheet option "questionNameType" is "1". Names containing "_"
                                 // would not convert correctly otherwise.
@@ -306,8 +302,8 @@ namespace QuestionSettingUI
                         QuestionSettingEntity.ScoringTypeEnum scoringType = isc.ConvertToScoringTypeEnum(row[i].ToString());
                         switch (scoringType)
                         {
-                            case QuestionSettingEntity.ScoringTypeEnum.OneOfFiveElemination:
-                            case QuestionSettingEntity.ScoringTypeEnum.RelativeRateScoring:
+                            case QuestionSettingEntity.ScoringTypeEnum.MatchFull:
+                            case QuestionSettingEntity.ScoringTypeEnum.MatchFull:
                                 // For these two scoring types, only the part before the first
                                 // comma is kept. Non-numeric or non-positive points become "0".
                                 row[i - 1] = deleteScorePointsAfterComma(row[i-1].ToString());
@@ -417,7 +413,7 @@ namespace QuestionSettingUI
             List<Definition.ImportEntity.ImportItem> importList = new List<Definition.ImportEntity.ImportItem>();
             // Both alerts use the display-table question-name column as the key. Otherwise "大問" is
             // added only when the big-question selector exists.
-            if (importAlert == ImportFileWindow.ImportAlert.PerfectScoreAllocation || importAlert == ImportFileWindow.ImportAlert.DigirakuQuestionnaire)
+            if (importAlert == ImportFileWindow.ImportAlert.questionSetting || importAlert == ImportFileWindow.ImportAlert.questionnaire)
             {
                 importList.Add(SetImportItem(QuestionSettingEntity.GetColumnName_displayTable_QuestionName(), "", true, true));
             }
@@ -694,12 +690,12 @@ namespace QuestionSettingUI
                         System.Data.DataTable preScorerTableDt = scorerDao.GetPreScorerTable(this.parentId.ToString());
                             if (preScorerTableDt.Rows.Count > 0)
                             {
-                                DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(this.connectionString, DBType.SQLite, License.GetLicense(), WorkingState.editing_PreScanData, this.parentId);
-                                ScorerIF scorerIF = new ScorerIF(this.connectionString, this.parentId);
+                                DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(this.connectionString, DBType.SQLite, License.GetLicense(), WorkingState.questionSetting, this.parentId);
+                                DigiRakuIF.ScorerIF scorerIF = new DigiRakuIF.ScorerIF(this.connectionString, this.parentId);
                                 DataTable preScoringTableConvert = scorerIF.PreScorerSettingConvertToScorerSetting(this.questionSettingEntity);
                                 scorerIF.UpdateData(preScoringTableConvert, null);
                                 scorerDao.DeletePreScorerTableDataUnitID(this.parentId);
-                                DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(this.connectionString, DBType.SQLite, License.GetLicense(), WorkingState.waiting_PreScanData, this.parentId);
+                                DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(this.connectionString, DBType.SQLite, License.GetLicense(), WorkingState.waitingMainWindow, this.parentId);
                             }
                         scorerDao.Dispose();
                     }
@@ -773,7 +769,7 @@ namespace QuestionSettingUI
                 /* 採点タイプが項目名称時は対象外として処理しないようにする */
                 QuestionSettingEntity.ScoringTypeEnum scoringType = (QuestionSettingEntity.ScoringTypeEnum)Enum.Parse(typeof(QuestionSettingEntity.ScoringTypeEnum),questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
                 // Item-name and total rows never receive a category value.
-                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.ItemNameAndTotalScore || scoringType == QuestionSettingEntity.ScoringTypeEnum.Total) continue;
+                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.markScoreAdd || scoringType == QuestionSettingEntity.ScoringTypeEnum.markScoreAdd) continue;
 
                 questionSettingEntity.DisplayQuestionSettingDt.Rows[i][sColumnName] = sText;
             }
@@ -872,7 +868,7 @@ namespace QuestionSettingUI
                             int questionTypeIndex = -1;
                             System.Data.DataRow sheet = this.sheetInfoEntity.GetSheet(this.sheetType);
                             long id = sheet.Field<Int64>("ID");
-                            string[] val = this.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.sheet, (int)id, "questionNameType");
+                            string[] val = this.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Sheet, (int)id, "questionNameType");
                             // The question-name type is exported only when the sheet option is
                             // "1". Otherwise -1 is passed.
                             if (val.Length > 0 && val[0] == "1")

@@ -6,15 +6,14 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Microsoft.Win32;
 using Core;
-using Core.BaseDAO;
-using Core.CharacterRecognition;
+using static Core.BaseDAO;
+using static Core.CharacterRecognition;
 using System.Windows.Controls;
 using QuestionSettingIF;
 using CommonXDAO;
-using Core.CommonEventArgs;
 using System.Windows.Media;
 using DigiRakuFreeFormatIF;
 using System.ComponentModel;
@@ -28,6 +27,13 @@ namespace QuestionSettingUI
     {
         private sealed partial class n
         {
+            /// <summary>出力元の画面と作業フォルダ</summary>
+            internal co co;
+            /// <summary>出力先を選んだダイアログ</summary>
+            internal SaveFileDialog sfd;
+            /// <summary>出力が済んだファイル名（未完了ならnull）</summary>
+            internal string sFileName;
+
             /// <summary>
             /// 正解配点情報の出力処理
             /// </summary>
@@ -75,7 +81,7 @@ namespace QuestionSettingUI
                 }
 
                 int questionNameType = -1;
-                string[] questionNameTypeOption = co.cn.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.SheetOption, (int)sheetId, "questionNameType");
+                string[] questionNameTypeOption = co.cn.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Sheet, (int)sheetId, "questionNameType");
                 // The combo box choice is used only when the sheet option is exactly "1";
                 // otherwise -1 is passed to mean no question name type.
                 if (questionNameTypeOption.Length != 0 && questionNameTypeOption[0] == "1")
@@ -93,7 +99,7 @@ namespace QuestionSettingUI
                     // Sheet page IDs are looked up with one-based page numbers while the loop
                     // index stays zero-based.
                     int sheetPageId = co.cn.getSheetPageID(page + 1);
-                    partsByPage.Add(page, co.cn.sheetInfoEntity.GetPartsToTargetCategoryType(sheetPageId, MarkGroupType.CharacterRecognition));
+                    partsByPage.Add(page, co.cn.sheetInfoEntity.GetPartsToTargetCategoryType(sheetPageId, MarkGroupType.kana));
 
                     DataRow[] markCategories = co.cn.sheetInfoEntity.GetMarkCategories(sheetPageId);
                     List<string> categoryNames = new List<string>();
@@ -101,7 +107,7 @@ namespace QuestionSettingUI
                     {
                         // Null rows and categories of other group types are skipped, so a page may
                         // end up with an empty name list.
-                        if (category != null && category.Field<long>("markGroupType") == (long)MarkGroupType.CharacterRecognition)
+                        if (category != null && category.Field<long>("markGroupType") == (long)MarkGroupType.kana)
                         {
                             categoryNames.Add(category.Field<string>("displayName"));
                         }
@@ -190,6 +196,15 @@ namespace QuestionSettingUI
                 // unset when any earlier step throws.
                 sFileName = sfd.FileName;
             }
+        }
+
+        /// <summary>
+        /// 正解配点情報出力の対象画面と作業フォルダ
+        /// </summary>
+        private sealed class co
+        {
+            internal QuestionSettingWindow cn;
+            internal string sTempFolder;
         }
 
         /// <summary>

@@ -9,26 +9,19 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using AccessDataTableDef;
 using CommonReaderBL;
 using CommonReaderUI;
 using CommonSettingIF;
 using CommonXDAO;
 using Core;
 using QuestionSettingIF;
-using Format;
 using ImporterUI;
 using Microsoft.Win32;
-using Definition.Attachment;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.QuestionSetting;
-using Definition.ReadSettingView;
 using Definition;
-using Definition.Format;
 using Microsoft.VisualBasic.Devices;
 using System.Windows.Interop;
-using Definition.DataunitNameEntity;
-using Definition.MasterName;
 
 namespace QuestionSettingUI
 {
@@ -334,7 +327,7 @@ namespace QuestionSettingUI
 
             DataRow sheetRow = sheetInfoEntity.GetSheet(sheetType);
             Int64 sheetId = DataRowExtensions.Field<Int64>(sheetRow, "ID");
-            string[] bigQuestionArray = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Attribute.MultiResultSheet, (int)sheetId, "bigQuestion");
+            string[] bigQuestionArray = sheetInfoEntity.GetOptionValueOrderByOptionValueID(Attribute.Sheet, (int)sheetId, "bigQuestion");
             // The big-question control is added only when the sheet defines at least one
             // bigQuestion option value.
             if (bigQuestionArray != null && bigQuestionArray.Length > 0)
@@ -364,7 +357,7 @@ namespace QuestionSettingUI
                 // both cases.
                 questionSettingEntity.DisplayQuestionSettingDt.Columns[QuestionSettingEntityWithScorer.GetColumnName_displayTable_Scorer()].ColumnMapping = MappingType.Hidden;
             }
-            String[] markers = sheetInfoEntity.GetOptionValue(Attribute.MultiResultSheet, (int)sheetId, "questionNameType");
+            String[] markers = sheetInfoEntity.GetOptionValue(Attribute.Sheet, (int)sheetId, "questionNameType");
             if (markers.Length > 0)
             {
                 if (ucSelectQuestion != null)

@@ -1,13 +1,10 @@
 using System;
-using Definition.DataunitEntity;
-using Definition.SheetAndEntry;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using CommonXDAO;
 using Core;
 using Definition.License;
-using Definition.Message;
 using System.IO;
 
 namespace Definition.QuestionSetting
@@ -297,6 +294,12 @@ namespace Definition.QuestionSetting
         public Core.BaseDAO.DBType DbType { get; private set; }
 
         /// <summary>
+        /// The DB type question settings are kept in. Every data file is SQLite, so the windows
+        /// that open a subject pass this.
+        /// </summary>
+        public static readonly Core.BaseDAO.DBType DBType = Core.BaseDAO.DBType.SQLite;
+
+        /// <summary>
         /// Splits score cells such as "8,3" into correct and partial parts, and "10,5,0" into
         /// allowed scores.
         /// </summary>
@@ -420,7 +423,7 @@ namespace Definition.QuestionSetting
             DbType = dbType;
             PointAllocation = 0;
 
-            var dataunitEntity = new DataunitEntity.DataunitEntity(connectionString, Core.BaseDAO.DBType.SQLite);
+            var dataunitEntity = new DataunitEntity(connectionString, Core.BaseDAO.DBType.SQLite);
             bool kamokuIsJikosaiten = dataunitEntity.KamokuIsJikosaitenn(parentId);
 
             using (var qDao = new CommonXDAO.Question(connectionString, Core.BaseDAO.DBType.SQLite))
@@ -577,7 +580,7 @@ namespace Definition.QuestionSetting
             {
                 DataRow destDr = dt.NewRow();
 
-                string optionName = (string)optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_OptionName()];
+                string optionName = (string)optionDr[DataunitEntity.GetColumnName_OptionTable_OptionName()];
                 // Fixed options are copied as they are. Other options are kept only when named
                 // bigQuestion1 up to bigQuestionN, where N is the count of setting strings, and
                 // everything else is dropped.
@@ -586,10 +589,10 @@ namespace Definition.QuestionSetting
                     case "isBigQuestionChoice":
                     case "answerQuestionCount":
                     case "perfectScore":
-                        destDr[columnName_bigQuestionSetting_ID] = optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_ID()];
-                        destDr[columnName_bigQuestionSetting_optionName] = optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_OptionName()];
-                        destDr[columnName_bigQuestionSetting_optionValue] = optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_OptionValue()];
-                        destDr[columnName_bigQuestionSetting_ParentID] = optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_ParentID()];
+                        destDr[columnName_bigQuestionSetting_ID] = optionDr[DataunitEntity.GetColumnName_OptionTable_ID()];
+                        destDr[columnName_bigQuestionSetting_optionName] = optionDr[DataunitEntity.GetColumnName_OptionTable_OptionName()];
+                        destDr[columnName_bigQuestionSetting_optionValue] = optionDr[DataunitEntity.GetColumnName_OptionTable_OptionValue()];
+                        destDr[columnName_bigQuestionSetting_ParentID] = optionDr[DataunitEntity.GetColumnName_OptionTable_ParentID()];
                         dt.Rows.Add(destDr);
                         break;
                     default:
@@ -597,10 +600,10 @@ namespace Definition.QuestionSetting
                         {
                             if (optionName == bigQuestion + (iSetting + 1))
                             {
-                                destDr[columnName_bigQuestionSetting_ID] = optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_ID()];
-                                destDr[columnName_bigQuestionSetting_optionName] = optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_OptionName()];
-                                destDr[columnName_bigQuestionSetting_optionValue] = optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_OptionValue()];
-                                destDr[columnName_bigQuestionSetting_ParentID] = optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_ParentID()];
+                                destDr[columnName_bigQuestionSetting_ID] = optionDr[DataunitEntity.GetColumnName_OptionTable_ID()];
+                                destDr[columnName_bigQuestionSetting_optionName] = optionDr[DataunitEntity.GetColumnName_OptionTable_OptionName()];
+                                destDr[columnName_bigQuestionSetting_optionValue] = optionDr[DataunitEntity.GetColumnName_OptionTable_OptionValue()];
+                                destDr[columnName_bigQuestionSetting_ParentID] = optionDr[DataunitEntity.GetColumnName_OptionTable_ParentID()];
                                 // Each setting is "start-end" with 1-based category numbers.
                                 // Example: "3-5" takes rows 2 and 4 of categroyChoicesDt as the
                                 // start and end names. A number outside the table throws, and a
@@ -635,7 +638,7 @@ namespace Definition.QuestionSetting
             if (dtOption.Rows.Count > 0)
             {
                 // The option value is parsed as int. With no such option the type is 番号.
-                this.questionNameType = (QuestionNameConverter.QuestionNameTypeEnum)int.Parse(dtOption.Rows[0][DataunitEntity.DataunitEntity.GetColumnName_OptionTable_OptionValue()].ToString());
+                this.questionNameType = (QuestionNameConverter.QuestionNameTypeEnum)int.Parse(dtOption.Rows[0][DataunitEntity.GetColumnName_OptionTable_OptionValue()].ToString());
             }
             else
             {
@@ -1334,12 +1337,12 @@ namespace Definition.QuestionSetting
                 var bigQuestionSettingDt = dataset.Tables[tableName_BigQuestionSetting];
                 foreach (DataRow optionDr in bigQuestionSettingDt.Rows)
                 {
-                    var optionName = (string)optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_OptionName()];
+                    var optionName = (string)optionDr[DataunitEntity.GetColumnName_OptionTable_OptionName()];
                     // A perfectScore option replaces the per-question sum entirely and ends the
                     // method. Without that row, the loop below adds up the questions.
                     if (optionName == "perfectScore")
                     {
-                        this.PointAllocation = decimal.Parse(optionDr[DataunitEntity.DataunitEntity.GetColumnName_OptionTable_OptionValue()].ToString());
+                        this.PointAllocation = decimal.Parse(optionDr[DataunitEntity.GetColumnName_OptionTable_OptionValue()].ToString());
                         return;
                     }
                 }
@@ -1607,7 +1610,7 @@ namespace Definition.QuestionSetting
                 dr[columnName_displayTable_CorrectAnswer] = "";
 
                 var markGroupType = int.Parse(cRow[SheetInfoEntity.GetColumnName_MarkCategoryAndChoicesDt_MarkGroupType()].ToString());
-                bool isDigi = (markGroupType & (int)Enums.GroupType.DrCom) == (int)Enums.GroupType.DrCom;
+                bool isDigi = (markGroupType & (int)Enums.MarkGroupType.digitalScoring) == (int)Enums.MarkGroupType.digitalScoring;
                 if (isDigi)
                 {
                     // Digital-scoring questions keep "correct,partial" in the score cell, which
@@ -1656,7 +1659,7 @@ namespace Definition.QuestionSetting
             if (markGroups.Any())
             {
                 var markGroup = int.Parse(markGroups.First());
-                result = (markGroup & (int)Enums.GroupType.DrCom) == (int)Enums.GroupType.DrCom ? true : false;
+                result = (markGroup & (int)Enums.MarkGroupType.digitalScoring) == (int)Enums.MarkGroupType.digitalScoring ? true : false;
             }
             return result;
         }
@@ -1952,11 +1955,11 @@ namespace Definition.QuestionSetting
             var answerType = CharacterRecognition.GetCharacterRecognitionType(questionAnswerList[0]);
             // A vertical recognition type on the first answer rules out both the match options and
             // the consecution option.
-            if (answerType == CharacterRecognition.CharacterRecognitionTypeEnum.vertical)
+            if (answerType == CharacterRecognition.CharacterRecognitionTypeEnum.None)
             {
                 isMatchAnswer = false;
             }
-            if (answerType == CharacterRecognition.CharacterRecognitionTypeEnum.vertical)
+            if (answerType == CharacterRecognition.CharacterRecognitionTypeEnum.None)
             {
                 isConsecutionAnswer = false;
             }
@@ -2007,7 +2010,7 @@ namespace Definition.QuestionSetting
 
                 if (isConsecutionAnswer)
                 {
-                    if (CharacterRecognition.GetCharacterRecognitionType(questionAnswerList[i]) == CharacterRecognition.CharacterRecognitionTypeEnum.vertical)
+                    if (CharacterRecognition.GetCharacterRecognitionType(questionAnswerList[i]) == CharacterRecognition.CharacterRecognitionTypeEnum.None)
                     {
                         isConsecutionAnswer = false;
                     }
@@ -2133,7 +2136,7 @@ namespace Definition.QuestionSetting
 
             // The flag test requires every bit of DrCom to be set. A group type holding only part
             // of a multi-bit flag does not match.
-            return (groupType & (int)Enums.GroupType.DrCom) == (int)Enums.GroupType.DrCom;
+            return (groupType & (int)Enums.MarkGroupType.digitalScoring) == (int)Enums.MarkGroupType.digitalScoring;
         }
 
         public bool CheckWritingScoreMarkCategory(string questionName)
@@ -2141,7 +2144,7 @@ namespace Definition.QuestionSetting
             DataRow cRow = this.GetDataRowFromMarkCategoryDt(questionName);
             var groupType = int.Parse(cRow[SheetInfoEntity.GetColumnName_MarkCategoryAndChoicesDt_MarkGroupType()].ToString());
 
-            return (groupType & (int)Enums.GroupType.WritingScore) == (int)Enums.GroupType.WritingScore;
+            return (groupType & (int)Enums.MarkGroupType.scoreMark) == (int)Enums.MarkGroupType.scoreMark;
         }
 
         public bool CheckWritingScoreMarkAddCategory(string questionName)
@@ -2149,7 +2152,7 @@ namespace Definition.QuestionSetting
             DataRow cRow = this.GetDataRowFromMarkCategoryDt(questionName);
             var groupType = int.Parse(cRow[SheetInfoEntity.GetColumnName_MarkCategoryAndChoicesDt_MarkGroupType()].ToString());
 
-            return (groupType & (int)Enums.GroupType.WritingScoreAdd) == (int)Enums.GroupType.WritingScoreAdd;
+            return (groupType & (int)Enums.MarkGroupType.scoreMarkAdd) == (int)Enums.MarkGroupType.scoreMarkAdd;
         }
 
         public bool CheckWritingNumMarkCategory(string questionName)
@@ -2157,7 +2160,7 @@ namespace Definition.QuestionSetting
             DataRow cRow = this.GetDataRowFromMarkCategoryDt(questionName);
             var groupType = int.Parse(cRow[SheetInfoEntity.GetColumnName_MarkCategoryAndChoicesDt_MarkGroupType()].ToString());
 
-            return (groupType & (int)Enums.GroupType.WritingNum) == (int)Enums.GroupType.WritingNum;
+            return (groupType & (int)Enums.MarkGroupType.numMark) == (int)Enums.MarkGroupType.numMark;
         }
 
         /// <summary>
@@ -2942,7 +2945,7 @@ namespace Definition.QuestionSetting
             if (categoryItem != null)
             {
                 int groupType = int.Parse(categoryItem["markGroupType"].ToString());
-                if ((groupType & (int)Enums.GroupType.DrCom) == (int)Enums.GroupType.DrCom)
+                if ((groupType & (int)Enums.MarkGroupType.digitalScoring) == (int)Enums.MarkGroupType.digitalScoring)
                 {
                     result = true;
                 }
