@@ -57,7 +57,9 @@ namespace MarkKun3.Tests
 		{
 			["GetMaxIdNumber"] = q => q.Replace("{0}", "groupID").Replace("{1}", "Groups"),
 			["DropView"] = q => q.Replace("{0}", "v"),
-			["selectAttendanceValue"] = q => "SELECT " + q.Replace("{5}", "").Replace("{6}", ""),
+			// A column list that CreateDisplayTable_subject puts after its own columns.
+			["selectAttendanceValue"] = q => "SELECT 1" + q.Replace("{1}", "c"),
+			["CreateDisplayTable_subject"] = q => q.Replace("{0}", ""),
 		};
 
 		[Theory]
