@@ -54,6 +54,14 @@ namespace Definition {
                 };
             }
         }
+        /// <summary>
+        /// インポートの種類. The numbers are the alert types the import window passes to the checks.
+        /// </summary>
+        public enum eImportType {
+            /// <summary>マークくん形式の問題設定</summary>
+            QuestionSettingForMarkKun = 2,
+        }
+
         private DataSet fileContents;
         private const string csvEncode = "Shift_JIS";
 

@@ -7,8 +7,7 @@ namespace ImporterBL
     using System.Text.RegularExpressions;
 
     using Definition;
-    using Definition.Enums;
-    using Definition.Extensions;
+    using static Definition.Enums;
     using Definition.License;
     using Definition.QuestionSetting;
 
@@ -295,7 +294,7 @@ namespace ImporterBL
                                                            , int endRow , SheetInfoEntity sheetInfoEntity , string sheetType , DataSet ds , int importAlertType
                                                            , bool isFrameLess , int readSheetCnt = 0 , bool isDisplayReadSheetNotGroup = false )
         {
-            DataTable markCatefotyDt = sheetInfoEntity.GetMarkCategoryAndDigitalScoringChoicesDt( sheetType , QuestionSettingEntity.GetDelimiter_Pipe() );
+            DataTable markCatefotyDt = sheetInfoEntity.GetMarkCategoryAndChoicesDt( sheetType , QuestionSettingEntity.GetDelimiter_Pipe() );
 
             DataTable dataDt = importEntity.GetFileContentsDt( importItemList , tableName , startRow , endRow );
 
@@ -598,7 +597,7 @@ namespace ImporterBL
         public static string GetAlertString_Questionnaire( ImportEntity importEntity , List<ImportEntity.ImportItem> importItemList , string tableName , int startRow , int endRow
                                                                  , SheetInfoEntity sheetInfoEntity , string sheetType , System.Data.DataSet ds , int importAlertType )
         {
-            DataTable markCatefotyDt = sheetInfoEntity.GetMarkCategoryAndDigitalScoringChoicesDt( sheetType , QuestionSettingEntity.GetDelimiter_Pipe() );
+            DataTable markCatefotyDt = sheetInfoEntity.GetMarkCategoryAndChoicesDt( sheetType , QuestionSettingEntity.GetDelimiter_Pipe() );
 
             DataTable dataDt = importEntity.GetFileContentsDt( importItemList , tableName , startRow , endRow );
 
@@ -1499,7 +1498,7 @@ namespace ImporterBL
                     {
                         var correctType = CharacterRecognition.GetCharacterRecognitionType( correctAnswer );
                         //正解が取得のできなかったタイプの場合
-                        if ( correctType == CharacterRecognitionTypeEnum.EMPTY )
+                        if ( correctType == CharacterRecognitionTypeEnum.None )
                         {
                             return "正解は英数字、カタカナを入力してください。";
                         }
@@ -1729,7 +1728,7 @@ namespace ImporterBL
                     //正解欄が入力されているときは文字チェック
                     if ( correctAnswer.Trim() != "" )
                     {
-                        var correctType = CharacterRecognitionTypeEnum.EMPTY;
+                        var correctType = CharacterRecognitionTypeEnum.None;
                         //正解欄の値のタイプを取得
                         //ただし、カンマ区切りで値が入ってくることを前提にした処理
                         string[] resultCorrectTypeArr = correctAnswer.Split( ',' );
@@ -1739,13 +1738,13 @@ namespace ImporterBL
                             var localTypeResult = CharacterRecognition.GetCharacterRecognitionType( str );
 
                             //正解が取得のできなかったタイプの場合
-                            if ( localTypeResult == CharacterRecognitionTypeEnum.EMPTY )
+                            if ( localTypeResult == CharacterRecognitionTypeEnum.None )
                             {
                                 return "正解は英数字、カタカナを入力してください。";
                             }
 
                             //正解欄のタイプがすでに取得済みでこの際取得したタイプと異なっていた場合はエラー
-                            if ( correctType != CharacterRecognitionTypeEnum.EMPTY && localTypeResult != correctType )
+                            if ( correctType != CharacterRecognitionTypeEnum.None && localTypeResult != correctType )
                             {
                                 return "正解は同一の文字タイプを使用してください。";
                             }
@@ -1812,7 +1811,7 @@ namespace ImporterBL
                             return "正解は設定できません。";
                     }
 
-                    CharacterRecognitionTypeEnum _beforeCortType = CharacterRecognitionTypeEnum.EMPTY;
+                    CharacterRecognitionTypeEnum _beforeCortType = CharacterRecognitionTypeEnum.None;
 
                     //正解欄が入力されているときは文字チェック
                     if ( correctAnswer.Trim() != "" )
@@ -1822,7 +1821,7 @@ namespace ImporterBL
                         _beforeCortType = correctType;
 
                         //正解が取得のできなかったタイプの場合
-                        if ( correctType == CharacterRecognitionTypeEnum.EMPTY )
+                        if ( correctType == CharacterRecognitionTypeEnum.None )
                         {
                             return "正解は英数字、カタカナを入力してください。";
                         }
@@ -1922,7 +1921,7 @@ namespace ImporterBL
                             var correctType = CharacterRecognition.GetCharacterRecognitionType( correctAnswer );
 
                             //正解が取得のできなかったタイプの場合
-                            if ( correctType == CharacterRecognitionTypeEnum.EMPTY )
+                            if ( correctType == CharacterRecognitionTypeEnum.None )
                             {
                                 return "正解は英数字、カタカナを入力してください。";
                             }

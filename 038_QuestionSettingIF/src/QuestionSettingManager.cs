@@ -4,7 +4,7 @@ using System.Data;
 using System.IO;
 
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using Definition;
 using Definition.QuestionSetting;
 using QuestionSettingBL;

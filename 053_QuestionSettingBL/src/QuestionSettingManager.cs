@@ -4,7 +4,7 @@ using System.Data;
 using System.Collections.Generic;
 using Definition.QuestionSetting;
 using CommonXDAO;
-using Core.CharacterRecognition;
+using static Core.CharacterRecognition;
 using Core;
 
 namespace QuestionSettingBL
@@ -261,7 +261,6 @@ namespace QuestionSettingBL
                 switch (scoringType)
                 {
                     case QuestionSettingEntity.ScoringTypeEnum.normal:
-                    case QuestionSettingEntity.ScoringTypeEnum.numMark:
                         string correctAnswerText = questionRow[QuestionSettingEntity.GetColumnName_displayTable_CorrectAnswer()].ToString();
 
                         //正解が空白の場合
@@ -314,10 +313,10 @@ namespace QuestionSettingBL
 
             foreach (QuestionnaireTableItem questionnaireTableItem in questionnaireTableItemList)
             {
-                QuestionSettingEntity.ScoringTypeEnum answerType = questionnaireTableItem._answerType;
+                QuestionnaireTableItem.AnswerTypeEnum answerType = questionnaireTableItem._answerType;
                 switch (answerType)
                 {
-                    case QuestionSettingEntity.ScoringTypeEnum.normal:
+                    case QuestionnaireTableItem.AnswerTypeEnum.Character:
                         if (string.IsNullOrEmpty(questionnaireTableItem.CharacterRecognitionValue))
                         {
                             switch (questionnaireTableItem._characterRecognitionType)

@@ -24,29 +24,29 @@ namespace QuestionSettingBL.QuestionScorer
             {
                 //ノーマル
                 case ScoringTypeEnum.normal:
-                case ScoringTypeEnum.Skip:
+                case ScoringTypeEnum.numMark:
                     return new QuestionScorer_Normal();
 
                 //マッチ
-                case ScoringTypeEnum.normal:
+                case ScoringTypeEnum.MatchFull:
                     return new QuestionScorer_MatchFull();
-                case ScoringTypeEnum.judgeByUser:
+                case ScoringTypeEnum.judgeByUser_MatchFull:
                     // Each automatic type is listed next to its manual Form counterpart.
                     return new QuestionScorer_judgeByUser_MatchFull();
 
                 case ScoringTypeEnum.MatchPartial:
                     return new QuestionScorer_MatchPartial();
-                case ScoringTypeEnum.judgeByUser:
+                case ScoringTypeEnum.judgeByUser_MatchPartial:
                     return new QuestionScorer_judgeByUser_MatchPartial();
 
                 case ScoringTypeEnum.MatchConsecution:
                     return new QuestionScorer_MatchConsecution();
-                case ScoringTypeEnum.judgeByUser:
+                case ScoringTypeEnum.judgeByUser_MatchConsecution:
                     return new QuestionScorer_judgeByUser_MatchConsecution();
 
-                case ScoringTypeEnum.MatchConsecution:
+                case ScoringTypeEnum.MatchPartialCorrectAnswers:
                     return new QuestionScorer_MatchPartialCorrectAnswers();
-                case ScoringTypeEnum.judgeByUser:
+                case ScoringTypeEnum.judgeByUser_MatchPartialCorrectAnswers:
                     return new QuestionScorer_judgeByUser_MatchPartialCorrectAnswers();
 
                 case ScoringTypeEnum.MatchConsecutionOR:
@@ -55,15 +55,15 @@ namespace QuestionSettingBL.QuestionScorer
                 //複数マーク
                 case ScoringTypeEnum.PluralMarkChoice:
                     return new QuestionScorer_PluralMarkChoice();
-                case ScoringTypeEnum.PluralMarkChoice:
+                case ScoringTypeEnum.PluralMarkMatchFull:
                     return new QuestionScorer_PluralMarkMatchFull();
                 case ScoringTypeEnum.PluralMarkMatchPartial:
                     return new QuestionScorer_PluralMarkMatchPartial();
 
                 //正答補助
-                case ScoringTypeEnum.normal:
+                case ScoringTypeEnum.AllCorrectAnswers:
                     return new QuestionScorer_AllCorrectAnswers();
-                case ScoringTypeEnum.blankCorrect:
+                case ScoringTypeEnum.AnswerningCorrectAnswers:
                     return new QuestionScorer_AnswerningCorrectAnswers();
                 case ScoringTypeEnum.MarkMatchOR:
                     return new QuestionScorer_MarkMatchOR();
@@ -71,14 +71,15 @@ namespace QuestionSettingBL.QuestionScorer
                     //特殊機能
                 case ScoringTypeEnum.blankCorrect:
                     return new QuestionScorer_blankCorrect();
-                case ScoringTypeEnum.numMark:
+                case ScoringTypeEnum.markScore:
                     return new QuestionScorer_markScore();
-                case ScoringTypeEnum.numMark:
+                case ScoringTypeEnum.markScoreAdd:
                     return new QuestionScorer_markScoreAdd();
 
 
                 //ユーザーによる採点
                 case ScoringTypeEnum.judgeByUser:
+                case ScoringTypeEnum.judgeByUser_PluralMarkChoice:
                     return new QuestionScorer_judgeByUser();
                 case ScoringTypeEnum.judgeByUser_ABCScoring:
                     return new QuestionScorer_judgeByUser_ABCScoring();
