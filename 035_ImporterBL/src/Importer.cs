@@ -506,8 +506,8 @@ namespace ImporterBL
                                     // cell with any of them is rejected.
                                     case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                                     case QuestionSettingEntity.ScoringTypeEnum.numMark:
-                                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
-                                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
+                                    case QuestionSettingEntity.ScoringTypeEnum.MatchPartialCorrectAnswers:
                                         isSpecialScoring = true;
                                         break;
                                 }
@@ -554,8 +554,8 @@ namespace ImporterBL
                             {
                                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                                 case QuestionSettingEntity.ScoringTypeEnum.numMark:
-                                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
-                                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
+                                case QuestionSettingEntity.ScoringTypeEnum.MatchPartialCorrectAnswers:
                                     isSpecialScoring = true;
                                     break;
                             }
@@ -765,31 +765,31 @@ namespace ImporterBL
                 // 記述式答案シートで複数回答を採点タイプ未入力で入力した場合に、複数回答として扱う（インポート用ビューにて、MarkGroupType = 016の場合に15を出力する修正をしたことに伴って追加した。マーク判定入力ファイルをテキストファイルで書き出した場合の文言にあわせておく）
                 if ( ( groupType & 16 ) == 16 )
                 {
-                    scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice;
+                    scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull;
                 }
             }
             //採点タイプ未選択で入力した場合
             else if ( scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.none &&
                       ( beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.normal ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.normal ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.normal ||
                         beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull ||
                         beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.pointAddition ||
                         beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.pointDeduction ||
                         beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.numMark ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers ||
                         beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.repeat ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.repeat ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.repeat ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice ) )
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers ) )
             {
                 scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.judgeByUser;
 
                 // 記述式答案シートで複数回答を採点タイプ未入力で入力した場合に、複数回答として扱う（インポート用ビューにて、MarkGroupType = 016の場合に15を出力する修正をしたことに伴って追加した。マーク判定入力ファイルをテキストファイルで書き出した場合の文言にあわせておく）
                 if ( ( groupType & 16 ) == 16 )
                 {
-                    scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice;
+                    scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull;
                 }
             }
 
@@ -816,7 +816,7 @@ namespace ImporterBL
                     }
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://選択文（機械採点）
+                case QuestionSettingEntity.ScoringTypeEnum.normal://選択文（機械採点）
 
                     alertString = CheckScoreError( partialScore );
                     if ( alertString.Length > 0 )
@@ -829,8 +829,8 @@ namespace ImporterBL
                     }
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.normal://数値マーク択一（枠囲み）
-                case QuestionSettingEntity.ScoringTypeEnum.normal://数値マーク択一（外数字）
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial://数値マーク択一（枠囲み）
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution://数値マーク択一（外数字）
 
                     List<DataRow> rowList = GetTargetRowList( scoringTypeEnum , i , dt );
 
@@ -898,8 +898,7 @@ namespace ImporterBL
                     }
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice://数値マーク複数（枠囲み）
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice://数値マーク複数（枠囲み不要）
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartialCorrectAnswers://数値マーク複数（枠囲み）
 
                     rowList = GetTargetRowList( scoringTypeEnum , i , dt );
 
@@ -1034,7 +1033,7 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR:
 
                     rowList = GetTargetRowList( scoringTypeEnum , i , dt );
 
@@ -1206,7 +1205,8 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
 
                     if ( partialScore == "" )
                     {
@@ -1244,7 +1244,7 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
 
                     int scoreCount = 0;
 
@@ -1291,8 +1291,8 @@ namespace ImporterBL
                     }
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.repeat:
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
+                case QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers:
 
                     alertString = CheckScoreError( partialScore );
                     if ( alertString.Length > 0 )
@@ -1406,7 +1406,7 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR:
 
                     int groupScoreCount = 0;
 
@@ -1460,11 +1460,10 @@ namespace ImporterBL
                     break;
 
                 case QuestionSettingEntity.ScoringTypeEnum.none:
-                case QuestionSettingEntity.ScoringTypeEnum.numMark:
-                case QuestionSettingEntity.ScoringTypeEnum.numMark:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
 
                     if ( partialScore == "" )
                     {
@@ -1786,7 +1785,7 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice://マークが（枠囲み不要）/部分点（内数）
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial://マークが（枠囲み不要）/部分点（内数）
 
                     rowList = GetTargetRowList( scoringTypeEnum , i , dt );
 
@@ -1833,7 +1832,7 @@ namespace ImporterBL
                     // Only MultipleSelectionWithPointScore requires exactly two scores. The other
                     // two types accept any number, but each later one must still be below the
                     // first.
-                    if ( scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice )
+                    if ( scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial )
                     {
                         if ( rangePartialScoreArray.Length != 2 )
                         {
@@ -1930,7 +1929,7 @@ namespace ImporterBL
                             // types must share the first row's character type. The mark variant
                             // has no such rule.
                             if ( ( scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.numMark
-                                || scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice )
+                                || scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial )
                                 && 
                                 _beforeCortType != correctType )//2行め以降の正解タイプチェック
                             {
@@ -1984,11 +1983,11 @@ namespace ImporterBL
                 {
                     case QuestionSettingEntity.ScoringTypeEnum.none://未設定
                     case QuestionSettingEntity.ScoringTypeEnum.repeat:
-                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
                     case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
                     case QuestionSettingEntity.ScoringTypeEnum.pointDeduction:
                     case QuestionSettingEntity.ScoringTypeEnum.numMark:
-                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
                         IsExceptInTextField = true;
                         break;
                 }
@@ -2010,8 +2009,8 @@ namespace ImporterBL
                 {
                     case QuestionSettingEntity.ScoringTypeEnum.none://未設定
                     case QuestionSettingEntity.ScoringTypeEnum.repeat:
-                    case QuestionSettingEntity.ScoringTypeEnum.numMark:
-                    case QuestionSettingEntity.ScoringTypeEnum.numMark:
+                    case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                    case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
                         IsExceptInMarkField = true;
                         break;
                 }
@@ -2033,7 +2032,7 @@ namespace ImporterBL
                 {
                     case QuestionSettingEntity.ScoringTypeEnum.none://未設定
                     case QuestionSettingEntity.ScoringTypeEnum.repeat:
-                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                    case QuestionSettingEntity.ScoringTypeEnum.normal:
                         IsExceptInMarkField = true;
                         break;
                 }
@@ -2055,9 +2054,9 @@ namespace ImporterBL
                 switch ( scoringTypeEnum )
                 {
                     case QuestionSettingEntity.ScoringTypeEnum.numMark:
-                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
                     case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
                         IsExceptInMarkField = true;
                         break;
                 }
@@ -2084,10 +2083,11 @@ namespace ImporterBL
         {
             switch ( scoringType )
             {
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
-                case QuestionSettingEntity.ScoringTypeEnum.numMark:
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartialCorrectAnswers:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
 
                     List<DataRow> rowList = new List<DataRow>();
 
