@@ -819,8 +819,8 @@ namespace QuestionSettingBL
                 foreach (DataRow questionRow in questionDt.Rows)
                 {
                     QuestionSettingEntity.ScoringTypeEnum scoringType = (QuestionSettingEntity.ScoringTypeEnum)int.Parse(questionRow[QuestionSettingEntity.GetColumnName_QUESTIONTABLE_SCORINGTYPE()].ToString());
-                    if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
-                        || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser)
+                    if (scoringType == QuestionSettingEntity.ScoringTypeEnum.pointAddition
+                        || scoringType == QuestionSettingEntity.ScoringTypeEnum.pointDeduction)
                     {
                         long questionId = (long)questionRow[QuestionSettingEntity.GetColumnName_QUESTIONTABLE_QUESTIONID()];
                         DataTable scoringCriteriaTable = dao.GetScoringCriteria(questionId);

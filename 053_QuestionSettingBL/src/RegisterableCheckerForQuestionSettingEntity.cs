@@ -215,11 +215,11 @@ namespace QuestionSettingBL
             foreach (DataRow dr in questionSettingDisplayDt.Rows)
             {
                 QuestionSettingEntity.ScoringTypeEnum scoringType = (QuestionSettingEntity.ScoringTypeEnum)int.Parse(dr[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
-                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
-                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser){
+                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchConsecution
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartialCorrectAnswers
+                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_PluralMarkChoice){
                     // Both full-width commas are turned into the comma delimiter before splitting.
                     // The first value is the full score and the values after it are partial
                     // scores.
