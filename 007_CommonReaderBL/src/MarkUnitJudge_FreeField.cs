@@ -1,9 +1,9 @@
 using System.Drawing;
 using System.Collections.Generic;
 
-using CommonReaderBL.Definition.Enums;
-using CommonReaderBL.Core;
-using CommonReaderBL.Definition;
+using static Definition.Enums;
+using Core;
+using Definition;
 
 
 using System.Data;
@@ -376,6 +376,12 @@ namespace CommonReaderBL
             {
                 return "false";
             }
+        }
+
+        //MarkCategoryJudgeDigitalMark用（セグメントのみ）
+        public override double getSegmentValue(double unitX, double unitY, double unitWidth, double unitHeight, string markValue, float horizontalResolution, float verticalResolution, int bmpWidth, int bmpHeight, integralImage jpgIntegralImg, MarkCategoryJudgeDigitalMark.segmentPosition peakXYDv, int Angle, uint offBits, byte[] byteArray, bool isDebugMode)
+        {
+            throw new System.NotImplementedException();
         }
     }
 
