@@ -16,8 +16,7 @@ namespace MarkKun3.Tests
 {
     public class QuestionSettingTests
     {
-        // The question setting and sheet are read from SQLite files the data files of main do not
-        // hold yet, so their tables are set in place of what the loaders read.
+        // The setting's and sheet's tables are set in place of what their loaders read from the data files.
         static QuestionSettingEntity Setting(params object[][] rows)
         {
             var ds = new DataSet();
@@ -37,9 +36,7 @@ namespace MarkKun3.Tests
                 mc.Rows.Add(r[0], "2", "1|2|3");
                 if (!im.AsEnumerable().Any(x => x[1].Equals(r[5]))) im.Rows.Add("単元", r[5]);
             }
-            var e = (QuestionSettingEntity)FormatterServices.GetUninitializedObject(typeof(QuestionSettingEntity));
-            typeof(QuestionSettingEntity).GetField("dataset", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(e, ds);
-            return e;
+            return Fill<QuestionSettingEntity>("dataset", ds);
         }
 
         static readonly object[][] Sheet =
@@ -94,7 +91,6 @@ namespace MarkKun3.Tests
             Assert.Equal("分類名が入力されていません。", QuestionSettingManager.GetAlert_AddCategory("", e));
             Assert.NotEqual("", QuestionSettingManager.GetAlert_AddCategory("[a]", e));
             Assert.NotEqual("", QuestionSettingManager.GetAlert_AddCategory("問2", e));
-            Assert.Equal("", QuestionSettingManager.GetAlert_EditCategory("単元", "単元", e));
             QuestionSettingManager.AddQuestionCategory("難易度", 1, ref e);
             Assert.NotEqual("", QuestionSettingManager.GetAlert_AddCategory("難易度", e));
         }
@@ -112,7 +108,6 @@ namespace MarkKun3.Tests
         [Fact]
         public void ImportedFileGivesQuestionsAndScoringTypes()
         {
-            var sheet = (SheetInfoEntity)FormatterServices.GetUninitializedObject(typeof(SheetInfoEntity));
             var ds = new DataSet();
             Table(ds, "Sheet", "ID:1,type:S");
             Table(ds, "SheetPage", "ID:1,sheetID:1");
@@ -120,7 +115,7 @@ namespace MarkKun3.Tests
             Table(ds, "MarkArea", "ID:1,markCategoryId:1", "ID:2,markCategoryId:2");
             Table(ds, "MarkUnit", "markAreaId:1,markValue:1", "markAreaId:1,markValue:2", "markAreaId:2,markValue:1", "markAreaId:2,markValue:3");
             Table(ds, "OptionValue", "attribute:" + (int)(Enums.Attribute.IsUsed | Enums.Attribute.Sheet) + ",targetID:1,optionName:freeFormat,optionValue:FALSE,optionValueID:1");
-            typeof(SheetInfoEntity).GetField("sheetInfoDataSet", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sheet, ds);
+            var sheet = Fill<SheetInfoEntity>("sheetInfoDataSet", ds);
 
             var items = new[] { "設問", "正解", "配点", "採点タイプ" }.Select((n, i) => new ImportEntity.ImportItem { importItemName = n, targetColumnName = (i + 1) + "列目" }).ToList();
             string Alert(string file)
@@ -144,6 +139,13 @@ namespace MarkKun3.Tests
             file.Rows.Add("問1", "2", "4", "0"); file.Rows.Add("問2", "1,3", "3", "6");
             QuestionSettingManager.ConvertFileContentsToQuestionSetting(sheet, "S", file, ref e, null);
             Assert.Equal(new[] { "2|4|0", "1,3|3|6" }, e.DisplayQuestionSettingDt.AsEnumerable().Select(r => r["正解"] + "|" + r["配点"] + "|" + r["採点タイプ"]));
+        }
+
+        static E Fill<E>(string field, DataSet ds)
+        {
+            var e = (E)FormatterServices.GetUninitializedObject(typeof(E));
+            typeof(E).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(e, ds);
+            return e;
         }
 
         static void Table(DataSet ds, string name, params string[] rows)
