@@ -1,5 +1,5 @@
 using CommonXDAO;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using System;
 
 namespace CommonSettingBL

@@ -1,6 +1,6 @@
 using CommonXDAO;
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using Definition;
 
 

@@ -1,7 +1,7 @@
 using CommonXDAO;
 using Core;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,6 +1,6 @@
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,6 +1,6 @@
 using CommonXDAO;
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using Definition;
 using System;
 using System.Collections.Generic;
@@ -195,13 +195,13 @@ namespace CommonSettingBL
             }
 
             // kamokuType is taken from OptionValue rows whose targetID is a sheet ID. The row must
-            // be InfoOnly and named "kamokuType".
+            // carry the Sheet attribute and be named "kamokuType".
             var valuesOptonValue = (from sheetRow in sheetInfoDataSet.Tables["Sheet"].AsEnumerable()
                                     join optionValueRow in sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                                     on sheetRow["ID"] equals optionValueRow["targetID"]
                                     select new { sheetRow, optionValueRow }
                     into r
-                                    where Convert.ToInt64(r.optionValueRow["attribute"]) == (long)Enums.OptionValueAttribute.InfoOnly
+                                    where Convert.ToInt64(r.optionValueRow["attribute"]) == (long)Enums.Attribute.Sheet
                                     && r.optionValueRow["optionName"].ToString() == "kamokuType"
                                     select new { sheetrow = r.sheetRow, kamokuType = r.optionValueRow["optionValue"].ToString() }
                     );

@@ -1,9 +1,9 @@
-using CommonSettingBL = CommonSettingBL.GroupSettingBL;
 using System.Data;
 using Definition;
 
 namespace CommonSettingIF
 {
+	using CommonSettingBL = global::CommonSettingBL.GroupSettingBL;
 	/// <summary>
 	/// Static facade over the group-setting business class; each method forwards its arguments
 	/// unchanged and adds no checks of its own.

@@ -1,8 +1,8 @@
-using CommonSettingBL = CommonSettingBL.OutputConvertSettingBL;
 using System.Data;
 
 namespace CommonSettingIF
 {
+	using CommonSettingBL = global::CommonSettingBL.OutputConvertSettingBL;
 	/// <summary>
 	/// Static facade over the output-convert business class; the pattern directory path is passed
 	/// on as given.

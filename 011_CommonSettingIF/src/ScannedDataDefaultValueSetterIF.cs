@@ -1,9 +1,9 @@
-using CommonSettingBL = CommonSettingBL.ScannedDataDefaultValueSetterBL;
 using Core;
 using Definition;
 
 namespace CommonSettingIF
 {
+	using CommonSettingBL = global::CommonSettingBL.ScannedDataDefaultValueSetterBL;
 	/// <summary>
 	/// Static facade over the default-value business class for scanned data.
 	/// </summary>

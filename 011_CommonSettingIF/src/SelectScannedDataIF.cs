@@ -1,11 +1,11 @@
-using CommonSettingBL = CommonSettingBL.SelectScannedDataBL;
 using System.Data;
 using Core;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 
 namespace CommonSettingIF
 {
+	using CommonSettingBL = global::CommonSettingBL.SelectScannedDataBL;
 	/// <summary>
 	/// Static facade over the sheet-selection business class; results come back as data rows.
 	/// </summary>

@@ -1,9 +1,9 @@
-using CommonSettingBL = CommonSettingBL.StringConvertSettingBL;
 using System.Data;
 using Definition;
 
 namespace CommonSettingIF
 {
+	using CommonSettingBL = global::CommonSettingBL.StringConvertSettingBL;
 	/// <summary>
 	/// Static facade over the string-convert business class, covering saved patterns and per-data
 	/// settings.

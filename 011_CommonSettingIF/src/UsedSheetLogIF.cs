@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using CommonSettingBL = CommonSettingBL.UsedSheetLogBL;
 
 namespace CommonSettingIF
 {
+	using CommonSettingBL = global::CommonSettingBL.UsedSheetLogBL;
 	/// <summary>
 	/// Static facade over the used-sheet log business class; sheet types are plain strings.
 	/// </summary>

@@ -1439,7 +1439,7 @@ namespace GalviNex
                 // of 0, or one above the page count, throws.
                 long baseSheetPageID = baseSheetPageIDList[(int)(row.Field<long>("areaIsFaceSide") - 1)];
                 long newSheetPageID = newSheetPageIDList[(int)(row.Field<long>("areaIsFaceSide") - 1)];
-                createCustomSheetInfoDataSet.AddMarkCategoryRow(NewMarkCategoryID, markCategoryName, row.Field<string>("category_displayCategoryName"), newSheetPageID, (long)Enums.ReadDataType.FreeDescription, orderNumber, "", (long)Enums.MarkCategoryCorrectType.OR_NoCorrect, "", "FALSE", "FALSE", "#65B64E", "回答", (long)Enums.MarkGroupType.freeField);
+                createCustomSheetInfoDataSet.AddMarkCategoryRow(NewMarkCategoryID, markCategoryName, row.Field<string>("category_displayCategoryName"), newSheetPageID, (long)Enums.ReadType.markArea, orderNumber, "", (long)Enums.CorrectType.noCorrect, "", "FALSE", "FALSE", "#65B64E", "回答", (long)Enums.MarkGroupType.freeField);
                 orderNumber++;
 
                 DataRow mapMarkCategoryCombo_dr = categoryIDComboDt.NewRow();
