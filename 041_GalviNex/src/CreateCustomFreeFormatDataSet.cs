@@ -1112,7 +1112,7 @@ namespace GalviNex
                 sheetPageIDComboDt.Rows.Add(comboRow);
 
 
-                edit_SheetInfoTable_OptionValue(ref createCustomSheetInfoDataSet, Enums.Attribute.SheetPage, baseSheetID, NewSheetID);
+                edit_SheetInfoTable_OptionValue(ref createCustomSheetInfoDataSet, Enums.Attribute.SheetPage, sheetPageDr.Field<long>("ID"), NewSheetPageID);
                 edit_SheetInfoTable_Map_SheetPage_AdjustPoint(ref createCustomSheetInfoDataSet, sheetInfoEntity_ds, sheetPageDr.Field<long>("ID"), NewSheetPageID);
                 edit_SheetInfoTable_MarkCategory(ref createCustomSheetInfoDataSet, sheetInfoEntity_ds, sheetPageDr.Field<long>("ID"), NewSheetPageID, connStringSheetInfo, targetDB, questionSettingDt, sheetPageAngleList);
 
