@@ -5,6 +5,8 @@ using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using CommonSettingIF;
+using CustomSettingBL;
+using CustomSettingIF;
 using Core;
 using Definition;
 using Xunit;
@@ -112,6 +114,140 @@ namespace MarkKun3.Tests
 			Assert.Equal(new[] { 30.0, 40.0, 50.0, 20.0 }, new[] { "x", "y", "width", "height" }.Select(c => Math.Round(unit.Field<double>(c), 3)));
 			// The page's own option goes with it onto the new page.
 			Assert.Equal(new[] { "270" }, sheet.GetOptionValue(Enums.Attribute.SheetPage, (int)page.Field<long>("ID"), "turnSheetPageAngle"));
+		}
+
+		// 041's checks before saving: folded widths, reserved names, case-only clashes, names the
+		// mark sheet already uses, blank names and file-unsafe setting names.
+		[Fact]
+		public void FreeFormatSheet_QuestionNamesAreCheckedBeforeSaving()
+		{
+			BaseSheet(out string sheetInfo, out string scanned);
+			var ff = new DigiRakuFreeFormatIF.IF(sheetInfo, Path.Combine(dir, "CustomSetting", "sheet"), new[] { "T1" }, BaseDAO.DBType.SQLite, scanned, 1, false);
+			DataTable questions = ff.createQuestionSettingDt();
+			foreach (string name in new[] { "Ａ1", "A1", "氏名", "q2", "Q2", "番号" })
+				ff.addRow_QuestionDt(ref questions, 1, name, 0, 0, 1, 1, 1, "");
+
+			string errors = ff.checkOutputSetting("exam", new List<string> { "番号" }, questions);
+			Assert.Contains("設問名に重複が存在します。\r\nＡ1\r\nA1", errors);
+			Assert.Contains("設問名に利用できない文字列が存在します。\r\n氏名", errors);
+			Assert.Contains("q2, Q2", errors);
+			Assert.Contains("マークシートで使用されているため設定できません。\r\n番号", errors);
+			Assert.Equal("設定名に不適切な文言が含まれています。", ff.checkOutputSetting("a/b", new List<string>(), questions));
+			ff.addRow_QuestionDt(ref questions, 7, " ", 0, 0, 1, 1, 1, "");
+			Assert.EndsWith("設問名に空白が存在します。", ff.checkOutputSetting("exam", new List<string>(), questions));
+		}
+
+		// 010 as the number-convert window saves: a pattern and the data unit's convert setting,
+		// read back, change what the convert applies to that column only, and to that data unit only.
+		[Fact]
+		public void StringConvertSetting_SavedAndReadBack_ChangesTheConvert()
+		{
+			string patterns = Path.Combine(dir, "StringConvertPattern");
+			Directory.CreateDirectory(patterns);
+			var pattern = new DataTable();
+			pattern.Columns.Add("BeforeValue");
+			pattern.Columns.Add("AfterValue");
+			pattern.Rows.Add("A", "1");
+			pattern.Rows.Add("B", "2");
+			StringConvertSettingIF.SavePatternTable(patterns, "組/記号", pattern, "");
+			Assert.Equal("組/記号", StringConvertSettingIF.GetPatternListTable(patterns).Rows[0]["PatternName"]);
+
+			string scanned = Db("SCANNEDDATABOOK.SSDATA");
+			var entity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(scanned, 1, BaseDAO.DBType.SQLite);
+			DataTable setting = StringConvertSettingIF.GetStringConvertSettingTable(entity);
+			setting.Rows.Add("番号", "2", "組/記号");
+			StringConvertSettingIF.SaveStringConvertSettingTable(entity, setting);
+			entity.UpdateDataBase();
+
+			var again = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(scanned, 1, BaseDAO.DBType.SQLite, false);
+			var convertor = new StringConvertor(patterns, StringConvertSettingIF.GetStringConvertSettingTable(again));
+			Assert.Equal("123", convertor.Encode("1B3", "番号"));
+			Assert.Equal("?123", convertor.Encode("?1B3", "番号"));
+			Assert.Equal("1B3", convertor.Encode("1B3", "氏名"));
+			Assert.Empty(StringConvertSettingIF.GetStringConvertSettingTable(ScannedDataEntityUseDataUnit.CreateScannedDataEntity(scanned, 2, BaseDAO.DBType.SQLite, false)).Rows);
+		}
+
+		// 011 as the read-setting window saves: the ScanSnap mode "settings only", the error
+		// handling and the multi-image mode are stored and read back.
+		[Fact]
+		public void ReadSetting_SavedThroughCommonSettingIF_IsReadBack()
+		{
+			string readSetting = Db("READSETTING.SSDATA");
+			var setting = new CommonSettingIF.CommonSettingIF(readSetting, BaseDAO.DBType.SQLite);
+			Assert.True(setting.GetAutoScan());
+			setting.SetConnectScanSnap(false);
+			setting.SetConnectScanSnapMode(false);
+			setting.SetReadErrorProcessing(ReadErrorProcessing.skip);
+			setting.SetReadTargetMode(ReadImageMode.multiImage);
+			Assert.True(setting.SaveSetting());
+
+			var again = new CommonSettingIF.CommonSettingIF(readSetting, BaseDAO.DBType.SQLite);
+			Assert.False(again.GetAutoScan());
+			Assert.False(again.GetConnectScanSnap());
+			Assert.Equal(ReadErrorProcessing.skip, again.GetReadErrorProcessing());
+			Assert.Equal(ReadImageMode.multiImage, again.GetReadTargetMode());
+		}
+
+		// 011's sheet list: custom sheet files (DataSet XML read through SheetInfoSchema.xsd) come
+		// first, then the shipped sheets made for this application (SHEET_APP holds its bit).
+		[Fact]
+		public void SheetList_HoldsCustomSheetsAndTheSheetsOfThisApplication()
+		{
+			string sheetInfo = Db("SHEETINFO.SSDATA",
+				"INSERT INTO Sheet VALUES (1, '11', 'm', 'c', 1, 1)", "INSERT INTO Sheet VALUES (2, '12', 'm', 'c', 1, 1)", "INSERT INTO Sheet VALUES (3, '13', 'm', 'c', 1, 1)",
+				"INSERT INTO OptionValue VALUES (1, 65536, 1, 'SHEET_APP', '1')", "INSERT INTO OptionValue VALUES (2, 65536, 2, 'SHEET_APP', '8')", "INSERT INTO OptionValue VALUES (3, 65536, 3, 'SHEET_APP', '9')");
+			string customSheets = Path.Combine(dir, "sheet");
+			Directory.CreateDirectory(customSheets);
+			var schema = new DataSet();
+			schema.ReadXmlSchema(SettingFilesPath.GetSheetInfoSchemaFilePath());
+			var custom = new CreateCustomSheetInfoDataSet(schema, false);
+			custom.AddSheetPageRow(200000001, "C1", "m", "c", 1, 1);
+			custom.AddSheetPageRow(200000001, 200000001, "True", "A4", 210, 297, 0, "P1", 1, 1);
+			custom.AddMarkCategoryRow(200000001, "q1", "問1", 200000001, 0, 1, "", 0, "", "FALSE", "FALSE", "#000000", "回答", (long)MarkGroupType.answer);
+			custom.WriteXml(Path.Combine(customSheets, "C1.sssetting"));
+
+			DataRow[] sheets = SelectScannedDataIF.GetCustomSheetsAndUseSheets(sheetInfo, customSheets, BaseDAO.DBType.SQLite, SHEET_APP.MARKKUN3);
+			Assert.Equal(new[] { "C1", "11", "13" }, sheets.Select(r => r["type"].ToString()));
+			Assert.Equal((long)MarkGroupType.answer, Convert.ToInt64(sheets[0]["markGroupType"]));
+		}
+
+		// 027/045 as the program starts and the custom-setting window shows: settings left in the
+		// old place (the user setting folder) move under the save folder; a bundled file is not
+		// imported over settings already there; a package made for another application is refused.
+		[Fact]
+		public void CustomSetting_IsFoundMovedAndCheckedBeforeImport()
+		{
+			string old = Path.Combine(ConfigControler.GetUserConfigDirectoryPath(), "CustomSetting");
+			var info = new DataTable("CustomSettingInfo");
+			info.Columns.Add("version");
+			info.Rows.Add("1.0.6");
+			Directory.CreateDirectory(old);
+			info.WriteXml(Path.Combine(old, "CustomSettingInfo.sssetting"), XmlWriteMode.WriteSchema);
+			try
+			{
+				Assert.Equal(Path.Combine(dir, "CustomSetting", "sheet"), CustomSettingIF.CustomSettingDirectory.GetCustomSheetDirectoryPath());
+				Assert.False(Directory.Exists(old));
+				Assert.Equal("1.0.6", new CustomSettingInfo().Version);
+			}
+			finally
+			{
+				foreach (string moved in Directory.GetDirectories(Path.GetDirectoryName(old), "_CustomSetting_*")) Directory.Delete(moved, true);
+			}
+
+			File.WriteAllText(Path.Combine(dir, "CustomSetting.sssetting"), "not read");
+			new InstalledCustomSettingManager().SetInstalledCustomSetting(dir, dir);
+			Assert.Equal("1.0.6", new CustomSettingInfo().Version);
+
+			var importer = new ImporterModel(dir);
+			Assert.True(importer.JudgeImportable("a.sssetting"));
+			Assert.False(importer.JudgeImportable("a.zip"));
+			string package = Path.Combine(dir, "package");
+			Directory.CreateDirectory(package);
+			info.Columns.Add("appName");
+			info.Rows[0]["appName"] = "CommaKun3";
+			info.WriteXml(Path.Combine(package, "CustomSettingInfo.sssetting"), XmlWriteMode.WriteSchema);
+			Assert.False(importer.JudgeAppAndVersion(package));
+			Assert.StartsWith("ファイルを開けません。", importer.errorStr);
 		}
 	}
 }
