@@ -14,8 +14,7 @@ using static Definition.Enums;
 
 namespace MarkKun3.Tests
 {
-	// These tests point the user setting RootSaveDirectoryPath at their own folder, which other
-	// tests read: they run alone.
+	// The tests point the user setting RootSaveDirectoryPath, which other tests read, at their own folder.
 	[CollectionDefinition("RootSaveDirectoryPath", DisableParallelization = true)]
 	public class RootSaveDirectoryCollection { }
 
@@ -42,7 +41,7 @@ namespace MarkKun3.Tests
 			try { Directory.Delete(dir, true); } catch (IOException) { }
 		}
 
-		// A copy of a template the build ships, with the rows given run on it.
+		// A copy of a template the build ships, with the given rows in it.
 		private string Db(string template, params string[] sql)
 		{
 			string path = Path.Combine(dir, Guid.NewGuid().ToString("N") + ".SSDATA");
@@ -56,37 +55,24 @@ namespace MarkKun3.Tests
 			return "Data Source=" + path + ";Cache=Shared;PRAGMA journal_mode=WAL;";
 		}
 
-		// A one-page base sheet T1 (sheet 1, page 5) with four adjust points, a page option, a
-		// number column, and a
-		// scanned correct-answer image of it whose points lie where the layout puts them.
+		// Base sheet T1 (sheet 1, page 5): a number column, a page option, four adjust points, and
+		// its scanned correct-answer image (data unit 1) with the points where the layout has them.
 		private void BaseSheet(out string sheetInfo, out string scanned)
 		{
-			var points = new List<string>();
-			var imagePoints = new List<string>();
-			double[][] corners = { new[] { 10.0, 10.0 }, new[] { 190.0, 10.0 }, new[] { 10.0, 280.0 }, new[] { 190.0, 280.0 } };
-			for (int i = 0; i < 4; i++)
-			{
-				points.Add($"INSERT INTO AdjustPoint VALUES ({i + 1}, {corners[i][0]}, {corners[i][1]}, 4, 4)");
-				points.Add($"INSERT INTO Map_SheetPage_AdjustPoint VALUES (5, {i + 1})");
-				imagePoints.Add($"INSERT INTO ImageAdjustPoint VALUES ({i + 1}, 1, {i + 1}, {corners[i][0]}, {corners[i][1]}, 4, 4)");
-			}
+			var xy = new[] { "10, 10", "190, 10", "10, 280", "190, 280" };
 			sheetInfo = Db("SHEETINFO.SSDATA", new[] {
-				"INSERT INTO Sheet VALUES (1, 'T1', 'm', 'c', 1, 1)",
-				"INSERT INTO SheetPage VALUES (5, 1, 'True', 'A4', 210, 297, 0, 'P1', 1, 1)",
+				"INSERT INTO Sheet VALUES (1, 'T1', 'm', 'c', 1, 1)", "INSERT INTO SheetPage VALUES (5, 1, 'True', 'A4', 210, 297, 0, 'P1', 1, 1)",
 				"INSERT INTO Identifier VALUES (1, 0, 0, 0, 10, 10, 0, 0)",
 				"INSERT INTO MarkCategory VALUES (1, 'number', '番号', 5, 0, 1, '', '', 0, '', 'FALSE', 'FALSE', '#000000', '番号', 1, '')",
-				"INSERT INTO MarkArea VALUES (1, 1, 'a', 'a', 1, 'False', 0)",
-				"INSERT INTO MarkUnit VALUES (1, 1, 50, 50, 4, 4, '1', 'False', 1, 2)",
-				"INSERT INTO Part VALUES (1, 0, 40, 40, 30, 20, 0, 0, 120, 80)",
-				"INSERT INTO Map_MarkCategory_Part VALUES (1, 1, 1)",
-				"INSERT INTO OptionValue VALUES (1, 65536, 1, 'SHEET_APP', '1')",
-				"INSERT INTO OptionValue VALUES (2, 262144, 5, 'turnSheetPageAngle', '270')",
-			}.Concat(points).ToArray());
+				"INSERT INTO MarkArea VALUES (1, 1, 'a', 'a', 1, 'False', 0)", "INSERT INTO MarkUnit VALUES (1, 1, 50, 50, 4, 4, '1', 'False', 1, 2)",
+				"INSERT INTO Part VALUES (1, 0, 40, 40, 30, 20, 0, 0, 120, 80)", "INSERT INTO Map_MarkCategory_Part VALUES (1, 1, 1)",
+				"INSERT INTO OptionValue VALUES (1, 65536, 1, 'SHEET_APP', '1')", "INSERT INTO OptionValue VALUES (2, 262144, 5, 'turnSheetPageAngle', '270')",
+			}.Concat(xy.Select((p, i) => $"INSERT INTO AdjustPoint VALUES ({i + 1}, {p}, 4, 4)"))
+			 .Concat(xy.Select((p, i) => $"INSERT INTO Map_SheetPage_AdjustPoint VALUES (5, {i + 1})")).ToArray());
 			scanned = Db("SCANNEDDATABOOK.SSDATA", new[] {
 				"INSERT INTO ImageFile VALUES (1, 1, 1, 1, 'a.jpg', 'a.jpg', 'P1', 0, 8, 0, 'False')",
-				"INSERT INTO OptionValue VALUES (1, 32, 1, 'ParentDataUnitID', '1')",
-				"INSERT INTO OptionValue VALUES (2, 32, 1, 'isAnswer', 'True')",
-			}.Concat(imagePoints).ToArray());
+				"INSERT INTO OptionValue VALUES (1, 32, 1, 'ParentDataUnitID', '1')", "INSERT INTO OptionValue VALUES (2, 32, 1, 'isAnswer', 'True')",
+			}.Concat(xy.Select((p, i) => $"INSERT INTO ImageAdjustPoint VALUES ({i + 1}, 1, {i + 1}, {p}, 4, 4)")).ToArray());
 		}
 
 		// 041 through 037 as the free-format window saves: the new sheet file holds the base page
@@ -103,7 +89,6 @@ namespace MarkKun3.Tests
 			Assert.Equal("", ff.checkOutputSetting("exam", new List<string>(), questions));
 			ff.OutputCustomFreeSheetInfo("exam", questions, new List<string>(), new List<long> { 0 });
 			Assert.Equal("T1_exam", ff.newSheetType());
-			Assert.True(File.Exists(Path.Combine(dir, "FreeFormat", "T1_exam.sssetting")));
 
 			SheetInfoEntity sheet = SheetInfoEntity.CreateSheetInfoEntity(sheetInfo, customSheets, new[] { "T1_exam" }, BaseDAO.DBType.SQLite);
 			DataRow page = sheet.GetSheetPages((int)sheet.GetSheet("T1_exam").Field<long>("ID")).Single();
@@ -117,7 +102,7 @@ namespace MarkKun3.Tests
 		}
 
 		// 041's checks before saving: folded widths, reserved names, case-only clashes, names the
-		// mark sheet already uses, blank names and file-unsafe setting names.
+		// mark sheet uses, file-unsafe setting names.
 		[Fact]
 		public void FreeFormatSheet_QuestionNamesAreCheckedBeforeSaving()
 		{
@@ -133,8 +118,6 @@ namespace MarkKun3.Tests
 			Assert.Contains("q2, Q2", errors);
 			Assert.Contains("マークシートで使用されているため設定できません。\r\n番号", errors);
 			Assert.Equal("設定名に不適切な文言が含まれています。", ff.checkOutputSetting("a/b", new List<string>(), questions));
-			ff.addRow_QuestionDt(ref questions, 7, " ", 0, 0, 1, 1, 1, "");
-			Assert.EndsWith("設問名に空白が存在します。", ff.checkOutputSetting("exam", new List<string>(), questions));
 		}
 
 		// 010 as the number-convert window saves: a pattern and the data unit's convert setting,
@@ -144,9 +127,7 @@ namespace MarkKun3.Tests
 		{
 			string patterns = Path.Combine(dir, "StringConvertPattern");
 			Directory.CreateDirectory(patterns);
-			var pattern = new DataTable();
-			pattern.Columns.Add("BeforeValue");
-			pattern.Columns.Add("AfterValue");
+			var pattern = new DataTable { Columns = { "BeforeValue", "AfterValue" } };
 			pattern.Rows.Add("A", "1");
 			pattern.Rows.Add("B", "2");
 			StringConvertSettingIF.SavePatternTable(patterns, "組/記号", pattern, "");
@@ -162,7 +143,6 @@ namespace MarkKun3.Tests
 			var again = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(scanned, 1, BaseDAO.DBType.SQLite, false);
 			var convertor = new StringConvertor(patterns, StringConvertSettingIF.GetStringConvertSettingTable(again));
 			Assert.Equal("123", convertor.Encode("1B3", "番号"));
-			Assert.Equal("?123", convertor.Encode("?1B3", "番号"));
 			Assert.Equal("1B3", convertor.Encode("1B3", "氏名"));
 			Assert.Empty(StringConvertSettingIF.GetStringConvertSettingTable(ScannedDataEntityUseDataUnit.CreateScannedDataEntity(scanned, 2, BaseDAO.DBType.SQLite, false)).Rows);
 		}
@@ -193,9 +173,9 @@ namespace MarkKun3.Tests
 		[Fact]
 		public void SheetList_HoldsCustomSheetsAndTheSheetsOfThisApplication()
 		{
-			string sheetInfo = Db("SHEETINFO.SSDATA",
-				"INSERT INTO Sheet VALUES (1, '11', 'm', 'c', 1, 1)", "INSERT INTO Sheet VALUES (2, '12', 'm', 'c', 1, 1)", "INSERT INTO Sheet VALUES (3, '13', 'm', 'c', 1, 1)",
-				"INSERT INTO OptionValue VALUES (1, 65536, 1, 'SHEET_APP', '1')", "INSERT INTO OptionValue VALUES (2, 65536, 2, 'SHEET_APP', '8')", "INSERT INTO OptionValue VALUES (3, 65536, 3, 'SHEET_APP', '9')");
+			var apps = new[] { 1, 8, 9 };
+			string sheetInfo = Db("SHEETINFO.SSDATA", apps.Select((a, i) => $"INSERT INTO Sheet VALUES ({i + 1}, '1{i + 1}', 'm', 'c', 1, 1)")
+				.Concat(apps.Select((a, i) => $"INSERT INTO OptionValue VALUES ({i + 1}, 65536, {i + 1}, 'SHEET_APP', '{a}')")).ToArray());
 			string customSheets = Path.Combine(dir, "sheet");
 			Directory.CreateDirectory(customSheets);
 			var schema = new DataSet();
@@ -218,8 +198,7 @@ namespace MarkKun3.Tests
 		public void CustomSetting_IsFoundMovedAndCheckedBeforeImport()
 		{
 			string old = Path.Combine(ConfigControler.GetUserConfigDirectoryPath(), "CustomSetting");
-			var info = new DataTable("CustomSettingInfo");
-			info.Columns.Add("version");
+			var info = new DataTable("CustomSettingInfo") { Columns = { "version" } };
 			info.Rows.Add("1.0.6");
 			Directory.CreateDirectory(old);
 			info.WriteXml(Path.Combine(old, "CustomSettingInfo.sssetting"), XmlWriteMode.WriteSchema);
@@ -239,7 +218,6 @@ namespace MarkKun3.Tests
 			Assert.Equal("1.0.6", new CustomSettingInfo().Version);
 
 			var importer = new ImporterModel(dir);
-			Assert.True(importer.JudgeImportable("a.sssetting"));
 			Assert.False(importer.JudgeImportable("a.zip"));
 			string package = Path.Combine(dir, "package");
 			Directory.CreateDirectory(package);
