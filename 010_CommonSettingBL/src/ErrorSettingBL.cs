@@ -117,7 +117,7 @@ namespace CommonSettingBL
             var groupIDs = this.scannedDataEntity.GetKeyCorrectGroupIDs();
             foreach (var groupID in groupIDs)
             {
-                this.AddErrorSetting(groupID, Enums.ErrorJudgeType.duplicationError, isCheckError, Enums.TargetTable.group);
+                this.AddErrorSetting(groupID, Enums.ErrorJudgeType.duplicationError, isCheckError, Enums.TargetTable.correctGroup);
             }
         }
 
@@ -130,7 +130,7 @@ namespace CommonSettingBL
             var groupIDs = this.scannedDataEntity.GetKeyCorrectGroupIDs();
             if (groupIDs.Length != 0)
             {
-                var row = this.scannedDataEntity.GetMarkErrorDefinition(groupIDs.First(), Enums.TargetTable.group);
+                var row = this.scannedDataEntity.GetMarkErrorDefinition(groupIDs.First(), Enums.TargetTable.correctGroup);
                 if (row == null)
                 {
                     return false;

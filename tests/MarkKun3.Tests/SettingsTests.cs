@@ -147,6 +147,26 @@ namespace MarkKun3.Tests
 			Assert.Empty(StringConvertSettingIF.GetStringConvertSettingTable(ScannedDataEntityUseDataUnit.CreateScannedDataEntity(scanned, 2, BaseDAO.DBType.SQLite, false)).Rows);
 		}
 
+		// 010's error settings as the mark-error window sets them: mark checks stand on the group,
+		// the key's duplication check on its correct group, even where the two share an ID.
+		[Fact]
+		public void ErrorSetting_DuplicationStandsOnTheKeyCorrectGroup()
+		{
+			string scanned = Db("SCANNEDDATABOOK.SSDATA", "INSERT INTO ScannedDataPage (scannedDataPageID) VALUES (1)",
+				"INSERT INTO Groups (groupID, scannedDataPageID, correctGroupID, isKey) VALUES (1, 1, 1, 'True')", "INSERT INTO CorrectGroup (correctGroupID, isKey) VALUES (1, 'True')",
+				"INSERT INTO MarkCategory (markCategoryID, groupID, markGroupType) VALUES (1, 1, 0)",
+				"INSERT INTO OptionValue VALUES (1, 16, 1, 'ParentDataUnitID', '1')", "INSERT INTO OptionValue VALUES (2, 64, 1, 'ParentDataUnitID', '1')");
+			var entity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(scanned, 1, BaseDAO.DBType.SQLite);
+			var errors = new ErrorSettingIF(entity);
+			errors.SetNoMarkErrorSetting(true);
+			Assert.False(errors.GetDuplicationErrorSetting());
+			errors.SetDuplicationErrorSetting(true);
+			Assert.True(errors.GetDuplicationErrorSetting());
+			Assert.Equal((int)ErrorJudgeType.noMarkError, Convert.ToInt32(entity.GetMarkErrorDefinition(1, TargetTable.group)["checkError"]));
+			errors.SetDuplicationErrorSetting(false);
+			Assert.False(errors.GetDuplicationErrorSetting());
+		}
+
 		// 011 as the read-setting window saves: the ScanSnap mode "settings only", the error
 		// handling and the multi-image mode are stored and read back.
 		[Fact]
