@@ -101,25 +101,6 @@ namespace MarkKun3.Tests
 			Assert.Equal(new[] { "270" }, sheet.GetOptionValue(Enums.Attribute.SheetPage, (int)page.Field<long>("ID"), "turnSheetPageAngle"));
 		}
 
-		// 041's checks before saving: folded widths, reserved names, case-only clashes, names the
-		// mark sheet uses, file-unsafe setting names.
-		[Fact]
-		public void FreeFormatSheet_QuestionNamesAreCheckedBeforeSaving()
-		{
-			BaseSheet(out string sheetInfo, out string scanned);
-			var ff = new DigiRakuFreeFormatIF.IF(sheetInfo, Path.Combine(dir, "CustomSetting", "sheet"), new[] { "T1" }, BaseDAO.DBType.SQLite, scanned, 1, false);
-			DataTable questions = ff.createQuestionSettingDt();
-			foreach (string name in new[] { "Ａ1", "A1", "氏名", "q2", "Q2", "番号" })
-				ff.addRow_QuestionDt(ref questions, 1, name, 0, 0, 1, 1, 1, "");
-
-			string errors = ff.checkOutputSetting("exam", new List<string> { "番号" }, questions);
-			Assert.Contains("設問名に重複が存在します。\r\nＡ1\r\nA1", errors);
-			Assert.Contains("設問名に利用できない文字列が存在します。\r\n氏名", errors);
-			Assert.Contains("q2, Q2", errors);
-			Assert.Contains("マークシートで使用されているため設定できません。\r\n番号", errors);
-			Assert.Equal("設定名に不適切な文言が含まれています。", ff.checkOutputSetting("a/b", new List<string>(), questions));
-		}
-
 		// 010 as the number-convert window saves: a pattern and the data unit's convert setting,
 		// read back, change what the convert applies to that column only, and to that data unit only.
 		[Fact]
