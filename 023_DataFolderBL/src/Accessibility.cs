@@ -72,7 +72,7 @@ namespace DataFolderBL
                 } 
                 // 管理者用と採点者用が一致する場合
 
-                if (administratorLicense.AppEdition == Definition.License.Enums.AppEdition.Sub_Personal) {
+                if (administratorLicense.AppEdition == Definition.License.Enums.AppEdition.trial) {
 
                     if (entity.CheckContainsSubuser(license.LicenseCode)) {
 
@@ -89,8 +89,8 @@ namespace DataFolderBL
                         return AccessiblityEnum.subuserPcAccountMismatch;
 
                     }
-                    // Unlike the product variant, a non-Sub_Personal administrator here gives
-                    // productData, while a Sub_Personal one that does not list this license gives
+                    // Unlike the product variant, a non-trial administrator here gives
+                    // productData, while a trial one that does not list this license gives
                     // otherUserData.
                     return AccessiblityEnum.otherUserData;
 
@@ -183,7 +183,7 @@ namespace DataFolderBL
                 } 
                 // 管理者用と採点者用が一致する場合
 
-                if (administratorLicense.AppEdition == Definition.License.Enums.AppEdition.Sub_Personal) {
+                if (administratorLicense.AppEdition == Definition.License.Enums.AppEdition.trial) {
 
                     if (entity.CheckContainsSubuser(license.LicenseCode)) {
 

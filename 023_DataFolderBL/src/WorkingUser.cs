@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
-using Definition.Enums;
+using static Definition.Enums;
 using CommonXDAO;
-using Definition.Util;
-using Definition.SDAO;
 using Definition.License;
 using DigiRakuCore;
 using System.Windows.Forms;
@@ -378,11 +376,11 @@ namespace DataFolderBL
                     return "終了";
                 case WorkingState.waitingMainWindow:
                     return "メイン画面待機中";
-                case WorkingState.waitingMainWindow:
+                case WorkingState.scoring:
                     return "採点中";
-                case WorkingState.waitingMainWindow:
+                case WorkingState.sheetReading:
 					return "シート読み取り中";
-				case WorkingState.scoring:
+				case WorkingState.questionSetting:
                     return "正解配点設定中";
                 case WorkingState.offlineScoring:
                     return "オフライン採点中";

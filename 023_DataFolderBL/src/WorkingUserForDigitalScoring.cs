@@ -1,5 +1,5 @@
 using CommonXDAO;
-using Definition.DataFolderMaintenance;
+using static Definition.Enums;
 using Definition.License;
 using System;
 using System.Data;
@@ -18,7 +18,7 @@ namespace DataFolderBL
             {
                 // Convert.ToInt64 throws on a DBNull cell, so WORKINGSTATE and WORKINGDATAUNITID
                 // must be filled in every returned row.
-                return (DataFolderUserState)Convert.ToInt64(row["WORKINGSTATE"]) == DataFolderUserState.OfflineScoring &&
+                return (WorkingState)Convert.ToInt64(row["WORKINGSTATE"]) == WorkingState.offlineScoring &&
                 Convert.ToInt64(row["WORKINGDATAUNITID"]) == dataUnitID;
             });
         }
@@ -31,7 +31,7 @@ namespace DataFolderBL
         {
             return selectWorkingUser_PP(dao, dataFolderUserID).Any(row =>
             {
-                return (DataFolderUserState)Convert.ToInt64(row["WORKINGSTATE"]) == DataFolderUserState.OfflineScoring;
+                return (WorkingState)Convert.ToInt64(row["WORKINGSTATE"]) == WorkingState.offlineScoring;
             });
         }
 
@@ -39,7 +39,7 @@ namespace DataFolderBL
         {
             return selectWorkingUser_PP(dao, dataFolderUserID).Any(row =>
             {
-                return (DataFolderUserState)Convert.ToInt64(row["WORKINGSTATE"]) == DataFolderUserState.OfflineScoring &&
+                return (WorkingState)Convert.ToInt64(row["WORKINGSTATE"]) == WorkingState.offlineScoring &&
                 Convert.ToInt64(row["WORKINGDATAUNITID"]) == dataUnitID;
             });
         }
@@ -49,8 +49,8 @@ namespace DataFolderBL
             return selectWorkingUser(dao, userLicense).Any(row =>
             {
                 // WORKINGSTATE is read and cast twice; a row counts when it is either waiting for
-                // its daily scoring turn or in offline scoring, and it must also be on this unit.
-                return ((DataFolderUserState)Convert.ToInt64(row["WORKINGSTATE"]) == DataFolderUserState.DailyScoringWaitingForUserTurn || (DataFolderUserState)Convert.ToInt64(row["WORKINGSTATE"]) == DataFolderUserState.OfflineScoring) &&
+                // is scoring or in offline scoring, and it must also be on this unit.
+                return ((WorkingState)Convert.ToInt64(row["WORKINGSTATE"]) == WorkingState.scoring || (WorkingState)Convert.ToInt64(row["WORKINGSTATE"]) == WorkingState.offlineScoring) &&
                 Convert.ToInt64(row["WORKINGDATAUNITID"]) == dataUnitID;
             });
         }
@@ -59,7 +59,7 @@ namespace DataFolderBL
         {
             return selectWorkingUser_PP(dao, dataFolderUserID).Any(row =>
             {
-                return ((DataFolderUserState)Convert.ToInt64(row["WORKINGSTATE"]) == DataFolderUserState.DailyScoringWaitingForUserTurn || (DataFolderUserState)Convert.ToInt64(row["WORKINGSTATE"]) == DataFolderUserState.OfflineScoring) &&
+                return ((WorkingState)Convert.ToInt64(row["WORKINGSTATE"]) == WorkingState.scoring || (WorkingState)Convert.ToInt64(row["WORKINGSTATE"]) == WorkingState.offlineScoring) &&
                 Convert.ToInt64(row["WORKINGDATAUNITID"]) == dataUnitID;
             });
         }
@@ -69,7 +69,7 @@ namespace DataFolderBL
             // Only DailyScoringGraded rows whose WORKINGDATAUNITID matches are returned; an empty
             // array means no graded online user holds this unit.
             return selectOlineWorkingUser_PP(dao, userLicense).AsEnumerable().Where(r =>
-            (DataFolderUserState)Convert.ToInt64(r["WORKINGSTATE"]) == DataFolderUserState.DailyScoringGraded
+            (WorkingStateOnline)Convert.ToInt64(r["WORKINGSTATE"]) == WorkingStateOnline.onlineScoringGraded
             && Convert.ToInt64(r["WORKINGDATAUNITID"]) == dataUnitID).ToArray();
         }
 
@@ -80,7 +80,7 @@ namespace DataFolderBL
         public static DataRow[] CheckExistsOnlineScoringGradedWorkingUserForUserID_PP(ScannedDataDAO dao, License userLicense, long userID)
         {
             return selectOlineWorkingUser_PP(dao, userLicense).AsEnumerable().Where(r =>
-            (DataFolderUserState)Convert.ToInt64(r["WORKINGSTATE"]) == DataFolderUserState.DailyScoringGraded
+            (WorkingStateOnline)Convert.ToInt64(r["WORKINGSTATE"]) == WorkingStateOnline.onlineScoringGraded
             && Convert.ToInt64(r["DATAFOLDERUSERID"]) == userID).ToArray();
         }
 
@@ -91,7 +91,7 @@ namespace DataFolderBL
         public static DataRow[] CheckExistsOnlineScoringMerging_PP(ScannedDataDAO dao, License userLicense, long dataUnitID)
         {
             return selectOlineWorkingUser_PP(dao, userLicense).AsEnumerable().Where(r =>
-            (DataFolderUserState)Convert.ToInt64(r["WORKINGSTATE"]) == DataFolderUserState.DailyScoringMerging
+            (WorkingStateOnline)Convert.ToInt64(r["WORKINGSTATE"]) == WorkingStateOnline.onlineMerging
             && Convert.ToInt64(r["WORKINGDATAUNITID"]) == dataUnitID).ToArray();
         }
 
@@ -100,7 +100,7 @@ namespace DataFolderBL
         {
             return selectWorkingUser(dao, userLicense).Any(row =>
             {
-                return (DataFolderUserState)Convert.ToInt64(row["WORKINGSTATE"]) == DataFolderUserState.PreScorerSettingStart &&
+                return (WorkingState)Convert.ToInt64(row["WORKINGSTATE"]) == WorkingState.preScorerSetting &&
                 Convert.ToInt64(row["WORKINGDATAUNITID"]) == dataUnitID;
             });
         }
@@ -108,7 +108,7 @@ namespace DataFolderBL
         {
             return selectWorkingUser_PP(dao, dataFolderUserID).Any(row =>
             {
-                return (DataFolderUserState)Convert.ToInt64(row["WORKINGSTATE"]) == DataFolderUserState.PreScorerSettingStart &&
+                return (WorkingState)Convert.ToInt64(row["WORKINGSTATE"]) == WorkingState.preScorerSetting &&
                 Convert.ToInt64(row["WORKINGDATAUNITID"]) == dataUnitID;
             });
         }
@@ -122,7 +122,7 @@ namespace DataFolderBL
             // unit returns true.
             return selectWorkingUser_PP(dao, dataFolderUserID).Any(row =>
             {
-                return (DataFolderUserState)Convert.ToInt64(row["WORKINGSTATE"]) == DataFolderUserState.PreScorerSettingStart;
+                return (WorkingState)Convert.ToInt64(row["WORKINGSTATE"]) == WorkingState.preScorerSetting;
             });
         }
     }

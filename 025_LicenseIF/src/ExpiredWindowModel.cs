@@ -1,4 +1,5 @@
 using Definition.License;
+using License = Definition.License.License;
 using Definition.License.Enums;
 using System;
 using System.ComponentModel;
@@ -20,11 +21,11 @@ namespace LicenseIF
         {
             // Only trial and normal editions are expected here; any other edition throws, so
             // adding an edition requires extending both checks below.
-            if (License.GetLicense().AppEdition == AppEdition.TrialVersion)
+            if (License.GetLicense().AppEdition == AppEdition.trial)
             {
                 LabelMessage = "体験期間が終了しました。";
             }
-            else if (License.GetLicense().AppEdition == AppEdition.NormalVersion)
+            else if (License.GetLicense().AppEdition == AppEdition.product)
             {
                 LabelMessage = "有効期限が切れました。";
             }
@@ -35,29 +36,29 @@ namespace LicenseIF
 
             // The free button depends on edition, user type and, for the normal edition, the
             // configured display name; any edition/user pair not listed below throws.
-            if (License.GetLicense().AppEdition == AppEdition.TrialVersion && License.GetLicense().User == User.Undefined)
+            if (License.GetLicense().AppEdition == AppEdition.trial && License.GetLicense().User == User.main)
             {
                 BtnFreeVisiblity = Visibility.Visible;
             }
-            else if (License.GetLicense().AppEdition == AppEdition.TrialVersion && License.GetLicense().User == User.SubUser)
+            else if (License.GetLicense().AppEdition == AppEdition.trial && License.GetLicense().User == User.sub)
             {
                 BtnFreeVisiblity = Visibility.Collapsed;
             }
-            else if (License.GetLicense().AppEdition == AppEdition.NormalVersion &&
+            else if (License.GetLicense().AppEdition == AppEdition.product &&
                      Core.ConfigControler.GetAppConfigValue(
                          "ApplicationDisplayName", "") ==
                      "らく点マークくん3" &&
-                     License.GetLicense().User == User.Undefined)
+                     License.GetLicense().User == User.main)
             {
                 BtnFreeVisiblity = Visibility.Visible;
             }
-            else if (License.GetLicense().AppEdition == AppEdition.NormalVersion &&
-                     License.GetLicense().User == User.Undefined)
+            else if (License.GetLicense().AppEdition == AppEdition.product &&
+                     License.GetLicense().User == User.main)
             {
                 BtnFreeVisiblity = Visibility.Collapsed;
             }
-            else if (License.GetLicense().AppEdition == AppEdition.NormalVersion &&
-                     License.GetLicense().User == User.SubUser)
+            else if (License.GetLicense().AppEdition == AppEdition.product &&
+                     License.GetLicense().User == User.sub)
             {
                 BtnFreeVisiblity = Visibility.Collapsed;
             }

@@ -11,13 +11,13 @@ namespace LicenseIF
         {
             switch (application)
             {
-                case Application.CocorochanEnterprise:
+                case Application.cocorochan:
                     LicenseBL.LicenseKeySite.ShowWebSite_cocorochan();
                     break;
-                case Application.CourseEval:
+                case Application.jugyou:
                     LicenseBL.LicenseKeySite.ShowWebSite_courseeval();
                     break;
-                case Application.Election:
+                case Application.electionManagement:
                     LicenseBL.LicenseKeySite.ShowWebSite_election();
                     break;
                 default:

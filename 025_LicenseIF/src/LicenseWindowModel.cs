@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using DataFolderIF;
 using Definition.License;
+using License = Definition.License.License;
 using Definition.License.Enums;
 using System.Windows;
 using Core;
@@ -170,7 +171,7 @@ namespace LicenseIF
             else
             {
                 //サブユーザーの場合、新規データはつくれない
-                if (License.GetLicense().IsRegistedLicense && License.GetLicense().User == User.SubUser)
+                if (License.GetLicense().IsRegistedLicense && License.GetLicense().User == User.sub)
                 {
                     System.Windows.MessageBox.Show("サブユーザーは新規データを作成できません。" + Environment.NewLine + "データ保存先を変更してください。",
                         Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), System.Windows.MessageBoxButton.OK,
@@ -195,7 +196,7 @@ namespace LicenseIF
             }
             else
             {
-                if (License.GetLicense().IsRegistedLicense && License.GetLicense().User == User.SubUser)
+                if (License.GetLicense().IsRegistedLicense && License.GetLicense().User == User.sub)
                 {
                     if (System.Windows.MessageBox.Show(
                         "設定されたライセンスでアクセスできるデータが見つかりませんでした。" + Environment.NewLine +

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Definition.License;
+using License = Definition.License.License;
 
 namespace LicenseIF
 {

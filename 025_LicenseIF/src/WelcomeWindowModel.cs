@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using Core;
 using Definition.License;
+using License = Definition.License.License;
 
 namespace LicenseIF
 {

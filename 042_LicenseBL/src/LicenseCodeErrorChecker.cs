@@ -283,23 +283,23 @@ namespace LicenseBL
             switch (Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName" , ""))
             {
                 case "デジらく採点":
-                    return (code == Application.デジらく採点);
+                    return (code == Application.digiraku);
                 case "デジらく採点2":
-                    return (code == Application.デジらく採点);
+                    return (code == Application.digiraku);
                 case "デジらく採点2 普通紙対応版":
-                    return (code == Application.普通紙対応版);
+                    return (code == Application.digiraku_PP);
                 case "らく点マークくん3":
-                    return (code == Application.らく点マークくん3);
+                    return (code == Application.markkun3);
                 case "らく点マークくん3Lite":
-                    return (code == Application.らく点マークくん3Lite);
+                    return (code == Application.markkun3lite);
                 case "ストレスチェック実施ソフト":
-                    return (code == Application.ストレスチェック実施ソフト);
+                    return (code == Application.cocorochan);
                 case "授業アンケート実施ソフト":
-                    return (code == Application.授業アンケート実施ソフト);
+                    return (code == Application.jugyou);
                 case "選挙管理ソフト":
-                    return (code == Application.選挙支援ソフト);
+                    return (code == Application.electionManagement);
                 case "出席管理くん":
-                    return (code == Application.出席管理くん);
+                    return (code == Application.attendanceManagement);
                 default:
                     throw new System.NotImplementedException();
             }
@@ -374,7 +374,7 @@ namespace LicenseBL
 
             // ユーザー
             User code5 = (User)charMap.GetValue(licenseCode[4].ToString());
-            return code5 == User.一般ユーザー || code5 == User.特別ユーザー;
+            return code5 == User.sub || code5 == User.main;
         }
 
         /// <summary>
@@ -396,24 +396,24 @@ namespace LicenseBL
             {
                 switch (lisence.AppEdition)
                 {
-                    case AppEdition.病院用DX_20000:
+                    case AppEdition.product:
 
-                        return (code12 == AppEdition.病院用DX_20000);
+                        return (code12 == AppEdition.product);
                     
-                    case AppEdition.無限用:
-                    case AppEdition.病院用注射箋用30000:
+                    case AppEdition.free:
+                    case AppEdition.trial:
 
-                        if (code12 == AppEdition.病院用DX_20000 ||
-                            code12 == AppEdition.病院用注射箋用30000 ||
-                            code12 == AppEdition.上限なし)
+                        if (code12 == AppEdition.product ||
+                            code12 == AppEdition.trial ||
+                            code12 == AppEdition.multi)
                         {
                             return true;
                         }
-                        return code12 == AppEdition.上限あり;
+                        return code12 == AppEdition.single;
 
-                    case AppEdition.病院用用SX_5000:
-                    case AppEdition.病院用注射箋用_20000:
-                        return (code12 == AppEdition.病院用注射箋用_20000 || code12 == AppEdition.病院用用SX_5000);
+                    case AppEdition.highSchool:
+                    case AppEdition.university:
+                        return (code12 == AppEdition.university || code12 == AppEdition.highSchool);
 
                     default:                      
                         return false;
@@ -423,12 +423,12 @@ namespace LicenseBL
             {
                 switch (code12)
                 {
-                    case AppEdition.上限なし:
-                    case AppEdition.上限あり:
-                    case AppEdition.病院用注射箋用_20000:
-                    case AppEdition.病院用注射箋用30000:
-                    case AppEdition.病院用用SX_5000:
-                    case AppEdition.病院用DX_20000:
+                    case AppEdition.multi:
+                    case AppEdition.single:
+                    case AppEdition.university:
+                    case AppEdition.trial:
+                    case AppEdition.highSchool:
+                    case AppEdition.product:
                         return true;
 
                     default:

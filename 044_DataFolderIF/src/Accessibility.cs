@@ -7,6 +7,7 @@ using Core;
 using Definition;
 using DigiRakuCore;
 using Definition.License;
+using Enums = Definition.License.Enums;
 
 namespace DataFolderIF
 {
@@ -27,10 +28,10 @@ namespace DataFolderIF
 
             switch (enumValue)
             {
-                case DataFolderBL.Accessibility.AccessiblityEnum.可能:
+                case DataFolderBL.Accessibility.AccessiblityEnum.noAlert:
                     return true;
 
-                case DataFolderBL.Accessibility.AccessiblityEnum.アクセス不可_ユーザー異なる:
+                case DataFolderBL.Accessibility.AccessiblityEnum.otherUserData:
                     // Under a PP licence the takeover happens without asking; other licences must
                     // confirm with Yes, and No leaves the store unchanged and shows the alert.
                     if (License.GetLicense() is LicenseForPP ||
@@ -46,7 +47,7 @@ namespace DataFolderIF
                         return false;
                     }
 
-                case DataFolderBL.Accessibility.AccessiblityEnum.アクセス不可_PC異なる:
+                case DataFolderBL.Accessibility.AccessiblityEnum.mainuserPcAccountMismatch:
                     // Same rule as the different-user case: PP skips the confirmation, other
                     // licences must answer Yes before the owner is rewritten.
                     if (License.GetLicense() is LicenseForPP ||
@@ -82,14 +83,14 @@ namespace DataFolderIF
                     // The PP check is passed a fixed zero, so it does not depend on any particular
                     // licence code.
                     long dummy = 0;
-                    existsWorkingUser = WorkingUser.CheckExistsWorkingUser_PP(dao, dummy);
+                    existsWorkingUser = DataFolderBL.WorkingUser.CheckExistsWorkingUser_PP(dao, dummy);
                 }
                 else
                 {
                     // For other licences, the working-user check uses the current owner's licence
                     // code, read from the entity before it is overwritten.
                     string licenseCode = entity.GetAdministratorLicense().LicenseCode;
-                    existsWorkingUser = WorkingUser.CheckExistsWorkingUser(dao, licenseCode);
+                    existsWorkingUser = DataFolderBL.WorkingUser.CheckExistsWorkingUser(dao, licenseCode);
                 }
 
                 if (existsWorkingUser)
@@ -119,7 +120,7 @@ namespace DataFolderIF
             // DigiRakuPP?
             if (license is LicenseForPP)
             {
-                return DataFolderBL.Accessibility.AccessiblityEnum.可能;
+                return DataFolderBL.Accessibility.AccessiblityEnum.noAlert;
             }
             // 登録済みライセンス?
             else if (license.IsRegistedLicense)
@@ -129,37 +130,37 @@ namespace DataFolderIF
                 {
                     // Offline split-scoring data made under another licence is refused before any
                     // user, edition or expiry rule is checked.
-                    return DataFolderBL.Accessibility.AccessiblityEnum.アクセス不可_オフライン分散採点データPC異なる;
+                    return DataFolderBL.Accessibility.AccessiblityEnum.differentOfflineDistributedScoringUser;
                 }
-                else if (license.User == Enums.User.Main && license.AppEdition == Enums.AppEdition.Trial && license.IsExpiredLimitDate)
+                else if (license.User == Enums.User.main && license.AppEdition == Enums.AppEdition.trial && license.IsExpiredLimitDate)
                 {
                     return accessibility.CheckAccessible_Main_Trial_Expired();
                 }
-                else if (license.User == Enums.User.Main && license.AppEdition == Enums.AppEdition.Trial && !license.IsExpiredLimitDate)
+                else if (license.User == Enums.User.main && license.AppEdition == Enums.AppEdition.trial && !license.IsExpiredLimitDate)
                 {
                     return accessibility.CheckAccessible_Main_Trial_NoExpired();
                 }
-                else if (license.User == Enums.User.Main && license.AppEdition == Enums.AppEdition.Product && license.IsExpiredLimitDate)
+                else if (license.User == Enums.User.main && license.AppEdition == Enums.AppEdition.product && license.IsExpiredLimitDate)
                 {
                     return accessibility.CheckAccessible_Main_Product_Expired();
                 }
-                else if (license.User == Enums.User.Main && license.AppEdition == Enums.AppEdition.Product && !license.IsExpiredLimitDate)
+                else if (license.User == Enums.User.main && license.AppEdition == Enums.AppEdition.product && !license.IsExpiredLimitDate)
                 {
                     return accessibility.CheckAccessible_Main_Product_NoExpired();
                 }
-                else if (license.User == Enums.User.Sub && license.AppEdition == Enums.AppEdition.Trial && license.IsExpiredLimitDate)
+                else if (license.User == Enums.User.sub && license.AppEdition == Enums.AppEdition.trial && license.IsExpiredLimitDate)
                 {
                     return accessibility.CheckAccessible_Sub_Trial_Expired();
                 }
-                else if (license.User == Enums.User.Sub && license.AppEdition == Enums.AppEdition.Trial && !license.IsExpiredLimitDate)
+                else if (license.User == Enums.User.sub && license.AppEdition == Enums.AppEdition.trial && !license.IsExpiredLimitDate)
                 {
                     return accessibility.CheckAccessible_Sub_Trial_NoExpired();
                 }
-                else if (license.User == Enums.User.Sub && license.AppEdition == Enums.AppEdition.Product && license.IsExpiredLimitDate)
+                else if (license.User == Enums.User.sub && license.AppEdition == Enums.AppEdition.product && license.IsExpiredLimitDate)
                 {
                     return accessibility.CheckAccessible_Sub_Product_Expired();
                 }
-                else if (license.User == Enums.User.Sub && license.AppEdition == Enums.AppEdition.Product && !license.IsExpiredLimitDate)
+                else if (license.User == Enums.User.sub && license.AppEdition == Enums.AppEdition.product && !license.IsExpiredLimitDate)
                 {
                     return accessibility.CheckAccessible_Sub_Product_NoExpired();
                 }

@@ -54,7 +54,7 @@ namespace DataFolderIF
             else
             {
                 //存在しない場合は新規作成のチェック
-                if (License.GetLicense().IsRegistedLicense && License.GetLicense().User == Enums.User.Sub)
+                if (License.GetLicense().IsRegistedLicense && License.GetLicense().User == Definition.License.Enums.User.sub)
                 {
                     System.Windows.MessageBox.Show("サブユーザーは新規データを作成できません。" + "\r\nデータ保存先を変更してください。", ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     return true;

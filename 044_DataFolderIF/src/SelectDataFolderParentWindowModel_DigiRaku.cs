@@ -122,7 +122,7 @@ namespace DataFolderIF
         private bool selectableDataFolder(string dataFolderPath, out bool importOfflineDistributedScoringData)
         {
             importOfflineDistributedScoringData = false;
-            var dataFolder = new DataFolder(dataFolderPath);
+            var dataFolder = new DataFolderBL.DataFolder(dataFolderPath);
             // A folder that does not exist yet is always selectable.
             if(dataFolder.FolderExists)
             {
@@ -133,7 +133,7 @@ namespace DataFolderIF
                     var scanneddatabookConnectionString = $"Data Source={ databookPath };Cache=Shared;PRAGMA journal_mode=WAL;";
                     return Accessibility.CheckAccessible(DataFolderUserEntity.GetDataFolderUserEntity(scanneddatabookConnectionString, Core.BaseDAO.DBType.SQLite, false), scanneddatabookConnectionString);
                 }
-                else if(License.GetLicense().IsRegistedLicense && License.GetLicense().User == User.SubUser)
+                else if(License.GetLicense().IsRegistedLicense && License.GetLicense().User == User.sub)
                 {
                     MessageBox.Show("サブユーザーは新規データを作成できません。\r\nデータ保存先を変更してください。", ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     return false;

@@ -3,7 +3,7 @@ using CommonXDAO;
 using DataFolderBL;
 using DigiRakuCore;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.License;
 using System;
 using System.Collections.Generic;

@@ -8,7 +8,7 @@ using DataFolderBL;
 
 //----- ･ｰ･ｰ･ｰ ﾏ笳・ｧ ･､･ｰ･ｨ･ｳ･､FromDigitization ･ｪ･ｯ･ｦ･ｹ･鬣ｽ ･ｧ･・ｽ ･骭髦ｪ郢ｧ蜉ｱﾂ竏・ｽｦ ･ｰ･ｰ･ｰ -----
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using CommonXDAO;
 using System.Windows.Controls;
 using System.Windows.Forms;
@@ -465,7 +465,7 @@ namespace DataFolderIF
             }
             else
             {
-                if ((license.User == Definition.License.Enums.User.サブユーザー) && (onlineOrOffline != "オフライン"))
+                if ((license.User == Definition.License.Enums.User.sub) && (onlineOrOffline != "オフライン"))
                 {
                     result = true;
                 }

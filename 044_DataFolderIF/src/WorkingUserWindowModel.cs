@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Definition.License;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using System.ComponentModel;
 using DataFolderBL;
 using System.Windows.Controls;
