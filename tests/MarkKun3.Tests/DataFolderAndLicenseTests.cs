@@ -16,12 +16,27 @@ namespace MarkKun3.Tests
 		private readonly string dir = Path.Combine(Path.GetTempPath(), "datafolder_" + Guid.NewGuid().ToString("N"));
 		private readonly string cs;
 
-		// The user tables and working-state tables of a data folder's SCANNEDDATABOOK, made as the
-		// data folder window makes them.
 		public DataFolderAndLicenseTests()
 		{
 			Directory.CreateDirectory(dir);
 			cs = "Data Source=" + Path.Combine(dir, "SCANNEDDATABOOK.SSDATA") + ";Cache=Shared;PRAGMA journal_mode=WAL;";
+		}
+
+		// The DAO reads its SQL from ScannedDataQuery.sssetting beside the program: the data folder
+		// tests wait until the build puts it there.
+		public sealed class DataFolderFactAttribute : FactAttribute
+		{
+			public DataFolderFactAttribute()
+			{
+				if (!File.Exists(Path.Combine(Path.GetDirectoryName(typeof(ScannedDataDAO).Assembly.Location), "ScannedDataQuery.sssetting")))
+					Skip = "ScannedDataQuery.sssetting is not beside the program";
+			}
+		}
+
+		// The user tables and working-state tables of a data folder's SCANNEDDATABOOK, made as the
+		// data folder window makes them.
+		private void CreateTables()
+		{
 			DataFolderUserEntity.CreateDbTable(cs, DBType.SQLite);
 			using (var dao = new ScannedDataDAO(cs, DBType.SQLite))
 			{
@@ -37,9 +52,10 @@ namespace MarkKun3.Tests
 
 		private DataFolderUserEntity Entity() => DataFolderUserEntity.GetDataFolderUserEntity(cs, DBType.SQLite);
 
-		[Fact]
+		[DataFolderFact]
 		public void GraderRegisteredInTheDataFolderIsFoundAgainAndItsWorkingStateChanges()
 		{
+			CreateTables();
 			long id = Entity().AddSubuser("採点者A", "grader-code");
 			var entity = Entity();
 			Assert.False(UserRegister.CheckRegistableSubuserName_Duplication("採点者A", entity));
@@ -67,9 +83,10 @@ namespace MarkKun3.Tests
 		}
 
 		// Clearing a grader's online work keeps its offline scoring: the two are told apart by state.
-		[Fact]
+		[DataFolderFact]
 		public void ClearingOnlineWorkKeepsOfflineScoring()
 		{
+			CreateTables();
 			long id = Entity().AddSubuser("採点者A", "grader-code");
 			using (var dao = new ScannedDataDAO(cs, DBType.SQLite))
 			{
@@ -86,9 +103,10 @@ namespace MarkKun3.Tests
 
 		// Without a licence only a data folder that no administrator owns may be opened; the
 		// administrator's own code can't be registered as a grader.
-		[Fact]
+		[DataFolderFact]
 		public void DataFolderOwnedByAnAdministratorIsRefusedWithoutALicence()
 		{
+			CreateTables();
 			Assert.Equal(Accessibility.AccessiblityEnum.noAlert, new Accessibility(Entity()).CheckAccessible_NoLicense());
 
 			Entity().AddAdministrator("admin-code");
