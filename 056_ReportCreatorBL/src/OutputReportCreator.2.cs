@@ -8,9 +8,6 @@ using System.Windows.Forms;
 using CommonConfirmerBL;
 using Core;
 using DigitalScoring;
-using Google.Apis.Classroom.v1;
-using Google.Apis.Classroom.v1.Data;
-using Google.Apis.Util.Store;
 using GoogleApiCore;
 
 namespace ReportCreatorBL
@@ -169,7 +166,7 @@ namespace ReportCreatorBL
                             // point.
                             shioriDict.Add(tmpOutputFilePath, shiori);
 
-                            if (upTypeEnum == Definition.ReportUploadDefs.uploadTypeEnum.Classroom)
+                            if (upTypeEnum == Definition.ReportUploadDefs.uploadTypeEnum.googleClassroom)
                             {
                                 string userID = "";
 
@@ -244,7 +241,7 @@ namespace ReportCreatorBL
                                     });
                                 }
                             }
-                            else if (upTypeEnum == Definition.ReportUploadDefs.uploadTypeEnum.Teams)
+                            else if (upTypeEnum == Definition.ReportUploadDefs.uploadTypeEnum.microsoftTeams)
                             {
                                 //Teams向けアップロード
                                   // ****** 生徒側のフォルダにコピー ******

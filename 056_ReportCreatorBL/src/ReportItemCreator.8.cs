@@ -1,14 +1,9 @@
 using System;
 using System.Data;
-using JalveLor.StringCS;
 using Definition;
-using Definition.DataDetail;
+using QuestionSetting = Definition.QuestionSetting;
 using System.Collections.Generic;
-using Definition.NamelistAction;
-using Definition.ResultAction;
 using System.Linq;
-using StaticDefinition;
-using JalveLor.Json;
 
 namespace ReportCreatorBL
 {
