@@ -1,12 +1,12 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 
 namespace Core.Forms
 {
 	/// <summary>
-	/// A message box as a Windows Forms form: the text stands in a read-only box that scrolls, so
-	/// a long list (for example every row about to be deleted) stays readable. Buttons, icon and
-	/// default button are given as for MessageBox.Show.
+	/// A message box for long messages: the text sits in a scrolling read-only box, so a list of
+	/// many question names stays readable, with the usual buttons and icon below it.
 	/// </summary>
 	public class MessageForm : Form
 	{
@@ -18,94 +18,86 @@ namespace Core.Forms
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
 			this.ShowInTaskbar = false;
-			this.ClientSize = new Size(460, 240);
+			this.ClientSize = new Size(460, 260);
 
-			var iconBox = new PictureBox { Location = new Point(12, 12), Size = new Size(32, 32), SizeMode = PictureBoxSizeMode.CenterImage };
-			Icon systemIcon = getSystemIcon(icon);
+			PictureBox iconBox = new PictureBox { Location = new Point(12, 12), Size = new Size(32, 32) };
+			Icon systemIcon = GetSystemIcon(icon);
 			if (systemIcon != null)
 			{
 				iconBox.Image = systemIcon.ToBitmap();
 			}
-			var textBox = new TextBox
+
+			TextBox textBox = new TextBox
 			{
 				Location = new Point(56, 12),
-				Size = new Size(392, 176),
+				Size = new Size(392, 196),
 				Multiline = true,
 				ReadOnly = true,
 				ScrollBars = ScrollBars.Vertical,
 				BorderStyle = BorderStyle.None,
 				BackColor = this.BackColor,
 				TabStop = false,
-				Text = text,
+				Text = (text ?? "").Replace("\r\n", "\n").Replace("\n", Environment.NewLine),
 			};
-			this.Controls.Add(iconBox);
-			this.Controls.Add(textBox);
 
-			DialogResult[] results = getResults(buttons);
-			int right = this.ClientSize.Width - 12;
+			FlowLayoutPanel buttonPanel = new FlowLayoutPanel
+			{
+				FlowDirection = FlowDirection.RightToLeft,
+				Location = new Point(12, 218),
+				Size = new Size(436, 32),
+			};
+			DialogResult[] results = GetResults(buttons);
 			Button[] buttonControls = new Button[results.Length];
+			// Added right to left, so the last result goes in first.
 			for (int i = results.Length - 1; i >= 0; i--)
 			{
-				var button = new Button { Text = getButtonText(results[i]), DialogResult = results[i], Size = new Size(88, 26) };
-				button.Location = new Point(right - button.Width, this.ClientSize.Height - button.Height - 12);
-				right -= button.Width + 8;
-				buttonControls[i] = button;
-				this.Controls.Add(button);
+				buttonControls[i] = new Button { Text = GetButtonText(results[i]), DialogResult = results[i], Width = 88 };
+				buttonPanel.Controls.Add(buttonControls[i]);
 			}
 
-			// The default button gets the focus and Enter; Esc answers like closing the box
-			// (Cancel or No when the box has one, otherwise its only button).
 			int defaultIndex = defaultButton == MessageBoxDefaultButton.Button3 ? 2 : defaultButton == MessageBoxDefaultButton.Button2 ? 1 : 0;
-			if (defaultIndex >= buttonControls.Length)
-			{
-				defaultIndex = 0;
-			}
+			if (defaultIndex >= buttonControls.Length) defaultIndex = 0;
 			this.AcceptButton = buttonControls[defaultIndex];
 			this.ActiveControl = buttonControls[defaultIndex];
+			// Closing the window answers Cancel or No when the box offers one, as MessageBox does.
 			foreach (Button button in buttonControls)
 			{
-				if (button.DialogResult == DialogResult.Cancel || (button.DialogResult == DialogResult.No && buttons == MessageBoxButtons.YesNo))
+				if (button.DialogResult == DialogResult.Cancel || (button.DialogResult == DialogResult.No && this.CancelButton == null))
 				{
 					this.CancelButton = button;
 				}
 			}
-			if (buttonControls.Length == 1)
-			{
-				this.CancelButton = buttonControls[0];
-			}
+
+			this.Controls.Add(iconBox);
+			this.Controls.Add(textBox);
+			this.Controls.Add(buttonPanel);
 		}
 
 		/// <summary>
-		/// Shows the message modally and returns the button the user pressed.
+		/// Shows the message modally and returns the button the user chose.
 		/// </summary>
 		public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton)
 		{
-			using (var form = new MessageForm(text, caption, buttons, icon, defaultButton))
+			using (MessageForm form = new MessageForm(text, caption, buttons, icon, defaultButton))
 			{
 				return form.ShowDialog();
 			}
 		}
 
-		private static DialogResult[] getResults(MessageBoxButtons buttons)
+		private static DialogResult[] GetResults(MessageBoxButtons buttons)
 		{
 			switch (buttons)
 			{
-				case MessageBoxButtons.OKCancel:
-					return new[] { DialogResult.OK, DialogResult.Cancel };
-				case MessageBoxButtons.AbortRetryIgnore:
-					return new[] { DialogResult.Abort, DialogResult.Retry, DialogResult.Ignore };
-				case MessageBoxButtons.YesNoCancel:
-					return new[] { DialogResult.Yes, DialogResult.No, DialogResult.Cancel };
-				case MessageBoxButtons.YesNo:
-					return new[] { DialogResult.Yes, DialogResult.No };
-				case MessageBoxButtons.RetryCancel:
-					return new[] { DialogResult.Retry, DialogResult.Cancel };
-				default:
-					return new[] { DialogResult.OK };
+				case MessageBoxButtons.OKCancel: return new[] { DialogResult.OK, DialogResult.Cancel };
+				case MessageBoxButtons.AbortRetryIgnore: return new[] { DialogResult.Abort, DialogResult.Retry, DialogResult.Ignore };
+				case MessageBoxButtons.YesNoCancel: return new[] { DialogResult.Yes, DialogResult.No, DialogResult.Cancel };
+				case MessageBoxButtons.YesNo: return new[] { DialogResult.Yes, DialogResult.No };
+				case MessageBoxButtons.RetryCancel: return new[] { DialogResult.Retry, DialogResult.Cancel };
+				default: return new[] { DialogResult.OK };
 			}
 		}
 
-		private static string getButtonText(DialogResult result)
+		private static string GetButtonText(DialogResult result)
 		{
 			switch (result)
 			{
@@ -119,7 +111,7 @@ namespace Core.Forms
 			}
 		}
 
-		private static Icon getSystemIcon(MessageBoxIcon icon)
+		private static Icon GetSystemIcon(MessageBoxIcon icon)
 		{
 			switch (icon)
 			{
