@@ -16,27 +16,12 @@ namespace MarkKun3.Tests
 		private readonly string dir = Path.Combine(Path.GetTempPath(), "datafolder_" + Guid.NewGuid().ToString("N"));
 		private readonly string cs;
 
+		// The user tables and working-state tables of a data folder's SCANNEDDATABOOK, made as the
+		// data folder window makes them.
 		public DataFolderAndLicenseTests()
 		{
 			Directory.CreateDirectory(dir);
 			cs = "Data Source=" + Path.Combine(dir, "SCANNEDDATABOOK.SSDATA") + ";Cache=Shared;PRAGMA journal_mode=WAL;";
-		}
-
-		// The DAO reads its SQL from ScannedDataQuery.sssetting beside the program: the data folder
-		// tests wait until the build puts it there.
-		public sealed class DataFolderFactAttribute : FactAttribute
-		{
-			public DataFolderFactAttribute()
-			{
-				if (!File.Exists(Path.Combine(Path.GetDirectoryName(typeof(ScannedDataDAO).Assembly.Location), "ScannedDataQuery.sssetting")))
-					Skip = "ScannedDataQuery.sssetting is not beside the program";
-			}
-		}
-
-		// The user tables and working-state tables of a data folder's SCANNEDDATABOOK, made as the
-		// data folder window makes them.
-		private void CreateTables()
-		{
 			DataFolderUserEntity.CreateDbTable(cs, DBType.SQLite);
 			using (var dao = new ScannedDataDAO(cs, DBType.SQLite))
 			{
@@ -52,10 +37,9 @@ namespace MarkKun3.Tests
 
 		private DataFolderUserEntity Entity() => DataFolderUserEntity.GetDataFolderUserEntity(cs, DBType.SQLite);
 
-		[DataFolderFact]
+		[Fact]
 		public void GraderRegisteredInTheDataFolderIsFoundAgainAndItsWorkingStateChanges()
 		{
-			CreateTables();
 			long id = Entity().AddSubuser("採点者A", "grader-code");
 			var entity = Entity();
 			Assert.False(UserRegister.CheckRegistableSubuserName_Duplication("採点者A", entity));
@@ -83,10 +67,9 @@ namespace MarkKun3.Tests
 		}
 
 		// Clearing a grader's online work keeps its offline scoring: the two are told apart by state.
-		[DataFolderFact]
+		[Fact]
 		public void ClearingOnlineWorkKeepsOfflineScoring()
 		{
-			CreateTables();
 			long id = Entity().AddSubuser("採点者A", "grader-code");
 			using (var dao = new ScannedDataDAO(cs, DBType.SQLite))
 			{
@@ -103,10 +86,9 @@ namespace MarkKun3.Tests
 
 		// Without a licence only a data folder that no administrator owns may be opened; the
 		// administrator's own code can't be registered as a grader.
-		[DataFolderFact]
+		[Fact]
 		public void DataFolderOwnedByAnAdministratorIsRefusedWithoutALicence()
 		{
-			CreateTables();
 			Assert.Equal(Accessibility.AccessiblityEnum.noAlert, new Accessibility(Entity()).CheckAccessible_NoLicense());
 
 			Entity().AddAdministrator("admin-code");
@@ -114,6 +96,45 @@ namespace MarkKun3.Tests
 			Assert.Equal(Accessibility.AccessiblityEnum.ProductOrTrialData, new Accessibility(entity).CheckAccessible_NoLicense());
 			Assert.False(UserRegister.CheckRegistableLicenseCode_MatchAdministrator("admin-code", entity));
 			Assert.True(UserRegister.CheckRegistableLicenseCode_MatchAdministrator("grader-code", entity));
+		}
+
+		// The grader window checks a new grader through DataFolderIF.UserRegister: a bad licence code
+		// is refused with the name checks, and every failure is listed.
+		[Fact]
+		public void GraderWindowRefusesABadLicenceCodeAndListsEveryFault()
+		{
+			var entity = Entity();
+			entity.AddAdministrator("admin-code");
+			entity.AddSubuser("採点者A", "grader-code");
+			entity = Entity();
+
+			Assert.False(DataFolderIF.UserRegister.CheckRegistableSubuser("採点者B", "S6S6S6S6S6S6S", entity));
+			Assert.Equal("ライセンスコードが不正です。", DataFolderIF.UserRegister.GetRegistSubuserAlert("採点者B", "S6S6S6S6S6S6S", entity));
+			Assert.Equal("採点者名が入力されていません。\r\nライセンスコードが不正です。\r\n既に同一のライセンスコードが登録されています。",
+				DataFolderIF.UserRegister.GetRegistSubuserAlert("", "grader-code", entity));
+			string alert = DataFolderIF.UserRegister.GetRegistSubuserAlert("採点者A", "admin-code", entity);
+			Assert.StartsWith("既に同一の採点者名が登録されています。", alert);
+			Assert.EndsWith("データの管理者は採点者として登録できません。", alert);
+			Assert.True(DataFolderIF.UserRegister.CheckRegistableSubuser_PP("採点者B", entity));
+			Assert.StartsWith("採点者名には次の文字は使用できません。", DataFolderIF.UserRegister.GetRegistSubuserAlert_PP("採点者/B", entity));
+		}
+
+		// Working state through DataFolderIF: an unregistered licence writes none; a known user's
+		// online merge (as 015's merge of distributed scoring sets it) is found, then ended.
+		[Fact]
+		public void WorkingStateIsWrittenOnlyBehindTheLicenceAndAMergeIsFoundUntilItEnds()
+		{
+			long id = Entity().AddSubuser("採点者A", "grader-code");
+			var unregistered = new Definition.License.License("");
+			DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(cs, DBType.SQLite, unregistered, WorkingState.scoring, 7);
+			Assert.False(DataFolderIF.WorkingUserForDigitalScoring.CheckExistsScoringWorkingUser_PP(cs, DBType.SQLite, id, 7));
+
+			DataFolderIF.WorkingUserForDigitalScoring.UpdateOnlineSetUserIDWorkingState(cs, DBType.SQLite, id, WorkingStateOnline.onlineMerging, 7);
+			Assert.Single(DataFolderIF.WorkingUserForDigitalScoring.CheckExistsOnlineScoringMerging_PP(cs, DBType.SQLite, unregistered, 7));
+			Assert.Empty(DataFolderIF.WorkingUserForDigitalScoring.CheckExistsOnlineScoringMerging_PP(cs, DBType.SQLite, unregistered, 8));
+
+			DataFolderIF.WorkingUserForDigitalScoring.UpdateOnlineSetUserIDWorkingState(cs, DBType.SQLite, id, WorkingStateOnline.exit, 7);
+			Assert.Empty(DataFolderIF.WorkingUserForDigitalScoring.CheckExistsOnlineScoringMerging_PP(cs, DBType.SQLite, unregistered, 7));
 		}
 
 		[Theory]
