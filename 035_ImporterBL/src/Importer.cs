@@ -7,8 +7,7 @@ namespace ImporterBL
     using System.Text.RegularExpressions;
 
     using Definition;
-    using Definition.Enums;
-    using Definition.Extensions;
+    using static Definition.Enums;
     using Definition.License;
     using Definition.QuestionSetting;
 
@@ -295,7 +294,7 @@ namespace ImporterBL
                                                            , int endRow , SheetInfoEntity sheetInfoEntity , string sheetType , DataSet ds , int importAlertType
                                                            , bool isFrameLess , int readSheetCnt = 0 , bool isDisplayReadSheetNotGroup = false )
         {
-            DataTable markCatefotyDt = sheetInfoEntity.GetMarkCategoryAndDigitalScoringChoicesDt( sheetType , QuestionSettingEntity.GetDelimiter_Pipe() );
+            DataTable markCatefotyDt = sheetInfoEntity.GetMarkCategoryAndChoicesDt( sheetType , QuestionSettingEntity.GetDelimiter_Pipe() );
 
             DataTable dataDt = importEntity.GetFileContentsDt( importItemList , tableName , startRow , endRow );
 
@@ -507,8 +506,8 @@ namespace ImporterBL
                                     // cell with any of them is rejected.
                                     case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                                     case QuestionSettingEntity.ScoringTypeEnum.numMark:
-                                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
-                                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
+                                    case QuestionSettingEntity.ScoringTypeEnum.MatchPartialCorrectAnswers:
                                         isSpecialScoring = true;
                                         break;
                                 }
@@ -555,8 +554,8 @@ namespace ImporterBL
                             {
                                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                                 case QuestionSettingEntity.ScoringTypeEnum.numMark:
-                                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
-                                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
+                                case QuestionSettingEntity.ScoringTypeEnum.MatchPartialCorrectAnswers:
                                     isSpecialScoring = true;
                                     break;
                             }
@@ -598,7 +597,7 @@ namespace ImporterBL
         public static string GetAlertString_Questionnaire( ImportEntity importEntity , List<ImportEntity.ImportItem> importItemList , string tableName , int startRow , int endRow
                                                                  , SheetInfoEntity sheetInfoEntity , string sheetType , System.Data.DataSet ds , int importAlertType )
         {
-            DataTable markCatefotyDt = sheetInfoEntity.GetMarkCategoryAndDigitalScoringChoicesDt( sheetType , QuestionSettingEntity.GetDelimiter_Pipe() );
+            DataTable markCatefotyDt = sheetInfoEntity.GetMarkCategoryAndChoicesDt( sheetType , QuestionSettingEntity.GetDelimiter_Pipe() );
 
             DataTable dataDt = importEntity.GetFileContentsDt( importItemList , tableName , startRow , endRow );
 
@@ -766,31 +765,31 @@ namespace ImporterBL
                 // 記述式答案シートで複数回答を採点タイプ未入力で入力した場合に、複数回答として扱う（インポート用ビューにて、MarkGroupType = 016の場合に15を出力する修正をしたことに伴って追加した。マーク判定入力ファイルをテキストファイルで書き出した場合の文言にあわせておく）
                 if ( ( groupType & 16 ) == 16 )
                 {
-                    scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice;
+                    scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull;
                 }
             }
             //採点タイプ未選択で入力した場合
             else if ( scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.none &&
                       ( beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.normal ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.normal ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.normal ||
                         beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull ||
                         beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.pointAddition ||
                         beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.pointDeduction ||
                         beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.numMark ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers ||
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers ||
                         beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.repeat ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.repeat ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.repeat ||
-                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice ) )
+                        beforeScoringType == QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers ) )
             {
                 scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.judgeByUser;
 
                 // 記述式答案シートで複数回答を採点タイプ未入力で入力した場合に、複数回答として扱う（インポート用ビューにて、MarkGroupType = 016の場合に15を出力する修正をしたことに伴って追加した。マーク判定入力ファイルをテキストファイルで書き出した場合の文言にあわせておく）
                 if ( ( groupType & 16 ) == 16 )
                 {
-                    scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice;
+                    scoringTypeEnum = QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull;
                 }
             }
 
@@ -817,7 +816,7 @@ namespace ImporterBL
                     }
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://選択文（機械採点）
+                case QuestionSettingEntity.ScoringTypeEnum.normal://選択文（機械採点）
 
                     alertString = CheckScoreError( partialScore );
                     if ( alertString.Length > 0 )
@@ -830,8 +829,8 @@ namespace ImporterBL
                     }
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.normal://数値マーク択一（枠囲み）
-                case QuestionSettingEntity.ScoringTypeEnum.normal://数値マーク択一（外数字）
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial://数値マーク択一（枠囲み）
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution://数値マーク択一（外数字）
 
                     List<DataRow> rowList = GetTargetRowList( scoringTypeEnum , i , dt );
 
@@ -899,8 +898,7 @@ namespace ImporterBL
                     }
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice://数値マーク複数（枠囲み）
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice://数値マーク複数（枠囲み不要）
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartialCorrectAnswers://数値マーク複数（枠囲み）
 
                     rowList = GetTargetRowList( scoringTypeEnum , i , dt );
 
@@ -1035,7 +1033,7 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR:
 
                     rowList = GetTargetRowList( scoringTypeEnum , i , dt );
 
@@ -1207,7 +1205,8 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
 
                     if ( partialScore == "" )
                     {
@@ -1245,7 +1244,7 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
 
                     int scoreCount = 0;
 
@@ -1292,8 +1291,8 @@ namespace ImporterBL
                     }
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.repeat:
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
+                case QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers:
 
                     alertString = CheckScoreError( partialScore );
                     if ( alertString.Length > 0 )
@@ -1407,7 +1406,7 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR:
 
                     int groupScoreCount = 0;
 
@@ -1461,11 +1460,10 @@ namespace ImporterBL
                     break;
 
                 case QuestionSettingEntity.ScoringTypeEnum.none:
-                case QuestionSettingEntity.ScoringTypeEnum.numMark:
-                case QuestionSettingEntity.ScoringTypeEnum.numMark:
+                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
 
                     if ( partialScore == "" )
                     {
@@ -1499,7 +1497,7 @@ namespace ImporterBL
                     {
                         var correctType = CharacterRecognition.GetCharacterRecognitionType( correctAnswer );
                         //正解が取得のできなかったタイプの場合
-                        if ( correctType == CharacterRecognitionTypeEnum.EMPTY )
+                        if ( correctType == CharacterRecognitionTypeEnum.None )
                         {
                             return "正解は英数字、カタカナを入力してください。";
                         }
@@ -1729,7 +1727,7 @@ namespace ImporterBL
                     //正解欄が入力されているときは文字チェック
                     if ( correctAnswer.Trim() != "" )
                     {
-                        var correctType = CharacterRecognitionTypeEnum.EMPTY;
+                        var correctType = CharacterRecognitionTypeEnum.None;
                         //正解欄の値のタイプを取得
                         //ただし、カンマ区切りで値が入ってくることを前提にした処理
                         string[] resultCorrectTypeArr = correctAnswer.Split( ',' );
@@ -1739,13 +1737,13 @@ namespace ImporterBL
                             var localTypeResult = CharacterRecognition.GetCharacterRecognitionType( str );
 
                             //正解が取得のできなかったタイプの場合
-                            if ( localTypeResult == CharacterRecognitionTypeEnum.EMPTY )
+                            if ( localTypeResult == CharacterRecognitionTypeEnum.None )
                             {
                                 return "正解は英数字、カタカナを入力してください。";
                             }
 
                             //正解欄のタイプがすでに取得済みでこの際取得したタイプと異なっていた場合はエラー
-                            if ( correctType != CharacterRecognitionTypeEnum.EMPTY && localTypeResult != correctType )
+                            if ( correctType != CharacterRecognitionTypeEnum.None && localTypeResult != correctType )
                             {
                                 return "正解は同一の文字タイプを使用してください。";
                             }
@@ -1787,7 +1785,7 @@ namespace ImporterBL
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice://マークが（枠囲み不要）/部分点（内数）
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial://マークが（枠囲み不要）/部分点（内数）
 
                     rowList = GetTargetRowList( scoringTypeEnum , i , dt );
 
@@ -1812,7 +1810,7 @@ namespace ImporterBL
                             return "正解は設定できません。";
                     }
 
-                    CharacterRecognitionTypeEnum _beforeCortType = CharacterRecognitionTypeEnum.EMPTY;
+                    CharacterRecognitionTypeEnum _beforeCortType = CharacterRecognitionTypeEnum.None;
 
                     //正解欄が入力されているときは文字チェック
                     if ( correctAnswer.Trim() != "" )
@@ -1822,7 +1820,7 @@ namespace ImporterBL
                         _beforeCortType = correctType;
 
                         //正解が取得のできなかったタイプの場合
-                        if ( correctType == CharacterRecognitionTypeEnum.EMPTY )
+                        if ( correctType == CharacterRecognitionTypeEnum.None )
                         {
                             return "正解は英数字、カタカナを入力してください。";
                         }
@@ -1834,7 +1832,7 @@ namespace ImporterBL
                     // Only MultipleSelectionWithPointScore requires exactly two scores. The other
                     // two types accept any number, but each later one must still be below the
                     // first.
-                    if ( scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice )
+                    if ( scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial )
                     {
                         if ( rangePartialScoreArray.Length != 2 )
                         {
@@ -1922,7 +1920,7 @@ namespace ImporterBL
                             var correctType = CharacterRecognition.GetCharacterRecognitionType( correctAnswer );
 
                             //正解が取得のできなかったタイプの場合
-                            if ( correctType == CharacterRecognitionTypeEnum.EMPTY )
+                            if ( correctType == CharacterRecognitionTypeEnum.None )
                             {
                                 return "正解は英数字、カタカナを入力してください。";
                             }
@@ -1931,7 +1929,7 @@ namespace ImporterBL
                             // types must share the first row's character type. The mark variant
                             // has no such rule.
                             if ( ( scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.numMark
-                                || scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice )
+                                || scoringTypeEnum == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial )
                                 && 
                                 _beforeCortType != correctType )//2行め以降の正解タイプチェック
                             {
@@ -1985,11 +1983,11 @@ namespace ImporterBL
                 {
                     case QuestionSettingEntity.ScoringTypeEnum.none://未設定
                     case QuestionSettingEntity.ScoringTypeEnum.repeat:
-                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
                     case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
                     case QuestionSettingEntity.ScoringTypeEnum.pointDeduction:
                     case QuestionSettingEntity.ScoringTypeEnum.numMark:
-                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
                         IsExceptInTextField = true;
                         break;
                 }
@@ -2011,8 +2009,8 @@ namespace ImporterBL
                 {
                     case QuestionSettingEntity.ScoringTypeEnum.none://未設定
                     case QuestionSettingEntity.ScoringTypeEnum.repeat:
-                    case QuestionSettingEntity.ScoringTypeEnum.numMark:
-                    case QuestionSettingEntity.ScoringTypeEnum.numMark:
+                    case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                    case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
                         IsExceptInMarkField = true;
                         break;
                 }
@@ -2034,7 +2032,7 @@ namespace ImporterBL
                 {
                     case QuestionSettingEntity.ScoringTypeEnum.none://未設定
                     case QuestionSettingEntity.ScoringTypeEnum.repeat:
-                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                    case QuestionSettingEntity.ScoringTypeEnum.normal:
                         IsExceptInMarkField = true;
                         break;
                 }
@@ -2056,9 +2054,9 @@ namespace ImporterBL
                 switch ( scoringTypeEnum )
                 {
                     case QuestionSettingEntity.ScoringTypeEnum.numMark:
-                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
                     case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
                         IsExceptInMarkField = true;
                         break;
                 }
@@ -2085,10 +2083,11 @@ namespace ImporterBL
         {
             switch ( scoringType )
             {
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
-                case QuestionSettingEntity.ScoringTypeEnum.numMark:
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartialCorrectAnswers:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
 
                     List<DataRow> rowList = new List<DataRow>();
 
