@@ -1938,8 +1938,8 @@ namespace CommonReaderBL
         /// <returns></returns>
         public static bool CheckCanUseTwain(string connStringReadSetting, string connStringSheetInfo, string customSheetDirectoryPath, IEnumerable<string> sheetTypes)
         {
-            var readSettingEntity = ReadSettingEntity.CreateReadSettingEntity(connStringReadSetting, BaseDAO.DBType.Access);
-            var sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(connStringSheetInfo, customSheetDirectoryPath, sheetTypes, BaseDAO.DBType.Access);
+            var readSettingEntity = ReadSettingEntity.CreateReadSettingEntity(connStringReadSetting, BaseDAO.DBType.SQLite);
+            var sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(connStringSheetInfo, customSheetDirectoryPath, sheetTypes, BaseDAO.DBType.SQLite);
             return CheckCanUseTwain(readSettingEntity, sheetInfoEntity);
         }
 

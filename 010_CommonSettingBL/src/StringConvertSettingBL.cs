@@ -212,7 +212,7 @@ namespace CommonSettingBL
             DataTable stringConvertSettingTable;
             // Scanned data is always opened as an Access database here, whatever DB type is used
             // for sheet information.
-            using (ScannedDataDAO scannedDataDAO = new ScannedDataDAO(scannedDataConnectionString, Core.BaseDAO.DBType.Access, false))
+            using (ScannedDataDAO scannedDataDAO = new ScannedDataDAO(scannedDataConnectionString, Core.BaseDAO.DBType.SQLite, false))
             {
                 stringConvertSettingTable = scannedDataDAO.GetStringConvertSettingByParentDataUnitID(parentDataUnitID);
             }
@@ -241,7 +241,7 @@ namespace CommonSettingBL
         /// <param name="stringConvertSettingTable"></param>
         public static void SaveStringConvertSettingTable(long parentDataUnitID, string connStringScannedData, DataTable stringConvertSettingTable)
         {
-            using (ScannedDataDAO scannedDataDAO = new ScannedDataDAO(connStringScannedData, Core.BaseDAO.DBType.Access, false))
+            using (ScannedDataDAO scannedDataDAO = new ScannedDataDAO(connStringScannedData, Core.BaseDAO.DBType.SQLite, false))
             {
                 // An empty table means "clear the settings": existing rows for the unit are
                 // deleted instead of committing nothing.
@@ -265,7 +265,7 @@ namespace CommonSettingBL
         /// <returns></returns>
         public static bool CheckPatternUsed(string patternName, string connStringScannedData)
         {
-            using (ScannedDataDAO scannedDataDAO = new ScannedDataDAO(connStringScannedData, Core.BaseDAO.DBType.Access, false))
+            using (ScannedDataDAO scannedDataDAO = new ScannedDataDAO(connStringScannedData, Core.BaseDAO.DBType.SQLite, false))
             {
                 // The pattern counts as in use when at least one stored string convert setting
                 // refers to it by name.

@@ -418,7 +418,7 @@ namespace Definition
 			List<string> sqlScorer = new List<string>();
 
 			// 個別セル値の追加
-			using (ScannedDataDAO dao = new ScannedDataDAO(ConnectionString, BaseDAO.DBType.Access, false))
+			using (ScannedDataDAO dao = new ScannedDataDAO(ConnectionString, BaseDAO.DBType.SQLite, false))
 			{
 				dao.ConnectionOpen();
 				dao.BeginTransaction();
@@ -821,7 +821,7 @@ namespace Definition
 				dao.Dispose();
 			}
 
-			using (Question dao = new Question(questionSettingEntity.ConnectionString, BaseDAO.DBType.Access))
+			using (Question dao = new Question(questionSettingEntity.ConnectionString, BaseDAO.DBType.SQLite))
 			{
 				questionGrouoTable = dao.GetQUESTIONTABLEGROUPOWNER(questionSettingEntity.ParentID.ToString());
 			}

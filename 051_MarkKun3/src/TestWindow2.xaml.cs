@@ -344,7 +344,7 @@ namespace MarkKun3
             }
 
             //上のグローバルなければシートから取得
-            SheetInfoEntity sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(sheetInfoConnectionString, customSheetDirectoryPath, new List<string>() { cmbSheetType.SelectedValue.ToString() }, Core.BaseDAO.DBType.Access);
+            SheetInfoEntity sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(sheetInfoConnectionString, customSheetDirectoryPath, new List<string>() { cmbSheetType.SelectedValue.ToString() }, Core.BaseDAO.DBType.SQLite);
             DataTable dt = sheetInfoEntity.GetSheettypenameAndKeyTypeDt();
             // Only the first row is read. Key 1 gives number, keys 4 and 5 give
             // grade-class-number, and any other key leaves the radio buttons as they were.

@@ -35,10 +35,12 @@ INSERT INTO ReadSetting (readSettingID) VALUES (1);
 
 CREATE TABLE ImageFileExtension (
 	ID INTEGER PRIMARY KEY,
+	readSettingID INTEGER,
 	imageFileExtension TEXT
 );
 CREATE TABLE TargetFilesSortItem (
 	ID INTEGER PRIMARY KEY,
+	readSettingID INTEGER,
 	targetFilesSortItem INTEGER,
 	orderNumber INTEGER
 );
