@@ -35,6 +35,134 @@ namespace MarkKun3.Tests
 			using (var c = new SQLiteConnection(conn)) { c.Open(); using (var cmd = new SQLiteCommand(sql, c)) return (long)cmd.ExecuteScalar(); }
 		}
 
+		// ---- data units ----
+
+		// A unit as the program's windows make it: a key row with ID 0 and one option row per setting.
+		private static long AddUnit(ref DataunitEntity entity, long parentId, DataunitType type, string name, params string[] options)
+		{
+			DataSet ds = entity.GetDataunitDs(-1);
+			ds.Tables["DATAUNIT"].Rows.Add(0L, parentId, name, (long)type);
+			for (int i = 0; i < options.Length; i += 2) ds.Tables["DATAUNITOPTION"].Rows.Add(null, parentId, options[i], options[i + 1]);
+			DataunitIF.DataunitManager.AddDataunit(ds, ref entity);
+			return (long)ds.Tables["DATAUNIT"].Rows[0]["DATAUNITID"];
+		}
+
+		private static Dictionary<string, string> Options(DataunitEntity entity, long id) =>
+			entity.GetDataunitDs(id).Tables["DATAUNITOPTION"].AsEnumerable().ToDictionary(r => r["DATAUNITOPTIONNAME"].ToString(), r => r["DATAUNITOPTIONTYPE"].ToString());
+
+		// A folder, an exam in it and a test in the exam, made through the IF the windows call, are
+		// stored with new IDs, their types and their options, and read back by a new entity.
+		[Fact]
+		public void DataunitIF_MakesUnitsStoredWithTheirOptions()
+		{
+			string conn = NewDb();
+			var entity = new DataunitEntity(conn, DBType.SQLite);
+			long folder = AddUnit(ref entity, 0, DataunitType.type0, "2024年度");
+			long exam = AddUnit(ref entity, folder, DataunitType.type1, "前期中間", "numberType", "1", "number_digit", "4");
+			long test = AddUnit(ref entity, exam, DataunitType.type3, "数学", "sheetType", "SN-0401");
+
+			var stored = new DataunitEntity(conn, DBType.SQLite);
+			Assert.Equal(new long[] { 1, 2, 3 }, new[] { folder, exam, test });
+			Assert.Equal(new[] { "2024年度", "前期中間", "数学" }, new[] { folder, exam, test }.Select(stored.GetDataunitName));
+			Assert.Equal(new[] { DataunitType.type0, DataunitType.type1, DataunitType.type3 }, new[] { folder, exam, test }.Select(stored.GetDataunitType).ToArray());
+			Assert.Equal(new Dictionary<string, string> { ["numberType"] = "1", ["number_digit"] = "4" }, Options(stored, exam));
+			Assert.Equal("SN-0401", stored.GetOptionValue(test, "sheetType"));
+		}
+
+		// Moving a unit: the alert comes back and nothing moves when the target is the unit itself,
+		// one of its children or a test, or for a subject an exam with another number column;
+		// otherwise the new parent is stored. Removing a unit takes its children and their options
+		// with it.
+		[Fact]
+		public void DataunitIF_MovesOnlyWhereAllowedAndRemovesWithChildren()
+		{
+			string conn = NewDb();
+			var entity = new DataunitEntity(conn, DBType.SQLite);
+			long top = AddUnit(ref entity, 0, DataunitType.type_minus1, "top");
+			long folderA = AddUnit(ref entity, top, DataunitType.type0, "A");
+			long folderB = AddUnit(ref entity, top, DataunitType.type0, "B");
+			long test1 = AddUnit(ref entity, folderA, DataunitType.type3, "t1", "sheetType", "SN-0401");
+			long test2 = AddUnit(ref entity, folderB, DataunitType.type3, "t2", "sheetType", "SN-0401");
+
+			Assert.Equal("移動対象を正しく選択してください。", DataunitIF.DataunitManager.MoveDataunit(folderA, folderA, ref entity));
+			Assert.Equal("子/孫フォルダには移動できません。", DataunitIF.DataunitManager.MoveDataunit(folderA, test1, ref entity));
+			Assert.Equal("テストの下には配置できません。", DataunitIF.DataunitManager.MoveDataunit(test1, test2, ref entity));
+			Assert.Equal("", DataunitIF.DataunitManager.MoveDataunit(test1, folderB, ref entity));
+			Assert.Equal(new[] { test1, test2 }, new DataunitEntity(conn, DBType.SQLite).GetChildDataunitIdList(folderB));
+
+			// A subject moves only to an exam whose number column has the same form and digits.
+			// (A subject carries the number column of the exam it was made in.)
+			string[] digits4 = { "numberType", "1", "number_digit", "4" };
+			long exam4 = AddUnit(ref entity, top, DataunitType.type1, "e4", digits4);
+			long exam5 = AddUnit(ref entity, top, DataunitType.type1, "e5", "numberType", "1", "number_digit", "5");
+			long exam4b = AddUnit(ref entity, top, DataunitType.type1, "e4b", digits4);
+			long subject = AddUnit(ref entity, exam4, DataunitType.type2, "国語", digits4);
+			Assert.Equal("番号欄の形式・番号欄の桁数が異なる試験には移動できません。", DataunitIF.DataunitManager.MoveDataunit(subject, exam5, ref entity));
+			Assert.Equal("", DataunitIF.DataunitManager.MoveDataunit(subject, exam4b, ref entity));
+			Assert.Equal(exam4b, new DataunitEntity(conn, DBType.SQLite).GetParentDataunitID(subject));
+
+			DataunitIF.DataunitManager.RemoveDataunitById(folderB, ref entity);
+			var stored = new DataunitEntity(conn, DBType.SQLite);
+			Assert.Equal(new[] { top, folderA, exam4, exam5, exam4b, subject }, stored.KeyDt.AsEnumerable().Select(r => (long)r["DATAUNITID"]));
+			Assert.Empty(Options(stored, test1));
+			Assert.Equal(2, Options(stored, subject).Count);
+		}
+
+		// The number digits of a test may change while nothing stands on them: a test on its own
+		// not while it has a name list, a test in an exam whatever its own list (the exam's list is
+		// the one it uses), and neither once a sheet has been read for it.
+		[Fact]
+		public void DataunitIF_TestNumberChangeableUntilItsListOrReadSheetsStandOnIt()
+		{
+			string conn = NewDb();
+			var entity = new DataunitEntity(conn, DBType.SQLite);
+			long exam = AddUnit(ref entity, 0, DataunitType.type1, "前期中間");
+			long inExam = AddUnit(ref entity, exam, DataunitType.type3, "数学");
+			long alone = AddUnit(ref entity, 0, DataunitType.type3, "小テスト");
+			NewList(conn, inExam);
+			NewList(conn, alone);
+			Func<long, bool> changeable = id => DataunitIF.DataunitManager.ChangeableTestNumber(id, entity, conn, DBType.SQLite, conn, DBType.SQLite);
+
+			Assert.True(changeable(inExam));
+			Assert.False(changeable(alone));
+			Exec(conn, $"INSERT INTO ImageFile (imageFileOrderNumber) VALUES (1); INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES (32, 1, 'ParentDataUnitID', '{inExam}');");
+			Assert.False(changeable(inExam));
+		}
+
+		// Copying an exam: the copy stands beside the source under a new ID with the new name and
+		// dates, keeps its other settings but not its codes, and its tests and name lists are
+		// copied under new IDs; the source is left as it was.
+		[Fact]
+		public void CopierIF_CopiesAnExamWithItsSettingsTestsAndNamelistUnderNewIds()
+		{
+			string conn = NewDb();
+			var entity = new DataunitEntity(conn, DBType.SQLite);
+			long folder = AddUnit(ref entity, 0, DataunitType.type0, "2024年度");
+			long exam = AddUnit(ref entity, folder, DataunitType.type1, "前期中間", "numberType", "1", "number_digit", "4",
+				"startDate", "2024/05/01 00:00:00", "endDate", "2024/05/02 00:00:00", "qExamCode", "E1");
+			long test = AddUnit(ref entity, exam, DataunitType.type3, "数学", "sheetType", "SN-0401", "qCode", "Q1");
+			var names = NewList(conn, exam);
+			NamelistIF.NamelistManager.ImportNamelistFromFile(ImportRows("0001", "山田"), false, ref names);
+
+			DateTime start = new DateTime(2025, 5, 1), end = new DateTime(2025, 5, 2);
+			long copy = DataunitIF.CopierIF.CopyExam(ref entity, exam, "前期中間(コピー)", start, end, true, true, false, false,
+				conn, DBType.SQLite, conn, DBType.SQLite, false, Path.GetTempPath(), false);
+
+			var stored = new DataunitEntity(conn, DBType.SQLite);
+			Assert.NotEqual(exam, copy);
+			Assert.Equal(folder, stored.GetParentDataunitID(copy));
+			Assert.Equal("前期中間(コピー)", stored.GetDataunitName(copy));
+			Assert.Equal(new Dictionary<string, string> { ["numberType"] = "1", ["number_digit"] = "4", ["startDate"] = start.ToString(), ["endDate"] = end.ToString() },
+				Options(stored, copy));
+			long copiedTest = Assert.Single(stored.GetChildDataunitIdList(copy));
+			Assert.NotEqual(test, copiedTest);
+			Assert.Equal(new[] { "数学", "SN-0401" }, new[] { stored.GetDataunitName(copiedTest), stored.GetOptionValue(copiedTest, "sheetType") });
+			Assert.Equal("", stored.GetOptionValue(copiedTest, "qCode"));
+			Assert.Equal("山田", Assert.Single(new NamelistEntity(conn, copy, (DataTable)null, DBType.SQLite).DisplayNamelistDt.AsEnumerable())["氏名"]);
+			Assert.Equal("E1", stored.GetOptionValue(exam, "qExamCode"));
+			Assert.Equal(new[] { test }, stored.GetChildDataunitIdList(exam));
+		}
+
 		// ---- name lists ----
 
 		// The list the program builds for a test: a 4-digit key number and the name (at most 100).
@@ -107,7 +235,7 @@ namespace MarkKun3.Tests
 			NamelistBL.NamelistManager.AddNamelistProperty("部活", ref entity);
 			var withClub = Examinee("0002", "佐<藤");
 			withClub["部活"] = "<剣道>";
-			Assert.EndsWith("部活 : 使用不可の文字（ ( ) { } [ ] < > \" ' , / ; : ^ ~ = * + $ & % ! ? ¥ ）が使用されています",
+			Assert.Equal("以下の情報が不正です。" + Environment.NewLine + Environment.NewLine + "部活 : 使用不可の文字（ ( ) { } [ ] < > \" ' , / ; : ^ ~ = * + $ & % ! ? ¥ ）が使用されています",
 				NamelistBL.NamelistManager.GetAlert_RegistExaminee(0, withClub, entity));
 
 			Assert.Equal("以下の情報は既に登録されています。\n上書きしてもよろしいですか。\n\n番号：0001",
@@ -136,11 +264,11 @@ namespace MarkKun3.Tests
 
 			ScannedDataIF.ScannedDataRemover.RemoveScannedDataUseDataunit(conn, 5, DBType.SQLite, folder);
 
+			Func<long, long[]> rows = u => new[] { Count(conn, $"SELECT COUNT(*) FROM ScannedDataPage WHERE scannedDataPageID = {u}"),
+				Count(conn, $"SELECT COUNT(*) FROM ImageFile WHERE imageFileOrderNumber = {u}"), Count(conn, $"SELECT COUNT(*) FROM OptionValue WHERE optionValue = '{u}'") };
 			Assert.False(Directory.Exists(folder));
-			Assert.Equal(new long[] { 0, 0, 0 }, new[] { Count(conn, "SELECT COUNT(*) FROM ScannedDataPage WHERE scannedDataPageID = 5"),
-				Count(conn, "SELECT COUNT(*) FROM ImageFile WHERE imageFileOrderNumber = 5"), Count(conn, "SELECT COUNT(*) FROM OptionValue WHERE optionValue = '5'") });
-			Assert.Equal(new long[] { 1, 1, 2 }, new[] { Count(conn, "SELECT COUNT(*) FROM ScannedDataPage WHERE scannedDataPageID = 6"),
-				Count(conn, "SELECT COUNT(*) FROM ImageFile WHERE imageFileOrderNumber = 6"), Count(conn, "SELECT COUNT(*) FROM OptionValue WHERE optionValue = '6'") });
+			Assert.Equal(new long[] { 0, 0, 0 }, rows(5));
+			Assert.Equal(new long[] { 1, 1, 2 }, rows(6));
 		}
 	}
 }
