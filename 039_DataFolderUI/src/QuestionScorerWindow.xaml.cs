@@ -18,7 +18,7 @@ namespace DataFolderUI {
         private void btnAddRow_Click(object sender, RoutedEventArgs e) {
             RowDefinition rDefinition = new RowDefinition();
             this.scorerGrid.RowDefinitions.Add(rDefinition);
-            UcQuestionScorer qs = new UcQuestionScorer();
+            DigiRakuUI.UcSetQuestionScorerAssign qs = new DigiRakuUI.UcSetQuestionScorerAssign();
             // The new row control goes in at child index Count-1, which matches the new row index
             // only while the grid holds one child per row.
             this.scorerGrid.Children.Insert(this.scorerGrid.RowDefinitions.Count - 1, qs);

@@ -1,5 +1,5 @@
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using System;
 using System.ComponentModel;
 using System.Data;
