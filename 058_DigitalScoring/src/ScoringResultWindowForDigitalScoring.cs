@@ -519,7 +519,7 @@ namespace DigitalScoring
             // text while displayDt is overwritten with numbers.
             this.displayDt2 = this.displayDt.Copy();
             // Remembers the scoring type of the last question handled by the classified and
-            // related branches. The Excel記述 case reads it, so question order in questionNamelist
+            // related branches. The repeat case reads it, so question order in questionNamelist
             // matters.
             QuestionSettingEntity.ScoringTypeEnum scoringType = QuestionSettingEntity.ScoringTypeEnum.none;
 
@@ -538,7 +538,7 @@ namespace DigitalScoring
                     switch (scoringType2)
                     {
                         case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_PluralMarkChoice:
                             {
                                 // Uses only the first comma-separated allocation. For "5,3" the
                                 // correct score is 5. An empty score string makes decimal.Parse
@@ -581,7 +581,7 @@ namespace DigitalScoring
                                 break;
                             }
 
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                        case QuestionSettingEntity.ScoringTypeEnum.group:
                             {
                                 List<DataSet> questionSettingDsList = new QuestionSettingDsListGetter().GetQuestionSettingDsList(settingDt, entity.GetQuestionCategoryNameList());
                                 DataSet scoreCalcEntity = null;
@@ -632,8 +632,8 @@ namespace DigitalScoring
                                 break;
                             }
 
-                        case QuestionSettingEntity.ScoringTypeEnum.Skip:
-                        case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
                             {
                                 List<DataSet> questionSettingDsList = new QuestionSettingDsListGetter().GetQuestionSettingDsList(settingDt, entity.GetQuestionCategoryNameList());
                                 DataSet scoreCalcEntity = null;
@@ -693,11 +693,11 @@ namespace DigitalScoring
                                 scoringType = scoringType2;
                                 break;
                             }
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                        case QuestionSettingEntity.ScoringTypeEnum.repeat:
                             {
                                 //採点結果と同じような最小押しバッグ得点を表示するための処理
-                                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser
-                                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser)
+                                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring
+                                    || scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial)
                                 {
                                     List<DataSet> questionSettingDsList = new QuestionSettingDsListGetter().GetQuestionSettingDsList(settingDt, entity.GetQuestionCategoryNameList());
                                     DataSet scoreCalcEntity = null;
@@ -1368,8 +1368,8 @@ namespace DigitalScoring
             {
                 // C4th output needs a name list keyed by exactly three columns (grade, class,
                 // number). Any other count is refused.
-                long scannedDataPropertyTestID = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(this.testID, this.dataunitEntity, connStringScannedData);
-                CommonConfirmerBL.Namelist namelist = new CommonConfirmerBL.Namelist(this.connStringScannedData, scannedDataPropertyTestID);
+                long scannedDataPropertyTestID = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(this.testID, this.dataunitEntity, connStringScannedData, Core.BaseDAO.DBType.SQLite);
+                CommonConfirmerBL.Namelist namelist = new CommonConfirmerBL.Namelist(this.connStringScannedData, scannedDataPropertyTestID, Core.BaseDAO.DBType.SQLite);
 
                 //名簿属性名称条件文作成
                 //ここで分けるのは、読み込み対象元が年クラス番号以外ならエラーを表示させるため
@@ -1387,7 +1387,7 @@ namespace DigitalScoring
                 }
 
                 //分類が設定されていない場合はエラーとして弾く
-                QuestionSettingEntity questionSettingEntity = new QuestionSettingEntity(connStringScannedData, testID, this.sheetInfoEntity, this.sheetType);
+                QuestionSettingEntity questionSettingEntity = new QuestionSettingEntity(connStringScannedData, testID, this.sheetInfoEntity, this.sheetType, Core.BaseDAO.DBType.SQLite);
                 var result = questionSettingEntity.GetQuestionCategoryNameList();
                 // Only the first category is checked. It must have at least one question assigned.
                 if (result.Any())
@@ -2181,9 +2181,9 @@ namespace DigitalScoring
             bool existGrade = dt.Columns.Contains("年");
             bool existClass = dt.Columns.Contains("クラス");
 
-            long namelistParentID = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(this.testID, this.dataunitEntity, this.connStringScannedData);
+            long namelistParentID = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(this.testID, this.dataunitEntity, this.connStringScannedData, Core.BaseDAO.DBType.SQLite);
 
-            Definition.NamelistEntity baseNamelistEntity = new Definition.NamelistEntity(this.connStringScannedData, namelistParentID);
+            Definition.NamelistEntity baseNamelistEntity = new Definition.NamelistEntity(this.connStringScannedData, namelistParentID, (DataTable)null, Core.BaseDAO.DBType.SQLite);
 
             List<string> stringValueList = new List<string>();
             List<ddlItemGradeClassCheck> ddlItemList = new List<ddlItemGradeClassCheck>();
