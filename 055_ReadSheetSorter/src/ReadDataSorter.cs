@@ -365,13 +365,13 @@ namespace ReadSheetSorter
                 // the threshold row's ID becomes the target of the rows below it.
                 AddOptionValueRow(scannedDataEntity, ref optionValueTable, Definition.Enums.Attribute.ImageFile, newImageFileOrderNumber, "ParentDataUnitID", examID.ToString());
                 int newThresholdID = AddOptionValueRow(scannedDataEntity, ref optionValueTable, Definition.Enums.Attribute.ImageFile, newImageFileOrderNumber, "threshold", "");
-                AddOptionValueRow(scannedDataEntity, ref optionValueTable, Definition.Enums.Attribute.ImageFile, newThresholdID, "ParentDataUnitID", examID.ToString());
+                AddOptionValueRow(scannedDataEntity, ref optionValueTable, Definition.Enums.Attribute.OptionValue, newThresholdID, "ParentDataUnitID", examID.ToString());
 
                 var oldThreshold = scannedDataEntity.GetOptionValue(Definition.Enums.Attribute.ImageFile, imageFileOrderNumber, "threshold", scannedDataEntity.GetOptionValueFirst(Definition.Enums.Attribute.ImageFile, imageFileOrderNumber, "threshold"));
                 // The threshold value "2" is copied from the original image's threshold so the
                 // copy reads with the same setting.
-                int thresholdOptionValue = AddOptionValueRow(scannedDataEntity, ref optionValueTable, Definition.Enums.Attribute.ImageFile, newThresholdID, "2", scannedDataEntity.GetOptionValueFirst(Definition.Enums.Attribute.ImageFile, (int)(long)oldThreshold[0]["optionValueID"], "2"));
-                AddOptionValueRow(scannedDataEntity, ref optionValueTable, Definition.Enums.Attribute.ImageFile, thresholdOptionValue, "ParentDataUnitID", examID.ToString());
+                int thresholdOptionValue = AddOptionValueRow(scannedDataEntity, ref optionValueTable, Definition.Enums.Attribute.OptionValue, newThresholdID, "2", scannedDataEntity.GetOptionValueFirst(Definition.Enums.Attribute.OptionValue, (int)(long)oldThreshold[0]["optionValueID"], "2"));
+                AddOptionValueRow(scannedDataEntity, ref optionValueTable, Definition.Enums.Attribute.OptionValue, thresholdOptionValue, "ParentDataUnitID", examID.ToString());
 
 
 
@@ -593,14 +593,14 @@ namespace ReadSheetSorter
 
                 //optionValueRowの更新
                 DataRow[] oldThreshold = GetOptionValue(optionValueTable, Definition.Enums.Attribute.ImageFile, (int)oldID, "threshold", GetOptionValueFirst(optionValueTable, Definition.Enums.Attribute.ImageFile, (int)oldID, "threshold"));
-                GetOptionValue(optionValueTable, Definition.Enums.Attribute.ImageFile, (int)(long)oldThreshold[0]["optionValueID"], "ParentDataUnitID", GetOptionValueFirst(optionValueTable, Definition.Enums.Attribute.ImageFile, (int)(long)oldThreshold[0]["optionValueID"], "ParentDataUnitID"));
-                DataRow[] thresHoldOptionValues = GetOptionValue(optionValueTable, Definition.Enums.Attribute.ImageFile, (int)(long)oldThreshold[0]["optionValueID"], "2", GetOptionValueFirst(optionValueTable, Definition.Enums.Attribute.ImageFile, (int)(long)oldThreshold[0]["optionValueID"], "2"));
+                GetOptionValue(optionValueTable, Definition.Enums.Attribute.OptionValue, (int)(long)oldThreshold[0]["optionValueID"], "ParentDataUnitID", GetOptionValueFirst(optionValueTable, Definition.Enums.Attribute.OptionValue, (int)(long)oldThreshold[0]["optionValueID"], "ParentDataUnitID"));
+                DataRow[] thresHoldOptionValues = GetOptionValue(optionValueTable, Definition.Enums.Attribute.OptionValue, (int)(long)oldThreshold[0]["optionValueID"], "2", GetOptionValueFirst(optionValueTable, Definition.Enums.Attribute.OptionValue, (int)(long)oldThreshold[0]["optionValueID"], "2"));
 
                 // The image and both threshold rows are re-parented to the destination unit so its
                 // settings follow the image.
                 SetOptionValue(optionValueTable, Definition.Enums.Attribute.ImageFile, (int)oldID, "ParentDataUnitID", destID.ToString());
-                SetOptionValue(optionValueTable, Definition.Enums.Attribute.ImageFile, (int)(long)oldThreshold[0]["optionValueID"], "ParentDataUnitID", destID.ToString());
-                SetOptionValue(optionValueTable, Definition.Enums.Attribute.ImageFile, (int)(long)thresHoldOptionValues[0]["optionValueID"], "ParentDataUnitID", destID.ToString());
+                SetOptionValue(optionValueTable, Definition.Enums.Attribute.OptionValue, (int)(long)oldThreshold[0]["optionValueID"], "ParentDataUnitID", destID.ToString());
+                SetOptionValue(optionValueTable, Definition.Enums.Attribute.OptionValue, (int)(long)thresHoldOptionValues[0]["optionValueID"], "ParentDataUnitID", destID.ToString());
 
 
                 string fromPath = Path.Combine(Path.Combine(ReadDataSorter.GetCurrentSaveDirectoryPath(sourceID), "Image"), imageFileRow.Field<string>("fileName"));
