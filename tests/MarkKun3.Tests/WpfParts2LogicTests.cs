@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using Core;
+using Definition;
+using ReadSheetSorter;
+using Xunit;
+using DBType = Core.BaseDAO.DBType;
+
+namespace MarkKun3.Tests
+{
+	// 055, the read-data sorter: exam 1 with subject tests 2 (科目 "1") and 3 (科目 "2"), sheet type T1,
+	// one page per unit (page ID = unit ID) with a key column 番号 and a 科目 column. The exam holds
+	// sheet 1 (0101, subject 1, image a.jpg with its threshold rows) and sheet 2 (0102, subject 9);
+	// test 2 holds sheet 1 (0103, subject 1).
+	[Collection("RootSaveDirectoryPath")]
+	public class WpfParts2LogicTests : IDisposable
+	{
+		private readonly string dir = Path.Combine(Path.GetTempPath(), "sorter_" + Guid.NewGuid().ToString("N"));
+		private readonly string conn;
+		private readonly string oldRoot;
+		private readonly bool hadUserConfig = File.Exists(ConfigControler.GetUserConfigFilePath());
+
+		public WpfParts2LogicTests()
+		{
+			Directory.CreateDirectory(dir);
+			ConfigControler.CreateUserConfigFile();
+			oldRoot = ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", null);
+			ConfigControler.SetUserConfigValue("RootSaveDirectoryPath", dir);
+
+			string db = Path.Combine(dir, "SCANNEDDATABOOK.SSDATA");
+			File.Copy(Path.Combine(Path.GetDirectoryName(typeof(WpfParts2LogicTests).Assembly.Location), "Components", "SCANNEDDATABOOK.SSDATA"), db);
+			conn = "Data Source=" + db + ";Cache=Shared;PRAGMA journal_mode=WAL;";
+			var sql = new List<string> {
+				"INSERT INTO DATAUNIT VALUES (1, 0, '期末', 1, 0), (2, 1, '国語', 3, 0), (3, 1, '数学', 3, 0)",
+				"INSERT INTO DATAUNITOPTION (DATAUNITID, DATAUNITOPTIONNAME, DATAUNITOPTIONTYPE) VALUES (2, '科目', '1'), (2, 'sheetType', 'T1'), (3, '科目', '2'), (3, 'sheetType', 'T1')",
+				"INSERT INTO ImageFile VALUES (1, 1, 1, 1, 'a.jpg', 'a.jpg', 'P1', 0, 1, 0, 'True'), (2, 2, 1, 1, 'b.jpg', 'b.jpg', 'P1', 0, 1, 0, 'True'), (3, 1, 2, 1, 'c.jpg', 'c.jpg', 'P1', 0, 1, 0, 'True')",
+				"INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES (32, 1, 'ParentDataUnitID', '1'), (32, 2, 'ParentDataUnitID', '1'), (32, 3, 'ParentDataUnitID', '2')",
+				// image 1's threshold row (100) with its mark-unit value (102), each with its unit
+				"INSERT INTO OptionValue VALUES (100, 32, 1, 'threshold', ''), (101, 256, 100, 'ParentDataUnitID', '1'), (102, 256, 100, '2', '0.5'), (103, 256, 102, 'ParentDataUnitID', '1')",
+				"INSERT INTO ScannedDataCell VALUES (1, 11, '0101', 0), (1, 12, '1', 0), (2, 11, '0102', 0), (2, 12, '9', 0), (3, 21, '0103', 0), (3, 22, '1', 0)",
+			};
+			for (int p = 1; p <= 3; p++)
+			{
+				sql.Add($"INSERT INTO ScannedDataPage VALUES ({p}, 1, 'T1', 'P1', 1, 1, 210, 297, 0)");
+				sql.Add($"INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES (16, {p}, 'ParentDataUnitID', '{p}')");
+				sql.Add($"INSERT INTO Groups (groupID, scannedDataPageID, sheetID, displayName, markGroupType, readType, correctType, orderNumber, isKey) VALUES ({p}1, {p}, 1, '番号', 1, 0, 0, 1, 'True'), ({p}2, {p}, 1, '科目', 1, 0, 0, 2, 'False')");
+				sql.Add($"INSERT INTO MarkCategory (markCategoryID, groupID, sheetPageID, markCategoryName, displayName, readType, orderNumber, correctType, markGroupType) VALUES ({p}1, {p}1, 1, '番号', '番号', 0, 1, 0, 1), ({p}2, {p}2, 1, '科目', '科目', 0, 2, 0, 1)");
+			}
+			using (var c = new SQLiteConnection("Data Source=" + db + ";Pooling=False"))
+			{
+				c.Open();
+				foreach (string s in sql) using (var cmd = new SQLiteCommand(s, c)) cmd.ExecuteNonQuery();
+			}
+			Directory.CreateDirectory(ImageDir(1));
+			File.WriteAllText(Path.Combine(ImageDir(1), "a.jpg"), "a");
+		}
+
+		public void Dispose()
+		{
+			SQLiteConnection.ClearAllPools();
+			if (!hadUserConfig) File.Delete(ConfigControler.GetUserConfigFilePath());
+			else if (oldRoot != null) ConfigControler.SetUserConfigValue("RootSaveDirectoryPath", oldRoot);
+			try { Directory.Delete(dir, true); } catch (IOException) { }
+		}
+
+		private string ImageDir(long unit) => Path.Combine(dir, "CurrentData", unit.ToString(), "Image");
+
+		private static object[][] Rows(TestSort sort) => sort.displayDt.AsEnumerable().Select(r => r.ItemArray).ToArray();
+
+		// The sorter window's lists: per sheet type, the exam's sheets first, then each subject test's
+		// (named by its subject), each a row of the key item and subject with the sheet number last;
+		// the exam's images are found under its save folder.
+		[Fact]
+		public void SorterListsTheExamAndEachSubjectTestWithTheirSheets()
+		{
+			var sorter = new ReadDataSorter().GetReadSheetSorter(1, new DataunitEntity(conn, DBType.SQLite), conn);
+
+			Assert.Equal(new[] { "T1" }, sorter.sheetList);
+			Assert.Equal(0, sorter.GetSelectSheetTypeIndex());
+			List<TestSort> lists = sorter.sheetSortDictionary["T1"];
+			Assert.Equal(new[] { "期末", "1", "2" }, lists.Select(t => t.testName));
+			Assert.Equal(new[] { true, false, false }, lists.Select(t => t.isExam));
+			Assert.Equal(new[] { "", "1", "2" }, lists.Select(t => t.subjectMark));
+			Assert.Equal(new[] { "番号", "科目", "sheetOrderNumber" }, lists[0].displayDt.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+			Assert.Equal(new[] { new object[] { "0101", "1", 1L }, new object[] { "0102", "9", 2L } }, Rows(lists[0]));
+			Assert.Equal(new[] { new object[] { "0103", "1", 1L } }, Rows(lists[1]));
+			Assert.Empty(Rows(lists[2]));
+			Assert.Equal(new[] { Path.Combine(ImageDir(1), "a.jpg") }, lists[0].GetImageFileList(0));
+		}
+
+		// A move as the sorter window makes it: the sheet takes the destination's subject, leaves the
+		// exam for the test with its cells on the test's page, its image and threshold rows go to the
+		// test, and its image file moves to the test's folder.
+		[Fact]
+		public void MovedSheetLeavesTheExamForTheTestWithItsImageAndThreshold()
+		{
+			var units = new DataunitEntity(conn, DBType.SQLite);
+			var sorter = new ReadDataSorter().GetReadSheetSorter(1, units, conn);
+			TestSort src = sorter.sheetSortDictionary["T1"][0], dest = sorter.sheetSortDictionary["T1"][1];
+
+			DataTable optionTable = src.scannedDataEntity.GetOptionValueTable();
+			var images = src.scannedDataEntity.GetImageFileRows(1).Select(r => r.Field<long>("imageFileOrderNumber")).ToList();
+			src.scannedDataEntity.SetCellValue("科目", 1, dest.subjectMark);
+			Assert.True(sorter.ChangeReadData(images, 1, 2, src.scannedDataEntity, dest.scannedDataEntity, ref optionTable));
+			src.scannedDataEntity.UpdateDataBase();
+			src.scannedDataEntity.UpdateDataBaseOfDataTable(optionTable);
+
+			Assert.Equal(new[] { new object[] { "0102", "9", 2L } }, Rows(new TestSort(1, conn, units, new[] { "T1" })));
+			Assert.Equal(new[] { new object[] { "0103", "1", 1L }, new object[] { "0101", "1", 2L } }, Rows(new TestSort(2, conn, units, dest.stringConvertSettingTable, dest.testName)));
+			using (var c = new SQLiteConnection(conn))
+			{
+				c.Open();
+				using (var cmd = new SQLiteCommand("SELECT group_concat(optionValue) FROM (SELECT optionValue FROM OptionValue WHERE optionName = 'ParentDataUnitID' AND ((attribute = 32 AND targetID = 1) OR (attribute = 256 AND targetID IN (100, 102))) ORDER BY optionValueID)", c))
+					Assert.Equal("2,2,2", cmd.ExecuteScalar());
+			}
+			Assert.True(File.Exists(Path.Combine(ImageDir(2), "a.jpg")));
+			Assert.False(File.Exists(Path.Combine(ImageDir(1), "a.jpg")));
+		}
+	}
+}
