@@ -3,7 +3,7 @@ using System.Data;
 using System.Linq;
 using CommonReaderBL;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using System;
 
 namespace CommonReaderIF
