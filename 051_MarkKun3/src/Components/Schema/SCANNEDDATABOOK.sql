@@ -140,14 +140,14 @@ CREATE TABLE MapMarkCategoryPart (
 	orderNumber INTEGER,
 	PRIMARY KEY (markCategoryID, partID)
 );
+-- The adjust points found on an image: their centres only. The layout's AdjustPoint rows carry a
+-- size, and LocationAdjuster takes a row with width/height columns at its centre, so these have none.
 CREATE TABLE ImageAdjustPoint (
 	imageAdjustPointID INTEGER PRIMARY KEY,
 	imageFileOrderNumber INTEGER,
 	adjustPointID INTEGER,
 	X REAL,
-	Y REAL,
-	width REAL,
-	height REAL
+	Y REAL
 );
 CREATE TABLE ScannedDataCell (
 	imageFileOrderNumber INTEGER NOT NULL,
