@@ -156,15 +156,17 @@ CREATE TABLE ScannedDataCell (
 	cellState INTEGER,
 	PRIMARY KEY (imageFileOrderNumber, groupID)
 );
+-- The value read from each mark unit: the columns UnitValueCollection (014 Definition.cs) loads and saves.
 CREATE TABLE UnitValue (
-	ID INTEGER PRIMARY KEY,
-	imageFileOrderNumber INTEGER,
+	unitValueID INTEGER PRIMARY KEY,
 	markCategoryID INTEGER,
-	markAreaID INTEGER,
 	markUnitID INTEGER,
-	markValue REAL,
-	segValue REAL,
-	FindPeakFlag TEXT
+	imageFileOrderNumber INTEGER,
+	markAreaID INTEGER,
+	markAreaValueType INTEGER,
+	unitType INTEGER,
+	markValue TEXT,
+	judgeValue REAL
 );
 CREATE TABLE BarcodeValue (
 	barcodeValueID INTEGER PRIMARY KEY,
