@@ -448,8 +448,15 @@ namespace CommonReaderBL
                 }
                 saveDirectoryPath = IOPath.Combine(saveDirectoryPath, "Log");
                 OutputException.OutputExceptionFile(exceptionInThread, saveDirectoryPath, true);
-                ErrorMessageWindow.Show(readingForm, ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), "シート読み取りに失敗しました。", exceptionInThread.ToString());
+                ShowReadingError();
             }
+        }
+
+        // The error window is WPF: in its own method, ReadingStop itself names no WPF type (a runtime
+        // without WPF, such as Mono, then still runs the stop and fails only here).
+        private void ShowReadingError()
+        {
+            ErrorMessageWindow.Show(readingForm, ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), "シート読み取りに失敗しました。", exceptionInThread.ToString());
         }
 
         public bool CheckTaskRunning()
