@@ -22,7 +22,7 @@ namespace CommonReaderIF
         private List<string> FrameLessSheetRead;
 
         /// <summary>
-        /// Constructor without a parent data unit. All three databases default to PostgreSQL, and a
+        /// Constructor without a parent data unit. All three databases default to SQLite, and a
         /// readCountLimit of 0 is passed on unchanged. The trailing null fills ReadingManager's
         /// final parameter.
         /// </summary>
