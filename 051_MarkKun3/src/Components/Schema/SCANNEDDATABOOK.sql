@@ -140,14 +140,14 @@ CREATE TABLE MapMarkCategoryPart (
 	orderNumber INTEGER,
 	PRIMARY KEY (markCategoryID, partID)
 );
+-- The adjust points found on an image: their centres only. The layout's AdjustPoint rows carry a
+-- size, and LocationAdjuster takes a row with width/height columns at its centre, so these have none.
 CREATE TABLE ImageAdjustPoint (
 	imageAdjustPointID INTEGER PRIMARY KEY,
 	imageFileOrderNumber INTEGER,
 	adjustPointID INTEGER,
 	X REAL,
-	Y REAL,
-	width REAL,
-	height REAL
+	Y REAL
 );
 CREATE TABLE ScannedDataCell (
 	imageFileOrderNumber INTEGER NOT NULL,
@@ -156,15 +156,17 @@ CREATE TABLE ScannedDataCell (
 	cellState INTEGER,
 	PRIMARY KEY (imageFileOrderNumber, groupID)
 );
+-- The value read from each mark unit: the columns UnitValueCollection (014 Definition.cs) loads and saves.
 CREATE TABLE UnitValue (
-	ID INTEGER PRIMARY KEY,
-	imageFileOrderNumber INTEGER,
+	unitValueID INTEGER PRIMARY KEY,
 	markCategoryID INTEGER,
-	markAreaID INTEGER,
 	markUnitID INTEGER,
-	markValue REAL,
-	segValue REAL,
-	FindPeakFlag TEXT
+	imageFileOrderNumber INTEGER,
+	markAreaID INTEGER,
+	markAreaValueType INTEGER,
+	unitType INTEGER,
+	markValue TEXT,
+	judgeValue REAL
 );
 CREATE TABLE BarcodeValue (
 	barcodeValueID INTEGER PRIMARY KEY,
