@@ -52,6 +52,90 @@ namespace Definition
             }
         }
 
+        #region 提出物の取り込み（読取）
+
+        /// <summary>Folder the submissions of one download are written to (set before the download starts).</summary>
+        public string saveFileDirectory { get; set; }
+
+        /// <summary>Set by the downloader once every submission of the download has been written to saveFileDirectory.</summary>
+        public bool isCompleted_DownloadSheet { get; set; }
+
+        /// <summary>Names of the downloaded files the reader has taken from saveFileDirectory.</summary>
+        public List<string> isCompleteFileNameList { get; private set; } = new List<string>();
+
+        /// <summary>
+        /// Whether every image the download wrote has been taken in: no file is left in
+        /// saveFileDirectory that is not in isCompleteFileNameList.
+        /// </summary>
+        public bool isExistDownloadImage()
+        {
+            return getNotTakenFilePaths().Count == 0;
+        }
+
+        /// <summary>
+        /// Path of the next downloaded file not yet taken (by file name order), or "" when none is
+        /// there (yet).
+        /// </summary>
+        public string getDownloadFilePath_FromGetFiles()
+        {
+            List<string> filePaths = getNotTakenFilePaths();
+            return filePaths.Count > 0 ? filePaths[0] : "";
+        }
+
+        private List<string> getNotTakenFilePaths()
+        {
+            if (string.IsNullOrEmpty(saveFileDirectory) || !System.IO.Directory.Exists(saveFileDirectory))
+            {
+                return new List<string>();
+            }
+            return System.IO.Directory.GetFiles(saveFileDirectory)
+                .Where(path => !isCompleteFileNameList.Contains(System.IO.Path.GetFileName(path)))
+                .OrderBy(path => System.IO.Path.GetFileName(path), StringComparer.Ordinal)
+                .ToList();
+        }
+
+        /// <summary>
+        /// Records which scanned image a downloaded file became (-1: not matched to a sheet page).
+        /// A file with no DownLoadFile row yet gets one.
+        /// </summary>
+        public void setImageFielOrderNumber(int imageFileOrderNumber, string downloadFileName)
+        {
+            DataRow[] rows = this.DownloadDataTable.Rows.Cast<DataRow>()
+                .Where(row => row.RowState != DataRowState.Deleted && row["DOWNLOADFILENAME"].ToString() == downloadFileName).ToArray();
+            if (rows.Length == 0)
+            {
+                DataRow newRow = this.DownloadDataTable.NewRow();
+                newRow["DATAUNITID"] = this.ParentDataUnitID;
+                newRow["DOWNLOADFILENAME"] = downloadFileName;
+                this.DownloadDataTable.Rows.Add(newRow);
+                rows = new[] { newRow };
+            }
+            foreach (DataRow row in rows)
+            {
+                row["ImageFileOrderNumber"] = (long)imageFileOrderNumber;
+            }
+        }
+
+        /// <summary>
+        /// Writes the DownLoadFile rows added or changed while reading (their image numbers) to the
+        /// scanned-data file.
+        /// </summary>
+        public void insertImageFileRow()
+        {
+            if (this.DownloadDataTable.GetChanges() == null)
+            {
+                return;
+            }
+            using (var dao = new DownloadDAO(connectionString, dbType))
+            {
+                dao.ExecuteScalarTable(this.DownloadDataTable);
+                // Read back so rows just inserted carry the IDs the file gave them.
+                this.DownloadDataTable = dao.GetSelectTableDownloadFile(this.ParentDataUnitID);
+            }
+        }
+
+        #endregion
+
         public static DownloadDataEntity_GGLCLSRM CreateDownloadDataEntity(string connectionString, BaseDAO.DBType dbType, long parentDataUnitID)
         {
             return new DownloadDataEntity_GGLCLSRM(connectionString, dbType, parentDataUnitID);

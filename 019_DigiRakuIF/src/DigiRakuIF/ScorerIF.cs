@@ -1,4 +1,5 @@
 using Definition;
+using QuestionSetting = Definition.QuestionSetting;
 using System.Collections.Generic;
 using System.Data;
 using Core;

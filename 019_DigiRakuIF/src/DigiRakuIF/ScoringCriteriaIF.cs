@@ -1,4 +1,5 @@
 using Definition;
+using QuestionSetting = Definition.QuestionSetting;
 using DigiRakuBL;
 using System.Data;
 

@@ -1,5 +1,6 @@
 using Core;
 using Definition;
+using QuestionSetting = Definition.QuestionSetting;
 using DigiRakuBL;
 using DigiRakuCore;
 using System;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Definition;
+using QuestionSetting = Definition.QuestionSetting;
 using DigiRakuBL;
 
 namespace DigitalScoring
