@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Data;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Core;
 
 namespace CommonSettingUI
@@ -72,7 +72,7 @@ namespace CommonSettingUI
             }
 
             if (scannedDataEntity.GetColumnNamesByMarkGroupType(
-                MarkGroupType.answer, MarkGroupType.answer).Count() > 0)
+                MarkGroupType.answer, MarkGroupType.digitalScoring).Count() > 0)
             {
                 ((ISetScannedDataEntity)ucMarkErrorSettingAnswer1).SetValueEntityToControl(scannedDataEntity, markErrorSettingEntity, sheetInfoEntity);
             }
@@ -176,7 +176,7 @@ namespace CommonSettingUI
                                         markErrorSettingEntity.SetBlankFreeField(columnName, columnNameForOriginal, true,"記述欄未入力エラー");
 
                                         break;
-                                    case CorrectType.textBox:
+                                    case CorrectType.checkBox:
                                         break;
                                     default:
                                         // Any correct type other than Correct or CorrectFree
@@ -297,7 +297,7 @@ namespace CommonSettingUI
                 this.ucMarkErrorSettingAnswer1.SetUseMultiMarkError(false);
 
                 // マーク数エラーチェック
-                if ((errorJudgeType & ErrorJudgeType.multiMarkError) == ErrorJudgeType.multiMarkError)
+                if ((errorJudgeType & ErrorJudgeType.markCountError) == ErrorJudgeType.markCountError)
                 {
                     this.ucMarkErrorSettingAnswer1.SetUseMarkCountError(true);         
                 }else

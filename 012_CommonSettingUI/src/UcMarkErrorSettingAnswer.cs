@@ -132,7 +132,7 @@ namespace CommonSettingUI
             Definition.MarkErrorDifinitionEntity markErrorDifinitionEntity = markErrorSettingEntity.markErrorDifinitionEntity;
             var columnNames = scannedDataEntity.GetColumnNamesByMarkGroupType(
               Definition.Enums.MarkGroupType.answer,
-              Definition.Enums.MarkGroupType.answer
+              Definition.Enums.MarkGroupType.digitalScoring
               );
 
             // With no answer columns nothing is changed, and answerErrorSettingTable stays null,
@@ -277,7 +277,7 @@ namespace CommonSettingUI
         {
             var columnNames = scannedDataEntity.GetColumnNamesByMarkGroupType(
               Definition.Enums.MarkGroupType.answer,
-              Definition.Enums.MarkGroupType.answer
+              Definition.Enums.MarkGroupType.digitalScoring
               );
 
             //エラー設定

@@ -1,6 +1,6 @@
 using CommonSettingIF;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -129,7 +129,7 @@ namespace CommonSettingUI
                                             MarkErrorSettingEntity markErrorSettingEntity,
                                             SheetInfoEntity sheetInfoEntity)
         {
-            IEnumerable<string> futureCourseDisplayNames = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.kana,
+            IEnumerable<string> futureCourseDisplayNames = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.number,
                                                                                                             MarkGroupType.none);
             IEnumerable<string> columnDisplayNames = scannedDataEntity.GetColumnDisplayNames(true);
             bool isGouhi = false;
@@ -478,7 +478,7 @@ namespace CommonSettingUI
                 }
             }
             // 不要な行もあるから、ControlからValueを取得できない。
-            IEnumerable<string> digitalMarksColumnNames = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.kana, MarkGroupType.none);
+            IEnumerable<string> digitalMarksColumnNames = scannedDataEntity.GetColumnNamesByMarkGroupType(MarkGroupType.number, MarkGroupType.none);
             // Format rules are written for every non-omitted MemberName column, whatever the radio
             // buttons say.
             foreach (string columnName in digitalMarksColumnNames)
@@ -599,7 +599,7 @@ namespace CommonSettingUI
                         // bit to be handled at all.
                         if ((markGroupType & MarkGroupType.enquete) == MarkGroupType.enquete)
                         {
-                            if ((markGroupType & MarkGroupType.kana) == MarkGroupType.kana)
+                            if ((markGroupType & MarkGroupType.number) == MarkGroupType.number)
                             {
                                 // 希望コード
                                 colName = displayName;

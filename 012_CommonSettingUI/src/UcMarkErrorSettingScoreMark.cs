@@ -1,5 +1,5 @@
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
