@@ -179,7 +179,7 @@ namespace CommonSettingUI
                                     case CorrectType.checkBox:
                                         break;
                                     default:
-                                        // Any correct type other than Correct or CorrectFree
+                                        // Any correct type other than textBox or checkBox
                                         // throws here. The save then stops before SaveToXml, so
                                         // nothing is written and no DialogResult is set.
                                         throw new NotImplementedException();
