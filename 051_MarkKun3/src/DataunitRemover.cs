@@ -3,8 +3,7 @@ using System.IO;
 using System.Windows;
 
 using Core;
-using Core.BaseDAO;
-using Core.MessageManager;
+using static Core.BaseDAO;
 using Definition;
 using Definition.QuestionSetting;
 using ScannedDataIF;
@@ -45,7 +44,8 @@ namespace MarkKun3 {
         // 出欠情報の削除
         attendanceEntity.DeleteAttendanceValue(deleteID);
         // GoogleSheet連携のダウンロードファイル
-        gsheetEntity.DeleteDownLoadFile_DataUnitID(deleteID);
+        // (the entity writes its rows through DownloadDAO, which deletes a unit's rows)
+        using(CommonXDAO.DownloadDAO downloadDAO = new CommonXDAO.DownloadDAO(connectionString, dbType)) { downloadDAO.DeleteDownLoadFile_DataUnitID(deleteID); }
         // 文字認識のキャッシュ
         CharacterRecognitionEntity.RemoveCharacterRecognitionData(connectionString, deleteID);
         // タグ付け情報
@@ -54,7 +54,7 @@ namespace MarkKun3 {
         // 要素情報の種類
         DataunitType dataType = dataunitEntity.GetDataunitType(deleteID);
         // 要素の情報タイプが定期試験の場合
-        if(dataType == DataunitType.EXAMTABLE_1) {
+        if(dataType == DataunitType.type1) {
           // 受験グループの削除
           outputExamGroupEntity.RemoveExam(deleteID);
         }
@@ -69,9 +69,9 @@ namespace MarkKun3 {
         // directory.
         string freeformatSaveDir = Path.Combine(ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", ""), "FreeFormat");
         if(Directory.Exists(freeformatSaveDir)) {
-          // Only custom free-format and EXAMTABLE_2 units keep a settings file named by sheet
+          // Only test (type3) and exam-subject (type2) units keep a settings file named by sheet
           // number.
-          if(dataType == DataunitType.CUNSTOM_FREE_FORMAT || dataType == DataunitType.EXAMTABLE_2) {
+          if(dataType == DataunitType.type3 || dataType == DataunitType.type2) {
             //フリーフォーマット関係の設定ファイルの削除
             string sheetNum = dataunitEntity.getSheetNum(deleteID);
             string fileName = Path.Combine(freeformatSaveDir, sheetNum + ".sssetting"); // ファイル名はシート番号

@@ -1,12 +1,10 @@
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using DigitalScoring;
-using MarkKun3.Forms;
 using Definition;
 using Definition.License;
 using Definition.License.Enums;
 using Definition.QuestionSetting;
-using Definition.Scorer;
 using System;
 using System.ComponentModel;
 using System.Data;
@@ -30,7 +28,6 @@ using CommonReaderBL;
 using CustomSettingUI;
 using DataFolderIF;
 using DataFolderUI;
-using ImageHolder;
 using DigiRakuUI;
 using LicenseUI;
 using QuestionSettingUI;
@@ -39,22 +36,15 @@ using ImporterUI;
 using ReportCreatorIF;
 using ReportCreatorBL;
 using AttendanceSettingUI;
-using AttendanceSettingUI_PP;
 using AttendanceOutputIF;
 using AttendanceOutputUI;
 using CommonWpfUI;
-using CommonWpfUI.Forms;
 using Microsoft.Win32;
-using CommonWpfUI.ScanSnap;
-using MarkKun3.ScoringCore;
 using NamelistUI;
-using ErrorDiv = Definition.Enums.ErrorDiv;
 using System.Windows.Controls;
-using MarkKun3.DigitalScoring;
 using CommonSettingUI;
 using DigiRakuCore;
 using CommonSettingIF;
-using GoogleApiCore.OAuth2;
 using NamelistIF;
 using DataunitIF;
 using System.IO.Compression;
@@ -216,11 +206,11 @@ namespace MarkKun3
 		public bool CheckLicenseExpirPresently()
 		{
 			Definition.License.License l = Definition.License.License.GetLicense();
-			if (l.AppEdition == Definition.License.Enums.AppEdition.Honyaku)
+			if (l.AppEdition == Definition.License.Enums.AppEdition.product)
 			{
 				// 期限までの残り日数
 				int remainingDays = (int)Math.Floor((l.LimitDate - DateTime.Now).TotalDays) + 1;
-				// The warning shows only for the Honyaku edition and only within 30 days. The
+				// The warning shows only for the product edition and only within 30 days. The
 				// method always returns true.
 				if (remainingDays <= 30)
 				{
@@ -276,9 +266,9 @@ namespace MarkKun3
 			bool result = SelectDataFolderParentWindow.ShowDialog(Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), owner).Value;
 			if (result == false)
 			{
-				// Clearing the licence is offered only to a registered Customer user who cancelled
+				// Clearing the licence is offered only to a registered main user who cancelled
 				// the folder selection.
-				if(Definition.License.License.GetLicense().IsRegistedLicense&&Definition.License.License.GetLicense().User == User.Customer)
+				if(Definition.License.License.GetLicense().IsRegistedLicense&&Definition.License.License.GetLicense().User == User.main)
                 {
 					MessageBoxResult messageboxResult = System.Windows.MessageBox.Show("設定されたライセンスでアクセスできるデータが見つかりませんでした。\r\nライセンス情報をクリアしますか？",
 					Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), MessageBoxButton.YesNo, MessageBoxImage.Warning);

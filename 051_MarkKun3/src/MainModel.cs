@@ -21,7 +21,7 @@ using Definition;
 using Definition.License;
 using Definition.QuestionSetting;
 using Definition.License.Enums;
-using Definition.Enums;
+using static Definition.Enums;
 
 using NamelistIF;
 using ReportCreatorIF;
@@ -29,12 +29,9 @@ using Core.Forms;
 using CommonWpfUI;
 using CustomSettingIF;
 using CommonSettingIF;
-using Definition.StringConvert;
-using Definition.Settings;
 using ImporterUI;
 using LicenseUI;
 
-using Definition.FreeFormat;
 
 using DBType = Core.BaseDAO.DBType;
 
@@ -79,10 +76,10 @@ namespace MarkKun3
                     // to be added here.
                     switch (dataunitEntity.GetDataunitVisiblity(id))
                     {
-                        case DataunitVisiblity.Displayed:
+                        case DataunitVisiblity.visible:
                             td.Visibility = Visibility.Visible;
                             break;
-                        case DataunitVisiblity.NotDisplayed:
+                        case DataunitVisiblity.hide:
                             td.Visibility = Visibility.Collapsed;
                             break;
                         default:
@@ -173,10 +170,10 @@ namespace MarkKun3
 
                         switch (dataunitEntity.GetDataunitVisiblity(id))
                         {
-                            case DataunitVisiblity.Displayed:
+                            case DataunitVisiblity.visible:
                                 td.Visibility = Visibility.Visible;
                                 break;
-                            case DataunitVisiblity.NotDisplayed:
+                            case DataunitVisiblity.hide:
                                 td.Visibility = Visibility.Collapsed;
                                 break;
                             default:
@@ -283,7 +280,7 @@ namespace MarkKun3
         }
 
         //データ集計
-        public static void SetDatataTable(ref DataSet dataunitDs, long parentID, TestData.EnumTestType dataunitType, string dataunitName, Hashtable propertyHt)
+        public static void SetDatataTable(ref DataSet dataunitDs, long parentID, TestData.EnumTestType dataunitType, string dataunitName, Hashtable propertyHt = null)
         {
             //DATAUNITTABLE
             DataRow keyDr = dataunitDs.Tables[DataunitEntity.GetTableName_KeyTable()].NewRow();
@@ -414,7 +411,7 @@ namespace MarkKun3
 
 
         public static DataTable GetNamelistbaseProperties_Year(DataunitEntity dataunitEntity, long selectId, long parentID, 
-            string settingXmlFilePath, string connectionString, DBType dbType)
+            string settingXmlFilePath, string connectionString, DBType dbType = DBType.SQLite)
         {
             //フォームが「試験集計時」 または 「テスト集計時」の場合   
             DataTable basePropertiesDt = NamelistManager.GetEmptyPropertyDt(connectionString, dbType);
@@ -612,7 +609,7 @@ namespace MarkKun3
                 // For the free edition of a particular application display name, output is offered
                 // only when custom report files exist.
                 if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
-                    License.GetLicense().AppEdition == AppEdition.Free_Light)
+                    License.GetLicense().AppEdition == AppEdition.free)
                 {
                     string dataunitName = dataunitEntity.GetDataunitTypeName(test.id);
                     string reportFolderPath = ReportFolderPathGetter.GetReportFolderPath(dataunitEntity, test.id, CustomSettingDirectory.GetCustomSettingDirectoryPath());
@@ -763,7 +760,7 @@ namespace MarkKun3
             if (markkunSetting.isVisibleBtnOutputE)
             {
                 if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
-                    License.GetLicense().AppEdition == AppEdition.Free_Light)
+                    License.GetLicense().AppEdition == AppEdition.free)
                 {
                     string dataunitName = dataunitEntity.GetDataunitTypeName(exam.id);
                     string reportFolderPath = ReportFolderPathGetter.GetReportFolderPath(dataunitEntity, exam.id, CustomSettingDirectory.GetCustomSettingDirectoryPath());
@@ -922,7 +919,7 @@ namespace MarkKun3
             if (markKunSetting.isVisibleBtnOutputT)
             {
                 if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
-                    License.GetLicense().AppEdition == AppEdition.Free_Light)
+                    License.GetLicense().AppEdition == AppEdition.free)
                 {
                     string dataunitName = dataunitEntity.GetDataunitTypeName(test.id);
                     string reportFolderPath = ReportFolderPathGetter.GetReportFolderPath(dataunitEntity, test.id, CustomSettingDirectory.GetCustomSettingDirectoryPath());
@@ -1181,7 +1178,7 @@ namespace MarkKun3
 
             bool existReport = false;
             if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
-                License.GetLicense().AppEdition == AppEdition.Free_Light)
+                License.GetLicense().AppEdition == AppEdition.free)
             {
                 string dataunitName = dataunitEntity.GetDataunitTypeName(test.id);
                 string reportFolderPath = ReportFolderPathGetter.GetReportFolderPath(dataunitEntity, test.id, CustomSettingDirectory.GetCustomSettingDirectoryPath());
@@ -1315,7 +1312,7 @@ namespace MarkKun3
 
             bool existReport = false;
             if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
-                License.GetLicense().AppEdition == AppEdition.Free_Light)
+                License.GetLicense().AppEdition == AppEdition.free)
             {
                 string dataunitName = dataunitEntity.GetDataunitTypeName(test.id);
                 string reportFolderPath = ReportFolderPathGetter.GetReportFolderPath(dataunitEntity, test.id, CustomSettingDirectory.GetCustomSettingDirectoryPath());
@@ -1412,7 +1409,7 @@ namespace MarkKun3
         {
             bool existReport = true;
             if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
-                License.GetLicense().AppEdition == AppEdition.Free_Light)
+                License.GetLicense().AppEdition == AppEdition.free)
             {
                 string dataunitName = dataunitEntity.GetDataunitTypeName(test.id);
                 string reportFolderPath = ReportFolderPathGetter.GetReportFolderPath(dataunitEntity, test.id, CustomSettingDirectory.GetCustomSettingDirectoryPath());
@@ -1974,7 +1971,7 @@ namespace MarkKun3
                                  currentDirectory,
                                  "Components"),
                                  ConfigControler.GetAppConfigValue("StringConvertPatternDirectoryName", ""));
-            string[] patternSheetList = FileControler.GetFiles(sourceSettingDir, "sssetting");
+            string[] patternSheetList = FileControler.GetFiles(sourceSettingDir, "sssetting", System.IO.SearchOption.TopDirectoryOnly);
             foreach (string tmpSheet in patternSheetList)
             {
                 string copySheetPath = System.IO.Path.Combine(
@@ -2351,7 +2348,7 @@ namespace MarkKun3
             System.Collections.Generic.List<ImportEntity.ImportItem> ImportList = MainModel.GetImportList(propertyDt);
 
             DataTable SubjectDt;
-            ImportFileWindow _importFileWindow = new ImportFileWindow(ImportList, false, true, false, false, ImportFileWindow.ImportFileType.EXAM, _w.isFrameLess);
+            ImportFileWindow _importFileWindow = new ImportFileWindow(ImportList, false, true, false, false, ImportFileWindow.ImportFileType.excel, _w.isFrameLess);
             _importFileWindow.Owner = _w;
             _importFileWindow.Icon = _w.Icon;
             bool? dialogResult = _importFileWindow.ShowDialog();

@@ -11,13 +11,10 @@ using CustomSettingUI;
 using DataFolderBL;
 using DataFolderIF;
 using DataFolderUI;
-using DataunitUI;
 using Definition;
 using Definition.License;
 using ImporterUI;
 using LicenseUI;
-using MarkKunVersion3Lib;
-using MarkKunVersion3Lib.MarkKunSettingEntity;
 using Microsoft.VisualBasic;
 using NamelistUI;
 using ReadSheetSorter;
@@ -33,8 +30,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Core;
-using Core.SheetInfo;
-using _Setting = Core.Setting;
 
 namespace MarkKun3
 {

@@ -14,31 +14,19 @@ using System.Windows.Input;
 using System.Windows.Media;
 
 using Core;
-using Core.Delegates;
-using Core.Excel;
-using DataFolder;
 using Definition;
-using Definition.DownloadSheetFile;
 using Definition.License;
 
-using ConfirmerUI;
 using NamelistUI;
 using ImporterUI;
 using ReadSheetSorter;
 
 using NamelistIF;
 using CommonConfirmerIF;
-using Core.BasicSetting;
-using CommonSetting;
-using QuestionSetting;
-using AttendanceSetting;
-using AttendanceOutput;
-using Core.CustomSetting;
 
 using Microsoft.Win32;
 using WinForms = System.Windows.Forms;
 
-using Core.GoogleDrive;
 using QuestionSettingUI;
 using GoogleApiCore;
 

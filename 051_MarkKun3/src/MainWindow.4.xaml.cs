@@ -390,7 +390,7 @@ namespace MarkKun3
             //フレームワーク用の変数。配点入力で使用するのでデータユニットのエンティティを使用した方がよいが、ピロリ菌移植版ですでに実装されている配点入力から触らない
             //ユニットタイプを確認
 
-            if (w.dataunitEntity.GetDataunitType(dataUnitID) == Definition.DataunitType.TYPE_TABLEGROUP)
+            if (w.dataunitEntity.GetDataunitType(dataUnitID) == Definition.DataunitType.type1)
             {
                 //設定用紙の指定がない場合は、そのグループ配下のデータユニット全ての読み取りデータも対象
                 List<long> childTestList = w.dataunitEntity.GetChildDataunitIdList(dataUnitID);
@@ -399,7 +399,7 @@ namespace MarkKun3
                     groupIdList.Add(childTestID);
                 }
             }
-            else if (w.dataunitEntity.GetDataunitType(dataUnitID) == Definition.DataunitType.TYPE_TABLE)
+            else if (w.dataunitEntity.GetDataunitType(dataUnitID) == Definition.DataunitType.type2)
             {
                 //親であるグループを取得
                 long parentGroupID = w.dataunitEntity.GetParentDataunitID(dataUnitID);
@@ -629,93 +629,7 @@ namespace MarkKun3
         
         }
 
-        /// <summary>
-        /// [概要] 画面の部品を生成し、イベントを登録する
-        /// </summary>
-        private void InitializeComponent()
-        {
-            Closing += Window_Closing;
-            Loaded += Window_Loaded;
-            ContentRendered += Window_ContentRendered;
-
-            grid0 = new Grid();
-            grid0.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-            grid0.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-            grid0.RowDefinitions.Add(new RowDefinition());
-
-            // メニュー
-            System.Windows.Controls.Menu menu = new System.Windows.Controls.Menu();
-            mItemFile = AddMenuItem(menu, null);
-            MenuItemCreateFolder = AddMenuItem(mItemFile, MenuItem_CreateFolder_Click);
-            MenuItemCreateExam = AddMenuItem(mItemFile, MenuItem_CreateExam_Click);
-            MenuItemCreateTest = AddMenuItem(mItemFile, MenuItem_CreateTest_Click);
-            MenuItemCreateCombineTest = AddMenuItem(mItemFile, MenuItem_CreateCombineTest_Click);
-            MenuItemCreateQuestionnaire = AddMenuItem(mItemFile, MenuItem_CreateQuestionnaire_Click);
-            MenuItemCreateYear = AddMenuItem(mItemFile, MenuItem_CreateTest_Click);
-            MenuItemChangeYear = AddMenuItem(mItemFile, MenuItem_MenuItemChangeYear_Click);
-            MenuItemCreateSubject = AddMenuItem(mItemFile, MenuItem_CreateSubject_Click);
-            MenuItemCreateWork = AddMenuItem(mItemFile, MenuItem_CreateTest_Click);
-            MenuItemClose = AddMenuItem(mItemFile, MenuItem_Close_Click);
-
-            mItemView = AddMenuItem(menu, null);
-            MenuItemSetDataunitVisiblity = AddMenuItem(mItemView, MenuItemSetDataunitVisiblity_Click);
-
-            mItemTool = AddMenuItem(menu, null);
-            MenuItemRootSaveDirectory = AddMenuItem(mItemTool, MenuItem_RootSaveDirectory_Click);
-            MenuItem_ReadSetting = AddMenuItem(mItemTool, MenuItem_ReadSetting_Click);
-            MenuItemAttendanceSetting = AddMenuItem(mItemTool, MenuItemAttendanceSetting_Click);
-            MenuItemAttendanceFillterSetting = AddMenuItem(mItemTool, MenuItemAttendanceFillterSetting_Click);
-            MenuItemCreateSubjectFromExcel = AddMenuItem(mItemTool, MenuItemCreateSubjectFromExcel_Click);
-            MenuItemCustomSetting = AddMenuItem(mItemTool, MenuItem_CustomSetting_Click);
-            MenuItemProxySetting = AddMenuItem(mItemTool, MenuItem_ProxySetting_Click);
-
-            mItemHelp = AddMenuItem(menu, null);
-            mItemMaintenance = AddMenuItem(mItemHelp, MenuItem_Maintenance_Click);
-            MenuItemLicense = AddMenuItem(mItemHelp, MunuItem_License_Click);
-            AddMenuItem(mItemHelp, MunuItem_Version_Click);
-
-            Grid.SetRow(menu, 0);
-            grid0.Children.Add(menu);
-
-            // 終了・設定ボタン
-            stackPanel = new StackPanel();
-            stackPanel.Orientation = System.Windows.Controls.Orientation.Horizontal;
-            stackPanel.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
-            btnEnd = new System.Windows.Controls.Button();
-            btnEnd.Click += btnEnd_Click;
-            btnMainSetting = new System.Windows.Controls.Button();
-            stackPanel.Children.Add(btnEnd);
-            stackPanel.Children.Add(btnMainSetting);
-            Grid.SetRow(stackPanel, 0);
-            grid0.Children.Add(stackPanel);
-
-            // データ切り替え・権限表示
-            mainDockPanel = new DockPanel();
-            stcPnlMainTop = new StackPanel();
-            stcPnlMainTop.Orientation = System.Windows.Controls.Orientation.Horizontal;
-            imgDataSwitching = new Image();
-            imgDataSwitching.MouseLeftButtonUp += ImageDataSwitching_MouseLeftButtonUp;
-            tblAuthority = new TextBlock();
-            tblQA = new TextBlock();
-            hLinkQA = new WD.Hyperlink();
-            tblQA.Inlines.Add(hLinkQA);
-            stcPnlMainTop.Children.Add(imgDataSwitching);
-            stcPnlMainTop.Children.Add(tblAuthority);
-            stcPnlMainTop.Children.Add(tblQA);
-            DockPanel.SetDock(stcPnlMainTop, Dock.Top);
-            mainDockPanel.Children.Add(stcPnlMainTop);
-
-            stcPnlHypelink = new StackPanel();
-            tblQADisplay = new TextBlock();
-            stcPnlHypelink.Children.Add(tblQADisplay);
-            DockPanel.SetDock(stcPnlHypelink, Dock.Top);
-            mainDockPanel.Children.Add(stcPnlHypelink);
-
-            Grid.SetRow(mainDockPanel, 1);
-            grid0.Children.Add(mainDockPanel);
-
-            Content = grid0;
-        }
+        // InitializeComponent is generated from MainWindow.xaml (the view builds the menu, the panels and their handlers).
 
         /// <summary>
         /// [概要] メニュー項目を生成して親に追加する

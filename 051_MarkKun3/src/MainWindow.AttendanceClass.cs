@@ -1,7 +1,5 @@
 using Core;
 using Definition;
-using GoogleApiControler;
-using MarkKun3.MemoListCreator;
 using ScoringResultUI;
 using System;
 using System.Collections.Generic;
@@ -635,7 +633,7 @@ namespace MarkKun3
                             long namelistBaseParentID = -1;
                             foreach (TestData child in test.children)
                             {
-                                int examineeCount = NamelistEntity.GetExamineeCount(this.settingConnectionString, child.id);
+                                int examineeCount = NamelistEntity.GetExamineeCount(this.settingConnectionString, child.id, settingDbType);
                                 if (examineeCount > 0)
                                 {
                                     namelistBaseParentID = child.id;
@@ -718,7 +716,7 @@ namespace MarkKun3
             }
 
             DataSet dataUnitDs = dataunitEntity.GetDataunitDs(test.id);
-            DataTable nbProperties = this.GetNamelistBasePropertiesDt(this, test);
+            DataTable nbProperties = GetNamelistBasePropertiesDt(this, test);
 
             // The entity is passed by ref, so the dialog may replace the instance this window
             // uses.

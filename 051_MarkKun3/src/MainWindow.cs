@@ -252,9 +252,9 @@ namespace MarkKun3
 
     	    // ドロップ先のTestDataのタイプが条件に合わない場合は無効
     	    var forbiddenDropTypes = new[]{
-				TestData.EnumTestType.att_folder_init,
-				TestData.EnumTestType.att_folder,
-				TestData.EnumTestType.att_year_init,
+				TestData.EnumTestType.att_topFolder,
+				TestData.EnumTestType.att_Folder,
+				TestData.EnumTestType.att_year,
 				TestData.EnumTestType.questionnaire
 			};
     	    if (forbiddenDropTypes.Contains(targetItem.testType))
@@ -964,11 +964,11 @@ namespace MarkKun3
 				//テーブル作る
 				DataSet ds = dataunitEntity.GetDataunitDs(-1);
 				MainModel.SetDatataTable(ref ds, 0, TestData.EnumTestType.topFolder, "トップ");
-				var msg = DataunitIF.DataunitManager.AddDataunit(ds, ref dataunitEntity);
+				DataunitIF.DataunitManager.AddDataunit(ds, ref dataunitEntity);
 
 				ds = dataunitEntity.GetDataunitDs(-1);
 				MainModel.SetDatataTable(ref ds, 0, TestData.EnumTestType.att_topFolder, "出席管理");
-				msg = DataunitIF.DataunitManager.AddDataunit(ds, ref dataunitEntity);
+				DataunitIF.DataunitManager.AddDataunit(ds, ref dataunitEntity);
 			}
 			else
 			{
@@ -979,7 +979,7 @@ namespace MarkKun3
 				{
 					ds = dataunitEntity.GetDataunitDs(-1);
 					MainModel.SetDatataTable(ref ds, 0, TestData.EnumTestType.att_topFolder, "出席管理");
-					var msg = DataunitIF.DataunitManager.AddDataunit(ds, ref dataunitEntity);
+					DataunitIF.DataunitManager.AddDataunit(ds, ref dataunitEntity);
 				}
 			}
 

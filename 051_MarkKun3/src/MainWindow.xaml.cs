@@ -14,7 +14,6 @@ using Core;
 using DataunitIF;
 using Definition;
 using Definition.License.Enums;
-using DigiRakuFreeFormatIF.Mark;
 using DigiRakuIF;
 using DigiRakuUI;
 using MarkKun3;
@@ -498,7 +497,7 @@ namespace MarkKun3
         {
             this.Title = Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") + " メイン画面";
 
-            if (Definition.License.License.GetLicense().AppEdition == AppEdition.Trial)
+            if (Definition.License.License.GetLicense().AppEdition == AppEdition.trial)
             {
                 this.Title += " 体験版";
             }
@@ -621,7 +620,7 @@ namespace MarkKun3
             // dialog.
             if (getTargetTestData(this.selectDataUnitID_Year, TestData.EnumTestType.att_year) == null)
             {
-                bool isSelectedYear = this.CallYearSelectWindow(this);
+                bool isSelectedYear = CallYearSelectWindow(this);
                 if (!isSelectedYear)
                 {
                     this.Close();

@@ -4,12 +4,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Data;
-using CommonModule;
 using System.Windows.Input;
 using Definition;
-using CommonDAO;
-using TestData;
-using ScoringResultUIData;
+using static MarkKun3.TestData;
 
 namespace MarkKun3
 {

@@ -1,6 +1,6 @@
 using Core;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using System;
 using System.Data;
 using System.IO;
@@ -107,7 +107,7 @@ namespace MarkKun3
 
                     SheetSaveDirectoryPathCreatorForScoring sheetSaveDirectoryPathCreatorForScoring = new SheetSaveDirectoryPathCreatorForScoring();
                     string targetImageFileDirectoryPath = sheetSaveDirectoryPathCreatorForScoring.CreateSaveImageFileDirectoryPath(dr, currentSaveDirectoryPath,
-                        scannedDataEntity, ReadErrorType.NoError, SheetSaveDirectoryPathCreator.FileType.MonochromeErased);
+                        scannedDataEntity, ReadErrorType.NoError, SheetSaveDirectoryPathCreator.FileType.Image);
 
                     //【表示用の画像ファイル名】を取得する
                     string targetFileName = System.IO.Path.Combine(targetImageFileDirectoryPath, dr.Field<string>("fileName"));
@@ -160,7 +160,7 @@ namespace MarkKun3
 
             SheetSaveDirectoryPathCreatorForScoring sheetSaveDirectoryPathCreatorForScoring = new SheetSaveDirectoryPathCreatorForScoring();
             string targetImageFileDirectoryPath = sheetSaveDirectoryPathCreatorForScoring.CreateSaveImageFileDirectoryPath(targetDr, currentSaveDirectoryPath,
-                scannedDataEntity, ReadErrorType.NoError, SheetSaveDirectoryPathCreator.FileType.MonochromeErased);
+                scannedDataEntity, ReadErrorType.NoError, SheetSaveDirectoryPathCreator.FileType.Image);
 
             //【表示用の画像ファイル名】を取得する
             string targetFileName = System.IO.Path.Combine(targetImageFileDirectoryPath, targetDr.Field<string>("fileName"));

@@ -2,7 +2,7 @@ using DataFolderUI;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using TestData;
+using static MarkKun3.TestData;
 
 namespace MarkKun3
 {
