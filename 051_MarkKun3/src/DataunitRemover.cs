@@ -44,8 +44,7 @@ namespace MarkKun3 {
         // 出欠情報の削除
         attendanceEntity.DeleteAttendanceValue(deleteID);
         // GoogleSheet連携のダウンロードファイル
-        // (the entity writes its rows through DownloadDAO, which deletes a unit's rows)
-        using(CommonXDAO.DownloadDAO downloadDAO = new CommonXDAO.DownloadDAO(connectionString, dbType)) { downloadDAO.DeleteDownLoadFile_DataUnitID(deleteID); }
+        gsheetEntity.DeleteDownLoadFile_DataUnitID(deleteID);
         // 文字認識のキャッシュ
         CharacterRecognitionEntity.RemoveCharacterRecognitionData(connectionString, deleteID);
         // タグ付け情報

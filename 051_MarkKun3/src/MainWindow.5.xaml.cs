@@ -573,19 +573,12 @@ namespace MarkKun3
         }
 
         /// <summary>
-        /// GoogleClassroom から取り込んだ提出物に、同じ提出物ID（STUDENTSUBMISSIONID）のものが二つ以上あるか
+        /// GoogleClassroom から取り込んだ提出物で、一人の生徒の提出が二枚以上のシートになったものがあるか
         /// </summary>
         public bool isExistDuplicationSutudentSubmissionID(long testID, out DownloadDataEntity_GGLCLSRM downloadDataEntity, MainWindow w)
         {
             downloadDataEntity = isExistGoogleClassroomSeeeting(testID, w);
-            if (downloadDataEntity == null || !downloadDataEntity.DownloadDataTable.Columns.Contains("STUDENTSUBMISSIONID"))
-            {
-                return false;
-            }
-            return downloadDataEntity.DownloadDataTable.AsEnumerable()
-                .Where(r => r.RowState != DataRowState.Deleted && !string.IsNullOrEmpty(r["STUDENTSUBMISSIONID"].ToString()))
-                .GroupBy(r => r["STUDENTSUBMISSIONID"].ToString())
-                .Any(g => g.Count() > 1);
+            return downloadDataEntity != null && downloadDataEntity.getDuplicationStudentSubmission().Count > 0;
         }
 
         /// <summary>
