@@ -10,9 +10,9 @@ using Definition;
 using NamelistIF;
 using ImporterUI;
 using Core.Forms;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using Window = System.Windows.Window;
-using Definition.ImportEntity;
+using static Definition.ImportEntity;
 using CommonWpfUI;
 
 namespace NamelistUI
@@ -94,7 +94,7 @@ namespace NamelistUI
                 NamelistEntitys = new List<Definition.NamelistEntity>();
                 // Related rosters depend on the unit type; any other type leaves the list empty,
                 // so no cross-roster confirmation happens on import.
-                if (dataunitEntity.GetDataunitType(_parentId) == DataunitType.Examination)
+                if (dataunitEntity.GetDataunitType(_parentId) == DataunitType.type1)
                 {
                     // 試験名簿の場合。自分配下のテスト名簿を含む。
                     List<long> childDataunitIdList = dataunitEntity.GetChildDataunitIdList(_parentId);
@@ -109,7 +109,7 @@ namespace NamelistUI
                         }
                     }
                 }
-                else if (dataunitEntity.GetDataunitType(_parentId) == DataunitType.Test)
+                else if (dataunitEntity.GetDataunitType(_parentId) == DataunitType.type3)
                 {
                     // テスト名簿の場合。兄弟のテスト名簿、親の試験名簿のみ含む。
                     long tParentId = dataunitEntity.GetParentDataunitID(_parentId);
@@ -230,7 +230,7 @@ namespace NamelistUI
         {
             // The CSV and Excel buttons share one import flow and differ only in the file type
             // passed.
-            CallImportUI(ImportFileWindow.ImportFileType.CSV);
+            CallImportUI(ImportFileWindow.ImportFileType.csv);
         }
 
         /// <summary>
@@ -240,7 +240,7 @@ namespace NamelistUI
         /// <param name="e"></param>
         private void btnImportExcel_Click(object sender, RoutedEventArgs e)
         {
-            CallImportUI(ImportFileWindow.ImportFileType.Excel);
+            CallImportUI(ImportFileWindow.ImportFileType.excel);
         }
 
         /// <summary>Import画面を表示する。</summary>
@@ -256,7 +256,7 @@ namespace NamelistUI
             checkDs.DataSetName = "errorCheckDs_NameList";
 
             ImporterUI.ImportFileWindow nameListWindow = new ImporterUI.ImportFileWindow(importList,
-                true, true, true, true, importFileType, this.isFrameLess, ImportFileWindow.ImportAlert.None, null, null, checkDs, addAttributeFlag, null);
+                true, true, true, true, importFileType, this.isFrameLess, ImportFileWindow.ImportAlert.nameList, null, null, checkDs, addAttributeFlag, null);
             nameListWindow.Owner = this;
             nameListWindow.Icon = Icon;
             // Anything but an OK result with an import entity leaves the roster unchanged.
@@ -338,7 +338,7 @@ namespace NamelistUI
                                 // After the first differing row the loop breaks, so each roster is
                                 // listed at most once per imported row; Contains also removes
                                 // repeats across rows.
-                                if (dataunitEntity.GetDataunitType(parentId) == DataunitType.Examination)
+                                if (dataunitEntity.GetDataunitType(parentId) == DataunitType.type1)
                                 {
                                     if (messageList.Contains($"{dataunitEntity.GetDataunitName(parentId)}(試験名簿)") == false)
                                     {

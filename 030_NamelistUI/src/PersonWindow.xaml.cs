@@ -171,7 +171,7 @@ namespace NamelistUI
 
                                         // The confirmation line's suffix depends on the data unit
                                         // type of the list's parent.
-                                        if (dataunitEntity.GetDataunitType(parentID) == DataunitType.Measurement)
+                                        if (dataunitEntity.GetDataunitType(parentID) == DataunitType.type1)
                                         {
                                             existExaminName += dataunitEntity.GetDataunitName(parentID) + "(試験名簿)" + "\r\n";
                                         }
@@ -269,7 +269,7 @@ namespace NamelistUI
                                         long nameListID = long.Parse(row["NAMELISTID"].ToString());
                                         nameLisIDtList.Add(nameListID);
 
-                                        if (dataunitEntity.GetDataunitType(parentID) == DataunitType.Measurement)
+                                        if (dataunitEntity.GetDataunitType(parentID) == DataunitType.type1)
                                         {
                                             existExaminName += dataunitEntity.GetDataunitName(parentID) + "(試験名簿)" + "\r\n";
                                         }
