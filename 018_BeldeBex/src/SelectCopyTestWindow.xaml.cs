@@ -71,7 +71,7 @@ namespace BeldeBex
 
                     // Hidden sections are dropped together with their whole subtree, since
                     // recursion only happens below a visible node.
-                    if (visiblity == DataunitVisiblity.VISIBLE)
+                    if (visiblity == DataunitVisiblity.visible)
                     {
                         TreeViewItem item = new TreeViewItem();
                         item.DataUnitID = dataUnitId;
@@ -84,13 +84,10 @@ namespace BeldeBex
 
                         switch (item.DataUnitType)
                         {
-                            case DataunitType.SHEET_SELECT:
-                            case DataunitType.SHEET_COPY:
-                            case DataunitType.ITEM_LIST_INPUT:
-                            case DataunitType.ITEM_PLACEMENT_TABLE:
-                            case DataunitType.DATA_REPEATE:
-                            case DataunitType.ITEM_LIST_TABLE:
-                            case DataunitType.ITEM_SET_TABLE:
+                            case DataunitType.type_minus1:
+                            case DataunitType.type0:
+                            case DataunitType.type1:
+                            case DataunitType.type2:
                                 // Container types recurse and are kept only when at least one
                                 // descendant survives the filter, so empty branches never appear
                                 // in the tree.
@@ -100,9 +97,8 @@ namespace BeldeBex
                                     items.Add(item);
                                 }
                                 break;
-                            case DataunitType.ITEM_TABLE:
-                            case DataunitType.MIX_DISPLAY:
-                            case DataunitType.SHEET_ADDITIONAL_INPUT:
+                            case DataunitType.type3:
+                            case DataunitType.type9:
                                 // Leaf sections are offered only when their sheetType option is
                                 // one of the allowed free-format sheet types.
                                 if (freeFormatSheetTypes.Contains(item.SheetType))
@@ -110,7 +106,7 @@ namespace BeldeBex
                                     items.Add(item);
                                 }
                                 break;
-                            case DataunitType.NON_VIEW:
+                            case DataunitType.type_minus11:
                                 //何もしない
                                 break;
 

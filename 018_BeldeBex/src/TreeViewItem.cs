@@ -76,14 +76,13 @@ namespace BeldeBex
         #region プライベートメソッド(SetImagePath)
         private void SetImagePath()
         {
-            // Only subject, level, area and chapter switch between closed and open folder icons;
+            // Only the folder kinds (教科, folder, top folder) switch between closed and open icons;
             // other kinds keep one icon whatever IsExpanded is.
             switch (DataUnitType)
             {
-                case DataunitType.subject:  //教科
-                case DataunitType.level:    //級
-                case DataunitType.area:     //エリア
-                case DataunitType.chapter:  //章
+                case DataunitType.type2:  //教科
+                case DataunitType.type0:    //級
+                case DataunitType.type_minus1:     //エリア
                     if (!IsExpanded)
                     {
                         ImagePath = @"Images/Folder.png";
@@ -93,18 +92,14 @@ namespace BeldeBex
                         ImagePath = @"Images/Folder-open.png";
                     }
                     break;
-                case DataunitType.work:         //学習帳
-                case DataunitType.exam:         //定期考査
-                case DataunitType.multi:        //天一
+                case DataunitType.type1:         //定期考査
                     ImagePath = @"Images/Exam.png";
                     break;
 
-                case DataunitType.extra:        //オールカラー片割
-                case DataunitType.test:         //学力テスト
-                case DataunitType.inspect:      //認定テスト
+                case DataunitType.type3:         //学力テスト
                     ImagePath = @"Images/Test.png";
                     break;
-                case DataunitType.enq:          // ことばチェック
+                case DataunitType.type9:          // ことばチェック
                     ImagePath = @"Images/Enquete.png";
                     break;
                 default:
