@@ -37,6 +37,16 @@ namespace Core
         }
 
         /// <summary>
+        /// メモリ上のXML文書(変換結果など)をそのまま扱います。ファイルを持たないので、保存は
+        /// xmlSave(savePath)で行い、Disposeでは保存しません。
+        /// </summary>
+        public XControler(XmlDocument xmlDocument)
+        {
+            this.filePath = null;
+            this.xmlDocument = xmlDocument ?? throw new ArgumentNullException(nameof(xmlDocument));
+        }
+
+        /// <summary>
         /// 文書中で最初に見つかったkey要素(XPath "//key")の内容を返します。なければdefaultValueを返します。
         /// </summary>
         public string GetStringBy(string key, string defaultValue = "")
@@ -125,7 +135,7 @@ namespace Core
         {
             if (!disposed)
             {
-                if (changed)
+                if (changed && filePath != null)
                 {
                     xmlSave();
                 }

@@ -208,7 +208,7 @@ namespace ReportCreatorIF
                 List<long> dataUnitIdList = new List<long>();
                 // For an exam, the child units are processed and self-scoring sheets are left out.
                 // Any other unit type is processed alone.
-                if (dataUnitEntity.GetDataunitType(dataUnitId) == DataunitType.Exam)
+                if (dataUnitEntity.GetDataunitType(dataUnitId) == DataunitType.type1)
                 {
                     dataUnitIdList = dataUnitEntity.GetChildDataunitIdList_removeJikosaiten(dataUnitId, dataUnitEntity);
                 }
@@ -297,12 +297,12 @@ namespace ReportCreatorIF
                 if (File.Exists(reportExePath))
                 {
                     // ProcessStartInfo の引数を生成
-                    AppExitCode exitCode = AppExitCode.Success;
+                    AppExitCode exitCode = AppExitCode.success;
                     exitCode = callReportCreatorExe(connectionString, parentId, sheetInfoEntity, dataUnitEntity, dbType, directoryPathDictionary, dataUnitId, settingXMLFilePath, templateFileDir, connectionString_SheetInfo, dbType_SheetInfo, customSheetInfoDirectoryPath, reportExePath, outputFileDir, outPutFileName);
 
                     // The exe's exit code becomes the result. When no exe is present, the method
                     // still reports success.
-                    if (exitCode != AppExitCode.Success)
+                    if (exitCode != AppExitCode.success)
                     {
                         // 異常終了
                         return false;
@@ -339,7 +339,7 @@ namespace ReportCreatorIF
 
                 #region 総件数と譜面チェック
                 List<long> dataUnitIdList = new List<long>();
-                if (dataUnitEntity.GetDataunitType(dataUnitId) == DataunitType.Exam)
+                if (dataUnitEntity.GetDataunitType(dataUnitId) == DataunitType.type1)
                 {
                     dataUnitIdList = dataUnitEntity.GetChildDataunitIdList_removeJikosaiten(dataUnitId, dataUnitEntity);
                 }
@@ -379,10 +379,10 @@ namespace ReportCreatorIF
                 if (File.Exists(reportExePath))
                 {
                     // ProcessStartInfo の引数を生成
-                    AppExitCode exitCode = AppExitCode.Success;
+                    AppExitCode exitCode = AppExitCode.success;
                     exitCode = callReportCreatorExe(connectionString, parentId, sheetInfoEntity, dataUnitEntity, dbType, directoryPathDictionary, dataUnitId, settingXMLFilePath, templateFileDir, connectionString_SheetInfo, dbType_SheetInfo, customSheetInfoDirectoryPath, reportExePath, outputFileDir, outPutFileName);
 
-                    if (exitCode != AppExitCode.Success)
+                    if (exitCode != AppExitCode.success)
                     {
                         // 異常終了
                         return false;

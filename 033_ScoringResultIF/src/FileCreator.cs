@@ -1,5 +1,5 @@
 using Core;
-using Core.ExcelDealer;
+using static Core.ExcelDealer;
 using System;
 using System.Collections.Generic;
 using System.Data;

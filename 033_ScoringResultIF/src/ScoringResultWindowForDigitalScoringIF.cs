@@ -348,7 +348,7 @@ namespace ScoringResultIF
                         int length = array.GetLength(0);
                         int length2 = array.GetLength(1);
                         excelDealer.StartupExcelProcess(false, false);
-                        excelDealer.AddNewBook(null);
+                        excelDealer.AddNewBook();
                         // The student-number cells are set to text before values are written, so
                         // leading zeros from the padded 番号 survive.
                         excelDealer.SetNumberFormatOfExcelRange("Sheet1", "@", 4, 3, length - 4, 1);
@@ -369,31 +369,31 @@ namespace ScoringResultIF
                         bordersInfo.edgeLeft = true;
                         bordersInfo.insideHorizontal = true;
                         bordersInfo.insideVertical = true;
-                        bordersInfo.boderLineStyle = ExcelDealer.NsExBoderLineStyle.xlDot;
-                        bordersInfo.boderWeight = ExcelDealer.NsExBoderWeight.xlThin;
+                        bordersInfo.boderLineStyle = ExcelDealer.NsExBoderLineStyle.lsDot;
+                        bordersInfo.boderWeight = ExcelDealer.NsExBoderWeight.bwThin;
                         excelDealer.DrawBordersOfExcelRange(bordersInfo, "Sheet1", 1, 1, 2, length2);
                         ExcelDealer.xlBordersInfo bordersInfo2 = default(ExcelDealer.xlBordersInfo);
                         bordersInfo2.edgeLeft = true;
                         bordersInfo2.edgeRight = true;
                         bordersInfo2.insideVertical = true;
-                        bordersInfo2.boderLineStyle = ExcelDealer.NsExBoderLineStyle.xlDot;
-                        bordersInfo2.boderWeight = ExcelDealer.NsExBoderWeight.xlThin;
+                        bordersInfo2.boderLineStyle = ExcelDealer.NsExBoderLineStyle.lsDot;
+                        bordersInfo2.boderWeight = ExcelDealer.NsExBoderWeight.bwThin;
                         excelDealer.DrawBordersOfExcelRange(bordersInfo2, "Sheet1", 1, 1, length, length2);
                         ExcelDealer.xlBordersInfo bordersInfo3 = default(ExcelDealer.xlBordersInfo);
                         bordersInfo3.edgeBottom = true;
                         bordersInfo3.insideHorizontal = true;
-                        bordersInfo3.boderLineStyle = ExcelDealer.NsExBoderLineStyle.xlContinuous;
-                        bordersInfo3.boderWeight = ExcelDealer.NsExBoderWeight.xlThin;
+                        bordersInfo3.boderLineStyle = ExcelDealer.NsExBoderLineStyle.lsContinuous;
+                        bordersInfo3.boderWeight = ExcelDealer.NsExBoderWeight.bwThin;
                         excelDealer.DrawBordersOfExcelRange(bordersInfo3, "Sheet1", 3, 1, 1, length2);
                         excelDealer.DrawBordersOfExcelRange(bordersInfo3, "Sheet1", length - 1, 1, 1, length2);
                         ExcelDealer.xlBordersInfo bordersInfo4 = default(ExcelDealer.xlBordersInfo);
                         bordersInfo4.edgeBottom = true;
                         bordersInfo4.insideHorizontal = true;
-                        bordersInfo4.boderLineStyle = ExcelDealer.NsExBoderLineStyle.xlDot;
-                        bordersInfo4.boderWeight = ExcelDealer.NsExBoderWeight.xlThin;
+                        bordersInfo4.boderLineStyle = ExcelDealer.NsExBoderLineStyle.lsDot;
+                        bordersInfo4.boderWeight = ExcelDealer.NsExBoderWeight.bwThin;
                         excelDealer.DrawBordersOfExcelRange(bordersInfo4, "Sheet1", length, 1, 1, length2);
                         excelDealer.PreserveBook(outputFilePath, null);
-                        excelDealer.CloseExcelBook(null, null);
+                        excelDealer.CloseExcelBook();
                         excelDealer.QuitExcelApplication();
                     }
                 }

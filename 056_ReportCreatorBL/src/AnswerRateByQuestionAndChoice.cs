@@ -279,14 +279,14 @@ namespace ReportCreatorBL
                 case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
                     return "全員正解";
 
-                case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
+                case QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers:
                     return "解答者全員正解";
 
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.blankCorrect:
                     return "空欄正解";
 
                 case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkNomal:
                     string correctAnswer1 = "";
                     // The cells of the first row are joined with no separator.
                     for (int i = 0; i < correctAnswerDt.Columns.Count; i++)
@@ -295,7 +295,8 @@ namespace ReportCreatorBL
                     }
                     return correctAnswer1;
 
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
                     string correctAnswer2 = "";
                     for (int i = 0; i < correctAnswerDt.Rows.Count; i++)
                     {
@@ -306,7 +307,6 @@ namespace ReportCreatorBL
                     return correctAnswer2;
 
                 case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
                 case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
                     string correctAnswer3 = "";
                     for (int i = 0; i < correctAnswerDt.Rows.Count; i++)
@@ -332,7 +332,7 @@ namespace ReportCreatorBL
                     }
                     return correctAnswer4;
 
-                case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR:
                     string correctAnswer5 = "";
                     for (int i = 0; i < correctAnswerDt.Columns.Count; i++)
                     {
@@ -354,7 +354,9 @@ namespace ReportCreatorBL
 
                     return correctAnswer16;
 
-                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkMulti:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireFreeWord:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireNotUse:
                     return "-";
 
                 default:
@@ -424,7 +426,9 @@ namespace ReportCreatorBL
                         }
                         break;
                     case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
-                    case QuestionSettingEntity.ScoringTypeEnum.normal:
+                    case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkMulti:
+                    case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireFreeWord:
+                    case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkNomal:
 
                         // "Neither" is accepted as well as a boolean. In that case TryParse leaves
                         // isCorrect false.
@@ -444,7 +448,6 @@ namespace ReportCreatorBL
                         break;
 
 
-                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
                     case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
                         foreach (string categoryName in questionNamelist)
                         {
@@ -503,6 +506,8 @@ namespace ReportCreatorBL
                             }
                         }
                         break;
+                    case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
+                    case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
                     case QuestionSettingEntity.ScoringTypeEnum.Skip:
                         if (!bool.TryParse(errataDr[questionNamelist[0]].ToString(), out isCorrect)) continue;//採点が不定ならスルー
 
@@ -518,8 +523,10 @@ namespace ReportCreatorBL
                         }
                         break;
                     case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                    case QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR:
                     case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
-                    case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                    case QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers:
+                    case QuestionSettingEntity.ScoringTypeEnum.blankCorrect:
                         foreach (string categoryName in questionNamelist)
                         {
                             if (bool.TryParse(errataDr[categoryName].ToString(), out isCorrect))
@@ -577,7 +584,7 @@ namespace ReportCreatorBL
                             }
                         }
                         break;
-                    case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
+                    case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireNotUse:
                         foreach (DataRow dr in markValueDt.Rows)
                         {
                             if (long.Parse(dr[NamelistEntity.GetColumnName_displayDt_Id()].ToString()) == displayDt_Id)
@@ -716,9 +723,11 @@ namespace ReportCreatorBL
             switch (scoreTypeEnum)
             {
                 case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkMulti:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireFreeWord:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkNomal:
                 case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
-                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireNotUse:
                     // For these types the blank and error columns show "-" instead of numbers,
                     // although non still includes both.
                     dr2[columnName_Nomark] = "-";

@@ -52,7 +52,7 @@ namespace ReportCreatorBL
                     // Cluster rows are skipped together, so no number is produced for any of them.
                     case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
-                    case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                    case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireNotUse:
                         // Example: a Record row at 3 followed by Cluster rows 4 and 5 and an
                         // ordinary row at 6 returns 3, so the loop resumes at row 6.
                         row += sameScoringTypeQuestionCount(qEntity.DisplayQuestionSettingDt, row);
@@ -244,7 +244,8 @@ namespace ReportCreatorBL
 
                 // Each sub-question is marked on its own. An entry that does not parse as a
                 // boolean, including a blank one, is shown as a hyphen.
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartialCorrectAnswers:
                     int i = 0;
                     while (i < questionNamelist.Count)
                     {
@@ -370,8 +371,9 @@ namespace ReportCreatorBL
                     }
                     return errataValueList;
 
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
                 case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
-                case QuestionSettingEntity.ScoringTypeEnum.numMark:
+                case QuestionSettingEntity.ScoringTypeEnum.markScore:
 
                     // For MCAS, partial score and point selection types, null with a blank entry
                     // shows a hyphen.
@@ -427,7 +429,7 @@ namespace ReportCreatorBL
 
 
                 // Record questions show each sub-question's raw mark value, not a judgement.
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireNotUse:
 
                     int j = 0;
                     while (j < questionNamelist.Count)
@@ -462,12 +464,13 @@ namespace ReportCreatorBL
             {
                 case QuestionSettingEntity.ScoringTypeEnum.Skip:
                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireNotUse:
                     // Types that are not scored are never counted as correct.
                     return false;
 
                 case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
-                case QuestionSettingEntity.ScoringTypeEnum.numMark:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.markScore:
                 default:
                     
                     bool boolCB;
@@ -480,10 +483,11 @@ namespace ReportCreatorBL
                         return null;
                     }
 
+                case QuestionSettingEntity.ScoringTypeEnum.MatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartialCorrectAnswers:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                 case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
                 case QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
 
                     // All sub-questions must be true for the set to count. The first false entry
                     // ends the check. A skipped sub-question makes the whole set null, and
@@ -520,7 +524,6 @@ namespace ReportCreatorBL
                     string correctValue = correctAnswerDt.Rows[0][0].ToString();
                     return errataValue == correctValue;
 
-                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                 case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                     // boolCB is declared in the default section, and C# lets later sections of the
                     // same switch use it.
@@ -1141,11 +1144,15 @@ namespace ReportCreatorBL
                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                     return correctAnswerCountList;
 
+                case QuestionSettingEntity.ScoringTypeEnum.MatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartialCorrectAnswers:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                 case QuestionSettingEntity.ScoringTypeEnum.numMark:
                 case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
                 case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.markScore:
                 case QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                 case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                 default:
 

@@ -52,8 +52,8 @@ namespace ReportCreatorBL
                         // other than Num or Str throws ArgumentOutOfRangeException.
                         switch ((NamelistEntity.NamelistPropertyType)long.Parse(rowProperty[NamelistEntity.GetColumnName_property_propertyType()].ToString()))
                         {
-                            case NamelistEntity.NamelistPropertyType.Num: dataType = "System.Int64"; break;
-                            case NamelistEntity.NamelistPropertyType.Str: dataType = "System.String"; break;
+                            case NamelistEntity.NamelistPropertyType.numeric: dataType = "System.Int64"; break;
+                            case NamelistEntity.NamelistPropertyType.text: dataType = "System.String"; break;
                             default: throw new ArgumentOutOfRangeException();
                         }
                         examineeDt.Columns.Add(propertyColumnName, Type.GetType(dataType));

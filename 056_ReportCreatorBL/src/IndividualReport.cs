@@ -158,11 +158,10 @@ namespace ReportCreatorBL
             {
 
                 case QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
                     // These single types keep one correct answer, always read from row 0 whatever
                     // the member position.
                     return correctAnswerDt.Rows[0][0].ToString();
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchFull:
                     // The member position picks the correct-answer row, so the row order of
                     // correctAnswerDt must follow questionNameList. For a group of three with
                     // answers a, b and c, the cells read "(a", "b" and "c)". A group of one gets
@@ -184,7 +183,7 @@ namespace ReportCreatorBL
                     if (index3 == 0) c3 = "{" + c3;
                     if (index3 == questionNameList.Count - 1) c3 = c3 + "}";
                     return c3;
-                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
                     // This follows the same scheme but uses angle brackets 〈 〉.
                     int index4 = questionNameList.IndexOf(questionName);
                     string c4 = correctAnswerDt.Rows[index4][0].ToString();
@@ -208,8 +207,8 @@ namespace ReportCreatorBL
                         return item1;
                     }
                     return correctAnswerDt.Rows[0][0].ToString();
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
                     string c7 = "";
                     // Joins every correct-answer row and then drops the "|" separators. For
                     // example, rows "A|" and "B" give "AB".
@@ -219,7 +218,7 @@ namespace ReportCreatorBL
                     }
                     return c7.Replace("|", "");
 
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
                     // A true errata cell shows the examinee's mark and a false one shows row 0.
                     // Both have "|" removed.
                     string item2 = markRow[questionName].ToString();
@@ -258,13 +257,19 @@ namespace ReportCreatorBL
                     if (index5 == 0) c5 = "[" + c5;
                     if (index5 == questionNameList.Count - 1) c5 = c5 + "]";
                     return c5;
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
                     return ReportItemCreator.AllCorrectAnswerString();
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers:
                     return ReportItemCreator.AnswerningCorrectAnswersString();
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.blankCorrect:
                     return ReportItemCreator.NoMarkString(); ;
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkNomal:
+                case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkMulti:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchConsecution:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartialCorrectAnswers:
                     // These types print "‐" in place of a correct answer.
                     return "‐";;
                 default:
@@ -349,11 +354,14 @@ namespace ReportCreatorBL
             {
 
                 case QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
                     return correctAnswerDt.Rows[0][0].ToString();
+                case QuestionSettingEntity.ScoringTypeEnum.MatchFull:
                 case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchConsecution:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartialCorrectAnswers:
                     int index = questionNameList.IndexOf(questionName);
                     string c = correctAnswerDt.Rows[index][0].ToString();
                     if (c == "") c = ReportItemCreator.AllCorrectAnswerString();
@@ -375,8 +383,8 @@ namespace ReportCreatorBL
                         }
                     }
                     return correctAnswerDt.Rows[0][0].ToString();
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
                     string c7 = "";
                     for (int i = 0; i < correctAnswerDt.Rows.Count; i++)
                     {
@@ -384,7 +392,7 @@ namespace ReportCreatorBL
                     }
                     return c7.Replace("|", "");
 
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
                     {
                         if (markRow != null)
                         {
@@ -431,13 +439,14 @@ namespace ReportCreatorBL
                     }
                     if (c5 == "") c5 = ReportItemCreator.AllCorrectAnswerString();
                     return c5;
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
                     return "＃";
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers:
                     return "＊";
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.blankCorrect:
                     return ReportItemCreator.NoMarkString(); ;
-                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkNomal:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkMulti:
                     {
                         // For these survey types an empty correct answer is shown as "‐" rather
                         // than the all-correct text.
@@ -448,6 +457,7 @@ namespace ReportCreatorBL
                     }
                 // 任意項目得点0 is listed only here and in the later methods. In GetCorrectAnswer it
                 // reaches the default branch and throws.
+                case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
                 case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     return "‐";;
                 default:
@@ -528,10 +538,13 @@ namespace ReportCreatorBL
             switch (scoringType)
             {
 
-                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkNomal:
+                case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkMulti:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchConsecution:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartialCorrectAnswers:
                     // The score cell may hold a comma list, and only the first entry is shown. For
                     // example, "3,2,1" gives "3" and an empty cell gives "".
                     string item6 = scoreDt.Rows[0][1].ToString();
@@ -624,9 +637,9 @@ namespace ReportCreatorBL
             {
 
                 case QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
                     return scoreDt.Rows[0][1].ToString();
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
                     {
                         int index = questionNameList.IndexOf(questionName);
                         // Only the first member of the group carries the points, and the other
@@ -642,7 +655,8 @@ namespace ReportCreatorBL
                         return "(" + c + ")";
                     }
                 case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchConsecution:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartialCorrectAnswers:
                     {
                         int index3 = questionNameList.IndexOf(questionName);
                         if (index3 != 0)
@@ -653,7 +667,8 @@ namespace ReportCreatorBL
                         if (c3 == "") c3 = ReportItemCreator.AllCorrectAnswerString();
                         return "{" + c3 + "}";
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
                     {
                         int index4 = questionNameList.IndexOf(questionName);
                         if (index4 != 0)
@@ -680,8 +695,8 @@ namespace ReportCreatorBL
                     }
                     return scoreDt.Rows[0][1].ToString();
 
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
                     // Joins column 1 of every score row with commas and then removes "|". For
                     // example, rows "3", "2" and "1" give "3,2,1".
                     string c7 = scoreDt.Rows[0][1].ToString();
@@ -691,7 +706,7 @@ namespace ReportCreatorBL
                     }
                     return c7.Replace("|", "");
 
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
                     {
                         if (markRow != null)
                         {
@@ -743,7 +758,9 @@ namespace ReportCreatorBL
                         if (c5 == "") c5 = ReportItemCreator.AllCorrectAnswerString();
                         return "[" + c5 + "]";
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
+                case QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers:
+                case QuestionSettingEntity.ScoringTypeEnum.blankCorrect:
                     {
                         // The first member shows the points, with an empty value shown as the
                         // all-correct text. The other members return "".
@@ -761,7 +778,7 @@ namespace ReportCreatorBL
                     }
                 // The アンケートスコアー付き単一択二式 case comes before the group below, so the examinee's mark
                 // is considered for it first.
-                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkMulti:
                     {
                         if (markRow != null)
                         {
@@ -791,7 +808,8 @@ namespace ReportCreatorBL
                         }
                         return item17;
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkNomal:
+                case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
                     string item16 = scoreDt.Rows[0][1].ToString();
                     if (string.IsNullOrEmpty(item16))
                     {
@@ -979,11 +997,14 @@ namespace ReportCreatorBL
             {
 
                 case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchFull:
                 case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                 case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers:
+                case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
+                case QuestionSettingEntity.ScoringTypeEnum.blankCorrect:
                     {
                         // A "|" in the mark means more than one choice was marked. This check runs
                         // before the empty check.
@@ -998,8 +1019,9 @@ namespace ReportCreatorBL
                         return markValue;
                         
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
                     {
                         if (string.IsNullOrEmpty(markValue))
                         {
@@ -1010,6 +1032,13 @@ namespace ReportCreatorBL
                         return markValue.Replace("|", "");
 
                     }
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkNomal:
+                case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkMulti:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchConsecution:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartialCorrectAnswers:
                 case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     {
                         if (string.IsNullOrEmpty(markValue))
@@ -1119,12 +1148,20 @@ namespace ReportCreatorBL
             {
 
                 case QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
+                case QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers:
+                case QuestionSettingEntity.ScoringTypeEnum.blankCorrect:
                 case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkNomal:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkMulti:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
                     {
                         // Counts are taken over the whole errata table for the question's group,
                         // not only for this examinee. errataRow and markRow are not used by the
@@ -1142,7 +1179,10 @@ namespace ReportCreatorBL
                         }
                         return rate.ToString();
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchConsecution:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartialCorrectAnswers:
                     {
                         // For the two-answer types, partially correct results also count against
                         // the rate. The counts for keys 1 up to cnt1 minus 1 are added to the
@@ -1353,12 +1393,21 @@ namespace ReportCreatorBL
             {
 
                 case QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
+                case QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers:
+                case QuestionSettingEntity.ScoringTypeEnum.blankCorrect:
                 case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkNomal:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkMulti:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchConsecution:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
                     {
                         int correctCnt = CorrectAnswerCount.GetCorrectAnswerCount(errataTable, questionNameList, true,scoringType);
                         int missCnt = CorrectAnswerCount.GetCorrectAnswerCount(errataTable, questionNameList, false,scoringType);
@@ -1374,7 +1423,9 @@ namespace ReportCreatorBL
                         }
                         break;
                     }
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartialCorrectAnswers:
                     {
                         int cnt1 = questionNameList.Count;
                         int correctCnt1 = CorrectAnswerCount.GetCorrectAnswerCount(errataTable, questionNameList, true,scoringType);

@@ -41,14 +41,12 @@ namespace ReportCreatorBL
         {
             // DataunitTypeごとに名簿を取得
             DataunitType dataunitType = dataunitEntity.GetDataunitType(dataunitID);
-            // Only Block, CameraScan, Subject and Test units have a roster; any other type throws
+            // Only subject (type2) and test (type3) units have a roster; any other type throws
             // NotSupportedException.
             switch (dataunitType)
             {
-                case DataunitType.Block:
-                case DataunitType.CameraScan:
-                case DataunitType.Subject:
-                case DataunitType.Test:
+                case DataunitType.type2:
+                case DataunitType.type3:
                     return DataunitEntity.GetNamelistParentIDForCorrectData(dataunitID, dataunitEntity, connectionString_Namelist, dbType);
                 default:
                     throw new NotSupportedException();

@@ -23,7 +23,7 @@ namespace ReportCreatorBL
                 case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                     return getNomarkAnswerCount(markValueDt, questionNamelist, questionSettingEntity);
                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                     // マークなし 出力対象外
                     return 0;
                 default:

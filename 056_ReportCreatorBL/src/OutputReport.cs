@@ -41,7 +41,7 @@ namespace ReportCreatorBL
             dt.Rows.Add(dr);
             args = new object[] { dt };
             this.outPutFileName = "";
-            if (dataUnitEntity.GetDataunitType(dataUnitId) == DataunitType.PREFEVAL_A || dataUnitEntity.GetDataunitType(dataUnitId) == DataunitType.PREFEVAL_B)
+            if (dataUnitEntity.GetDataunitType(dataUnitId) == DataunitType.type2 || dataUnitEntity.GetDataunitType(dataUnitId) == DataunitType.type3)
             {
                 this.sheetName = dataUnitEntity.getSheetNum(dataUnitId);
                 this.qesnum = sheetInfoEntity.getMarkCategoryRowsCountinSheetType(this.sheetName);
@@ -210,7 +210,7 @@ namespace ReportCreatorBL
                                     break;
                                 case ".csv":
                                     xDlr.SelectCell("", 1, "A");
-                                    xDlr.PreserveBook(outputFilePath, ExcelDealer.FileFormat.CSV_COMMA);
+                                    xDlr.PreserveBook(outputFilePath, ExcelDealer.FileFormat.Csv);
                                     break;
                             }
                         }
@@ -1481,23 +1481,23 @@ namespace ReportCreatorBL
 
             string directionType = ArrayNode.SelectSingleNode("挿入方向").InnerText.ToString();
             ExcelDealer.xlDirection direction = ExcelDealer.xlDirection.xlDown;
-            if (directionType == Enums.cellDirection.Down.ToString()) {
+            if (directionType == Enums.cellDirection.下.ToString()) {
                 direction = ExcelDealer.xlDirection.xlDown;
-            } else if (directionType == Enums.cellDirection.Right.ToString()) {
-                direction = ExcelDealer.xlDirection.xlRight;
-            } else if (directionType == Enums.cellDirection.Left.ToString()) {
+            } else if (directionType == Enums.cellDirection.右.ToString()) {
+                direction = ExcelDealer.xlDirection.xlToRight;
+            } else if (directionType == Enums.cellDirection.左.ToString()) {
                 direction = ExcelDealer.xlDirection.xlToLeft;
-            } else if (directionType == Enums.cellDirection.Up.ToString()) {
+            } else if (directionType == Enums.cellDirection.上.ToString()) {
                 direction = ExcelDealer.xlDirection.xlUp;
             }
 
             string originType = ArrayNode.SelectSingleNode("書式").InnerText.ToString();
             ExcelDealer.xlInsertFormatOrigin origin = ExcelDealer.xlInsertFormatOrigin.xlFormatFromLeftOrAbove;
-            if (originType == Enums.InsertFormatOrigin.FromLeftOrAbove.ToString())
+            if (originType == Enums.InsertFormatOrigin.左上.ToString())
             {
                 origin = ExcelDealer.xlInsertFormatOrigin.xlFormatFromLeftOrAbove;
             }
-            else if (originType == Enums.InsertFormatOrigin.FromRightOrBelow.ToString())
+            else if (originType == Enums.InsertFormatOrigin.右下.ToString())
             {
                 origin = ExcelDealer.xlInsertFormatOrigin.xlFormatFromRightOrBelow;
             }
@@ -1525,19 +1525,19 @@ namespace ReportCreatorBL
 
             string directionType = ArrayNode.SelectSingleNode("挿入方向").InnerText.ToString();
             ExcelDealer.xlDirection direction = ExcelDealer.xlDirection.xlDown;
-            if (directionType == Enums.cellDirection.Down.ToString())
+            if (directionType == Enums.cellDirection.下.ToString())
             {
                 direction = ExcelDealer.xlDirection.xlDown;
             }
-            else if (directionType == Enums.cellDirection.Right.ToString())
+            else if (directionType == Enums.cellDirection.右.ToString())
             {
-                direction = ExcelDealer.xlDirection.xlRight;
+                direction = ExcelDealer.xlDirection.xlToRight;
             }
-            else if (directionType == Enums.cellDirection.Left.ToString())
+            else if (directionType == Enums.cellDirection.左.ToString())
             {
                 direction = ExcelDealer.xlDirection.xlToLeft;
             }
-            else if (directionType == Enums.cellDirection.Up.ToString())
+            else if (directionType == Enums.cellDirection.上.ToString())
             {
                 direction = ExcelDealer.xlDirection.xlUp;
             }
@@ -1602,57 +1602,57 @@ namespace ReportCreatorBL
             string boderColorStr = ArrayNode.SelectSingleNode("borderCorlor").InnerText.ToString();
             bordersInfo.boderColor = System.Convert.ToInt32(boderColorStr, 16);
             string boderLineStyleStr = ArrayNode.SelectSingleNode("borderLineStyle").InnerText.ToString();
-            ExcelDealer.NsExBoderLineStyle boderLineStyle = ExcelDealer.NsExBoderLineStyle.xlLineStyleNone;
-            if (boderLineStyleStr == Enums.borderStyle.Continuous.ToString())
+            ExcelDealer.NsExBoderLineStyle boderLineStyle = ExcelDealer.NsExBoderLineStyle.lsLineStyleNone;
+            if (boderLineStyleStr == Enums.borderStyle.実線.ToString())
             {
-                boderLineStyle = ExcelDealer.NsExBoderLineStyle.xlContinuous;
+                boderLineStyle = ExcelDealer.NsExBoderLineStyle.lsContinuous;
             }
-            else if (boderLineStyleStr == Enums.borderStyle.Dash.ToString())
+            else if (boderLineStyleStr == Enums.borderStyle.波線.ToString())
             {
-                boderLineStyle = ExcelDealer.NsExBoderLineStyle.xlDash;
+                boderLineStyle = ExcelDealer.NsExBoderLineStyle.lsDash;
             }
-            else if (boderLineStyleStr == Enums.borderStyle.DashDot.ToString())
+            else if (boderLineStyleStr == Enums.borderStyle.一点鎖線.ToString())
             {
-                boderLineStyle = ExcelDealer.NsExBoderLineStyle.xlDashDot;
+                boderLineStyle = ExcelDealer.NsExBoderLineStyle.lsDashDot;
             }
-            else if (boderLineStyleStr == Enums.borderStyle.DashDotDot.ToString())
+            else if (boderLineStyleStr == Enums.borderStyle.二点鎖線.ToString())
             {
-                boderLineStyle = ExcelDealer.NsExBoderLineStyle.xlDashDotDot;
+                boderLineStyle = ExcelDealer.NsExBoderLineStyle.lsDashDotDot;
             }
-            else if (boderLineStyleStr == Enums.borderStyle.Dot.ToString())
+            else if (boderLineStyleStr == Enums.borderStyle.点線.ToString())
             {
-                boderLineStyle = ExcelDealer.NsExBoderLineStyle.xlDot;
+                boderLineStyle = ExcelDealer.NsExBoderLineStyle.lsDot;
             }
-            else if (boderLineStyleStr == Enums.borderStyle.Double.ToString())
+            else if (boderLineStyleStr == Enums.borderStyle.二重線.ToString())
             {
-                boderLineStyle = ExcelDealer.NsExBoderLineStyle.xlDouble;
+                boderLineStyle = ExcelDealer.NsExBoderLineStyle.lsDouble;
             }
-            else if (boderLineStyleStr == Enums.borderStyle.SlantDashDot.ToString())
+            else if (boderLineStyleStr == Enums.borderStyle.斜め一点鎖線.ToString())
             {
-                boderLineStyle = ExcelDealer.NsExBoderLineStyle.xlSlantDashDot;
+                boderLineStyle = ExcelDealer.NsExBoderLineStyle.lsSlantDashDot;
             }
-            else if (boderLineStyleStr == Enums.borderStyle.None.ToString())
+            else if (boderLineStyleStr == Enums.borderStyle.線なし.ToString())
             {
-                boderLineStyle = ExcelDealer.NsExBoderLineStyle.xlLineStyleNone;
+                boderLineStyle = ExcelDealer.NsExBoderLineStyle.lsLineStyleNone;
             }
             bordersInfo.boderLineStyle = boderLineStyle;
             string boderWeightStr = ArrayNode.SelectSingleNode("borderWeight").InnerText.ToString();
-            ExcelDealer.NsExBoderWeight boderWeight = ExcelDealer.NsExBoderWeight.xlThin;
-            if (boderWeightStr == Enums.borderWeight.Hairline.ToString())
+            ExcelDealer.NsExBoderWeight boderWeight = ExcelDealer.NsExBoderWeight.bwThin;
+            if (boderWeightStr == Enums.borderWeight.極細線.ToString())
             {
-                boderWeight = ExcelDealer.NsExBoderWeight.xlHairline;
+                boderWeight = ExcelDealer.NsExBoderWeight.bwHairLine;
             }
-            else if (boderWeightStr == Enums.borderWeight.Thin.ToString())
+            else if (boderWeightStr == Enums.borderWeight.細線.ToString())
             {
-                boderWeight = ExcelDealer.NsExBoderWeight.xlThin;
+                boderWeight = ExcelDealer.NsExBoderWeight.bwThin;
             }
-            else if (boderWeightStr == Enums.borderWeight.Medium.ToString())
+            else if (boderWeightStr == Enums.borderWeight.中太線.ToString())
             {
-                boderWeight = ExcelDealer.NsExBoderWeight.xlMedium;
+                boderWeight = ExcelDealer.NsExBoderWeight.bwMedium;
             }
-            else if (boderWeightStr == Enums.borderWeight.Thick.ToString())
+            else if (boderWeightStr == Enums.borderWeight.太線.ToString())
             {
-                boderWeight = ExcelDealer.NsExBoderWeight.xlThick;
+                boderWeight = ExcelDealer.NsExBoderWeight.bwThick;
             }
             bordersInfo.boderWeight = boderWeight;
 

@@ -1270,11 +1270,11 @@ namespace ReportCreatorBL
                     return correctAnswerDt.Rows[0]["correctAnswer0"].ToString();
 
                 // 全員正解 選択肢なし
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
                     return "全員正解";
 
                 // 解答者全員
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers:
                     return "解答者全員正解";
 
                 // 空欄
@@ -1292,8 +1292,8 @@ namespace ReportCreatorBL
                     return suujiCorrectAnswer;
 
                 // 多肢
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
                     string tashiCorrectAnswer = "";
                     for (int i = 0; i < correctAnswerDt.Rows.Count; i++)
                     {
@@ -1303,7 +1303,8 @@ namespace ReportCreatorBL
                     return tashiCorrectAnswer;
 
                 // 複数択一
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
 
                     string fukusuuTakuitsuCorrectAnswer = "";
                     for (int i = 0; i < correctAnswerDt.Rows.Count; i++)
@@ -1333,7 +1334,7 @@ namespace ReportCreatorBL
                     return multiColumnCorrectAnswer;
 
                 // マーク数
-                case QuestionSettingEntity.ScoringTypeEnum.numMark:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR:
 
                     string markSuuCorrectAnswer = "";
                     for (int i = 0; i < correctAnswerDt.Columns.Count; i++)
@@ -1360,7 +1361,7 @@ namespace ReportCreatorBL
                     return correctAnswer;
 
                 // 無採点
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireNotUse:
 
                     return "-";
             }

@@ -827,7 +827,7 @@ namespace ReportCreatorBL
                 // Skips a subject that has never been read. It also skips a subject with no
                 // registered question settings, unless the exam's subject option is 自己採点シート.
                 if (maxReadTime < 1
-                    || (!QuestionSettingEntity.CheckRegistedQuestionSetting(connectionString_Master, childDataunitId, BaseDAO.DBType.SQLite) && !(("自己採点シート" == dataUnitEntity.GetOptionValue(DataUnitId, DataunitEntity.DataUnitOption.科目.ToString()).ToString()))))
+                    || (!QuestionSettingEntity.CheckRegistedQuestionSetting(connectionString_Master, childDataunitId, BaseDAO.DBType.SQLite) && !(("自己採点シート" == dataUnitEntity.GetOptionValue(DataUnitId, "科目").ToString()))))
                 {
                     continue;
                 }

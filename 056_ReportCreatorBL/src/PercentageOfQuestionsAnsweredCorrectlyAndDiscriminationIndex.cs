@@ -508,11 +508,14 @@ namespace ReportCreatorBL
             switch (scoringTypeEnum)
             {
                 case QuestionSettingEntity.ScoringTypeEnum.normal:             // 1問1答
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice: // 特殊複数解答
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:            // 1問1答
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR: // 特殊複数解答
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:      // 正答(偏差値通過)
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution: // 行指定大問1問1答
                 case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:              // 全員正解
                 case QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers:                  // 答者全員正解
+                case QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR:  // 複数解答（分離線あり）
                 case QuestionSettingEntity.ScoringTypeEnum.blankCorrect:               // 空欄正解
-                case QuestionSettingEntity.ScoringTypeEnum.normal:  // 大問1問1答
 
                     // 正答数
                     int correctAnswerCount = CorrectAnswerCount.GetCorrectAnswerCount(errataDt, questionNameElementList, true, scoringTypeEnum);
@@ -546,7 +549,6 @@ namespace ReportCreatorBL
 
                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:                 // 記述問題
                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:              // ABCDの場合
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:  // 大問内マーク記述問題
                 //正解数 = 正答数 + 誤答数
                 // 正答数
                 int correctAnswerCountInMultipleChoice = CorrectAnswerCount.GetCorrectAnswerCount(errataDt, questionNameElementList, true, scoringTypeEnum);
@@ -576,7 +578,7 @@ namespace ReportCreatorBL
                 break;
 
                 //複数解答
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice: // 複数解答正解数
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:     // 複数解答
 
                     // The number of question-name elements is the number of parts, so
                     // partial-correct levels run from 1 to allCount - 1; the all-correct level is
@@ -655,7 +657,7 @@ namespace ReportCreatorBL
 
                 // These types follow the multiple-answer layout but do not subtract a blank count,
                 // so the incorrect count is taken from the errata data unchanged.
-                case QuestionSettingEntity.ScoringTypeEnum.normal:   // 総失点記述大問1問1答
+                case QuestionSettingEntity.ScoringTypeEnum.pointDeduction:         // 総失点記述
                     //複数の場合と同じ処理
                     int allCount_multipleChoice = questionNameElementList.Count;
 
@@ -719,7 +721,7 @@ namespace ReportCreatorBL
                     }
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:  // 行指定複数解答大問1問1答
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:  // 行指定複数解答大問1問1答
 
                     // 正解記号の区切り数
                     var correctAnswerDt_bg = QuestionSettingDsListGetter.GetCorrectAnswerDt(questionDs);
@@ -819,7 +821,6 @@ namespace ReportCreatorBL
             switch (scoringTypeEnum)
             {
                 case QuestionSettingEntity.ScoringTypeEnum.normal:            // 1問1答
-                case QuestionSettingEntity.ScoringTypeEnum.normal: // 大問1問1答
                     returnValue = correctAnswerDt.Rows[0]["correctAnswer0"].ToString();
                     break;
                 case QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:             // 全員正解
@@ -831,7 +832,7 @@ namespace ReportCreatorBL
                 case QuestionSettingEntity.ScoringTypeEnum.blankCorrect:              // 空欄正解
                     returnValue = "空欄正解";
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.normal:     // 正答(偏差値通過)
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:     // 正答(偏差値通過)
                     var hensaCorrectAnswer = "";
                     // For this type every correct-answer column of the first row is concatenated
                     // without a separator.
@@ -841,7 +842,8 @@ namespace ReportCreatorBL
                     }
                     returnValue = hensaCorrectAnswer;
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:  // 行指定複数解答大問1問1答
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:                // 行指定大問1問1答
+                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:  // 行指定複数解答大問1問1答
                     var lineSpecified = "";
                     for (int i = 0; i < correctAnswerDt.Rows.Count; i++)
                     {
@@ -849,7 +851,8 @@ namespace ReportCreatorBL
                     }
                     returnValue = lineSpecified;
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:     // 複数解答正解数
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:           // 1問1答
+                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:         // 複数解答
                     var multipleChoice = "";
                     for (int i = 0; i < correctAnswerDt.Rows.Count; i++)
                     {
@@ -864,7 +867,7 @@ namespace ReportCreatorBL
                     returnValue = multipleChoice;
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:  // 複数解答（分離線あり）
+                case QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR:  // 複数解答（分離線あり）
                     var multipleChoice_separate = "";
                     for (int i = 0; i < correctAnswerDt.Columns.Count; i++)
                     {
@@ -876,7 +879,7 @@ namespace ReportCreatorBL
                     returnValue = multipleChoice_separate;
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:    // 特殊複数解答
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR:    // 特殊複数解答
                     var abcDealer = "";
                     for (int i = 0; i < correctAnswerDt.Columns.Count; i++)
                     {
@@ -891,7 +894,7 @@ namespace ReportCreatorBL
                     break;
 
                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:                 // 記述問題
-                case QuestionSettingEntity.ScoringTypeEnum.normal:               // 総失点記述大問1問1答
+                case QuestionSettingEntity.ScoringTypeEnum.pointDeduction:                     // 総失点記述
                     // An empty correct-answer cell is shown as "-".
                     var descriptivetestChoiceNumber = correctAnswerDt.Rows[0][0].ToString();
                     if (descriptivetestChoiceNumber == "")

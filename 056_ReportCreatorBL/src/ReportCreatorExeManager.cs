@@ -61,10 +61,10 @@ namespace ReportCreatorBL
 				// crash code the enum does not define, throws NotImplementedException.
 				switch (exitCode)
 				{
-					case AppExitCode.Success:
-					case AppExitCode.Cancell:
+					case AppExitCode.success:
+					case AppExitCode.userCancel:
 						return exitCode;
-					case AppExitCode.Error:
+					case AppExitCode.failure:
 						//標準出力にエラー内容が流れているはずなのでそのまま返す
 						return exitCode;
 					default:
@@ -101,7 +101,7 @@ namespace ReportCreatorBL
                             argumentString += quoteArgument(dataUnitId.ToString());
                             break;
                         case "ParentExamName":
-                            if (dataUnitEntity.GetDataunitType(dataUnitId) == DataunitType.Examination)
+                            if (dataUnitEntity.GetDataunitType(dataUnitId) == DataunitType.type3)
                             {
                                 if (argumentString.Length > 0) { argumentString += " "; }
                                 string tempParentExamName = Core.Normalization.ToSafetyNameWithoutBackQuart(dataUnitEntity.GetDataunitName(dataUnitEntity.GetParentDataunitID(dataUnitId)));

@@ -713,7 +713,7 @@ namespace ReportCreatorBL
                 SheetSaveDirectoryPathCreatorForScoring sheetSaveDirectoryPathCreatorForScoring = new SheetSaveDirectoryPathCreatorForScoring();
                 // The image directory is derived only from the test root and the fixed read-error
                 // and file-type settings, so it is the same for every sheet of a test.
-                string directoryPath = sheetSaveDirectoryPathCreatorForScoring.CreateSaveImageFileDirectoryPath(null, testRootDirectoryPath, null, ReadErrorType.ImageConversionError, SheetSaveDirectoryPathCreator.FileType.画像ファイル);
+                string directoryPath = sheetSaveDirectoryPathCreatorForScoring.CreateSaveImageFileDirectoryPath(null, testRootDirectoryPath, null, ReadErrorType.ImageConversionError, SheetSaveDirectoryPathCreator.FileType.Image);
                 if (directoryPath.Length == 0)
                 {
                     return "";

@@ -154,9 +154,9 @@ namespace ReportCreatorBL
                 foreach (long categoryTestID in categoryTestIDList)
                 {
                     DataunitType type = dataunitEntity.GetDataunitType(categoryTestID);
-                    if (type == DataunitType.MockTest ||
-                        type == DataunitType.JatEx ||
-                        type == DataunitType.Examination)
+                    if (type == DataunitType.type2 ||
+                        type == DataunitType.type3 ||
+                        type == DataunitType.type3)
                     {
                         string categoryDataunitName = dataunitEntity.GetDataunitName(categoryTestID);
                         // This is an ordinal, case-sensitive string comparison, so names differing
