@@ -96,7 +96,7 @@ namespace ScoringResultIF
                     using (var questionSetting = new QuestionSetting(connectionString_questionSetting, parentID, sheetInfoEntity, sheetType, dbType_questionSetting))
                     {
 
-                        var dt = DisplayScannedDataTableCreator.CreateDisplayScannedDataTable_NameList(scannedDataEntity, scannedDataSaveDirectoryPath, namelist, questionSetting);
+                        var dt = DisplayScannedDataTableCreator.CreateDisplayScannedDataTable_NameList(scannedDataEntity, scannedDataSaveDirectoryPath, namelist, questionSetting, downloadDataEntity_GGLCLSRM);
                         DisplayDtCreator.RemoveNotUseColumn(ref dt, questionSetting.questionSettingEntity, numberDigit);
                         DisplayDtCreator.ConvertQuestionName(ref dt, questionSetting.questionSettingEntity);
                         return dt;
