@@ -1,42 +1,72 @@
 using System;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Threading;
+using System.Drawing;
+using System.Windows.Forms;
 
 namespace Core
 {
     /// <summary>
-    /// 帳票出力などの長い処理の間、件数の進み具合を表示するウィンドウ(WPF)です。
+    /// 帳票出力などの長い処理の間、件数の進み具合を表示する小さなウィンドウです(FormLoadingRingと同じく
+    /// Windows Formsで作るので、WPFの画面からもWindows Formsの画面からも使えます)。
+    /// 位置と大きさは画面座標(ピクセル)で、WPFの画面と同じくdoubleで受け渡します。
     /// 呼び出し元のスレッドで処理を続けながら使うので、値を変えた後はDoEventsで描画させます。
-    /// Closableがfalseの間はユーザーが閉じられません。Disposeで閉じます。
+    /// Closableがfalseの間は閉じられません。Disposeで閉じます。
     /// </summary>
-    public class ProgressWindow : Window, IDisposable
+    public class ProgressWindow : IDisposable
     {
-        private readonly ProgressBar progressBar = new ProgressBar { Height = 18, Minimum = 0, Maximum = 1 };
-        private readonly TextBlock valueText = new TextBlock { Margin = new Thickness(0, 6, 0, 0), HorizontalAlignment = HorizontalAlignment.Center };
-        private bool disposed;
-        private bool closed;
+        private readonly Form form;
+        private readonly ProgressBar progressBar;
+        private readonly Label valueLabel;
+        private double maximum = 1;
+        private double value = 0;
 
         public ProgressWindow()
         {
-            this.Title = ConfigControler.GetAppConfigValue("ApplicationDisplayName", "");
-            // 表示前に位置を計算するので、大きさは最初から決めておく
-            this.Width = 360;
-            this.Height = 110;
-            this.ResizeMode = ResizeMode.NoResize;
-            this.ShowInTaskbar = false;
-            this.WindowStyle = WindowStyle.ToolWindow;
-            this.WindowStartupLocation = WindowStartupLocation.Manual;
-            this.Topmost = true;
-
-            var panel = new StackPanel { Margin = new Thickness(12) };
-            panel.Children.Add(progressBar);
-            panel.Children.Add(valueText);
-            this.Content = panel;
+            form = new Form
+            {
+                Text = ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""),
+                FormBorderStyle = FormBorderStyle.FixedToolWindow,
+                StartPosition = FormStartPosition.Manual,
+                ShowInTaskbar = false,
+                TopMost = true,
+                ClientSize = new Size(360, 70),
+            };
+            progressBar = new ProgressBar { Left = 12, Top = 12, Width = 336, Height = 18, Minimum = 0 };
+            valueLabel = new Label { Left = 12, Top = 40, Width = 336, Height = 20, TextAlign = ContentAlignment.MiddleCenter };
+            form.Controls.Add(progressBar);
+            form.Controls.Add(valueLabel);
+            form.FormClosing += (sender, e) => e.Cancel = !Closable;
             ShowValue();
+        }
 
-            this.Closing += (sender, e) => e.Cancel = !Closable;
-            this.Closed += (sender, e) => closed = true;
+        /// <summary>タイトル</summary>
+        public string Title
+        {
+            get { return form.Text; }
+            set { form.Text = value; }
+        }
+
+        public double Left
+        {
+            get { return form.Left; }
+            set { form.Left = (int)Math.Round(value); }
+        }
+
+        public double Top
+        {
+            get { return form.Top; }
+            set { form.Top = (int)Math.Round(value); }
+        }
+
+        public double Width
+        {
+            get { return form.Width; }
+            set { form.Width = (int)Math.Round(value); }
+        }
+
+        public double Height
+        {
+            get { return form.Height; }
+            set { form.Height = (int)Math.Round(value); }
         }
 
         /// <summary>trueのときだけ閉じられます。</summary>
@@ -45,20 +75,33 @@ namespace Core
         /// <summary>処理する件数</summary>
         public double Maximum
         {
-            get { return progressBar.Maximum; }
-            set { progressBar.Maximum = value; ShowValue(); }
+            get { return maximum; }
+            set { maximum = value; ShowValue(); }
         }
 
         /// <summary>処理済みの件数</summary>
         public double Value
         {
-            get { return progressBar.Value; }
-            set { progressBar.Value = value; ShowValue(); }
+            get { return value; }
+            set { this.value = value; ShowValue(); }
         }
 
         private void ShowValue()
         {
-            valueText.Text = progressBar.Value + " / " + progressBar.Maximum;
+            // バーは件数を整数で持つので、件数が最大を超えた分は最大で止める
+            progressBar.Maximum = Math.Max(1, (int)Math.Ceiling(maximum));
+            progressBar.Value = Math.Max(0, Math.Min(progressBar.Maximum, (int)Math.Floor(value)));
+            valueLabel.Text = value + " / " + maximum;
+        }
+
+        public void Show()
+        {
+            form.Show();
+        }
+
+        public void Close()
+        {
+            form.Close();
         }
 
         /// <summary>
@@ -66,24 +109,13 @@ namespace Core
         /// </summary>
         public static void DoEvents()
         {
-            var frame = new DispatcherFrame();
-            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background,
-                new DispatcherOperationCallback(f => { ((DispatcherFrame)f).Continue = false; return null; }), frame);
-            Dispatcher.PushFrame(frame);
+            Application.DoEvents();
         }
 
         public void Dispose()
         {
-            if (disposed)
-            {
-                return;
-            }
-            disposed = true;
             Closable = true;
-            if (IsLoaded && !closed)
-            {
-                Close();
-            }
+            form.Dispose();
         }
     }
 }
