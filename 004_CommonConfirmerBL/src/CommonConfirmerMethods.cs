@@ -1,6 +1,6 @@
 using Core;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -28,7 +28,7 @@ namespace CommonConfirmerBL
             var readErrorType = (ReadErrorType)imageFile.Field<long>("readErrorType");
 
             // The folder is always resolved as for NoError, whatever readErrorType the row holds.
-            var directoryPath = sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(imageFile, currentSaveDirectoryPath, scannedDataEntity, ReadErrorType.NoError, SheetSaveDirectoryPathCreator.FileType.imageFile);
+            var directoryPath = sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(imageFile, currentSaveDirectoryPath, scannedDataEntity, ReadErrorType.NoError, SheetSaveDirectoryPathCreator.FileType.Image);
             var filePath = Path.Combine(directoryPath, fileName);
 
             return filePath;

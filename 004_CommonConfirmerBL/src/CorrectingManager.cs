@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Core;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Microsoft.VisualBasic;
 
 
@@ -252,7 +252,7 @@ namespace CommonConfirmerBL
                             //バーコードの場合、設定された長さから開始文字と終了文字列の長さを引く
                             case ReadType.barcode_NW7:
                             case ReadType.barcode_CODE39:
-                            case ReadType.barcode_CODE39:
+                            case ReadType.barcode_CODE39_checkDigit:
                                 DataRow markCategoryBarcodeNW7Row = sheetInfoEntity.GetMarkCategoryBarcodeNW7(Convert.ToInt32(markCategoryRow["markCategoryID"]));
                                 int maxDigitForBarcode = Convert.ToInt32(markCategoryBarcodeNW7Row["decordedStringLength"] == DBNull.Value ? 0 : Convert.ToInt32(markCategoryBarcodeNW7Row["decordedStringLength"]));
                                 if (maxDigitForBarcode > 0)
@@ -817,7 +817,7 @@ namespace CommonConfirmerBL
                 scannedDataEntity.GetCorrectState(sheetOrderNumber, columnDisplayName);
 
             // Cells that are not correction targets are grey, whatever error they hold.
-            if (correctState == CorrectStateType.notChanged)
+            if (correctState == CorrectStateType.notFind)
             {
                 return Color.LightGray;
             }
@@ -843,10 +843,10 @@ namespace CommonConfirmerBL
             {
                 switch (correctState)
                 {
-                    case CorrectStateType.confirmed:
+                    case CorrectStateType.notChanged:
                         return Color.White;
 
-                    case CorrectStateType.corrected:
+                    case CorrectStateType.confirmed:
                         if ((markGroupType & MarkGroupType.digitalScoring) == MarkGroupType.digitalScoring)
                         {
                             return Color.FromArgb(173, 216, 230);
@@ -879,10 +879,10 @@ namespace CommonConfirmerBL
                     {
                         switch (correctState)
                         {
-                            case CorrectStateType.confirmed:
+                            case CorrectStateType.notChanged:
                                 return markErrorRow.Field<Color>("cellColor");
 
-                            case CorrectStateType.corrected:
+                            case CorrectStateType.confirmed:
                             case CorrectStateType.corrected:
                                 return markErrorRow.Field<Color>("cellColorChecked");
                         }
@@ -892,8 +892,8 @@ namespace CommonConfirmerBL
                         //そのエラーがチェックされていない場合
                         switch (correctState)
                         {
+                            case CorrectStateType.notChanged:
                             case CorrectStateType.confirmed:
-                            case CorrectStateType.corrected:
                                 return Color.White;
 
                             case CorrectStateType.corrected:
@@ -955,7 +955,6 @@ namespace CommonConfirmerBL
                 case ErrorJudgeType.markFormatError:
                 case ErrorJudgeType.multiSelectionForDigitalMark:
                 case ErrorJudgeType.matchValueError:
-                case ErrorJudgeType.markErrorRequirement:
                 case ErrorJudgeType.markDigitErrorForDescriptionType:   //記述欄用
                     foreach (string colName in columnNames)
                     {
@@ -1161,7 +1160,7 @@ namespace CommonConfirmerBL
 
                     break;
 
-                case ErrorJudgeType.markErrorRequirement:
+                case ErrorJudgeType.markErrorRequirement2:
                     var requirementTargetColumnName = markErrorSetting.GetOptionValue("RequirementTargetColumnName");
                     var requirementTargetValue = markErrorSetting.GetOptionValue("RequirementTargetValue");
 
@@ -1218,10 +1217,10 @@ namespace CommonConfirmerBL
                         var cellValue = cell1.Field<string>("cellValue");
                         CorrectType correctType = sheetInfoEntity.GetMarkCategoryCorrectType(colName);
 
-                        // NoMark2 only tests cells still in the TrulyCorrect state. Any corrected
+                        // NoMark2 only tests cells still unedited (notChanged). Any corrected
                         // cell passes even if it is blank.
                         var cellState = (CorrectStateType)Convert.ToInt64(cell1["cellState"]);
-                        if (cellState == CorrectStateType.confirmed)
+                        if (cellState == CorrectStateType.notChanged)
                         {
                             if (CheckNoMarkError(cellValue, correctType))
                             {
@@ -1483,9 +1482,9 @@ namespace CommonConfirmerBL
             CorrectStateType state = (CorrectStateType)scannedDataCell.Field<long>("cellState");
 
             //データベース書き換え
-            if (state == CorrectStateType.confirmed)
+            if (state == CorrectStateType.notChanged)
             {
-                scannedDataEntity.SetCellState(columnDisplayName, sheetOrderNumber, CorrectStateType.corrected);
+                scannedDataEntity.SetCellState(columnDisplayName, sheetOrderNumber, CorrectStateType.confirmed);
             }
         }
 

@@ -1,7 +1,6 @@
-using CommonConfirmerBL.Extensions;
 using Core;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using QuestionSettingBL;
 using System;
 using System.Collections.Generic;

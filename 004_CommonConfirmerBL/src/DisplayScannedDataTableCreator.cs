@@ -1,6 +1,6 @@
 using Core;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.QuestionSetting;
 using System;
 using System.Linq;

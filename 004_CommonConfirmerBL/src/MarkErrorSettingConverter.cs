@@ -1,7 +1,5 @@
-using Common;
-using Core.DAO;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.QuestionSetting;
 using System;
 using System.Collections.Generic;
@@ -372,12 +370,12 @@ namespace CommonConfirmerBL
 		private static void ConvertMarkErrorSetting_Answer(string columnName, IGetSetMarkErrorSetting iMarkErrorSetting,
 													SheetInfoEntity sheetInfoEntity, Enums.useErrorSettingMode UseErrorSettingMode = Enums.useErrorSettingMode.normal)
 		{
-			// NonCorrect gets all four checks and Standard only blank and multi-mark. Safety gets
+			// textBox gets all four checks and checkBox only blank and multi-mark. noCorrect gets
 			// none, and any other value throws.
 			var correctType = sheetInfoEntity.GetMarkCategoryCorrectType(columnName);
 			switch (correctType)
 			{
-				case CorrectType.noCorrect:
+				case CorrectType.textBox:
 					// 　自動読取項目の場合
 
 					if (UseErrorSettingMode == Enums.useErrorSettingMode.normal)
@@ -431,12 +429,12 @@ namespace CommonConfirmerBL
 		private static void ConvertMarkErrorSetting_FreeField(string columnName, IGetSetMarkErrorSetting iMarkErrorSetting,
 													SheetInfoEntity sheetInfoEntity)
 		{
-			// Only NonCorrect registers a blank check on the free-text field, tied to its parent
-			// column. Safety sets nothing and any other value throws.
+			// Only textBox registers a blank check on the free-text field, tied to its parent
+			// column. noCorrect sets nothing and any other value throws.
 			var correctType = sheetInfoEntity.GetMarkCategoryCorrectType(columnName);
 			switch (correctType)
 			{
-				case CorrectType.noCorrect:
+				case CorrectType.textBox:
 					// 　非照合確認項目の場合
 					var parent = sheetInfoEntity.GetParentColumnNameForFreeField(columnName);
 					// 記述欄未入力

@@ -64,7 +64,7 @@ namespace CommonConfirmerBL
 
         public Namelist(string connectionString, long parentID, BaseDAO.DBType dbType)
         {
-            namelistEntity = new NamelistEntity(connectionString, parentID, null, dbType);
+            namelistEntity = new NamelistEntity(connectionString, parentID, (DataTable)null, dbType);
             // The working table is a copy, so added rows and written-back ids do not change the
             // entity's DisplayNamelistDt.
             confirmingDt = namelistEntity.DisplayNamelistDt.Copy();
@@ -73,7 +73,7 @@ namespace CommonConfirmerBL
 
         public Namelist(string connectionString, long parentID, BaseDAO.DBType dbType,List<long> ExamDataunitIds)
         {
-            namelistEntity = new NamelistEntity(connectionString, parentID, null, dbType);
+            namelistEntity = new NamelistEntity(connectionString, parentID, (DataTable)null, dbType);
             confirmingDt = namelistEntity.DisplayNamelistDt.Copy();
             keyColumnNameList = namelistEntity.GetKeyPropertyNameList();
             List<NamelistEntity> list = new List<NamelistEntity>();
@@ -81,7 +81,7 @@ namespace CommonConfirmerBL
             {
                 // This local shadows the property, so namelistEntity still refers to the parentID
                 // entity.
-                NamelistEntity namelistEntity = new NamelistEntity(connectionString, id, null, dbType);
+                NamelistEntity namelistEntity = new NamelistEntity(connectionString, id, (DataTable)null, dbType);
                 list.Add(namelistEntity);
             }
             namelistEntitys = list;

@@ -1,5 +1,5 @@
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -322,20 +322,42 @@ namespace CommonConfirmerBL
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.markScoreAdd:
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.numMark:
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.Skip:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.markScoreAdd:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MatchFull:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MatchPartialCorrectAnswers:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.blankCorrect:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.markScore:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.repeat:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.pointAddition:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.pointDeduction:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireFreeWord:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkNomal:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkMulti:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireNotUse:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_PluralMarkChoice:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MarkMatchOR:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchConsecution:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartialCorrectAnswers:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
           return scoreingType;
 
-        // An OCR設問 row has no scoring type of its own. It inherits the type of the nearest non-OCR
+        // A group row has no scoring type of its own. It inherits the type of the nearest non-group
         // row above it, and that row's name is returned in parentQuestionName. Example: with rows
-        // Q1 (客観択一式), Q2 (OCR設問), Q3 (OCR設問), asking for Q3 returns 客観択一式 with parentQuestionName
+        // Q1 (normal), Q2 (group), Q3 (group), asking for Q3 returns normal with parentQuestionName
         // "Q1". The outer search starts at the last row, so when several rows share the name, the
         // lowest one is used.
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.group:
           for (int i = questionSettingEntity.DisplayQuestionSettingDt.Rows.Count - 1; i >= 0; i--)
           {
             DataRow dr = questionSettingEntity.DisplayQuestionSettingDt.Rows[i];
@@ -345,7 +367,7 @@ namespace CommonConfirmerBL
               dr = questionSettingEntity.DisplayQuestionSettingDt.Rows[n];
               scoreingType = (Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum)int.Parse(dr[Definition.QuestionSetting.QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
               parentQuestionName = dr[Definition.QuestionSetting.QuestionSettingEntity.GetColumnName_displayTable_QuestionName()].ToString();
-              while (scoreingType == Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser)
+              while (scoreingType == Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.group)
               {
                 n = n - 1;
                 dr = questionSettingEntity.DisplayQuestionSettingDt.Rows[n];
@@ -357,10 +379,10 @@ namespace CommonConfirmerBL
           }
           // This is reached only when no row in Rows has the given question name.
           throw new Exception("使用しない設問です。");
-        // OCR設問ドロップ式1点 keeps its type only when the score text parses to a decimal above zero.
-        // "0", blank or non-numeric text turns it into なしor縦横合計行or縦横合計列. Point totals then skip
-        // the question, and ConvertMarkErrorSetting throws, because it has no case for that type.
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+        // markScoreAdd keeps its type only when the score text parses to a decimal above zero.
+        // "0", blank or non-numeric text turns it into none. Point totals then skip
+        // the question, and ConvertMarkErrorSetting sets no checks for it.
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.markScoreAdd:
           decimal point = 0;
           if (decimal.TryParse(scoreStr, out point) && point > 0)
           {
@@ -370,8 +392,6 @@ namespace CommonConfirmerBL
           {
             return Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.none;
           }
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
-          return scoreingType;
         // Every enum member must be listed in this switch. A member added later throws here until
         // it is given a case.
         default:
@@ -390,13 +410,13 @@ namespace CommonConfirmerBL
       Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum scoreingType = GetScoringTypeEnum(this.questionSettingEntity, questionName);
       Definition.QuestionSetting.BigQuestionSetting bigQuesttionSetting = this.questionSettingEntity.BigQuestionSetting;
 
-      // A mode other than none sets no checks at all, since every branch is guarded by that test.
-      // 計算用設問, 未採点 and 設問合計 never get checks, in any mode.
+      // A mode other than normal sets no checks at all, since every branch is guarded by that test.
+      // none, pointAddition, pointDeduction and the unscored types never get checks, in any mode.
       switch (scoreingType)
       {
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MatchFull:
 
           if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
@@ -416,6 +436,7 @@ namespace CommonConfirmerBL
           break;
 
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
           if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             if (bigQuesttionSetting.isBigQuestionChoice && bigQuesttionSetting.targetQuestionNameList.Contains(questionName))
@@ -441,6 +462,7 @@ namespace CommonConfirmerBL
           break;
 
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MatchPartialCorrectAnswers:
           if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             if (bigQuesttionSetting.isBigQuestionChoice && bigQuesttionSetting.targetQuestionNameList.Contains(questionName))
@@ -463,7 +485,7 @@ namespace CommonConfirmerBL
           }
           break;
 
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.AnswerningCorrectAnswers:
           if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             if (bigQuesttionSetting.isBigQuestionChoice && bigQuesttionSetting.targetQuestionNameList.Contains(questionName))
@@ -477,12 +499,17 @@ namespace CommonConfirmerBL
           }
           break;
 
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.markScoreAdd:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.pointAddition:
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.none:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.markScoreAdd:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.pointDeduction:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.AllCorrectAnswers:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.blankCorrect:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireFreeWord:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireNotUse:
           break;
 
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR:
           if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             if (bigQuesttionSetting.isBigQuestionChoice && bigQuesttionSetting.targetQuestionNameList.Contains(questionName))
@@ -539,13 +566,19 @@ namespace CommonConfirmerBL
           break;
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.Skip:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_PluralMarkChoice:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MarkMatchOR:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchConsecution:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartialCorrectAnswers:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
           if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             iMarkErrorSetting.SetNotScoringError(questionName, true, "未採点");
           }
           break;
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.numMark:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.markScore:
           if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             // This is the same as the digital-mark format, but '.' and '/' are also allowed.
@@ -554,7 +587,7 @@ namespace CommonConfirmerBL
             iMarkErrorSetting.SetDigitalMarkMultiSelectionError(questionName, true, "複数候補エラー");
           }
           break;
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.markScoreAdd:
           if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             if (bigQuesttionSetting.isBigQuestionChoice && bigQuesttionSetting.targetQuestionNameList.Contains(questionName))
@@ -570,7 +603,8 @@ namespace CommonConfirmerBL
             iMarkErrorSetting.SetFormatError(questionName, "^[0-9０-９.|]+$", "フォーマットエラー");
           }
           break;
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkNomal:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkMulti:
           if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             // This lookup uses the literal column names "設問", "配点" and "減点" rather than the
@@ -583,10 +617,10 @@ namespace CommonConfirmerBL
             }
             switch (scoreingType)
             {
-              case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
+              case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkNomal:
                 iMarkErrorSetting.SetMultiMarkError(questionName, true, "マルチマークエラー");
                 break;
-              case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+              case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireMarkMulti:
                 // 減点 holds "min|max". For example, "1|3" allows 1 to 3 marks. An unparsable
                 // minimum becomes 0 and an unparsable maximum becomes 100. Text that does not
                 // split into exactly two parts sets no count check.
@@ -603,7 +637,7 @@ namespace CommonConfirmerBL
             }
           }
           break;
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.numMark:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
           if (UseErrorSettingMode == Definition.Enums.useErrorSettingMode.normal)
           {
             DataRow dr = this.questionSettingEntity.DisplayQuestionSettingDt.AsEnumerable().Where(r => r["設問"].ToString() == questionName).FirstOrDefault();

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.License;
 
 namespace CommonConfirmerBL
@@ -200,11 +200,11 @@ namespace CommonConfirmerBL
                     long userID = datafolderUserEntity.GetUserID(License.GetLicense());
                     if (string.IsNullOrEmpty(realName))
                     {
-                        return questionSettingEntity.CheckTargetQuestionName(markCategoryName, userID);
+                        return questionSettingEntity.GetScorerID(markCategoryName) == userID;
                     }
                     else
                     {
-                        return questionSettingEntity.CheckTargetQuestionName(realName, userID);
+                        return questionSettingEntity.GetScorerID(realName) == userID;
                     }
                 }
             }

@@ -1,14 +1,14 @@
 using System;
 
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 
 namespace CommonConfirmerBL
 {
     internal class VisibleMarkCategoryChecker
     {
         /// <summary>
-        /// Merge and Normal show marks and Collate hides them; any other value throws, so a new
+        /// textBox and checkBox show marks and noCorrect hides them; any other value throws, so a new
         /// CorrectType needs a case here.
         /// </summary>
         public static bool CheckVisibleMarkCategory(CorrectType correctType)
@@ -18,7 +18,7 @@ namespace CommonConfirmerBL
                 case CorrectType.textBox:
                 case CorrectType.checkBox:
                     return true;
-                case CorrectType.checkBox:
+                case CorrectType.noCorrect:
                     return false;
                 default:
                     throw new ArgumentOutOfRangeException();

@@ -7,10 +7,10 @@ using System.Windows.Forms;
 using CommonConfirmerBL;
 using CommonConfirmerBL.CustomReport;
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using Core.Forms;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 
 namespace CommonConfirmerIF
 {

@@ -7,9 +7,9 @@ using System.Windows.Forms;
 using CommonConfirmerBL;
 using CommonConfirmerBL.CustomReport;
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 
 namespace CommonConfirmerIF
 {

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using CommonConfirmerBL;
 using Core;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 
 namespace CommonConfirmerIF
 {

@@ -3,7 +3,7 @@ using System.Data;
 using System.Collections.Generic;
 using Definition;
 using CommonConfirmerBL;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using QuestionSettingEntity = Definition.QuestionSetting.QuestionSettingEntity;
 
 namespace CommonConfirmerIF

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Definition;
 using CommonConfirmerBL;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using QuestionSettingEntity = Definition.QuestionSetting.QuestionSettingEntity;
 
 namespace CommonConfirmerIF
@@ -457,7 +457,6 @@ namespace CommonConfirmerIF
                     // Only additive and deductive scoring types carry a bracketed marker.
                     case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
                     case QuestionSettingEntity.ScoringTypeEnum.pointDeduction:
-                    case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
                         // Keeps the text before the first '['; for example "12[+3]" becomes "12"
                         // and "[5]" becomes an empty string.
                         if (cellValue.Contains('[')) cellValue = cellValue.Substring(0, cellValue.IndexOf('['));
