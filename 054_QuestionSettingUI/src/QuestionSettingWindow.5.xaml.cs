@@ -12,15 +12,12 @@ using Forms = System.Windows.Forms;
 using QuestionSettingIF;
 using Definition;
 using CommonXDAO;
-using Definition.Enums;
+using static Definition.Enums;
 using Core;
 using Core.Forms;
 using DataunitIF;
 using ImporterUI;
-using Core.Datas;
-using static Definition.ImportEntity.MappingCondition;
 using DataFolderIF;
-using ImporterForm;
 using DigiRakuIF;
 using Definition.License;
 using System.Windows.Controls.Primitives;
@@ -30,7 +27,6 @@ using DBType = Core.BaseDAO.DBType;
 
 
 
-using CommonReaderUI.Common;
 
 namespace QuestionSettingUI
 {
@@ -73,7 +69,7 @@ namespace QuestionSettingUI
                     SetDisplayTable_DigiRakuQuestionnaire(ref dispTable, questionnaireTableItemList);
                     viewFlag = false;
                     importEntityList = GetImportList_Questionnaire();
-                    importAlert = ImportFileWindow.ImportAlert.DigirakuQuestionnaire;
+                    importAlert = ImportFileWindow.ImportAlert.questionnaire;
                 }
                 else
                 {
@@ -99,7 +95,7 @@ namespace QuestionSettingUI
                             }
                         }
                     }
-                    importAlert = ImportFileWindow.ImportAlert.PerfectScoreAllocation;
+                    importAlert = ImportFileWindow.ImportAlert.questionSetting;
                     importEntityList = GetImportList(importAlert);
                 }
 
@@ -114,7 +110,7 @@ namespace QuestionSettingUI
                 unusableTitleNameDs.Tables.Add(GetUnusableTitleNameTable());
 
                 ImportFileWindow qsIw = new
-                    ImportFileWindow(importEntityList, false, true, true, viewFlag, ImportFileWindow.ImportFileType.Excel, isFrameLess, importAlert, sheetInfoEntity, sheetType, unusableTitleNameDs, addCategoryFlag, null);
+                    ImportFileWindow(importEntityList, false, true, true, viewFlag, ImportFileWindow.ImportFileType.excel, isFrameLess, importAlert, sheetInfoEntity, sheetType, unusableTitleNameDs, addCategoryFlag, null);
                 qsIw.Owner = this;
                 qsIw.Icon = this.Icon;
                 qsIw.readSheetCount = this.readSheetCount;
@@ -417,7 +413,7 @@ namespace QuestionSettingUI
             List<Definition.ImportEntity.ImportItem> importList = new List<Definition.ImportEntity.ImportItem>();
             // Both alerts use the display-table question-name column as the key. Otherwise "大問" is
             // added only when the big-question selector exists.
-            if (importAlert == ImportFileWindow.ImportAlert.PerfectScoreAllocation || importAlert == ImportFileWindow.ImportAlert.DigirakuQuestionnaire)
+            if (importAlert == ImportFileWindow.ImportAlert.questionSetting || importAlert == ImportFileWindow.ImportAlert.questionnaire)
             {
                 importList.Add(SetImportItem(QuestionSettingEntity.GetColumnName_displayTable_QuestionName(), "", true, true));
             }
@@ -695,7 +691,7 @@ namespace QuestionSettingUI
                             if (preScorerTableDt.Rows.Count > 0)
                             {
                                 DataFolderIF.WorkingUserForDigitalScoring.UpdateWorkingState(this.connectionString, DBType.SQLite, License.GetLicense(), WorkingState.questionSetting, this.parentId);
-                                ScorerIF scorerIF = new ScorerIF(this.connectionString, this.parentId);
+                                DigiRakuIF.ScorerIF scorerIF = new DigiRakuIF.ScorerIF(this.connectionString, this.parentId);
                                 DataTable preScoringTableConvert = scorerIF.PreScorerSettingConvertToScorerSetting(this.questionSettingEntity);
                                 scorerIF.UpdateData(preScoringTableConvert, null);
                                 scorerDao.DeletePreScorerTableDataUnitID(this.parentId);
