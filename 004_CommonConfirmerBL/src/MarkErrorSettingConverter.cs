@@ -129,8 +129,8 @@ namespace CommonConfirmerBL
 					// 出欠分類の場合
 					ConvertMarkErrorSetting_Attendance(columnName, iMarkErrorSetting, UseErrorSettingMode);
 				}
-				else if ((markGroupType & MarkGroupType.answer)
-					== MarkGroupType.answer)
+				else if ((markGroupType & MarkGroupType.number)
+					== MarkGroupType.number)
 				{
 					// マーク分類の場合
 					ConvertMarkErrorSetting_Answer(columnName, iMarkErrorSetting, sheetInfoEntity, UseErrorSettingMode);
@@ -199,8 +199,8 @@ namespace CommonConfirmerBL
 					// マーク不一致分類の場合
 					ConvertMarkErrorSetting_MarkMissmach(columnName, iMarkErrorSetting, sheetInfoEntity, dataunitOptionDt);
 				}
-				else if ((markGroupType & MarkGroupType.answer)
-					== MarkGroupType.answer)
+				else if ((markGroupType & MarkGroupType.number)
+					== MarkGroupType.number)
 				{
 					// マーク分類の場合
 					ConvertMarkErrorSetting_Answer(columnName, iMarkErrorSetting, sheetInfoEntity);
