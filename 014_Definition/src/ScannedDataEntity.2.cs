@@ -38,7 +38,7 @@ namespace Definition
                     // rescanned once per candidate group, so cost grows with groups times image
                     // rows.
                     return ds.Tables["ImageFile"].AsEnumerable()
-                        .Where(bmp => bmp.Field<Int64>("imageFilePageID") == c.c.gp.Field<Int64>("scannedDataPageID"))
+                        .Where(bmp => bmp.Field<Int64>("scannedDataPageID") == c.c.gp.Field<Int64>("scannedDataPageID"))
                         .Count() > 0;
                 })
                 .OrderBy(c => c.c.gp.Field<Int64>("orderNumber"))
@@ -75,7 +75,7 @@ namespace Definition
                 )
                 .Where(c => {
                     return ds.Tables["ImageFile"].AsEnumerable()
-                        .Where(bmp => bmp.Field<Int64>("imageFilePageID") == c.c.gp.Field<Int64>("scannedDataPageID"))
+                        .Where(bmp => bmp.Field<Int64>("scannedDataPageID") == c.c.gp.Field<Int64>("scannedDataPageID"))
                         .Count() > 0;
                 })
                 .OrderBy(c => c.c.gp.Field<Int64>("orderNumber"))
@@ -108,7 +108,7 @@ namespace Definition
                 )
                 .Where(c => {
                     return ds.Tables["ImageFile"].AsEnumerable()
-                        .Where(bmp => bmp.Field<Int64>("imageFilePageID") == c.c.gp.Field<Int64>("scannedDataPageID"))
+                        .Where(bmp => bmp.Field<Int64>("scannedDataPageID") == c.c.gp.Field<Int64>("scannedDataPageID"))
                         .Count() > 0;
                 })
                 .OrderBy(c => c.c.gp.Field<Int64>("orderNumber"))
@@ -141,7 +141,7 @@ namespace Definition
                 )
                 .Where(c => {
                     return ds.Tables["ImageFile"].AsEnumerable()
-                        .Where(bmp => bmp.Field<Int64>("imageFilePageID") == c.c.gp.Field<Int64>("scannedDataPageID"))
+                        .Where(bmp => bmp.Field<Int64>("scannedDataPageID") == c.c.gp.Field<Int64>("scannedDataPageID"))
                         .Count() > 0;
                 })
                 .OrderBy(c => c.c.gp.Field<Int64>("orderNumber"))

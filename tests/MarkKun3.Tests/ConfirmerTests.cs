@@ -1,0 +1,118 @@
+using System;
+using System.Data;
+using System.Data.SQLite;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using CommonConfirmerBL;
+using Definition;
+using Xunit;
+using static Definition.Enums;
+
+namespace MarkKun3.Tests
+{
+    // Two read sheets of layout T1 (answers Q1, Q2; one choice each) in the SQLite files made from the
+    // templates: sheet 1 read "1" and blank, sheet 2 read "2" and "1|3" (two marks).
+    public class ConfirmerTests : IDisposable
+    {
+        static readonly string outDir = Path.GetDirectoryName(typeof(ConfirmerTests).Assembly.Location);
+        readonly string dir = Path.Combine(Path.GetTempPath(), "confirmer_" + Guid.NewGuid().ToString("N"));
+        readonly string scanned, sheetInfo;
+
+        public ConfirmerTests()
+        {
+            Directory.CreateDirectory(dir);
+            scanned = Copy("SCANNEDDATABOOK");
+            sheetInfo = Copy("SHEETINFO");
+            // The layout belongs to this program's sheets (SHEET_APP 1 in application.config).
+            Exec(sheetInfo, "INSERT INTO Sheet VALUES (1, 'T1', '', '', 1, 1)", "INSERT INTO OptionValue VALUES (1, 65536, 1, 'SHEET_APP', '1')",
+                "INSERT INTO SheetPage (ID, sheetID, identifier, pageNumber, width, height) VALUES (1, 1, 'P1', 1, 210, 297)",
+                "INSERT INTO MarkCategory (ID, markCategoryName, displayName, sheetPageID, readType, orderNumber, markFormat, correctType, markGroupType) VALUES " +
+                "(1, 'Q1', 'Q1', 1, 0, 1, '', 0, 2), (2, 'Q2', 'Q2', 1, 0, 2, '', 0, 2)",
+                "INSERT INTO Part (ID, angle, X, Y, width, height) VALUES (1, 0, 10, 10, 30, 5), (2, 0, 10, 20, 30, 5)",
+                "INSERT INTO Map_MarkCategory_Part VALUES (1, 1, 1), (2, 2, 1)");
+            Exec(scanned, "INSERT INTO ScannedDataPage VALUES (1, 1, 'T1', 'P1', 1, 1, 210, 297, 0)",
+                "INSERT INTO ImageFile (imageFileOrderNumber, sheetOrderNumber, scannedDataPageID, pageNumber, fileName, identifierValue, readErrorType, sheetImageType) VALUES (1, 1, 1, 1, 'a.jpg', 'P1', 0, 1), (2, 2, 1, 1, 'b.jpg', 'P1', 0, 1)",
+                "INSERT INTO Groups (groupID, scannedDataPageID, sheetID, displayName, markGroupType, readType, correctType, orderNumber, isKey) VALUES (1, 1, 1, 'Q1', 2, 0, 0, 1, 'False'), (2, 1, 1, 'Q2', 2, 0, 0, 2, 'False')",
+                "INSERT INTO MarkCategory (markCategoryID, groupID, sheetPageID, markCategoryName, displayName, readType, orderNumber, markFormat, correctType, markGroupType) VALUES " +
+                "(1, 1, 1, 'Q1', 'Q1', 0, 1, '', 0, 2), (2, 2, 1, 'Q2', 'Q2', 0, 2, '', 0, 2)",
+                "INSERT INTO ScannedDataCell VALUES (1, 1, '1', 0), (1, 2, '', 0), (2, 1, '2', 0), (2, 2, '1|3', 0)");
+        }
+
+        public void Dispose()
+        {
+            SQLiteConnection.ClearAllPools();
+            try { Directory.Delete(dir, true); } catch (IOException) { }
+        }
+
+        string Copy(string template)
+        {
+            string path = Path.Combine(dir, template + ".SSDATA");
+            File.Copy(Path.Combine(outDir, "Components", template + ".SSDATA"), path);
+            return path;
+        }
+
+        static string Cs(string path) => "Data Source=" + path + ";Cache=Shared;PRAGMA journal_mode=WAL;";
+
+        static void Exec(string path, params string[] sqls)
+        {
+            using (var conn = new SQLiteConnection("Data Source=" + path + ";Pooling=False"))
+            {
+                conn.Open();
+                foreach (var sql in sqls)
+                    using (var cmd = new SQLiteCommand(sql, conn)) cmd.ExecuteNonQuery();
+            }
+        }
+
+        ScannedDataEntity Scanned() => new ScannedDataEntity(Cs(scanned), Core.BaseDAO.DBType.SQLite);
+        SheetInfoEntity Sheet() => SheetInfoEntity.CreateSheetInfoEntity(Cs(sheetInfo), dir, dir, new[] { "T1" }, Core.BaseDAO.DBType.SQLite);
+
+        // 004's job: the blank read of sheet 1 is a no-mark error; typed in, it is saved to the scanned
+        // data and no longer counted, and the cell is marked corrected.
+        [Fact]
+        public void ReadErrorCorrectedThroughCorrectingManager_IsStoredAndNoLongerCounted()
+        {
+            var manager = new CorrectingManager(dir, Scanned(), Sheet(), new[] { "T1" });
+            DataTable grid = manager.GetDisplayScannedDataTable();
+            Assert.Equal(2, manager.GetTotalErrorCount());
+            Assert.Equal(ErrorJudgeType.noMarkError, manager.GetMarkErrorJudgeType(manager.GetCellError(1, "Q2").MarkErrorNumber)[0].Item2);
+
+            manager.ChangeCellValue("3", grid, 1, "Q2", "3");
+            manager.ReCreateMarkErrorTable(grid);
+            manager.UpdateScannedData();
+
+            Assert.Equal(1, manager.GetTotalErrorCount());
+            Assert.Equal(ErrorJudgeType.multiMarkError, manager.GetMarkErrorJudgeType(manager.GetCellError(2, "Q2").MarkErrorNumber)[0].Item2);
+            DataRow stored = Scanned().GetScannedDataCell(1, "Q2");
+            Assert.Equal("3", stored["cellValue"]);
+            Assert.Equal((long)CorrectStateType.corrected_saved, stored["cellState"]);
+        }
+
+        // 005's job, as the confirming window calls it: the grid shows the corrected value, and the
+        // cell colours follow the cell's state (unedited error, corrected error, corrected, confirmed).
+        [Fact]
+        public void ConfirmerShowsCorrectedValueThroughCommonConfirmerIF()
+        {
+            var confirmer = new CommonConfirmerIF.CommonConfirmerIF(dir, Scanned(), Sheet(), new[] { "T1" });
+            DataTable grid = confirmer.GetGrid();
+            DataRow noMark = confirmer.GetErrorCountTable().AsEnumerable()
+                .Single(r => r.Field<long>("markErrorType") == confirmer.GetCellError(1, "Q2").MarkErrorNumber);
+            Assert.Equal(noMark.Field<Color>("cellColor"), confirmer.GetCellColor(grid, 1, "Q2"));
+            Assert.Equal(Color.White, confirmer.GetCellColor(grid, 1, "Q1"));
+
+            confirmer.ChangeCellValue("3", grid, 1, "Q2", "3");
+            Assert.Equal("3", confirmer.GetGrid().Select("sheetOrderNumber = 1")[0]["Q2"]);
+            Assert.Equal(noMark.Field<Color>("cellColorChecked"), confirmer.GetCellColor(grid, 1, "Q2"));
+            confirmer.ReCreateMarkErrorTable(grid);
+            Assert.Null(confirmer.GetCellError(1, "Q2"));
+            Assert.Equal(Color.FromArgb(173, 216, 230), confirmer.GetCellColor(grid, 1, "Q2"));
+
+            // Confirming an unedited cell keeps its value and marks it confirmed; a corrected one stays corrected.
+            confirmer.ChangeToConfirmed(grid, 1, "Q1");
+            confirmer.ChangeToConfirmed(grid, 1, "Q2");
+            Assert.Equal(CorrectStateType.confirmed, confirmer.GetScannedDataEntity().GetCorrectState(1, "Q1"));
+            Assert.Equal(CorrectStateType.corrected, confirmer.GetScannedDataEntity().GetCorrectState(1, "Q2"));
+            Assert.Equal(Color.White, confirmer.GetCellColor(grid, 1, "Q1"));
+        }
+    }
+}
