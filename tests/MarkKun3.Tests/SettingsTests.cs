@@ -1,0 +1,232 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using CommonSettingIF;
+using CustomSettingBL;
+using CustomSettingIF;
+using Core;
+using Definition;
+using Xunit;
+using static Definition.Enums;
+
+namespace MarkKun3.Tests
+{
+	// The tests point the user setting RootSaveDirectoryPath, which other tests read, at their own folder.
+	[CollectionDefinition("RootSaveDirectoryPath", DisableParallelization = true)]
+	public class RootSaveDirectoryCollection { }
+
+	[Collection("RootSaveDirectoryPath")]
+	public class SettingsTests : IDisposable
+	{
+		private static readonly string components = Path.Combine(Path.GetDirectoryName(typeof(SettingsTests).Assembly.Location), "Components");
+		private readonly string dir = Path.Combine(Path.GetTempPath(), "settings_" + Guid.NewGuid().ToString("N"));
+		private readonly string oldRoot;
+		private readonly bool hadUserConfig = File.Exists(ConfigControler.GetUserConfigFilePath());
+
+		public SettingsTests()
+		{
+			Directory.CreateDirectory(dir);
+			ConfigControler.CreateUserConfigFile();
+			oldRoot = ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", null);
+			ConfigControler.SetUserConfigValue("RootSaveDirectoryPath", dir);
+		}
+
+		public void Dispose()
+		{
+			if (!hadUserConfig) File.Delete(ConfigControler.GetUserConfigFilePath());
+			else if (oldRoot != null) ConfigControler.SetUserConfigValue("RootSaveDirectoryPath", oldRoot);
+			try { Directory.Delete(dir, true); } catch (IOException) { }
+		}
+
+		// A copy of a template the build ships, with the given rows in it.
+		private string Db(string template, params string[] sql)
+		{
+			string path = Path.Combine(dir, Guid.NewGuid().ToString("N") + ".SSDATA");
+			File.Copy(Path.Combine(components, template), path);
+			using (var conn = new SQLiteConnection("Data Source=" + path))
+			{
+				conn.Open();
+				foreach (string s in sql)
+					using (var cmd = new SQLiteCommand(s, conn)) cmd.ExecuteNonQuery();
+			}
+			return "Data Source=" + path + ";Cache=Shared;PRAGMA journal_mode=WAL;";
+		}
+
+		// Base sheet T1 (sheet 1, page 5): a number column, a page option, four adjust points, and
+		// its scanned correct-answer image (data unit 1) with the points where the layout has them.
+		private void BaseSheet(out string sheetInfo, out string scanned)
+		{
+			var xy = new[] { "10, 10", "190, 10", "10, 280", "190, 280" };
+			sheetInfo = Db("SHEETINFO.SSDATA", new[] {
+				"INSERT INTO Sheet VALUES (1, 'T1', 'm', 'c', 1, 1)", "INSERT INTO SheetPage VALUES (5, 1, 'True', 'A4', 210, 297, 0, 'P1', 1, 1)",
+				"INSERT INTO Identifier VALUES (1, 0, 0, 0, 10, 10, 0, 0)",
+				"INSERT INTO MarkCategory VALUES (1, 'number', '番号', 5, 0, 1, '', '', 0, '', 'FALSE', 'FALSE', '#000000', '番号', 1, '')",
+				"INSERT INTO MarkArea VALUES (1, 1, 'a', 'a', 1, 'False', 0)", "INSERT INTO MarkUnit VALUES (1, 1, 50, 50, 4, 4, '1', 'False', 1, 2)",
+				"INSERT INTO Part VALUES (1, 0, 40, 40, 30, 20, 0, 0, 120, 80)", "INSERT INTO Map_MarkCategory_Part VALUES (1, 1, 1)",
+				"INSERT INTO OptionValue VALUES (1, 65536, 1, 'SHEET_APP', '1')", "INSERT INTO OptionValue VALUES (2, 262144, 5, 'turnSheetPageAngle', '270')",
+			}.Concat(xy.Select((p, i) => $"INSERT INTO AdjustPoint VALUES ({i + 1}, {p}, 4, 4)"))
+			 .Concat(xy.Select((p, i) => $"INSERT INTO Map_SheetPage_AdjustPoint VALUES (5, {i + 1})")).ToArray());
+			scanned = Db("SCANNEDDATABOOK.SSDATA", new[] {
+				"INSERT INTO ImageFile VALUES (1, 1, 1, 1, 'a.jpg', 'a.jpg', 'P1', 0, 8, 0, 'False')",
+				"INSERT INTO OptionValue VALUES (1, 32, 1, 'ParentDataUnitID', '1')", "INSERT INTO OptionValue VALUES (2, 32, 1, 'isAnswer', 'True')",
+			}.Concat(xy.Select((p, i) => $"INSERT INTO ImageAdjustPoint VALUES ({i + 1}, 1, {i + 1}, {p}, 4, 4)")).ToArray());
+		}
+
+		// 041 through 037 as the free-format window saves: the new sheet file holds the base page
+		// and one free-description question, and is read back as a sheet through SheetInfoSchema.xsd.
+		[Fact]
+		public void FreeFormatSheet_IsWrittenAndReadBackAsASheet()
+		{
+			BaseSheet(out string sheetInfo, out string scanned);
+			string customSheets = Path.Combine(dir, "CustomSetting", "sheet");
+			var ff = new DigiRakuFreeFormatIF.IF(sheetInfo, customSheets, new[] { "T1" }, BaseDAO.DBType.SQLite, scanned, 1, false);
+			DataTable questions = ff.createQuestionSettingDt();
+			ff.addRow_QuestionDt(ref questions, 1, "問1", 30, 40, 50, 20, 1, "");
+
+			Assert.Equal("", ff.checkOutputSetting("exam", new List<string>(), questions));
+			ff.OutputCustomFreeSheetInfo("exam", questions, new List<string>(), new List<long> { 0 });
+			Assert.Equal("T1_exam", ff.newSheetType());
+
+			SheetInfoEntity sheet = SheetInfoEntity.CreateSheetInfoEntity(sheetInfo, customSheets, new[] { "T1_exam" }, BaseDAO.DBType.SQLite);
+			DataRow page = sheet.GetSheetPages((int)sheet.GetSheet("T1_exam").Field<long>("ID")).Single();
+			DataRow question = sheet.GetMarkCategories((int)page.Field<long>("ID")).Single(r => r.Field<long>("markGroupType") != (long)MarkGroupType.number);
+			Assert.Equal("問1", question.Field<string>("displayName"));
+			Assert.Equal((long)MarkGroupType.freeField, question.Field<long>("markGroupType"));
+			DataRow unit = sheet.GetMarkUnits((int)sheet.GetMarkAreas((int)question.Field<long>("ID")).Single().Field<long>("ID")).Single();
+			Assert.Equal(new[] { 30.0, 40.0, 50.0, 20.0 }, new[] { "x", "y", "width", "height" }.Select(c => Math.Round(unit.Field<double>(c), 3)));
+			// The page's own option goes with it onto the new page.
+			Assert.Equal(new[] { "270" }, sheet.GetOptionValue(Enums.Attribute.SheetPage, (int)page.Field<long>("ID"), "turnSheetPageAngle"));
+		}
+
+		// 010 as the number-convert window saves: a pattern and the data unit's convert setting,
+		// read back, change what the convert applies to that column only, and to that data unit only.
+		[Fact]
+		public void StringConvertSetting_SavedAndReadBack_ChangesTheConvert()
+		{
+			string patterns = Path.Combine(dir, "StringConvertPattern");
+			Directory.CreateDirectory(patterns);
+			var pattern = new DataTable { Columns = { "BeforeValue", "AfterValue" } };
+			pattern.Rows.Add("A", "1");
+			pattern.Rows.Add("B", "2");
+			StringConvertSettingIF.SavePatternTable(patterns, "組/記号", pattern, "");
+			Assert.Equal("組/記号", StringConvertSettingIF.GetPatternListTable(patterns).Rows[0]["PatternName"]);
+
+			string scanned = Db("SCANNEDDATABOOK.SSDATA");
+			var entity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(scanned, 1, BaseDAO.DBType.SQLite);
+			DataTable setting = StringConvertSettingIF.GetStringConvertSettingTable(entity);
+			setting.Rows.Add("番号", "2", "組/記号");
+			StringConvertSettingIF.SaveStringConvertSettingTable(entity, setting);
+			entity.UpdateDataBase();
+
+			var again = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(scanned, 1, BaseDAO.DBType.SQLite, false);
+			var convertor = new StringConvertor(patterns, StringConvertSettingIF.GetStringConvertSettingTable(again));
+			Assert.Equal("123", convertor.Encode("1B3", "番号"));
+			Assert.Equal("1B3", convertor.Encode("1B3", "氏名"));
+			Assert.Empty(StringConvertSettingIF.GetStringConvertSettingTable(ScannedDataEntityUseDataUnit.CreateScannedDataEntity(scanned, 2, BaseDAO.DBType.SQLite, false)).Rows);
+		}
+
+		// 010's error settings as the mark-error window sets them: mark checks stand on the group,
+		// the key's duplication check on its correct group, even where the two share an ID.
+		[Fact]
+		public void ErrorSetting_DuplicationStandsOnTheKeyCorrectGroup()
+		{
+			string scanned = Db("SCANNEDDATABOOK.SSDATA", "INSERT INTO ScannedDataPage (scannedDataPageID) VALUES (1)",
+				"INSERT INTO Groups (groupID, scannedDataPageID, correctGroupID, isKey) VALUES (1, 1, 1, 'True')", "INSERT INTO CorrectGroup (correctGroupID, isKey) VALUES (1, 'True')",
+				"INSERT INTO MarkCategory (markCategoryID, groupID, markGroupType) VALUES (1, 1, 0)",
+				"INSERT INTO OptionValue VALUES (1, 16, 1, 'ParentDataUnitID', '1')", "INSERT INTO OptionValue VALUES (2, 64, 1, 'ParentDataUnitID', '1')");
+			var entity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(scanned, 1, BaseDAO.DBType.SQLite);
+			var errors = new ErrorSettingIF(entity);
+			errors.SetNoMarkErrorSetting(true);
+			Assert.False(errors.GetDuplicationErrorSetting());
+			errors.SetDuplicationErrorSetting(true);
+			Assert.True(errors.GetDuplicationErrorSetting());
+			Assert.Equal((int)ErrorJudgeType.noMarkError, Convert.ToInt32(entity.GetMarkErrorDefinition(1, TargetTable.group)["checkError"]));
+			errors.SetDuplicationErrorSetting(false);
+			Assert.False(errors.GetDuplicationErrorSetting());
+		}
+
+		// 011 as the read-setting window saves: the ScanSnap mode "settings only", the error
+		// handling and the multi-image mode are stored and read back.
+		[Fact]
+		public void ReadSetting_SavedThroughCommonSettingIF_IsReadBack()
+		{
+			string readSetting = Db("READSETTING.SSDATA");
+			var setting = new CommonSettingIF.CommonSettingIF(readSetting, BaseDAO.DBType.SQLite);
+			Assert.True(setting.GetAutoScan());
+			setting.SetConnectScanSnap(false);
+			setting.SetConnectScanSnapMode(false);
+			setting.SetReadErrorProcessing(ReadErrorProcessing.skip);
+			setting.SetReadTargetMode(ReadImageMode.multiImage);
+			Assert.True(setting.SaveSetting());
+
+			var again = new CommonSettingIF.CommonSettingIF(readSetting, BaseDAO.DBType.SQLite);
+			Assert.False(again.GetAutoScan());
+			Assert.False(again.GetConnectScanSnap());
+			Assert.Equal(ReadErrorProcessing.skip, again.GetReadErrorProcessing());
+			Assert.Equal(ReadImageMode.multiImage, again.GetReadTargetMode());
+		}
+
+		// 011's sheet list: custom sheet files (DataSet XML read through SheetInfoSchema.xsd) come
+		// first, then the shipped sheets made for this application (SHEET_APP holds its bit).
+		[Fact]
+		public void SheetList_HoldsCustomSheetsAndTheSheetsOfThisApplication()
+		{
+			var apps = new[] { 1, 8, 9 };
+			string sheetInfo = Db("SHEETINFO.SSDATA", apps.Select((a, i) => $"INSERT INTO Sheet VALUES ({i + 1}, '1{i + 1}', 'm', 'c', 1, 1)")
+				.Concat(apps.Select((a, i) => $"INSERT INTO OptionValue VALUES ({i + 1}, 65536, {i + 1}, 'SHEET_APP', '{a}')")).ToArray());
+			string customSheets = Path.Combine(dir, "sheet");
+			Directory.CreateDirectory(customSheets);
+			var schema = new DataSet();
+			schema.ReadXmlSchema(SettingFilesPath.GetSheetInfoSchemaFilePath());
+			var custom = new CreateCustomSheetInfoDataSet(schema, false);
+			custom.AddSheetPageRow(200000001, "C1", "m", "c", 1, 1);
+			custom.AddSheetPageRow(200000001, 200000001, "True", "A4", 210, 297, 0, "P1", 1, 1);
+			custom.AddMarkCategoryRow(200000001, "q1", "問1", 200000001, 0, 1, "", 0, "", "FALSE", "FALSE", "#000000", "回答", (long)MarkGroupType.answer);
+			custom.WriteXml(Path.Combine(customSheets, "C1.sssetting"));
+
+			DataRow[] sheets = SelectScannedDataIF.GetCustomSheetsAndUseSheets(sheetInfo, customSheets, BaseDAO.DBType.SQLite, SHEET_APP.MARKKUN3);
+			Assert.Equal(new[] { "C1", "11", "13" }, sheets.Select(r => r["type"].ToString()));
+			Assert.Equal((long)MarkGroupType.answer, Convert.ToInt64(sheets[0]["markGroupType"]));
+		}
+
+		// 027/045 as the program starts and the custom-setting window shows: settings left in the
+		// old place (the user setting folder) move under the save folder; a bundled file is not
+		// imported over settings already there; a package made for another application is refused.
+		[Fact]
+		public void CustomSetting_IsFoundMovedAndCheckedBeforeImport()
+		{
+			string old = Path.Combine(ConfigControler.GetUserConfigDirectoryPath(), "CustomSetting");
+			var info = new DataTable("CustomSettingInfo") { Columns = { "version" } };
+			info.Rows.Add("1.0.6");
+			Directory.CreateDirectory(old);
+			info.WriteXml(Path.Combine(old, "CustomSettingInfo.sssetting"), XmlWriteMode.WriteSchema);
+			try
+			{
+				Assert.Equal(Path.Combine(dir, "CustomSetting", "sheet"), CustomSettingIF.CustomSettingDirectory.GetCustomSheetDirectoryPath());
+				Assert.False(Directory.Exists(old));
+				Assert.Equal("1.0.6", new CustomSettingInfo().Version);
+			}
+			finally
+			{
+				foreach (string moved in Directory.GetDirectories(Path.GetDirectoryName(old), "_CustomSetting_*")) Directory.Delete(moved, true);
+			}
+
+			File.WriteAllText(Path.Combine(dir, "CustomSetting.sssetting"), "not read");
+			new InstalledCustomSettingManager().SetInstalledCustomSetting(dir, dir);
+			Assert.Equal("1.0.6", new CustomSettingInfo().Version);
+
+			var importer = new ImporterModel(dir);
+			Assert.False(importer.JudgeImportable("a.zip"));
+			string package = Path.Combine(dir, "package");
+			Directory.CreateDirectory(package);
+			info.Columns.Add("appName");
+			info.Rows[0]["appName"] = "CommaKun3";
+			info.WriteXml(Path.Combine(package, "CustomSettingInfo.sssetting"), XmlWriteMode.WriteSchema);
+			Assert.False(importer.JudgeAppAndVersion(package));
+			Assert.StartsWith("ファイルを開けません。", importer.errorStr);
+		}
+	}
+}
