@@ -729,7 +729,7 @@ namespace DigiRakuBL
                 string SaveImageFileDirectoryPath =
                     new SheetSaveDirectoryPathCreatorForScoring().CreateSaveImageFileDirectoryPath(
                         imageFileRow, currentSaveDirectoryPath, scannedDataEntity, Enums.ReadErrorType.NoError,
-                        SheetSaveDirectoryPathCreator.FileType.ForImage);
+                        SheetSaveDirectoryPathCreator.FileType.Image);
 
                 string fileName = Path.Combine(SaveImageFileDirectoryPath, imageFileRow["fileName"].ToString());
 
@@ -744,7 +744,7 @@ namespace DigiRakuBL
                 // exists.
                 double extensionArea = Convert.ToDouble(ConfigControler.GetUserConfigOrApplicationConfigValue("DigitalScoring_extensionArea_mm", "0.0"));
 
-                Core.SheetImageInfo sheetImageInfo = uscl.GetSheetImageInfo(imageFileOrderNumber, groupOwnerId, fileName, optimizedRect, 96, 96, Core.SheetImageInfo.Type.Student, questionName, angle, null,extensionArea);
+                Core.SheetImageInfo sheetImageInfo = uscl.GetSheetImageInfo(imageFileOrderNumber, groupOwnerId, fileName, optimizedRect, 96, 96, Core.SheetImageInfo.Type.Type1, questionName, angle, null,extensionArea);
                 #endregion
 
                 List<MergeScorerInfo> mergeScorerInfoList = new List<MergeScorerInfo>();
@@ -812,7 +812,7 @@ namespace DigiRakuBL
             string SaveImageFileDirectoryPath =
                         new SheetSaveDirectoryPathCreatorForScoring().CreateSaveImageFileDirectoryPath(
                             answerFileNameData, currentSaveDirectoryPath, scannedDataEntity, Enums.ReadErrorType.NoError,
-                            SheetSaveDirectoryPathCreator.FileType.ForImage);
+                            SheetSaveDirectoryPathCreator.FileType.Image);
             var fileName = Path.Combine(SaveImageFileDirectoryPath, answerFileNameData.Field<string>("fileName"));
 
             long scannedDataPageIDNum = Convert.ToInt64(answerFileNameData["scannedDataPageID"]);
@@ -860,7 +860,7 @@ namespace DigiRakuBL
 
             // The correct-answer crop uses 150 dpi and the scanned page angle, whereas answer
             // crops use 96 dpi and the part angle.
-            Core.SheetImageInfo sheetImageInfo = new Core.SheetImageInfo(fileName, "", optimizedRect, 150, 150, Core.SheetImageInfo.Type.Student, "", false, false, System.Convert.ToInt32(scannedDataPage["angle"]), null, extensionArea);
+            Core.SheetImageInfo sheetImageInfo = new Core.SheetImageInfo(fileName, "", optimizedRect, 150, 150, Core.SheetImageInfo.Type.Type1, "", false, false, System.Convert.ToInt32(scannedDataPage["angle"]), null, extensionArea);
             #endregion
 
             return sheetImageInfo;
