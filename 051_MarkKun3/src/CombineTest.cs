@@ -10,11 +10,11 @@ using System.Windows;
 using Microsoft.VisualBasic;
 
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.QuestionSetting;
 
 using Core;
-using Core.ExcelDealer;
+using static Core.ExcelDealer;
 
 namespace MarkKun3 {
   /// <summary>

@@ -9,9 +9,8 @@ using System.Windows.Controls;
 using Core;
 using DataunitIF;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.License;
-using CommonWpfUI;
 using ReportCreatorIF;
 using ScannedDataIF;
 

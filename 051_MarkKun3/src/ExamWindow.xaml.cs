@@ -325,7 +325,7 @@ namespace MarkKun3
 					// control's Mininum..Maximum range. For example, with a range of 1..10, a
 					// stored "12" is ignored and the default stays.
 					if (int.TryParse(DigitNumberValue,out intDigitNumberValue) &&
-						this.ucNumberList[0].numericUpDown.Mininum <= intDigitNumberValue && 
+						this.ucNumberList[0].numericUpDown.Minimum <= intDigitNumberValue && 
 						this.ucNumberList[0].numericUpDown.Maximum >= intDigitNumberValue )
 					{
 						this.ucNumberList[0].numericUpDown.Value = intDigitNumberValue;
@@ -351,7 +351,7 @@ namespace MarkKun3
 							UcNumericUpDown numericUpDown = this.ucGradeClassNumberList[i].numericUpDown;
 							int gradeValue = 0;
 							if (int.TryParse(arrayValue[i], out gradeValue) &&
-								numericUpDown.Mininum <= gradeValue &&
+								numericUpDown.Minimum <= gradeValue &&
 								numericUpDown.Maximum >= gradeValue )
 							{
 								numericUpDown.Value = gradeValue;
@@ -382,7 +382,7 @@ namespace MarkKun3
 								UcNumericUpDown numericUpDown = this.ucCustomizeNumberList[i].numericUpDown;
 								int customValue = 0;
 								if (int.TryParse(arrayValue[i], out customValue) &&
-									numericUpDown.Mininum <= customValue &&
+									numericUpDown.Minimum <= customValue &&
 									numericUpDown.Maximum >= customValue)
 								{
 									numericUpDown.Value = customValue;

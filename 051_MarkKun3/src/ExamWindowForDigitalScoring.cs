@@ -3,7 +3,7 @@ using Definition;
 using System;
 using System.Data;
 
-using TestData;
+using static MarkKun3.TestData;
 
 namespace MarkKun3
 {

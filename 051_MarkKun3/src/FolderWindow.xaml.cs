@@ -8,7 +8,7 @@ using System.Windows.Interop;
 using Definition;
 using DataFolderIF;
 using QuestionSettingIF;
-using TestData;
+using static MarkKun3.TestData;
 using Core;
 
 namespace MarkKun3

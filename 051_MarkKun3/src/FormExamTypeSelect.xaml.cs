@@ -10,7 +10,7 @@ using DataFolderIF;
 using System.Data;
 using CommonConfirmerIF;
 using QuestionSettingIF;
-using TestData;
+using static MarkKun3.TestData;
 using DataunitIF;
 using CommonConfirmerUI;
 

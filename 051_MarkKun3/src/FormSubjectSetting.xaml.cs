@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows;
 
 using Core;
-using CommonWpfUI;
 
 using System.Windows.Interop;
 

@@ -11,7 +11,7 @@ using System.Xml;
 using CommonSettingIF;
 using CommonXDAO;
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using DataunitIF;
 using Definition;
 using Definition.QuestionSetting;

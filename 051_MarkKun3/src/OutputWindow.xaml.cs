@@ -1,6 +1,6 @@
 using CommonConfirmerUI;
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using Core.Exceptions;
 using Core.Forms;
 using DigiRakuFreeFormatIF.FreeFormatSetting;

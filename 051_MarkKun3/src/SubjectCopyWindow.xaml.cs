@@ -8,11 +8,8 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.VisualBasic.FileIO;
 using System.Data;
-using Core.CsvWriter;
 using CommonSettingIF;
 using CommonSettingUI;
-using Core.Forms.FormMessage;
-using Core.ReportPrinter;
 
 namespace MarkKun3
 {

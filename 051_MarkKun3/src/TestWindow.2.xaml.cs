@@ -5,20 +5,17 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
+using Core;
 using DataunitIF;
 using DigiRakuIF;
-using QuestionSettingIF.Entity;
 
 using read = CommonReaderBL;
 using Definition;
 using Definition.License;
-using Definition.Enums;
+using static Definition.Enums;
 using MarkKun3.CustomDataunitProperty;
-using System.ComponentModel;
-using DigiRakuIF.Entity;
-using ScannedDataIF.Entity;
 using System.Xml;
-using static MainModel;
+using static MarkKun3.MainModel;
 
 namespace MarkKun3
 {
@@ -101,7 +98,7 @@ namespace MarkKun3
                                 // stored text is not a member name.
                                 Enum.TryParse(Core.ConfigControler.GetUserConfigValue("FrameLess_SheetType", FrameLessSheetSize.A3.ToString()),
                                 out frameLessSheetSize);
-                                Enum.TryParse(Core.ConfigControler.GetUserConfigValue("FrameLess_SheetSide", FrameLessSheetSide.Single.ToString()),
+                                Enum.TryParse(Core.ConfigControler.GetUserConfigValue("FrameLess_SheetSide", FrameLessSheetSide.SingleSide.ToString()),
                                 out frameLessSheetSide);
                             }
 
@@ -330,7 +327,7 @@ namespace MarkKun3
                 var numberDigitUpDown = this.ucNumberList[0].numericUpDown;
                 // A stored digit count is applied only if it parses and lies within the control's
                 // Mininum to Maximum range; otherwise the control keeps its value.
-                if (int.TryParse(numberDigitStr, out numberDigit) && (numberDigitUpDown.Mininum <= numberDigit && numberDigitUpDown.Maximum >= numberDigit))
+                if (int.TryParse(numberDigitStr, out numberDigit) && (numberDigitUpDown.Minimum <= numberDigit && numberDigitUpDown.Maximum >= numberDigit))
                 {
                     this.ucNumberList[0].numericUpDown.Value = numberDigit;
                 }
@@ -351,7 +348,7 @@ namespace MarkKun3
                     {
                         UcNumericUpDown uc = this.ucGradeClassNumberList[i].numericUpDown;
                         int numberDigit = 0;
-                        if (int.TryParse(numberDigitArray[i], out numberDigit) && (uc.Mininum <= numberDigit && uc.Maximum >= numberDigit))
+                        if (int.TryParse(numberDigitArray[i], out numberDigit) && (uc.Minimum <= numberDigit && uc.Maximum >= numberDigit))
                         {
                             uc.Value = numberDigit;
                         }
@@ -376,7 +373,7 @@ namespace MarkKun3
                         {
                             UcNumericUpDown uc = this.ucCustomizeNumberList[i].numericUpDown;
                             int numberDigit = 0;
-                            if (int.TryParse(numberDigitArray[i], out numberDigit) && (uc.Mininum <= numberDigit && uc.Maximum >= numberDigit))
+                            if (int.TryParse(numberDigitArray[i], out numberDigit) && (uc.Minimum <= numberDigit && uc.Maximum >= numberDigit))
                             {
                                 uc.Value = numberDigit;
                             }
@@ -394,7 +391,7 @@ namespace MarkKun3
                 string frameLessDigitNumber = Core.ConfigControler.GetUserConfigValue("FrameLess_DigitNumber", "");
                 Enum.TryParse(Core.ConfigControler.GetUserConfigValue("FrameLess_SheetType", FrameLessSheetSize.A3.ToString()),
                 out frameLessSheetSize);
-                Enum.TryParse(Core.ConfigControler.GetUserConfigValue("FrameLess_SheetSide", FrameLessSheetSide.Single.ToString()),
+                Enum.TryParse(Core.ConfigControler.GetUserConfigValue("FrameLess_SheetSide", FrameLessSheetSide.SingleSide.ToString()),
                 out frameLessSheetSide);
 
                 if (frameLessDigitNumber == "")

@@ -10,11 +10,9 @@ using System.Xml;
 using System.Xml.Linq;
 using Core;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.License;
 using DigiRakuUI;
-using GoogleAPI;
-using GooglePhotoServiceAPI;
 using ZipFileManager;
 
 namespace MarkKun3
@@ -197,7 +195,7 @@ namespace MarkKun3
                             {
                                 // Minimum and maximum are set before Value, so the restored value
                                 // is checked against this mode's range and not the previous one.
-                                this.ucGradeClassNumberList[i].numericUpDown.Mininum = int.Parse(this.gradeClassNumber_minDigitList[i]);
+                                this.ucGradeClassNumberList[i].numericUpDown.Minimum = int.Parse(this.gradeClassNumber_minDigitList[i]);
                                 this.ucGradeClassNumberList[i].numericUpDown.Maximum = int.Parse(this.gradeClassNumber_maxDigitList[i]);
                                 this.ucGradeClassNumberList[i].numericUpDown.Value = int.Parse(this.nowNumberDigitList[i]);
                             }

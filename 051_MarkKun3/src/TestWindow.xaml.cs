@@ -420,15 +420,15 @@ namespace MarkKun3
             if (parentID > 0) {
                 DataunitType parentDataunitType = dataunitEntity.GetDataunitType(parentID);
                 switch (parentDataunitType) {
-                    case DataunitType.孫:
+                    case DataunitType.type1:
                         this.sheetTypeHistory = new SheetTypeHistory(sheetInfoConnectionString, customSheetDirectoryPath, Core.BaseDAO.DBType.SQLite, getParentNumberType(), customizeSheetList);
                         break;
 
-                    case DataunitType.子:
+                    case DataunitType.type0:
                         this.sheetTypeHistory = new SheetTypeHistory(sheetInfoConnectionString, customSheetDirectoryPath, Core.BaseDAO.DBType.SQLite);
                         break;
 
-                    case DataunitType.親:
+                    case DataunitType.type_minus1:
                         this.sheetTypeHistory = new SheetTypeHistory(sheetInfoConnectionString, customSheetDirectoryPath, Core.BaseDAO.DBType.SQLite);
                         break;
 

@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Xml;
-using XDAO;
 
 namespace MarkKun3
 {
@@ -578,7 +577,7 @@ namespace MarkKun3
 
             Definition.DataunitType dataunitType = dataunitEntity.GetDataunitType(parentID);
             // The subject box is built only when the parent data unit is a test type.
-            if (dataunitType == Definition.DataunitType.Testtype)
+            if (dataunitType == Definition.DataunitType.type1)
             {
                 DataRow[] drs = sheetDt.Select("type = '" + setSheetType + "'");
                 if (drs.Length != 0)
@@ -778,7 +777,7 @@ namespace MarkKun3
             }
 
             bool isExamineeOnly = true;
-            if (dataunitEntity.GetDataunitType(parentID) == DataunitType.Testtype)
+            if (dataunitEntity.GetDataunitType(parentID) == DataunitType.type1)
             {
                 isExamineeOnly = false;
             }
@@ -1037,7 +1036,7 @@ namespace MarkKun3
                     // entries.
                     for (int i = 0; i < nowNumberDigitList.Length; i++)
                     {
-                        ucGradeClassNumberList[i].numericUpDown.Mininum = int.Parse(gradeClassNumber_minDigitList[i]);
+                        ucGradeClassNumberList[i].numericUpDown.Minimum = int.Parse(gradeClassNumber_minDigitList[i]);
                         ucGradeClassNumberList[i].numericUpDown.Maximum = int.Parse(gradeClassNumber_maxDigitList[i]);
                         ucGradeClassNumberList[i].numericUpDown.Value = int.Parse(nowNumberDigitList[i]);
                     }

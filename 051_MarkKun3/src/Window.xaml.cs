@@ -12,7 +12,7 @@ using Definition;
 using Definition.License;
 using Core;
 using Core.Forms;
-using Definition.Enums;
+using static Definition.Enums;
 using CommonConfirmerUI;
 using NamelistIF;
 using ReadSheetSorter;

@@ -10,7 +10,7 @@ using System.Windows.Controls;
 using System.IO;
 using System.Text.RegularExpressions;
 using Core;
-using TestData;
+using static MarkKun3.TestData;
 using Definition;
 using CommonSettingIF;
 using DataunitIF;
@@ -550,7 +550,7 @@ namespace MarkKun3
                 int num = 0;
                 if (Int32.TryParse(sDigitNumber, out num))
                 {                   
-                    if ((ucNumberList[0].numericUpDown.Mininum <= num) && (ucNumberList[0].numericUpDown.Maximum >= num))
+                    if ((ucNumberList[0].numericUpDown.Minimum <= num) && (ucNumberList[0].numericUpDown.Maximum >= num))
                         ucNumberList[0].numericUpDown.Value = num;
                 }
             }
@@ -568,7 +568,7 @@ namespace MarkKun3
                         var ucNum = ucGradeClassNumberList[i].numericUpDown;
                         int num = 0;
                         if (Int32.TryParse(digits[i], out num)
-                            && (ucNum.Mininum <= num) && (ucNum.Maximum >= num))
+                            && (ucNum.Minimum <= num) && (ucNum.Maximum >= num))
                                 ucNum.Value = num;
                     }
                 }
@@ -588,7 +588,7 @@ namespace MarkKun3
                             var ucNum = ucCustomizeNumberList[i].numericUpDown;
                             int num = 0;
                             if (Int32.TryParse(digits[i], out num)
-                                && (ucNum.Mininum <= num) && (ucNum.Maximum >= num))
+                                && (ucNum.Minimum <= num) && (ucNum.Maximum >= num))
                                 ucNum.Value = num;
                         }
                     }

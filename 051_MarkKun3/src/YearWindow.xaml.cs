@@ -185,7 +185,7 @@ namespace MarkKun3
                     {
                         // A config value outside the control's range is ignored, and the XML
                         // default digit count is kept.
-                        if (ucNumberList[0].numericUpDown.Mininum <= num && ucNumberList[0].numericUpDown.Maximum >= num)
+                        if (ucNumberList[0].numericUpDown.Minimum <= num && ucNumberList[0].numericUpDown.Maximum >= num)
                         {
                             ucNumberList[0].numericUpDown.Value = num;
                         }
@@ -216,7 +216,7 @@ namespace MarkKun3
 
                             if (int.TryParse(values[i], out num))
                             {
-                                if (numericUpDown.Mininum <= num && numericUpDown.Maximum >= num)
+                                if (numericUpDown.Minimum <= num && numericUpDown.Maximum >= num)
                                 {
                                     numericUpDown.Value = num;
                                 }
@@ -247,7 +247,7 @@ namespace MarkKun3
 
                                 if (int.TryParse(values[i], out num))
                                 {
-                                    if (numericUpDown.Mininum <= num && numericUpDown.Maximum >= num)
+                                    if (numericUpDown.Minimum <= num && numericUpDown.Maximum >= num)
                                     {
                                         numericUpDown.Value = num;
                                     }
