@@ -12,7 +12,7 @@ namespace Definition
     /// downloaded submission image) and the students of its classroom roster, and keeps the rows in
     /// step with the images the test still has.
     /// </summary>
-    public class DownloadDataEntity_GGLCLSRM
+    public partial class DownloadDataEntity_GGLCLSRM
     {
         private readonly string connectionString;
         private readonly BaseDAO.DBType dbType;
@@ -29,7 +29,7 @@ namespace Definition
         public NamelistEntity_GoogleClassroom NamelistEntity_GoogleClassroom { get; set; }
 
         /// <summary>Whether the test uses the classroom roster (data unit option IsUsedNameList_GoogleClassroom).</summary>
-        public bool dataunitOptionValue_isUsedNamelist_GoogleClassroom { get; private set; }
+        public bool dataunitOptionValue_isUsedNamelist_GoogleClassroom { get; set; }
 
         public DownloadDataEntity_GGLCLSRM(string connectionString, BaseDAO.DBType dbType, long parentDataUnitID)
         {

@@ -112,7 +112,6 @@ namespace MarkKun3 {
           switch(scoringType) {
             case QuestionSettingEntity.ScoringTypeEnum.markScoreAdd:
             case QuestionSettingEntity.ScoringTypeEnum.numMark:
-            case QuestionSettingEntity.ScoringTypeEnum.numMark:
 
               //設問データから配点を取得
               string scoreDt = freeformatQuestionRow.Field<string>(QuestionSettingEntity.GetColumnName_displayTable_Score());
@@ -276,7 +275,7 @@ namespace MarkKun3 {
       // numbers.
       long sheetID = dr.Field<long>("ID");
       string[] questionNameTypes = sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Sheet, (int)sheetID, "questionNameType");
-      if(questionNameTypes.Length > 0 && int.Parse(questionNameTypes[0]) == (int)QUESTION_NAME_TYPE.NUMBER) {
+      if(questionNameTypes.Length > 0 && int.Parse(questionNameTypes[0]) == (int)QuestionNameConverter.QuestionNameTypeEnum.番号) {
         foreach(DataColumn column in importDt.Columns) {
           if(column.ColumnName != null && column.ColumnName.ToString().Length > 0) {
             // Renaming happens before any lookup by question name, so the later steps see the
@@ -396,7 +395,6 @@ namespace MarkKun3 {
           var scoringType = (QuestionSettingEntity.ScoringTypeEnum)(int)long.Parse(freeformatQuestionRow[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
           switch(scoringType) {
             case QuestionSettingEntity.ScoringTypeEnum.markScoreAdd:
-            case QuestionSettingEntity.ScoringTypeEnum.numMark:
             case QuestionSettingEntity.ScoringTypeEnum.numMark:
 
               //設問データから配点を取得

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
+using Core;
 using Definition;
 using CustomSettingIF;
 using DataunitIF;

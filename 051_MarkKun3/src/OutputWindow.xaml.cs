@@ -767,7 +767,7 @@ namespace MarkKun3
 				if ((ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") != "らく点マークくん3") ||
 					(
 						ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
-						Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.RakutenMarkKun3_Free
+						Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.free
 					)
 				)
 				{
@@ -916,7 +916,7 @@ namespace MarkKun3
 
 			//ボタン付近
 			//ライセンスが無料版ではない場合は、ボタンを追加
-			if (Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.RakutenMarkKun3_Free)
+			if (Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.free)
 			{
 				// Subject group settings apply only to "試験" and self-scoring data units on
 				// non-free editions.
@@ -1021,7 +1021,7 @@ namespace MarkKun3
 				}
 			}
 			// "テスト" data units on paid editions get only the output settings button.
-			if (Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.RakutenMarkKun3_Free && dataunitTypeName == "テスト")
+			if (Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.free && dataunitTypeName == "テスト")
 			{
 				#region 出力設定ボタン表示用のWrapPanalを作成し、表示
 				WrapPanel tmpWrappanel = new WrapPanel();
@@ -1087,7 +1087,7 @@ namespace MarkKun3
 				if ((ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") != "らく点マークくん3") ||
 					(
 						ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
-						Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.RakutenMarkKun3_Free
+						Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.free
 					)
 				)
 				{
@@ -1220,7 +1220,7 @@ namespace MarkKun3
 
 			//ボタン付近
 			//ライセンスが無料版ではない場合は、ボタンを追加
-			if (Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.RakutenMarkKun3_Free)
+			if (Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.free)
 			{
 				if (dataunitTypeName == "試験" || dataunitTypeName == "自己採点")
 				{
@@ -1305,7 +1305,7 @@ namespace MarkKun3
 					#endregion
 				}
 			}
-			if (Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.RakutenMarkKun3_Free && dataunitTypeName == "テスト")
+			if (Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.free && dataunitTypeName == "テスト")
 			{
 				// This filtered result is not used when building the panel below.
 				var outPutCheckbox = GroupingItemSettingArray_Fillter.Where(r => r.Field<string>("checkboxName") == "出力設定");

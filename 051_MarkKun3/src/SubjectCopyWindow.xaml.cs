@@ -209,7 +209,7 @@ namespace MarkKun3
 
                 //同じ集計データ内に同じ設定の科目が存在しないか判定しておく
                 DataunitType seltednodeType = dataunitEntity.GetDataunitType(sourceExamID);
-                if (seltednodeType == DataunitType.Test)
+                if (seltednodeType == DataunitType.type2)
                 {
                     DataSet ds = dataunitEntity.GetDataunitDs(sourceExamID);
                     long parentDataunitID = dataunitEntity.GetParentDataunitID(sourceExamID);

@@ -477,7 +477,7 @@ namespace MarkKun3
                 // For one specific app display name on the Start edition, the external-ID radio
                 // button is turned off. Every other app and edition keeps it on.
                 if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3"
-                    && License.GetLicense().AppEdition == Definition.License.Enums.AppEdition.Start)
+                    && License.GetLicense().AppEdition == Definition.License.Enums.AppEdition.free)
                 {
                     isEnabledExternalIDRadioButton = false;
                 }
@@ -610,7 +610,7 @@ namespace MarkKun3
 
                 bool isPriderenCustomMade = true;
                 if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3"
-                    && License.GetLicense().AppEdition == Definition.License.Enums.AppEdition.Start)
+                    && License.GetLicense().AppEdition == Definition.License.Enums.AppEdition.free)
                 {
                     isPriderenCustomMade = false;
                 }

@@ -194,10 +194,10 @@ namespace MarkKun3
             if (parentID > 0)
             {
                 var dataunitType = dataunitEntity.GetDataunitType(parentID);
-                if (dataunitType == DataunitType.Course)
+                if (dataunitType == DataunitType.type5)
                     //科目の作業の場合、作成できるのは科目で使用できる番号型の型番だけに制限する
                     sheetTypeHistory = new SheetTypeHistory(sheetInfoConnectionString, customSheetDirectoryPath, DBType.SQLite, getParentNumberType(), customizeSheetList);
-                else if (dataunitType == DataunitType.Subject)
+                else if (dataunitType == DataunitType.type2)
                     sheetTypeHistory = new SheetTypeHistory(sheetInfoConnectionString, customSheetDirectoryPath, DBType.SQLite);
                 else
                     sheetTypeHistory = new SheetTypeHistory(sheetInfoConnectionString, customSheetDirectoryPath, DBType.SQLite);

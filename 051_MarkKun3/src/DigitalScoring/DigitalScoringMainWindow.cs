@@ -935,7 +935,7 @@ namespace DigitalScoring
                 string[] sheetTypes = { w.dataunitEntity.GetOptionValue(dataUnitId, "SheetType") };
                 string currentSaveDirPath = MarkKun3.DirectoryPathGetter.GetCurrentSaveDirectoryPath(dataUnitId);
                 List<long> examDataunitIds = new List<long>();
-                if (w.dataunitEntity.GetDataunitType(dataUnitId) == Definition.DataunitType.Exam)
+                if (w.dataunitEntity.GetDataunitType(dataUnitId) == Definition.DataunitType.type1)
                 {
                     List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(dataUnitId);
                     foreach (long childExamDataunitId in examChildDuIds)
@@ -943,7 +943,7 @@ namespace DigitalScoring
                         examDataunitIds.Add(childExamDataunitId);
                     }
                 }
-                else if (w.dataunitEntity.GetDataunitType(dataUnitId) == Definition.DataunitType.Test)
+                else if (w.dataunitEntity.GetDataunitType(dataUnitId) == Definition.DataunitType.type2)
                 {
                     // For a test, the list holds the parent exam followed by its siblings,
                     // excluding this test itself.
@@ -1052,7 +1052,7 @@ namespace DigitalScoring
 
             long dataUnitID = test.id;
             List<long> examDataunitIds = new List<long>();
-            if (w.dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.Exam)
+            if (w.dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.type1)
             {
                 List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(dataUnitID);
                 foreach (long childExamDataunitId in examChildDuIds)
@@ -1060,7 +1060,7 @@ namespace DigitalScoring
                     examDataunitIds.Add(childExamDataunitId);
                 }
             }
-            else if (w.dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.Test)
+            else if (w.dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.type2)
             {
                 long parentExamId = w.dataunitEntity.GetParentDataunitID(dataUnitID);
                 List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(parentExamId);
@@ -1418,7 +1418,7 @@ namespace DigitalScoring
 
             long dataUnitID = test.id;
             List<long> examDataunitIds = new List<long>();
-            if (dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.Exam)
+            if (dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.type1)
             {
                 List<long> examChildDuIds = dataunitEntity.GetChildDataunitIdList(dataUnitID);
                 foreach (long childExamDataunitId in examChildDuIds)
@@ -1426,7 +1426,7 @@ namespace DigitalScoring
                     examDataunitIds.Add(childExamDataunitId);
                 }
             }
-            else if (dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.Test)
+            else if (dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.type2)
             {
                 long parentExamId = dataunitEntity.GetParentDataunitID(dataUnitID);
                 List<long> examChildDuIds = dataunitEntity.GetChildDataunitIdList(parentExamId);
@@ -1670,7 +1670,7 @@ namespace DigitalScoring
 
             long dataUnitID = test.id;
             List<long> examDataunitIds = new List<long>();
-            if (w.dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.Exam)
+            if (w.dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.type1)
             {
                 List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(dataUnitID);
                 foreach (long childExamDataunitId in examChildDuIds)
@@ -1678,7 +1678,7 @@ namespace DigitalScoring
                     examDataunitIds.Add(childExamDataunitId);
                 }
             }
-            else if (w.dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.Test)
+            else if (w.dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.type2)
             {
                 long parentExamId = w.dataunitEntity.GetParentDataunitID(dataUnitID);
                 List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(parentExamId);
@@ -1847,7 +1847,7 @@ namespace DigitalScoring
                 string customSheetDirPath = w.customSheetDirectoryPath;
                 string currentSaveDirPath = MarkKun3.DirectoryPathGetter.GetCurrentSaveDirectoryPath(dataUnitId);
                 List<long> examDataunitIds = new List<long>();
-                if (w.dataunitEntity.GetDataunitType(dataUnitId) == Definition.DataunitType.Exam)
+                if (w.dataunitEntity.GetDataunitType(dataUnitId) == Definition.DataunitType.type1)
                 {
                     List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(dataUnitId);
                     foreach (long childExamDataunitId in examChildDuIds)
@@ -1855,7 +1855,7 @@ namespace DigitalScoring
                         examDataunitIds.Add(childExamDataunitId);
                     }
                 }
-                else if (w.dataunitEntity.GetDataunitType(dataUnitId) == Definition.DataunitType.Test)
+                else if (w.dataunitEntity.GetDataunitType(dataUnitId) == Definition.DataunitType.type2)
                 {
                     long parentExamId = w.dataunitEntity.GetParentDataunitID(dataUnitId);
                     List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(parentExamId);
@@ -2017,7 +2017,7 @@ namespace DigitalScoring
             string[] sheetTypes = { w.dataunitEntity.GetOptionValue(dataUnitId, "SheetType") };
             string currentSaveDirPath = MarkKun3.DirectoryPathGetter.GetCurrentSaveDirectoryPath(dataUnitId);
             List<long> examDataunitIds = new List<long>();
-            if (w.dataunitEntity.GetDataunitType(dataUnitId) == DataunitType.Exam)
+            if (w.dataunitEntity.GetDataunitType(dataUnitId) == DataunitType.type1)
             {
                 List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(dataUnitId);
                 foreach (long childExamDataunitId in examChildDuIds)
@@ -2025,7 +2025,7 @@ namespace DigitalScoring
                     examDataunitIds.Add(childExamDataunitId);
                 }
             }
-            else if (w.dataunitEntity.GetDataunitType(dataUnitId) == DataunitType.Test)
+            else if (w.dataunitEntity.GetDataunitType(dataUnitId) == DataunitType.type2)
             {
                 long parentExamId = w.dataunitEntity.GetParentDataunitID(dataUnitId);
                 List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(parentExamId);
