@@ -1,8 +1,8 @@
 // Stands in for the package Google.Apis.Classroom.v1 (the Google Classroom API client), which no
 // registry here serves. The Classroom service and its sign-in are not rebuilt. Only the members the
 // project calls are here: the OAuth scope names that the sign-in asks for (Definition.ReportUploadDefs),
-// and the sign-in, courses, course works, students, submissions and the teacher's profile that
-// GoogleApiCore.MarkSheetDownloader_GGLCLSRM reads and writes. The sign-in ends as a refused sign-in
+// and the sign-in, courses, course works, students, submissions (their attachments and return) and
+// the teacher's profile that GoogleApiCore (MarkSheetDownloader_GGLCLSRM, ReportUploader) reads and writes. The sign-in ends as a refused sign-in
 // does (UnauthorizedAccessException), and so does every request (a service made without a sign-in
 // has no token to send), so the callers' own error paths run. Nothing is sent anywhere.
 using System;
@@ -105,6 +105,10 @@ namespace Google.Apis.Classroom.v1
             {
                 public ClassroomRequest<ListStudentSubmissionsResponse> List(string courseId, string courseWorkId) =>
                     new ClassroomRequest<ListStudentSubmissionsResponse>("courses/" + courseId + "/courseWork/" + courseWorkId + "/studentSubmissions");
+                public ClassroomRequest<StudentSubmission> ModifyAttachments(ModifyAttachmentsRequest body, string courseId, string courseWorkId, string id) =>
+                    new ClassroomRequest<StudentSubmission>("courses/" + courseId + "/courseWork/" + courseWorkId + "/studentSubmissions/" + id + ":modifyAttachments");
+                public ClassroomRequest<Empty> Return(ReturnStudentSubmissionRequest body, string courseId, string courseWorkId, string id) =>
+                    new ClassroomRequest<Empty>("courses/" + courseId + "/courseWork/" + courseWorkId + "/studentSubmissions/" + id + ":return");
             }
         }
 
@@ -206,6 +210,19 @@ namespace Google.Apis.Classroom.v1.Data
         public string UserId { get; set; }
         public string State { get; set; }
         public AssignmentSubmission AssignmentSubmission { get; set; }
+    }
+
+    public class ModifyAttachmentsRequest
+    {
+        public IList<Attachment> AddAttachments { get; set; }
+    }
+
+    public class ReturnStudentSubmissionRequest
+    {
+    }
+
+    public class Empty
+    {
     }
 
     public class ListStudentSubmissionsResponse

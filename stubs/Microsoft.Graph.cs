@@ -7,7 +7,8 @@
 // client's authentication provider on its request message (as the real client does), then fails
 // the way a refused sign-in fails (ServiceException, 401 Unauthorized, code
 // "InvalidAuthenticationToken"), so the callers' own error paths run. Nothing is sent anywhere.
-// Only the members 062_GraphAPI calls are here.
+// Only the members 062_GraphAPI calls (and the names, mail addresses, submission students and
+// resources folders that GoogleApiCore.ReportUploader and 051's Teams upload window read) are here.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -345,7 +346,12 @@ namespace Microsoft.Graph
 
     public class DirectoryObject : Entity { }
 
-    public class User : DirectoryObject { }
+    public class User : DirectoryObject
+    {
+        public string DisplayName { get; set; }
+        public string Mail { get; set; }
+        public string UserPrincipalName { get; set; }
+    }
 
     public class Group : DirectoryObject { }
 
@@ -390,7 +396,10 @@ namespace Microsoft.Graph
         public string DisplayName { get; set; }
     }
 
-    public class EducationClass : Entity { }
+    public class EducationClass : Entity
+    {
+        public string DisplayName { get; set; }
+    }
 
     public enum BodyType { Text }
 
@@ -425,7 +434,20 @@ namespace Microsoft.Graph
         public bool? AllowStudentsToAddResourcesToSubmission { get; set; }
     }
 
-    public class EducationSubmission : Entity { }
+    public class EducationSubmission : Entity
+    {
+        /// <summary>The student the submission belongs to (an EducationSubmissionIndividualRecipient).</summary>
+        public EducationSubmissionRecipient Recipient { get; set; }
+        /// <summary>URL of the submission's resources folder (".../drives/{driveId}/items/{itemId}").</summary>
+        public string ResourcesFolderUrl { get; set; }
+    }
+
+    public class EducationSubmissionRecipient { }
+
+    public class EducationSubmissionIndividualRecipient : EducationSubmissionRecipient
+    {
+        public string UserId { get; set; }
+    }
 
     public class EducationOutcome : Entity { }
 

@@ -42,6 +42,12 @@ namespace GoogleApiCore
         private DriveService driveService;
         private List<Course> courses = new List<Course>();
 
+        /// <summary>The signed-in Classroom service (null before a sign-in).</summary>
+        public ClassroomService ClassroomService { get { return classroomService; } }
+
+        /// <summary>The Drive service of the same sign-in (null before a sign-in).</summary>
+        public DriveService DriveService { get { return driveService; } }
+
         /// <summary>Whether the last DoAsync ended with a signed-in account.</summary>
         public bool IsCompleted { get; private set; }
 
@@ -249,6 +255,44 @@ namespace GoogleApiCore
             {
                 classroomEntity.isCompleted_DownloadSheet = true;
             }
+        }
+
+        /// <summary>
+        /// The students of the courses for a report upload: UserId, ProfileName, ProfileMailAddress and
+        /// one column per course id ("True" for the course's students).
+        /// </summary>
+        public DataTable GetStudentDt(IEnumerable<string> courseIds)
+        {
+            var studentDt = new DataTable("Student");
+            studentDt.Columns.Add(ReportUploadDefs.Columnname_student_UserId, typeof(string));
+            studentDt.Columns.Add(ReportUploadDefs.Columnname_student_ProfileName, typeof(string));
+            studentDt.Columns.Add(ReportUploadDefs.Columnname_student_ProfileMailAddress, typeof(string));
+            foreach (string courseId in courseIds)
+            {
+                studentDt.Columns.Add(courseId, typeof(string));
+                string pageToken = null;
+                do
+                {
+                    var request = classroomService.Courses.Students.List(courseId);
+                    request.PageToken = pageToken;
+                    ListStudentsResponse response = request.Execute();
+                    foreach (Student student in response.Students ?? new List<Student>())
+                    {
+                        DataRow row = studentDt.AsEnumerable().FirstOrDefault(r => r.Field<string>(ReportUploadDefs.Columnname_student_UserId) == student.UserId);
+                        if (row == null)
+                        {
+                            row = studentDt.NewRow();
+                            row[ReportUploadDefs.Columnname_student_UserId] = student.UserId;
+                            row[ReportUploadDefs.Columnname_student_ProfileName] = student.Profile == null || student.Profile.Name == null ? "" : student.Profile.Name.FullName;
+                            row[ReportUploadDefs.Columnname_student_ProfileMailAddress] = student.Profile == null ? "" : student.Profile.EmailAddress;
+                            studentDt.Rows.Add(row);
+                        }
+                        row[courseId] = true.ToString();
+                    }
+                    pageToken = response.NextPageToken;
+                } while (!string.IsNullOrEmpty(pageToken));
+            }
+            return studentDt;
         }
 
         /// <summary>The course's students into studentDt (氏名, メールアドレス, StudentId, CLASSID); returns id → name.</summary>

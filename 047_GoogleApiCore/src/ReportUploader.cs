@@ -13,7 +13,7 @@ namespace GoogleApiCore
     /// recorded in DtUploadFile (course, file name, drive file id, user). Teams uploads go through
     /// GraphHelper (Microsoft Graph).
     /// </summary>
-    public class ReportUploader
+    public partial class ReportUploader
     {
         private const string mimeType_Folder = "application/vnd.google-apps.folder";
 

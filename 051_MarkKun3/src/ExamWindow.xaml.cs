@@ -159,7 +159,7 @@ namespace MarkKun3
 
 					// make subjectGroupMethodsUI
 					CommonConfirmerUI.subjectGroupMethodsUI exammstsgM = new CommonConfirmerUI.subjectGroupMethodsUI(mstsgimFilePath2, mstsgidFilePath2, this.dataunitEntity, this.settingConnectionString, null, unitId, false,true);
-					exammstsgM.getKamokudt(unitId);
+					exammstsgM.getKamokudt(unitId, null);
 
 					dicExamTypeNameList = exammstsgM.getExamTypeNameList(this.unitId); //登録値取得
 					testList = exammstsgM.getExamTestNameList(this.unitId);

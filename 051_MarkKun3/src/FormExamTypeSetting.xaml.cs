@@ -79,7 +79,7 @@ namespace MarkKun3
 
             createExamTypeDict(examDataTable);
 
-            sgM.getKamokudt(testId);
+            sgM.getKamokudt(testId, null);
 
             List<int> typeNumList = getExamTypeNumList(examtypeDict);
             typeNumList.Sort();
@@ -120,7 +120,7 @@ namespace MarkKun3
             DataTable kamokuDt = null;
             if (this.isSelfCheck)
             {
-                kamokuDt = sgM.getSelfCheckKamokuDt(this.testId);
+                kamokuDt = sgM.getSelfCheckKamokuDt(this.testId, null);
             }
             else
             {

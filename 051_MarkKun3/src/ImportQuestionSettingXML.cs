@@ -885,7 +885,7 @@ namespace MarkKun3
                                 {
                                     if (drMarkCategory == null ||
                                         drMarkCategory.Field<long>("markGroupType") !=
-                                        (long)SheetInfoEntity.EnumMarkCategoryType.Free_Space)
+                                        (long)Enums.MarkGroupType.freeField)
                                     {
                                         freeFormatMarkCategories.Add(drMarkCategory.Field<string>("displayName"));
                                     }
@@ -1360,7 +1360,7 @@ namespace MarkKun3
                 property.Add("startDate", DateTime.Now);
 
                 property.Add("numberType",
-                    (int)TestData.EnumNumberType.ScanOrder);
+                    (int)MainModel.numberType.gradeClassNumber);
 
                 var nowNumType = ConfigControler.GetUserConfigValue("NumberType",
                     MainModel.numberType.gradeClassNumber.ToString());

@@ -3,7 +3,6 @@ using Core;
 using static Core.BaseDAO;
 using Core.Exceptions;
 using Core.Forms;
-using DigiRakuFreeFormatIF.FreeFormatSetting;
 using Definition;
 using ReportCreatorBL;
 using ReportCreatorIF;
@@ -194,7 +193,7 @@ namespace MarkKun3
 			string dataunitTypeName = this.dataUnitEntity.GetDataunitTypeName(this.testId);
 
 			//カスタマイズ帳票出力を実行すべきか調べる．
-			string reportDirectoryPath = ReportFolderPathGetter.GetReportFolderPath(dataUnitEntity, testId, CustomSettingDirectory.GetCustomSettingDirectoryPath());
+			string reportDirectoryPath = ReportCreatorIF.ReportFolderPathGetter.GetReportFolderPath(dataUnitEntity, testId, CustomSettingDirectory.GetCustomSettingDirectoryPath());
 			// When the report folder calls for the customised report tool, that tool is shown
 			// instead and this window closes before any checkbox or settings XML is built, so
 			// nothing below runs.
@@ -946,7 +945,7 @@ namespace MarkKun3
 						//設定ファイルがない場合のみ、科目データと出力設定を作成する。
 						if (isNewSubGroupFile)
 						{
-							sgM.getKamokudt(testId);
+							sgM.getKamokudt(testId, null);
 						}
 						sgM.resetSubjectGroupDt();
 						sgM.resetExamTypeDt();
@@ -959,7 +958,7 @@ namespace MarkKun3
 					}
 					else
 					{
-						sgM.getSelfCheckKamokuDt(testId);
+						sgM.getSelfCheckKamokuDt(testId, null);
 					}
 					// Saved at once so the setting windows opened from these buttons read the
 					// current data.
@@ -1239,7 +1238,7 @@ namespace MarkKun3
 					// settings even when the settings file exists.
 					if (!this.isSelfCheck)
 					{
-						sgM.getKamokudt(testId);
+						sgM.getKamokudt(testId, null);
 						sgM.resetSubjectGroupDt();
 						sgM.resetExamTypeDt();
 						sgM.resetOldExam();
@@ -1248,7 +1247,7 @@ namespace MarkKun3
 					}
 					else
 					{
-						sgM.getSelfCheckKamokuDt(testId);
+						sgM.getSelfCheckKamokuDt(testId, null);
 					}
 					sgM.saveXml();
 
@@ -2010,8 +2009,8 @@ namespace MarkKun3
 			foreach (long id in dataunitIdList)
 			{
 				//個別帳票なら
-				if (dataunitEntity.GetDataunitType(id) == DataunitType.Single ||
-					dataunitEntity.GetDataunitType(id) == DataunitType.Missing)
+				if (dataunitEntity.GetDataunitType(id) == DataunitType.type3 ||
+					dataunitEntity.GetDataunitType(id) == DataunitType.type2)
 				{
 					string filePath = DirectoryPathGetter.GetCurrentSaveDirectoryPath(id);
 					if (Directory.Exists(filePath))
