@@ -195,7 +195,7 @@ namespace DigitalScoring
             {
                 Core.PreProcessor.CheckNewVersion(
                     Core.AssemblyInfoGetter.GetProductName(),
-                    Core.AssemblyInfoGetter.GetProductVersion());
+                    Core.AssemblyInfoGetter.GetProductVersion(), null);
             }
             catch(System.Exception ex)
             {
@@ -1340,7 +1340,7 @@ namespace DigitalScoring
             Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, test.id, sheetInfoEntity, sheetTypeName, Core.BaseDAO.DBType.SQLite);
             long namelistParentDuId = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(test.id, w.dataunitEntity, w.dataunitEntity.ConnectionString, Core.BaseDAO.DBType.SQLite);
             Definition.NamelistEntity namelistEntity = new Definition.NamelistEntity(w.dataunitEntity.ConnectionString,
-                namelistParentDuId, null, Core.BaseDAO.DBType.SQLite);
+                namelistParentDuId, (DataTable)null, Core.BaseDAO.DBType.SQLite);
 
             MarkKun3.CombineImportWindow cw = new MarkKun3.CombineImportWindow(
                 sheetInfoEntity, scannedDataEntity, preQuestionSetting_Entity, namelistEntity);
@@ -1592,7 +1592,7 @@ namespace DigitalScoring
                     using (Core.FormLoadingRing formLoading =
                         new Core.FormLoadingRing((sender2, e2) =>
                         {
-                            Definition.NamelistEntity namelistEntity = new Definition.NamelistEntity(dataunitEntity.ConnectionString, namelistParentDuId, null, Core.BaseDAO.DBType.SQLite);
+                            Definition.NamelistEntity namelistEntity = new Definition.NamelistEntity(dataunitEntity.ConnectionString, namelistParentDuId, (DataTable)null, Core.BaseDAO.DBType.SQLite);
                             cmnTest.Output(sfd.FileName, sourceTable, preQuestionSetting_Entity, namelistEntity);
                         }))
                     {
@@ -2986,7 +2986,7 @@ namespace DigitalScoring
         {
             // The online or offline mode is decided only for Scan-application licenses. For
             // others, OnlineOrOffline keeps its previous static value.
-            if ((license.Application == Definition.License.Enums.Application.Scan)){
+            if ((license.Application == Definition.License.Enums.Application.digiraku)){
                 using (CommonXDAO.ScannedDataDAO DAO = new CommonXDAO.ScannedDataDAO(settingConnectionString, Core.BaseDAO.DBType.SQLite, false))
                 {
 
