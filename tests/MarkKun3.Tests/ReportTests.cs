@@ -14,10 +14,20 @@ using Xunit;
 
 namespace MarkKun3.Tests
 {
-    public class ReportTests : IClassFixture<ScoredTestFixture>
+    // The reports keep their exam-group file under RootSaveDirectoryPath, pointed here at the test's folder.
+    [Collection("RootSaveDirectoryPath")]
+    public class ReportTests : IClassFixture<ScoredTestFixture>, IDisposable
     {
         readonly ScoredTestFixture f;
-        public ReportTests(ScoredTestFixture f) { this.f = f; }
+        readonly string oldRoot;
+        public ReportTests(ScoredTestFixture f)
+        {
+            this.f = f;
+            ConfigControler.CreateUserConfigFile();
+            oldRoot = ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", "");
+            ConfigControler.SetUserConfigValue("RootSaveDirectoryPath", f.Dir);
+        }
+        public void Dispose() => ConfigControler.SetUserConfigValue("RootSaveDirectoryPath", oldRoot);
 
         // A report as the output window makes one: its definition folder (argument.xml naming the
         // built-in creator, the settings naming the method and template), the chosen examinees and
