@@ -74,7 +74,7 @@ namespace QuestionSettingUI
                 ScoringTypeEnum scoringTypeValue = (ScoringTypeEnum)
                             Enum.Parse(typeof(ScoringTypeEnum),
                                        this.questionSettingEntity.DisplayQuestionSettingDt.Rows[i][ncolumnname].ToString());
-                if (scoringTypeValue != ScoringTypeEnum.none)
+                if (scoringTypeValue != ScoringTypeEnum.repeat)
                 {
                     bgColor = this.GetBackgroundColor(scoringTypeValue);
                 }
@@ -148,7 +148,7 @@ namespace QuestionSettingUI
                                 else
                                 {
                                     // 採点単位の先頭行の上側囲み線
-                                    if (scoringTypeValue != ScoringTypeEnum.none &&
+                                    if (scoringTypeValue != ScoringTypeEnum.repeat &&
                                         scoringTypeValue != ScoringTypeEnum.judgeByUser &&
                                         scoringTypeValue != ScoringTypeEnum.judgeByUser &&
                                         scoringTypeValue != ScoringTypeEnum.judgeByUser)
@@ -606,7 +606,7 @@ namespace QuestionSettingUI
                 else if (e1 &&
                          colVal != ScoringTypeEnum.judgeByUser &&
                          colVal != ScoringTypeEnum.judgeByUser &&
-                         colVal != ScoringTypeEnum.none)
+                         colVal != ScoringTypeEnum.repeat)
                 {
                     string scoreVal = this.questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_Score()].ToString();
                     this.questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_Score()] = QuestionSettingManager.TransformScoreText(scoreVal, qName, this.questionSettingEntity);
@@ -646,7 +646,7 @@ namespace QuestionSettingUI
 
                 // Rows of type Nothing belong to the group opened by the row above, and get the
                 // controls of that group's type when it is flushed.
-                if (colVal == ScoringTypeEnum.none) // 採点者の行の組み合わせ方式はすべて採点単位移動
+                if (colVal == ScoringTypeEnum.repeat) // 採点者の行の組み合わせ方式はすべて採点単位移動
                 {
                     rowGroup.Add(i);
                 }

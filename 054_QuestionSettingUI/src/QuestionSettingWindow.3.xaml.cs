@@ -77,22 +77,27 @@ namespace QuestionSettingUI
                         isEdited = true;
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://選記標準
+                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial://選記標準
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
                         // These special types do not set isEdited here, unlike the control-setting
                         // cases.
                         SetSpecialScoringType(scoreType, selectRowIndex);
                         break;
 
                     case QuestionSettingEntity.ScoringTypeEnum.group://ブロック
-                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://スタンプ
+                    case QuestionSettingEntity.ScoringTypeEnum.MatchPartial://スタンプ
+                    case QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR:
+                    case QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR:
                         SetSpecialScoringType(scoreType, selectRowIndex);
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://選記位置
+                    case QuestionSettingEntity.ScoringTypeEnum.pointAddition://選記位置
+                    case QuestionSettingEntity.ScoringTypeEnum.pointDeduction:
                         SetScoringCriteria(scoreType, selectRowIndex);
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:  // 字画（十の位）
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchConsecution:  // 字画（十の位）
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartialCorrectAnswers:
                         // Stroke-digit types apply to every row of the question's group, not just
                         // to the selected rows.
                         selectedRowIndexList = questionSettingEntity.getGroupRowIndex(questionName);
@@ -100,7 +105,7 @@ namespace QuestionSettingUI
                         isEdited = true;
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://超過字画
+                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial://超過字画
                         selectedRowIndexList = questionSettingEntity.getGroupRowIndex(questionName);
                         SetSpecialScoringType(scoreType, selectedRowIndexList);
                         break;
@@ -122,7 +127,7 @@ namespace QuestionSettingUI
                         int type = (int)scoreType;
                         if (i != 0 && scoreType != QuestionSettingEntity.ScoringTypeEnum.normal)
                         {
-                            type = (int)QuestionSettingEntity.ScoringTypeEnum.normal;
+                            type = (int)QuestionSettingEntity.ScoringTypeEnum.repeat;
                         }
 
                         questionSettingEntity.DisplayQuestionSettingDt.Rows[selectRowIndex[i]][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = type;
@@ -206,7 +211,7 @@ namespace QuestionSettingUI
                     // If a continuation row was selected, the range is widened back to the block's
                     // first row, so the whole block is cleared and no Special rows are left
                     // orphaned.
-                    if (scoreType == QuestionSettingEntity.ScoringTypeEnum.normal)
+                    if (scoreType == QuestionSettingEntity.ScoringTypeEnum.repeat)
                     {
                         startRowIndex = GetStartRowIndexOfScoringType(selectRowIndex[i]);
                     }
@@ -267,7 +272,7 @@ namespace QuestionSettingUI
                     {
                         //解除対象採点方法だった場合
                         int startRowIndex = selectRowIndex[i];
-                        if (scoreType == QuestionSettingEntity.ScoringTypeEnum.normal)
+                        if (scoreType == QuestionSettingEntity.ScoringTypeEnum.repeat)
                         {
                             startRowIndex = GetStartRowIndexOfScoringType(selectRowIndex[i]);
                         }
@@ -316,7 +321,7 @@ namespace QuestionSettingUI
 
                 // Special rows are the continuation rows of a multi-row scoring type, shown as a
                 // full-width slash. Only the first row of a block carries the actual type.
-                if (scoreType != QuestionSettingEntity.ScoringTypeEnum.normal)
+                if (scoreType != QuestionSettingEntity.ScoringTypeEnum.repeat)
                 {
                     return i;
                 }
@@ -348,7 +353,7 @@ namespace QuestionSettingUI
 
                 // The block ends on the row before the first row that is not Special. A row that
                 // starts a new block therefore stops the scan, just like an unset row.
-                if (scoreType != QuestionSettingEntity.ScoringTypeEnum.normal)
+                if (scoreType != QuestionSettingEntity.ScoringTypeEnum.repeat)
                 {
                     return i - 1;
                 }
@@ -393,7 +398,6 @@ namespace QuestionSettingUI
                     // The answer is cleared and locked, while the score stays editable.
                     case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://○、入力不可
                     case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring://五区分、入力不可
-                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring://十区分、入力不可
                         answerValue = "";
                         answer = ControlType.EnableFale;
                         score = ControlType.EnableTrue;
@@ -412,7 +416,7 @@ namespace QuestionSettingUI
                         category = ControlType.VisibleFalse;
 
                         break;
-                    case QuestionSettingEntity.ScoringTypeEnum.Skip://外国語の女性局
+                    case QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR://外国語の女性局
                         answer = ControlType.EnableFale;
                         score = ControlType.EnableFale;
                         // The locked score shows the row's current score, so the existing value is
@@ -421,18 +425,18 @@ namespace QuestionSettingUI
                         break;
 
                     case QuestionSettingEntity.ScoringTypeEnum.group://ブロック                    
-                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://強調文字列
+                    case QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR://強調文字列
                         answer = ControlType.EnableFale;
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://スタンプ、入力不可
+                    case QuestionSettingEntity.ScoringTypeEnum.MatchPartial://スタンプ、入力不可
                         answer = ControlType.EnableFale;
                         downScoreVale = "";
                         scoreDown = ControlType.VisibleFalse;
 
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://ハンギングインデント文字
+                    case QuestionSettingEntity.ScoringTypeEnum.markScoreAdd://ハンギングインデント文字
                         answerValue = "";
                         answer = ControlType.EnableFale;
                         downScoreVale = "";
@@ -440,7 +444,8 @@ namespace QuestionSettingUI
 
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://選記位置
+                    case QuestionSettingEntity.ScoringTypeEnum.pointAddition://選記位置
+                    case QuestionSettingEntity.ScoringTypeEnum.pointDeduction:
                         answer = ControlType.EnableFale;
                         score = ControlType.EnableFale;
                         scoreVale = questionSettingEntity.DisplayQuestionSettingDt.Rows[selectRowIndexList[0]][QuestionSettingEntity.GetColumnName_displayTable_Score()].ToString();
@@ -448,7 +453,7 @@ namespace QuestionSettingUI
 
                         break;
 
-                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                    case QuestionSettingEntity.ScoringTypeEnum.numMark:
                         answer = ControlType.WriteType;
                         break;
 
@@ -492,7 +497,6 @@ namespace QuestionSettingUI
                     switch (scoreType)
                     {
                         case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://Tick
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://X
                             // The first row keeps the visible score and category. The rows after
                             // it have these cleared, so the score is counted once for the block.
                             if (i != selectRowIndexList[0])
@@ -503,7 +507,7 @@ namespace QuestionSettingUI
                             }
                             break;
 
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchConsecution:
                             if (i != selectRowIndexList[0])
                             {
                                 score = ControlType.VisibleFalse;
@@ -525,7 +529,7 @@ namespace QuestionSettingUI
                             }
                             break;
 
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://字画の１の位
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartialCorrectAnswers://字画の１の位
                             if (i != selectRowIndexList[0])
                             {
                                 score = ControlType.EnableFale;
@@ -537,7 +541,6 @@ namespace QuestionSettingUI
                             break;
 
                         case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring://五区分
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring://十区分
                             answerValue = "";
                             answer = ControlType.EnableFale;
 
@@ -560,7 +563,7 @@ namespace QuestionSettingUI
                             category = ControlType.VisibleFalse;
                             break;
 
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://ハンギングインデント文字
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_PluralMarkChoice://ハンギングインデント文字
                             answerValue = "";
                             answer = ControlType.EnableFale;
                             scoreDown = ControlType.VisibleFalse;
@@ -575,7 +578,7 @@ namespace QuestionSettingUI
 
                             break;
 
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://選記標準
+                        case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial://選記標準
                             answer = ControlType.EnableFale;
                             // Only the first row keeps a score, locked at its current value. The
                             // later rows have their score emptied.
@@ -593,7 +596,8 @@ namespace QuestionSettingUI
                             }
                             break;
 
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://超過字画
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial://超過字画
                             answer = ControlType.EnableFale;
                             score = ControlType.EnableFale;
                             // Each row's own current score is kept, locked.
@@ -605,7 +609,7 @@ namespace QuestionSettingUI
                             }
                             break;
 
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser://スタンプ
+                        case QuestionSettingEntity.ScoringTypeEnum.MatchPartial://スタンプ
                             answer = ControlType.EnableFale;
                             scoreDown = ControlType.VisibleFalse;
                             scorestring = questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_Score()].ToString();
@@ -616,7 +620,7 @@ namespace QuestionSettingUI
 
                             break;
 
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                        case QuestionSettingEntity.ScoringTypeEnum.numMark:
                             answer = ControlType.WriteType;
                             break;
                     }
@@ -624,15 +628,11 @@ namespace QuestionSettingUI
                     //選択毎の制御を行う
                     SetRowControl(i, answer, answerValue, score, scoreVale, scoreDown, downScoreVale, category, categoryValue, scoreType);
 
-                    // Separator, end-of-line and hanging-indent rows do not have their scoring
-                    // type written into the table here.
+                    // Every type is written into the table here: the separator, end-of-line and
+                    // hanging-indent rows this once left out have no scoring type of their own
+                    // (Skip and judgeByUser, which stood for them, are types a user sets on rows).
                     switch (scoreType)
                     {
-                        //横検数字、改行の位置、ハンギングインデント文字は設定しない
-                        case QuestionSettingEntity.ScoringTypeEnum.Skip:
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-                            break;
-
                         default:
 
                             //描画情報テーブルを更新
@@ -644,7 +644,7 @@ namespace QuestionSettingUI
                             else
                             {
                                 //全角スラッシュを表示する
-                                questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.normal;
+                                questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.repeat;
                             }
 
                             break;

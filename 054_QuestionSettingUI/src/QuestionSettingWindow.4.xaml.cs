@@ -237,7 +237,6 @@ namespace QuestionSettingUI
 			{
 				case QuestionSettingEntity.ScoringTypeEnum.normal:
 				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
 					{
 						if (questionSettingEntity.CheckDegitalScoringMarkCategory(questionname) ||
 							questionSettingEntity.CheckWritingScoreMarkCategory(questionname))
@@ -250,16 +249,6 @@ namespace QuestionSettingUI
 						break;
 					}
 
-				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-					break;
-
-				case QuestionSettingEntity.ScoringTypeEnum.normal:
-					break;
-
-				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-					break;
-
-				case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
 				case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
 					{
 						if ((string)e.Column.Header == QuestionSettingEntity.GetColumnName_displayTable_Score())
@@ -269,9 +258,6 @@ namespace QuestionSettingUI
 
 						break;
 					}
-
-				case QuestionSettingEntity.ScoringTypeEnum.normal:
-					break;
 
 				case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
 					break;
@@ -292,14 +278,15 @@ namespace QuestionSettingUI
 				case QuestionSettingEntity.ScoringTypeEnum.Skip:
 					break;
 
-				case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
+				case QuestionSettingEntity.ScoringTypeEnum.repeat:
 					{
 						e.Cancel = true;
 
 						break;
 					}
 
-				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+				case QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR:
+				case QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR:
 					{
 						if ((string)e.Column.Header == QuestionSettingEntity.GetColumnName_displayTable_ScoreDown()
 							|| (string)e.Column.Header == QuestionSettingEntity.GetColumnName_displayTable_Score())
@@ -313,26 +300,14 @@ namespace QuestionSettingUI
 				case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
 					break;
 
-				case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
-					break;
-
-				case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
-					break;
-
-				case QuestionSettingEntity.ScoringTypeEnum.numMark:
-					break;
-
-				case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
-					break;
-
-				case QuestionSettingEntity.ScoringTypeEnum.normal:
-					break;
-
-				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-					break;
-
 				case QuestionSettingEntity.ScoringTypeEnum.pointDeduction:
-				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
+				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
+				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchConsecution:
+				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_PluralMarkChoice:
+				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MarkMatchOR:
+				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartialCorrectAnswers:
+				case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
 					{
 						if ((string)e.Column.Header == QuestionSettingEntity.GetColumnName_displayTable_ScoreDown())
 						{

@@ -303,7 +303,6 @@ namespace QuestionSettingUI
                         switch (scoringType)
                         {
                             case QuestionSettingEntity.ScoringTypeEnum.MatchFull:
-                            case QuestionSettingEntity.ScoringTypeEnum.MatchFull:
                                 // For these two scoring types, only the part before the first
                                 // comma is kept. Non-numeric or non-positive points become "0".
                                 row[i - 1] = deleteScorePointsAfterComma(row[i-1].ToString());

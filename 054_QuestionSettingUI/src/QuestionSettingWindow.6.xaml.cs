@@ -285,7 +285,7 @@ namespace QuestionSettingUI
                     case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     case QuestionSettingEntity.ScoringTypeEnum.none:
                     case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                    case QuestionSettingEntity.ScoringTypeEnum.normal:
                         break;
 
                     default:

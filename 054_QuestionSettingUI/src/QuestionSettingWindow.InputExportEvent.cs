@@ -238,7 +238,7 @@ namespace QuestionSettingUI
                         return;
                     }
 
-                    AppEdition appEdition = AppEdition.TaskPlatformEdition;
+                    AppEdition appEdition = AppEdition.free;
                     int iGraderCnt = 0;
                     int iAdditionalPointsCnt = 0;
                     bool bRegisteredGraders = true;
@@ -284,7 +284,7 @@ namespace QuestionSettingUI
 
                         if (dtDisplay != null)
                         {
-                            if (appEdition == AppEdition.TaskPlatformEdition)
+                            if (appEdition == AppEdition.free)
                             {
                                 var selctedGraders = dtDisplay.AsEnumerable().Where(row => row.Field<string>("採点者") != null);
                                 iGraderCnt = selctedGraders.Count();
@@ -316,7 +316,7 @@ namespace QuestionSettingUI
                         loadWindow.ShowDialog();
                     }
 
-                    if (appEdition == AppEdition.TaskPlatformEdition)
+                    if (appEdition == AppEdition.free)
                     {
                         if (iGraderCnt > 0)
                         {

@@ -124,7 +124,7 @@ namespace QuestionSettingUI {
                     lblNecessityMarkCount.Content = "一か所";
                     tbxExplanation.Text = "「1～5の中から正しいものを一つ選びなさい」というような設問において正解が複数ある場合。解答マークは一つのみ。解答マークがマークの正解マークのどれか一つと一致すれば正答とする。";
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MarkMatchOR:
                     //特設設問の特殊対応
                     lblScoringPattern.Content = "複数正解択一";
                     lblOrderAgreement.Content = "不要";
@@ -281,7 +281,7 @@ namespace QuestionSettingUI {
                     morDr[1] = 0;
                     pointDt.Rows.Add(morDr);
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MarkMatchOR:
                     //特設設問の特殊対応
                     var cjbumndDr = pointDt.NewRow();
                     cjbumndDr[0] = 1;
@@ -323,7 +323,6 @@ namespace QuestionSettingUI {
             switch (rowScoringType) {
                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                 case QuestionSettingEntity.ScoringTypeEnum.Skip:
-                case QuestionSettingEntity.ScoringTypeEnum.MatchPartial:
                 case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
                     //部分一致不可のため、なにもしない
                     break;
@@ -338,7 +337,7 @@ namespace QuestionSettingUI {
                     SetPointDt();
                     break;
                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MarkMatchOR:
                     //複数マーク択一、複数正解択一
                     SetCorrectMarkDt();
                     SetPointDt();
@@ -549,7 +548,7 @@ namespace QuestionSettingUI {
                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
                 case QuestionSettingEntity.ScoringTypeEnum.normal:
                 case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchPartial:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial:
+                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MarkMatchOR:
                     //部分一致、複数マーク択一(特設の自動採点用)、特設を除く順不同で全一致、
                     //面接の手動採点、順不同で全一致、順不同部分一致
                     if (!SetCorrectToRowDt()) {
@@ -1022,7 +1021,7 @@ namespace QuestionSettingUI {
                 // The text is converted to narrow (half-width) characters using the Japanese
                 // locale 1041, so full-width digits typed through an IME can be parsed.
                 var text = Strings.StrConv(dataGridComboBox.Text, VbStrConv.Narrow, 1041);
-                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchPartial) {
+                if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MarkMatchOR) {
                     // For this type the text keeps its comma pair form and is passed to
                     // TransformScoreText instead of the single-number check below.
                     dataGridComboBox.Text = QuestionSettingManager.TransformScoreText(text, true);
