@@ -335,7 +335,7 @@ namespace CommonConfirmerBL
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.MarkMatchOR:
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.blankCorrect:
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.markScore:
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.repeat:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.group:
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.pointAddition:
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.pointDeduction:
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
@@ -352,12 +352,12 @@ namespace CommonConfirmerBL
         case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
           return scoreingType;
 
-        // A group row has no scoring type of its own. It inherits the type of the nearest non-group
+        // A repeat row has no scoring type of its own. It inherits the type of the nearest non-repeat
         // row above it, and that row's name is returned in parentQuestionName. Example: with rows
-        // Q1 (normal), Q2 (group), Q3 (group), asking for Q3 returns normal with parentQuestionName
+        // Q1 (normal), Q2 (repeat), Q3 (repeat), asking for Q3 returns normal with parentQuestionName
         // "Q1". The outer search starts at the last row, so when several rows share the name, the
         // lowest one is used.
-        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.group:
+        case Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.repeat:
           for (int i = questionSettingEntity.DisplayQuestionSettingDt.Rows.Count - 1; i >= 0; i--)
           {
             DataRow dr = questionSettingEntity.DisplayQuestionSettingDt.Rows[i];
@@ -367,7 +367,7 @@ namespace CommonConfirmerBL
               dr = questionSettingEntity.DisplayQuestionSettingDt.Rows[n];
               scoreingType = (Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum)int.Parse(dr[Definition.QuestionSetting.QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
               parentQuestionName = dr[Definition.QuestionSetting.QuestionSettingEntity.GetColumnName_displayTable_QuestionName()].ToString();
-              while (scoreingType == Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.group)
+              while (scoreingType == Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.repeat)
               {
                 n = n - 1;
                 dr = questionSettingEntity.DisplayQuestionSettingDt.Rows[n];

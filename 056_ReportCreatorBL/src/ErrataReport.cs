@@ -95,7 +95,7 @@ namespace ReportCreatorBL
 
                 switch (scoringTypeEnum)
                 {
-                    case QuestionSettingEntity.ScoringTypeEnum.group:
+                    case QuestionSettingEntity.ScoringTypeEnum.repeat:
                         sameCount += 1;
                         row += 1;
                         continue;
