@@ -21,7 +21,7 @@ namespace Definition
             return UserName;
         }
 
-        public ScorerData(long dataFolderUserID, string userName, string licenseCode, DataFolderUserLevel userLevel)
+        public ScorerData(long dataFolderUserID, string licenseCode, string userName, DataFolderUserLevel userLevel)
         {
             DataFolderUserID = dataFolderUserID;
             UserName = userName;
