@@ -4,6 +4,8 @@ using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using Definition;
+using DigiRakuIF;
+using Tag = DigiRakuCore.ScoringTagColors.ScoringTagColorEnum;
 using Xunit;
 
 namespace MarkKun3.Tests
@@ -68,7 +70,7 @@ namespace MarkKun3.Tests
 			Exec("INSERT INTO QUESTIONSCORERTABLE (QUESTIONID, DATAUNITID, ORDERNUMBER, SCORERID, SHEETORDERNUMBER) VALUES (1, 2, 1, 2, 1), (1, 2, 2, 3, 1), (2, 2, 1, 2, 1), (2, 2, 2, 3, 1)",
 				"INSERT INTO IndividualCellValue VALUES ('A1111', 1, 2, '○', 0, '', 'False', 'False'), ('B2222', 1, 2, '○', 0, '', 'False', 'False'), ('A1111', 1, 3, '○', 0, '', 'False', 'False'), ('B2222', 1, 3, '×', 0, '', 'False', 'False')");
 			var scanned = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(cs, TestID, Core.BaseDAO.DBType.SQLite, true, false, false);
-			var merge = new DigiRakuIF.ScoringMergeIF(scanned, new ScorerEntity(cs, TestID), null, false);
+			var merge = new ScoringMergeIF(scanned, new ScorerEntity(cs, TestID), null, false);
 
 			Assert.True(merge.ExistMergeError());
 			Assert.Empty(merge.GetNotScoringUserNameList());
@@ -83,6 +85,63 @@ namespace MarkKun3.Tests
 			Assert.Equal("○", Scalar("SELECT cellValue FROM ScannedDataCell WHERE groupID = 2"));
 			Assert.Equal("True,True", Scalar("SELECT group_concat(merged) FROM IndividualCellValue WHERE groupID = 2"));
 			Assert.Equal("False,False", Scalar("SELECT group_concat(merged) FROM IndividualCellValue WHERE groupID = 3"));
+		}
+			// 017's job: the individual cell value table, made again where a data file has lost it, keeps
+		// a value the DAO writes; a scoring tag (blue and red on 1.jpg's Q1 for A1111) is saved and
+		// read back by that scorer only, and a changed colour is saved over it (019 ScoringTagIF, as
+		// the hand-writing scoring window uses it).
+		[Fact]
+		public void ScoringTagAndIndividualCellValue_StoredAndReadBack()
+		{
+			Exec("DROP TABLE IndividualCellValue");
+			using (var dao = new DigiRakuDAO.IndividualCellValueDAO(cs, TestID)) dao.CreateIndividualCellValueTable();
+			using (var dao = new CommonXDAO.ScannedDataDAO(cs, Core.BaseDAO.DBType.SQLite, false))
+			{
+				dao.ExecuteNonQuerys(new[] { dao.MakeQuery_InsertOrReplaceIndividualCellValue("A1111", 1, 2, "it's ○", 0, "", false, false) });
+				DataRow row = dao.GetIndividualCellValue2(TestID, "").Rows.Cast<DataRow>().Single();
+				Assert.Equal(new object[] { "A1111", "Q1", 1L, "it's ○", "田中" }, new[] { row["userSerialNumber"], row["displayName"], row["sheetOrderNumber"], row["cellValue"], row["DATAFOLDERUSERNAME"] });
+			}
+
+			var tag = new ScoringTagIF(cs, "Q1", "A1111", TestID);
+			tag.SetScoringTagColor("1.jpg", Tag.blue | Tag.red);
+			tag.SaveToDB();
+			Assert.Single(tag.GetInsertScoringTagIDList());
+			var again = new ScoringTagIF(cs, "Q1", "A1111", TestID);
+			Assert.Equal(Tag.blue | Tag.red, again.GetScoringTagColor("1.jpg"));
+			Assert.Equal(Tag.none, new ScoringTagIF(cs, "Q1", "B2222", TestID).GetScoringTagColor("1.jpg"));
+			again.SetScoringTagColor("1.jpg", Tag.yellow);
+			again.SaveToDB();
+			Assert.Equal(Tag.yellow, new ScoringTagIF(cs, "Q1", "A1111", TestID).GetScoringTagColor("1.jpg"));
+		}
+
+		// 013's job as the scorer setting saves it (019 ScorerIF): both sub users are given Q1 of
+		// sheet 1 and read back by name and licence code in their order, Q2 stays unassigned, and
+		// each scorer gets a starting individual row for the cell. The scorer setting is saved by
+		// the digital-scoring editions only (the application name picks the administrator's serial).
+		[Fact]
+		public void ScorersAssigned_WrittenAndReadBack()
+		{
+			var scorerIF = new ScorerIF(cs, TestID);
+			DataTable table = scorerIF.GetScorerTable(out var keys);
+			Assert.Equal(new[] { "番号" }, keys);
+			var list = new ScorerDataList();
+			list.AddRange(scorerIF.GetListBoxItem());
+			table.Rows[0]["Q1"] = list;
+			string config = Path.Combine(Path.GetDirectoryName(typeof(DigiRakuMergeTests).Assembly.Location), "application.config");
+			string original = File.ReadAllText(config);
+			try
+			{
+				File.WriteAllText(config, original.Replace(">MarkKun3<", ">デジらく採点2<"));
+				scorerIF.UpdateData(table);
+			}
+			finally { File.WriteAllText(config, original); }
+
+			DataRow back = new ScorerIF(cs, TestID).GetScorerTable(out _).Rows[0];
+			var read = (ScorerDataList)back["Q1"];
+			Assert.Equal("田中\r\n佐藤", read.ToString());
+			Assert.Equal(new[] { "SCORERA1111", "SCORERB2222" }, read.Select(s => s.LicenseCode));
+			Assert.Equal(DBNull.Value, back["Q2"]);
+			Assert.Equal("A1111,B2222", Scalar("SELECT group_concat(userSerialNumber) FROM IndividualCellValue WHERE groupID = 2 AND userSerialNumber <> ''"));
 		}
 	}
 }
