@@ -85,6 +85,19 @@ namespace MarkKun3.Tests
 			Assert.Equal("○", Scalar("SELECT cellValue FROM ScannedDataCell WHERE groupID = 2"));
 			Assert.Equal("True,True", Scalar("SELECT group_concat(merged) FROM IndividualCellValue WHERE groupID = 2"));
 			Assert.Equal("False,False", Scalar("SELECT group_concat(merged) FROM IndividualCellValue WHERE groupID = 3"));
+
+			// The administrator settles Q2 with his own ×, as the result-select window records it
+			// (a new row of the administrator's table, merged and adopted), and the merge window
+			// sets the cell. Saved, the next merge has no error and takes ×.
+			DataRow admin = merge.AddNewRowForIndividualCellValueAdminTable("×", 1, "Q2");
+			admin["merged"] = true;
+			admin["adopted"] = true;
+			merge.SetCellValue("Q2", 0, "×");
+			merge.SaveIndividualCellValue();
+			var again = new ScoringMergeIF(ScannedDataEntityUseDataUnit.CreateScannedDataEntity(cs, TestID, Core.BaseDAO.DBType.SQLite, true, false, false), new ScorerEntity(cs, TestID), null, false);
+			Assert.False(again.ExistMergeError());
+			Assert.Equal("×", again.GetDisplayTable().Rows[0]["Q2"]);
+			Assert.Equal("×", Scalar("SELECT cellValue FROM ScannedDataCell WHERE groupID = 3"));
 		}
 			// 017's job: the individual cell value table, made again where a data file has lost it, keeps
 		// a value the DAO writes; a scoring tag (blue and red on 1.jpg's Q1 for A1111) is saved and

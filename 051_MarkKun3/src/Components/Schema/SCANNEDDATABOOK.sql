@@ -231,7 +231,8 @@ CREATE TABLE IndividualCellValue (
 	PRIMARY KEY (userSerialNumber, imageFileOrderNumber, groupID)
 );
 CREATE TABLE IndividualCellValue_Administrator (
-	userSerialNumber TEXT NOT NULL,
+	DATAUNITID INTEGER,
+	userSerialNumber TEXT,
 	imageFileOrderNumber INTEGER NOT NULL,
 	groupID INTEGER NOT NULL,
 	cellValue TEXT,
@@ -239,7 +240,7 @@ CREATE TABLE IndividualCellValue_Administrator (
 	note TEXT,
 	merged TEXT,
 	adopted TEXT,
-	PRIMARY KEY (userSerialNumber, imageFileOrderNumber, groupID)
+	PRIMARY KEY (imageFileOrderNumber, groupID)
 );
 CREATE TABLE DATAFOLDERUSER (
 	DATAFOLDERUSERID INTEGER PRIMARY KEY,
