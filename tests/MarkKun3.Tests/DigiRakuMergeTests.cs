@@ -99,7 +99,8 @@ namespace MarkKun3.Tests
 			Assert.Equal("×", again.GetDisplayTable().Rows[0]["Q2"]);
 			Assert.Equal("×", Scalar("SELECT cellValue FROM ScannedDataCell WHERE groupID = 3"));
 		}
-			// 017's job: the individual cell value table, made again where a data file has lost it, keeps
+
+		// 017's job: the individual cell value table, made again where a data file has lost it, keeps
 		// a value the DAO writes; a scoring tag (blue and red on 1.jpg's Q1 for A1111) is saved and
 		// read back by that scorer only, and a changed colour is saved over it (019 ScoringTagIF, as
 		// the hand-writing scoring window uses it).
