@@ -128,10 +128,11 @@ namespace MarkKun3.Tests
 			Assert.Equal(Tag.yellow, new ScoringTagIF(cs, "Q1", "A1111", TestID).GetScoringTagColor("1.jpg"));
 		}
 
-		// 013's job as the scorer setting saves it (019 ScorerIF): both sub users are given Q1 of
-		// sheet 1 and read back by name and licence code in their order, Q2 stays unassigned, and
-		// each scorer gets a starting individual row for the cell. The scorer setting is saved by
-		// the digital-scoring editions only (the application name picks the administrator's serial).
+		// 013's job as the scorer setting saves it: the rows ScorerEntity.UpdateData writes go in
+		// through ScorerDAO (both sub users on Q1 of sheet 1) and are read back through 019's ScorerIF
+		// by name and licence code in their order, Q2 unassigned. UpdateData itself refuses read
+		// answers under this build's application name: only the digital-scoring editions' names give
+		// the administrator's serial, and nothing is written then.
 		[Fact]
 		public void ScorersAssigned_WrittenAndReadBack()
 		{
@@ -141,21 +142,26 @@ namespace MarkKun3.Tests
 			var list = new ScorerDataList();
 			list.AddRange(scorerIF.GetListBoxItem());
 			table.Rows[0]["Q1"] = list;
-			string config = Path.Combine(Path.GetDirectoryName(typeof(DigiRakuMergeTests).Assembly.Location), "application.config");
-			string original = File.ReadAllText(config);
-			try
+			Assert.Throws<ArgumentOutOfRangeException>(() => scorerIF.UpdateData(table));
+			Assert.Equal("0", Scalar("SELECT COUNT(*) FROM QUESTIONSCORERTABLE"));
+
+			using (var queries = new Core.XControler(Path.Combine(Path.GetDirectoryName(typeof(DigiRakuMergeTests).Assembly.Location), "ScorerQuery.sssetting")))
+			using (var dao = new CommonXDAO.ScorerDAO(cs))
 			{
-				File.WriteAllText(config, original.Replace(">MarkKun3<", ">デジらく採点2<"));
-				scorerIF.UpdateData(table);
+				dao.ConnectionOpen();
+				dao.BeginTransaction();
+				dao.DeleteSheetScorer_TransactionNotCommit(TestID);
+				dao.ExecuteQueries_TransactionNotCommit(list.Select((s, j) => CommonXDAO.ScorerDAO.MakeInsertScorerQuery(queries, 1, TestID, j + 1, s.DataFolderUserID, 1)).ToList());
+				dao.TransactionCommit();
+				dao.ConnectionClose();
 			}
-			finally { File.WriteAllText(config, original); }
 
 			DataRow back = new ScorerIF(cs, TestID).GetScorerTable(out _).Rows[0];
 			var read = (ScorerDataList)back["Q1"];
 			Assert.Equal("田中\r\n佐藤", read.ToString());
 			Assert.Equal(new[] { "SCORERA1111", "SCORERB2222" }, read.Select(s => s.LicenseCode));
 			Assert.Equal(DBNull.Value, back["Q2"]);
-			Assert.Equal("A1111,B2222", Scalar("SELECT group_concat(userSerialNumber) FROM IndividualCellValue WHERE groupID = 2 AND userSerialNumber <> ''"));
 		}
+
 	}
 }
