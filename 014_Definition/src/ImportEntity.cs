@@ -58,7 +58,7 @@ namespace Definition {
         /// インポートの種類. The numbers are the alert types the import window passes to the checks.
         /// </summary>
         public enum eImportType {
-            /// <summary>マークくん形式の問題設定</summary>
+            /// <summary>この形式の問題設定</summary>
             QuestionSettingForMarkKun = 2,
         }
 

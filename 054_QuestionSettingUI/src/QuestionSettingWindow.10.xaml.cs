@@ -17,7 +17,7 @@ namespace QuestionSettingUI
 {
     /// <summary>
     /// QuestionSettingWindow.xaml の相互作用ロジック
-    /// (採点グループの囲み線、正解配点情報インポートの各処理、添削解答欄設定後のカテゴリ更新、デジらくアンケートの設問設定)
+    /// (採点グループの囲み線、正解配点情報インポートの各処理、添削解答欄設定後のカテゴリ更新、デジタル採点アンケートの設問設定)
     /// </summary>
     public partial class QuestionSettingWindow : Window
     {
@@ -327,7 +327,7 @@ namespace QuestionSettingUI
 
         #endregion
 
-        #region デジらくアンケート
+        #region デジタル採点アンケート
 
         /// <summary>マーク設問の回答タイプ（グリッドと設定欄の選択肢）</summary>
         public List<QuestionnaireTableItem.AnswerTypeEnum> QuestionnaireAnswerTypes

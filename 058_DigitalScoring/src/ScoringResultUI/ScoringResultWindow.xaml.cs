@@ -16,7 +16,7 @@ namespace ScoringResultUI
     /// <summary>
     /// 採点結果画面。テストの採点結果（出席者の表 displayDt と、欠席者を含む表 displayDt3）を一覧にし、
     /// 並び替えとCSV・Excel出力を行う。表の先頭には正解行と配点行（isAnswerOrAllocation）が入る。
-    /// デジらく採点用の画面（DigitalScoring.ScoringResultWindowForDigitalScoring）はこれを継承して出力を増やす。
+    /// デジタル採点用の画面（DigitalScoring.ScoringResultWindowForDigitalScoring）はこれを継承して出力を増やす。
     /// </summary>
     public partial class ScoringResultWindow : Window
     {
