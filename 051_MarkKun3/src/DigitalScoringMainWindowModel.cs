@@ -1259,7 +1259,7 @@ namespace MarkKun3
 						{
 							// 自身のデータが有ることを確認
 							// 採点モード
-							return new DigiRakuCore.UserAuthority(false, Convert.ToInt64(targetDr["SCORERINFOID"]), targetDr["SCORERNAME"].ToString());
+							return new DigiRakuCore.UserAuthority(false, Convert.ToInt64(targetDr["SCORERINFOID"]), targetDr["DATAFOLDERUSERNAME"].ToString());
 						}
 					}
 					else
@@ -1319,7 +1319,7 @@ namespace MarkKun3
 						if (result == true && winSelectScorer.selectedRow != null)
 						{
 							// 採点モード
-							return new DigiRakuCore.UserAuthority(false, Convert.ToInt64(winSelectScorer.selectedRow["SCORERINFOID"]), winSelectScorer.selectedRow["SCORERNAME"].ToString());
+							return new DigiRakuCore.UserAuthority(false, Convert.ToInt64(winSelectScorer.selectedRow["SCORERINFOID"]), winSelectScorer.selectedRow["DATAFOLDERUSERNAME"].ToString());
 						}
 						break;
 				}
