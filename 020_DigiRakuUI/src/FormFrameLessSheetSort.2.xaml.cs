@@ -1,12 +1,6 @@
-using CommonDAO.BusinessObject;
-using CommonDAO.DataAccessObject.Business_Class;
-using CommonDAO.DataAccessObject.Entity;
-using CommonDAO.DataAccessObject.UtilityClass;
 using Core;
 using Definition;
-using Definition.Entity;
-using Definition.Enums;
-using IF;
+using static Definition.Enums;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -10,10 +10,9 @@ using System.Collections.ObjectModel;
 
 using Core;
 
-using DigiRakuCore.Core;
 
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using DigiRakuIF;
 using System.IO;
 

@@ -15,7 +15,7 @@ using System.IO;
 using System.Windows.Markup;
 using DataFolderIF;
 using CommonReaderUI;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using CommonConfirmerIF;
 using static Core.ProgressDialog_WPF;
 

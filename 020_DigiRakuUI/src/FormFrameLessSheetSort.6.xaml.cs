@@ -11,13 +11,11 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Core;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Point = System.Windows.Point;
 using Control = System.Windows.Controls.Control;
 using System.Windows.Media.Media3D;
 using System.Data;
-using Definition.Extensions;
-using DigiRakuUI.Properties;
 using CommonXDAO;
 using System.Security.Cryptography;
 

@@ -1,7 +1,7 @@
 using Core;
 using CommonReaderUI;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using DigiRakuBL;
 using DigiRakuCore;
 using DigiRakuIF;

@@ -13,7 +13,7 @@ using System.Xml.Linq;
 using Core;
 using Core.Forms;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.QuestionSetting;
 using DigitalScoring;
 

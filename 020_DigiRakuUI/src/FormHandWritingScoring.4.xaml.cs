@@ -15,7 +15,7 @@ namespace DigiRakuUI
     using System.Windows.Media.Imaging;
     using Tategaki;
     using Definition;
-    using Definition.Enums;
+    using static Definition.Enums;
     using System.Xml.Linq;
     using System.Windows.Interop;
     using DigitalScoring;

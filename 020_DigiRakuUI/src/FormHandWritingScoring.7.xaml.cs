@@ -1,8 +1,6 @@
 using Core;
 using Core.Forms;
-using Core.UserSetting;
-using Core.XDAO;
-using Definition.Enums;
+using static Definition.Enums;
 using DigiRakuBL;
 using System;
 using System.Collections.Generic;

@@ -16,7 +16,7 @@ using System.ComponentModel;
 using System.Windows.Threading;
 using System.Windows.Controls;
 using Tategaki;
-using Definition.Enums;
+using static Definition.Enums;
 
 namespace DigiRakuUI
 {

@@ -9,7 +9,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Core;
-using Definition.QuestionSetting.QuestionSettingEntity;
+using static Definition.QuestionSetting.QuestionSettingEntity;
 using DigiRakuCore;
 using DigitalScoring;
 using System.IO;

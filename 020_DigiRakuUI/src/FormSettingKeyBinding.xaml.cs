@@ -1,5 +1,5 @@
 using Core;
-using Definition.Enums;
+using static Definition.Enums;
 using System;
 using System.Windows;
 using System.Windows.Controls;

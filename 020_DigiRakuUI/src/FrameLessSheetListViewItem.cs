@@ -2,16 +2,12 @@ using System.Windows;
 using System.Windows.Controls;
 using Core;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using DigiRakuIF;
-using DigiRakuIF.Data;
 using Control = System.Windows.Controls.Control;
 using Point = System.Windows.Point;
 using System.Resources;
 using System.Windows.Markup;
-using Definition.TemplateInfo;
-using Definition.Extensions;
-using DigiRakuUI.Properties;
 
 namespace DigiRakuUI
 {

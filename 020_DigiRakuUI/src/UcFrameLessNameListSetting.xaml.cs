@@ -1,7 +1,5 @@
 using DigiRakuCore;
-using DigiRakuCore.Literals;
 using DigiRakuIF;
-using DigiRakuIF.Names;
 using System.Data;
 using System.Windows;
 using System.Windows.Controls;

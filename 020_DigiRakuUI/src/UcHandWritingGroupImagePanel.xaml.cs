@@ -3,8 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using CommonReaderUI;
 using DigiRakuCore;
-using DigiRakuUI.Properties;
-using static DigiRakuIF.DigiRakuProcessingModeChecker;
 
 namespace DigiRakuUI
 {

@@ -1,7 +1,6 @@
 using Core;
 using System.Windows;
 using System.Windows.Controls;
-using static DigiRakuCore.Constants;
 
 namespace DigiRakuUI
 {

@@ -1,4 +1,4 @@
-using Definition.Enums;
+using static Definition.Enums;
 using System.Windows;
 
 namespace DigiRakuUI
