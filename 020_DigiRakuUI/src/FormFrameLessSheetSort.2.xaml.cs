@@ -583,8 +583,8 @@ namespace DigiRakuUI
             this.numberRectList = new SortedDictionary<int, List<Rect>>();
             this.nameRectList = new SortedDictionary<int, List<Rect>>();
             this.sheetRec = new Rect(0, 0, 0, 0);
-            DataRow[] scannedNameListPartDrs = this.scannedDataEntity.GetMapFrameLessPartForFreeFormatTabEnum((long)FreeColorFormatTabEnum.Name, this.dataUnitID);
-            DataRow[] scannedNumberPartDrs = this.scannedDataEntity.GetMapFrameLessPartForFreeFormatTabEnum((long)FreeColorFormatTabEnum.Number, this.dataUnitID);
+            DataRow[] scannedNameListPartDrs = this.scannedDataEntity.GetMapFrameLessPartForFreeFormatTabEnum((long)FreeFormatTabEnum.NameRec, this.dataUnitID);
+            DataRow[] scannedNumberPartDrs = this.scannedDataEntity.GetMapFrameLessPartForFreeFormatTabEnum((long)FreeFormatTabEnum.NumberRec, this.dataUnitID);
 
             // Only the first sheet and its first page are used to look up the part rectangles.
             int sheetId = (int)this.sheetInfoEntity.GetSheets()[0].Field<long>("ID");

@@ -76,7 +76,7 @@ namespace DigiRakuUI
                     NamelistEntity useNamelistEntity = new NamelistEntity(
                                                     this.scannedDataEntity.GetConnectionString(),
                                                     examDataunitId,
-                                                    null,
+                                                    (DataTable)null,
                                                     Core.BaseDAO.DBType.SQLite);
                     adoptedFlNamelist.Add(useNamelistEntity);
                 }

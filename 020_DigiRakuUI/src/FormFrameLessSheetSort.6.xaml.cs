@@ -412,10 +412,10 @@ namespace DigiRakuUI
 
             switch (fm.Result)
             {
-                case FormMessageBox.MessageBoxResult.OK:
+                case FormMessageBox.MessageBoxResult.ButtonOK:
                     result = true;
                     break;
-                case FormMessageBox.MessageBoxResult.Cancel:
+                case FormMessageBox.MessageBoxResult.ButtonNO:
                     result = false;
                     break;
                 default:

@@ -27,29 +27,6 @@ namespace DigiRakuUI
     /// </summary>
     public partial class FormFrameLessSheetSort : Window
     {
-        /// <summary>
-        /// 保存状態の列データ
-        /// </summary>
-        private class ImageData
-        {
-
-            public int No { get; set; }
-            public long BeforeFrontFileOrderNumber { get; set; }
-            public long FrontFileOrderNumber { get; set; }
-            public long BeforeFrontSheetOrderNumber { get; set; }
-            public long SheetOrderNumber { get; set; }
-            public string FrontFileName { get; set; }
-            public string FrontImageFilePath { get; set; }
-            public double FrontRotation { get; set; }
-            public long BeforeBackFileOrderNumber { get; set; }
-            public long BackFileOrderNumber { get; set; }
-            public long BeforeBackSheetOrderNumber { get; set; }
-            public long BackSheetOrderNumber { get; set; }
-            public string BackFileName { get; set; }
-            public string BackImageFilePath { get; set; }
-            public double BackRotation { get; set; }
-        }
-
         public List<DeleteItem> deleteItemList;
 
         public ObservableCollection<FrameLessBindingItem> mainFrameLessBindingItems
