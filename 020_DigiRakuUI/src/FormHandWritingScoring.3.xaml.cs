@@ -308,7 +308,7 @@ namespace DigiRakuUI
                                                 //記述回答画像作成
                                                 InkControler.SaveStrokeToStream(stream, cpyStroke,
                                                     (int)(trimingRect.Width),
-                                                    (int)(trimingRect.Height), 96, 96, InkControler.ImageFormatEnum.PNG);
+                                                    (int)(trimingRect.Height), 96, 96, InkControler.ImageFormatEnum.png);
                                             }
 
                                             if (InkControler.createStroke)

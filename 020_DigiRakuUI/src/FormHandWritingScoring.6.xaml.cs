@@ -13,6 +13,7 @@ using DigiRakuCore;
 using CommonReaderUI;
 using System.Data;
 using Definition;
+using QuestionSetting = Definition.QuestionSetting;
 using DigiRakuIF;
 using Core;
 using Core.Forms;

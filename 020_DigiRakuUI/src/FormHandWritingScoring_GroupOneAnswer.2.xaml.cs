@@ -635,7 +635,7 @@ namespace DigiRakuUI
                         string path22 = filePath.Replace(".isf", "_" + question_group + ".png");
                         using (Stream fs = new FileStream(path22, FileMode.Create))
                         {
-                            InkControler.SaveStrokeToStream(fs, strokeColl, (int)rect.Width, (int)rect.Height, 96d, 96d, InkControler.ImageFormatEnum.Png);
+                            InkControler.SaveStrokeToStream(fs, strokeColl, (int)rect.Width, (int)rect.Height, 96d, 96d, InkControler.ImageFormatEnum.png);
                         }
                     }
                     // The stamp image is always written, clipped to the same rectangle as the ink.

@@ -11,6 +11,7 @@ using System.Windows.Shapes;
 using System.IO;
 using System.Windows.Ink;
 using Definition;
+using QuestionSetting = Definition.QuestionSetting;
 using Core;
 using CommonConfirmerIF;
 using DigiRakuCore;
@@ -644,7 +645,7 @@ namespace DigiRakuUI {
                                 Core.InkControler.MoveStrokes(temp, rect.X * -1, rect.Y * -1);
                                 using (FileStream fs = new FileStream(filePath.Replace(".isf", "_" + safetyName + ".png"), FileMode.Create))
                                 {
-                                    Core.InkControler.SaveStrokeToStream(fs, temp, (int)rect.Width, (int)rect.Height, 96, 96, Core.InkControler.ImageFormatEnum.Png24);
+                                    Core.InkControler.SaveStrokeToStream(fs, temp, (int)rect.Width, (int)rect.Height, 96, 96, Core.InkControler.ImageFormatEnum.png);
                                 }
                                 if (Core.InkControler.createStroke)
                                 {
@@ -937,7 +938,7 @@ namespace DigiRakuUI {
                                 Core.InkControler.MoveStrokes(temp, rect.X * -1, rect.Y * -1);
                                 using (FileStream fs = new FileStream(filePath.Replace(".isf", "_" + safetyName + ".png"), FileMode.Create))
                                 {
-                                    Core.InkControler.SaveStrokeToStream(fs, temp, (int)rect.Width, (int)rect.Height, 96, 96, Core.InkControler.ImageFormatEnum.Png24);
+                                    Core.InkControler.SaveStrokeToStream(fs, temp, (int)rect.Width, (int)rect.Height, 96, 96, Core.InkControler.ImageFormatEnum.png);
                                 }
                                 if (Core.InkControler.createStroke)
                                 {

@@ -83,7 +83,7 @@ namespace DigiRakuUI
         {
             InitializeComponent();
 
-            this.lastSetColor = ScoringTagColors.ScoringTagColorEnum.None;
+            this.lastSetColor = ScoringTagColors.ScoringTagColorEnum.none;
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace DigiRakuUI
         {
             // A RadioButton cannot be unchecked by clicking it, so a click on the colour that is
             // already set clears it here. A second click therefore removes the tag.
-            if ((this.lastSetColor & ScoringTagColors.ScoringTagColorEnum.Blue) == ScoringTagColors.ScoringTagColorEnum.Blue)
+            if ((this.lastSetColor & ScoringTagColors.ScoringTagColorEnum.blue) == ScoringTagColors.ScoringTagColorEnum.blue)
             {
                 this.ScoringTag_Blue.IsChecked = false;
                 this.UnFocus();
@@ -115,7 +115,7 @@ namespace DigiRakuUI
         /// <param name="e"></param>
         private void ScoringTag_Red_Click(object sender, RoutedEventArgs e)
         {
-            if ((this.lastSetColor & ScoringTagColors.ScoringTagColorEnum.Red) == ScoringTagColors.ScoringTagColorEnum.Red)
+            if ((this.lastSetColor & ScoringTagColors.ScoringTagColorEnum.red) == ScoringTagColors.ScoringTagColorEnum.red)
             {
                 this.ScoringTag_Red.IsChecked = false;
                 this.UnFocus();
@@ -132,7 +132,7 @@ namespace DigiRakuUI
         /// <param name="e"></param>
         private void ScoringTag_Green_Click(object sender, RoutedEventArgs e)
         {
-            if ((this.lastSetColor & ScoringTagColors.ScoringTagColorEnum.Green) == ScoringTagColors.ScoringTagColorEnum.Green)
+            if ((this.lastSetColor & ScoringTagColors.ScoringTagColorEnum.green) == ScoringTagColors.ScoringTagColorEnum.green)
             {
                 this.ScoringTag_Green.IsChecked = false;
                 this.UnFocus();
@@ -149,7 +149,7 @@ namespace DigiRakuUI
         /// <param name="e"></param>
         private void ScoringTag_Yellow_Click(object sender, RoutedEventArgs e)
         {
-            if ((this.lastSetColor & ScoringTagColors.ScoringTagColorEnum.Yellow) == ScoringTagColors.ScoringTagColorEnum.Yellow)
+            if ((this.lastSetColor & ScoringTagColors.ScoringTagColorEnum.yellow) == ScoringTagColors.ScoringTagColorEnum.yellow)
             {
                 this.ScoringTag_Yellow.IsChecked = false;
                 this.UnFocus();
@@ -169,18 +169,18 @@ namespace DigiRakuUI
             // Before load, this always reports None regardless of the buttons.
             if (this.IsLoaded)
             {
-                ScoringTagColors.ScoringTagColorEnum currentColor = ScoringTagColors.ScoringTagColorEnum.None;
+                ScoringTagColors.ScoringTagColorEnum currentColor = ScoringTagColors.ScoringTagColorEnum.none;
 
-                if (this.ScoringTag_Blue.IsChecked.GetValueOrDefault()) currentColor |= ScoringTagColors.ScoringTagColorEnum.Blue;
-                if (this.ScoringTag_Red.IsChecked.GetValueOrDefault()) currentColor |= ScoringTagColors.ScoringTagColorEnum.Red;
-                if (this.ScoringTag_Green.IsChecked.GetValueOrDefault()) currentColor |= ScoringTagColors.ScoringTagColorEnum.Green;
-                if (this.ScoringTag_Yellow.IsChecked.GetValueOrDefault()) currentColor |= ScoringTagColors.ScoringTagColorEnum.Yellow;
+                if (this.ScoringTag_Blue.IsChecked.GetValueOrDefault()) currentColor |= ScoringTagColors.ScoringTagColorEnum.blue;
+                if (this.ScoringTag_Red.IsChecked.GetValueOrDefault()) currentColor |= ScoringTagColors.ScoringTagColorEnum.red;
+                if (this.ScoringTag_Green.IsChecked.GetValueOrDefault()) currentColor |= ScoringTagColors.ScoringTagColorEnum.green;
+                if (this.ScoringTag_Yellow.IsChecked.GetValueOrDefault()) currentColor |= ScoringTagColors.ScoringTagColorEnum.yellow;
 
                 return currentColor;
             }
             else
             {
-                return ScoringTagColors.ScoringTagColorEnum.None;
+                return ScoringTagColors.ScoringTagColorEnum.none;
             }
         }
 
@@ -196,28 +196,28 @@ namespace DigiRakuUI
             {
                 // Only one colour is kept, chosen in the order Blue, Red, Green, Yellow. For
                 // example, Red|Yellow checks only Red, and lastSetColor becomes Red.
-                if ((color & ScoringTagColors.ScoringTagColorEnum.Blue) == ScoringTagColors.ScoringTagColorEnum.Blue)
+                if ((color & ScoringTagColors.ScoringTagColorEnum.blue) == ScoringTagColors.ScoringTagColorEnum.blue)
                 {
                     this.ScoringTag_Blue.IsChecked = true;
                     this.ScoringTag_Red.IsChecked = false;
                     this.ScoringTag_Green.IsChecked = false;
                     this.ScoringTag_Yellow.IsChecked = false;
                 }
-                else if ((color & ScoringTagColors.ScoringTagColorEnum.Red) == ScoringTagColors.ScoringTagColorEnum.Red)
+                else if ((color & ScoringTagColors.ScoringTagColorEnum.red) == ScoringTagColors.ScoringTagColorEnum.red)
                 {
                     this.ScoringTag_Blue.IsChecked = false;
                     this.ScoringTag_Red.IsChecked = true;
                     this.ScoringTag_Green.IsChecked = false;
                     this.ScoringTag_Yellow.IsChecked = false;
                 }
-                else if ((color & ScoringTagColors.ScoringTagColorEnum.Green) == ScoringTagColors.ScoringTagColorEnum.Green)
+                else if ((color & ScoringTagColors.ScoringTagColorEnum.green) == ScoringTagColors.ScoringTagColorEnum.green)
                 {
                     this.ScoringTag_Blue.IsChecked = false;
                     this.ScoringTag_Red.IsChecked = false;
                     this.ScoringTag_Green.IsChecked = true;
                     this.ScoringTag_Yellow.IsChecked = false;
                 }
-                else if ((color & ScoringTagColors.ScoringTagColorEnum.Yellow) == ScoringTagColors.ScoringTagColorEnum.Yellow)
+                else if ((color & ScoringTagColors.ScoringTagColorEnum.yellow) == ScoringTagColors.ScoringTagColorEnum.yellow)
                 {
                     this.ScoringTag_Blue.IsChecked = false;
                     this.ScoringTag_Red.IsChecked = false;
