@@ -209,20 +209,20 @@ namespace DigiRakuUI
                     // any record.
                     switch (stampData.StampType)
                     {
-                        case StampTypeEnum.横書:
+                        case StampTypeEnum.Text:
                             SetText(lstStampItem, stampData, "Text");
                             break;
-                        case StampTypeEnum.縦書:
+                        case StampTypeEnum.Tategaki:
                             SetText(lstStampItem, stampData, "TateText");
                             break;
-                        case StampTypeEnum.画像:
+                        case StampTypeEnum.Image:
                             string inputFilePath = stampData.GetProperty("FilePath");
                             var rect = new Rect();
                             rect.X = Convert.ToDouble(stampData.GetProperty("RectX_mm"));
                             rect.Y = Convert.ToDouble(stampData.GetProperty("RectY_mm"));
                             rect.Width = Convert.ToDouble(stampData.GetProperty("RectWidth_mm"));
                             rect.Height = Convert.ToDouble(stampData.GetProperty("RectHeight_mm"));
-                            SheetImageInfo imageInfo = new SheetImageInfo(inputFilePath, "", rect, 96, 96, SheetImageInfo.Type.貼り付け, "", false, false, defaultPageWidth: 0);
+                            SheetImageInfo imageInfo = new SheetImageInfo(inputFilePath, "", rect, 96, 96, SheetImageInfo.Type.Type1, "", false, false);
                             var locationX = Convert.ToDouble(stampData.GetProperty("X"));
                             var locationY = Convert.ToDouble(stampData.GetProperty("Y"));
                             string remark = stampData.GetProperty("Remark");
@@ -281,7 +281,7 @@ namespace DigiRakuUI
                 }
                 // エラーログ出力先にLogフォルダを固定で追加する
                 saveFolderPath = System.IO.Path.Combine(saveFolderPath, "Log");
-                Core.OutputException.OutputExceptionFile(exception, saveFolderPath, addDateTimeToFileName: true);
+                Core.OutputException.OutputExceptionFile(exception, saveFolderPath, true);
                 // エラーを通知する
                 Core.Forms.ErrorMessageWindow.Show(
                     this,
@@ -360,7 +360,7 @@ namespace DigiRakuUI
             image.SheetImageInfo = imageInfo;
             ImageSource source = imageInfo.CreateImageSource_Red(
                 tmpRotateEnum,
-                zenkyu: false);
+                isHandWriteLoaded: false);
             image.Source = source;
             image.HorizontalAlignment = HorizontalAlignment.Left;
             image.VerticalAlignment = VerticalAlignment.Top;
@@ -428,7 +428,7 @@ namespace DigiRakuUI
                 if (element is TextBlock)
                 {
                     // テキスト
-                    stampData.StampType = StampTypeEnum.横書;
+                    stampData.StampType = StampTypeEnum.Text;
                     var txtBlock = element as TextBlock;
                     stampData.AddProperty("Text", txtBlock.Text);
                     stampData.AddProperty("FontSize", txtBlock.FontSize.ToString());
@@ -449,7 +449,7 @@ namespace DigiRakuUI
                 else if (element is TategakiMultiline)
                 {
                     // テキスト
-                    stampData.StampType = StampTypeEnum.縦書;
+                    stampData.StampType = StampTypeEnum.Tategaki;
                     var txtBlock = element as TategakiMultiline;
                     stampData.AddProperty("TateText", txtBlock.Text);
                     stampData.AddProperty("FontSize", txtBlock.FontSize.ToString());
@@ -465,7 +465,7 @@ namespace DigiRakuUI
                 else if (element is SheetImage)
                 {
                     // 画像
-                    stampData.StampType = StampTypeEnum.画像;
+                    stampData.StampType = StampTypeEnum.Image;
                     SheetImageInfo imageInfo = (element as SheetImage).SheetImageInfo;
                     Rect rect = imageInfo.Rect_mm;
 
@@ -523,7 +523,7 @@ namespace DigiRakuUI
                 saveFolderPath = System.IO.Path.Combine(saveFolderPath, "Log");
                 // Key-handling errors are logged to the same Log folder fallback as load errors
                 // and then shown. The exception is not rethrown, so the window stays open.
-                Core.OutputException.OutputExceptionFile(ex, saveFolderPath, addDateTimeToFileName: true);
+                Core.OutputException.OutputExceptionFile(ex, saveFolderPath, true);
                 // エラーを通知する
                 Core.Forms.ErrorMessageWindow.Show(
                     this,

@@ -419,7 +419,7 @@ namespace DigiRakuUI
 
 		private void GoScoringMode(UcImagePanel targetImagePanel)
 		{
-			FormHandWritingScoring_OneAnswer.NextActionEnum nextAction = FormHandWritingScoring_OneAnswer.NextActionEnum.none;
+			FormHandWritingScoring_GroupOneAnswer.NextActionEnum nextAction = FormHandWritingScoring_GroupOneAnswer.NextActionEnum.none;
 			// The dialog is reopened for each following answer for as long as the user picks prev
 			// or next. The loop ends when nextAction is none.
 			do
@@ -470,7 +470,7 @@ namespace DigiRakuUI
 				}
 
 				// 採点モードダイアログを作成
-				FormHandWritingScoring_OneAnswer dialog = new FormHandWritingScoring_OneAnswer(symbolCorrect, symbolPartial, symbolIncorrect, scoringType, _scoringCriteriaTable, targetImagePanel.StudentInfo);
+				FormHandWritingScoring_GroupOneAnswer dialog = new FormHandWritingScoring_GroupOneAnswer(symbolCorrect, symbolPartial, symbolIncorrect, scoringType, ImageInfoCorrectAnswer, 0, new List<IList<Rect>> { new List<Rect> { this.partRects[index] } }, isVerticallyLong, targetImagePanel, _scoringCriteriaTable, new List<string> { questionName });
 				dialog.Owner = this;
 				dialog.UseNextAndPrevButton = true;
 				dialog.Allotment = Allotment;
@@ -493,7 +493,7 @@ namespace DigiRakuUI
 					partRects_HiddenExamineeData = this.partRects_HiddenExamineeData[index];
 				}
 
-				dialog.ImageInfoAnswer = new SheetImageInfo(ImageFilePathAnswer[index], targetImagePanel.ImageInfo.MonoImageFilePath, this.partRects[index], imageResolutionLandscape, imageResolutionPortrait, SheetImageInfo.Type.QuestionAnswer, questionName, targetImagePanel.ImageInfo.IsUsedMonoImage, targetImagePanel.ImageInfo.IsLight, 0, secretPartRects, targetImagePanel.ImageInfo.ExtensionArea_mm, partRects_HiddenExamineeData);
+				dialog.ImageInfoAnswer = new SheetImageInfo(ImageFilePathAnswer[index], targetImagePanel.ImageInfo.MonoImageFilePath, this.partRects[index], imageResolutionLandscape, imageResolutionPortrait, SheetImageInfo.Type.Type1, questionName, targetImagePanel.ImageInfo.IsUsedMonoImage, targetImagePanel.ImageInfo.IsLight, 0, secretPartRects, targetImagePanel.ImageInfo.ExtensionArea_mm, partRects_HiddenExamineeData);
 				dialog.ScoreStr = scoreStringDict[targetImagePanel];
 				dialog.questionName = questionName;
 
@@ -594,11 +594,11 @@ namespace DigiRakuUI
 
 					if (dialog.ImageInfoAnswer.IsUsedMonoImage)
 					{
-						targetImagePanel.ImageInfo.SetMonoImageUse(SheetImageInfo.MonoImageUse.Usable);
+						targetImagePanel.ImageInfo.SetMonoImageUse(SheetImageInfo.MonoImageUse.Use);
 					}
 					else
 					{
-						targetImagePanel.ImageInfo.SetMonoImageUse(SheetImageInfo.MonoImageUse.Default);
+						targetImagePanel.ImageInfo.SetMonoImageUse(SheetImageInfo.MonoImageUse.NotUse);
 					}
 					// The panel image is rebuilt only when mono images are chosen per answer, so
 					// that the dialog's mono choice shows up.
@@ -610,7 +610,7 @@ namespace DigiRakuUI
 
 					switch (nextAction)
 					{
-						case FormHandWritingScoring_OneAnswer.NextActionEnum.none:
+						case FormHandWritingScoring_GroupOneAnswer.NextActionEnum.none:
 
 							// After a plain close, the selection advances only if the answer now
 							// has a score or a symbol. The move mode comes from user config and
@@ -623,7 +623,7 @@ namespace DigiRakuUI
 
 							break;
 
-						case FormHandWritingScoring_OneAnswer.NextActionEnum.prev:
+						case FormHandWritingScoring_GroupOneAnswer.NextActionEnum.prev:
 							// Prev and next move the selection one panel without the move mode. If
 							// the index does not change, the list has reached its end and the loop
 							// stops.
@@ -631,7 +631,7 @@ namespace DigiRakuUI
 							ucImagePanelContainer.SelectNext(-1, false);
 							if (ucImagePanelContainer.SelectedImagePanelIndex == tmpSelectedImagePanelIndex)
 							{
-								nextAction = FormHandWritingScoring_OneAnswer.NextActionEnum.none;
+								nextAction = FormHandWritingScoring_GroupOneAnswer.NextActionEnum.none;
 							}
 							else
 							{
@@ -640,12 +640,12 @@ namespace DigiRakuUI
 
 							break;
 
-						case FormHandWritingScoring_OneAnswer.NextActionEnum.next:
+						case FormHandWritingScoring_GroupOneAnswer.NextActionEnum.next:
 							tmpSelectedImagePanelIndex = ucImagePanelContainer.SelectedImagePanelIndex;
 							ucImagePanelContainer.SelectNext(1, false);
 							if (ucImagePanelContainer.SelectedImagePanelIndex == tmpSelectedImagePanelIndex)
 							{
-								nextAction = FormHandWritingScoring_OneAnswer.NextActionEnum.none;
+								nextAction = FormHandWritingScoring_GroupOneAnswer.NextActionEnum.none;
 							}
 							else
 							{
@@ -744,7 +744,7 @@ namespace DigiRakuUI
 				GC.WaitForPendingFinalizers();
 				GC.Collect();
 
-			} while (nextAction != FormHandWritingScoring_OneAnswer.NextActionEnum.none);
+			} while (nextAction != FormHandWritingScoring_GroupOneAnswer.NextActionEnum.none);
 			// The input score kept across dialogs is shown in the window's own control once the
 			// loop ends.
 			ucHandWritingScoring.tbxInputScore.Text = InputScore.ToString();

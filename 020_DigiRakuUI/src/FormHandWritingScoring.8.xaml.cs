@@ -176,7 +176,7 @@ namespace DigiRakuUI
 
                         // Every question image uses the same sheet file and resolution. Only the
                         // rectangle and the question name differ.
-                        FOGR.GroupImageInfoAnswer = new SheetImageInfo(filePath, targetImagePanel.ImageInfo.MonoImageFilePath, GroupPartRects[GroupCount][panelGroupIndex], resolutionX, resolutionY, SheetImageInfo.Type.ANSWER, GroupQuestionName[GroupCount], targetImagePanel.ImageInfo.IsUsedMonoImage, targetImagePanel.ImageInfo.IsLight, 0, monoPartRects, targetImagePanel.ImageInfo.ExtensionArea_mm, null, 0);
+                        FOGR.GroupImageInfoAnswer = new SheetImageInfo(filePath, targetImagePanel.ImageInfo.MonoImageFilePath, GroupPartRects[GroupCount][panelGroupIndex], resolutionX, resolutionY, SheetImageInfo.Type.Type1, GroupQuestionName[GroupCount], targetImagePanel.ImageInfo.IsUsedMonoImage, targetImagePanel.ImageInfo.IsLight, 0, monoPartRects, targetImagePanel.ImageInfo.ExtensionArea_mm, null, 0);
                         FOGR.GroupImageInfoAnswerList.Add(FOGR.GroupImageInfoAnswer);
 
                         // Score strings are read by panel, so targetImagePanelGroup must hold one
@@ -199,7 +199,7 @@ namespace DigiRakuUI
                         FOGR.tbxGroupQuestionInfo.ToolTip = FOGR.tbxGroupQuestionInfo.Text;
                     }
 
-                    FOGR.ImageInfoAnswer = new SheetImageInfo(filePath, targetImagePanel.ImageInfo.MonoImageFilePath, partRects[panelGroupIndex], resolutionX, resolutionY, SheetImageInfo.Type.ANSWER, questionName, targetImagePanel.ImageInfo.IsUsedMonoImage, targetImagePanel.ImageInfo.IsLight, 0, monoPartRects, targetImagePanel.ImageInfo.ExtensionArea_mm, null, 0);
+                    FOGR.ImageInfoAnswer = new SheetImageInfo(filePath, targetImagePanel.ImageInfo.MonoImageFilePath, partRects[panelGroupIndex], resolutionX, resolutionY, SheetImageInfo.Type.Type1, questionName, targetImagePanel.ImageInfo.IsUsedMonoImage, targetImagePanel.ImageInfo.IsLight, 0, monoPartRects, targetImagePanel.ImageInfo.ExtensionArea_mm, null, 0);
                     // Inserting at 0 keeps GroupImageInfoAnswerList indexed by question number,
                     // matching GroupScoreStrs and the panel group.
                     FOGR.GroupImageInfoAnswerList.Insert(0, FOGR.ImageInfoAnswer);
@@ -380,11 +380,11 @@ namespace DigiRakuUI
                         // The monochrome choice made in the dialog is copied back to the panel.
                         if (FOGR.ImageInfoAnswer.IsUsedMonoImage)
                         {
-                            targetImagePanel.ImageInfo.SetMonoImageUse(SheetImageInfo.MonoImageUse.USE);
+                            targetImagePanel.ImageInfo.SetMonoImageUse(SheetImageInfo.MonoImageUse.Use);
                         }
                         else
                         {
-                            targetImagePanel.ImageInfo.SetMonoImageUse(SheetImageInfo.MonoImageUse.NOT_USE);
+                            targetImagePanel.ImageInfo.SetMonoImageUse(SheetImageInfo.MonoImageUse.NotUse);
                         }
 
                         if (rbtnUseMonoImage_Individually.IsChecked ?? false)
@@ -490,13 +490,13 @@ namespace DigiRakuUI
                             {
                                 if (FOGR.GroupImageInfoAnswerList[groupCnt].IsUsedMonoImage)
                                 {
-                                    targetImagePanelGroup[groupCnt].SetMonoImageUse(SheetImageInfo.MonoImageUse.USE);
-                                    GroupImageInfoAnswer[groupCnt][i].SetMonoImageUse(SheetImageInfo.MonoImageUse.USE);
+                                    targetImagePanelGroup[groupCnt].SetMonoImageUse(SheetImageInfo.MonoImageUse.Use);
+                                    GroupImageInfoAnswer[groupCnt][i].SetMonoImageUse(SheetImageInfo.MonoImageUse.Use);
                                 }
                                 else
                                 {
-                                    targetImagePanelGroup[groupCnt].SetMonoImageUse(SheetImageInfo.MonoImageUse.NOT_USE);
-                                    GroupImageInfoAnswer[groupCnt][i].SetMonoImageUse(SheetImageInfo.MonoImageUse.NOT_USE);
+                                    targetImagePanelGroup[groupCnt].SetMonoImageUse(SheetImageInfo.MonoImageUse.NotUse);
+                                    GroupImageInfoAnswer[groupCnt][i].SetMonoImageUse(SheetImageInfo.MonoImageUse.NotUse);
                                 }
                                 break;
                             }

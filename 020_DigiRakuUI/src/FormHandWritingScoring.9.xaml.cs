@@ -235,19 +235,19 @@ namespace DigiRakuUI
             switch (rotateAngle)
             {
                 case Enums.RotateEnum.Right0:
-                    rotate = Core.CharacterRecognition.RotateAngleEnum.Right_0;
+                    rotate = Core.CharacterRecognition.RotateAngleEnum.NotRotate;
                     break;
                 case Enums.RotateEnum.Right90:
-                    rotate = Core.CharacterRecognition.RotateAngleEnum.Right_90;
+                    rotate = Core.CharacterRecognition.RotateAngleEnum.Right90;
                     break;
                 case Enums.RotateEnum.Right180:
-                    rotate = Core.CharacterRecognition.RotateAngleEnum.Right_180;
+                    rotate = Core.CharacterRecognition.RotateAngleEnum.Right180;
                     // Only the 180-degree case sets a flip for recognition; the other angles rely
                     // on the rotate value alone.
                     flip = System.Drawing.RotateFlipType.Rotate180FlipNone;
                     break;
                 case Enums.RotateEnum.Right270:
-                    rotate = Core.CharacterRecognition.RotateAngleEnum.Right_270;
+                    rotate = Core.CharacterRecognition.RotateAngleEnum.Left90;
                     break;
                 default:
                     // An unknown rotation stops recognition, and during auto-scoring that ends the

@@ -750,9 +750,9 @@ namespace DigiRakuUI
             {
                 if (File.Exists(stampfile) && usedRemark)
                 {
-                    FormHandWritingScoring_OneAnswer frm
-                        = new FormHandWritingScoring_OneAnswer(
-                            this.symbolCorrect, this.symbolPartial, this.symbolIncorrect, this.scoringType, data_scoringCriteria, targetImagePanel.StudentInfo);
+                    FormHandWritingScoring_GroupOneAnswer frm
+                        = new FormHandWritingScoring_GroupOneAnswer(
+                            this.symbolCorrect, this.symbolPartial, this.symbolIncorrect, this.scoringType, ImageInfoCorrectAnswer, 0, new List<IList<Rect>> { new List<Rect> { this.partRects[index] } }, isVerticallyLong, targetImagePanel, data_scoringCriteria, new List<string> { this.questionName });
 
                     try
                     {
@@ -774,7 +774,7 @@ namespace DigiRakuUI
                                                                     this.partRects[index],
                                                                     horizontalResolution,
                                                                     verticalResolution,
-                                                                    SheetImageInfo.Type.Unknown,
+                                                                    SheetImageInfo.Type.Type1,
                                                                     questionName,
                                                                     targetImagePanel.ImageInfo.IsUsedMonoImage,
                                                                     targetImagePanel.ImageInfo.IsLight, 0,

@@ -699,7 +699,7 @@ namespace DigiRakuUI
             ScoringTagIF scoringTagIF,
             bool isDigiRakuQuestionnaire,
             DataTable scoringCriteriaTable = null,
-            CharacterRecognitionTypeEnum characterRecognitionType = CharacterRecognitionTypeEnum.Invalid)
+            CharacterRecognitionTypeEnum characterRecognitionType = CharacterRecognitionTypeEnum.None)
         {
             InitializeComponent();
             _allotment = 0.0m;

@@ -14,11 +14,8 @@ using Tategaki;
 using System.Windows.Threading;
 using System.Windows.Interop;
 using System.Transactions;
-using OrgList = Definition.StudentBook.OrgList.OrgListEntity;
 using System.Data;
-using System.Windows.Input.Manipulations;
 using System.Data.SqlTypes;
-using Message = DigiRakuIF.Message;
 
 namespace DigiRakuUI
 {

@@ -268,7 +268,7 @@ namespace DigiRakuUI
             SelectNext(step, moveMode == DigitalScoringMoveMode.SkipScored);
         }
 
-        public void SelectNext(int step, bool skipScored)
+        public void SelectNext(int step, bool skipScored = false)
         {
             if (imagePanels.Count == 0 || step == 0)
             {
