@@ -656,7 +656,7 @@ namespace DigiRakuUI
                     this.SetScoringTagColorToControl();
 
                     //未採点→採点リストの作成
-                    this.notScoringToScoringUcImgPanelList = new List<UcImagePanel>();
+                    notScoringToScoringUcImgPanelList = new List<UcImagePanel>();
                     visibilityNotScoring();
                     System.Windows.Media.CompositionTarget.Rendering += this.CompositionTarget_Rendering;
                     //並び順の変更

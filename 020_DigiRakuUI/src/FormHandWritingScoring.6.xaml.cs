@@ -768,7 +768,7 @@ namespace DigiRakuUI
 			if (IsGroup == true)
 			{
 				// グループ問題採点のとき
-				GoGroupScoringMode(targetImagePanel);
+				GoGroupScoringMode(targetImagePanel, true);
 			}
 			else
 			{
@@ -782,7 +782,7 @@ namespace DigiRakuUI
 		{
 			try
 			{
-				FormSettingSymbolAndScoreDrawing dialog = new FormSettingSymbolAndScoreDrawing();
+				WindowDrawSymbolSetting dialog = new WindowDrawSymbolSetting();
 				dialog.Owner = this;
 				bool? dialogResult = dialog.ShowDialog();
 

@@ -422,7 +422,7 @@ namespace DigiRakuUI
 
         private void btnSettingSymbolAndScoreDrawing_Click(object sender, RoutedEventArgs e)
         {
-            FormSettingSymbolAndScoreDrawing formSettingSymbolAndScoreDrawinge = new FormSettingSymbolAndScoreDrawing();
+            WindowDrawSymbolSetting formSettingSymbolAndScoreDrawinge = new WindowDrawSymbolSetting();
             formSettingSymbolAndScoreDrawinge.Owner = this;
             bool? result = formSettingSymbolAndScoreDrawinge.ShowDialog();
             if (result != null && (bool)result)
