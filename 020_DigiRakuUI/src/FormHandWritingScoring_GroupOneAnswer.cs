@@ -200,7 +200,7 @@ namespace DigiRakuUI
 				}
 				// The same timestamp goes to the main canvas and to the group, so the copies of
 				// one comment can be linked to each other.
-				InkCanvas1.AddText(pinput, nTextPosX, nTextPosY, dfontsize, color, bAddingHistory: true, "", 1.0, 1.0, bWritingStyle, stampItem.GroupTextAddTime, bMultiFocusCall: false);
+				InkCanvas1.AddText(pinput, nTextPosX, nTextPosY, dfontsize, color, selected: true, "", 1.0, 1.0, bWritingStyle, stampItem.GroupTextAddTime, isHandWriteLoaded: false);
 				groupTextAdd(bWritingStyle, pinput, nTextPosX, nTextPosY, color, dfontsize, stampItem.GroupTextAddTime);
 				SetConfigInputTextModeForHistory(color, dfontsize.ToString(), bWritingStyle);
 				ucHandWritingToolBox.SelectedEditingMode = UcHandWritingToolBox.EditingModeEnum.Cursor;
