@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using DigiRakuUI.Properties;
 using DigiRakuCore;
 
 namespace DigiRakuUI

@@ -1506,9 +1506,9 @@ namespace DigiRakuUI {
                                 throw new ArgumentOutOfRangeException();
                             }
 
-                            decimal? score = DigitalScoring.DigitalScoringIF.CreateCellValueToScore(mergeScorerInfo.CellValue, mergeScorerInfo.Allotment, "○", "△", "×");
+                            decimal? scorerScore = DigitalScoring.DigitalScoringIF.CreateCellValueToScore(mergeScorerInfo.CellValue, mergeScorerInfo.Allotment, "○", "△", "×");
 
-                            scoringResultText += "[" + score.ToString() + "点]";
+                            scoringResultText += "[" + scorerScore.ToString() + "点]";
                         }
                     }
                     break;
