@@ -72,12 +72,11 @@ namespace DigiRakuUI
                         case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                         case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                         case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
 
                             this.ucHandWritingScoring.VisibilityTriangle = Visibility.Visible;
 
                             break;
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
                             this.ucHandWritingScoring.VisibilityTriangle = Visibility.Collapsed;
                             pnlLabelsAllotmentPartial.Visibility = Visibility.Collapsed;
                             break;
@@ -616,7 +615,7 @@ namespace DigiRakuUI
                                     this.isVerticallyLong = false;
                                 }
                                 break;
-                            case RotateEnum.Right0:
+                            case RotateEnum.Right180:
                             case RotateEnum.Right0:
                                 if (img.Width < img.Height)
                                 {

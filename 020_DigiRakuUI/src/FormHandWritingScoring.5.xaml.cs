@@ -29,7 +29,6 @@ namespace DigiRakuUI
             switch (this.scoringType)
             {
                 case ScoringTypeEnum.judgeByUser: // 正20点クリック
-                case ScoringTypeEnum.judgeByUser: // 1-9日採点正点数のみ
                     this.ucImagePanelContainer.Scoring(this.Allotment);
 
                     this.scoreStringDict[tmpUcImagePanel] =
@@ -37,7 +36,7 @@ namespace DigiRakuUI
 
                     this.GetInputScoreValue();
                     break;
-                case ScoringTypeEnum.judgeByUser: // 1-9日採点正点数採点書式なし
+                case ScoringTypeEnum.judgeByUser_PluralMarkChoice: // 1-9日採点正点数採点書式なし
                     {
                         // Each sheet owns GroupDrs.Length consecutive panels, so integer division
                         // gives the sheet index. With 3 questions per sheet, panel index 7 gives
@@ -87,15 +86,6 @@ namespace DigiRakuUI
                         this.ucImagePanelContainer.setSymbolValue(this.symbolCorrect);
                         break;
                     }
-                case ScoringTypeEnum.judgeByUser_ABCScoring: // ABC
-                case ScoringTypeEnum.judgeByUser_ABCScoring: // ABCカテゴリー
-                    this.ucImagePanelContainer.Scoring(this.Allotment);
-
-                    // 採点基準を適用し、それを採点結果の文字列にセットする。
-                    string hoge = this.scoreStringDict[tmpUcImagePanel];
-                    this.scoreStringDict[tmpUcImagePanel] =
-                        ScoringCriteriaIF.SetCorrect(this.scoringCriteriaTable, hoge, this.scoringType, this.Allotment, this.symbolCorrect, this.symbolPartial, this.symbolIncorrect);
-                    break;
                 case ScoringTypeEnum.judgeByUser_ABCScoring: // 1-9日採点ABCカテゴリー
                     // The ABC category type stores the letter itself as the score, with no point
                     // value. Correct maps to "A".
@@ -121,7 +111,6 @@ namespace DigiRakuUI
             switch (this.scoringType)
             {
                 case ScoringTypeEnum.judgeByUser: // 正20点クリック
-                case ScoringTypeEnum.judgeByUser: // 1-9日採点正点数のみ
                     // An incorrect mark always scores 0. The cell string is then rebuilt from the
                     // panel's updated Score.
                     this.ucImagePanelContainer.Scoring(0);
@@ -132,7 +121,7 @@ namespace DigiRakuUI
                     // any score typed there is picked up on this press as well.
                     this.GetInputScoreValue();
                     break;
-                case ScoringTypeEnum.judgeByUser: // 1-9日採点正点数採点書式なし
+                case ScoringTypeEnum.judgeByUser_PluralMarkChoice: // 1-9日採点正点数採点書式なし
                     {
                         int iPushImagePanelNo = ucImagePanelContainer.ImagePanels.IndexOf(tmpUcImagePanel) / this.GroupDrs.Length;
                         int sheetOrderNumber = Convert.ToInt32(this.sourceDataTable.Rows[iPushImagePanelNo + 2]["sheetOrderNumber"]);
@@ -167,14 +156,6 @@ namespace DigiRakuUI
                         this.ucImagePanelContainer.setSymbolValue(this.symbolIncorrect);
                         break;
                     }
-                case ScoringTypeEnum.judgeByUser_ABCScoring: // ABC
-                case ScoringTypeEnum.judgeByUser_ABCScoring: // ABCカテゴリー
-                    this.ucImagePanelContainer.Scoring(0);
-                    // 採点基準を適用し、それを採点結果の文字列にセットする。
-                    string hoge = this.scoreStringDict[tmpUcImagePanel];
-                    this.scoreStringDict[tmpUcImagePanel] =
-                        ScoringCriteriaIF.SetIncorrect(this.scoringCriteriaTable, hoge, this.scoringType, this.Allotment, this.symbolCorrect, this.symbolIncorrect, this.symbolPartial);
-                    break;
                 case ScoringTypeEnum.judgeByUser_ABCScoring: // 1-9日採点ABCカテゴリー
                     // Incorrect maps to "B" for the ABC category type.
                     this.ucImagePanelContainer.Scoring("B");
@@ -198,7 +179,6 @@ namespace DigiRakuUI
             switch (this.scoringType)
             {
                 case ScoringTypeEnum.judgeByUser: // 正20点クリック
-                case ScoringTypeEnum.judgeByUser: // 1-9日採点正点数のみ
 
                     // Partial credit uses the triangle allotment configured in the scoring
                     // control, not this.Allotment.
@@ -209,7 +189,7 @@ namespace DigiRakuUI
 
                     this.GetInputScoreValue();
                     break;
-                case ScoringTypeEnum.judgeByUser: // 1-9日採点正点数採点書式なし
+                case ScoringTypeEnum.judgeByUser_PluralMarkChoice: // 1-9日採点正点数採点書式なし
 
                     {
                         int iPushImagePanelNo = ucImagePanelContainer.ImagePanels.IndexOf(tmpUcImagePanel) / this.GroupDrs.Length;
@@ -251,9 +231,6 @@ namespace DigiRakuUI
                         break;
                     }
 
-                // ABC without categories has no partial mark, so this press does nothing here.
-                case ScoringTypeEnum.judgeByUser_ABCScoring: // 1-9日採点ABC
-                    break;
                 case ScoringTypeEnum.judgeByUser_ABCScoring: // 1-9日採点ABCカテゴリー
                     // Partial maps to "C" for the ABC category type.
                     this.ucImagePanelContainer.Scoring("C");
@@ -312,7 +289,6 @@ namespace DigiRakuUI
                 switch (this.scoringType)
                 {
                     case ScoringTypeEnum.judgeByUser: // 正20点クリック
-                    case ScoringTypeEnum.judgeByUser: // 1-9日採点正点数のみ
 
                         UcImagePanel tmpSelectPanel = this.ucImagePanelContainer.SelectedImagePanel;
 
@@ -842,7 +818,6 @@ namespace DigiRakuUI
                 switch (scoringType)
                 {
                     case ScoringTypeEnum.judgeByUser: // 正20点クリック
-                    case ScoringTypeEnum.judgeByUser: // 正点数のみ
                         // These types derive the cell string from each panel's numeric Score, so
                         // this path does not use scoreStringDict.
                         this.ScoresStr = ucImagePanelContainer.ImagePanels.Select(uc =>
@@ -850,7 +825,6 @@ namespace DigiRakuUI
                             );
                         break;
                     case ScoringTypeEnum.judgeByUser_ABCScoring: //ABC
-                    case ScoringTypeEnum.judgeByUser_ABCScoring: //ABCカテゴリー
 
                         // Here scoreStringDict must hold every panel, or the indexer throws when
                         // ScoresStr is enumerated.
@@ -858,15 +832,10 @@ namespace DigiRakuUI
                             scoreStringDict[uc]
                             );
                         break;
-                    case ScoringTypeEnum.judgeByUser:
+                    case ScoringTypeEnum.digiRakuQuestionnaireFreeWord:
                         // These types take the typed text as it is, with no conversion.
                         this.ScoresStr = ucImagePanelContainer.ImagePanels.Select(uc =>
                              uc.InputTextBox.Text
-                            );
-                        break;
-                    case ScoringTypeEnum.judgeByUser_ABCScoring: // 1-9日採点ABCカテゴリー
-                        this.ScoresStr = ucImagePanelContainer.ImagePanels.Select(uc =>
-                             uc.ScoreStr
                             );
                         break;
                     default:
@@ -890,7 +859,7 @@ namespace DigiRakuUI
                         case ScoringTypeEnum.judgeByUser: // 正20点クリック
                         case ScoringTypeEnum.judgeByUser_ABCScoring: // ABC
                         // No.60296：複数問＋グループ化実施時の採点画面の点数表示問題
-                        case ScoringTypeEnum.judgeByUser: // 1-9日採点正点数採点書式なし
+                        case ScoringTypeEnum.judgeByUser_PluralMarkChoice: // 1-9日採点正点数採点書式なし
 
                             // The Select is lazy, so scoreStringDict is read when the result is
                             // enumerated, not here.

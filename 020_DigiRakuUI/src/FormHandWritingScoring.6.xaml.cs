@@ -520,12 +520,8 @@ namespace DigiRakuUI
 					switch (scoringType)
 					{
 						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
 							targetImagePanel.Score = DigitalScoringIF.CreateCellValueToScore(scoreStringDict[targetImagePanel], Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
 
-							break;
-						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
-							targetImagePanel.Score = ScoringCriteriaIF.GetScoreFromScoreString(scoreStringDict[targetImagePanel], scoringCriteriaTable, Allotment, scoringType);
 							break;
 						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
 							targetImagePanel.ScoreStr = scoreStringDict[targetImagePanel];
@@ -870,7 +866,7 @@ namespace DigiRakuUI
 						imagePanel.ScoreVerticalAlignment = VerticalAlignment.Bottom;
 						break;
 
-					case Enums.RotateEnum.Right0:
+					case Enums.RotateEnum.Right180:
 						imagePanel.SymbolHorizontalAlignment = HorizontalAlignment.Right;
 						imagePanel.SymbolVerticalAlignment = VerticalAlignment.Bottom;
 						imagePanel.ScoreHorizontalAlignment = HorizontalAlignment.Right;

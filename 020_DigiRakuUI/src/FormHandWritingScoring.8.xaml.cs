@@ -261,7 +261,7 @@ namespace DigiRakuUI
 
                                         break;
 
-                                    case QuestionSettingEntity.ScoringTypeEnum.normal:
+                                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
                                         // For match-type groups the score of the whole group is
                                         // computed once, on the first question, from all the
                                         // group's strings. The other questions keep their per-cell
@@ -295,7 +295,7 @@ namespace DigiRakuUI
 
                                         break;
 
-                                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                                    case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
 
                                         // These types are scored through the criteria table rather
                                         // than through the mark symbols.
@@ -598,7 +598,6 @@ namespace DigiRakuUI
                     switch (scoringType)
                     {
                         case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                             // For these types the stored cell holds the display form, which
                             // replaces what ChangeCellValue wrote. First() throws if no row has
                             // this sheetOrderNumber.
@@ -744,7 +743,7 @@ namespace DigiRakuUI
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
 
                     if (groupCnt == 0)
                     {

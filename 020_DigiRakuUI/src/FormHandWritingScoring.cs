@@ -340,7 +340,7 @@ namespace DigiRakuUI
                             //全角丸ボタン押下時
                             scoreStringDict[ucImagePanel] = DigitalScoringIF.CreateScoreToCellValue(ucImagePanel.Score, Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
                             break;
-                        case ScoringTypeEnum.judgeByUser:
+                        case ScoringTypeEnum.judgeByUser_PluralMarkChoice:
                             //全角丸ボタン押下時
                             scoreStringDict[ucImagePanel] = DigitalScoringIF.CreateScoreToCellValue(ucImagePanel.Score, Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
 
@@ -386,7 +386,7 @@ namespace DigiRakuUI
                             ucImagePanelContainer.Scoring(score, ucDropPanel);
                             ucDropPanel.setSymbolValue(sym);
                             break;
-                        case ScoringTypeEnum.judgeByUser:
+                        case ScoringTypeEnum.pointAddition:
                             var cell = scoreStringDict[ucImagePanel];
                             // The current cell string is passed on, so the scoring criteria update
                             // it rather than replacing it.
@@ -458,7 +458,7 @@ namespace DigiRakuUI
                     //全角丸ボタン押下時
                     scoreStringDict[uc] = "";
                     break;
-                case ScoringTypeEnum.judgeByUser:
+                case ScoringTypeEnum.judgeByUser_PluralMarkChoice:
                     //全角丸ボタン押下時
                     scoreStringDict[uc] = "";
                     // This uses the same block calculation as in NotScoringToScoring: index /
@@ -492,7 +492,7 @@ namespace DigiRakuUI
                     ucImagePanelContainer.Scoring(score, ucDropPanel);
                     ucDropPanel.setSymbolValue(sym);
                     break;
-                case ScoringTypeEnum.judgeByUser:
+                case ScoringTypeEnum.pointAddition:
                     scoreStringDict[uc] = "";
                     break;
             }
@@ -536,11 +536,10 @@ namespace DigiRakuUI
             switch (scoringType)
             {
                 case ScoringTypeEnum.judgeByUser://●型
-                case ScoringTypeEnum.judgeByUser:
                     //全角丸ボタン押下時
                     scoreStringDict[SelectedImagePanel] = "";
                     break;
-                case ScoringTypeEnum.judgeByUser:
+                case ScoringTypeEnum.judgeByUser_PluralMarkChoice:
                     //全角丸ボタン押下時
                     scoreStringDict[SelectedImagePanel] = "";
                     // This is the same block-to-sheet mapping as above. The sheet row is always
@@ -569,7 +568,7 @@ namespace DigiRakuUI
                     ucImagePanelContainer.Scoring(score, ucDropPanel);
                     break;
                 case ScoringTypeEnum.PluralMarkMatchFull:
-                case ScoringTypeEnum.judgeByUser:
+                case ScoringTypeEnum.pointAddition:
                     scoreStringDict[SelectedImagePanel] = "";
                     break;
             }
@@ -804,10 +803,9 @@ namespace DigiRakuUI
                         {
                             case ScoringTypeEnum.judgeByUser://●型
                             case ScoringTypeEnum.PluralMarkMatchFull:
-                            case ScoringTypeEnum.judgeByUser:
                                 targetImagePanel.Score = DigitalScoringIF.CreateCellValueToScore(scoreStringDict[targetImagePanel], Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
                                 break;
-                            case ScoringTypeEnum.judgeByUser:
+                            case ScoringTypeEnum.pointAddition:
                                 targetImagePanel.Score = DigiRakuIF.ScoringCriteriaIF.GetScoreFromScoreString(scoreStringDict[targetImagePanel], scoringCriteriaTable, Allotment, scoringType);
                                 break;
                         }

@@ -106,7 +106,6 @@ namespace DigiRakuUI
                     case ScoringTypeEnum.PluralMarkChoice:
                     case ScoringTypeEnum.judgeByUser:
                     case ScoringTypeEnum.pointAddition:
-                    case ScoringTypeEnum.judgeByUser:
                   // Each score string is turned into a Decimal? using the current Allotment and
                   // the three mark symbols, so changing Allotment or the symbols changes every
                   // score the next time this is enumerated. The Select is lazy: nothing is
@@ -116,7 +115,7 @@ namespace DigiRakuUI
                             symbolPartial,
                             symbolIncorrect));
 
-                    case ScoringTypeEnum.judgeByUser_ABCScoring:
+                    case ScoringTypeEnum.pointDeduction:
                         // Criteria-based types look the string up in scoringCriteriaTable, so that
                         // table must be set for these types even though the constructor parameter
                         // defaults to null.
@@ -224,7 +223,6 @@ namespace DigiRakuUI
                     case ScoringTypeEnum.PluralMarkChoice:
                     case ScoringTypeEnum.judgeByUser:
                     case ScoringTypeEnum.pointAddition:
-                    case ScoringTypeEnum.judgeByUser:
                         return GroupScoresStr[groupListNowCnt].Select(str => DigitalScoringIF.CreateCellValueToScore(str, GroupAllotment[groupListNowCnt],
                             GroupSymbolCorrect[groupListNowCnt],
                             GroupSymbolPartial[groupListNowCnt],

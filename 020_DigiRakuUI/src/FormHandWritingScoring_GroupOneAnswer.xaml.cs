@@ -82,7 +82,6 @@ namespace DigiRakuUI
                         }
                     case (ScoringTypeEnum.judgeByUser):
                     case (ScoringTypeEnum.judgeByUser_ABCScoring):
-                    case (ScoringTypeEnum.judgeByUser):
                         // This is the reverse of the conversion in SetScore, so a symbol or point
                         // value round-trips through _score.
                         return DigitalScoringIF.CreateScoreToCellValue(_score, Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
@@ -112,7 +111,6 @@ namespace DigiRakuUI
             switch (scoringType)
             {
                 case (ScoringTypeEnum.judgeByUser):
-                case (ScoringTypeEnum.judgeByUser):
                 {
 
                     _score = DigitalScoringIF.CreateCellValueToScore(_scoreStr, Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
@@ -121,7 +119,6 @@ namespace DigiRakuUI
                 // The 4- and 7-grade types also listen to the triangle button. The handler is
                 // removed before it is added, so repeated calls to SetScore leave exactly one
                 // subscription.
-                case (ScoringTypeEnum.judgeByUser_ABCScoring):
                 case (ScoringTypeEnum.judgeByUser_ABCScoring):
                     // OX３択記号（◎〇△×）
                     _score = DigitalScoringIF.CreateCellValueToScore(_scoreStr, Allotment, symbolCorrect, symbolPartial, symbolIncorrect);

@@ -157,7 +157,6 @@ namespace DigiRakuUI {
                             switch (_scoringType)
                             {
                                 case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
-                                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                                     haitens = _haitensList[0];
                                     break;
                                 default:
@@ -183,7 +182,6 @@ namespace DigiRakuUI {
                                 else {
                                     switch (_scoringType)
                                     {
-                                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                                         case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                                             UcImagePanel imgPanel;
                                             createUcImagePanelGroup(out imgPanel, symbolAutoSize, _scoringType, rotateAngle, rotateTransform, null, this._parentWindow, w, mergeScorerInfo);
@@ -251,7 +249,6 @@ namespace DigiRakuUI {
             switch (_scoringType)
             {
                 case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                     if (_ucImagePanelList.Count > 0)
                     {
                         updateUcImagePanelScoreForAdministrator(sum, scoringResultList);
@@ -305,7 +302,6 @@ namespace DigiRakuUI {
             {
                 switch (_scoringType)
                 {
-                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                     case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                         ucScoringSymbol.lblHaiten.Visibility = System.Windows.Visibility.Hidden;
                         break;
@@ -449,7 +445,6 @@ namespace DigiRakuUI {
                         break;
                     // Essay types show the written text in the header and an image without a
                     // score. Symbol auto-size is forced off for this panel.
-                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                         this.groupBox.Header += "採点者：";
                         this.groupBox.Header += sun;
@@ -844,7 +839,6 @@ namespace DigiRakuUI {
             ucImagePanel.RotateAngle = rotateAngle;
             ucImagePanel.Allotment = mergeScorerInfo.Allotment;
             switch (scoringType) {
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                 case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                     // For the FF3W3L types only the first scorer's panel shows the combined score.
                     // The other scorers show just their symbol, with the score hidden.
@@ -1376,7 +1370,6 @@ namespace DigiRakuUI {
 
             switch (_scoringType) {
                 case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                     List<string> targetValueList = new List<string>();
                     foreach(var item in scoringResultList) {
                         targetValueList.Add(item.Item1);
@@ -1452,7 +1445,6 @@ namespace DigiRakuUI {
             scoringResultText = "";
 
             switch (_scoringType) {
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                 case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                     bool isScoring = true;
                     List<string> targetValueList = new List<string>();

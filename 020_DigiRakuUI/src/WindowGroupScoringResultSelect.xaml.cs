@@ -718,7 +718,6 @@ namespace DigiRakuUI
             switch (scoringType)
             {
                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     this.btnExtension.Visibility = Visibility.Visible;
                     this.btnShrink.Visibility = Visibility.Visible;
                     this.btnSetMargin.Visibility = Visibility.Visible;

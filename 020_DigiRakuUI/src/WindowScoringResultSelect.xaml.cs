@@ -59,10 +59,8 @@ namespace DigiRakuUI
                 {
                     case QuestionSettingEntity.ScoringTypeEnum.none:
                     case QuestionSettingEntity.ScoringTypeEnum.normal:
-                    case QuestionSettingEntity.ScoringTypeEnum.none:
                         AddCorrectAnswerControl(CorrectAnswerSheetImageInfo, mergeScorerInfoList[0]);
                         break;
-                    case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     case QuestionSettingEntity.ScoringTypeEnum.Skip:
                         throw new ArgumentOutOfRangeException();
                 }
@@ -84,13 +82,10 @@ namespace DigiRakuUI
 
             switch (_scoringType)
             {
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     break;
                 case QuestionSettingEntity.ScoringTypeEnum.none:
                 case QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSettingEntity.ScoringTypeEnum.none:
                     initialize_Administrator(mergeScorerInfoList[0], haitens);
                     break;
                 case QuestionSettingEntity.ScoringTypeEnum.Skip:
@@ -117,7 +112,6 @@ namespace DigiRakuUI
             {
                 case QuestionSettingEntity.ScoringTypeEnum.none:
                 case QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSettingEntity.ScoringTypeEnum.none:
                     // For these types, an entry with no result row keeps a hidden radio button. It
                     // stays unselectable until BtnAdminClick reveals it, but its Checked handler
                     // is still attached so revealing it updates the OK button.
@@ -139,7 +133,6 @@ namespace DigiRakuUI
                     grid.Children.Add(rbtn);
                     Grid.SetColumn(rbtn, 0);
                     break;
-                case QuestionSettingEntity.ScoringTypeEnum.Skip:
                 case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     throw new ArgumentOutOfRangeException();
                 default:
@@ -577,7 +570,6 @@ namespace DigiRakuUI
             {
                 case QuestionSettingEntity.ScoringTypeEnum.none:
                 case QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     // 全てのボタンを表示
                     btnExtension.Visibility = Visibility.Visible;
