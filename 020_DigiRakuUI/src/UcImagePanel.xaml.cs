@@ -60,8 +60,24 @@ namespace DigiRakuUI
 
         #region 画像
 
-        /// <summary>解答欄の画像情報</summary>
-        public SheetImageInfo ImageInfo { get; set; }
+        private SheetImageInfo imageInfo;
+        /// <summary>
+        /// 解答欄の画像情報。The panel takes the image's size at once, so the layout is right
+        /// before the image itself is made (images are made when the panel comes into view).
+        /// </summary>
+        public SheetImageInfo ImageInfo
+        {
+            get { return imageInfo; }
+            set
+            {
+                imageInfo = value;
+                if (value != null)
+                {
+                    imgAnswer.Width = value.Width;
+                    imgAnswer.Height = value.Height;
+                }
+            }
+        }
 
         /// <summary>生徒の情報（年組番号・氏名）</summary>
         public string StudentInfo { get; private set; }

@@ -580,13 +580,13 @@ namespace DigiRakuUI
             }
         }
 
-        /// <summary>Gives every panel the width of the widest one, so the rows line up.</summary>
+        /// <summary>Gives every panel at least the width of the widest one, so the rows line up.</summary>
         public void UnificationWidth()
         {
             UnifyWidth(imagePanels.Cast<FrameworkElement>().ToList());
         }
 
-        /// <summary>Group mode: gives every sheet's frame the width of the widest one.</summary>
+        /// <summary>Group mode: gives every sheet's frame at least the width of the widest one.</summary>
         public void GroupUnificationWidth()
         {
             UnifyWidth(pnlImagePanel.Children.OfType<Border>().Cast<FrameworkElement>().ToList());
@@ -596,7 +596,7 @@ namespace DigiRakuUI
         {
             foreach (FrameworkElement element in elements)
             {
-                element.Width = double.NaN;
+                element.MinWidth = 0;
             }
             double max = 0;
             foreach (FrameworkElement element in elements)
@@ -608,9 +608,10 @@ namespace DigiRakuUI
             {
                 return;
             }
+            // A minimum (not a fixed width) lets a panel still grow when its image turns out wider.
             foreach (FrameworkElement element in elements)
             {
-                element.Width = max;
+                element.MinWidth = max;
             }
         }
 
