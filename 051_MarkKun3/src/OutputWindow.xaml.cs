@@ -1,9 +1,8 @@
 using CommonConfirmerUI;
 using Core;
-using Core.BaseDAO;
+using static Core.BaseDAO;
 using Core.Exceptions;
 using Core.Forms;
-using DigiRakuFreeFormatIF.FreeFormatSetting;
 using Definition;
 using ReportCreatorBL;
 using ReportCreatorIF;
@@ -194,7 +193,7 @@ namespace MarkKun3
 			string dataunitTypeName = this.dataUnitEntity.GetDataunitTypeName(this.testId);
 
 			//カスタマイズ帳票出力を実行すべきか調べる．
-			string reportDirectoryPath = ReportFolderPathGetter.GetReportFolderPath(dataUnitEntity, testId, CustomSettingDirectory.GetCustomSettingDirectoryPath());
+			string reportDirectoryPath = ReportCreatorIF.ReportFolderPathGetter.GetReportFolderPath(dataUnitEntity, testId, CustomSettingDirectory.GetCustomSettingDirectoryPath());
 			// When the report folder calls for the customised report tool, that tool is shown
 			// instead and this window closes before any checkbox or settings XML is built, so
 			// nothing below runs.
@@ -767,7 +766,7 @@ namespace MarkKun3
 				if ((ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") != "らく点マークくん3") ||
 					(
 						ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
-						Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.RakutenMarkKun3_Free
+						Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.free
 					)
 				)
 				{
@@ -916,7 +915,7 @@ namespace MarkKun3
 
 			//ボタン付近
 			//ライセンスが無料版ではない場合は、ボタンを追加
-			if (Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.RakutenMarkKun3_Free)
+			if (Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.free)
 			{
 				// Subject group settings apply only to "試験" and self-scoring data units on
 				// non-free editions.
@@ -946,7 +945,7 @@ namespace MarkKun3
 						//設定ファイルがない場合のみ、科目データと出力設定を作成する。
 						if (isNewSubGroupFile)
 						{
-							sgM.getKamokudt(testId);
+							sgM.getKamokudt(testId, null);
 						}
 						sgM.resetSubjectGroupDt();
 						sgM.resetExamTypeDt();
@@ -959,7 +958,7 @@ namespace MarkKun3
 					}
 					else
 					{
-						sgM.getSelfCheckKamokuDt(testId);
+						sgM.getSelfCheckKamokuDt(testId, null);
 					}
 					// Saved at once so the setting windows opened from these buttons read the
 					// current data.
@@ -1021,7 +1020,7 @@ namespace MarkKun3
 				}
 			}
 			// "テスト" data units on paid editions get only the output settings button.
-			if (Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.RakutenMarkKun3_Free && dataunitTypeName == "テスト")
+			if (Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.free && dataunitTypeName == "テスト")
 			{
 				#region 出力設定ボタン表示用のWrapPanalを作成し、表示
 				WrapPanel tmpWrappanel = new WrapPanel();
@@ -1087,7 +1086,7 @@ namespace MarkKun3
 				if ((ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") != "らく点マークくん3") ||
 					(
 						ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
-						Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.RakutenMarkKun3_Free
+						Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.free
 					)
 				)
 				{
@@ -1220,7 +1219,7 @@ namespace MarkKun3
 
 			//ボタン付近
 			//ライセンスが無料版ではない場合は、ボタンを追加
-			if (Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.RakutenMarkKun3_Free)
+			if (Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.free)
 			{
 				if (dataunitTypeName == "試験" || dataunitTypeName == "自己採点")
 				{
@@ -1239,7 +1238,7 @@ namespace MarkKun3
 					// settings even when the settings file exists.
 					if (!this.isSelfCheck)
 					{
-						sgM.getKamokudt(testId);
+						sgM.getKamokudt(testId, null);
 						sgM.resetSubjectGroupDt();
 						sgM.resetExamTypeDt();
 						sgM.resetOldExam();
@@ -1248,7 +1247,7 @@ namespace MarkKun3
 					}
 					else
 					{
-						sgM.getSelfCheckKamokuDt(testId);
+						sgM.getSelfCheckKamokuDt(testId, null);
 					}
 					sgM.saveXml();
 
@@ -1305,7 +1304,7 @@ namespace MarkKun3
 					#endregion
 				}
 			}
-			if (Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.RakutenMarkKun3_Free && dataunitTypeName == "テスト")
+			if (Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.free && dataunitTypeName == "テスト")
 			{
 				// This filtered result is not used when building the panel below.
 				var outPutCheckbox = GroupingItemSettingArray_Fillter.Where(r => r.Field<string>("checkboxName") == "出力設定");
@@ -2010,8 +2009,8 @@ namespace MarkKun3
 			foreach (long id in dataunitIdList)
 			{
 				//個別帳票なら
-				if (dataunitEntity.GetDataunitType(id) == DataunitType.Single ||
-					dataunitEntity.GetDataunitType(id) == DataunitType.Missing)
+				if (dataunitEntity.GetDataunitType(id) == DataunitType.type3 ||
+					dataunitEntity.GetDataunitType(id) == DataunitType.type2)
 				{
 					string filePath = DirectoryPathGetter.GetCurrentSaveDirectoryPath(id);
 					if (Directory.Exists(filePath))

@@ -8,11 +8,8 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.VisualBasic.FileIO;
 using System.Data;
-using Core.CsvWriter;
 using CommonSettingIF;
 using CommonSettingUI;
-using Core.Forms.FormMessage;
-using Core.ReportPrinter;
 
 namespace MarkKun3
 {
@@ -212,7 +209,7 @@ namespace MarkKun3
 
                 //同じ集計データ内に同じ設定の科目が存在しないか判定しておく
                 DataunitType seltednodeType = dataunitEntity.GetDataunitType(sourceExamID);
-                if (seltednodeType == DataunitType.Test)
+                if (seltednodeType == DataunitType.type2)
                 {
                     DataSet ds = dataunitEntity.GetDataunitDs(sourceExamID);
                     long parentDataunitID = dataunitEntity.GetParentDataunitID(sourceExamID);
