@@ -18,6 +18,7 @@ using System.Windows.Media.Media3D;
 using System.Data;
 using CommonXDAO;
 using System.Security.Cryptography;
+using DigiRakuUI.Properties;
 
 namespace DigiRakuUI
 {

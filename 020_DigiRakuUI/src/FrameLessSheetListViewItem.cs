@@ -8,6 +8,7 @@ using Control = System.Windows.Controls.Control;
 using Point = System.Windows.Point;
 using System.Resources;
 using System.Windows.Markup;
+using DigiRakuUI.Properties;
 
 namespace DigiRakuUI
 {

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using CommonReaderUI;
 using DigiRakuCore;
+using DigiRakuUI.Properties;
 
 namespace DigiRakuUI
 {
