@@ -447,7 +447,20 @@ namespace DigiRakuUI
         {
             if (!setScoreBeforeWindowClose)
             {
-                whereScore();
+                try
+                {
+                    whereScore();
+                }
+                catch (ArgumentException ex)
+                {
+                    // A scoring type the score lists do not know: the window still closes.
+                    string logDirectory = ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", "");
+                    if (logDirectory == null || !Directory.Exists(logDirectory))
+                    {
+                        logDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                    }
+                    OutputException.OutputExceptionFile(ex, Path.Combine(logDirectory, "Log"), true);
+                }
             }
             SetFilterCheckedToConfig();
             SetCorrectAnswerToConfig();

@@ -321,7 +321,15 @@ namespace DigiRakuUI
             GetDrawingSymbolSettingFromUserConfig();
             GetChkAddStampFromConfig();
             groupPenColorChange();
-            SetScore();
+            try
+            {
+                SetScore();
+            }
+            catch (ArgumentException)
+            {
+                // SetScore knows the hand-scored types only; for another type the dialog still
+                // opens, its score kept as the string it was given.
+            }
             if (notScoring)
             {
                 // Opened to take the score back: the question's comments go and it becomes unscored.
