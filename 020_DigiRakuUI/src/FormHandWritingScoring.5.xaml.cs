@@ -433,7 +433,7 @@ namespace DigiRakuUI
                 // 複数選択フラグ
                 bool IsSelectd = false;
 
-                // デジラク問題採点のみ複数選択の処理を行う
+                // アンケート採点のみ複数選択の処理を行う
                 if (isDigiRakuQuestionnaire == true && (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)))
                 {
                     // Ctrl+click toggles a panel in the multi-selection, and only does so for

@@ -1042,7 +1042,7 @@ namespace DigiRakuUI
         /// </summary>
         private void GetCorrectAnswerFromConfig()
         {
-            //「デジらく問アンケート集計の設定ツール」対応
+            //「アンケート集計の設定ツール」対応
             //「D-5　記名欄の画像を修正」では「正答」を使用しない
             if (isDigiRakuQuestionnaire)
             {

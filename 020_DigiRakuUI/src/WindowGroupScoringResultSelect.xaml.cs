@@ -84,7 +84,7 @@ namespace DigiRakuUI
                 }
             }
 
-            //デジらく採点2普通紙対応版の場合、思案官用情報を付加する
+            //普通紙対応版の場合、思案官用情報を付加する
             if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "デジらく採点2 普通紙対応版")
             {
                 List<MergeScorerInfo> mergeScorerInfoAdministratorList = new List<MergeScorerInfo>();
@@ -375,7 +375,7 @@ namespace DigiRakuUI
             switch (appname)
             {
                 case "デジらく採点2":
-                    //デジらく採点2の場合、通常採点と同じチェック
+                    //この版の場合、通常採点と同じチェック
                     if ((from mergeScorerInfo in _mergeScorerInfos
                          from item in mergeScorerInfo.Item2
                          where item.CellValue == "未採点"
