@@ -1,5 +1,5 @@
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.License;
 using Microsoft.VisualBasic;
 using System;

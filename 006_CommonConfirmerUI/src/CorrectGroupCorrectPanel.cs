@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Core;
-using Definition.Enums;
+using static Definition.Enums;
 using System.Data;
 
 using System.Xaml;
@@ -77,7 +77,7 @@ namespace CommonConfirmerUI
 
                 // 20210621 追加 ()
                 // G型、学年組番、提出日対応
-                if ((markGroupType & GroupType.GradeClassNumber) == GroupType.GradeClassNumber)
+                if ((markGroupType & GroupType.gradeClassNumber) == GroupType.gradeClassNumber)
                 {
 
                     DataRow group = scannedDataEntity.GetGroup(groupID);

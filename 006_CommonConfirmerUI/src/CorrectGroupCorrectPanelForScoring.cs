@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using CommonConfirmerIF;
 using Core;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.License;
 
 namespace CommonConfirmerUI
@@ -81,12 +81,12 @@ namespace CommonConfirmerUI
                 // isKey is overwritten on every column that reaches this line, so the roster below
                 // depends only on the last such group. It stays true when no column gets this far.
                 isKey = bool.Parse(markGroupRow.Field<string>("isKey"));
-                // Name-reading groups (CIRCLE_NONE) are buffered, not added at once: consecutive
+                // Name-reading groups (gradeClassNumber) are buffered, not added at once: consecutive
                 // columns with the same markGroupName are collected into one grade/class/number
                 // panel, and a panel is emitted only when the name changes. This relies on
                 // columnDisplayNames listing a group's columns next to each other; the same name
                 // split by another column yields two panels.
-                if ((markGroupType & MarkGroupType.none) == MarkGroupType.none)
+                if ((markGroupType & MarkGroupType.gradeClassNumber) == MarkGroupType.gradeClassNumber)
                 {
                     String groupName = markGroupRow.Field<string>("markGroupName");
                     if (groupName != preGroupName && nameGroupRows.Count > 0)
@@ -110,7 +110,7 @@ namespace CommonConfirmerUI
                         ruby.Add(ruby_v);
                     }
                 }
-                else if ((markGroupType & MarkGroupType.digitalScoring) == MarkGroupType.digitalScoring)
+                else if ((markGroupType & MarkGroupType.attendance) == MarkGroupType.attendance)
                 {
                     //出欠
                     string[] options = new string[] { "出席", "病欠", "欠席" };

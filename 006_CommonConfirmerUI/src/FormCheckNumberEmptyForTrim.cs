@@ -6,7 +6,6 @@ using Core;
 using CommonConfirmerIF;
 using System.Data;
 using System.IO;
-using CommonReaderIF;
 
 namespace CommonConfirmerUI
 {

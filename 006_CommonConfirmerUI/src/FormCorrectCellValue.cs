@@ -9,7 +9,7 @@ using System.Windows.Forms;
 using Core;
 using CommonConfirmerIF;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.License;
 
 
@@ -421,9 +421,9 @@ namespace CommonConfirmerUI
 
 		protected string GetImageDirectoryPath(System.Data.DataRow imageFileRow)
 		{
-			// The image directory is always resolved as an OK file with read error type OK.
+			// The image directory is always resolved as a read image with read error type NoError.
 			return sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(imageFileRow, currentSaveDirectoryPath,
-				commonConfirmerIF.GetScannedDataEntity(), ReadErrorType.NoError, SheetSaveDirectoryPathCreator.FileType.OKFile);
+				commonConfirmerIF.GetScannedDataEntity(), ReadErrorType.NoError, SheetSaveDirectoryPathCreator.FileType.Image);
 		}
 
 		/// <summary>

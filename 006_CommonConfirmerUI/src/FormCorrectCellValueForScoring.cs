@@ -1,7 +1,7 @@
 using CommonConfirmerIF;
 using Core;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.License;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,7 @@ using CommonConfirmerIF;
 using CommonReaderIF;
 using Core;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.License;
 using System;
 using System.Collections.Generic;
@@ -326,7 +326,7 @@ namespace CommonConfirmerUI
 		{
 			// Only row 0 of adjustment is rewritten. Columns without a key in the returned
 			// dictionary keep their values.
-			Dictionary<string, string> dictionary = CellValueCreatorIF.CreateCellValue(imageFiles, tmpThreshold, scannedDataEntity, readSettingEntity, confirmer: true);
+			Dictionary<string, string> dictionary = CellValueCreatorIF.CreateCellValue(imageFiles, tmpThreshold, scannedDataEntity, readSettingEntity, true);
 			foreach (DataColumn column in adjustment.Columns)
 			{
 				if (dictionary.Keys.Contains(column.ColumnName))

@@ -1,6 +1,6 @@
 using Core;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -71,7 +71,7 @@ namespace CommonConfirmerUI
 
 			// Parent image entries are image order numbers stored as strings, so Int32.Parse
 			// throws on any non-numeric entry.
-			string[] parentImages = scannedDataEntity.GetOptionValue(Definition.Enums.Attribute.none, imageOrderNum, "parentImage");
+			string[] parentImages = scannedDataEntity.GetOptionValue(Definition.Enums.Attribute.ImageFile, imageOrderNum, "parentImage");
 			IEnumerable<Tuple<string, int>> parentImagePath;
 			if (parentImages.Length > 0)
 			{
@@ -89,7 +89,7 @@ namespace CommonConfirmerUI
 																						currentSaveDirectoryPath,
 																						scannedDataEntity,
 																						ReadErrorType.NoError,
-																						SheetSaveDirectoryPathCreator.FileType.IMAGE);
+																						SheetSaveDirectoryPathCreator.FileType.Image);
 					string parentImage = Path.Combine(parentImageFileDirectoryPath, parentImageFileRow.Field<string>("fileName"));
 					// Each entry in this branch carries the sheet definition angle.
 					imagePathList.Add(new Tuple<string, int>(parentImage, sheetAngle));

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using Core;
 using DigiRakuUI;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Microsoft.VisualBasic;
 using Orientation = Definition.Enums.Orientation;
 

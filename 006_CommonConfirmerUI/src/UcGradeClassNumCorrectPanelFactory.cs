@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Definition;
 using System.Data;
-using Definition.Enums;
+using static Definition.Enums;
 
 namespace CommonConfirmerUI
 {

@@ -9,10 +9,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using DigiRakuUI.UIParts;
 using CommonConfirmerIF;
 using System.Windows.Threading;
-using CommonReaderIF;
 
 namespace CommonConfirmerUI
 {

@@ -1,8 +1,5 @@
 using Core;
-using Core.ELF;
-using Core.ELF.UI;
 using Definition;
-using DigiRakuIF;
 using System;
 using System.Collections;
 using System.Collections.Generic;
