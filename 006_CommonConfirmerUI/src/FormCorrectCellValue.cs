@@ -277,7 +277,8 @@ namespace CommonConfirmerUI
 				// The 2px inset keeps the number off the header borders.
 				grid.Inflate(-2, -2);
 
-				TextRenderer.DrawText(e.Graphics, rowNum.ToString(), e.InheritedRowStyle.Font,
+				// Under Mono the inherited row style carries no font; the grid's own font is used then.
+				TextRenderer.DrawText(e.Graphics, rowNum.ToString(), e.InheritedRowStyle.Font ?? dataGridView.Font,
 									grid, e.InheritedRowStyle.ForeColor,
 									TextFormatFlags.VerticalCenter | TextFormatFlags.Right);
 			}
