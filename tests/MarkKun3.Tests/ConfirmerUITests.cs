@@ -18,6 +18,9 @@ namespace MarkKun3.Tests
     // (layout T1: key column 番号, answers Q1 and Q2 written in): sheet 1 read 番号 1, "1" and blank,
     // sheet 2 read 番号 9, "2" and "4". The name list of subject 10 holds 番号 1 (山田); test 100
     // asks Q1 = 1 and Q2 = 3, 5 points each. All of it in the one data file, as the program keeps it.
+    // The correction form reads RootSaveDirectoryPath (its string conversion patterns), and its
+    // windows must not show while another class's tests wait for theirs: run apart.
+    [Collection("RootSaveDirectoryPath")]
     public class ConfirmerUITests : IDisposable
     {
         static readonly string outDir = Path.GetDirectoryName(typeof(ConfirmerUITests).Assembly.Location);
