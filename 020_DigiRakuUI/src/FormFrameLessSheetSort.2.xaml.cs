@@ -1,12 +1,6 @@
-using CommonDAO.BusinessObject;
-using CommonDAO.DataAccessObject.Business_Class;
-using CommonDAO.DataAccessObject.Entity;
-using CommonDAO.DataAccessObject.UtilityClass;
 using Core;
 using Definition;
-using Definition.Entity;
-using Definition.Enums;
-using IF;
+using static Definition.Enums;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -589,8 +583,8 @@ namespace DigiRakuUI
             this.numberRectList = new SortedDictionary<int, List<Rect>>();
             this.nameRectList = new SortedDictionary<int, List<Rect>>();
             this.sheetRec = new Rect(0, 0, 0, 0);
-            DataRow[] scannedNameListPartDrs = this.scannedDataEntity.GetMapFrameLessPartForFreeFormatTabEnum((long)FreeColorFormatTabEnum.Name, this.dataUnitID);
-            DataRow[] scannedNumberPartDrs = this.scannedDataEntity.GetMapFrameLessPartForFreeFormatTabEnum((long)FreeColorFormatTabEnum.Number, this.dataUnitID);
+            DataRow[] scannedNameListPartDrs = this.scannedDataEntity.GetMapFrameLessPartForFreeFormatTabEnum((long)FreeFormatTabEnum.NameRec, this.dataUnitID);
+            DataRow[] scannedNumberPartDrs = this.scannedDataEntity.GetMapFrameLessPartForFreeFormatTabEnum((long)FreeFormatTabEnum.NumberRec, this.dataUnitID);
 
             // Only the first sheet and its first page are used to look up the part rectangles.
             int sheetId = (int)this.sheetInfoEntity.GetSheets()[0].Field<long>("ID");

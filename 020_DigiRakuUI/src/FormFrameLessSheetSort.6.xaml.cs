@@ -11,15 +11,14 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Core;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Point = System.Windows.Point;
 using Control = System.Windows.Controls.Control;
 using System.Windows.Media.Media3D;
 using System.Data;
-using Definition.Extensions;
-using DigiRakuUI.Properties;
 using CommonXDAO;
 using System.Security.Cryptography;
+using DigiRakuUI.Properties;
 
 namespace DigiRakuUI
 {
@@ -414,10 +413,10 @@ namespace DigiRakuUI
 
             switch (fm.Result)
             {
-                case FormMessageBox.MessageBoxResult.OK:
+                case FormMessageBox.MessageBoxResult.ButtonOK:
                     result = true;
                     break;
-                case FormMessageBox.MessageBoxResult.Cancel:
+                case FormMessageBox.MessageBoxResult.ButtonNO:
                     result = false;
                     break;
                 default:

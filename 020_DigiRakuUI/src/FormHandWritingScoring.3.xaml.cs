@@ -13,7 +13,7 @@ using System.Xml.Linq;
 using Core;
 using Core.Forms;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.QuestionSetting;
 using DigitalScoring;
 
@@ -72,12 +72,11 @@ namespace DigiRakuUI
                         case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireSelection:
                         case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                         case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
 
                             this.ucHandWritingScoring.VisibilityTriangle = Visibility.Visible;
 
                             break;
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_MatchFull:
                             this.ucHandWritingScoring.VisibilityTriangle = Visibility.Collapsed;
                             pnlLabelsAllotmentPartial.Visibility = Visibility.Collapsed;
                             break;
@@ -308,7 +307,7 @@ namespace DigiRakuUI
                                                 //記述回答画像作成
                                                 InkControler.SaveStrokeToStream(stream, cpyStroke,
                                                     (int)(trimingRect.Width),
-                                                    (int)(trimingRect.Height), 96, 96, InkControler.ImageFormatEnum.PNG);
+                                                    (int)(trimingRect.Height), 96, 96, InkControler.ImageFormatEnum.png);
                                             }
 
                                             if (InkControler.createStroke)
@@ -616,7 +615,7 @@ namespace DigiRakuUI
                                     this.isVerticallyLong = false;
                                 }
                                 break;
-                            case RotateEnum.Right0:
+                            case RotateEnum.Right180:
                             case RotateEnum.Right0:
                                 if (img.Width < img.Height)
                                 {
@@ -656,7 +655,7 @@ namespace DigiRakuUI
                     this.SetScoringTagColorToControl();
 
                     //未採点→採点リストの作成
-                    this.notScoringToScoringUcImgPanelList = new List<UcImagePanel>();
+                    notScoringToScoringUcImgPanelList = new List<UcImagePanel>();
                     visibilityNotScoring();
                     System.Windows.Media.CompositionTarget.Rendering += this.CompositionTarget_Rendering;
                     //並び順の変更

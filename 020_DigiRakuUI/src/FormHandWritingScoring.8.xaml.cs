@@ -176,7 +176,7 @@ namespace DigiRakuUI
 
                         // Every question image uses the same sheet file and resolution. Only the
                         // rectangle and the question name differ.
-                        FOGR.GroupImageInfoAnswer = new SheetImageInfo(filePath, targetImagePanel.ImageInfo.MonoImageFilePath, GroupPartRects[GroupCount][panelGroupIndex], resolutionX, resolutionY, SheetImageInfo.Type.ANSWER, GroupQuestionName[GroupCount], targetImagePanel.ImageInfo.IsUsedMonoImage, targetImagePanel.ImageInfo.IsLight, 0, monoPartRects, targetImagePanel.ImageInfo.ExtensionArea_mm, null, 0);
+                        FOGR.GroupImageInfoAnswer = new SheetImageInfo(filePath, targetImagePanel.ImageInfo.MonoImageFilePath, GroupPartRects[GroupCount][panelGroupIndex], resolutionX, resolutionY, SheetImageInfo.Type.Type1, GroupQuestionName[GroupCount], targetImagePanel.ImageInfo.IsUsedMonoImage, targetImagePanel.ImageInfo.IsLight, 0, monoPartRects, targetImagePanel.ImageInfo.ExtensionArea_mm, null, 0);
                         FOGR.GroupImageInfoAnswerList.Add(FOGR.GroupImageInfoAnswer);
 
                         // Score strings are read by panel, so targetImagePanelGroup must hold one
@@ -199,7 +199,7 @@ namespace DigiRakuUI
                         FOGR.tbxGroupQuestionInfo.ToolTip = FOGR.tbxGroupQuestionInfo.Text;
                     }
 
-                    FOGR.ImageInfoAnswer = new SheetImageInfo(filePath, targetImagePanel.ImageInfo.MonoImageFilePath, partRects[panelGroupIndex], resolutionX, resolutionY, SheetImageInfo.Type.ANSWER, questionName, targetImagePanel.ImageInfo.IsUsedMonoImage, targetImagePanel.ImageInfo.IsLight, 0, monoPartRects, targetImagePanel.ImageInfo.ExtensionArea_mm, null, 0);
+                    FOGR.ImageInfoAnswer = new SheetImageInfo(filePath, targetImagePanel.ImageInfo.MonoImageFilePath, partRects[panelGroupIndex], resolutionX, resolutionY, SheetImageInfo.Type.Type1, questionName, targetImagePanel.ImageInfo.IsUsedMonoImage, targetImagePanel.ImageInfo.IsLight, 0, monoPartRects, targetImagePanel.ImageInfo.ExtensionArea_mm, null, 0);
                     // Inserting at 0 keeps GroupImageInfoAnswerList indexed by question number,
                     // matching GroupScoreStrs and the panel group.
                     FOGR.GroupImageInfoAnswerList.Insert(0, FOGR.ImageInfoAnswer);
@@ -261,7 +261,7 @@ namespace DigiRakuUI
 
                                         break;
 
-                                    case QuestionSettingEntity.ScoringTypeEnum.normal:
+                                    case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
                                         // For match-type groups the score of the whole group is
                                         // computed once, on the first question, from all the
                                         // group's strings. The other questions keep their per-cell
@@ -295,7 +295,7 @@ namespace DigiRakuUI
 
                                         break;
 
-                                    case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
+                                    case QuestionSettingEntity.ScoringTypeEnum.pointAddition:
 
                                         // These types are scored through the criteria table rather
                                         // than through the mark symbols.
@@ -380,11 +380,11 @@ namespace DigiRakuUI
                         // The monochrome choice made in the dialog is copied back to the panel.
                         if (FOGR.ImageInfoAnswer.IsUsedMonoImage)
                         {
-                            targetImagePanel.ImageInfo.SetMonoImageUse(SheetImageInfo.MonoImageUse.USE);
+                            targetImagePanel.ImageInfo.SetMonoImageUse(SheetImageInfo.MonoImageUse.Use);
                         }
                         else
                         {
-                            targetImagePanel.ImageInfo.SetMonoImageUse(SheetImageInfo.MonoImageUse.NOT_USE);
+                            targetImagePanel.ImageInfo.SetMonoImageUse(SheetImageInfo.MonoImageUse.NotUse);
                         }
 
                         if (rbtnUseMonoImage_Individually.IsChecked ?? false)
@@ -490,13 +490,13 @@ namespace DigiRakuUI
                             {
                                 if (FOGR.GroupImageInfoAnswerList[groupCnt].IsUsedMonoImage)
                                 {
-                                    targetImagePanelGroup[groupCnt].SetMonoImageUse(SheetImageInfo.MonoImageUse.USE);
-                                    GroupImageInfoAnswer[groupCnt][i].SetMonoImageUse(SheetImageInfo.MonoImageUse.USE);
+                                    targetImagePanelGroup[groupCnt].SetMonoImageUse(SheetImageInfo.MonoImageUse.Use);
+                                    GroupImageInfoAnswer[groupCnt][i].SetMonoImageUse(SheetImageInfo.MonoImageUse.Use);
                                 }
                                 else
                                 {
-                                    targetImagePanelGroup[groupCnt].SetMonoImageUse(SheetImageInfo.MonoImageUse.NOT_USE);
-                                    GroupImageInfoAnswer[groupCnt][i].SetMonoImageUse(SheetImageInfo.MonoImageUse.NOT_USE);
+                                    targetImagePanelGroup[groupCnt].SetMonoImageUse(SheetImageInfo.MonoImageUse.NotUse);
+                                    GroupImageInfoAnswer[groupCnt][i].SetMonoImageUse(SheetImageInfo.MonoImageUse.NotUse);
                                 }
                                 break;
                             }
@@ -597,7 +597,6 @@ namespace DigiRakuUI
 
                     switch (scoringType)
                     {
-                        case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                         case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                             // For these types the stored cell holds the display form, which
                             // replaces what ChangeCellValue wrote. First() throws if no row has
@@ -744,7 +743,7 @@ namespace DigiRakuUI
 
                     break;
 
-                case QuestionSettingEntity.ScoringTypeEnum.normal:
+                case QuestionSettingEntity.ScoringTypeEnum.MatchConsecution:
 
                     if (groupCnt == 0)
                     {
@@ -1043,7 +1042,7 @@ namespace DigiRakuUI
         /// </summary>
         private void GetCorrectAnswerFromConfig()
         {
-            //「デジらく問アンケート集計の設定ツール」対応
+            //「アンケート集計の設定ツール」対応
             //「D-5　記名欄の画像を修正」では「正答」を使用しない
             if (isDigiRakuQuestionnaire)
             {

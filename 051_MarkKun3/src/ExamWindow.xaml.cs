@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
+using Core;
 using Definition;
 using CustomSettingIF;
 using DataunitIF;
@@ -158,7 +159,7 @@ namespace MarkKun3
 
 					// make subjectGroupMethodsUI
 					CommonConfirmerUI.subjectGroupMethodsUI exammstsgM = new CommonConfirmerUI.subjectGroupMethodsUI(mstsgimFilePath2, mstsgidFilePath2, this.dataunitEntity, this.settingConnectionString, null, unitId, false,true);
-					exammstsgM.getKamokudt(unitId);
+					exammstsgM.getKamokudt(unitId, null);
 
 					dicExamTypeNameList = exammstsgM.getExamTypeNameList(this.unitId); //登録値取得
 					testList = exammstsgM.getExamTestNameList(this.unitId);
@@ -325,7 +326,7 @@ namespace MarkKun3
 					// control's Mininum..Maximum range. For example, with a range of 1..10, a
 					// stored "12" is ignored and the default stays.
 					if (int.TryParse(DigitNumberValue,out intDigitNumberValue) &&
-						this.ucNumberList[0].numericUpDown.Mininum <= intDigitNumberValue && 
+						this.ucNumberList[0].numericUpDown.Minimum <= intDigitNumberValue && 
 						this.ucNumberList[0].numericUpDown.Maximum >= intDigitNumberValue )
 					{
 						this.ucNumberList[0].numericUpDown.Value = intDigitNumberValue;
@@ -351,7 +352,7 @@ namespace MarkKun3
 							UcNumericUpDown numericUpDown = this.ucGradeClassNumberList[i].numericUpDown;
 							int gradeValue = 0;
 							if (int.TryParse(arrayValue[i], out gradeValue) &&
-								numericUpDown.Mininum <= gradeValue &&
+								numericUpDown.Minimum <= gradeValue &&
 								numericUpDown.Maximum >= gradeValue )
 							{
 								numericUpDown.Value = gradeValue;
@@ -382,7 +383,7 @@ namespace MarkKun3
 								UcNumericUpDown numericUpDown = this.ucCustomizeNumberList[i].numericUpDown;
 								int customValue = 0;
 								if (int.TryParse(arrayValue[i], out customValue) &&
-									numericUpDown.Mininum <= customValue &&
+									numericUpDown.Minimum <= customValue &&
 									numericUpDown.Maximum >= customValue)
 								{
 									numericUpDown.Value = customValue;

@@ -195,7 +195,7 @@ namespace DigitalScoring
             {
                 Core.PreProcessor.CheckNewVersion(
                     Core.AssemblyInfoGetter.GetProductName(),
-                    Core.AssemblyInfoGetter.GetProductVersion());
+                    Core.AssemblyInfoGetter.GetProductVersion(), null);
             }
             catch(System.Exception ex)
             {
@@ -935,7 +935,7 @@ namespace DigitalScoring
                 string[] sheetTypes = { w.dataunitEntity.GetOptionValue(dataUnitId, "SheetType") };
                 string currentSaveDirPath = MarkKun3.DirectoryPathGetter.GetCurrentSaveDirectoryPath(dataUnitId);
                 List<long> examDataunitIds = new List<long>();
-                if (w.dataunitEntity.GetDataunitType(dataUnitId) == Definition.DataunitType.Exam)
+                if (w.dataunitEntity.GetDataunitType(dataUnitId) == Definition.DataunitType.type1)
                 {
                     List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(dataUnitId);
                     foreach (long childExamDataunitId in examChildDuIds)
@@ -943,7 +943,7 @@ namespace DigitalScoring
                         examDataunitIds.Add(childExamDataunitId);
                     }
                 }
-                else if (w.dataunitEntity.GetDataunitType(dataUnitId) == Definition.DataunitType.Test)
+                else if (w.dataunitEntity.GetDataunitType(dataUnitId) == Definition.DataunitType.type2)
                 {
                     // For a test, the list holds the parent exam followed by its siblings,
                     // excluding this test itself.
@@ -1052,7 +1052,7 @@ namespace DigitalScoring
 
             long dataUnitID = test.id;
             List<long> examDataunitIds = new List<long>();
-            if (w.dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.Exam)
+            if (w.dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.type1)
             {
                 List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(dataUnitID);
                 foreach (long childExamDataunitId in examChildDuIds)
@@ -1060,7 +1060,7 @@ namespace DigitalScoring
                     examDataunitIds.Add(childExamDataunitId);
                 }
             }
-            else if (w.dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.Test)
+            else if (w.dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.type2)
             {
                 long parentExamId = w.dataunitEntity.GetParentDataunitID(dataUnitID);
                 List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(parentExamId);
@@ -1340,7 +1340,7 @@ namespace DigitalScoring
             Definition.QuestionSetting.QuestionSettingEntity preQuestionSetting_Entity = new Definition.QuestionSetting.QuestionSettingEntityWithScorer(w.settingConnectionString, test.id, sheetInfoEntity, sheetTypeName, Core.BaseDAO.DBType.SQLite);
             long namelistParentDuId = Definition.DataunitEntity.GetNamelistParentIDForCorrectData(test.id, w.dataunitEntity, w.dataunitEntity.ConnectionString, Core.BaseDAO.DBType.SQLite);
             Definition.NamelistEntity namelistEntity = new Definition.NamelistEntity(w.dataunitEntity.ConnectionString,
-                namelistParentDuId, null, Core.BaseDAO.DBType.SQLite);
+                namelistParentDuId, (DataTable)null, Core.BaseDAO.DBType.SQLite);
 
             MarkKun3.CombineImportWindow cw = new MarkKun3.CombineImportWindow(
                 sheetInfoEntity, scannedDataEntity, preQuestionSetting_Entity, namelistEntity);
@@ -1418,7 +1418,7 @@ namespace DigitalScoring
 
             long dataUnitID = test.id;
             List<long> examDataunitIds = new List<long>();
-            if (dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.Exam)
+            if (dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.type1)
             {
                 List<long> examChildDuIds = dataunitEntity.GetChildDataunitIdList(dataUnitID);
                 foreach (long childExamDataunitId in examChildDuIds)
@@ -1426,7 +1426,7 @@ namespace DigitalScoring
                     examDataunitIds.Add(childExamDataunitId);
                 }
             }
-            else if (dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.Test)
+            else if (dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.type2)
             {
                 long parentExamId = dataunitEntity.GetParentDataunitID(dataUnitID);
                 List<long> examChildDuIds = dataunitEntity.GetChildDataunitIdList(parentExamId);
@@ -1592,7 +1592,7 @@ namespace DigitalScoring
                     using (Core.FormLoadingRing formLoading =
                         new Core.FormLoadingRing((sender2, e2) =>
                         {
-                            Definition.NamelistEntity namelistEntity = new Definition.NamelistEntity(dataunitEntity.ConnectionString, namelistParentDuId, null, Core.BaseDAO.DBType.SQLite);
+                            Definition.NamelistEntity namelistEntity = new Definition.NamelistEntity(dataunitEntity.ConnectionString, namelistParentDuId, (DataTable)null, Core.BaseDAO.DBType.SQLite);
                             cmnTest.Output(sfd.FileName, sourceTable, preQuestionSetting_Entity, namelistEntity);
                         }))
                     {
@@ -1670,7 +1670,7 @@ namespace DigitalScoring
 
             long dataUnitID = test.id;
             List<long> examDataunitIds = new List<long>();
-            if (w.dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.Exam)
+            if (w.dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.type1)
             {
                 List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(dataUnitID);
                 foreach (long childExamDataunitId in examChildDuIds)
@@ -1678,7 +1678,7 @@ namespace DigitalScoring
                     examDataunitIds.Add(childExamDataunitId);
                 }
             }
-            else if (w.dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.Test)
+            else if (w.dataunitEntity.GetDataunitType(dataUnitID) == DataunitType.type2)
             {
                 long parentExamId = w.dataunitEntity.GetParentDataunitID(dataUnitID);
                 List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(parentExamId);
@@ -1847,7 +1847,7 @@ namespace DigitalScoring
                 string customSheetDirPath = w.customSheetDirectoryPath;
                 string currentSaveDirPath = MarkKun3.DirectoryPathGetter.GetCurrentSaveDirectoryPath(dataUnitId);
                 List<long> examDataunitIds = new List<long>();
-                if (w.dataunitEntity.GetDataunitType(dataUnitId) == Definition.DataunitType.Exam)
+                if (w.dataunitEntity.GetDataunitType(dataUnitId) == Definition.DataunitType.type1)
                 {
                     List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(dataUnitId);
                     foreach (long childExamDataunitId in examChildDuIds)
@@ -1855,7 +1855,7 @@ namespace DigitalScoring
                         examDataunitIds.Add(childExamDataunitId);
                     }
                 }
-                else if (w.dataunitEntity.GetDataunitType(dataUnitId) == Definition.DataunitType.Test)
+                else if (w.dataunitEntity.GetDataunitType(dataUnitId) == Definition.DataunitType.type2)
                 {
                     long parentExamId = w.dataunitEntity.GetParentDataunitID(dataUnitId);
                     List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(parentExamId);
@@ -2017,7 +2017,7 @@ namespace DigitalScoring
             string[] sheetTypes = { w.dataunitEntity.GetOptionValue(dataUnitId, "SheetType") };
             string currentSaveDirPath = MarkKun3.DirectoryPathGetter.GetCurrentSaveDirectoryPath(dataUnitId);
             List<long> examDataunitIds = new List<long>();
-            if (w.dataunitEntity.GetDataunitType(dataUnitId) == DataunitType.Exam)
+            if (w.dataunitEntity.GetDataunitType(dataUnitId) == DataunitType.type1)
             {
                 List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(dataUnitId);
                 foreach (long childExamDataunitId in examChildDuIds)
@@ -2025,7 +2025,7 @@ namespace DigitalScoring
                     examDataunitIds.Add(childExamDataunitId);
                 }
             }
-            else if (w.dataunitEntity.GetDataunitType(dataUnitId) == DataunitType.Test)
+            else if (w.dataunitEntity.GetDataunitType(dataUnitId) == DataunitType.type2)
             {
                 long parentExamId = w.dataunitEntity.GetParentDataunitID(dataUnitId);
                 List<long> examChildDuIds = w.dataunitEntity.GetChildDataunitIdList(parentExamId);
@@ -2986,7 +2986,7 @@ namespace DigitalScoring
         {
             // The online or offline mode is decided only for Scan-application licenses. For
             // others, OnlineOrOffline keeps its previous static value.
-            if ((license.Application == Definition.License.Enums.Application.Scan)){
+            if ((license.Application == Definition.License.Enums.Application.digiraku)){
                 using (CommonXDAO.ScannedDataDAO DAO = new CommonXDAO.ScannedDataDAO(settingConnectionString, Core.BaseDAO.DBType.SQLite, false))
                 {
 
