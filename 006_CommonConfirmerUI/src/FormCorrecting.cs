@@ -191,11 +191,11 @@ namespace CommonConfirmerUI
         }
 
         /// <summary>
-        /// 現在のセルより後ろ（表示順）にある、件数一覧でチェックされた種類のエラーのセルへ移る。
+        /// 現在のセルより後ろ（表示順）にある、件数一覧でチェックされた種類の未確認のエラーのセルへ移る。
         /// </summary>
         private void btnNextError_Click(object sender, EventArgs e)
         {
-            var errors = commonConfirmerIF.GetMarkErrors(true, commonConfirmerIF.GetErrorCountTable());
+            var errors = commonConfirmerIF.GetMarkErrors(false, commonConfirmerIF.GetErrorCountTable());
             var cells = dgvScannedData.Rows.Cast<DataGridViewRow>()
                 .SelectMany(row => errors.Where(er => er.Item1 == GetSheetOrderNumber(row.Index))
                     .Where(er => dgvScannedData.Columns.Contains(er.Item2) && dgvScannedData.Columns[er.Item2].Visible)
