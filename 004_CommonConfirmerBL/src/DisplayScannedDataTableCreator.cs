@@ -717,7 +717,7 @@ namespace CommonConfirmerBL
                 displayScannedDataTable.Columns.Add(keyColumnDisplayName, typeof(string));
             }
 
-            IEnumerable<string> columnDisplayNames_except = scannedDataEntity.GetColumnDisplayNamesAns_MarkGroupType(false, MarkGroupType.answer);
+            IEnumerable<string> columnDisplayNames_except = scannedDataEntity.GetColumnDisplayNamesAns_MarkGroupType(false, MarkGroupType.digitalScoring);
             tempColumnDisplayNames.AddRange(columnDisplayNames_except);
 
             foreach (var columnDisplayName in columnDisplayNames_except)
