@@ -9,7 +9,7 @@ using System.Windows.Forms;
 using Core;
 using CommonConfirmerIF;
 using Definition;
-using Definition.Enums;
+using static Definition.Enums;
 using Definition.License;
 
 
@@ -277,7 +277,8 @@ namespace CommonConfirmerUI
 				// The 2px inset keeps the number off the header borders.
 				grid.Inflate(-2, -2);
 
-				TextRenderer.DrawText(e.Graphics, rowNum.ToString(), e.InheritedRowStyle.Font,
+				// Under Mono the inherited row style carries no font; the grid's own font is used then.
+				TextRenderer.DrawText(e.Graphics, rowNum.ToString(), e.InheritedRowStyle.Font ?? dataGridView.Font,
 									grid, e.InheritedRowStyle.ForeColor,
 									TextFormatFlags.VerticalCenter | TextFormatFlags.Right);
 			}
@@ -421,9 +422,9 @@ namespace CommonConfirmerUI
 
 		protected string GetImageDirectoryPath(System.Data.DataRow imageFileRow)
 		{
-			// The image directory is always resolved as an OK file with read error type OK.
+			// The image directory is always resolved as a read image with read error type NoError.
 			return sheetSaveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(imageFileRow, currentSaveDirectoryPath,
-				commonConfirmerIF.GetScannedDataEntity(), ReadErrorType.NoError, SheetSaveDirectoryPathCreator.FileType.OKFile);
+				commonConfirmerIF.GetScannedDataEntity(), ReadErrorType.NoError, SheetSaveDirectoryPathCreator.FileType.Image);
 		}
 
 		/// <summary>

@@ -13,6 +13,7 @@ using DigiRakuCore;
 using CommonReaderUI;
 using System.Data;
 using Definition;
+using QuestionSetting = Definition.QuestionSetting;
 using DigiRakuIF;
 using Core;
 using Core.Forms;
@@ -418,7 +419,7 @@ namespace DigiRakuUI
 
 		private void GoScoringMode(UcImagePanel targetImagePanel)
 		{
-			FormHandWritingScoring_OneAnswer.NextActionEnum nextAction = FormHandWritingScoring_OneAnswer.NextActionEnum.none;
+			FormHandWritingScoring_GroupOneAnswer.NextActionEnum nextAction = FormHandWritingScoring_GroupOneAnswer.NextActionEnum.none;
 			// The dialog is reopened for each following answer for as long as the user picks prev
 			// or next. The loop ends when nextAction is none.
 			do
@@ -469,7 +470,7 @@ namespace DigiRakuUI
 				}
 
 				// 採点モードダイアログを作成
-				FormHandWritingScoring_OneAnswer dialog = new FormHandWritingScoring_OneAnswer(symbolCorrect, symbolPartial, symbolIncorrect, scoringType, _scoringCriteriaTable, targetImagePanel.StudentInfo);
+				FormHandWritingScoring_GroupOneAnswer dialog = new FormHandWritingScoring_GroupOneAnswer(symbolCorrect, symbolPartial, symbolIncorrect, scoringType, ImageInfoCorrectAnswer, 0, new List<IList<Rect>> { new List<Rect> { this.partRects[index] } }, isVerticallyLong, targetImagePanel, _scoringCriteriaTable, new List<string> { questionName });
 				dialog.Owner = this;
 				dialog.UseNextAndPrevButton = true;
 				dialog.Allotment = Allotment;
@@ -492,7 +493,7 @@ namespace DigiRakuUI
 					partRects_HiddenExamineeData = this.partRects_HiddenExamineeData[index];
 				}
 
-				dialog.ImageInfoAnswer = new SheetImageInfo(ImageFilePathAnswer[index], targetImagePanel.ImageInfo.MonoImageFilePath, this.partRects[index], imageResolutionLandscape, imageResolutionPortrait, SheetImageInfo.Type.QuestionAnswer, questionName, targetImagePanel.ImageInfo.IsUsedMonoImage, targetImagePanel.ImageInfo.IsLight, 0, secretPartRects, targetImagePanel.ImageInfo.ExtensionArea_mm, partRects_HiddenExamineeData);
+				dialog.ImageInfoAnswer = new SheetImageInfo(ImageFilePathAnswer[index], targetImagePanel.ImageInfo.MonoImageFilePath, this.partRects[index], imageResolutionLandscape, imageResolutionPortrait, SheetImageInfo.Type.Type1, questionName, targetImagePanel.ImageInfo.IsUsedMonoImage, targetImagePanel.ImageInfo.IsLight, 0, secretPartRects, targetImagePanel.ImageInfo.ExtensionArea_mm, partRects_HiddenExamineeData);
 				dialog.ScoreStr = scoreStringDict[targetImagePanel];
 				dialog.questionName = questionName;
 
@@ -519,12 +520,8 @@ namespace DigiRakuUI
 					switch (scoringType)
 					{
 						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
-						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
 							targetImagePanel.Score = DigitalScoringIF.CreateCellValueToScore(scoreStringDict[targetImagePanel], Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
 
-							break;
-						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
-							targetImagePanel.Score = ScoringCriteriaIF.GetScoreFromScoreString(scoreStringDict[targetImagePanel], scoringCriteriaTable, Allotment, scoringType);
 							break;
 						case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
 							targetImagePanel.ScoreStr = scoreStringDict[targetImagePanel];
@@ -593,11 +590,11 @@ namespace DigiRakuUI
 
 					if (dialog.ImageInfoAnswer.IsUsedMonoImage)
 					{
-						targetImagePanel.ImageInfo.SetMonoImageUse(SheetImageInfo.MonoImageUse.Usable);
+						targetImagePanel.ImageInfo.SetMonoImageUse(SheetImageInfo.MonoImageUse.Use);
 					}
 					else
 					{
-						targetImagePanel.ImageInfo.SetMonoImageUse(SheetImageInfo.MonoImageUse.Default);
+						targetImagePanel.ImageInfo.SetMonoImageUse(SheetImageInfo.MonoImageUse.NotUse);
 					}
 					// The panel image is rebuilt only when mono images are chosen per answer, so
 					// that the dialog's mono choice shows up.
@@ -609,7 +606,7 @@ namespace DigiRakuUI
 
 					switch (nextAction)
 					{
-						case FormHandWritingScoring_OneAnswer.NextActionEnum.none:
+						case FormHandWritingScoring_GroupOneAnswer.NextActionEnum.none:
 
 							// After a plain close, the selection advances only if the answer now
 							// has a score or a symbol. The move mode comes from user config and
@@ -622,7 +619,7 @@ namespace DigiRakuUI
 
 							break;
 
-						case FormHandWritingScoring_OneAnswer.NextActionEnum.prev:
+						case FormHandWritingScoring_GroupOneAnswer.NextActionEnum.prev:
 							// Prev and next move the selection one panel without the move mode. If
 							// the index does not change, the list has reached its end and the loop
 							// stops.
@@ -630,7 +627,7 @@ namespace DigiRakuUI
 							ucImagePanelContainer.SelectNext(-1, false);
 							if (ucImagePanelContainer.SelectedImagePanelIndex == tmpSelectedImagePanelIndex)
 							{
-								nextAction = FormHandWritingScoring_OneAnswer.NextActionEnum.none;
+								nextAction = FormHandWritingScoring_GroupOneAnswer.NextActionEnum.none;
 							}
 							else
 							{
@@ -639,12 +636,12 @@ namespace DigiRakuUI
 
 							break;
 
-						case FormHandWritingScoring_OneAnswer.NextActionEnum.next:
+						case FormHandWritingScoring_GroupOneAnswer.NextActionEnum.next:
 							tmpSelectedImagePanelIndex = ucImagePanelContainer.SelectedImagePanelIndex;
 							ucImagePanelContainer.SelectNext(1, false);
 							if (ucImagePanelContainer.SelectedImagePanelIndex == tmpSelectedImagePanelIndex)
 							{
-								nextAction = FormHandWritingScoring_OneAnswer.NextActionEnum.none;
+								nextAction = FormHandWritingScoring_GroupOneAnswer.NextActionEnum.none;
 							}
 							else
 							{
@@ -743,7 +740,7 @@ namespace DigiRakuUI
 				GC.WaitForPendingFinalizers();
 				GC.Collect();
 
-			} while (nextAction != FormHandWritingScoring_OneAnswer.NextActionEnum.none);
+			} while (nextAction != FormHandWritingScoring_GroupOneAnswer.NextActionEnum.none);
 			// The input score kept across dialogs is shown in the window's own control once the
 			// loop ends.
 			ucHandWritingScoring.tbxInputScore.Text = InputScore.ToString();
@@ -767,7 +764,7 @@ namespace DigiRakuUI
 			if (IsGroup == true)
 			{
 				// グループ問題採点のとき
-				GoGroupScoringMode(targetImagePanel);
+				GoGroupScoringMode(targetImagePanel, true);
 			}
 			else
 			{
@@ -781,7 +778,7 @@ namespace DigiRakuUI
 		{
 			try
 			{
-				FormSettingSymbolAndScoreDrawing dialog = new FormSettingSymbolAndScoreDrawing();
+				WindowDrawSymbolSetting dialog = new WindowDrawSymbolSetting();
 				dialog.Owner = this;
 				bool? dialogResult = dialog.ShowDialog();
 
@@ -869,7 +866,7 @@ namespace DigiRakuUI
 						imagePanel.ScoreVerticalAlignment = VerticalAlignment.Bottom;
 						break;
 
-					case Enums.RotateEnum.Right0:
+					case Enums.RotateEnum.Right180:
 						imagePanel.SymbolHorizontalAlignment = HorizontalAlignment.Right;
 						imagePanel.SymbolVerticalAlignment = VerticalAlignment.Bottom;
 						imagePanel.ScoreHorizontalAlignment = HorizontalAlignment.Right;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Definition.QuestionSetting;
-using Definition.ScoreMemory;
-using Definition.OutputAnswers;
 using System.Data;
 using System.IO;
 using Core;
@@ -14,7 +12,6 @@ using System.Windows.Markup;
 using System.IO.IsolatedStorage;
 using DigiRakuIF;
 using System.Windows.Shapes;
-using TategakiIF;
 using CommonSettingIF;
 using CommonReaderUI;
 using CommonConfirmerIF;
@@ -22,23 +19,18 @@ using System.Drawing;
 using CommonXDAO;
 using System.Threading.Tasks;
 using System.Windows.Ink;
-using KansenToeic.KansenTools;
 using DigitalScoring;
 using DigiRakuCore;
 using Point = System.Windows.Point;
 using Path = System.IO.Path;
 using Image = System.Windows.Controls.Image;
-using Definition.Image;
 using System.Xml.Serialization;
 using System.Windows.Threading;
-using WpfUI;
-using DigiRakuConfirmer;
 using System.Speech.Synthesis;
 using Tategaki;
 using static DigiRakuIF.ScoringCriteriaIF;
 using static Definition.QuestionSetting.QuestionSettingEntity;
 using System.Security.Cryptography;
-using CommonCore;
 
 namespace DigiRakuUI
 {
@@ -348,7 +340,7 @@ namespace DigiRakuUI
                             //全角丸ボタン押下時
                             scoreStringDict[ucImagePanel] = DigitalScoringIF.CreateScoreToCellValue(ucImagePanel.Score, Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
                             break;
-                        case ScoringTypeEnum.judgeByUser:
+                        case ScoringTypeEnum.judgeByUser_PluralMarkChoice:
                             //全角丸ボタン押下時
                             scoreStringDict[ucImagePanel] = DigitalScoringIF.CreateScoreToCellValue(ucImagePanel.Score, Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
 
@@ -394,7 +386,7 @@ namespace DigiRakuUI
                             ucImagePanelContainer.Scoring(score, ucDropPanel);
                             ucDropPanel.setSymbolValue(sym);
                             break;
-                        case ScoringTypeEnum.judgeByUser:
+                        case ScoringTypeEnum.pointAddition:
                             var cell = scoreStringDict[ucImagePanel];
                             // The current cell string is passed on, so the scoring criteria update
                             // it rather than replacing it.
@@ -466,7 +458,7 @@ namespace DigiRakuUI
                     //全角丸ボタン押下時
                     scoreStringDict[uc] = "";
                     break;
-                case ScoringTypeEnum.judgeByUser:
+                case ScoringTypeEnum.judgeByUser_PluralMarkChoice:
                     //全角丸ボタン押下時
                     scoreStringDict[uc] = "";
                     // This uses the same block calculation as in NotScoringToScoring: index /
@@ -500,7 +492,7 @@ namespace DigiRakuUI
                     ucImagePanelContainer.Scoring(score, ucDropPanel);
                     ucDropPanel.setSymbolValue(sym);
                     break;
-                case ScoringTypeEnum.judgeByUser:
+                case ScoringTypeEnum.pointAddition:
                     scoreStringDict[uc] = "";
                     break;
             }
@@ -544,11 +536,10 @@ namespace DigiRakuUI
             switch (scoringType)
             {
                 case ScoringTypeEnum.judgeByUser://●型
-                case ScoringTypeEnum.judgeByUser:
                     //全角丸ボタン押下時
                     scoreStringDict[SelectedImagePanel] = "";
                     break;
-                case ScoringTypeEnum.judgeByUser:
+                case ScoringTypeEnum.judgeByUser_PluralMarkChoice:
                     //全角丸ボタン押下時
                     scoreStringDict[SelectedImagePanel] = "";
                     // This is the same block-to-sheet mapping as above. The sheet row is always
@@ -577,7 +568,7 @@ namespace DigiRakuUI
                     ucImagePanelContainer.Scoring(score, ucDropPanel);
                     break;
                 case ScoringTypeEnum.PluralMarkMatchFull:
-                case ScoringTypeEnum.judgeByUser:
+                case ScoringTypeEnum.pointAddition:
                     scoreStringDict[SelectedImagePanel] = "";
                     break;
             }
@@ -758,9 +749,9 @@ namespace DigiRakuUI
             {
                 if (File.Exists(stampfile) && usedRemark)
                 {
-                    FormHandWritingScoring_OneAnswer frm
-                        = new FormHandWritingScoring_OneAnswer(
-                            this.symbolCorrect, this.symbolPartial, this.symbolIncorrect, this.scoringType, data_scoringCriteria, targetImagePanel.StudentInfo);
+                    FormHandWritingScoring_GroupOneAnswer frm
+                        = new FormHandWritingScoring_GroupOneAnswer(
+                            this.symbolCorrect, this.symbolPartial, this.symbolIncorrect, this.scoringType, ImageInfoCorrectAnswer, 0, new List<IList<Rect>> { new List<Rect> { this.partRects[index] } }, isVerticallyLong, targetImagePanel, data_scoringCriteria, new List<string> { this.questionName });
 
                     try
                     {
@@ -782,7 +773,7 @@ namespace DigiRakuUI
                                                                     this.partRects[index],
                                                                     horizontalResolution,
                                                                     verticalResolution,
-                                                                    SheetImageInfo.Type.Unknown,
+                                                                    SheetImageInfo.Type.Type1,
                                                                     questionName,
                                                                     targetImagePanel.ImageInfo.IsUsedMonoImage,
                                                                     targetImagePanel.ImageInfo.IsLight, 0,
@@ -812,10 +803,9 @@ namespace DigiRakuUI
                         {
                             case ScoringTypeEnum.judgeByUser://●型
                             case ScoringTypeEnum.PluralMarkMatchFull:
-                            case ScoringTypeEnum.judgeByUser:
                                 targetImagePanel.Score = DigitalScoringIF.CreateCellValueToScore(scoreStringDict[targetImagePanel], Allotment, symbolCorrect, symbolPartial, symbolIncorrect);
                                 break;
-                            case ScoringTypeEnum.judgeByUser:
+                            case ScoringTypeEnum.pointAddition:
                                 targetImagePanel.Score = DigiRakuIF.ScoringCriteriaIF.GetScoreFromScoreString(scoreStringDict[targetImagePanel], scoringCriteriaTable, Allotment, scoringType);
                                 break;
                         }

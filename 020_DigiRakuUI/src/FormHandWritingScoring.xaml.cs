@@ -12,19 +12,15 @@ using System.IO;
 using System.Windows.Ink;
 using System.Windows.Media;
 using DigitalScoring;
-using Definition.Enums;
+using static Definition.Enums;
 using DigiRakuIF;
 using Definition.QuestionSetting;
 using Definition;
 using System.Windows.Threading;
-using Core.CharacterRecognition;
+using static Core.CharacterRecognition;
 using System.IO.IsolatedStorage;
 using Definition.License;
-using CommonWpfUI.Settings;
 using CommonConfirmerIF;
-using CommonWpfUI.Settings.KeyBindingSettings;
-using CommonWpfUI.Settings.PrimitiveSettings;
-using CommonWpfUI.Settings.SettingFiles;
 using System.Speech.Recognition;
 using System.Windows.Forms;
 using System.Data;
@@ -110,7 +106,6 @@ namespace DigiRakuUI
                     case ScoringTypeEnum.PluralMarkChoice:
                     case ScoringTypeEnum.judgeByUser:
                     case ScoringTypeEnum.pointAddition:
-                    case ScoringTypeEnum.judgeByUser:
                   // Each score string is turned into a Decimal? using the current Allotment and
                   // the three mark symbols, so changing Allotment or the symbols changes every
                   // score the next time this is enumerated. The Select is lazy: nothing is
@@ -120,7 +115,7 @@ namespace DigiRakuUI
                             symbolPartial,
                             symbolIncorrect));
 
-                    case ScoringTypeEnum.judgeByUser_ABCScoring:
+                    case ScoringTypeEnum.pointDeduction:
                         // Criteria-based types look the string up in scoringCriteriaTable, so that
                         // table must be set for these types even though the constructor parameter
                         // defaults to null.
@@ -228,7 +223,6 @@ namespace DigiRakuUI
                     case ScoringTypeEnum.PluralMarkChoice:
                     case ScoringTypeEnum.judgeByUser:
                     case ScoringTypeEnum.pointAddition:
-                    case ScoringTypeEnum.judgeByUser:
                         return GroupScoresStr[groupListNowCnt].Select(str => DigitalScoringIF.CreateCellValueToScore(str, GroupAllotment[groupListNowCnt],
                             GroupSymbolCorrect[groupListNowCnt],
                             GroupSymbolPartial[groupListNowCnt],
@@ -703,7 +697,7 @@ namespace DigiRakuUI
             ScoringTagIF scoringTagIF,
             bool isDigiRakuQuestionnaire,
             DataTable scoringCriteriaTable = null,
-            CharacterRecognitionTypeEnum characterRecognitionType = CharacterRecognitionTypeEnum.Invalid)
+            CharacterRecognitionTypeEnum characterRecognitionType = CharacterRecognitionTypeEnum.None)
         {
             InitializeComponent();
             _allotment = 0.0m;

@@ -16,7 +16,7 @@ using System.ComponentModel;
 using System.Windows.Threading;
 using System.Windows.Controls;
 using Tategaki;
-using Definition.Enums;
+using static Definition.Enums;
 
 namespace DigiRakuUI
 {
@@ -422,7 +422,7 @@ namespace DigiRakuUI
 
         private void btnSettingSymbolAndScoreDrawing_Click(object sender, RoutedEventArgs e)
         {
-            FormSettingSymbolAndScoreDrawing formSettingSymbolAndScoreDrawinge = new FormSettingSymbolAndScoreDrawing();
+            WindowDrawSymbolSetting formSettingSymbolAndScoreDrawinge = new WindowDrawSymbolSetting();
             formSettingSymbolAndScoreDrawinge.Owner = this;
             bool? result = formSettingSymbolAndScoreDrawinge.ShowDialog();
             if (result != null && (bool)result)
@@ -635,7 +635,7 @@ namespace DigiRakuUI
                         string path22 = filePath.Replace(".isf", "_" + question_group + ".png");
                         using (Stream fs = new FileStream(path22, FileMode.Create))
                         {
-                            InkControler.SaveStrokeToStream(fs, strokeColl, (int)rect.Width, (int)rect.Height, 96d, 96d, InkControler.ImageFormatEnum.Png);
+                            InkControler.SaveStrokeToStream(fs, strokeColl, (int)rect.Width, (int)rect.Height, 96d, 96d, InkControler.ImageFormatEnum.png);
                         }
                     }
                     // The stamp image is always written, clipped to the same rectangle as the ink.

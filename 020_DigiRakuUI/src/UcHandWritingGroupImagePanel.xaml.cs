@@ -4,7 +4,6 @@ using System.Windows.Input;
 using CommonReaderUI;
 using DigiRakuCore;
 using DigiRakuUI.Properties;
-using static DigiRakuIF.DigiRakuProcessingModeChecker;
 
 namespace DigiRakuUI
 {

@@ -11,6 +11,7 @@ using System.Windows.Shapes;
 using System.IO;
 using System.Windows.Ink;
 using Definition;
+using QuestionSetting = Definition.QuestionSetting;
 using Core;
 using CommonConfirmerIF;
 using DigiRakuCore;
@@ -156,7 +157,6 @@ namespace DigiRakuUI {
                             switch (_scoringType)
                             {
                                 case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
-                                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                                     haitens = _haitensList[0];
                                     break;
                                 default:
@@ -182,7 +182,6 @@ namespace DigiRakuUI {
                                 else {
                                     switch (_scoringType)
                                     {
-                                        case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                                         case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                                             UcImagePanel imgPanel;
                                             createUcImagePanelGroup(out imgPanel, symbolAutoSize, _scoringType, rotateAngle, rotateTransform, null, this._parentWindow, w, mergeScorerInfo);
@@ -250,7 +249,6 @@ namespace DigiRakuUI {
             switch (_scoringType)
             {
                 case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                     if (_ucImagePanelList.Count > 0)
                     {
                         updateUcImagePanelScoreForAdministrator(sum, scoringResultList);
@@ -304,7 +302,6 @@ namespace DigiRakuUI {
             {
                 switch (_scoringType)
                 {
-                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                     case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                         ucScoringSymbol.lblHaiten.Visibility = System.Windows.Visibility.Hidden;
                         break;
@@ -448,7 +445,6 @@ namespace DigiRakuUI {
                         break;
                     // Essay types show the written text in the header and an image without a
                     // score. Symbol auto-size is forced off for this panel.
-                    case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                         this.groupBox.Header += "採点者：";
                         this.groupBox.Header += sun;
@@ -644,7 +640,7 @@ namespace DigiRakuUI {
                                 Core.InkControler.MoveStrokes(temp, rect.X * -1, rect.Y * -1);
                                 using (FileStream fs = new FileStream(filePath.Replace(".isf", "_" + safetyName + ".png"), FileMode.Create))
                                 {
-                                    Core.InkControler.SaveStrokeToStream(fs, temp, (int)rect.Width, (int)rect.Height, 96, 96, Core.InkControler.ImageFormatEnum.Png24);
+                                    Core.InkControler.SaveStrokeToStream(fs, temp, (int)rect.Width, (int)rect.Height, 96, 96, Core.InkControler.ImageFormatEnum.png);
                                 }
                                 if (Core.InkControler.createStroke)
                                 {
@@ -844,7 +840,6 @@ namespace DigiRakuUI {
             ucImagePanel.Allotment = mergeScorerInfo.Allotment;
             switch (scoringType) {
                 case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                     // For the FF3W3L types only the first scorer's panel shows the combined score.
                     // The other scorers show just their symbol, with the score hidden.
                     if (_mergeScorerInfoList.IndexOf(mergeScorerInfo) == 0) {
@@ -937,7 +932,7 @@ namespace DigiRakuUI {
                                 Core.InkControler.MoveStrokes(temp, rect.X * -1, rect.Y * -1);
                                 using (FileStream fs = new FileStream(filePath.Replace(".isf", "_" + safetyName + ".png"), FileMode.Create))
                                 {
-                                    Core.InkControler.SaveStrokeToStream(fs, temp, (int)rect.Width, (int)rect.Height, 96, 96, Core.InkControler.ImageFormatEnum.Png24);
+                                    Core.InkControler.SaveStrokeToStream(fs, temp, (int)rect.Width, (int)rect.Height, 96, 96, Core.InkControler.ImageFormatEnum.png);
                                 }
                                 if (Core.InkControler.createStroke)
                                 {
@@ -1375,7 +1370,6 @@ namespace DigiRakuUI {
 
             switch (_scoringType) {
                 case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                     List<string> targetValueList = new List<string>();
                     foreach(var item in scoringResultList) {
                         targetValueList.Add(item.Item1);
@@ -1452,7 +1446,6 @@ namespace DigiRakuUI {
 
             switch (_scoringType) {
                 case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
-                case QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal:
                     bool isScoring = true;
                     List<string> targetValueList = new List<string>();
                     foreach(MergeScorerInfo mergeScorerInfo in _mergeScorerInfoList) {
@@ -1505,9 +1498,9 @@ namespace DigiRakuUI {
                                 throw new ArgumentOutOfRangeException();
                             }
 
-                            decimal? score = DigitalScoring.DigitalScoringIF.CreateCellValueToScore(mergeScorerInfo.CellValue, mergeScorerInfo.Allotment, "○", "△", "×");
+                            decimal? scorerScore = DigitalScoring.DigitalScoringIF.CreateCellValueToScore(mergeScorerInfo.CellValue, mergeScorerInfo.Allotment, "○", "△", "×");
 
-                            scoringResultText += "[" + score.ToString() + "点]";
+                            scoringResultText += "[" + scorerScore.ToString() + "点]";
                         }
                     }
                     break;
