@@ -97,7 +97,7 @@ namespace MarkKun3
         {
             btnAccount.IsEnabled = false;
             bool isOriginalApplication = false;
-            if(mem_NumberType == MainModel.numberType.non)
+            if(mem_NumberType == MainModel.numberType.number)
             {
                 isOriginalApplication = true;
             }

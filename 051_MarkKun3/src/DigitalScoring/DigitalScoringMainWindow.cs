@@ -13,6 +13,7 @@ using Definition.License;
 using Definition;
 using DataFolderIF;
 using DigiRakuCore;
+using CommonConfirmerUI;
 
 namespace DigitalScoring
 {
