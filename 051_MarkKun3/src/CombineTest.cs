@@ -21,7 +21,7 @@ namespace MarkKun3 {
   /// Checks, exports and re-imports combined results; export turns symbol marks into points and
   /// import turns points back into marks.
   /// </summary>
-  internal class CombineTest {
+  public class CombineTest {
 
     /// <summary>
     /// 出力処理の数字エラーチェック
