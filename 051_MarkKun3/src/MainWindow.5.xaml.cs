@@ -350,7 +350,24 @@ namespace MarkKun3
             // 監視フォルダが無いときは、フォームが自分で知らせて閉じる
             if (formReading.WatchFolderPath)
             {
+                if (downloadDataEntity != null)
+                {
+                    // 読み取る提出物のコースと課題を選び、そのダウンロードを始める（読み取りはダウンロードの終わりを待つ）
+                    GCR_SelectClassWIndow selectClassWindow = new GCR_SelectClassWIndow(dataunitID, currentSaveDirPath, w.settingConnectionString, settingDbType, downloadDataEntity);
+                    selectClassWindow.Owner = w;
+                    if (selectClassWindow.ShowDialog() != true)
+                    {
+                        return;
+                    }
+                }
                 formReading.ShowDialog(new Wpf32Window(w));
+                // 同じ生徒の提出物から二枚以上のシートを読み取ったら、残すシートを選ぶ
+                if (downloadDataEntity != null && w.isExistDuplicationSutudentSubmissionID(dataunitID, out downloadDataEntity, w))
+                {
+                    GCR_CheckDuplicationWindow checkDuplicationWindow = new GCR_CheckDuplicationWindow(downloadDataEntity, dataunitID, w.dataunitEntity, w.settingConnectionString, currentSaveDirPath);
+                    checkDuplicationWindow.Owner = w;
+                    checkDuplicationWindow.ShowDialog();
+                }
             }
         }
 
