@@ -100,5 +100,28 @@ namespace MarkKun3.Tests
 			File.Delete(db);
 			Assert.Empty(failed);
 		}
+
+		[Fact]
+		public void Shipped_DataSet_schemas_hold_the_tables_and_columns_their_readers_use()
+		{
+			// The output settings: the same tables, columns and types as the pair the code writes itself.
+			var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			var own = new CommonConfirmerUI.subjectGroupMethodsUI(Path.Combine(dir, "o.xmsl"), Path.Combine(dir, "o.xssd"), 1).dataSet;
+			var shipped = new System.Data.DataSet();
+			shipped.ReadXmlSchema(Path.Combine(outDir, "Components", "outputSettingMrk.xssd"));
+			shipped.ReadXml(Path.Combine(outDir, "Components", "outputSettingMrk.xmsl"));
+			Directory.Delete(dir, true);
+			Func<System.Data.DataSet, string[]> shape = ds => ds.Tables.Cast<System.Data.DataTable>()
+				.SelectMany(t => t.Columns.Cast<System.Data.DataColumn>().Select(c => t.TableName + "." + c.ColumnName + ":" + c.DataType.Name)).ToArray();
+			Assert.Equal(shape(own), shape(shipped));
+			// The kana tables ReadSettingEntity reads by column name.
+			foreach (var kana in new[] { "AreaValueKana", "AreaValueKana2", "AreaValueKana3", "AreaValueKana4", "areaValueKanaDakuten" })
+			{
+				var t = new System.Data.DataTable();
+				t.ReadXml(Path.Combine(outDir, kana + ".xml"));
+				Assert.True(t.Columns.Contains("markValue") && t.Columns.Contains("kanaValue"), kana);
+			}
+		}
 	}
 }
