@@ -35,9 +35,10 @@ namespace MarkKun3 {
         ErrorJudgeType errorJudgeType = (ErrorJudgeType)errorRow["judgeType"];
         // errorCount is parsed from its string form, so a null or non-numeric value throws here.
         if(int.Parse(errorRow["errorCount"].ToString()) > 0) {
-          // Only grade and too-many/too-few number errors block output; other judge types are
-          // ignored even with a positive count.
-          if(errorJudgeType == ErrorJudgeType.notScoring || errorJudgeType == ErrorJudgeType.multiMarkError || errorJudgeType == ErrorJudgeType.noMarkError || errorJudgeType == ErrorJudgeType.notScoring) {
+          // Only grade/class/number errors (not in the roster, the same number twice) and
+          // too-many/too-few number marks block output; other judge types (unscored among them,
+          // which only asks for confirmation) are ignored even with a positive count.
+          if(errorJudgeType == ErrorJudgeType.nameListError || errorJudgeType == ErrorJudgeType.multiMarkError || errorJudgeType == ErrorJudgeType.noMarkError || errorJudgeType == ErrorJudgeType.duplicationError) {
             allErrorTypeName.AppendLine(errorRow["errorTypeName"].ToString());
           }
         }

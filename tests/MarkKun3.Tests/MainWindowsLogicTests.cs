@@ -82,10 +82,10 @@ namespace MarkKun3.Tests
 			Assert.False(ht.ContainsKey("PriderenSubjectPublisher"));
 		}
 
-		// Output of combined results is held back by mark-count and unscored errors only, and only
-		// while any are counted.
+		// Output of combined results is held back by counted number-field errors (mark count, roster,
+		// duplicate number) only; unscored cells do not hold it back but ask for confirmation.
 		[Fact]
-		public void CombinedOutputIsHeldBackOnlyByCountedMarkAndScoringErrors()
+		public void CombinedOutputIsHeldBackOnlyByCountedNumberErrors()
 		{
 			var errors = new DataTable();
 			errors.Columns.Add("judgeType", typeof(ErrorJudgeType));
@@ -94,11 +94,13 @@ namespace MarkKun3.Tests
 			errors.Rows.Add(ErrorJudgeType.multiMarkError, "複数マーク", 2);
 			errors.Rows.Add(ErrorJudgeType.noMarkError, "マークなし", 0);
 			errors.Rows.Add(ErrorJudgeType.duplicationError, "重複", 3);
+			errors.Rows.Add(ErrorJudgeType.nameListError, "名簿不一致", 1);
+			errors.Rows.Add(ErrorJudgeType.markRangeError, "範囲外", 1);
 			var check = new CombineTest();
 
-			Assert.Equal("複数マーク" + Environment.NewLine, check.Output_NumberErrorCheck(errors));
 			Assert.False(check.Output_UngradedErrorCheck(errors));
 			errors.Rows.Add(ErrorJudgeType.notScoring, "未採点", 1);
+			Assert.Equal("複数マーク" + Environment.NewLine + "重複" + Environment.NewLine + "名簿不一致" + Environment.NewLine, check.Output_NumberErrorCheck(errors));
 			Assert.True(check.Output_UngradedErrorCheck(errors));
 		}
 
