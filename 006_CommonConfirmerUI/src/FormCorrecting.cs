@@ -162,7 +162,7 @@ namespace CommonConfirmerUI
         /// <summary>
         /// 修正フォームでセルを修正し、OKならエラーを数え直して一覧を描き直す。
         /// </summary>
-        protected DialogResult ShowFormCorrectCellValue(int sheetOrderNumber, string columnName)
+        protected virtual DialogResult ShowFormCorrectCellValue(int sheetOrderNumber, string columnName)
         {
             using (var form = CreateFormCorrectCellValue(sheetOrderNumber, columnName))
             {
