@@ -148,7 +148,9 @@ namespace MarkKun3.Tests
             Label processed = (Label)form.Controls.Find("lblScanCount", true)[0];
             for (int i = 0; i < images.Length; i++)
             {
-                File.Copy(Path.Combine(f.dir, images[i]), Path.Combine(form.GetWatchFolderPath(), images[i]));
+                // Dropped whole (copied beside, then moved in), as a scanner's finished file appears.
+                File.Copy(Path.Combine(f.dir, images[i]), Path.Combine(f.dir, images[i] + ".part"));
+                File.Move(Path.Combine(f.dir, images[i] + ".part"), Path.Combine(form.GetWatchFolderPath(), images[i]));
                 var until = DateTime.Now.AddSeconds(60);
                 while (processed.Text != (i + 1).ToString() && DateTime.Now < until) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
             }
