@@ -10,8 +10,19 @@ namespace CommonSettingIF
     public class FormInformation : Form
     {
         public FormInformation()
+            : this("自動スキャン設定のご案内",
+                "ScanSnapでスキャンした画像を、このアプリケーションで自動的に読み取れるように設定できます。" + System.Environment.NewLine
+                + "自動スキャン設定に変更しますか？",
+                "設定する", "設定しない")
         {
-            this.Text = "自動スキャン設定のご案内";
+        }
+
+        /// <summary>
+        /// 案内文と OK / Cancel の二つのボタンを持つダイアログ（FormScanSnapHome も同じ形）。
+        /// </summary>
+        protected FormInformation(string title, string message, string okText, string cancelText)
+        {
+            this.Text = title;
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.StartPosition = FormStartPosition.CenterParent;
             this.MaximizeBox = false;
@@ -20,21 +31,20 @@ namespace CommonSettingIF
             this.ClientSize = new Size(420, 150);
 
             Label label = new Label();
-            label.Text = "ScanSnapでスキャンした画像を、このアプリケーションで自動的に読み取れるように設定できます。" + System.Environment.NewLine
-                + "自動スキャン設定に変更しますか？";
+            label.Text = message;
             label.Location = new Point(16, 16);
             label.Size = new Size(388, 80);
             this.Controls.Add(label);
 
             Button btnOK = new Button();
-            btnOK.Text = "設定する";
+            btnOK.Text = okText;
             btnOK.DialogResult = DialogResult.OK;
             btnOK.Location = new Point(216, 108);
             btnOK.Size = new Size(90, 28);
             this.Controls.Add(btnOK);
 
             Button btnCancel = new Button();
-            btnCancel.Text = "設定しない";
+            btnCancel.Text = cancelText;
             btnCancel.DialogResult = DialogResult.Cancel;
             btnCancel.Location = new Point(314, 108);
             btnCancel.Size = new Size(90, 28);
