@@ -95,6 +95,28 @@ namespace MarkKun3.Tests
             Assert.NotEqual("", QuestionSettingManager.GetAlert_AddCategory("難易度", e));
         }
 
+        // Partial points at or above full points: the save is refused in a message box naming the
+        // question (closed from a timer while the check waits on it).
+        [Fact]
+        public void PartialPointsAtOrAboveFullPoints_AreRefusedInAMessageBox()
+        {
+            var e = Setting(new object[] { "問1", "1", "5,5", "", T.judgeByUser_MatchPartial, "A" });
+            string shown = null;
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, a) =>
+            {
+                var box = System.Windows.Forms.Application.OpenForms.OfType<Core.Forms.MessageForm>().FirstOrDefault(f => f.Visible);
+                if (shown != null || box == null) return;
+                shown = box.Controls.OfType<System.Windows.Forms.TextBox>().Single().Text;
+                ((System.Windows.Forms.Button)box.AcceptButton).PerformClick();
+            };
+            timer.Start();
+            try { Assert.False(QuestionSettingManager.CheckRegisterableEntity(e.DisplayQuestionSettingDt, e)); }
+            finally { timer.Dispose(); }
+            Assert.StartsWith("部分点の配点が正解の配点以上", shown);
+            Assert.EndsWith("問1", shown);
+        }
+
         [Fact]
         public void CategoryItemsMoveOneStepThroughIF()
         {

@@ -58,7 +58,6 @@ namespace Core.Forms
 			int defaultIndex = defaultButton == MessageBoxDefaultButton.Button3 ? 2 : defaultButton == MessageBoxDefaultButton.Button2 ? 1 : 0;
 			if (defaultIndex >= buttonControls.Length) defaultIndex = 0;
 			this.AcceptButton = buttonControls[defaultIndex];
-			this.ActiveControl = buttonControls[defaultIndex];
 			// Closing the window answers Cancel or No when the box offers one, as MessageBox does.
 			foreach (Button button in buttonControls)
 			{
@@ -71,6 +70,7 @@ namespace Core.Forms
 			this.Controls.Add(iconBox);
 			this.Controls.Add(textBox);
 			this.Controls.Add(buttonPanel);
+			this.ActiveControl = buttonControls[defaultIndex];
 		}
 
 		/// <summary>
