@@ -664,6 +664,8 @@ namespace BeldeBex
                 {
                     List<string> names = this.categoryNameListSD[page.Key];
                     ucSheetPage sheetPage = this.mem_ucSheetPageList[page.Key - 1];
+                    this.printMarkCategoryDisplayNameList.AddRange(this.digiRakuFreeFormatIf.getFreeFormatCategoryDrArray(page.Key)
+                        .Where(r => Convert.ToInt64(r["markGroupType"]) != (long)MarkGroupType.freeField).Select(r => r["displayName"].ToString()));
                     for (int i = 0; i < page.Value.Count; i++)
                     {
                         var rectangle = page.Value[i].tmpRect;
@@ -673,7 +675,6 @@ namespace BeldeBex
                         this.digiRakuFreeFormatIf.addRow_QuestionDt(ref questionDt, idx, name,
                             sheetPage.PixToMmeterX(Canvas.GetLeft(rectangle)), sheetPage.PixToMmeterY(Canvas.GetTop(rectangle)),
                             sheetPage.PixToMmeterX(rectangle.Width), sheetPage.PixToMmeterY(rectangle.Height), page.Key, oldName);
-                        this.printMarkCategoryDisplayNameList.Add(name);
                         idx++;
                     }
                 }

@@ -76,19 +76,25 @@ namespace MarkKun3.Tests
 			}.Concat(new[] { "12, 12", "192, 12", "12, 282", "192, 282" }.Select((c, i) => $"INSERT INTO ImageAdjustPoint VALUES ({i + 1}, 1, {i + 1}, {c})")).ToArray());
 		}
 
-		// 041 through 037 as the free-format window saves: the new sheet file holds the base page
-		// and one free-description question, and is read back as a sheet through SheetInfoSchema.xsd.
+		// 041 through 037 as the free-format window saves: an area may not take the name of one of
+		// the base sheet's mark categories (the list the window builds from each page: every
+		// category but the free fields); the new sheet file holds the base page and one
+		// free-description question, and is read back as a sheet through SheetInfoSchema.xsd.
 		[Fact]
 		public void FreeFormatSheet_IsWrittenAndReadBackAsASheet()
 		{
 			BaseSheet(out string sheetInfo, out string scanned);
 			string customSheets = Path.Combine(dir, "CustomSetting", "sheet");
 			var ff = new DigiRakuFreeFormatIF.IF(sheetInfo, customSheets, new[] { "T1" }, BaseDAO.DBType.SQLite, scanned, 1, false);
+			List<string> marks = ff.getFreeFormatCategoryDrArray(1)
+				.Where(r => Convert.ToInt64(r["markGroupType"]) != (long)MarkGroupType.freeField).Select(r => r["displayName"].ToString()).ToList();
 			DataTable questions = ff.createQuestionSettingDt();
-			ff.addRow_QuestionDt(ref questions, 1, "問1", 30, 40, 50, 20, 1, "");
+			ff.addRow_QuestionDt(ref questions, 1, "番号", 30, 40, 50, 20, 1, "");
+			Assert.Contains("マークシートで使用されているため設定できません。\r\n番号", ff.checkOutputSetting("exam", marks, questions));
+			questions.Rows[0]["category_displayCategoryName"] = "問1";
 
-			Assert.Equal("", ff.checkOutputSetting("exam", new List<string>(), questions));
-			ff.OutputCustomFreeSheetInfo("exam", questions, new List<string>(), new List<long> { 0 });
+			Assert.Equal("", ff.checkOutputSetting("exam", marks, questions));
+			ff.OutputCustomFreeSheetInfo("exam", questions, marks, new List<long> { 0 });
 			Assert.Equal("T1_exam", ff.newSheetType());
 
 			SheetInfoEntity sheet = SheetInfoEntity.CreateSheetInfoEntity(sheetInfo, customSheets, new[] { "T1_exam" }, BaseDAO.DBType.SQLite);
