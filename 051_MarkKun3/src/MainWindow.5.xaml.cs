@@ -280,12 +280,12 @@ namespace MarkKun3
             switch (test.testType)
             {
                 case TestData.EnumTestType.att_year:
-                    return MainModel.GetNamelistbaseProperties_Year(w.dataunitEntity, test.id, test.id, w.markKunSettingFilePath, w.settingConnectionString, settingDbType);
+                    return MainModel.GetNamelistbaseProperties(w.dataunitEntity, test.id, test.id, w.markKunSettingFilePath, w.settingConnectionString, settingDbType);
                 case TestData.EnumTestType.att_subject:
-                    return MainModel.GetNamelistbaseProperties_Year(w.dataunitEntity, test.id, w.dataunitEntity.GetParentDataunitID(test.id), w.markKunSettingFilePath, w.settingConnectionString, settingDbType);
+                    return MainModel.GetNamelistbaseProperties(w.dataunitEntity, test.id, w.dataunitEntity.GetParentDataunitID(test.id), w.markKunSettingFilePath, w.settingConnectionString, settingDbType);
                 case TestData.EnumTestType.att_coursework:
                     long subjectID = w.dataunitEntity.GetParentDataunitID(test.id);
-                    return MainModel.GetNamelistbaseProperties_Year(w.dataunitEntity, test.id, w.dataunitEntity.GetParentDataunitID(subjectID), w.markKunSettingFilePath, w.settingConnectionString, settingDbType);
+                    return MainModel.GetNamelistbaseProperties(w.dataunitEntity, test.id, w.dataunitEntity.GetParentDataunitID(subjectID), w.markKunSettingFilePath, w.settingConnectionString, settingDbType);
                 default:
                     return MainModel.GetNamelistbaseProperties(w.dataunitEntity, test.id, test.id, w.markKunSettingFilePath, w.settingConnectionString, settingDbType);
             }

@@ -243,6 +243,25 @@ namespace MarkKun3.Tests
 			Assert.Equal("", NamelistBL.NamelistManager.GetOverwriteAlert_ImportFile(ImportRows("0002", "佐藤"), entity));
 		}
 
+		// Adding a student to an attendance subject's name list, with the properties the main
+		// window makes for it from the year's number settings: a number of other digits is refused,
+		// a right one is stored.
+		[Fact]
+		public void AttendanceSubjectNamelist_ChecksTheYearsNumberAndStoresTheStudent()
+		{
+			string conn = NewDb();
+			var entity = new DataunitEntity(conn, DBType.SQLite);
+			long year = AddUnit(ref entity, 0, DataunitType.type4, "2024年度", "numberType", "0", "number_digit", "4");
+			long subject = AddUnit(ref entity, year, DataunitType.type5, "国語");
+			DataTable properties = MarkKun3.MainModel.GetNamelistbaseProperties(entity, subject, year, Path.Combine(outDir, "Components", "MarkKunSetting.xml"), conn, DBType.SQLite);
+			var list = new NamelistEntity(conn, subject, properties, DBType.SQLite);
+
+			Assert.EndsWith("番号 : 桁数不一致", NamelistIF.NamelistManager.GetAlert_RegistExaminee(Examinee("001", "佐藤"), list));
+			Assert.Equal("", NamelistIF.NamelistManager.GetAlert_RegistExaminee(Examinee("0001", "佐藤"), list));
+			NamelistIF.NamelistManager.AddExaminee(Examinee("0001", "佐藤"), ref list);
+			Assert.Equal("佐藤", Assert.Single(new NamelistEntity(conn, subject, (DataTable)null, DBType.SQLite).DisplayNamelistDt.AsEnumerable())["氏名"]);
+		}
+
 		// ---- scanned data ----
 
 		// Removing a unit's scanned data deletes its pages and images with the rows that tie them to
