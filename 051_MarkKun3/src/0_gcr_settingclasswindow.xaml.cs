@@ -115,6 +115,10 @@ namespace MarkKun3
                     {
                         loadedWindow();
                     }
+                    else
+                    {
+                        Core.Forms.ErrorMessageWindow.Show(this, Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName"), "エラーが発生しました。" + Environment.NewLine + "Googleアカウントの権限を確認してください。", markSheetDownloader.Exception_StudentTask.ToString());
+                    }
                 }
             }
             catch (OperationCanceledException ex)

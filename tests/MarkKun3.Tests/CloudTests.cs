@@ -55,6 +55,19 @@ namespace MarkKun3.Tests
             }
         }
 
+        // A refused Classroom sign-in comes back as the Classroom windows take it: not completed,
+        // with the refusal kept for their error message. Not thrown: thrown, the class-setting
+        // window's account re-ask would ask again without end, and the other windows' would end
+        // the program.
+        [Fact]
+        public async Task ClassroomSignIn_Refused_EndsNotCompletedWithTheRefusal()
+        {
+            var downloader = new GoogleApiCore.MarkSheetDownloader_GGLCLSRM();
+            await downloader.DoAsync("Digiraku2", downloader, System.Threading.CancellationToken.None);
+            Assert.False(downloader.IsCompleted);
+            Assert.IsType<UnauthorizedAccessException>(downloader.Exception_StudentTask);
+        }
+
         // With no Graph service the sign-in is refused: the lists come back empty (outcomes null),
         // a missing photo is told apart from a refusal, uploads give null, and each error is logged.
         [Fact]
