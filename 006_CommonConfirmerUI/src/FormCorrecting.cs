@@ -37,7 +37,8 @@ namespace CommonConfirmerUI
         protected FormErrorCount formErrorCount;
 
         /// <summary>
-        /// 正答シートの読取後の確認修正（問題設定画面から）：データユニットの読取データを、正答（と配点）のシートとして表示する。
+        /// データユニットの読取データの確認修正。normal（データ確認・修正）は受験者のシートを、それ以外（問題設定画面の正答シートの読取後）は
+        /// 正答（と配点）のシートを表示する。
         /// </summary>
         public FormCorrecting(long dataunitID, string unitName, string connectionStringScannedData, string connectionStringSheetInfo,
             string connectionStringReadSetting, string customSheetDirectoryPath, string[] sheetTypes, string currentSaveDirectoryPath,
@@ -52,7 +53,9 @@ namespace CommonConfirmerUI
             {
                 var scannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connectionStringScannedData, dataunitID, scannedDataDBType);
                 var sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(connectionStringSheetInfo, customSheetDirectoryPath, sheetTypes, sheetInfoDBType);
-                commonConfirmerIF = new CommonConfirmerIF.ScoringConfirmerIF(currentSaveDirectoryPath, scannedDataEntity, sheetInfoEntity, sheetTypes, dataunitID, readSheetType);
+                commonConfirmerIF = readSheetType == readSheettype.normal
+                    ? new CommonConfirmerIF.CommonConfirmerIF(currentSaveDirectoryPath, scannedDataEntity, sheetInfoEntity, sheetTypes)
+                    : new CommonConfirmerIF.ScoringConfirmerIF(currentSaveDirectoryPath, scannedDataEntity, sheetInfoEntity, sheetTypes, dataunitID, readSheetType);
             }))
             {
                 r.ShowDialog();

@@ -134,12 +134,12 @@ namespace QuestionSettingIF
 
             // 選択したシート(データユニット)の名前を取得
             string unitName = (string)dataunitDs.Tables[DataunitEntity.GetTableName_KeyTable()].Rows[0][DataunitEntity.GetColumnName_keyTable_DataunitName()];
-            // One successful sheet is treated as a watch-folder read and more than one as a
-            // multi-read, which decides how the correction form opens the data.
+            // One sheet read is the answer sheet alone and more than one the answer and score
+            // sheets, which decides how the correction form opens the data.
             readSheettype type;
             if (totalCount == 1)
             {
-                type = readSheettype.normal;
+                type = readSheettype.AnswerSheet;
             }
             else
             {

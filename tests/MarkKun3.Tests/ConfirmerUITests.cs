@@ -147,6 +147,30 @@ namespace MarkKun3.Tests
             Assert.Equal("2", ScannedDataEntityUseDataUnit.CreateScannedDataEntity(Cs(scanned), 100, SQLite.SQLite).GetScannedDataCell(2, "番号")["cellValue"]);
         }
 
+        // The data check as the main window opens it (CorrectData: the test, its sheet type, the read
+        // sheet type normal) over the examinees' sheets, sheet 1 reading a double mark in Q2: the next
+        // error is that cell; the answer corrected there is saved on commit and the score follows it.
+        [Fact]
+        public void DataCheck_DoubleMarkCorrectedAtTheNextError_IsSavedAndScored()
+        {
+            Exec(scanned, "UPDATE ScannedDataCell SET cellValue = '3|4' WHERE imageFileOrderNumber = 1 AND groupID = 3");
+            Func<decimal> score = () => Convert.ToDecimal(ScoringResultIF.DisplayDtCreatorIF.CreateDisplayDt(100, 10, SheetInfoEntity.CreateSheetInfoEntity(Cs(sheetInfo), dir, new[] { "T1" }, SQLite.SQLite),
+                "T1", Cs(scanned), SQLite.SQLite, dir, Cs(scanned), SQLite.SQLite, Cs(scanned), SQLite.SQLite, "0|0|1", null).Select("氏名 = '山田'")[0]["得点"]);
+            Assert.Equal(5m, score());
+            using (var form = new FormCorrecting(100, "第1回", Cs(scanned), Cs(sheetInfo), "", dir, new[] { "T1" }, dir, readSheettype.normal, SQLite.SQLite, SQLite.SQLite))
+            {
+                form.Show();
+                var grid = Get<DataGridView>(form, "dgvScannedData");
+                Invoke(form, "btnNextError_Click", form, EventArgs.Empty);
+                Assert.Equal(Row(grid, 1).Cells["Q2"], grid.CurrentCell);
+
+                Correct(form, 1, "Q2", "3");
+                Invoke(form, "btnCommit_Click", form, EventArgs.Empty);
+            }
+            Assert.Equal("3", ScannedDataEntityUseDataUnit.CreateScannedDataEntity(Cs(scanned), 100, SQLite.SQLite).GetScannedDataCell(1, "Q2")["cellValue"]);
+            Assert.Equal(10m, score());
+        }
+
         // The scoring confirmer as the digital-scoring window opens it: the examinee is named from
         // the name list and scored; a blank answer typed in rescores the row, an answer emptied is
         // refused as a blank (no-mark) error and scores nothing, and the commit saves both.
