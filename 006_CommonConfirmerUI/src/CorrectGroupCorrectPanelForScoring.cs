@@ -166,7 +166,7 @@ currentSaveDirectoryPath, sheetSaveDirectoryPathCreator, hiddenExamineeDataStr, 
                 {
                     ucNameList = new UcNamelist(nameListTable, scannedDataEntity.GetConnectionString(), nameListTextBoxes, false);
                 }
-                else if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3"||
+                else if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3"|| ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "MarkKun3" ||
                     ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3Lite")
                 {
                     ucNameList = new UcNamelist(create_AttendanceStatusTable(nameListTable, sourceTable, scoringConfirmerIF), scannedDataEntity.GetConnectionString(), nameListTextBoxes);

@@ -45,9 +45,9 @@ namespace LicenseIF
                 BtnFreeVisiblity = Visibility.Collapsed;
             }
             else if (License.GetLicense().AppEdition == AppEdition.product &&
-                     Core.ConfigControler.GetAppConfigValue(
+                     (Core.ConfigControler.GetAppConfigValue(
                          "ApplicationDisplayName", "") ==
-                     "らく点マークくん3" &&
+                     "らく点マークくん3" || Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "MarkKun3") &&
                      License.GetLicense().User == User.main)
             {
                 BtnFreeVisiblity = Visibility.Visible;

@@ -212,6 +212,7 @@ namespace CustomSettingBL
                     {
                         case "MarkKun3":
                             judgeAppName = "らく点マークくん3";
+                            if (appName == "MarkKun3") judgeAppName = appName;
                             break;
                         case "MarkKun3Lite":
                             judgeAppName = "らく点マークくん3Lite";

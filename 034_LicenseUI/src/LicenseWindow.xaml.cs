@@ -96,7 +96,7 @@ namespace LicenseUI
                 }
 
                 //らく点マークくんの場合
-                else if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3")
+                else if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" || ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "MarkKun3")
                 {
                     // This product needs no further step, so a successful file registration alone
                     // counts as an update.

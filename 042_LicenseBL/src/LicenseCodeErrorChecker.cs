@@ -289,6 +289,7 @@ namespace LicenseBL
                 case "デジらく採点2 普通紙対応版":
                     return (code == Application.digiraku_PP);
                 case "らく点マークくん3":
+                case "MarkKun3":
                     return (code == Application.markkun3);
                 case "らく点マークくん3Lite":
                     return (code == Application.markkun3lite);

@@ -26,6 +26,7 @@ namespace DataFolderIF
             switch (applicationDisplayName)
             {
                 case "らく点マークくん3":
+                case "MarkKun3":
                     return new SelectDataFolderParentWindowModel(applicationDisplayName);
                 case "らく点マークくん3_出席管理":
                     return new SelectDataFolderParentWindowModel(applicationDisplayName);

@@ -608,7 +608,7 @@ namespace MarkKun3
             {
                 // For the free edition of a particular application display name, output is offered
                 // only when custom report files exist.
-                if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
+                if ((ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" || ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "MarkKun3") &&
                     License.GetLicense().AppEdition == AppEdition.free)
                 {
                     string dataunitName = dataunitEntity.GetDataunitTypeName(test.id);
@@ -759,7 +759,7 @@ namespace MarkKun3
             }
             if (markkunSetting.isVisibleBtnOutputE)
             {
-                if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
+                if ((ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" || ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "MarkKun3") &&
                     License.GetLicense().AppEdition == AppEdition.free)
                 {
                     string dataunitName = dataunitEntity.GetDataunitTypeName(exam.id);
@@ -918,7 +918,7 @@ namespace MarkKun3
 
             if (markKunSetting.isVisibleBtnOutputT)
             {
-                if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
+                if ((ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" || ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "MarkKun3") &&
                     License.GetLicense().AppEdition == AppEdition.free)
                 {
                     string dataunitName = dataunitEntity.GetDataunitTypeName(test.id);
@@ -1177,7 +1177,7 @@ namespace MarkKun3
             #endregion
 
             bool existReport = false;
-            if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
+            if ((ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" || ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "MarkKun3") &&
                 License.GetLicense().AppEdition == AppEdition.free)
             {
                 string dataunitName = dataunitEntity.GetDataunitTypeName(test.id);
@@ -1311,7 +1311,7 @@ namespace MarkKun3
             }
 
             bool existReport = false;
-            if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
+            if ((ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" || ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "MarkKun3") &&
                 License.GetLicense().AppEdition == AppEdition.free)
             {
                 string dataunitName = dataunitEntity.GetDataunitTypeName(test.id);
@@ -1408,7 +1408,7 @@ namespace MarkKun3
         public static bool checkFreeLicenceForMarkkun3(TestData test, string settingConnectionString, DataunitEntity dataunitEntity)
         {
             bool existReport = true;
-            if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
+            if ((ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" || ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "MarkKun3") &&
                 License.GetLicense().AppEdition == AppEdition.free)
             {
                 string dataunitName = dataunitEntity.GetDataunitTypeName(test.id);
@@ -2022,7 +2022,7 @@ namespace MarkKun3
             else
             {
                 //永久無料のアプケーションだった場合
-                if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3")
+                if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" || ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "MarkKun3")
                 {
                     return checkDataFolderOnStartup(owner);
                 }

@@ -590,7 +590,7 @@ namespace MarkKun3
 			if (MainModel.ShowLicense(this, System.IO.Path.Combine(rootSaveDirectoryPath, "SCANNEDDATABOOK.SSDATA")))
 			{
 				rootSaveDirectoryPath = ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", "");
-				if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3")
+				if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" || ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "MarkKun3")
 				{
 					if (Definition.License.License.GetLicense().CheckExistOption("出欠管理") || Definition.License.License.GetLicense().CheckExistOption("出欠管理無料"))
 					{

@@ -137,6 +137,7 @@ namespace MarkKun3
                 switch (appName)
                 {
                     case "らく点マークくん3":
+                    case "MarkKun3":
                         msg += "無料版として起動します。";
                         break;
                     case "らく点マークくん3Lite":
@@ -220,7 +221,7 @@ namespace MarkKun3
             // The display name picks one of three layouts. The full edition shows the attendance
             // layout only with either attendance option, and otherwise shows the test tree with
             // the attendance top folder hidden.
-            if (Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3")
+            if (Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" || Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "MarkKun3")
             {
                 if (Definition.License.License.GetLicense().CheckExistOption("出欠管理") || Definition.License.License.GetLicense().CheckExistOption("出欠管理無料"))//らく点マークくん3 の場合のみ、デジらく採点２のパージョンが、無料と出欠管理の場合。
                 {

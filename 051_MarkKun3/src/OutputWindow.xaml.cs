@@ -763,9 +763,9 @@ namespace MarkKun3
 			if(OutputFilesGetterIF.optionCecker(this.sheetInfoEntity,this.dataUnitEntity,this.testId))
             {
 				//ぎりぎり制限項目
-				if ((ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") != "らく点マークくん3") ||
+				if ((ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") != "らく点マークくん3" && ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") != "MarkKun3") ||
 					(
-						ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
+						(ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" || ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "MarkKun3") &&
 						Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.free
 					)
 				)
@@ -1083,9 +1083,9 @@ namespace MarkKun3
 			if (OutputFilesGetterIF.optionCecker(this.sheetInfoEntity, this.dataUnitEntity, this.testId))
 			{
 				//ぎりぎり制限項目
-				if ((ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") != "らく点マークくん3") ||
+				if ((ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") != "らく点マークくん3" && ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") != "MarkKun3") ||
 					(
-						ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" &&
+						(ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" || ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "MarkKun3") &&
 						Definition.License.License.GetLicense().AppEdition != Definition.License.Enums.AppEdition.free
 					)
 				)

@@ -476,7 +476,7 @@ namespace MarkKun3
                 bool isEnabledExternalIDRadioButton = true;
                 // For one specific app display name on the Start edition, the external-ID radio
                 // button is turned off. Every other app and edition keeps it on.
-                if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3"
+                if ((ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" || ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "MarkKun3")
                     && License.GetLicense().AppEdition == Definition.License.Enums.AppEdition.free)
                 {
                     isEnabledExternalIDRadioButton = false;
@@ -609,7 +609,7 @@ namespace MarkKun3
                 string saveDirectoryPath = DirectoryPathGetter.GetCurrentSaveDirectoryPath(dataunitID);
 
                 bool isPriderenCustomMade = true;
-                if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3"
+                if ((ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "らく点マークくん3" || ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "MarkKun3")
                     && License.GetLicense().AppEdition == Definition.License.Enums.AppEdition.free)
                 {
                     isPriderenCustomMade = false;

@@ -147,6 +147,14 @@ namespace MarkKun3.Tests
 			Assert.False(LicenseCodeErrorChecker.CheckRegistable(code));
 		}
 
+		// A code whose check digits pass is matched to the application of the display name: one
+		// made up for no edition is refused.
+		[Fact]
+		public void MadeUpLicenceCodeWithPassingCheckDigitsIsRefusedForTheApplication()
+		{
+			Assert.False(LicenseCodeErrorChecker.CheckRegistable("6666666666666"));
+		}
+
 		[Fact]
 		public void LicenceFileMissingGarbledOrWithAWrongSumIsRefused()
 		{

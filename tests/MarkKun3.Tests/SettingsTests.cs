@@ -195,7 +195,8 @@ namespace MarkKun3.Tests
 
 		// 027/045 as the program starts and the custom-setting window shows: settings left in the
 		// old place (the user setting folder) move under the save folder; a bundled file is not
-		// imported over settings already there; a package made for another application is refused.
+		// imported over settings already there; a package made for another application is refused,
+		// one made for this one (its id is the shipped display name) is not.
 		[Fact]
 		public void CustomSetting_IsFoundMovedAndCheckedBeforeImport()
 		{
@@ -228,6 +229,9 @@ namespace MarkKun3.Tests
 			info.WriteXml(Path.Combine(package, "CustomSettingInfo.sssetting"), XmlWriteMode.WriteSchema);
 			Assert.False(importer.JudgeAppAndVersion(package));
 			Assert.StartsWith("ファイルを開けません。", importer.errorStr);
+			info.Rows[0]["appName"] = "MarkKun3";
+			info.WriteXml(Path.Combine(package, "CustomSettingInfo.sssetting"), XmlWriteMode.WriteSchema);
+			Assert.True(importer.JudgeAppAndVersion(package));
 		}
 	}
 }
