@@ -532,23 +532,21 @@ namespace CommonSettingBL
         public void SetSensitivity(int value)
         {
             // 各閾値を調整する
-            double ovalCurrentMultiplier = Convert.ToDouble(ConfigControler.GetUserConfigValue("ThresholdOval", ConfigControler.GetAppConfigValue("ThresholdOval", "0.0")));
-            // Each threshold is read from user config first, then app config, and falls back to
-            // "0.0" when neither has the key.
-            double checkCurrentMultiplier = Convert.ToDouble(ConfigControler.GetUserConfigValue("ThresholdCheck", ConfigControler.GetAppConfigValue("ThresholdCheck", "0.0")));
-            double digitalCurrentMultiplier = Convert.ToDouble(ConfigControler.GetUserConfigValue("ThresholdDigital", ConfigControler.GetAppConfigValue("ThresholdDigital", "0.0")));
+            double ovalCurrentMultiplier = Convert.ToDouble(ConfigControler.GetAppConfigValue("ThresholdOval", "0.0"));
+            // Each threshold starts from the app config's value, "0.0" when it has no key, so the
+            // same sensitivity always gives the same thresholds.
+            double checkCurrentMultiplier = Convert.ToDouble(ConfigControler.GetAppConfigValue("ThresholdCheck", "0.0"));
+            double digitalCurrentMultiplier = Convert.ToDouble(ConfigControler.GetAppConfigValue("ThresholdDigital", "0.0"));
 
-            // The offset is added to the current stored threshold rather than to a fixed base, so
-            // calling this again with the same value moves the threshold again. For value 2, oval
-            // gains 12, check gains 24 and digital gains 12000. For -2 the same amounts are
-            // subtracted, and 0 leaves all three unchanged.
+            // For value 2, oval gains 12, check gains 24 and digital gains 12000. For -2 the same
+            // amounts are subtracted, and 0 leaves all three at the app config's values.
             ovalCurrentMultiplier += this.getCalibrationValueToMultiplier(tickValue_Oval, value);
             checkCurrentMultiplier += this.getCalibrationValueToMultiplier(tickValue_Check, value);
             digitalCurrentMultiplier += this.getCalibrationValueToMultiplier(tickValue_Digital, value);
 
-            // The thresholds are written to user config only, and the sensitivity value itself is
-            // not passed to the entity here. SaveSetting therefore does not cover these three
-            // keys.
+            // The thresholds are written to user config, which the reader reads; the sensitivity
+            // itself goes to the entity, which SaveSetting writes.
+            this.readSettingEntity.SetSensitivity(value);
             ConfigControler.SetUserConfigValue("ThresholdOval", ovalCurrentMultiplier.ToString());
             ConfigControler.SetUserConfigValue("ThresholdCheck", checkCurrentMultiplier.ToString());
             ConfigControler.SetUserConfigValue("ThresholdDigital", digitalCurrentMultiplier.ToString());

@@ -44,11 +44,16 @@ namespace CommonSettingUI
             this.chkMultiImage = new System.Windows.Forms.CheckBox();
             this.chkRotatesImage = new System.Windows.Forms.CheckBox();
             this.chkUsesImageAligner = new System.Windows.Forms.CheckBox();
+            this.chkReadPdfFile = new System.Windows.Forms.CheckBox();
+            this.chkReadZipFile = new System.Windows.Forms.CheckBox();
+            this.label2 = new System.Windows.Forms.Label();
+            this.trbSensitivity = new System.Windows.Forms.TrackBar();
             this.btnOK = new System.Windows.Forms.Button();
             this.btnCancel = new System.Windows.Forms.Button();
             this.grpReadMethod.SuspendLayout();
             this.grpScanSnap.SuspendLayout();
             this.grpReadError.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.trbSensitivity)).BeginInit();
             this.SuspendLayout();
             // 
             // grpReadMethod
@@ -223,22 +228,60 @@ namespace CommonSettingUI
             this.chkUsesImageAligner.Text = "画像の位置を補正する";
             this.chkUsesImageAligner.UseVisualStyleBackColor = true;
             // 
+            // chkReadPdfFile
+            // 
+            this.chkReadPdfFile.AutoSize = true;
+            this.chkReadPdfFile.Location = new System.Drawing.Point(24, 360);
+            this.chkReadPdfFile.Name = "chkReadPdfFile";
+            this.chkReadPdfFile.Size = new System.Drawing.Size(132, 16);
+            this.chkReadPdfFile.TabIndex = 6;
+            this.chkReadPdfFile.Text = "PDFファイルを読み取る";
+            this.chkReadPdfFile.UseVisualStyleBackColor = true;
+            // 
+            // chkReadZipFile
+            // 
+            this.chkReadZipFile.AutoSize = true;
+            this.chkReadZipFile.Location = new System.Drawing.Point(24, 382);
+            this.chkReadZipFile.Name = "chkReadZipFile";
+            this.chkReadZipFile.Size = new System.Drawing.Size(132, 16);
+            this.chkReadZipFile.TabIndex = 7;
+            this.chkReadZipFile.Text = "ZIPファイルを読み取る";
+            this.chkReadZipFile.UseVisualStyleBackColor = true;
+            // 
+            // label2
+            // 
+            this.label2.AutoSize = true;
+            this.label2.Location = new System.Drawing.Point(22, 414);
+            this.label2.Name = "label2";
+            this.label2.Size = new System.Drawing.Size(53, 12);
+            this.label2.TabIndex = 8;
+            this.label2.Text = "検知感度";
+            // 
+            // trbSensitivity
+            // 
+            this.trbSensitivity.Location = new System.Drawing.Point(90, 404);
+            this.trbSensitivity.Maximum = 5;
+            this.trbSensitivity.Minimum = -5;
+            this.trbSensitivity.Name = "trbSensitivity";
+            this.trbSensitivity.Size = new System.Drawing.Size(322, 45);
+            this.trbSensitivity.TabIndex = 9;
+            // 
             // btnOK
             // 
-            this.btnOK.Location = new System.Drawing.Point(256, 368);
+            this.btnOK.Location = new System.Drawing.Point(256, 458);
             this.btnOK.Name = "btnOK";
             this.btnOK.Size = new System.Drawing.Size(75, 23);
-            this.btnOK.TabIndex = 6;
+            this.btnOK.TabIndex = 10;
             this.btnOK.Text = "OK";
             this.btnOK.UseVisualStyleBackColor = true;
             this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
             // 
             // btnCancel
             // 
-            this.btnCancel.Location = new System.Drawing.Point(337, 368);
+            this.btnCancel.Location = new System.Drawing.Point(337, 458);
             this.btnCancel.Name = "btnCancel";
             this.btnCancel.Size = new System.Drawing.Size(75, 23);
-            this.btnCancel.TabIndex = 7;
+            this.btnCancel.TabIndex = 11;
             this.btnCancel.Text = "キャンセル";
             this.btnCancel.UseVisualStyleBackColor = true;
             this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
@@ -249,9 +292,13 @@ namespace CommonSettingUI
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.CancelButton = this.btnCancel;
-            this.ClientSize = new System.Drawing.Size(424, 403);
+            this.ClientSize = new System.Drawing.Size(424, 493);
             this.Controls.Add(this.btnCancel);
             this.Controls.Add(this.btnOK);
+            this.Controls.Add(this.trbSensitivity);
+            this.Controls.Add(this.label2);
+            this.Controls.Add(this.chkReadZipFile);
+            this.Controls.Add(this.chkReadPdfFile);
             this.Controls.Add(this.chkUsesImageAligner);
             this.Controls.Add(this.chkRotatesImage);
             this.Controls.Add(this.chkMultiImage);
@@ -272,6 +319,7 @@ namespace CommonSettingUI
             this.grpScanSnap.PerformLayout();
             this.grpReadError.ResumeLayout(false);
             this.grpReadError.PerformLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.trbSensitivity)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
 
@@ -295,6 +343,10 @@ namespace CommonSettingUI
         private System.Windows.Forms.CheckBox chkMultiImage;
         private System.Windows.Forms.CheckBox chkRotatesImage;
         private System.Windows.Forms.CheckBox chkUsesImageAligner;
+        private System.Windows.Forms.CheckBox chkReadPdfFile;
+        private System.Windows.Forms.CheckBox chkReadZipFile;
+        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.TrackBar trbSensitivity;
         private System.Windows.Forms.Button btnOK;
         private System.Windows.Forms.Button btnCancel;
     }

@@ -50,6 +50,11 @@ namespace CommonSettingUI
             chkRotatesImage.Checked = commonSettingIF.GetRotatesImage();
             chkUsesImageAligner.Checked = commonSettingIF.GetUsesImageAligner();
 
+            //読み取るファイル・検知感度
+            chkReadPdfFile.Checked = commonSettingIF.GetReadPdfFile();
+            chkReadZipFile.Checked = commonSettingIF.GetReadZipFile();
+            trbSensitivity.Value = commonSettingIF.GetSensitivity();
+
             grpReadMethod.Enabled = !isReading;
             SetScanSnapEnable();
         }
@@ -98,6 +103,9 @@ namespace CommonSettingUI
             commonSettingIF.SetReadTargetMode(chkMultiImage.Checked ? Enums.ReadImageMode.multiImage : Enums.ReadImageMode.singleImage);
             commonSettingIF.SetRotatesImage(chkRotatesImage.Checked);
             commonSettingIF.SetImageAligner(chkUsesImageAligner.Checked);
+            commonSettingIF.SetReadPdfFile(chkReadPdfFile.Checked);
+            commonSettingIF.SetReadZipFile(chkReadZipFile.Checked);
+            commonSettingIF.SetSensitivity(trbSensitivity.Value);
 
             // ScanSnap連携の準備（ScanSnap Homeの確認・登録）ができないときは保存されず、画面は閉じない。
             if (commonSettingIF.SaveSetting())

@@ -18,10 +18,20 @@ namespace MarkKun3.Tests
 	{
 		private static readonly string components = Path.Combine(Path.GetDirectoryName(typeof(CommonSettingUITests).Assembly.Location), "Components");
 		private readonly string dir = Path.Combine(Path.GetTempPath(), "settingui_" + Guid.NewGuid().ToString("N"));
+		private readonly bool hadUserConfig = File.Exists(ConfigControler.GetUserConfigFilePath());
 
-		public CommonSettingUITests() { Directory.CreateDirectory(dir); }
+		// The program makes the user settings file at its start (the read setting's thresholds go there).
+		public CommonSettingUITests()
+		{
+			Directory.CreateDirectory(dir);
+			ConfigControler.CreateUserConfigFile();
+		}
 
-		public void Dispose() { try { Directory.Delete(dir, true); } catch (IOException) { } }
+		public void Dispose()
+		{
+			if (!hadUserConfig) File.Delete(ConfigControler.GetUserConfigFilePath());
+			try { Directory.Delete(dir, true); } catch (IOException) { }
+		}
 
 		// A copy of a template the build ships, with the given rows in it.
 		private string Db(string template, params string[] sql)
@@ -106,6 +116,25 @@ namespace MarkKun3.Tests
 				Assert.NotEqual(DialogResult.OK, form.DialogResult);
 			}
 			Assert.False(new CommonSettingIF.CommonSettingIF(readSetting, BaseDAO.DBType.SQLite).GetConnectScanSnap());
+		}
+	
+		// The detection sensitivity set in the read-setting form: the form opens again with it, and the
+		// mark thresholds the reader uses follow it, the same when it is saved again unchanged.
+		[Fact]
+		public void ReadSetting_Sensitivity_ReadBack_ThresholdsFollowIt()
+		{
+			string readSetting = Db("READSETTING.SSDATA");
+			using (var form = new FormSetReadSetting(readSetting, BaseDAO.DBType.SQLite, false))
+			{
+				Get<TrackBar>(form, "trbSensitivity").Value = 2;
+				Assert.Null(Click(form, "btnOK_Click"));
+			}
+			using (var form = new FormSetReadSetting(readSetting, BaseDAO.DBType.SQLite, false))
+			{
+				Assert.Equal(2, Get<TrackBar>(form, "trbSensitivity").Value);
+				Assert.Null(Click(form, "btnOK_Click"));
+			}
+			Assert.Equal("12", ConfigControler.GetUserConfigValue("ThresholdOval"));
 		}
 	
 		// A conversion pattern made through the column-value convert window's own button: the

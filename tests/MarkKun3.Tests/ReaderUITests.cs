@@ -139,9 +139,11 @@ namespace MarkKun3.Tests
 
         /// <summary>
         /// Opens the reading window as the program does; the scanner then puts the images in the
-        /// watch folder one by one; once all are counted the window is stopped.
+        /// watch folder one by one (each of sheetsEach sheets); once all are counted the window is stopped.
         /// </summary>
-        static FormReading Read((string dir, string scanned, string readSetting, string sheetInfo) f, params string[] images)
+        static FormReading Read((string dir, string scanned, string readSetting, string sheetInfo) f, params string[] images) => Read(f, 1, images);
+
+        static FormReading Read((string dir, string scanned, string readSetting, string sheetInfo) f, int sheetsEach, params string[] images)
         {
             var form = new FormReading(f.scanned, f.readSetting, f.sheetInfo, Path.Combine(f.dir, "custom"), "T1", Path.Combine(f.dir, "save"), new SheetSaveDirectoryPathCreator());
             form.Show();
@@ -152,7 +154,7 @@ namespace MarkKun3.Tests
                 File.Copy(Path.Combine(f.dir, images[i]), Path.Combine(f.dir, images[i] + ".part"));
                 File.Move(Path.Combine(f.dir, images[i] + ".part"), Path.Combine(form.GetWatchFolderPath(), images[i]));
                 var until = DateTime.Now.AddSeconds(60);
-                while (processed.Text != (i + 1).ToString() && DateTime.Now < until) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+                while (processed.Text != ((i + 1) * sheetsEach).ToString() && DateTime.Now < until) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
             }
             ((Button)form.Controls.Find("btnStartStop", true)[0]).PerformClick();
             return form;
@@ -183,6 +185,45 @@ namespace MarkKun3.Tests
             Assert.Equal("2", scanned.GetScannedDataCell(1, "Q1")["cellValue"]);
             Assert.Equal("", scanned.GetScannedDataCell(1, "Q2")["cellValue"]);
             Assert.Equal("*", scanned.GetScannedDataCell(1, "Q3")["cellValue"]);
+            SQLiteConnection.ClearAllPools();
+            Directory.Delete(f.dir, true);
+        }
+
+        // PDF turned on in the read-setting window (Tools menu); a PDF of two scanned sheets, one
+        // a page, dropped in the watch folder is read as two sheets.
+        [Fact]
+        public void FormReading_ReadsThePagesOfAPdf_OncePdfIsTurnedOnInTheReadSetting()
+        {
+            var f = Folder();
+            // The program makes the user settings file at its start; the read setting writes to it.
+            bool hadUserConfig = File.Exists(Core.ConfigControler.GetUserConfigFilePath());
+            Core.ConfigControler.CreateUserConfigFile();
+            using (var setting = new CommonSettingUI.FormSetReadSetting(f.readSetting, Core.BaseDAO.DBType.SQLite, false))
+            {
+                setting.Show();
+                ((CheckBox)setting.Controls.Find("chkReadPdfFile", true)[0]).Checked = true;
+                ((Button)setting.Controls.Find("btnOK", true)[0]).PerformClick();
+            }
+            var page = new iTextSharp.text.Rectangle(60 / 25.4f * 72, 80 / 25.4f * 72);
+            var pdf = new iTextSharp.text.Document(page, 0, 0, 0, 0);
+            iTextSharp.text.pdf.PdfWriter.GetInstance(pdf, new FileStream(Path.Combine(f.dir, "sheets.pdf"), FileMode.Create));
+            pdf.Open();
+            for (int i = 0; i < 2; i++)
+            {
+                var image = iTextSharp.text.Image.GetInstance(File.ReadAllBytes(Path.Combine(f.dir, "sheet.jpg")));
+                image.ScaleAbsolute(page.Width, page.Height);
+                pdf.Add(image);
+            }
+            pdf.Close();
+
+            using (var form = Read(f, 2, "sheets.pdf"))
+            {
+                Assert.Equal("2", form.Controls.Find("lblNormalCount", true)[0].Text);
+                ((Button)form.Controls.Find("btnExit", true)[0]).PerformClick();
+            }
+            var scanned = ScannedDataEntity.CreateScannedDataEntity(f.scanned, Core.BaseDAO.DBType.SQLite);
+            Assert.Equal(new[] { "2", "2" }, new[] { 1, 2 }.Select(s => scanned.GetScannedDataCell(s, "Q1")["cellValue"]));
+            if (!hadUserConfig) File.Delete(Core.ConfigControler.GetUserConfigFilePath());
             SQLiteConnection.ClearAllPools();
             Directory.Delete(f.dir, true);
         }
