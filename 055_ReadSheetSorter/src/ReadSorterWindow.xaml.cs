@@ -199,12 +199,12 @@ namespace ReadSheetSorter
                 // Both TestSort objects are rebuilt from the database after the save, rather than
                 // being edited in memory, so source and destination show the moved rows. Exam
                 // tests are rebuilt from the sheet types of the current sheet type, the others
-                // from their own conversion settings and name.
+                // from their own conversion settings and subject mark.
                 srcSheetSort = new TestSort(srcTestID, this.dataunitEntity.ConnectionString, this.dataunitEntity, sheetTypeStr);
             }
             else
             {
-                srcSheetSort = new TestSort(srcTestID, this.dataunitEntity.ConnectionString, this.dataunitEntity, srcSheetSort.stringConvertSettingTable, srcSheetSort.testName);
+                srcSheetSort = new TestSort(srcTestID, this.dataunitEntity.ConnectionString, this.dataunitEntity, srcSheetSort.stringConvertSettingTable, srcSheetSort.subjectMark);
             }
             // The rebuilt entries replace the old ones at the same positions, which keeps the
             // combo box indexes and the panel order aligned with the list.
@@ -216,7 +216,7 @@ namespace ReadSheetSorter
             }
             else
             {
-                destSheetSort = new TestSort(destTestID, this.dataunitEntity.ConnectionString, this.dataunitEntity, destSheetSort.stringConvertSettingTable, destSheetSort.testName);
+                destSheetSort = new TestSort(destTestID, this.dataunitEntity.ConnectionString, this.dataunitEntity, destSheetSort.stringConvertSettingTable, destSheetSort.subjectMark);
             }
             this.readDataSorter.sheetSortDictionary[this.cmbSheetType.SelectedValue.ToString()][this.cmbDestData.SelectedIndex] = destSheetSort;
             this.srcDataList.DataContext = srcSheetSort.displayDt;

@@ -35,9 +35,9 @@ namespace ReadSheetSorter
         public long testID;
 
         /// <summary>
-        /// 画面に表示する名前
+        /// 画面に表示する名前（振り分け画面のコンボボックスが表示するのでプロパティ）
         /// </summary>
-        public string testName;
+        public string testName { get; set; }
 
         /// <summary>
         /// このデータユニットの科目（データユニットの「科目」オプション値）。振り分け先になったとき、用紙の科目欄にこの値が入る。
@@ -81,12 +81,12 @@ namespace ReadSheetSorter
         /// <summary>
         /// 科目のテスト：そのデータユニットの読み取り済み用紙を全て並べる。
         /// </summary>
-        public TestSort(long testID, string connectionString, DataunitEntity dataunitEntity, DataTable stringConvertSettingTable, string testName)
+        public TestSort(long testID, string connectionString, DataunitEntity dataunitEntity, DataTable stringConvertSettingTable, string subjectMark)
         {
             this.isExam = false;
             this.testID = testID;
-            this.testName = testName;
-            this.subjectMark = dataunitEntity.GetOptionValue(testID, COLUMNNAME_SUBJECT);
+            this.testName = dataunitEntity.GetDataunitName(testID);
+            this.subjectMark = subjectMark;
             this.scannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connectionString, testID, DBType.SQLite, true, false, false);
             this.stringConvertSettingTable = stringConvertSettingTable;
             this.displayDt = this.CreateDisplayDt(null);

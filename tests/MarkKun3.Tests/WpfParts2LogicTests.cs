@@ -12,9 +12,9 @@ using DBType = Core.BaseDAO.DBType;
 
 namespace MarkKun3.Tests
 {
-	// 055, the read-data sorter: exam 1 with subject tests 2 (科目 "1") and 3 (科目 "2"), sheet type T1,
-	// one page per unit (page ID = unit ID) with a key column 番号 and a 科目 column. The exam holds
-	// sheet 1 (0101, subject 1, image a.jpg with its threshold rows) and sheet 2 (0102, subject 9);
+	// 055, the read-data sorter: exam 1 with subject tests 2 (国語, 科目 "1") and 3 (数学, 科目 "2"), sheet
+	// type T1, one page per unit (page ID = unit ID) with a key column 番号 and a 科目 column. The exam
+	// holds sheet 1 (0101, subject 1, image a.jpg with its threshold rows) and sheet 2 (0102, subject 9);
 	// test 2 holds sheet 1 (0103, subject 1).
 	[Collection("RootSaveDirectoryPath")]
 	public class WpfParts2LogicTests : IDisposable
@@ -72,7 +72,7 @@ namespace MarkKun3.Tests
 		private static object[][] Rows(TestSort sort) => sort.displayDt.AsEnumerable().Select(r => r.ItemArray).ToArray();
 
 		// The sorter window's lists: per sheet type, the exam's sheets first, then each subject test's
-		// (named by its subject), each a row of the key item and subject with the sheet number last;
+		// (by its name), each a row of the key item and subject with the sheet number last;
 		// the exam's images are found under its save folder.
 		[Fact]
 		public void SorterListsTheExamAndEachSubjectTestWithTheirSheets()
@@ -82,7 +82,7 @@ namespace MarkKun3.Tests
 			Assert.Equal(new[] { "T1" }, sorter.sheetList);
 			Assert.Equal(0, sorter.GetSelectSheetTypeIndex());
 			List<TestSort> lists = sorter.sheetSortDictionary["T1"];
-			Assert.Equal(new[] { "期末", "1", "2" }, lists.Select(t => t.testName));
+			Assert.Equal(new[] { "期末", "国語", "数学" }, lists.Select(t => t.testName));
 			Assert.Equal(new[] { true, false, false }, lists.Select(t => t.isExam));
 			Assert.Equal(new[] { "", "1", "2" }, lists.Select(t => t.subjectMark));
 			Assert.Equal(new[] { "番号", "科目", "sheetOrderNumber" }, lists[0].displayDt.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
@@ -110,7 +110,7 @@ namespace MarkKun3.Tests
 			src.scannedDataEntity.UpdateDataBaseOfDataTable(optionTable);
 
 			Assert.Equal(new[] { new object[] { "0102", "9", 2L } }, Rows(new TestSort(1, conn, units, new[] { "T1" })));
-			Assert.Equal(new[] { new object[] { "0103", "1", 1L }, new object[] { "0101", "1", 2L } }, Rows(new TestSort(2, conn, units, dest.stringConvertSettingTable, dest.testName)));
+			Assert.Equal(new[] { new object[] { "0103", "1", 1L }, new object[] { "0101", "1", 2L } }, Rows(new TestSort(2, conn, units, dest.stringConvertSettingTable, dest.subjectMark)));
 			using (var c = new SQLiteConnection(conn))
 			{
 				c.Open();
