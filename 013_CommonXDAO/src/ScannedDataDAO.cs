@@ -1888,6 +1888,7 @@ namespace CommonXDAO {
 			foreach(DataRow row in optionTable.Rows) {
 				query += string.Format(baseQuery, row["attribute"], row["targetID"], row["optionName"], optionValue);
 			}
+			if(query == "") return;
 
 			this.ExecuteNonQuery(query);
 		}

@@ -15,7 +15,8 @@ namespace MarkKun3.Tests
 	// 055, the read-data sorter: exam 1 with subject tests 2 (国語, 科目 "1") and 3 (数学, 科目 "2"), sheet
 	// type T1, one page per unit (page ID = unit ID) with a key column 番号 and a 科目 column. The exam
 	// holds sheet 1 (0101, subject 1, image a.jpg with its threshold rows) and sheet 2 (0102, subject 9);
-	// test 2 holds sheet 1 (0103, subject 1).
+	// test 2 holds sheet 1 (0103, subject 1). Each sheet carries its subject as its identifier, which
+	// the automatic sort matches to a test's 科目.
 	[Collection("RootSaveDirectoryPath")]
 	public class WpfParts2LogicTests : IDisposable
 	{
@@ -37,7 +38,7 @@ namespace MarkKun3.Tests
 			var sql = new List<string> {
 				"INSERT INTO DATAUNIT VALUES (1, 0, '期末', 1, 0), (2, 1, '国語', 3, 0), (3, 1, '数学', 3, 0)",
 				"INSERT INTO DATAUNITOPTION (DATAUNITID, DATAUNITOPTIONNAME, DATAUNITOPTIONTYPE) VALUES (2, '科目', '1'), (2, 'sheetType', 'T1'), (3, '科目', '2'), (3, 'sheetType', 'T1')",
-				"INSERT INTO ImageFile VALUES (1, 1, 1, 1, 'a.jpg', 'a.jpg', 'P1', 0, 1, 0, 'True'), (2, 2, 1, 1, 'b.jpg', 'b.jpg', 'P1', 0, 1, 0, 'True'), (3, 1, 2, 1, 'c.jpg', 'c.jpg', 'P1', 0, 1, 0, 'True')",
+				"INSERT INTO ImageFile VALUES (1, 1, 1, 1, 'a.jpg', 'a.jpg', '1', 0, 1, 0, 'True'), (2, 2, 1, 1, 'b.jpg', 'b.jpg', '9', 0, 1, 0, 'True'), (3, 1, 2, 1, 'c.jpg', 'c.jpg', '1', 0, 1, 0, 'True')",
 				"INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES (32, 1, 'ParentDataUnitID', '1'), (32, 2, 'ParentDataUnitID', '1'), (32, 3, 'ParentDataUnitID', '2')",
 				// image 1's threshold row (100) with its mark-unit value (102), each with its unit
 				"INSERT INTO OptionValue VALUES (100, 32, 1, 'threshold', ''), (101, 256, 100, 'ParentDataUnitID', '1'), (102, 256, 100, '2', '0.5'), (103, 256, 102, 'ParentDataUnitID', '1')",
@@ -45,7 +46,7 @@ namespace MarkKun3.Tests
 			};
 			for (int p = 1; p <= 3; p++)
 			{
-				sql.Add($"INSERT INTO ScannedDataPage VALUES ({p}, 1, 'T1', 'P1', 1, 1, 210, 297, 0)");
+				sql.Add($"INSERT INTO ScannedDataPage VALUES ({p}, 1, 'T1', '1', 1, 1, 210, 297, 0)");
 				sql.Add($"INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES (16, {p}, 'ParentDataUnitID', '{p}')");
 				sql.Add($"INSERT INTO Groups (groupID, scannedDataPageID, sheetID, displayName, markGroupType, readType, correctType, orderNumber, isKey) VALUES ({p}1, {p}, 1, '番号', 1, 0, 0, 1, 'True'), ({p}2, {p}, 1, '科目', 1, 0, 0, 2, 'False')");
 				sql.Add($"INSERT INTO MarkCategory (markCategoryID, groupID, sheetPageID, markCategoryName, displayName, readType, orderNumber, correctType, markGroupType) VALUES ({p}1, {p}1, 1, '番号', '番号', 0, 1, 0, 1), ({p}2, {p}2, 1, '科目', '科目', 0, 2, 0, 1)");
@@ -119,6 +120,24 @@ namespace MarkKun3.Tests
 			}
 			Assert.True(File.Exists(Path.Combine(ImageDir(2), "a.jpg")));
 			Assert.False(File.Exists(Path.Combine(ImageDir(1), "a.jpg")));
+		}
+
+		// The automatic sort as the main window runs it after reading: the exam's sheet of subject 1
+		// goes to 国語 with its image, the sheet of no test's subject stays with the exam, and the sort
+		// window's lists open on them.
+		[Fact]
+		public void AutomaticSort_SendsTheSheetToTheTestOfItsSubject_TheSortWindowOpensOnIt()
+		{
+			var units = new DataunitEntity(conn, DBType.SQLite);
+			string sheetInfo = Path.Combine(dir, "SHEETINFO.SSDATA");
+			File.Copy(Path.Combine(Path.GetDirectoryName(typeof(WpfParts2LogicTests).Assembly.Location), "Components", "SHEETINFO.SSDATA"), sheetInfo);
+			new ReadDataSorter().StartSortReadSheet_NotCopy(1, units, conn, "Data Source=" + sheetInfo, Path.Combine(dir, "custom"), "");
+
+			List<TestSort> lists = new ReadDataSorter().GetReadSheetSorter(1, units, conn).sheetSortDictionary["T1"];
+			Assert.Equal(new[] { new object[] { "0102", "9", 2L } }, Rows(lists[0]));
+			Assert.Equal(new[] { new object[] { "0103", "1", 1L }, new object[] { "0101", "1", 2L } }, Rows(lists[1]));
+			Assert.Empty(Rows(lists[2]));
+			Assert.True(File.Exists(Path.Combine(ImageDir(2), "a.jpg")));
 		}
 	}
 }
