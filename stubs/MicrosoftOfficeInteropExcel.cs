@@ -2,9 +2,11 @@
 // interfaces of the Excel host program). Excel is not installed here and no registry serves these
 // interop types, so this file only declares the interfaces, members and enum names that
 // Core.ExcelDealer calls, written from those callers. The program obtains an Excel.Application
-// only through COM activation (Activator.CreateInstance of Excel's class id); without Excel that
-// activation fails and ExcelDealer reports that no Excel process can be started
-// (StartableExcelProcess is false). Members typed object in the automation interface are declared
+// only through COM activation (Activator.CreateInstance of Excel's class id). On Windows without
+// Excel that activation throws and ExcelDealer reports that no Excel process can be started
+// (StartableExcelProcess is false); under Mono it aborts the process (a native abort in Mono's COM
+// activation, not an exception), so nothing that makes an ExcelDealer runs here (README names the
+// reports that need Excel automation). Members typed object in the automation interface are declared
 // dynamic, as the callers use them (the way embedded interop types present them).
 // Enum members carry no vendor numbers: nothing here talks to a real Excel.
 using System.Collections;

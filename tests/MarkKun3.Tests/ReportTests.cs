@@ -29,34 +29,45 @@ namespace MarkKun3.Tests
         }
         public void Dispose() => ConfigControler.SetUserConfigValue("RootSaveDirectoryPath", oldRoot);
 
-        // A report as the output window makes one: its definition folder (argument.xml naming the
-        // built-in creator, the settings naming the method and template), the chosen examinees and
-        // options two folders above the custom sheet folder, then CreateReportIF.CreateReport.
-        string MakeReport(string method, string template, Action<string> makeTemplate = null)
+        // The standard reports as the output window lists and makes them: the shipped settings
+        // of the test's data unit type (OutputFilesGetterIF.GetFiles_Standard), the chosen
+        // examinees and options two folders above the custom sheet folder, then each zip
+        // unpacked to its temp folder with the window's password and made through
+        // CreateReportIF.CreateReport into one output folder. Returns the reports' labels.
+        string[] MakeShippedReports(string output)
         {
-            string dir = Path.Combine(f.Dir, method), output = Path.Combine(dir, "out");
-            Directory.CreateDirectory(output);
-            File.WriteAllText(Path.Combine(dir, "argument.xml"), "<NewDataSet><outPutFileTypes><outPutFileType>useOutPutCs</outPutFileType></outPutFileTypes></NewDataSet>");
-            File.WriteAllText(Path.Combine(dir, "試験帳票テンプレート.xml"), $"<Setting><Header><TemplateFileName>{template}</TemplateFileName><OutputFileMethod>{method}</OutputFileMethod></Header></Setting>");
-            makeTemplate?.Invoke(Path.Combine(dir, template));
-
+            var units = new DataunitEntity(f.Scanned, BaseDAO.DBType.SQLite);
+            string type = units.GetDataunitTypeName(ScoredTestFixture.TestID);
             var names = new NamelistEntity(f.Scanned, ScoredTestFixture.TestID, (DataTable)null, BaseDAO.DBType.SQLite).DisplayNamelistDt.Copy();
             names.Columns.Add("checkCol");
             foreach (DataRow r in names.Rows) r["checkCol"] = true;
             names.WriteXml(Path.Combine(f.Dir, "outPutsetting.xml"), XmlWriteMode.WriteSchema, true);
             var choice = new DataSet();
-            foreach (var t in new[] { "choiceOutPut", "choiceGraphOutPut", "choicePrintOutPut" }) { var dt = choice.Tables.Add(t); dt.Columns.Add("checkCol"); dt.Columns.Add("itemName"); }
-            foreach (var item in new[] { "平均点", "受験者数", "最高点", "最低点" }) choice.Tables["choiceOutPut"].Rows.Add("True", item);
-            choice.Tables["choiceGraphOutPut"].Rows.Add("False", "グラフ出力");
-            choice.Tables["choicePrintOutPut"].Rows.Add("True", "印刷");
+            var items = new Dictionary<string, string[]> {
+                { "choiceOutPut", new[] { "平均点", "受験者数", "最高点", "最低点" } }, { "choiceGraphOutPut", new[] { "グラフ出力" } }, { "choicePrintOutPut", new[] { "印刷" } },
+                { "choiceCategoryOutPut", new[] { "分類項目別得点" } }, { "ScoringResultBinarization", new[] { "濃度調整画像の設定を適用する" } },
+                { "choiceTotalScoringFrameOutPut", new[] { "合計得点の得点枠を出力する" } }, { "choiceCategoryScoringFrameOutPut", new[] { "分類項目別の得点枠を出力する" } } };
+            foreach (var t in items)
+            {
+                var dt = choice.Tables.Add(t.Key); dt.Columns.Add("checkCol"); dt.Columns.Add("itemName");
+                foreach (string item in t.Value) dt.Rows.Add(t.Key != "choiceGraphOutPut", item);
+            }
             string choiceXml = Path.Combine(f.Dir, "choiceOutPutsetting.xml");
             choice.WriteXml(choiceXml);
 
-            var units = new DataunitEntity(f.Scanned, BaseDAO.DBType.SQLite);
-            Assert.True(ReportCreatorIF.CreateReportIF.CreateReport(f.Scanned, ScoredTestFixture.TestID, f.Sheet, units, BaseDAO.DBType.SQLite,
-                new Dictionary<long, string> { { ScoredTestFixture.TestID, f.Dir } }, ScoredTestFixture.TestID, "", dir, f.SheetInfo, BaseDAO.DBType.SQLite,
-                Path.Combine(f.Dir, "CustomSetting", "sheet"), choiceXml, "app", null, null, null, new System.Drawing.Point(0, 0), null, false, output));
-            return output;
+            Directory.CreateDirectory(output);
+            var labels = new List<string>();
+            foreach (string zip in ReportCreatorIF.OutputFilesGetterIF.GetFiles_Standard(type))
+            {
+                string name = Path.GetFileNameWithoutExtension(zip), temp = ReportCreatorIF.CreateReportIF.CreateZipTempDirectory(name.Replace("・", ""));
+                labels.Add(Regex.Replace(name, @"^r\d{2}" + type + "_", ""));
+                ZipFileManager.ZipFileManager.OpenZip(zip, temp, "Mrk3");
+                Assert.True(ReportCreatorIF.CreateReportIF.CreateReport(f.Scanned, ScoredTestFixture.TestID, f.Sheet, units, BaseDAO.DBType.SQLite,
+                    new Dictionary<long, string> { { ScoredTestFixture.TestID, f.Dir } }, ScoredTestFixture.TestID, Path.Combine(temp, name + ".xml"), temp, f.SheetInfo, BaseDAO.DBType.SQLite,
+                    Path.Combine(f.Dir, "CustomSetting", "sheet"), choiceXml, "app", null, null, null, new System.Drawing.Point(0, 0), null, false, output), labels.Last());
+                Directory.Delete(temp, true);
+            }
+            return labels.ToArray();
         }
 
         // The text shown on a page (its content and the forms it draws): the glyph codes of the
@@ -112,35 +123,67 @@ namespace MarkKun3.Tests
             symlink(font, name);
         }
 
-        // 056 through CreateReportIF as the output window calls it, on a scored test of three
-        // students (10, 5 and 0 points of 10): the results list (xlsx) holds the summary and each
-        // student's score, rate, rank and standard score; the individual report (PDF) has a page a
-        // student with the name, full marks and score, and the test's average, count, top and bottom.
-        [Fact]
-        public void ResultsListAndIndividualReportOfAScoredTest()
+        // The values in a range of a written workbook's sheet, row by row, numbers to one decimal,
+        // empty cells left out.
+        static string Cells(string file, string sheet, string range)
         {
-            string list = MakeReport("createResultsList_Test", "list.xlsx", path =>
+            using (var p = new OfficeOpenXml.ExcelPackage(new FileInfo(file)))
             {
-                using (var p = new OfficeOpenXml.ExcelPackage())
-                {
-                    p.Workbook.Worksheets.Add("全体"); p.Workbook.Worksheets.Add("tmp");
-                    p.SaveAs(new FileInfo(path));
-                }
-            });
-            using (var p = new OfficeOpenXml.ExcelPackage(new FileInfo(Path.Combine(list, "小テスト_成績一覧表.xlsx"))))
-            {
-                var ws = p.Workbook.Worksheets["全体"];
-                string Row(int r, params int[] cols) => string.Join(" ", cols.Select(c => Convert.ToString(ws.Cells[r, c].Value is double d ? Math.Round(d, 1) : ws.Cells[r, c].Value)));
-                Assert.Equal("全体 3 5 0.5 10 0", Row(8, 1, 2, 3, 4, 6, 7));
-                Assert.Equal(new[] { "1 生徒1 10 1 1 62.2", "2 生徒2 5 0.5 2 50", "3 生徒3 0 0 3 37.8" }, new[] { 12, 13, 14 }.Select(r => Row(r, 1, 2, 4, 5, 6, 7)));
+                var ws = p.Workbook.Worksheets[sheet];
+                var a = new OfficeOpenXml.ExcelAddress(range);
+                var values = from r in Enumerable.Range(a.Start.Row, a.Rows)
+                             from c in Enumerable.Range(a.Start.Column, a.Columns)
+                             let v = ws.Cells[r, c].Value
+                             select Convert.ToString(v is double d ? Math.Round(d, 1) : v);
+                return string.Join(" ", values.Where(v => v != ""));
             }
+        }
 
+        // 056 as the output window lists and makes the standard reports of a scored test of three
+        // students (10, 5 and 0 points of 10: 問1 right for the first two, 問2 right for the
+        // first and left blank by the third), each from its shipped setting. The workbooks hold
+        // the counts, averages, rates, ranks, bands and marks of those scores and list nobody
+        // as absent; the individual report (PDF) has a page a student with the name, full marks
+        // and score, and the test's average, count, top and bottom; the scoring-result PDF has a
+        // page a student, marked by the student's number and name.
+        [Fact]
+        public void ShippedReportsOfAScoredTest()
+        {
             WindowsFont();
-            string person = MakeReport("createPersonalReport_Test", "IsNotExists");
-            var reader = new PdfReader(Path.Combine(person, "小テスト_個人成績表.pdf"));
+            // The students' sheet images (ImageFile 1.jpg … 3.jpg) the scoring-result PDF shows: PNG
+            // data under those names, as libgdiplus writes JPEGs without the resolution the PDF reads.
+            string images = Path.Combine(f.Dir, ConfigControler.GetAppConfigValue("CurrentSaveDirectoryName", ""), ScoredTestFixture.TestID.ToString(), "Image");
+            Directory.CreateDirectory(images);
+            for (int s = 1; s <= 3; s++)
+                using (var sheet = new System.Drawing.Bitmap(210, 297))
+                {
+                    sheet.SetResolution(100, 100);
+                    sheet.Save(Path.Combine(images, s + ".jpg"), System.Drawing.Imaging.ImageFormat.Png);
+                }
+            string output = Path.Combine(f.Dir, "out");
+            Assert.Equal(new[] { "個人成績表", "成績一覧表", "成績概要", "得点度数分布表", "問題別正答率・識別指数表", "問題別選択肢別解答率表", "正誤表・SP表", "未受験者一覧", "採点結果PDF" },
+                MakeShippedReports(output));
+
+            string Book(string report) => Path.Combine(output, "小テスト_" + report + ".xlsx");
+            Assert.Equal("全体 3 5 0.5 4.1 10 0", Cells(Book("成績一覧表"), "全体", "A8:G8"));
+            Assert.Equal("1 生徒1 10 1 1 62.2 2 生徒2 5 0.5 2 50 3 生徒3 0 0 3 37.8", Cells(Book("成績一覧表"), "全体", "A12:G14"));
+            Assert.Equal("全体 3 5 0.5 4.1 10 0", Cells(Book("成績概要"), "成績概要", "B8:H8"));
+            Assert.Equal("3 5 10 0 4.1", Cells(Book("得点度数分布表"), "全体", "C4:G4"));
+            Assert.Equal("5～ 2 0～ 1", Cells(Book("得点度数分布表"), "全体", "A9:B10"));
+            Assert.Equal("問1 完全一致 2 66.7 1 33.3 0 0 1 問2 完全一致 1 33.3 1 33.3 1 33.3 1", Cells(Book("問題別正答率・識別指数表"), "全体", "A8:K9"));
+            Assert.Equal("人数 2 2 1 0 0", Cells(Book("問題別選択肢別解答率表"), "全体", "C6:Q6"));
+            Assert.Equal("人数 1 1 1 1 0", Cells(Book("問題別選択肢別解答率表"), "全体", "C9:Q9"));
+            Assert.Equal("1 生徒1 10 1 ○ ○ 2 生徒2 5 2 ○ × 3 生徒3 0 3 × × 正解者数 2 1", Cells(Book("正誤表(SP表)"), "正誤表（全体）", "A6:F9"));
+            Assert.Equal("小テスト", Cells(Book("未受験者一覧"), "全体", "A1:C9").Split(' ')[0]);
+            Assert.Equal("", Cells(Book("未受験者一覧"), "全体", "A4:C9"));
+
+            var reader = new PdfReader(Path.Combine(output, "小テスト_個人成績表.pdf"));
             Assert.Equal(3, reader.NumberOfPages);
             foreach (var (page, score) in new[] { (1, 10), (2, 5), (3, 0) })
                 Assert.Equal($"2024年4月1日{page}番 氏名 : 生徒{page}科目名満点得点小テスト10{score}平均点受験者数最高点最低点5.03100", PageText(reader, page));
+            var scoring = new PdfReader(Path.Combine(output, "小テスト_採点結果.pdf"));
+            Assert.Equal(3, scoring.NumberOfPages);
+            Assert.Equal(new[] { "1 生徒1", "2 生徒2", "3 生徒3" }, SimpleBookmark.GetBookmark(scoring).Select(b => b["Title"]));
         }
 
         static readonly string Exists = ResultDatasetCreator.GetColumnName_ExistsExamineeData();

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Xml.Linq;
 using Microsoft.Data.Sqlite;
 
 // Usage: MakeTemplates <schema.sql> <output.SSDATA> [<schema.sql> <output.SSDATA> ...]
@@ -11,10 +13,20 @@ using Microsoft.Data.Sqlite;
 // Writes the DataSet XML schema of the schema's tables: one DataTable per table, columns typed
 // from the declared SQLite types as System.Data.SQLite reads them, the declared primary keys
 // (except on the tables named after --no-key).
+//    or: MakeTemplates --reports <settings folder> <output folder>
+// Packs each report setting folder (r??<data unit type name>_<report>) of the settings folder into
+// <output folder>/<folder name>.zip: its files, and the template workbook its 試験帳票テンプレート.xml
+// names (TemplateFileName), zipped from the folder of that name under <settings folder>/Templates,
+// which holds the workbook's parts as they stand in the .xlsx.
 internal static class Program
 {
 	private static int Main(string[] args)
 	{
+		if (args.Length == 3 && args[0] == "--reports")
+		{
+			PackReportSettings(args[1], args[2]);
+			return 0;
+		}
 		if (args.Length > 0 && args[0] == "--xsd")
 		{
 			if (args.Length != 3 && !(args.Length == 5 && args[3] == "--no-key"))
@@ -108,6 +120,41 @@ internal static class Program
 		Directory.CreateDirectory(dir);
 		ds.WriteXmlSchema(outputPath);
 		Console.WriteLine("MakeTemplates: " + schemaPath + " -> " + outputPath);
+	}
+
+	private static void PackReportSettings(string settingsDir, string outputDir)
+	{
+		Directory.CreateDirectory(outputDir);
+		foreach (string dir in Directory.GetDirectories(settingsDir, "r*"))
+		{
+			string zipPath = Path.Combine(outputDir, Path.GetFileName(dir) + ".zip");
+			File.Delete(zipPath);
+			using (ZipArchive zip = ZipFile.Open(zipPath, ZipArchiveMode.Create))
+			{
+				foreach (string file in Directory.GetFiles(dir))
+				{
+					zip.CreateEntryFromFile(file, Path.GetFileName(file));
+				}
+				string template = XDocument.Load(Path.Combine(dir, "試験帳票テンプレート.xml")).Descendants("TemplateFileName").Single().Value;
+				string parts = Path.Combine(settingsDir, "Templates", template);
+				if (Directory.Exists(parts))
+				{
+					var xlsx = new MemoryStream();
+					using (var book = new ZipArchive(xlsx, ZipArchiveMode.Create, true))
+					{
+						foreach (string part in Directory.GetFiles(parts, "*", SearchOption.AllDirectories))
+						{
+							book.CreateEntryFromFile(part, Path.GetRelativePath(parts, part).Replace('\\', '/'));
+						}
+					}
+					using (Stream entry = zip.CreateEntry(template).Open())
+					{
+						xlsx.WriteTo(entry);
+					}
+				}
+			}
+			Console.WriteLine("MakeTemplates: " + dir + " -> " + zipPath);
+		}
 	}
 
 	// The type System.Data.SQLite gives a column of this declared type (SQLite's affinity rules).
