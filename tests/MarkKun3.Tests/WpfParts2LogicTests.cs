@@ -14,9 +14,10 @@ namespace MarkKun3.Tests
 {
 	// 055, the read-data sorter: exam 1 with subject tests 2 (国語, 科目 "1") and 3 (数学, 科目 "2"), sheet
 	// type T1, one page per unit (page ID = unit ID) with a key column 番号 and a 科目 column. The exam
-	// holds sheet 1 (0101, subject 1, image a.jpg with its threshold rows) and sheet 2 (0102, subject 9);
-	// test 2 holds sheet 1 (0103, subject 1). Each sheet carries its subject as its identifier, which
-	// the automatic sort matches to a test's 科目.
+	// holds sheet 1 (0101, subject 1, image a.jpg with its threshold rows and a mark unit's value with
+	// its option) and sheet 2 (0102, subject 9); test 2 holds sheet 1 (0103, subject 1). Each sheet
+	// carries its subject as its identifier, which the automatic sort matches to a test's 科目. The
+	// exam's page has the duplicate-number check on its key's correct group.
 	[Collection("RootSaveDirectoryPath")]
 	public class WpfParts2LogicTests : IDisposable
 	{
@@ -42,13 +43,18 @@ namespace MarkKun3.Tests
 				"INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES (32, 1, 'ParentDataUnitID', '1'), (32, 2, 'ParentDataUnitID', '1'), (32, 3, 'ParentDataUnitID', '2')",
 				// image 1's threshold row (100) with its mark-unit value (102), each with its unit
 				"INSERT INTO OptionValue VALUES (100, 32, 1, 'threshold', ''), (101, 256, 100, 'ParentDataUnitID', '1'), (102, 256, 100, '2', '0.5'), (103, 256, 102, 'ParentDataUnitID', '1')",
+				// image 1's unit value 1 with its option (104); page 1's duplicate-number check on correct group 1
+				"INSERT INTO UnitValue VALUES (1, 11, 1, 1, 1, 0, 0, '1', 0.9)",
+				"INSERT INTO OptionValue VALUES (104, 512, 1, 'FindPeakFlag', 'True'), (105, 256, 104, 'ParentDataUnitID', '1')",
+				"INSERT INTO ColumnError VALUES (1, 1, 1, 1, 0, 1, 32768)",
+				"INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES (2048, 1, 'ParentDataUnitID', '1')",
 				"INSERT INTO ScannedDataCell VALUES (1, 11, '0101', 0), (1, 12, '1', 0), (2, 11, '0102', 0), (2, 12, '9', 0), (3, 21, '0103', 0), (3, 22, '1', 0)",
 			};
 			for (int p = 1; p <= 3; p++)
 			{
 				sql.Add($"INSERT INTO ScannedDataPage VALUES ({p}, 1, 'T1', '1', 1, 1, 210, 297, 0)");
 				sql.Add($"INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES (16, {p}, 'ParentDataUnitID', '{p}')");
-				sql.Add($"INSERT INTO Groups (groupID, scannedDataPageID, sheetID, displayName, markGroupType, readType, correctType, orderNumber, isKey) VALUES ({p}1, {p}, 1, '番号', 1, 0, 0, 1, 'True'), ({p}2, {p}, 1, '科目', 1, 0, 0, 2, 'False')");
+				sql.Add($"INSERT INTO Groups (groupID, scannedDataPageID, sheetID, displayName, markGroupType, readType, correctType, correctGroupID, orderNumber, isKey) VALUES ({p}1, {p}, 1, '番号', 1, 0, 0, {p}, 1, 'True'), ({p}2, {p}, 1, '科目', 1, 0, 0, NULL, 2, 'False')");
 				sql.Add($"INSERT INTO MarkCategory (markCategoryID, groupID, sheetPageID, markCategoryName, displayName, readType, orderNumber, correctType, markGroupType) VALUES ({p}1, {p}1, 1, '番号', '番号', 0, 1, 0, 1), ({p}2, {p}2, 1, '科目', '科目', 0, 2, 0, 1)");
 			}
 			using (var c = new SQLiteConnection("Data Source=" + db + ";Pooling=False"))
@@ -71,6 +77,17 @@ namespace MarkKun3.Tests
 		private string ImageDir(long unit) => Path.Combine(dir, "CurrentData", unit.ToString(), "Image");
 
 		private static object[][] Rows(TestSort sort) => sort.displayDt.AsEnumerable().Select(r => r.ItemArray).ToArray();
+
+		// The units named by the ParentDataUnitID rows of the option targets chosen, in row order.
+		private string Units(string targets)
+		{
+			using (var c = new SQLiteConnection(conn))
+			using (var cmd = new SQLiteCommand("SELECT group_concat(optionValue) FROM (SELECT optionValue FROM OptionValue WHERE optionName = 'ParentDataUnitID' AND (" + targets + ") ORDER BY optionValueID)", c))
+			{
+				c.Open();
+				return (string)cmd.ExecuteScalar();
+			}
+		}
 
 		// The sorter window's lists: per sheet type, the exam's sheets first, then each subject test's
 		// (by its name), each a row of the key item and subject with the sheet number last;
@@ -112,19 +129,15 @@ namespace MarkKun3.Tests
 
 			Assert.Equal(new[] { new object[] { "0102", "9", 2L } }, Rows(new TestSort(1, conn, units, new[] { "T1" })));
 			Assert.Equal(new[] { new object[] { "0103", "1", 1L }, new object[] { "0101", "1", 2L } }, Rows(new TestSort(2, conn, units, dest.stringConvertSettingTable, dest.subjectMark)));
-			using (var c = new SQLiteConnection(conn))
-			{
-				c.Open();
-				using (var cmd = new SQLiteCommand("SELECT group_concat(optionValue) FROM (SELECT optionValue FROM OptionValue WHERE optionName = 'ParentDataUnitID' AND ((attribute = 32 AND targetID = 1) OR (attribute = 256 AND targetID IN (100, 102))) ORDER BY optionValueID)", c))
-					Assert.Equal("2,2,2", cmd.ExecuteScalar());
-			}
+			Assert.Equal("2,2,2", Units("(attribute = 32 AND targetID = 1) OR (attribute = 256 AND targetID IN (100, 102))"));
 			Assert.True(File.Exists(Path.Combine(ImageDir(2), "a.jpg")));
 			Assert.False(File.Exists(Path.Combine(ImageDir(1), "a.jpg")));
 		}
 
 		// The automatic sort as the main window runs it after reading: the exam's sheet of subject 1
-		// goes to 国語 with its image, the sheet of no test's subject stays with the exam, and the sort
-		// window's lists open on them.
+		// goes to 国語 with its image, its threshold rows and its unit value's option, the sheet of no
+		// test's subject stays with the exam, each test takes the exam page's duplicate-number check,
+		// and the sort window's lists open on them.
 		[Fact]
 		public void AutomaticSort_SendsTheSheetToTheTestOfItsSubject_TheSortWindowOpensOnIt()
 		{
@@ -138,6 +151,8 @@ namespace MarkKun3.Tests
 			Assert.Equal(new[] { new object[] { "0103", "1", 1L }, new object[] { "0101", "1", 2L } }, Rows(lists[1]));
 			Assert.Empty(Rows(lists[2]));
 			Assert.True(File.Exists(Path.Combine(ImageDir(2), "a.jpg")));
+			Assert.Equal("2,2,2,2", Units("(attribute = 32 AND targetID = 1) OR (attribute = 256 AND targetID IN (100, 102, 104))"));
+			Assert.Equal("1,2,3", Units("attribute = 2048 AND targetID = 1"));
 		}
 	}
 }
