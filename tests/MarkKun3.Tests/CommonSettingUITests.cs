@@ -175,12 +175,12 @@ namespace MarkKun3.Tests
 		[Fact]
 		public void GroupSetting_MarkUseAndColumnName_GoIntoTheReadData()
 		{
-			string sheetInfo = Db("SHEETINFO.SSDATA", "INSERT INTO Sheet VALUES (1, 'T1', 'm', 'c', 1, 1)", "INSERT INTO OptionValue VALUES (1, 65536, 1, 'SHEET_APP', '1')",
+			string sheetInfo = Db("SHEETINFO.SSDATA", ShippedSheet.Remove.Concat(new[] { "INSERT INTO Sheet VALUES (1, 'T1', 'm', 'c', 1, 1)", "INSERT INTO OptionValue VALUES (1, 65536, 1, 'SHEET_APP', '1')",
 				"INSERT INTO SheetPage VALUES (1, 1, 'True', 'A4', 210, 297, 0, 'P1', 1, 1)",
 				"INSERT INTO MarkCategory VALUES (1, 'q1', '問1', 1, 0, 1, '', '', 0, '', 'FALSE', 'FALSE', '#000000', 'G', 2, '回答')",
 				"INSERT INTO MarkArea VALUES (1, 1, 'a', 'a', 1, 'False', 0)",
 				"INSERT INTO Part VALUES (1, 0, 40, 40, 30, 20, 0, 0, 120, 80)", "INSERT INTO Map_MarkCategory_Part VALUES (1, 1, 1)",
-				"INSERT INTO MarkUnit VALUES (1, 1, 10, 10, 4, 4, '1', 'False', 1, 0)", "INSERT INTO MarkUnit VALUES (2, 1, 20, 10, 4, 4, '2', 'False', 2, 0)");
+				"INSERT INTO MarkUnit VALUES (1, 1, 10, 10, 4, 4, '1', 'False', 1, 0)", "INSERT INTO MarkUnit VALUES (2, 1, 20, 10, 4, 4, '2', 'False', 2, 0)" }).ToArray());
 			var sheet = SheetInfoEntity.CreateSheetInfoEntity(sheetInfo, Path.Combine(dir, "sheet"), dir, new[] { "T1" }, BaseDAO.DBType.SQLite);
 			var scanned = ScannedDataEntity.CreateScannedDataEntity(Db("SCANNEDDATABOOK.SSDATA",
 				"INSERT INTO ScannedDataPage (scannedDataPageID, sheetID, sheetType, identifierValue, pageNumber) VALUES (1, 1, 'T1', 'P1', 1)",

@@ -28,6 +28,7 @@ namespace MarkKun3.Tests
             Directory.CreateDirectory(dir);
             scanned = Copy("SCANNEDDATABOOK");
             sheetInfo = Copy("SHEETINFO");
+            Exec(sheetInfo, ShippedSheet.Remove);
             // The layout belongs to this program's sheets (SHEET_APP 1 in application.config).
             Exec(sheetInfo, "INSERT INTO Sheet VALUES (1, 'T1', '', '', 1, 1)", "INSERT INTO OptionValue VALUES (1, 65536, 1, 'SHEET_APP', '1')",
                 "INSERT INTO SheetPage (ID, sheetID, identifier, pageNumber, width, height) VALUES (1, 1, 'P1', 1, 210, 297)",

@@ -32,6 +32,7 @@ namespace MarkKun3.Tests
             Directory.CreateDirectory(dir);
             scanned = Copy("SCANNEDDATABOOK");
             sheetInfo = Copy("SHEETINFO");
+            Exec(sheetInfo, ShippedSheet.Remove);
             Exec(sheetInfo, "INSERT INTO Sheet VALUES (1, 'T1', '', '', 1, 1)", "INSERT INTO OptionValue VALUES (1, 65536, 1, 'SHEET_APP', '1')",
                 "INSERT INTO SheetPage (ID, sheetID, width, height, sheetAngle, identifier, pageNumber) VALUES (1, 1, 210, 297, 0, 'P1', 1)",
                 "INSERT INTO MarkCategory (ID, markCategoryName, displayName, sheetPageID, readType, orderNumber, markFormat, correctType, markGroupType) VALUES (1, '番号', '番号', 1, 0, 0, '', 1, 1), (2, 'Q1', 'Q1', 1, 0, 1, '', 1, 2), (3, 'Q2', 'Q2', 1, 0, 2, '', 1, 2)",

@@ -163,6 +163,29 @@ namespace MarkKun3.Tests
 			Assert.Equal(new[] { test }, stored.GetChildDataunitIdList(exam));
 		}
 
+		// Copying an exam whose test uses the sheet a new install ships, as the exam copy window
+		// does (with the sheets of its tests): the test is copied with its sheet type.
+		[Fact]
+		public void CopierIF_CopiesAnExamWhoseTestUsesTheShippedSheet()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "du_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			string conn = ShippedSheet.Copy(dir, "SCANNEDDATABOOK");
+			var entity = new DataunitEntity(conn, DBType.SQLite);
+			long exam = AddUnit(ref entity, 0, DataunitType.type1, "前期中間");
+			AddUnit(ref entity, exam, DataunitType.type3, "数学", "sheetType", ShippedSheet.Type);
+			var sheet = SheetInfoEntity.CreateSheetInfoEntity(ShippedSheet.Copy(dir, "SHEETINFO"), Path.Combine(dir, "sheet"), new[] { ShippedSheet.Type }, DBType.SQLite);
+
+			long copy = DataunitIF.CopierIF.CopyExam(ref entity, exam, "前期中間(コピー)", DateTime.Today, DateTime.Today, true, true, true, true,
+				conn, DBType.SQLite, conn, DBType.SQLite, false, dir, sheet, Path.Combine(dir, exam.ToString()), conn, false);
+
+			var stored = new DataunitEntity(conn, DBType.SQLite);
+			long copiedTest = Assert.Single(stored.GetChildDataunitIdList(copy));
+			Assert.Equal(new[] { "数学", ShippedSheet.Type }, new[] { stored.GetDataunitName(copiedTest), stored.GetOptionValue(copiedTest, "sheetType") });
+			SQLiteConnection.ClearAllPools();
+			Directory.Delete(dir, true);
+		}
+
 		// ---- name lists ----
 
 		// The list the program builds for a test: a 4-digit key number and the name (at most 100).

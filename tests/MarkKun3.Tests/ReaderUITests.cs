@@ -83,6 +83,7 @@ namespace MarkKun3.Tests
             using (var conn = new SQLiteConnection(sheetInfo.Split(';')[0]))
             {
                 conn.Open();
+                foreach (var sql in ShippedSheet.Remove) Exec(conn, sql);
                 Insert(conn, "Sheet", new object[] { 1, "T1", null, null, 1, 1 });
                 Insert(conn, "OptionValue", new object[] { 1, (long)Enums.Attribute.Sheet, 1, "SHEET_APP", "1" });
                 Insert(conn, "SheetPage", new object[] { 1, 1, "True", null, 60.0, 80.0, 0, "1011", 1, 1 });
@@ -143,16 +144,18 @@ namespace MarkKun3.Tests
         /// </summary>
         static FormReading Read((string dir, string scanned, string readSetting, string sheetInfo) f, params string[] images) => Read(f, 1, images);
 
-        static FormReading Read((string dir, string scanned, string readSetting, string sheetInfo) f, int sheetsEach, params string[] images)
+        static FormReading Read((string dir, string scanned, string readSetting, string sheetInfo) f, int sheetsEach, params string[] images) =>
+            Read(new FormReading(f.scanned, f.readSetting, f.sheetInfo, Path.Combine(f.dir, "custom"), "T1", Path.Combine(f.dir, "save"), new SheetSaveDirectoryPathCreator()), f.dir, sheetsEach, images);
+
+        static FormReading Read(FormReading form, string dir, int sheetsEach, params string[] images)
         {
-            var form = new FormReading(f.scanned, f.readSetting, f.sheetInfo, Path.Combine(f.dir, "custom"), "T1", Path.Combine(f.dir, "save"), new SheetSaveDirectoryPathCreator());
             form.Show();
             Label processed = (Label)form.Controls.Find("lblScanCount", true)[0];
             for (int i = 0; i < images.Length; i++)
             {
                 // Dropped whole (copied beside, then moved in), as a scanner's finished file appears.
-                File.Copy(Path.Combine(f.dir, images[i]), Path.Combine(f.dir, images[i] + ".part"));
-                File.Move(Path.Combine(f.dir, images[i] + ".part"), Path.Combine(form.GetWatchFolderPath(), images[i]));
+                File.Copy(Path.Combine(dir, images[i]), Path.Combine(dir, images[i] + ".part"));
+                File.Move(Path.Combine(dir, images[i] + ".part"), Path.Combine(form.GetWatchFolderPath(), images[i]));
                 var until = DateTime.Now.AddSeconds(60);
                 while (processed.Text != ((i + 1) * sheetsEach).ToString() && DateTime.Now < until) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
             }
@@ -226,6 +229,54 @@ namespace MarkKun3.Tests
             if (!hadUserConfig) File.Delete(Core.ConfigControler.GetUserConfigFilePath());
             SQLiteConnection.ClearAllPools();
             Directory.Delete(f.dir, true);
+        }
+
+        // A new install: the test window lists the sheet SHEETINFO ships; two tests of it are each
+        // set up and read as the read button does (defaults from the sheet, then FormReading on the
+        // test), and each keeps its own values.
+        [Fact]
+        public void FormReading_TwoTestsOfTheShippedSheet_AreEachSetUpAndRead()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "readerui" + Guid.NewGuid().ToString("N")), custom = Path.Combine(dir, "custom");
+            Directory.CreateDirectory(Path.Combine(dir, "watch"));
+            string scanned = ShippedSheet.Copy(dir, "SCANNEDDATABOOK"), readSetting = ShippedSheet.Copy(dir, "READSETTING"), sheetInfo = ShippedSheet.Copy(dir, "SHEETINFO");
+            using (var conn = new SQLiteConnection(readSetting.Split(';')[0]))
+            {
+                conn.Open();
+                Exec(conn, "UPDATE ReadSetting SET watchDirectoryPath = @p0, usesTwainScanner = 'False'", Path.Combine(dir, "watch"));
+            }
+            var app = (Enums.SHEET_APP)int.Parse(Core.ConfigControler.GetAppConfigValue("SHEET_APP", ""));
+            string type = CommonSettingIF.SelectScannedDataIF.GetCustomSheetsAndUseSheets(sheetInfo, custom, Core.BaseDAO.DBType.SQLite, app).Single()["type"].ToString();
+            Assert.Equal(ShippedSheet.Type, type);
+            var units = new DataunitEntity(scanned, Core.BaseDAO.DBType.SQLite);
+            ShippedSheet.Draw(sheetInfo, Path.Combine(dir, "1.jpg"), "0012", "2", "", "1|3", "4", "1");
+            ShippedSheet.Draw(sheetInfo, Path.Combine(dir, "2.jpg"), "0345", "3", "3", "3", "3", "3");
+            var tests = new long[2];
+            for (int t = 0; t < 2; t++)
+            {
+                DataSet ds = units.GetDataunitDs(-1);
+                ds.Tables["DATAUNIT"].Rows.Add(0L, 0L, "test" + t, (long)DataunitType.type3);
+                ds.Tables["DATAUNITOPTION"].Rows.Add(null, 0L, "sheetType", type);
+                DataunitIF.DataunitManager.AddDataunit(ds, ref units);
+                tests[t] = (long)ds.Tables["DATAUNIT"].Rows[0]["DATAUNITID"];
+                CommonSettingIF.ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(new[] { type }, scanned, tests[t], sheetInfo, custom, Core.BaseDAO.DBType.SQLite, Core.BaseDAO.DBType.SQLite, false);
+                using (var form = Read(new FormReading(scanned, tests[t], readSetting, sheetInfo, custom, "test" + t, Path.Combine(dir, "save" + t), new SheetSaveDirectoryPathCreatorForScoring(),
+                    Core.BaseDAO.DBType.SQLite, Core.BaseDAO.DBType.SQLite, Core.BaseDAO.DBType.SQLite), dir, 1, (t + 1) + ".jpg"))
+                {
+                    Assert.Equal(1, form.totalSuccessCount);
+                    ((Button)form.Controls.Find("btnExit", true)[0]).PerformClick();
+                }
+            }
+
+            string[] Values(long test)
+            {
+                var read = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(scanned, test, Core.BaseDAO.DBType.SQLite);
+                return ShippedSheet.Items.Select(item => read.GetScannedDataCell(1, item)["cellValue"].ToString()).ToArray();
+            }
+            Assert.Equal(new[] { "0012", "2", "", "*", "4", "1" }, Values(tests[0]));
+            Assert.Equal(new[] { "0345", "3", "3", "3", "3", "3" }, Values(tests[1]));
+            SQLiteConnection.ClearAllPools();
+            Directory.Delete(dir, true);
         }
 
         [Fact]

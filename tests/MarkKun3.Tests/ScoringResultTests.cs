@@ -23,7 +23,7 @@ namespace MarkKun3.Tests
 		{
 			Directory.CreateDirectory(Dir);
 			var q = new[] { "問1", "問2", "問3" };
-			SheetInfo = Db("SHEETINFO.SSDATA", new[] {
+			SheetInfo = Db("SHEETINFO.SSDATA", ShippedSheet.Remove.Concat(new[] {
 				"INSERT INTO Sheet VALUES (1, 'T1', 'm', 'c', 1, 1)", "INSERT INTO SheetPage VALUES (1, 1, 'True', 'A4', 210, 297, 0, 'P1', 1, 1)",
 				"INSERT INTO MarkCategory VALUES (1, '番号', '番号', 1, 0, 1, '', '', 0, '', 'FALSE', 'FALSE', '#000000', '番号', 1, '')",
 				"INSERT INTO OptionValue VALUES (1, 65536, 1, 'SHEET_APP', '1')",
@@ -32,7 +32,7 @@ namespace MarkKun3.Tests
 				$"INSERT INTO MarkCategory VALUES ({i + 2}, '{n}', '{n}', 1, 0, {i + 2}, '', '', 0, '', 'FALSE', 'FALSE', '#000000', '{n}', 2, '')",
 				$"INSERT INTO MarkArea VALUES ({i + 2}, {i + 2}, 'a', 'a', 1, 'False', 0)",
 			})).Concat(q.SelectMany((n, i) => new[] { 1, 2, 3 }.Select(v =>
-				$"INSERT INTO MarkUnit VALUES ({i * 3 + v}, {i + 2}, {v * 10}, {i * 10 + 50}, 4, 4, '{v}', 'False', {v}, 2)"))).ToArray());
+				$"INSERT INTO MarkUnit VALUES ({i * 3 + v}, {i + 2}, {v * 10}, {i * 10 + 50}, 4, 4, '{v}', 'False', {v}, 2)")))).ToArray());
 
 			var marks = new[] { new[] { "1", "1", "2", "1" }, new[] { "2", "1", "1", "" }, new[] { "3", "2", "", "" } };
 			var sql = new List<string> {

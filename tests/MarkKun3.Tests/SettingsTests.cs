@@ -61,14 +61,14 @@ namespace MarkKun3.Tests
 		private void BaseSheet(out string sheetInfo, out string scanned)
 		{
 			var xy = new[] { "10, 10", "190, 10", "10, 280", "190, 280" };
-			sheetInfo = Db("SHEETINFO.SSDATA", new[] {
+			sheetInfo = Db("SHEETINFO.SSDATA", ShippedSheet.Remove.Concat(new[] {
 				"INSERT INTO Sheet VALUES (1, 'T1', 'm', 'c', 1, 1)", "INSERT INTO SheetPage VALUES (5, 1, 'True', 'A4', 210, 297, 0, 'P1', 1, 1)",
 				"INSERT INTO Identifier VALUES (1, 0, 0, 0, 10, 10, 0, 0)",
 				"INSERT INTO MarkCategory VALUES (1, 'number', '番号', 5, 0, 1, '', '', 0, '', 'FALSE', 'FALSE', '#000000', '番号', 1, '')",
 				"INSERT INTO MarkArea VALUES (1, 1, 'a', 'a', 1, 'False', 0)", "INSERT INTO MarkUnit VALUES (1, 1, 50, 50, 4, 4, '1', 'False', 1, 2)",
 				"INSERT INTO Part VALUES (1, 0, 40, 40, 30, 20, 0, 0, 120, 80)", "INSERT INTO Map_MarkCategory_Part VALUES (1, 1, 1)",
 				"INSERT INTO OptionValue VALUES (1, 65536, 1, 'SHEET_APP', '1')", "INSERT INTO OptionValue VALUES (2, 262144, 5, 'turnSheetPageAngle', '270')",
-			}.Concat(xy.Select((p, i) => $"INSERT INTO AdjustPoint VALUES ({i + 1}, {p}, 4, 4)"))
+			}).Concat(xy.Select((p, i) => $"INSERT INTO AdjustPoint VALUES ({i + 1}, {p}, 4, 4)"))
 			 .Concat(xy.Select((p, i) => $"INSERT INTO Map_SheetPage_AdjustPoint VALUES (5, {i + 1})")).ToArray());
 			scanned = Db("SCANNEDDATABOOK.SSDATA", new[] {
 				"INSERT INTO ImageFile VALUES (1, 1, 1, 1, 'a.jpg', 'a.jpg', 'P1', 0, 8, 0, 'False')",
@@ -177,13 +177,14 @@ namespace MarkKun3.Tests
 		}
 
 		// 011's sheet list: custom sheet files (DataSet XML read through SheetInfoSchema.xsd) come
-		// first, then the shipped sheets made for this application (SHEET_APP holds its bit).
+		// first, then the shipped sheets made for this application (SHEET_APP holds its bit), the
+		// template's own among them.
 		[Fact]
 		public void SheetList_HoldsCustomSheetsAndTheSheetsOfThisApplication()
 		{
 			var apps = new[] { 1, 8, 9 };
-			string sheetInfo = Db("SHEETINFO.SSDATA", apps.Select((a, i) => $"INSERT INTO Sheet VALUES ({i + 1}, '1{i + 1}', 'm', 'c', 1, 1)")
-				.Concat(apps.Select((a, i) => $"INSERT INTO OptionValue VALUES ({i + 1}, 65536, {i + 1}, 'SHEET_APP', '{a}')")).ToArray());
+			string sheetInfo = Db("SHEETINFO.SSDATA", apps.Select((a, i) => $"INSERT INTO Sheet VALUES ({i + 11}, '1{i + 1}', 'm', 'c', 1, 1)")
+				.Concat(apps.Select((a, i) => $"INSERT INTO OptionValue VALUES ({i + 11}, 65536, {i + 11}, 'SHEET_APP', '{a}')")).ToArray());
 			string customSheets = Path.Combine(dir, "sheet");
 			Directory.CreateDirectory(customSheets);
 			var schema = new DataSet();
@@ -195,7 +196,7 @@ namespace MarkKun3.Tests
 			custom.WriteXml(Path.Combine(customSheets, "C1.sssetting"));
 
 			DataRow[] sheets = SelectScannedDataIF.GetCustomSheetsAndUseSheets(sheetInfo, customSheets, BaseDAO.DBType.SQLite, SHEET_APP.MARKKUN3);
-			Assert.Equal(new[] { "C1", "11", "13" }, sheets.Select(r => r["type"].ToString()));
+			Assert.Equal(new[] { "C1", "11", "13", ShippedSheet.Type }, sheets.Select(r => r["type"].ToString()));
 			Assert.Equal((long)MarkGroupType.answer, Convert.ToInt64(sheets[0]["markGroupType"]));
 		}
 

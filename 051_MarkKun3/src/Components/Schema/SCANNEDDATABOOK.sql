@@ -101,9 +101,10 @@ CREATE TABLE OptionValue (
 	optionName TEXT,
 	optionValue TEXT
 );
+-- A sheet's category stands once for each test of that sheet, under the test's own group.
 CREATE TABLE MarkCategory (
-	markCategoryID INTEGER PRIMARY KEY,
-	groupID INTEGER,
+	markCategoryID INTEGER NOT NULL,
+	groupID INTEGER NOT NULL,
 	sheetPageID INTEGER,
 	markCategoryName TEXT,
 	displayName TEXT,
@@ -119,7 +120,8 @@ CREATE TABLE MarkCategory (
 	markGroupName TEXT,
 	markGroupType INTEGER,
 	markGroupTypeName TEXT,
-	decordedStringLength INTEGER
+	decordedStringLength INTEGER,
+	PRIMARY KEY (markCategoryID, groupID)
 );
 CREATE TABLE Part (
 	partID INTEGER PRIMARY KEY,
