@@ -169,40 +169,35 @@ namespace MarkKun3.Tests
 			Assert.Equal(new[] { "番号 2 2 A 1", "番号 2 2 B 2" }, mapping.Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray)));
 		}
 	
-		// The group dialog as the mark-error window opens it, on a read answer group of two marks:
-		// a mark turned off and the column renamed go into the read data; a first row without a
-		// column name is refused and changes nothing.
+		// The group dialog as the mark-error window opens it, on the answer group (回答) of the
+		// shipped sheet set up for reading: a mark of 問1 turned off and its column renamed go into
+		// the read data; a first row without a column name is refused and changes nothing.
 		[Fact]
 		public void GroupSetting_MarkUseAndColumnName_GoIntoTheReadData()
 		{
-			string sheetInfo = Db("SHEETINFO.SSDATA", ShippedSheet.Remove.Concat(new[] { "INSERT INTO Sheet VALUES (1, 'T1', 'm', 'c', 1, 1)", "INSERT INTO OptionValue VALUES (1, 65536, 1, 'SHEET_APP', '1')",
-				"INSERT INTO SheetPage VALUES (1, 1, 'True', 'A4', 210, 297, 0, 'P1', 1, 1)",
-				"INSERT INTO MarkCategory VALUES (1, 'q1', '問1', 1, 0, 1, '', '', 0, '', 'FALSE', 'FALSE', '#000000', 'G', 2, '回答')",
-				"INSERT INTO MarkArea VALUES (1, 1, 'a', 'a', 1, 'False', 0)",
-				"INSERT INTO Part VALUES (1, 0, 40, 40, 30, 20, 0, 0, 120, 80)", "INSERT INTO Map_MarkCategory_Part VALUES (1, 1, 1)",
-				"INSERT INTO MarkUnit VALUES (1, 1, 10, 10, 4, 4, '1', 'False', 1, 0)", "INSERT INTO MarkUnit VALUES (2, 1, 20, 10, 4, 4, '2', 'False', 2, 0)" }).ToArray());
-			var sheet = SheetInfoEntity.CreateSheetInfoEntity(sheetInfo, Path.Combine(dir, "sheet"), dir, new[] { "T1" }, BaseDAO.DBType.SQLite);
-			var scanned = ScannedDataEntity.CreateScannedDataEntity(Db("SCANNEDDATABOOK.SSDATA",
-				"INSERT INTO ScannedDataPage (scannedDataPageID, sheetID, sheetType, identifierValue, pageNumber) VALUES (1, 1, 'T1', 'P1', 1)",
-				"INSERT INTO Groups (groupID, scannedDataPageID, sheetID, displayName, markCategoryDisplayName, markGroupName, markGroupType, orderNumber) VALUES (1, 1, 1, '問1', '問1', 'G', 2, 1)",
-				"INSERT INTO MarkCategory (markCategoryID, groupID, sheetPageID, displayName, readType, orderNumber, markGroupName, markGroupType) VALUES (1, 1, 1, '問1', 0, 1, 'G', 2)"), BaseDAO.DBType.SQLite);
+			string sheetInfo = Db("SHEETINFO.SSDATA"), scannedData = Db("SCANNEDDATABOOK.SSDATA");
+			CommonSettingIF.ScannedDataDefaultValueSetterIF.SetDefaultValue(new[] { ShippedSheet.Type }, scannedData, sheetInfo, Path.Combine(dir, "sheet"), BaseDAO.DBType.SQLite, BaseDAO.DBType.SQLite);
+			var sheet = SheetInfoEntity.CreateSheetInfoEntity(sheetInfo, Path.Combine(dir, "sheet"), dir, new[] { ShippedSheet.Type }, BaseDAO.DBType.SQLite);
+			var scanned = ScannedDataEntity.CreateScannedDataEntity(scannedData, BaseDAO.DBType.SQLite);
 
 			using (var form = new FormGroupSetting(scanned, sheet, new MarkErrorSettingEntity()))
 			{
+				Get<ComboBox>(form, "cmbMarkGroup").SelectedItem = "回答";
 				var table = (DataTable)Get<DataGridView>(form, "dgvGroup").DataSource;
-				Assert.Equal(new object[] { "問1", "問1", true, true, true }, table.Rows.Cast<DataRow>().Single().ItemArray);
+				Assert.Equal(new object[] { "問1", "問1", true, true, true, true, true }, table.Rows[0].ItemArray);
 				table.Rows[0]["2"] = false;
 				table.Rows[0]["columnName"] = "";
 				Assert.Equal("先頭の選択欄の列名を入力してください。", Click(form, "btnOK_Click"));
-				Assert.True(scanned.GetIsUsed(Enums.Attribute.MarkUnit, 2));
+				Assert.True(scanned.GetIsUsed(Enums.Attribute.MarkUnit, 42));
 
 				table.Rows[0]["columnName"] = "設問1";
 				Assert.Null(Click(form, "btnOK_Click"));
 				Assert.Equal(DialogResult.OK, form.DialogResult);
 			}
-			Assert.False(scanned.GetIsUsed(Enums.Attribute.MarkUnit, 2));
-			Assert.True(scanned.GetIsUsed(Enums.Attribute.MarkUnit, 1));
-			Assert.Equal("設問1", scanned.GetGroups().Single()["displayName"]);
+			// 問1's choices 1..4 are the shipped units 41..44.
+			Assert.False(scanned.GetIsUsed(Enums.Attribute.MarkUnit, 42));
+			Assert.True(scanned.GetIsUsed(Enums.Attribute.MarkUnit, 41));
+			Assert.Equal(new[] { "番号", "設問1", "問2", "問3", "問4", "問5" }, scanned.GetGroups().Select(g => g["displayName"]));
 		}
 	
 		// The mark-count dialog as the answer tab opens it: a lower count above the upper one lifts

@@ -19,13 +19,6 @@ namespace MarkKun3.Tests
     {
         static readonly string outDir = Path.GetDirectoryName(typeof(ReaderUITests).Assembly.Location);
 
-        static string Db(string dir, string template)
-        {
-            var path = Path.Combine(dir, template + ".SSDATA");
-            File.Copy(Path.Combine(outDir, "Components", template + ".SSDATA"), path);
-            return "Data Source=" + path + ";Cache=Shared;PRAGMA journal_mode=WAL;";
-        }
-
         static void Exec(SQLiteConnection conn, string sql, params object[] values)
         {
             using (var cmd = new SQLiteCommand(sql, conn))
@@ -35,33 +28,10 @@ namespace MarkKun3.Tests
             }
         }
 
-        static void Insert(SQLiteConnection conn, string table, params object[][] rows)
-        {
-            foreach (var r in rows)
-                Exec(conn, "INSERT INTO \"" + table + "\" VALUES (" + string.Join(",", r.Select((v, i) => "@p" + i)) + ")", r);
-        }
-
-        const float Dpi = 200;
-        static RectangleF Px(double x, double y, double w, double h)
-        {
-            float k = Dpi / 25.4f;
-            return new RectangleF((float)x * k, (float)y * k, (float)w * k, (float)h * k);
-        }
-
-        // A scanner's JPEG states its resolution in the JFIF header (units 1 = dots per inch).
-        static void Jpeg(Bitmap bmp, string path)
-        {
-            var jpg = new MemoryStream();
-            bmp.Save(jpg, ImageFormat.Jpeg);
-            var bytes = jpg.ToArray();
-            bytes[13] = 1; bytes[14] = 0; bytes[15] = (byte)Dpi; bytes[16] = 0; bytes[17] = (byte)Dpi;
-            File.WriteAllBytes(path, bytes);
-        }
-
         /// <summary>
-        /// A data folder as the program makes it for a 60 x 80 mm one-page sheet "T1": four adjust
-        /// points, identifier 1011, three single-answer questions of three ovals; sheet.jpg is the
-        /// scanned sheet (Q1 marked 2, Q2 blank, Q3 marked 1 and 3), blank.jpg a blank page.
+        /// A data folder as a new install makes it, set up for reading the shipped sheet as the
+        /// program does (ScannedDataDefaultValueSetterIF); sheet.jpg is the scanned sheet (番号 0012,
+        /// 問1 marked 2, 問2 blank, 問3 marked 1 and 3), blank.jpg a blank A4 page.
         /// </summary>
         static (string dir, string scanned, string readSetting, string sheetInfo) Folder()
         {
@@ -69,72 +39,22 @@ namespace MarkKun3.Tests
             string watch = Path.Combine(dir, "watch");
             Directory.CreateDirectory(watch);
             Directory.CreateDirectory(Path.Combine(dir, "custom"));
-            var scanned = Db(dir, "SCANNEDDATABOOK");
-            var readSetting = Db(dir, "READSETTING");
-            var sheetInfo = Db(dir, "SHEETINFO");
-
-            var adjust = new[] { new[] { 3.0, 3.0 }, new[] { 53.0, 3.0 }, new[] { 3.0, 73.0 }, new[] { 53.0, 73.0 } };
-            var units = new List<object[]>();
-            for (int q = 0; q < 3; q++)
-                for (int u = 0; u < 3; u++)
-                    units.Add(new object[] { q * 3 + u + 1, q + 1, 12.0 + 8 * u, 24.0 + 8 * q, 4.0, 2.4, (u + 1).ToString(), null, u + 1, (long)MarkUnitType.oval });
-            var filled = new[] { 2, 7, 9 };
-
-            using (var conn = new SQLiteConnection(sheetInfo.Split(';')[0]))
-            {
-                conn.Open();
-                foreach (var sql in ShippedSheet.Remove) Exec(conn, sql);
-                Insert(conn, "Sheet", new object[] { 1, "T1", null, null, 1, 1 });
-                Insert(conn, "OptionValue", new object[] { 1, (long)Enums.Attribute.Sheet, 1, "SHEET_APP", "1" });
-                Insert(conn, "SheetPage", new object[] { 1, 1, "True", null, 60.0, 80.0, 0, "1011", 1, 1 });
-                Insert(conn, "Identifier", new object[] { 1, 1, 20.0, 4.0, 3.0, 2.0, 4, 6.0 });
-                for (int i = 0; i < 4; i++)
-                {
-                    Insert(conn, "AdjustPoint", new object[] { i + 1, adjust[i][0], adjust[i][1], 4.0, 4.0 });
-                    Insert(conn, "Map_SheetPage_AdjustPoint", new object[] { 1, i + 1 });
-                }
-                for (int q = 1; q <= 3; q++)
-                {
-                    Insert(conn, "MarkCategory", new object[] { q, "Q" + q, "Q" + q, 1, (long)ReadType.markArea, q, null, null, 0, null, "False", "False", "#000000", null, (long)MarkGroupType.answer, null });
-                    Insert(conn, "MarkArea", new object[] { q, q, null, null, 1, "False", (long)MarkAreaValueType.Normal2 });
-                    Insert(conn, "Part", new object[] { q, 0, 10.0, 16.0 + 8 * q, 30.0, 6.0, 0, 0, 0, 0 });
-                    Insert(conn, "Map_MarkCategory_Part", new object[] { q, q, 1 });
-                }
-                Insert(conn, "MarkUnit", units.ToArray());
-            }
-            using (var conn = new SQLiteConnection(scanned.Split(';')[0]))
-            {
-                conn.Open();
-                Insert(conn, "ScannedDataPage", new object[] { 1, 1, "T1", "1011", 1, 1, 60.0, 80.0, 0 });
-                for (int q = 1; q <= 3; q++)
-                {
-                    Insert(conn, "Groups", new object[] { q, 1, 1, "Q" + q, "Q" + q, null, (long)MarkGroupType.answer, (long)ReadType.markArea, 0, null, q, "False" });
-                    Insert(conn, "MarkCategory", new object[] { q, q, 1, "Q" + q, "Q" + q, (long)ReadType.markArea, q, null, null, 0, null, "False", "False", "#000000", null, (long)MarkGroupType.answer, null, 0 });
-                }
-            }
+            var scanned = ShippedSheet.Copy(dir, "SCANNEDDATABOOK");
+            var readSetting = ShippedSheet.Copy(dir, "READSETTING");
+            var sheetInfo = ShippedSheet.Copy(dir, "SHEETINFO");
+            CommonSettingIF.ScannedDataDefaultValueSetterIF.SetDefaultValue(new[] { ShippedSheet.Type }, scanned, sheetInfo, Path.Combine(dir, "custom"), Core.BaseDAO.DBType.SQLite, Core.BaseDAO.DBType.SQLite);
             using (var conn = new SQLiteConnection(readSetting.Split(';')[0]))
             {
                 conn.Open();
                 Exec(conn, "UPDATE ReadSetting SET watchDirectoryPath = @p0, usesTwainScanner = 'False'", watch);
             }
 
-            var bmp = new Bitmap((int)Px(0, 0, 60, 0).Width, (int)Px(0, 0, 0, 80).Height);
-            bmp.SetResolution(Dpi, Dpi);
-            using (var g = Graphics.FromImage(bmp))
+            ShippedSheet.Draw(sheetInfo, Path.Combine(dir, "sheet.jpg"), "0012", "2", "", "1|3");
+            using (var bmp = new Bitmap((int)(210 * ShippedSheet.Dpi / 25.4), (int)(297 * ShippedSheet.Dpi / 25.4)))
             {
-                g.Clear(Color.White);
-                foreach (var a in adjust) g.FillRectangle(Brushes.Black, Px(a[0], a[1], 4, 4));
-                foreach (var x in new[] { 20.0, 32.0, 38.0 }) g.FillRectangle(Brushes.Black, Px(x, 4, 3, 2));
-                foreach (var u in units)
-                {
-                    var r = Px((double)u[2], (double)u[3], (double)u[4], (double)u[5]);
-                    if (Array.IndexOf(filled, (int)u[0]) >= 0) g.FillEllipse(Brushes.Black, r);
-                    else g.DrawEllipse(new Pen(Color.FromArgb(255, 128, 160)), r);
-                }
+                using (var g = Graphics.FromImage(bmp)) g.Clear(Color.White);
+                ShippedSheet.Jpeg(bmp, Path.Combine(dir, "blank.jpg"));
             }
-            Jpeg(bmp, Path.Combine(dir, "sheet.jpg"));
-            using (var g = Graphics.FromImage(bmp)) g.Clear(Color.White);
-            Jpeg(bmp, Path.Combine(dir, "blank.jpg"));
             return (dir, scanned, readSetting, sheetInfo);
         }
 
@@ -145,7 +65,7 @@ namespace MarkKun3.Tests
         static FormReading Read((string dir, string scanned, string readSetting, string sheetInfo) f, params string[] images) => Read(f, 1, images);
 
         static FormReading Read((string dir, string scanned, string readSetting, string sheetInfo) f, int sheetsEach, params string[] images) =>
-            Read(new FormReading(f.scanned, f.readSetting, f.sheetInfo, Path.Combine(f.dir, "custom"), "T1", Path.Combine(f.dir, "save"), new SheetSaveDirectoryPathCreator()), f.dir, sheetsEach, images);
+            Read(new FormReading(f.scanned, f.readSetting, f.sheetInfo, Path.Combine(f.dir, "custom"), ShippedSheet.Type, Path.Combine(f.dir, "save"), new SheetSaveDirectoryPathCreator()), f.dir, sheetsEach, images);
 
         static FormReading Read(FormReading form, string dir, int sheetsEach, params string[] images)
         {
@@ -177,7 +97,7 @@ namespace MarkKun3.Tests
                 var tree = (TreeView)form.Controls.Find("tvReadResult", true)[0];
                 Assert.True(form.Controls.Find("ucReadResultPanel1", true)[0].Visible);
                 Assert.Equal(new[] { "正常読み取り：1件", "読み取りエラー：1件" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
-                Assert.Equal("T1：1件", tree.Nodes[0].Nodes[0].Text);
+                Assert.Equal(ShippedSheet.Type + "：1件", tree.Nodes[0].Nodes[0].Text);
                 Assert.Equal("blank.jpg（補正点取得エラー）", tree.Nodes[1].Nodes[0].Text);
                 ((Button)form.Controls.Find("btnExit", true)[0]).PerformClick();
                 Assert.True(form.IsDisposed || !form.Visible);
@@ -185,9 +105,7 @@ namespace MarkKun3.Tests
 
             // What the reader stored in the data folder's file.
             var scanned = ScannedDataEntity.CreateScannedDataEntity(f.scanned, Core.BaseDAO.DBType.SQLite);
-            Assert.Equal("2", scanned.GetScannedDataCell(1, "Q1")["cellValue"]);
-            Assert.Equal("", scanned.GetScannedDataCell(1, "Q2")["cellValue"]);
-            Assert.Equal("*", scanned.GetScannedDataCell(1, "Q3")["cellValue"]);
+            Assert.Equal(new[] { "0012", "2", "", "*", "", "" }, ShippedSheet.Items.Select(item => scanned.GetScannedDataCell(1, item)["cellValue"].ToString()));
             SQLiteConnection.ClearAllPools();
             Directory.Delete(f.dir, true);
         }
@@ -207,7 +125,7 @@ namespace MarkKun3.Tests
                 ((CheckBox)setting.Controls.Find("chkReadPdfFile", true)[0]).Checked = true;
                 ((Button)setting.Controls.Find("btnOK", true)[0]).PerformClick();
             }
-            var page = new iTextSharp.text.Rectangle(60 / 25.4f * 72, 80 / 25.4f * 72);
+            var page = new iTextSharp.text.Rectangle(210 / 25.4f * 72, 297 / 25.4f * 72);
             var pdf = new iTextSharp.text.Document(page, 0, 0, 0, 0);
             iTextSharp.text.pdf.PdfWriter.GetInstance(pdf, new FileStream(Path.Combine(f.dir, "sheets.pdf"), FileMode.Create));
             pdf.Open();
@@ -225,7 +143,7 @@ namespace MarkKun3.Tests
                 ((Button)form.Controls.Find("btnExit", true)[0]).PerformClick();
             }
             var scanned = ScannedDataEntity.CreateScannedDataEntity(f.scanned, Core.BaseDAO.DBType.SQLite);
-            Assert.Equal(new[] { "2", "2" }, new[] { 1, 2 }.Select(s => scanned.GetScannedDataCell(s, "Q1")["cellValue"]));
+            Assert.Equal(new[] { "2", "2" }, new[] { 1, 2 }.Select(s => scanned.GetScannedDataCell(s, "問1")["cellValue"]));
             if (!hadUserConfig) File.Delete(Core.ConfigControler.GetUserConfigFilePath());
             SQLiteConnection.ClearAllPools();
             Directory.Delete(f.dir, true);
@@ -294,7 +212,7 @@ namespace MarkKun3.Tests
             Application.Idle += cancel;
             try
             {
-                using (var form = new FormReading(f.scanned, f.readSetting, f.sheetInfo, Path.Combine(f.dir, "custom"), "T1", Path.Combine(f.dir, "save"), new SheetSaveDirectoryPathCreator()))
+                using (var form = new FormReading(f.scanned, f.readSetting, f.sheetInfo, Path.Combine(f.dir, "custom"), ShippedSheet.Type, Path.Combine(f.dir, "save"), new SheetSaveDirectoryPathCreator()))
                 {
                     form.Show();
                     Assert.NotNull(alert);
@@ -322,9 +240,9 @@ namespace MarkKun3.Tests
             Dictionary<string, string> At(double tick) => CellValueCreatorIF.CreateCellValue(imageFiles,
                 CellValueCreatorIF.setNewThreshold(CellValueCreatorIF.getThresholdValue(tick, threshold[MarkUnitType.oval]), MarkUnitType.oval, new Dictionary<MarkUnitType, double>(threshold)),
                 scanned, readSetting, true);
-            Assert.Equal(new[] { "2", "", "*" }, At(0).Values);
-            Assert.Equal(new[] { "", "", "" }, At(100000).Values);
-            Assert.Equal(new[] { "*", "*", "*" }, At(-100000).Values);
+            Assert.Equal(new[] { "0012", "2", "", "*", "", "" }, At(0).Values);
+            Assert.Equal(new[] { "", "", "", "", "", "" }, At(100000).Values);
+            Assert.Equal(new[] { "****", "*", "*", "*", "*", "*" }, At(-100000).Values);
             SQLiteConnection.ClearAllPools();
             Directory.Delete(f.dir, true);
         }

@@ -166,24 +166,24 @@ namespace MarkKun3.Tests
 
             string Book(string report) => Path.Combine(output, "小テスト_" + report + ".xlsx");
             Assert.Equal("全体 3 5 0.5 4.1 10 0", Cells(Book("成績一覧表"), "全体", "A8:G8"));
-            Assert.Equal("1 生徒1 10 1 1 62.2 2 生徒2 5 0.5 2 50 3 生徒3 0 0 3 37.8", Cells(Book("成績一覧表"), "全体", "A12:G14"));
+            Assert.Equal("0001 生徒1 10 1 1 62.2 0002 生徒2 5 0.5 2 50 0003 生徒3 0 0 3 37.8", Cells(Book("成績一覧表"), "全体", "A12:G14"));
             Assert.Equal("全体 3 5 0.5 4.1 10 0", Cells(Book("成績概要"), "成績概要", "B8:H8"));
             Assert.Equal("3 5 10 0 4.1", Cells(Book("得点度数分布表"), "全体", "C4:G4"));
             Assert.Equal("5～ 2 0～ 1", Cells(Book("得点度数分布表"), "全体", "A9:B10"));
             Assert.Equal("問1 完全一致 2 66.7 1 33.3 0 0 1 問2 完全一致 1 33.3 1 33.3 1 33.3 1", Cells(Book("問題別正答率・識別指数表"), "全体", "A8:K9"));
             Assert.Equal("人数 2 2 1 0 0", Cells(Book("問題別選択肢別解答率表"), "全体", "C6:Q6"));
             Assert.Equal("人数 1 1 1 1 0", Cells(Book("問題別選択肢別解答率表"), "全体", "C9:Q9"));
-            Assert.Equal("1 生徒1 10 1 ○ ○ 2 生徒2 5 2 ○ × 3 生徒3 0 3 × × 正解者数 2 1", Cells(Book("正誤表(SP表)"), "正誤表（全体）", "A6:F9"));
+            Assert.Equal("0001 生徒1 10 1 ○ ○ 0002 生徒2 5 2 ○ × 0003 生徒3 0 3 × × 正解者数 2 1", Cells(Book("正誤表(SP表)"), "正誤表（全体）", "A6:F9"));
             Assert.Equal("小テスト", Cells(Book("未受験者一覧"), "全体", "A1:C9").Split(' ')[0]);
             Assert.Equal("", Cells(Book("未受験者一覧"), "全体", "A4:C9"));
 
             var reader = new PdfReader(Path.Combine(output, "小テスト_個人成績表.pdf"));
             Assert.Equal(3, reader.NumberOfPages);
             foreach (var (page, score) in new[] { (1, 10), (2, 5), (3, 0) })
-                Assert.Equal($"2024年4月1日{page}番 氏名 : 生徒{page}科目名満点得点小テスト10{score}平均点受験者数最高点最低点5.03100", PageText(reader, page));
+                Assert.Equal($"2024年4月1日000{page}番 氏名 : 生徒{page}科目名満点得点小テスト10{score}平均点受験者数最高点最低点5.03100", PageText(reader, page));
             var scoring = new PdfReader(Path.Combine(output, "小テスト_採点結果.pdf"));
             Assert.Equal(3, scoring.NumberOfPages);
-            Assert.Equal(new[] { "1 生徒1", "2 生徒2", "3 生徒3" }, SimpleBookmark.GetBookmark(scoring).Select(b => b["Title"]));
+            Assert.Equal(new[] { "0001 生徒1", "0002 生徒2", "0003 生徒3" }, SimpleBookmark.GetBookmark(scoring).Select(b => b["Title"]));
         }
 
         static readonly string Exists = ResultDatasetCreator.GetColumnName_ExistsExamineeData();

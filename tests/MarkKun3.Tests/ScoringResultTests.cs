@@ -10,11 +10,11 @@ using Xunit;
 
 namespace MarkKun3.Tests
 {
-	// A small scored test: test 2 (sheet T1) read for three students (番号 1..3) with questions
-	// 問1 (correct 1, 5 points), 問2 (correct 2, 5 points) and 問3 (not counted, 0 points).
+	// A small scored test: test 2 (the shipped sheet, set up as the program does) read for three
+	// students (番号 0001..0003) with questions 問1 (correct 1, 5 points), 問2 (correct 2, 5 points)
+	// and 問3..問5 (not counted, 0 points).
 	public class ScoredTestFixture : IDisposable
 	{
-		static readonly string components = Path.Combine(Path.GetDirectoryName(typeof(ScoredTestFixture).Assembly.Location), "Components");
 		public readonly string Dir = Path.Combine(Path.GetTempPath(), "scored_" + Guid.NewGuid().ToString("N"));
 		public readonly string Scanned, SheetInfo;
 		public const long TestID = 2;
@@ -22,61 +22,43 @@ namespace MarkKun3.Tests
 		public ScoredTestFixture()
 		{
 			Directory.CreateDirectory(Dir);
-			var q = new[] { "問1", "問2", "問3" };
-			SheetInfo = Db("SHEETINFO.SSDATA", ShippedSheet.Remove.Concat(new[] {
-				"INSERT INTO Sheet VALUES (1, 'T1', 'm', 'c', 1, 1)", "INSERT INTO SheetPage VALUES (1, 1, 'True', 'A4', 210, 297, 0, 'P1', 1, 1)",
-				"INSERT INTO MarkCategory VALUES (1, '番号', '番号', 1, 0, 1, '', '', 0, '', 'FALSE', 'FALSE', '#000000', '番号', 1, '')",
-				"INSERT INTO OptionValue VALUES (1, 65536, 1, 'SHEET_APP', '1')",
-				"INSERT INTO Part VALUES (1, 0, 40, 40, 30, 20, 0, 0, 120, 80)", "INSERT INTO Map_MarkCategory_Part VALUES (1, 1, 1)",
-			}.Concat(q.SelectMany((n, i) => new[] {
-				$"INSERT INTO MarkCategory VALUES ({i + 2}, '{n}', '{n}', 1, 0, {i + 2}, '', '', 0, '', 'FALSE', 'FALSE', '#000000', '{n}', 2, '')",
-				$"INSERT INTO MarkArea VALUES ({i + 2}, {i + 2}, 'a', 'a', 1, 'False', 0)",
-			})).Concat(q.SelectMany((n, i) => new[] { 1, 2, 3 }.Select(v =>
-				$"INSERT INTO MarkUnit VALUES ({i * 3 + v}, {i + 2}, {v * 10}, {i * 10 + 50}, 4, 4, '{v}', 'False', {v}, 2)")))).ToArray());
+			SheetInfo = ShippedSheet.Copy(Dir, "SHEETINFO");
+			Scanned = ShippedSheet.Copy(Dir, "SCANNEDDATABOOK");
+			Exec("INSERT INTO DATAUNIT VALUES (1, 0, 'フォルダ', 0, 0)", "INSERT INTO DATAUNIT VALUES (2, 1, '小テスト', 3, 0)",
+				$"INSERT INTO DATAUNITOPTION VALUES (1, 2, 'sheetType', '{ShippedSheet.Type}')", "INSERT INTO DATAUNITOPTION VALUES (2, 2, 'startDate', '2024/04/01')");
+			CommonSettingIF.ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(new[] { ShippedSheet.Type }, Scanned, TestID, SheetInfo, Path.Combine(Dir, "sheet"), BaseDAO.DBType.SQLite, BaseDAO.DBType.SQLite);
 
-			var marks = new[] { new[] { "1", "1", "2", "1" }, new[] { "2", "1", "1", "" }, new[] { "3", "2", "", "" } };
+			// 番号 is group 1, 問q group q + 1.
+			var marks = new[] { new[] { "0001", "1", "2", "1", "", "" }, new[] { "0002", "1", "1", "", "", "" }, new[] { "0003", "2", "", "", "", "" } };
 			var sql = new List<string> {
-				"INSERT INTO DATAUNIT VALUES (1, 0, 'フォルダ', 0, 0)", "INSERT INTO DATAUNIT VALUES (2, 1, '小テスト', 3, 0)",
-				"INSERT INTO DATAUNITOPTION VALUES (1, 2, 'sheetType', 'T1')", "INSERT INTO DATAUNITOPTION VALUES (2, 2, 'startDate', '2024/04/01')",
-				"INSERT INTO ScannedDataPage VALUES (1, 1, 'T1', 'P1', 1, 1, 210, 297, 0)",
-				"INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES (16, 1, 'ParentDataUnitID', '2')",
-				"INSERT INTO NAMELISTPROPERTY VALUES (1, 2, 1, '番号', 'True', 1, 1, 'False', '', '')",
+				"INSERT INTO NAMELISTPROPERTY VALUES (1, 2, 1, '番号', 'True', 4, 4, 'False', '', '')",
 				"INSERT INTO NAMELISTPROPERTY VALUES (2, 2, 1, '氏名', 'False', 0, 0, 'False', '', '')",
 			};
-			var groups = new[] { "番号" }.Concat(q).ToArray();
-			for (int g = 0; g < groups.Length; g++)
-			{
-				sql.Add($"INSERT INTO Groups VALUES ({g + 1}, 1, 1, '{groups[g]}', '{groups[g]}', '{groups[g]}', {(g == 0 ? 1 : 2)}, 0, 0, NULL, {g + 1}, '{g == 0}')");
-				sql.Add($"INSERT INTO MarkCategory (markCategoryID, groupID, sheetPageID, markCategoryName, displayName, readType, orderNumber, markGroupType) VALUES ({g + 1}, {g + 1}, 1, '{groups[g]}', '{groups[g]}', 0, {g + 1}, {(g == 0 ? 1 : 2)})");
-			}
 			for (int s = 1; s <= 3; s++)
 			{
-				sql.Add($"INSERT INTO ImageFile VALUES ({s}, {s}, 1, 1, '{s}.jpg', '{s}.jpg', 'P1', 0, 1, 0, 'False')");
+				sql.Add($"INSERT INTO ImageFile VALUES ({s}, {s}, 1, 1, '{s}.jpg', '{s}.jpg', '1101', 0, 1, 0, 'False')");
 				sql.Add($"INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES (32, {s}, 'ParentDataUnitID', '2')");
-				for (int g = 0; g < 4; g++) sql.Add($"INSERT INTO ScannedDataCell VALUES ({s}, {g + 1}, '{marks[s - 1][g]}', 0)");
+				for (int g = 0; g < 6; g++) sql.Add($"INSERT INTO ScannedDataCell VALUES ({s}, {g + 1}, '{marks[s - 1][g]}', 0)");
 				sql.Add($"INSERT INTO NAMELIST VALUES ({s}, 2, 'True')");
-				sql.Add($"INSERT INTO NAMELISTATTRIBUTE VALUES ({s * 2 - 1}, 2, {s}, 1, '{s}')");
+				sql.Add($"INSERT INTO NAMELISTATTRIBUTE VALUES ({s * 2 - 1}, 2, {s}, 1, '000{s}')");
 				sql.Add($"INSERT INTO NAMELISTATTRIBUTE VALUES ({s * 2}, 2, {s}, 2, '生徒{s}')");
 			}
-			for (int i = 0; i < q.Length; i++)
-				sql.Add($"INSERT INTO QUESTIONTABLE VALUES ({i + 1}, 2, NULL, NULL, '{q[i]}', '{i + 1}', {i + 1}, 1, {(i < 2 ? 0 : 11)}, '{i + 1}', {(i < 2 ? 5 : 0)}, 0, 'False')");
-			Scanned = Db("SCANNEDDATABOOK.SSDATA", sql.ToArray());
+			for (int i = 0; i < 5; i++)
+				sql.Add($"INSERT INTO QUESTIONTABLE VALUES ({i + 1}, 2, NULL, NULL, '問{i + 1}', '{i + 1}', {i + 1}, 1, {(i < 2 ? 0 : 11)}, '{i + 1}', {(i < 2 ? 5 : 0)}, 0, 'False')");
+			Exec(sql.ToArray());
 		}
 
-		string Db(string template, params string[] sql)
+		void Exec(params string[] sql)
 		{
-			string path = Path.Combine(Dir, Guid.NewGuid().ToString("N") + ".SSDATA");
-			File.Copy(Path.Combine(components, template), path);
-			using (var conn = new SQLiteConnection("Data Source=" + path))
+			using (var conn = new SQLiteConnection(Scanned.Split(';')[0]))
 			{
 				conn.Open();
 				foreach (string s in sql)
 					using (var cmd = new SQLiteCommand(s, conn)) cmd.ExecuteNonQuery();
 			}
-			return "Data Source=" + path + ";Cache=Shared;PRAGMA journal_mode=WAL;";
 		}
 
-		public SheetInfoEntity Sheet => SheetInfoEntity.CreateSheetInfoEntity(SheetInfo, Path.Combine(Dir, "sheet"), new[] { "T1" }, BaseDAO.DBType.SQLite);
+		public SheetInfoEntity Sheet => SheetInfoEntity.CreateSheetInfoEntity(SheetInfo, Path.Combine(Dir, "sheet"), new[] { ShippedSheet.Type }, BaseDAO.DBType.SQLite);
 
 		public void Dispose()
 		{
@@ -89,7 +71,7 @@ namespace MarkKun3.Tests
 		readonly ScoredTestFixture f;
 		public ScoringResultTests(ScoredTestFixture f) { this.f = f; }
 
-		DataTable Display() => ScoringResultIF.DisplayDtCreatorIF.CreateDisplayDt(ScoredTestFixture.TestID, ScoredTestFixture.TestID, f.Sheet, "T1",
+		DataTable Display() => ScoringResultIF.DisplayDtCreatorIF.CreateDisplayDt(ScoredTestFixture.TestID, ScoredTestFixture.TestID, f.Sheet, ShippedSheet.Type,
 			f.Scanned, BaseDAO.DBType.SQLite, f.Dir, f.Scanned, BaseDAO.DBType.SQLite, f.Scanned, BaseDAO.DBType.SQLite, "0|0|1", null);
 
 		// 033 as the scoring-result window asks for its table: the correct-answer and points rows
@@ -111,9 +93,9 @@ namespace MarkKun3.Tests
 		[Fact]
 		public void NumberColumnsWithNoDigitsAreDropped()
 		{
-			var e = new CommonConfirmerBL.QuestionSetting(f.Scanned, ScoredTestFixture.TestID, f.Sheet, "T1", BaseDAO.DBType.SQLite).questionSettingEntity;
+			var e = new CommonConfirmerBL.QuestionSetting(f.Scanned, ScoredTestFixture.TestID, f.Sheet, ShippedSheet.Type, BaseDAO.DBType.SQLite).questionSettingEntity;
 			var dt = new DataTable();
-			foreach (var c in new[] { "年", "クラス", "番号", "問1", "問2", "問3" }) dt.Columns.Add(c);
+			foreach (var c in new[] { "年", "クラス", "番号", "問1", "問2", "問3", "問4", "問5" }) dt.Columns.Add(c);
 			ScoringResultBL.DisplayDtCreator.RemoveNotUseColumn(ref dt, e, "0|2|0");
 			Assert.Equal(new[] { "クラス", "問1", "問2" }, dt.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
 		}
@@ -163,8 +145,8 @@ namespace MarkKun3.Tests
 			var units = new DataunitEntity(f.Scanned, BaseDAO.DBType.SQLite);
 			string custom = Path.Combine(f.Dir, "CustomSetting");
 			Assert.Equal(Path.Combine(custom, "report"), ReportCreatorIF.ReportFolderPathGetter.GetReportFolderPath(units, ScoredTestFixture.TestID, custom));
-			Directory.CreateDirectory(Path.Combine(custom, "report", "T1"));
-			Assert.Equal(Path.Combine(custom, "report", "T1"), ReportCreatorIF.ReportFolderPathGetter.GetReportFolderPath(units, ScoredTestFixture.TestID, custom));
+			Directory.CreateDirectory(Path.Combine(custom, "report", ShippedSheet.Type));
+			Assert.Equal(Path.Combine(custom, "report", ShippedSheet.Type), ReportCreatorIF.ReportFolderPathGetter.GetReportFolderPath(units, ScoredTestFixture.TestID, custom));
 			Assert.Equal(Path.Combine(custom, "report"), ReportCreatorIF.ReportFolderPathGetter.GetReportFolderPath(units, 1, custom));
 		}
 	}

@@ -85,14 +85,22 @@ namespace MarkKun3.Tests
                                 }
                             }
                     }
-                    // A scanner's JPEG states its resolution in the JFIF header (units 1 = dots per inch).
-                    var jpg = new MemoryStream();
-                    bmp.Save(jpg, ImageFormat.Jpeg);
-                    var bytes = jpg.ToArray();
-                    bytes[13] = 1; bytes[14] = 0; bytes[15] = (byte)Dpi; bytes[16] = 0; bytes[17] = (byte)Dpi;
-                    File.WriteAllBytes(path, bytes);
+                    Jpeg(bmp, path);
                 }
             }
+        }
+
+        /// <summary>
+        /// Saves a page as a scanner's JPEG, which states its resolution (<see cref="Dpi"/>) in the
+        /// JFIF header (units 1 = dots per inch).
+        /// </summary>
+        public static void Jpeg(Bitmap bmp, string path)
+        {
+            var jpg = new MemoryStream();
+            bmp.Save(jpg, ImageFormat.Jpeg);
+            var bytes = jpg.ToArray();
+            bytes[13] = 1; bytes[14] = 0; bytes[15] = (byte)Dpi; bytes[16] = 0; bytes[17] = (byte)Dpi;
+            File.WriteAllBytes(path, bytes);
         }
 
         static List<object[]> Rows(SQLiteConnection conn, string sql, params object[] values)
