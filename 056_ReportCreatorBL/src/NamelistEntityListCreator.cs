@@ -41,10 +41,11 @@ namespace ReportCreatorBL
         {
             // DataunitTypeごとに名簿を取得
             DataunitType dataunitType = dataunitEntity.GetDataunitType(dataunitID);
-            // Only subject (type2) and test (type3) units have a roster; any other type throws
-            // NotSupportedException.
+            // Only exam (type1), subject (type2) and test (type3) units have a roster; any other
+            // type throws NotSupportedException.
             switch (dataunitType)
             {
+                case DataunitType.type1:
                 case DataunitType.type2:
                 case DataunitType.type3:
                     return DataunitEntity.GetNamelistParentIDForCorrectData(dataunitID, dataunitEntity, connectionString_Namelist, dbType);

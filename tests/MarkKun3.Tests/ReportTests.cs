@@ -30,21 +30,23 @@ namespace MarkKun3.Tests
         public void Dispose() => ConfigControler.SetUserConfigValue("RootSaveDirectoryPath", oldRoot);
 
         // The standard reports as the output window lists and makes them: the shipped settings
-        // of the test's data unit type (OutputFilesGetterIF.GetFiles_Standard), the chosen
-        // examinees and options two folders above the custom sheet folder, then each zip
+        // of the unit's data unit type (OutputFilesGetterIF.GetFiles_Standard), the chosen
+        // examinees (of the unit's name list) and options two folders above the custom sheet
+        // folder, for an exam also the subject-group file the window writes there, then each zip
         // unpacked to its temp folder with the window's password and made through
         // CreateReportIF.CreateReport into one output folder. Returns the reports' labels.
-        string[] MakeShippedReports(string output)
+        string[] MakeShippedReports(string output, long unit = ScoredTestFixture.TestID)
         {
             var units = new DataunitEntity(f.Scanned, BaseDAO.DBType.SQLite);
-            string type = units.GetDataunitTypeName(ScoredTestFixture.TestID);
-            var names = new NamelistEntity(f.Scanned, ScoredTestFixture.TestID, (DataTable)null, BaseDAO.DBType.SQLite).DisplayNamelistDt.Copy();
+            string type = units.GetDataunitTypeName(unit);
+            long namelist = DataunitEntity.GetNamelistParentIDForCorrectData(unit, units, f.Scanned, BaseDAO.DBType.SQLite);
+            var names = new NamelistEntity(f.Scanned, namelist, (DataTable)null, BaseDAO.DBType.SQLite).DisplayNamelistDt.Copy();
             names.Columns.Add("checkCol");
             foreach (DataRow r in names.Rows) r["checkCol"] = true;
             names.WriteXml(Path.Combine(f.Dir, "outPutsetting.xml"), XmlWriteMode.WriteSchema, true);
             var choice = new DataSet();
             var items = new Dictionary<string, string[]> {
-                { "choiceOutPut", new[] { "平均点", "受験者数", "最高点", "最低点" } }, { "choiceGraphOutPut", new[] { "グラフ出力" } }, { "choicePrintOutPut", new[] { "印刷" } },
+                { "choiceOutPut", new[] { "平均点", "受験者数", "最高点", "最低点" } }, { "choiceGraphOutPut", new[] { "グラフ出力" } }, { "choicePrintOutPut", new[] { "成績表結合", "両面印刷" } },
                 { "choiceCategoryOutPut", new[] { "分類項目別得点" } }, { "ScoringResultBinarization", new[] { "濃度調整画像の設定を適用する" } },
                 { "choiceTotalScoringFrameOutPut", new[] { "合計得点の得点枠を出力する" } }, { "choiceCategoryScoringFrameOutPut", new[] { "分類項目別の得点枠を出力する" } } };
             foreach (var t in items)
@@ -54,6 +56,11 @@ namespace MarkKun3.Tests
             }
             string choiceXml = Path.Combine(f.Dir, "choiceOutPutsetting.xml");
             choice.WriteXml(choiceXml);
+            if (type == "試験")
+            {
+                var groups = new CommonConfirmerUI.subjectGroupMethodsUI(Path.Combine(f.Dir, "outputSettingMrk.xmsl"), Path.Combine(f.Dir, "outputSettingMrk.xssd"), units, f.Scanned, f.Sheet, unit, false, false);
+                groups.getKamokudt(unit, null); groups.resetSubjectGroupDt(); groups.resetExamTypeDt(); groups.resetOldExam(); groups.resetOutPutDt(); groups.saveXml();
+            }
 
             Directory.CreateDirectory(output);
             var labels = new List<string>();
@@ -62,8 +69,8 @@ namespace MarkKun3.Tests
                 string name = Path.GetFileNameWithoutExtension(zip), temp = ReportCreatorIF.CreateReportIF.CreateZipTempDirectory(name.Replace("・", ""));
                 labels.Add(Regex.Replace(name, @"^r\d{2}" + type + "_", ""));
                 ZipFileManager.ZipFileManager.OpenZip(zip, temp, "Mrk3");
-                Assert.True(ReportCreatorIF.CreateReportIF.CreateReport(f.Scanned, ScoredTestFixture.TestID, f.Sheet, units, BaseDAO.DBType.SQLite,
-                    new Dictionary<long, string> { { ScoredTestFixture.TestID, f.Dir } }, ScoredTestFixture.TestID, Path.Combine(temp, name + ".xml"), temp, f.SheetInfo, BaseDAO.DBType.SQLite,
+                Assert.True(ReportCreatorIF.CreateReportIF.CreateReport(f.Scanned, unit, f.Sheet, units, BaseDAO.DBType.SQLite,
+                    new Dictionary<long, string> { { ScoredTestFixture.TestID, f.Dir } }, unit, Path.Combine(temp, name + ".xml"), temp, f.SheetInfo, BaseDAO.DBType.SQLite,
                     Path.Combine(f.Dir, "CustomSetting", "sheet"), choiceXml, "app", null, null, null, new System.Drawing.Point(0, 0), null, false, output), labels.Last());
                 Directory.Delete(temp, true);
             }
@@ -112,15 +119,18 @@ namespace MarkKun3.Tests
         // The reports name their fonts by Windows paths (c:\windows\fonts\msgothic.ttc), which Mono
         // takes as relative to the working folder: checked by that literal name, opened with "/"
         // for "\". A Japanese TrueType collection of this machine (fonts-wqy-microhei) is linked
-        // under both names.
+        // under both names, and as the exam reports' C:\Windows\Fonts\HGRGM.TTC.
         static void WindowsFont()
         {
-            const string font = "/usr/share/fonts/truetype/wqy/wqy-microhei.ttc", name = @"c:\windows\fonts\msgothic.ttc";
+            const string font = "/usr/share/fonts/truetype/wqy/wqy-microhei.ttc";
             Assert.True(File.Exists(font), "the PDF reports need a Japanese font: " + font);
-            if (File.Exists(name)) return;
-            Directory.CreateDirectory("c:/windows/fonts");
-            symlink(font, "c:/windows/fonts/msgothic.ttc");
-            symlink(font, name);
+            foreach (string name in new[] { @"c:\windows\fonts\msgothic.ttc", @"C:\Windows\Fonts\HGRGM.TTC" })
+            {
+                if (File.Exists(name)) continue;
+                Directory.CreateDirectory(Path.GetDirectoryName(name.Replace('\\', '/')));
+                symlink(font, name.Replace('\\', '/'));
+                symlink(font, name);
+            }
         }
 
         // The values in a range of a written workbook's sheet, row by row, numbers to one decimal,
@@ -184,6 +194,28 @@ namespace MarkKun3.Tests
             var scoring = new PdfReader(Path.Combine(output, "小テスト_採点結果.pdf"));
             Assert.Equal(3, scoring.NumberOfPages);
             Assert.Equal(new[] { "1 生徒1", "2 生徒2", "3 生徒3" }, SimpleBookmark.GetBookmark(scoring).Select(b => b["Title"]));
+        }
+
+        // The exam (試験) over the scored test, its reports listed and made as the output window
+        // does for an exam: the exam's own reports over its tests (the students' scores, ranks
+        // and deviations in the overall tables; a cover page a student with the test's score),
+        // and the test's reports in a folder of its own.
+        [Fact]
+        public void ShippedReportsOfAnExam()
+        {
+            WindowsFont();
+            string output = Path.Combine(f.Dir, "exam");
+            Assert.Equal(new[] { "個人成績表", "個人成績表表紙のみ", "成績一覧表", "成績概要", "得点度数分布表", "問題別正答率・識別指数表", "問題別選択肢別解答率表", "正誤表・SP表", "未受験者一覧", "得点総合成績表", "順位総合成績表", "偏差値総合成績表" },
+                MakeShippedReports(output, ScoredTestFixture.ExamID));
+
+            Assert.Equal("1 生徒1 10 2 生徒2 5 3 生徒3 0", Cells(Path.Combine(output, "前期_得点総合成績表.xlsx"), "全体", "A7:C9"));
+            Assert.Equal("1 2 3", Cells(Path.Combine(output, "前期_順位総合成績表.xlsx"), "全体", "C7:C9"));
+            Assert.Equal("62.2 50 37.8", Cells(Path.Combine(output, "前期_偏差値総合成績表.xlsx"), "全体", "C7:C9"));
+            Assert.Equal("1 生徒1 10 1 1 62.2 2 生徒2 5 0.5 2 50 3 生徒3 0 0 3 37.8", Cells(Path.Combine(output, "小テスト", "小テスト_成績一覧表.xlsx"), "全体", "A12:G14"));
+            var covers = new PdfReader(Path.Combine(output, "前期_個人成績表表紙のみ.pdf"));
+            Assert.Equal(6, new PdfReader(Path.Combine(output, "前期_個人成績表.pdf")).NumberOfPages);
+            foreach (var (page, score) in new[] { (1, 10), (2, 5), (3, 0) })
+                Assert.Contains($"番 氏名 : 生徒{page}2024年4月1日教科・科目別結果教科名科目名配点得点①小テスト小テスト10{score}", PageText(covers, page));
         }
 
         static readonly string Exists = ResultDatasetCreator.GetColumnName_ExistsExamineeData();

@@ -11,13 +11,14 @@ using Xunit;
 namespace MarkKun3.Tests
 {
 	// A small scored test: test 2 (sheet T1) read for three students (番号 1..3) with questions
-	// 問1 (correct 1, 5 points), 問2 (correct 2, 5 points) and 問3 (not counted, 0 points).
+	// 問1 (correct 1, 5 points), 問2 (correct 2, 5 points) and 問3 (not counted, 0 points), in
+	// exam 3 (前期), which holds the students' name list.
 	public class ScoredTestFixture : IDisposable
 	{
 		static readonly string components = Path.Combine(Path.GetDirectoryName(typeof(ScoredTestFixture).Assembly.Location), "Components");
 		public readonly string Dir = Path.Combine(Path.GetTempPath(), "scored_" + Guid.NewGuid().ToString("N"));
 		public readonly string Scanned, SheetInfo;
-		public const long TestID = 2;
+		public const long TestID = 2, ExamID = 3;
 
 		public ScoredTestFixture()
 		{
@@ -36,12 +37,12 @@ namespace MarkKun3.Tests
 
 			var marks = new[] { new[] { "1", "1", "2", "1" }, new[] { "2", "1", "1", "" }, new[] { "3", "2", "", "" } };
 			var sql = new List<string> {
-				"INSERT INTO DATAUNIT VALUES (1, 0, 'フォルダ', 0, 0)", "INSERT INTO DATAUNIT VALUES (2, 1, '小テスト', 3, 0)",
-				"INSERT INTO DATAUNITOPTION VALUES (1, 2, 'sheetType', 'T1')", "INSERT INTO DATAUNITOPTION VALUES (2, 2, 'startDate', '2024/04/01')",
+				"INSERT INTO DATAUNIT VALUES (1, 0, 'フォルダ', 0, 0)", "INSERT INTO DATAUNIT VALUES (2, 3, '小テスト', 3, 0)", "INSERT INTO DATAUNIT VALUES (3, 1, '前期', 1, 0)",
+				"INSERT INTO DATAUNITOPTION VALUES (1, 2, 'sheetType', 'T1')", "INSERT INTO DATAUNITOPTION VALUES (2, 2, 'startDate', '2024/04/01')", "INSERT INTO DATAUNITOPTION VALUES (3, 3, 'startDate', '2024/04/01')", "INSERT INTO DATAUNITOPTION VALUES (4, 3, 'endDate', '2024/04/01')",
 				"INSERT INTO ScannedDataPage VALUES (1, 1, 'T1', 'P1', 1, 1, 210, 297, 0)",
 				"INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES (16, 1, 'ParentDataUnitID', '2')",
-				"INSERT INTO NAMELISTPROPERTY VALUES (1, 2, 1, '番号', 'True', 1, 1, 'False', '', '')",
-				"INSERT INTO NAMELISTPROPERTY VALUES (2, 2, 1, '氏名', 'False', 0, 0, 'False', '', '')",
+				"INSERT INTO NAMELISTPROPERTY VALUES (1, 3, 1, '番号', 'True', 1, 1, 'False', '', '')",
+				"INSERT INTO NAMELISTPROPERTY VALUES (2, 3, 1, '氏名', 'False', 0, 0, 'False', '', '')",
 			};
 			var groups = new[] { "番号" }.Concat(q).ToArray();
 			for (int g = 0; g < groups.Length; g++)
@@ -54,9 +55,9 @@ namespace MarkKun3.Tests
 				sql.Add($"INSERT INTO ImageFile VALUES ({s}, {s}, 1, 1, '{s}.jpg', '{s}.jpg', 'P1', 0, 1, 0, 'False')");
 				sql.Add($"INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES (32, {s}, 'ParentDataUnitID', '2')");
 				for (int g = 0; g < 4; g++) sql.Add($"INSERT INTO ScannedDataCell VALUES ({s}, {g + 1}, '{marks[s - 1][g]}', 0)");
-				sql.Add($"INSERT INTO NAMELIST VALUES ({s}, 2, 'True')");
-				sql.Add($"INSERT INTO NAMELISTATTRIBUTE VALUES ({s * 2 - 1}, 2, {s}, 1, '{s}')");
-				sql.Add($"INSERT INTO NAMELISTATTRIBUTE VALUES ({s * 2}, 2, {s}, 2, '生徒{s}')");
+				sql.Add($"INSERT INTO NAMELIST VALUES ({s}, 3, 'True')");
+				sql.Add($"INSERT INTO NAMELISTATTRIBUTE VALUES ({s * 2 - 1}, 3, {s}, 1, '{s}')");
+				sql.Add($"INSERT INTO NAMELISTATTRIBUTE VALUES ({s * 2}, 3, {s}, 2, '生徒{s}')");
 			}
 			for (int i = 0; i < q.Length; i++)
 				sql.Add($"INSERT INTO QUESTIONTABLE VALUES ({i + 1}, 2, NULL, NULL, '{q[i]}', '{i + 1}', {i + 1}, 1, {(i < 2 ? 0 : 11)}, '{i + 1}', {(i < 2 ? 5 : 0)}, 0, 'False')");
@@ -89,7 +90,7 @@ namespace MarkKun3.Tests
 		readonly ScoredTestFixture f;
 		public ScoringResultTests(ScoredTestFixture f) { this.f = f; }
 
-		DataTable Display() => ScoringResultIF.DisplayDtCreatorIF.CreateDisplayDt(ScoredTestFixture.TestID, ScoredTestFixture.TestID, f.Sheet, "T1",
+		DataTable Display() => ScoringResultIF.DisplayDtCreatorIF.CreateDisplayDt(ScoredTestFixture.TestID, ScoredTestFixture.ExamID, f.Sheet, "T1",
 			f.Scanned, BaseDAO.DBType.SQLite, f.Dir, f.Scanned, BaseDAO.DBType.SQLite, f.Scanned, BaseDAO.DBType.SQLite, "0|0|1", null);
 
 		// 033 as the scoring-result window asks for its table: the correct-answer and points rows
