@@ -12,36 +12,37 @@ namespace MarkKun3.Tests
 {
 	// A small scored test: test 2 (the shipped sheet, set up as the program does) read for three
 	// students (番号 0001..0003) with questions 問1 (correct 1, 5 points), 問2 (correct 2, 5 points)
-	// and 問3..問5 (not counted, 0 points).
+	// and 問3..問5 (not counted, 0 points), in exam 3 (前期), which holds the students' name list.
 	public class ScoredTestFixture : IDisposable
 	{
 		public readonly string Dir = Path.Combine(Path.GetTempPath(), "scored_" + Guid.NewGuid().ToString("N"));
 		public readonly string Scanned, SheetInfo;
-		public const long TestID = 2;
+		public const long TestID = 2, ExamID = 3;
 
 		public ScoredTestFixture()
 		{
 			Directory.CreateDirectory(Dir);
 			SheetInfo = ShippedSheet.Copy(Dir, "SHEETINFO");
 			Scanned = ShippedSheet.Copy(Dir, "SCANNEDDATABOOK");
-			Exec("INSERT INTO DATAUNIT VALUES (1, 0, 'フォルダ', 0, 0)", "INSERT INTO DATAUNIT VALUES (2, 1, '小テスト', 3, 0)",
-				$"INSERT INTO DATAUNITOPTION VALUES (1, 2, 'sheetType', '{ShippedSheet.Type}')", "INSERT INTO DATAUNITOPTION VALUES (2, 2, 'startDate', '2024/04/01')");
+			Exec("INSERT INTO DATAUNIT VALUES (1, 0, 'フォルダ', 0, 0)", "INSERT INTO DATAUNIT VALUES (2, 3, '小テスト', 3, 0)", "INSERT INTO DATAUNIT VALUES (3, 1, '前期', 1, 0)",
+				$"INSERT INTO DATAUNITOPTION VALUES (1, 2, 'sheetType', '{ShippedSheet.Type}')", "INSERT INTO DATAUNITOPTION VALUES (2, 2, 'startDate', '2024/04/01')",
+				"INSERT INTO DATAUNITOPTION VALUES (3, 3, 'startDate', '2024/04/01')", "INSERT INTO DATAUNITOPTION VALUES (4, 3, 'endDate', '2024/04/01')");
 			CommonSettingIF.ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(new[] { ShippedSheet.Type }, Scanned, TestID, SheetInfo, Path.Combine(Dir, "sheet"), BaseDAO.DBType.SQLite, BaseDAO.DBType.SQLite);
 
 			// 番号 is group 1, 問q group q + 1.
 			var marks = new[] { new[] { "0001", "1", "2", "1", "", "" }, new[] { "0002", "1", "1", "", "", "" }, new[] { "0003", "2", "", "", "", "" } };
 			var sql = new List<string> {
-				"INSERT INTO NAMELISTPROPERTY VALUES (1, 2, 1, '番号', 'True', 4, 4, 'False', '', '')",
-				"INSERT INTO NAMELISTPROPERTY VALUES (2, 2, 1, '氏名', 'False', 0, 0, 'False', '', '')",
+				"INSERT INTO NAMELISTPROPERTY VALUES (1, 3, 1, '番号', 'True', 4, 4, 'False', '', '')",
+				"INSERT INTO NAMELISTPROPERTY VALUES (2, 3, 1, '氏名', 'False', 0, 0, 'False', '', '')",
 			};
 			for (int s = 1; s <= 3; s++)
 			{
 				sql.Add($"INSERT INTO ImageFile VALUES ({s}, {s}, 1, 1, '{s}.jpg', '{s}.jpg', '1101', 0, 1, 0, 'False')");
 				sql.Add($"INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES (32, {s}, 'ParentDataUnitID', '2')");
 				for (int g = 0; g < 6; g++) sql.Add($"INSERT INTO ScannedDataCell VALUES ({s}, {g + 1}, '{marks[s - 1][g]}', 0)");
-				sql.Add($"INSERT INTO NAMELIST VALUES ({s}, 2, 'True')");
-				sql.Add($"INSERT INTO NAMELISTATTRIBUTE VALUES ({s * 2 - 1}, 2, {s}, 1, '000{s}')");
-				sql.Add($"INSERT INTO NAMELISTATTRIBUTE VALUES ({s * 2}, 2, {s}, 2, '生徒{s}')");
+				sql.Add($"INSERT INTO NAMELIST VALUES ({s}, 3, 'True')");
+				sql.Add($"INSERT INTO NAMELISTATTRIBUTE VALUES ({s * 2 - 1}, 3, {s}, 1, '000{s}')");
+				sql.Add($"INSERT INTO NAMELISTATTRIBUTE VALUES ({s * 2}, 3, {s}, 2, '生徒{s}')");
 			}
 			for (int i = 0; i < 5; i++)
 				sql.Add($"INSERT INTO QUESTIONTABLE VALUES ({i + 1}, 2, NULL, NULL, '問{i + 1}', '{i + 1}', {i + 1}, 1, {(i < 2 ? 0 : 11)}, '{i + 1}', {(i < 2 ? 5 : 0)}, 0, 'False')");
@@ -71,7 +72,7 @@ namespace MarkKun3.Tests
 		readonly ScoredTestFixture f;
 		public ScoringResultTests(ScoredTestFixture f) { this.f = f; }
 
-		DataTable Display() => ScoringResultIF.DisplayDtCreatorIF.CreateDisplayDt(ScoredTestFixture.TestID, ScoredTestFixture.TestID, f.Sheet, ShippedSheet.Type,
+		DataTable Display() => ScoringResultIF.DisplayDtCreatorIF.CreateDisplayDt(ScoredTestFixture.TestID, ScoredTestFixture.ExamID, f.Sheet, ShippedSheet.Type,
 			f.Scanned, BaseDAO.DBType.SQLite, f.Dir, f.Scanned, BaseDAO.DBType.SQLite, f.Scanned, BaseDAO.DBType.SQLite, "0|0|1", null);
 
 		// 033 as the scoring-result window asks for its table: the correct-answer and points rows
