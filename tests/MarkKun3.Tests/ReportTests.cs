@@ -70,7 +70,7 @@ namespace MarkKun3.Tests
                 labels.Add(Regex.Replace(name, @"^r\d{2}" + type + "_", ""));
                 ZipFileManager.ZipFileManager.OpenZip(zip, temp, "Mrk3");
                 Assert.True(ReportCreatorIF.CreateReportIF.CreateReport(f.Scanned, unit, f.Sheet, units, BaseDAO.DBType.SQLite,
-                    new Dictionary<long, string> { { ScoredTestFixture.TestID, f.Dir } }, unit, Path.Combine(temp, name + ".xml"), temp, f.SheetInfo, BaseDAO.DBType.SQLite,
+                    new Dictionary<long, string> { { ScoredTestFixture.TestID, f.Dir }, { ScoredTestFixture.Test2ID, f.Dir } }, unit, Path.Combine(temp, name + ".xml"), temp, f.SheetInfo, BaseDAO.DBType.SQLite,
                     Path.Combine(f.Dir, "CustomSetting", "sheet"), choiceXml, "app", null, null, null, new System.Drawing.Point(0, 0), null, false, output), labels.Last());
                 Directory.Delete(temp, true);
             }
@@ -203,6 +203,8 @@ namespace MarkKun3.Tests
         [Fact]
         public void ShippedReportsOfAnExam()
         {
+            // The program starts from its own folder: the personal report's blank page is Components/nullPage.pdf there.
+            Directory.SetCurrentDirectory(Path.GetDirectoryName(typeof(ReportTests).Assembly.Location));
             WindowsFont();
             string output = Path.Combine(f.Dir, "exam");
             Assert.Equal(new[] { "個人成績表", "個人成績表表紙のみ", "成績一覧表", "成績概要", "得点度数分布表", "問題別正答率・識別指数表", "問題別選択肢別解答率表", "正誤表・SP表", "未受験者一覧", "得点総合成績表", "順位総合成績表", "偏差値総合成績表" },
@@ -213,7 +215,10 @@ namespace MarkKun3.Tests
             Assert.Equal("62.2 50 37.8", Cells(Path.Combine(output, "前期_偏差値総合成績表.xlsx"), "全体", "C7:C9"));
             Assert.Equal("0001 生徒1 10 1 1 62.2 0002 生徒2 5 0.5 2 50 0003 生徒3 0 0 3 37.8", Cells(Path.Combine(output, "小テスト", "小テスト_成績一覧表.xlsx"), "全体", "A12:G14"));
             var covers = new PdfReader(Path.Combine(output, "前期_個人成績表表紙のみ.pdf"));
-            Assert.Equal(6, new PdfReader(Path.Combine(output, "前期_個人成績表.pdf")).NumberOfPages);
+            // Student 1's cover and two tests, a blank page to print double-sided, then the others' cover and test.
+            var personal = new PdfReader(Path.Combine(output, "前期_個人成績表.pdf"));
+            Assert.Equal(8, personal.NumberOfPages);
+            Assert.Equal("", PageText(personal, 4));
             foreach (var (page, score) in new[] { (1, 10), (2, 5), (3, 0) })
                 Assert.Contains($"番 氏名 : 生徒{page}2024年4月1日教科・科目別結果教科名科目名配点得点①小テスト小テスト10{score}", PageText(covers, page));
         }
