@@ -159,7 +159,7 @@ namespace CommonConfirmerUI
         protected virtual FormCorrectCellValue CreateFormCorrectCellValue(int sheetOrderNumber, string columnName)
         {
             return new FormCorrectCellValue(dgvScannedData, sheetOrderNumber, columnName, currentSaveDirectoryPath, commonConfirmerIF,
-                new SheetSaveDirectoryPathCreator(), hiddenExamineeDataStr, adminLicense);
+                new SheetSaveDirectoryPathCreatorForScoring(), hiddenExamineeDataStr, adminLicense);
         }
 
         /// <summary>

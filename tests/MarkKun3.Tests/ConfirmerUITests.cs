@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Data.SQLite;
-using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -14,11 +13,12 @@ using SQLite = Core.BaseDAO.DBType;
 
 namespace MarkKun3.Tests
 {
-    // 006's confirming screens as the program opens them, over two read sheets of data unit 100
-    // (the shipped layout, set up for the unit as the program does: key column 番号, answers 問1..問5
-    // written in): sheet 1 read 番号 0001, 問1 "1" and 問2 blank, sheet 2 read 番号 0009, "2" and "4";
-    // 問3..問5 read 1. The name list of subject 10 holds 番号 0001 (山田); test 100 asks 問1 = 1 and
-    // 問2 = 3, 5 points each. All of it in the one data file, as the program keeps it.
+    // 006's confirming screens as the program opens them, over two sheets of data unit 100 read as
+    // the read button does (the shipped layout set up for the unit, then FormReading, which saves the
+    // images through SheetSaveDirectoryPathCreatorForScoring): sheet 1 read 番号 0001, 問1 "1" and a
+    // double mark in 問2, sheet 2 read 番号 0009, "2" and "4"; 問3..問5 read 1. The name list of
+    // subject 10 holds 番号 0001 (山田); test 100 asks 問1 = 1 and 問2 = 3, 5 points each. All of it
+    // in the one data file, as the program keeps it.
     // The correction form reads RootSaveDirectoryPath (its string conversion patterns), and its
     // windows must not show while another class's tests wait for theirs: run apart.
     [Collection("RootSaveDirectoryPath")]
@@ -31,28 +31,27 @@ namespace MarkKun3.Tests
 
         public ConfirmerUITests()
         {
-            Directory.CreateDirectory(dir);
+            Directory.CreateDirectory(Path.Combine(dir, "watch"));
             scanned = Copy("SCANNEDDATABOOK");
             sheetInfo = Copy("SHEETINFO");
+            string readSetting = Copy("READSETTING");
+            using (var conn = new SQLiteConnection("Data Source=" + readSetting + ";Pooling=False"))
+            using (var cmd = new SQLiteCommand("UPDATE ReadSetting SET watchDirectoryPath = @p, usesTwainScanner = 'False'", conn))
+            {
+                conn.Open();
+                cmd.Parameters.AddWithValue("@p", Path.Combine(dir, "watch"));
+                cmd.ExecuteNonQuery();
+            }
             Exec(scanned, "INSERT INTO DATAUNIT VALUES (10, 0, '数学', 5, 0), (100, 10, '第1回', 6, 0)");
             CommonSettingIF.ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(Types, Cs(scanned), 100, Cs(sheetInfo), dir, SQLite.SQLite, SQLite.SQLite, false);
-            // 番号 is group 1, 問q group q + 1; the images belong to data unit 100 (OptionValue 32).
-            Exec(scanned, "INSERT INTO ImageFile (imageFileOrderNumber, sheetOrderNumber, scannedDataPageID, pageNumber, fileName, identifierValue, readErrorType, sheetImageType) VALUES (1, 1, 1, 1, 'a.png', '1101', 0, 1), (2, 2, 1, 1, 'b.png', '1101', 0, 1)",
-                "INSERT INTO ImageAdjustPoint (imageFileOrderNumber, adjustPointID, X, Y) VALUES (1, 1, 10, 10), (1, 2, 390, 10), (1, 3, 10, 550), (1, 4, 390, 550), (2, 1, 10, 10), (2, 2, 390, 10), (2, 3, 10, 550), (2, 4, 390, 550)",
-                "INSERT INTO ScannedDataCell VALUES (1, 1, '0001', 0), (1, 2, '1', 0), (1, 3, '', 0), (1, 4, '1', 0), (1, 5, '1', 0), (1, 6, '1', 0)",
-                "INSERT INTO ScannedDataCell VALUES (2, 1, '0009', 0), (2, 2, '2', 0), (2, 3, '4', 0), (2, 4, '1', 0), (2, 5, '1', 0), (2, 6, '1', 0)",
-                "INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES (32, 1, 'ParentDataUnitID', '100'), (32, 2, 'ParentDataUnitID', '100')",
-                "INSERT INTO NAMELISTPROPERTY VALUES (1, 10, 0, '番号', 'True', 4, 4, 'False', 'False', ''), (2, 10, 1, '氏名', 'False', 0, 0, 'False', 'False', '')",
+            Exec(scanned, "INSERT INTO NAMELISTPROPERTY VALUES (1, 10, 0, '番号', 'True', 4, 4, 'False', 'False', ''), (2, 10, 1, '氏名', 'False', 0, 0, 'False', 'False', '')",
                 "INSERT INTO NAMELIST VALUES (1, 10, NULL)", "INSERT INTO NAMELISTATTRIBUTE VALUES (1, 10, 1, 1, '0001'), (2, 10, 1, 2, '山田')",
                 "INSERT INTO QUESTIONTABLE (QUESTIONID, PARENTID, QUESTIONNAME, LISTNUMBER, SCORINGTYPE, CORRECT, SCORE, SCOREDOWN) VALUES (1, 100, '問1', 1, 0, '1', 5, 0), (2, 100, '問2', 2, 0, '3', 5, 0)");
-            // the sheet images, where the confirmer (the sheet type's folder) and the scoring confirmer (Image) look for them
-            foreach (var folder in new[] { ShippedSheet.Type, "Image" })
-            {
-                Directory.CreateDirectory(Path.Combine(dir, folder));
-                foreach (var name in new[] { "a.png", "b.png" })
-                    using (var bitmap = new Bitmap(400, 560))
-                        bitmap.Save(Path.Combine(dir, folder, name), System.Drawing.Imaging.ImageFormat.Png);
-            }
+            ShippedSheet.Draw(Cs(sheetInfo), Path.Combine(dir, "1.jpg"), "0001", "1", "3|4", "1", "1", "1");
+            ShippedSheet.Draw(Cs(sheetInfo), Path.Combine(dir, "2.jpg"), "0009", "2", "4", "1", "1", "1");
+            using (var form = ReaderUITests.Read(new CommonReaderUI.FormReading(Cs(scanned), 100, Cs(readSetting), Cs(sheetInfo), dir, "第1回", dir,
+                new SheetSaveDirectoryPathCreatorForScoring(), SQLite.SQLite, SQLite.SQLite, SQLite.SQLite), dir, 1, "1.jpg", "2.jpg"))
+                ((Button)form.Controls.Find("btnExit", true)[0]).PerformClick();
         }
 
         public void Dispose()
@@ -142,11 +141,11 @@ namespace MarkKun3.Tests
 
         // The data check as the main window opens it (CorrectData: the test, its sheet type, the read
         // sheet type normal) over the examinees' sheets, sheet 1 reading a double mark in 問2: the next
-        // error is that cell; the answer corrected there is saved on commit and the score follows it.
+        // error is that cell; the answer corrected there, over the image the read saved, is saved on
+        // commit and the score follows it.
         [Fact]
         public void DataCheck_DoubleMarkCorrectedAtTheNextError_IsSavedAndScored()
         {
-            Exec(scanned, "UPDATE ScannedDataCell SET cellValue = '3|4' WHERE imageFileOrderNumber = 1 AND groupID = 3");
             Func<decimal> score = () => Convert.ToDecimal(ScoringResultIF.DisplayDtCreatorIF.CreateDisplayDt(100, 10, SheetInfoEntity.CreateSheetInfoEntity(Cs(sheetInfo), dir, Types, SQLite.SQLite),
                 ShippedSheet.Type, Cs(scanned), SQLite.SQLite, dir, Cs(scanned), SQLite.SQLite, Cs(scanned), SQLite.SQLite, "0|0|1", null).Select("氏名 = '山田'")[0]["得点"]);
             Assert.Equal(5m, score());
@@ -165,7 +164,7 @@ namespace MarkKun3.Tests
         }
 
         // The scoring confirmer as the digital-scoring window opens it: the examinee is named from
-        // the name list and scored; a blank answer typed in rescores the row, an answer emptied is
+        // the name list and scored; a double mark corrected rescores the row, an answer emptied is
         // refused as a blank (no-mark) error and scores nothing, and the commit saves both.
         [Fact]
         public void Scoring_CorrectionRescoresAndEmptyAnswerIsABlankError()

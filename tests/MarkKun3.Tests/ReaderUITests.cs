@@ -67,7 +67,7 @@ namespace MarkKun3.Tests
         static FormReading Read((string dir, string scanned, string readSetting, string sheetInfo) f, int sheetsEach, params string[] images) =>
             Read(new FormReading(f.scanned, f.readSetting, f.sheetInfo, Path.Combine(f.dir, "custom"), ShippedSheet.Type, Path.Combine(f.dir, "save"), new SheetSaveDirectoryPathCreator()), f.dir, sheetsEach, images);
 
-        static FormReading Read(FormReading form, string dir, int sheetsEach, params string[] images)
+        internal static FormReading Read(FormReading form, string dir, int sheetsEach, params string[] images)
         {
             form.Show();
             Label processed = (Label)form.Controls.Find("lblScanCount", true)[0];
