@@ -730,7 +730,7 @@ namespace CommonConfirmerBL
 
         protected virtual string GetImageDirectoryPath(DataRow imageFileRow)
         {
-            var saveDirectoryPathCreator = new SheetSaveDirectoryPathCreator();
+            var saveDirectoryPathCreator = new SheetSaveDirectoryPathCreatorForScoring();
             return saveDirectoryPathCreator.CreateSaveImageFileDirectoryPath(
                 imageFileRow,
                 currentSaveDirectoryPath,

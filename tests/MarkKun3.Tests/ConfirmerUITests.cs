@@ -16,7 +16,7 @@ namespace MarkKun3.Tests
     // 006's confirming screens as the program opens them, over two sheets of data unit 100 read as
     // the read button does (the shipped layout set up for the unit, then FormReading, which saves the
     // images through SheetSaveDirectoryPathCreatorForScoring): sheet 1 read 番号 0001, 問1 "1" and a
-    // double mark in 問2, sheet 2 read 番号 0009, "2" and "4"; 問3..問5 read 1. The name list of
+    // double mark in 問2, sheet 2 read 番号 0009, "2" and "4" and 問5 blank; the rest read 1. The name list of
     // subject 10 holds 番号 0001 (山田); test 100 asks 問1 = 1 and 問2 = 3, 5 points each. All of it
     // in the one data file, as the program keeps it.
     // The correction form reads RootSaveDirectoryPath (its string conversion patterns), and its
@@ -48,7 +48,7 @@ namespace MarkKun3.Tests
                 "INSERT INTO NAMELIST VALUES (1, 10, NULL)", "INSERT INTO NAMELISTATTRIBUTE VALUES (1, 10, 1, 1, '0001'), (2, 10, 1, 2, '山田')",
                 "INSERT INTO QUESTIONTABLE (QUESTIONID, PARENTID, QUESTIONNAME, LISTNUMBER, SCORINGTYPE, CORRECT, SCORE, SCOREDOWN) VALUES (1, 100, '問1', 1, 0, '1', 5, 0), (2, 100, '問2', 2, 0, '3', 5, 0)");
             ShippedSheet.Draw(Cs(sheetInfo), Path.Combine(dir, "1.jpg"), "0001", "1", "3|4", "1", "1", "1");
-            ShippedSheet.Draw(Cs(sheetInfo), Path.Combine(dir, "2.jpg"), "0009", "2", "4", "1", "1", "1");
+            ShippedSheet.Draw(Cs(sheetInfo), Path.Combine(dir, "2.jpg"), "0009", "2", "4", "1", "1", "");
             using (var form = ReaderUITests.Read(new CommonReaderUI.FormReading(Cs(scanned), 100, Cs(readSetting), Cs(sheetInfo), dir, "第1回", dir,
                 new SheetSaveDirectoryPathCreatorForScoring(), SQLite.SQLite, SQLite.SQLite, SQLite.SQLite), dir, 1, "1.jpg", "2.jpg"))
                 ((Button)form.Controls.Find("btnExit", true)[0]).PerformClick();
@@ -161,6 +161,31 @@ namespace MarkKun3.Tests
             }
             Assert.Equal("3", ScannedDataEntityUseDataUnit.CreateScannedDataEntity(Cs(scanned), 100, SQLite.SQLite).GetScannedDataCell(1, "問2")["cellValue"]);
             Assert.Equal(10m, score());
+        }
+
+        // The data check's 空欄エラー button: the blank 問5 of sheet 2 is shown cut from the image
+        // the read saved.
+        [Fact]
+        public void DataCheck_BlankErrors_ShowTheirImages()
+        {
+            using (var form = new FormCorrecting(100, "第1回", Cs(scanned), Cs(sheetInfo), "", dir, Types, dir, readSheettype.normal, SQLite.SQLite, SQLite.SQLite))
+            {
+                form.Show();
+                bool shown = false;
+                var timer = new Timer { Interval = 50 };
+                var until = DateTime.Now.AddSeconds(30);
+                timer.Tick += (s, e) =>
+                {
+                    var dialog = Application.OpenForms.OfType<FormCorrectNoMarkErrror>().FirstOrDefault(f => f.Visible);
+                    if (dialog == null) return;
+                    shown = ((PictureBox)Core.FormControler.GetControlFromChildren<PictureBox>(dialog).First()).Image != null;
+                    if (shown || DateTime.Now > until) Invoke(dialog, "btnExit_Click", dialog, EventArgs.Empty);
+                };
+                timer.Start();
+                try { Invoke(form, "btnNoMarkError_Click", form, EventArgs.Empty); }
+                finally { timer.Dispose(); }
+                Assert.True(shown);
+            }
         }
 
         // The scoring confirmer as the digital-scoring window opens it: the examinee is named from
