@@ -164,7 +164,9 @@ namespace MarkKun3.Tests
 		}
 
 		// Copying an exam whose test uses the sheet a new install ships, as the exam copy window
-		// does (with the sheets of its tests): the test is copied with its sheet type.
+		// does (with the sheets, categories and questions of its tests), after the test's answers
+		// and points were saved as the question-setting window saves them (with its default
+		// category 観点): the test is copied with its sheet type, questions and category items.
 		[Fact]
 		public void CopierIF_CopiesAnExamWhoseTestUsesTheShippedSheet()
 		{
@@ -173,8 +175,13 @@ namespace MarkKun3.Tests
 			string conn = ShippedSheet.Copy(dir, "SCANNEDDATABOOK");
 			var entity = new DataunitEntity(conn, DBType.SQLite);
 			long exam = AddUnit(ref entity, 0, DataunitType.type1, "前期中間");
-			AddUnit(ref entity, exam, DataunitType.type3, "数学", "sheetType", ShippedSheet.Type);
+			long test = AddUnit(ref entity, exam, DataunitType.type3, "数学", "sheetType", ShippedSheet.Type);
 			var sheet = SheetInfoEntity.CreateSheetInfoEntity(ShippedSheet.Copy(dir, "SHEETINFO"), Path.Combine(dir, "sheet"), new[] { ShippedSheet.Type }, DBType.SQLite);
+			var setting = new Definition.QuestionSetting.QuestionSettingEntity(conn, test, sheet, ShippedSheet.Type, DBType.SQLite);
+			QuestionSettingIF.QuestionSettingManager.AddQuestionCategory("観点", test, ref setting);
+			foreach (DataRow row in setting.DisplayQuestionSettingDt.Rows) { row["正解"] = "1"; row["配点"] = "2"; }
+			Assert.True(QuestionSettingIF.QuestionSettingManager.CheckRegisterableEntity(setting.DisplayQuestionSettingDt, setting));
+			QuestionSettingIF.QuestionSettingManager.SaveQuestionSetting(ref setting, test);
 
 			long copy = DataunitIF.CopierIF.CopyExam(ref entity, exam, "前期中間(コピー)", DateTime.Today, DateTime.Today, true, true, true, true,
 				conn, DBType.SQLite, conn, DBType.SQLite, false, dir, sheet, Path.Combine(dir, exam.ToString()), conn, false);
@@ -182,6 +189,9 @@ namespace MarkKun3.Tests
 			var stored = new DataunitEntity(conn, DBType.SQLite);
 			long copiedTest = Assert.Single(stored.GetChildDataunitIdList(copy));
 			Assert.Equal(new[] { "数学", ShippedSheet.Type }, new[] { stored.GetDataunitName(copiedTest), stored.GetOptionValue(copiedTest, "sheetType") });
+			var copied = new Definition.QuestionSetting.QuestionSettingEntity(conn, copiedTest, sheet, ShippedSheet.Type, DBType.SQLite);
+			Assert.Equal(Enumerable.Repeat("1|2", 5), copied.DisplayQuestionSettingDt.AsEnumerable().Select(r => r["正解"] + "|" + r["配点"]));
+			Assert.Equal(new long[] { 5, 5 }, new[] { test, copiedTest }.Select(t => Count(conn, $"SELECT COUNT(*) FROM QUESTIONCATEGORYITEMTABLE WHERE PARENTID = {t}")));
 			SQLiteConnection.ClearAllPools();
 			Directory.Delete(dir, true);
 		}

@@ -141,10 +141,7 @@ namespace MarkKun3.Tests
 		[Fact]
 		public void AutomaticSort_SendsTheSheetToTheTestOfItsSubject_TheSortWindowOpensOnIt()
 		{
-			var units = new DataunitEntity(conn, DBType.SQLite);
-			string sheetInfo = Path.Combine(dir, "SHEETINFO.SSDATA");
-			File.Copy(Path.Combine(Path.GetDirectoryName(typeof(WpfParts2LogicTests).Assembly.Location), "Components", "SHEETINFO.SSDATA"), sheetInfo);
-			new ReadDataSorter().StartSortReadSheet_NotCopy(1, units, conn, "Data Source=" + sheetInfo, Path.Combine(dir, "custom"), "");
+			var units = AutomaticSort();
 
 			List<TestSort> lists = new ReadDataSorter().GetReadSheetSorter(1, units, conn).sheetSortDictionary["T1"];
 			Assert.Equal(new[] { new object[] { "0102", "9", 2L } }, Rows(lists[0]));
@@ -153,6 +150,33 @@ namespace MarkKun3.Tests
 			Assert.True(File.Exists(Path.Combine(ImageDir(2), "a.jpg")));
 			Assert.Equal("2,2,2,2", Units("(attribute = 32 AND targetID = 1) OR (attribute = 256 AND targetID IN (100, 102, 104))"));
 			Assert.Equal("1,2,3", Units("attribute = 2048 AND targetID = 1"));
+		}
+
+		// Removing a test after the automatic sort, as the main window's delete button does: the
+		// exam's page, which the exam and both tests now hold, stays with its check for the exam
+		// and the other test, and so do their sheets with their cells.
+		[Fact]
+		public void AfterTheAutomaticSort_RemovingATestLeavesTheExamsAndTheOtherTestsSheets()
+		{
+			var units = AutomaticSort();
+			new DataunitRemover().RemoveDataunit(conn, 3, DBType.SQLite, ref units);
+
+			List<TestSort> lists = new ReadDataSorter().GetReadSheetSorter(1, units, conn).sheetSortDictionary["T1"];
+			Assert.Equal(new[] { "期末", "国語" }, lists.Select(t => t.testName));
+			Assert.Equal(new[] { new object[] { "0102", "9", 2L } }, Rows(lists[0]));
+			Assert.Equal(new[] { new object[] { "0103", "1", 1L }, new object[] { "0101", "1", 2L } }, Rows(lists[1]));
+			Assert.Equal("1,2", Units("attribute = 16 AND targetID = 1"));
+			Assert.Equal("1,2", Units("attribute = 2048 AND targetID = 1"));
+		}
+
+		// The automatic sort as the main window runs it after reading.
+		private DataunitEntity AutomaticSort()
+		{
+			var units = new DataunitEntity(conn, DBType.SQLite);
+			string sheetInfo = Path.Combine(dir, "SHEETINFO.SSDATA");
+			File.Copy(Path.Combine(Path.GetDirectoryName(typeof(WpfParts2LogicTests).Assembly.Location), "Components", "SHEETINFO.SSDATA"), sheetInfo);
+			new ReadDataSorter().StartSortReadSheet_NotCopy(1, units, conn, "Data Source=" + sheetInfo, Path.Combine(dir, "custom"), "");
+			return units;
 		}
 	}
 }

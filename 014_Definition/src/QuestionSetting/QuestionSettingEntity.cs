@@ -725,6 +725,7 @@ namespace Definition.QuestionSetting
                         copiedDr[dc.ColumnName] = dr[dc.ColumnName];
                     }
                     copiedDr["PARENTID"] = destParentID;
+                    copiedDr["QUESTIONCATEGORYITEMID"] = DBNull.Value;
 
                     copiedCategoryItemDt.Rows.Add(copiedDr);
                 }
@@ -1074,6 +1075,7 @@ namespace Definition.QuestionSetting
                     copiedDr[dc.ColumnName] = dr[dc.ColumnName];
                 }
                 copiedDr["PARENTID"] = destParentID;
+                copiedDr["QUESTIONCATEGORYITEMID"] = DBNull.Value;
 
                 copiedCategoryItemDt.Rows.Add(copiedDr);
             }
