@@ -163,6 +163,44 @@ namespace MarkKun3.Tests
             Assert.Equal(new[] { "2|4|0", "1,3|3|6" }, e.DisplayQuestionSettingDt.AsEnumerable().Select(r => r["正解"] + "|" + r["配点"] + "|" + r["採点タイプ"]));
         }
 
+        // A new user's test of the shipped sheet: a file of answers and points checked as the import
+        // window checks it (the importer reads the sheet's freeFormat option) and taken into the
+        // test's setting as the question-setting window takes it; a bad file is refused.
+        [Fact]
+        public void ImportedFileOnATestOfTheShippedSheet_GivesItsAnswersAndPoints()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "qsimport" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string scanned = ShippedSheet.Copy(dir, "SCANNEDDATABOOK");
+            var sheet = SheetInfoEntity.CreateSheetInfoEntity(ShippedSheet.Copy(dir, "SHEETINFO"), Path.Combine(dir, "sheet"), new[] { ShippedSheet.Type }, Core.BaseDAO.DBType.SQLite);
+            var units = new DataunitEntity(scanned, Core.BaseDAO.DBType.SQLite);
+            DataSet ds = units.GetDataunitDs(-1);
+            ds.Tables["DATAUNIT"].Rows.Add(0L, 0L, "小テスト", (long)DataunitType.type3);
+            ds.Tables["DATAUNITOPTION"].Rows.Add(null, 0L, "sheetType", ShippedSheet.Type);
+            DataunitIF.DataunitManager.AddDataunit(ds, ref units);
+            var e = new QuestionSettingEntity(scanned, (long)ds.Tables["DATAUNIT"].Rows[0]["DATAUNITID"], sheet, ShippedSheet.Type, QuestionSettingEntity.DBType);
+
+            var items = new[] { "設問", "正解", "配点", "採点タイプ" }.Select((n, i) => new ImportEntity.ImportItem { importItemName = n, targetColumnName = (i + 1) + "列目" }).ToList();
+            DataTable Import(string file, out string alert)
+            {
+                File.WriteAllText(Path.Combine(dir, "import.csv"), file, Encoding.GetEncoding("Shift_JIS"));
+                using (var import = new ImportEntity())
+                {
+                    import.UpdateFileContents(Path.Combine(dir, "import.csv"));
+                    alert = ImporterIF.Importer.GetAlertString_QuestionSetting(import, items, "CSVファイル", 0, 4, sheet, ShippedSheet.Type, null, 1, false);
+                    return import.GetFileContentsDt(items, "CSVファイル", 0, 4);
+                }
+            }
+            var imported = Import("問1,2,4,0\n問2,1,4,0\n問3,3,4,0\n問4,4,4,0\n問5,1,4,0\n", out string good);
+            Assert.Equal("", good);
+            QuestionSettingManager.ConvertFileContentsToQuestionSetting(sheet, ShippedSheet.Type, imported, ref e, null);
+            Assert.Equal(new[] { "問1:2|4", "問2:1|4", "問3:3|4", "問4:4|4", "問5:1|4" }, e.DisplayQuestionSettingDt.AsEnumerable().Select(r => r["設問"] + ":" + r["正解"] + "|" + r["配点"]));
+            Import("問1,2,4,0\n問2,1,4,abc\n問3,3,4,0\n問4,4,4,0\n問5,1,4,0\n", out string bad);
+            Assert.Contains("採点タイプに使用できない文字", bad);
+            System.Data.SQLite.SQLiteConnection.ClearAllPools();
+            Directory.Delete(dir, true);
+        }
+
         static E Fill<E>(string field, DataSet ds)
         {
             var e = (E)FormatterServices.GetUninitializedObject(typeof(E));

@@ -197,6 +197,39 @@ namespace MarkKun3.Tests
             Directory.Delete(dir, true);
         }
 
+        // The question-setting window's answer-sheet read on a test of the shipped sheet, as its
+        // ReadSheet does (the test's defaults, FormReading reading answers and points, one sheet,
+        // after which it closes): the window then finds the sheet's image, and the sheet is no
+        // examinee's (the window's read count stays 0).
+        [Fact]
+        public void FormReading_TheAnswerSheetReadAsTheQuestionSettingWindowReadsIt_IsTheTestsAnswerImage_NotARead()
+        {
+            var f = Folder();
+            var units = new DataunitEntity(f.scanned, Core.BaseDAO.DBType.SQLite);
+            DataSet ds = units.GetDataunitDs(-1);
+            ds.Tables["DATAUNIT"].Rows.Add(0L, 0L, "test", (long)DataunitType.type3);
+            ds.Tables["DATAUNITOPTION"].Rows.Add(null, 0L, "sheetType", ShippedSheet.Type);
+            DataunitIF.DataunitManager.AddDataunit(ds, ref units);
+            long test = (long)ds.Tables["DATAUNIT"].Rows[0]["DATAUNITID"];
+            string save = Path.Combine(f.dir, "save");
+            CommonSettingIF.ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(new[] { ShippedSheet.Type }, f.scanned, test, f.sheetInfo, "", Core.BaseDAO.DBType.SQLite, Core.BaseDAO.DBType.SQLite, false);
+            using (var form = new FormReading(f.scanned, test, f.readSetting, f.sheetInfo, "", "正解配点シート読み取り", save, new SheetSaveDirectoryPathCreatorForScoring(),
+                Core.BaseDAO.DBType.SQLite, Core.BaseDAO.DBType.SQLite, Core.BaseDAO.DBType.SQLite, 1, readSheettype.ansAndScoreSheets, readSheettype_DownloadSheet.normal, null, false, null, false))
+            {
+                form.Show();
+                File.Copy(Path.Combine(f.dir, "sheet.jpg"), Path.Combine(f.dir, "sheet.part"));
+                File.Move(Path.Combine(f.dir, "sheet.part"), Path.Combine(form.GetWatchFolderPath(), "sheet.jpg"));
+                var until = DateTime.Now.AddSeconds(60);
+                while (form.Visible && DateTime.Now < until) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+                Assert.Equal(1, form.totalSuccessCount);
+            }
+            string image = Definition.QuestionSetting.QuestionSettingEntity.GetImageSourceFileName(f.scanned, test);
+            Assert.True(File.Exists(Path.Combine(save, "Image", image)));
+            Assert.Equal(0, ScannedDataEntityUseDataUnit.GetReadCount(f.scanned, test, Core.BaseDAO.DBType.SQLite));
+            SQLiteConnection.ClearAllPools();
+            Directory.Delete(f.dir, true);
+        }
+
         [Fact]
         public void FormReading_ImagesLeftInTheWatchFolder_CancelInTheAlertClosesWithoutReading()
         {

@@ -56,8 +56,9 @@ namespace MarkKun3.Tests
 		}
 
 		// Base sheet T1 (sheet 1, page 5): a number column, a page option, four adjust points, and
-		// its scanned correct-answer image (data unit 1) with the points found where the layout has them
-		// (an image's adjust points are the marks' centres).
+		// its scanned correct-answer image (data unit 1; type 13, read + correct answer + free-format
+		// correct, as the reader stores one) with the points found where the layout has them (an
+		// image's adjust points are the marks' centres).
 		private void BaseSheet(out string sheetInfo, out string scanned)
 		{
 			var xy = new[] { "10, 10", "190, 10", "10, 280", "190, 280" };
@@ -71,8 +72,7 @@ namespace MarkKun3.Tests
 			}).Concat(xy.Select((p, i) => $"INSERT INTO AdjustPoint VALUES ({i + 1}, {p}, 4, 4)"))
 			 .Concat(xy.Select((p, i) => $"INSERT INTO Map_SheetPage_AdjustPoint VALUES (5, {i + 1})")).ToArray());
 			scanned = Db("SCANNEDDATABOOK.SSDATA", new[] {
-				"INSERT INTO ImageFile VALUES (1, 1, 1, 1, 'a.jpg', 'a.jpg', 'P1', 0, 8, 0, 'False')",
-				"INSERT INTO OptionValue VALUES (1, 32, 1, 'ParentDataUnitID', '1')", "INSERT INTO OptionValue VALUES (2, 32, 1, 'isAnswer', 'True')",
+				"INSERT INTO ImageFile VALUES (1, 1, 1, 1, 'a.jpg', 'a.jpg', 'P1', 0, 13, 0, 'False')", "INSERT INTO OptionValue VALUES (1, 32, 1, 'ParentDataUnitID', '1')",
 			}.Concat(new[] { "12, 12", "192, 12", "12, 282", "192, 282" }.Select((c, i) => $"INSERT INTO ImageAdjustPoint VALUES ({i + 1}, 1, {i + 1}, {c})")).ToArray());
 		}
 

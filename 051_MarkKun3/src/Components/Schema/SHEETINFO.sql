@@ -241,6 +241,9 @@ INSERT INTO Sheet VALUES (1, 'A4-5Q', '', '', 1, 1);
 -- SHEET_APP 1: a sheet of this application (the test window lists it). 番号 (category 1) takes
 -- four digits, no fewer and no more (the data check's digit check).
 INSERT INTO OptionValue VALUES (1, 65536, 1, 'SHEET_APP', '1'), (2, 4, 1, 'minDigit', '4'), (3, 4, 1, 'maxDigit', '4');
+-- freeFormat FALSE: not a free-format sheet (the file import of answers and points and the test
+-- copy read it for every sheet).
+INSERT INTO OptionValue VALUES (4, 65536, 1, 'freeFormat', 'FALSE');
 INSERT INTO SheetPage VALUES (1, 1, 'True', 'A4', 210, 297, 0, '1101', 1, 1);
 -- Identifier: four bars 3 x 5 mm, 6 mm apart along x from (95, 10); black = 1, so 1101 is bars at
 -- x 95, 101 and 113 and none at 107.
