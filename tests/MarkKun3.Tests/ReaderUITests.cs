@@ -226,6 +226,8 @@ namespace MarkKun3.Tests
             string image = Definition.QuestionSetting.QuestionSettingEntity.GetImageSourceFileName(f.scanned, test);
             Assert.True(File.Exists(Path.Combine(save, "Image", image)));
             Assert.Equal(0, ScannedDataEntityUseDataUnit.GetReadCount(f.scanned, test, Core.BaseDAO.DBType.SQLite));
+            using (var dao = new CommonXDAO.ScannedDataDAO(f.scanned, Core.BaseDAO.DBType.SQLite, false))
+                Assert.Equal(0, ScannedDataEntityUseDataUnit.GetReadCount(test, dao));
             SQLiteConnection.ClearAllPools();
             Directory.Delete(f.dir, true);
         }
