@@ -197,7 +197,7 @@ namespace MarkKun3.Tests
 			// 問1's choices 1..4 are the shipped units 41..44.
 			Assert.False(scanned.GetIsUsed(Enums.Attribute.MarkUnit, 42));
 			Assert.True(scanned.GetIsUsed(Enums.Attribute.MarkUnit, 41));
-			Assert.Equal(new[] { "番号", "設問1", "問2", "問3", "問4", "問5" }, scanned.GetGroups().Select(g => g["displayName"]));
+			Assert.Equal(new[] { "番号", "設問1", "問2", "問3", "問4", "問5", "科目" }, scanned.GetGroups().Select(g => g["displayName"]));
 		}
 	
 		// The mark-count dialog as the answer tab opens it: a lower count above the upper one lifts

@@ -67,7 +67,7 @@ namespace MarkKun3.Tests
         static FormReading Read((string dir, string scanned, string readSetting, string sheetInfo) f, int sheetsEach, params string[] images) =>
             Read(new FormReading(f.scanned, f.readSetting, f.sheetInfo, Path.Combine(f.dir, "custom"), ShippedSheet.Type, Path.Combine(f.dir, "save"), new SheetSaveDirectoryPathCreator()), f.dir, sheetsEach, images);
 
-        static FormReading Read(FormReading form, string dir, int sheetsEach, params string[] images)
+        internal static FormReading Read(FormReading form, string dir, int sheetsEach, params string[] images)
         {
             form.Show();
             Label processed = (Label)form.Controls.Find("lblScanCount", true)[0];
@@ -240,9 +240,9 @@ namespace MarkKun3.Tests
             Dictionary<string, string> At(double tick) => CellValueCreatorIF.CreateCellValue(imageFiles,
                 CellValueCreatorIF.setNewThreshold(CellValueCreatorIF.getThresholdValue(tick, threshold[MarkUnitType.oval]), MarkUnitType.oval, new Dictionary<MarkUnitType, double>(threshold)),
                 scanned, readSetting, true);
-            Assert.Equal(new[] { "0012", "2", "", "*", "", "" }, At(0).Values);
-            Assert.Equal(new[] { "", "", "", "", "", "" }, At(100000).Values);
-            Assert.Equal(new[] { "****", "*", "*", "*", "*", "*" }, At(-100000).Values);
+            Assert.Equal(new[] { "0012", "2", "", "*", "", "", "" }, At(0).Values);
+            Assert.Equal(new[] { "", "", "", "", "", "", "" }, At(100000).Values);
+            Assert.Equal(new[] { "****", "*", "*", "*", "*", "*", "*" }, At(-100000).Values);
             SQLiteConnection.ClearAllPools();
             Directory.Delete(f.dir, true);
         }

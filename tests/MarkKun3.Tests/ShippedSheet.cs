@@ -45,7 +45,8 @@ namespace MarkKun3.Tests
         /// <summary>
         /// Draws the shipped page into a JPEG at <paramref name="path"/> as a scanner saves it, with
         /// one value an item in the order of <see cref="Items"/>: 番号 one digit a column ("0012"),
-        /// a question its choice ("2"), several joined by '|' ("1|3"), or "" for none.
+        /// a question its choice ("2"), several joined by '|' ("1|3"), or "" for none; a seventh
+        /// marks 科目, a subject of the sheet's kamokuType ("国語").
         /// </summary>
         public static void Draw(string sheetInfo, string path, params string[] values)
         {

@@ -15,9 +15,9 @@ namespace MarkKun3.Tests
 	// 055, the read-data sorter: exam 1 with subject tests 2 (国語, 科目 "1") and 3 (数学, 科目 "2"), sheet
 	// type T1, one page per unit (page ID = unit ID) with a key column 番号 and a 科目 column. The exam
 	// holds sheet 1 (0101, subject 1, image a.jpg with its threshold rows and a mark unit's value with
-	// its option) and sheet 2 (0102, subject 9); test 2 holds sheet 1 (0103, subject 1). Each sheet
-	// carries its subject as its identifier, which the automatic sort matches to a test's 科目. The
-	// exam's page has the duplicate-number check on its key's correct group.
+	// its option) and sheet 2 (0102, subject 9); test 2 holds sheet 1 (0103, subject 1). The
+	// automatic sort matches a sheet's 科目 cell to a test's 科目. The exam's page has the
+	// duplicate-number check on its key's correct group.
 	[Collection("RootSaveDirectoryPath")]
 	public class WpfParts2LogicTests : IDisposable
 	{
@@ -153,6 +153,58 @@ namespace MarkKun3.Tests
 			Assert.True(File.Exists(Path.Combine(ImageDir(2), "a.jpg")));
 			Assert.Equal("2,2,2,2", Units("(attribute = 32 AND targetID = 1) OR (attribute = 256 AND targetID IN (100, 102, 104))"));
 			Assert.Equal("1,2,3", Units("attribute = 2048 AND targetID = 1"));
+		}
+
+		// The same on the shipped sheet, from the start: an exam of two tests of A4-5Q, each given a
+		// subject of the sheet's list as the test window offers and stores it; three sheets marked
+		// with their subjects, read on the exam as its read-all button does; the automatic sort sends
+		// each to its subject's test, and the sort window's lists name the exam and the tests.
+		[Fact]
+		public void AutomaticSort_ShippedSheetReadOnTheExam_SendsEachSheetToItsSubjectsTest()
+		{
+			string custom = Path.Combine(dir, "custom"), watch = Path.Combine(dir, "watch");
+			Directory.CreateDirectory(watch);
+			string readSetting = ShippedSheet.Copy(dir, "READSETTING"), sheetInfo = ShippedSheet.Copy(dir, "SHEETINFO");
+			using (var c = new SQLiteConnection(readSetting.Split(';')[0]))
+			using (var cmd = new SQLiteCommand("UPDATE ReadSetting SET watchDirectoryPath = @p, usesTwainScanner = 'False'", c))
+			{
+				c.Open();
+				cmd.Parameters.AddWithValue("@p", watch);
+				cmd.ExecuteNonQuery();
+			}
+			var app = (Enums.SHEET_APP)int.Parse(ConfigControler.GetAppConfigValue("SHEET_APP", ""));
+			string[] subjects = CommonSettingIF.SelectScannedDataIF.GetCustomSheetsAndUseSheets(sheetInfo, custom, DBType.SQLite, app).Single()["kamokuType"].ToString().Split(',');
+			var units = new DataunitEntity(conn, DBType.SQLite);
+			long Add(long parent, DataunitType type, string name, params string[] options)
+			{
+				DataSet ds = units.GetDataunitDs(-1);
+				ds.Tables["DATAUNIT"].Rows.Add(0L, parent, name, (long)type);
+				for (int i = 0; i < options.Length; i += 2) ds.Tables["DATAUNITOPTION"].Rows.Add(null, 0L, options[i], options[i + 1]);
+				DataunitIF.DataunitManager.AddDataunit(ds, ref units);
+				return (long)ds.Tables["DATAUNIT"].Rows[0]["DATAUNITID"];
+			}
+			long exam = Add(0, DataunitType.type1, "実力");
+			foreach (string subject in subjects.Take(2)) Add(exam, DataunitType.type3, subject, "sheetType", ShippedSheet.Type, "科目", subject);
+			ShippedSheet.Draw(sheetInfo, Path.Combine(dir, "1.jpg"), "0001", "1", "", "", "", "", subjects[0]);
+			ShippedSheet.Draw(sheetInfo, Path.Combine(dir, "2.jpg"), "0002", "2", "", "", "", "", subjects[1]);
+			ShippedSheet.Draw(sheetInfo, Path.Combine(dir, "3.jpg"), "0003", "3", "", "", "", "", subjects[0]);
+
+			string save = DirectoryPathGetter.GetCurrentSaveDirectoryPath(exam);
+			Directory.CreateDirectory(save);
+			CommonSettingIF.ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(new[] { ShippedSheet.Type }, conn, exam, sheetInfo, custom, DBType.SQLite, DBType.SQLite, false);
+			using (var form = ReaderUITests.Read(new CommonReaderUI.FormReading(conn, exam, readSetting, sheetInfo, custom, "実力", save, new SheetSaveDirectoryPathCreatorForScoring(),
+				DBType.SQLite, DBType.SQLite, DBType.SQLite), dir, 1, "1.jpg", "2.jpg", "3.jpg"))
+			{
+				Assert.Equal(3, form.totalSuccessCount);
+				((System.Windows.Forms.Button)form.Controls.Find("btnExit", true)[0]).PerformClick();
+			}
+			new ReadDataSorter().StartSortReadSheet_NotCopy(exam, units, conn, sheetInfo, custom, "");
+
+			List<TestSort> lists = new ReadDataSorter().GetReadSheetSorter(exam, units, conn).sheetSortDictionary[ShippedSheet.Type];
+			Assert.Equal(new[] { "実力", subjects[0], subjects[1] }, lists.Select(t => t.testName));
+			Assert.Empty(Rows(lists[0]));
+			Assert.Equal(new[] { new object[] { "0001", subjects[0], 1L }, new object[] { "0003", subjects[0], 2L } }, Rows(lists[1]));
+			Assert.Equal(new[] { new object[] { "0002", subjects[1], 1L } }, Rows(lists[2]));
 		}
 	}
 }
