@@ -275,9 +275,9 @@ namespace MarkKun3.Tests
             Dictionary<string, string> At(double tick) => CellValueCreatorIF.CreateCellValue(imageFiles,
                 CellValueCreatorIF.setNewThreshold(CellValueCreatorIF.getThresholdValue(tick, threshold[MarkUnitType.oval]), MarkUnitType.oval, new Dictionary<MarkUnitType, double>(threshold)),
                 scanned, readSetting, true);
-            Assert.Equal(new[] { "0012", "2", "", "*", "", "" }, At(0).Values);
-            Assert.Equal(new[] { "", "", "", "", "", "" }, At(100000).Values);
-            Assert.Equal(new[] { "****", "*", "*", "*", "*", "*" }, At(-100000).Values);
+            Assert.Equal(new[] { "0012", "2", "", "*", "", "", "" }, At(0).Values);
+            Assert.Equal(new[] { "", "", "", "", "", "", "" }, At(100000).Values);
+            Assert.Equal(new[] { "****", "*", "*", "*", "*", "*", "*" }, At(-100000).Values);
             SQLiteConnection.ClearAllPools();
             Directory.Delete(f.dir, true);
         }
