@@ -105,14 +105,11 @@ namespace CommonSettingUI
             // 
             // grpScanSnap
             // 
-            this.grpScanSnap.Controls.Add(this.btnWatchDirectory);
-            this.grpScanSnap.Controls.Add(this.txtWatchDirectoryPath);
-            this.grpScanSnap.Controls.Add(this.label1);
             this.grpScanSnap.Controls.Add(this.rbtnScanSettingOnly);
             this.grpScanSnap.Controls.Add(this.rbtnAutoScan);
             this.grpScanSnap.Location = new System.Drawing.Point(12, 110);
             this.grpScanSnap.Name = "grpScanSnap";
-            this.grpScanSnap.Size = new System.Drawing.Size(400, 98);
+            this.grpScanSnap.Size = new System.Drawing.Size(400, 46);
             this.grpScanSnap.TabIndex = 1;
             this.grpScanSnap.TabStop = false;
             this.grpScanSnap.Text = "ScanSnap連携";
@@ -142,22 +139,22 @@ namespace CommonSettingUI
             // label1
             // 
             this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(14, 46);
+            this.label1.Location = new System.Drawing.Point(26, 162);
             this.label1.Name = "label1";
             this.label1.Size = new System.Drawing.Size(137, 12);
             this.label1.TabIndex = 2;
-            this.label1.Text = "画像の保存先フォルダ";
+            this.label1.Text = "監視フォルダ（画像の保存先）";
             // 
             // txtWatchDirectoryPath
             // 
-            this.txtWatchDirectoryPath.Location = new System.Drawing.Point(16, 64);
+            this.txtWatchDirectoryPath.Location = new System.Drawing.Point(28, 180);
             this.txtWatchDirectoryPath.Name = "txtWatchDirectoryPath";
             this.txtWatchDirectoryPath.Size = new System.Drawing.Size(290, 19);
             this.txtWatchDirectoryPath.TabIndex = 3;
             // 
             // btnWatchDirectory
             // 
-            this.btnWatchDirectory.Location = new System.Drawing.Point(312, 62);
+            this.btnWatchDirectory.Location = new System.Drawing.Point(324, 178);
             this.btnWatchDirectory.Name = "btnWatchDirectory";
             this.btnWatchDirectory.Size = new System.Drawing.Size(75, 23);
             this.btnWatchDirectory.TabIndex = 4;
@@ -172,7 +169,7 @@ namespace CommonSettingUI
             this.grpReadError.Location = new System.Drawing.Point(12, 214);
             this.grpReadError.Name = "grpReadError";
             this.grpReadError.Size = new System.Drawing.Size(400, 70);
-            this.grpReadError.TabIndex = 2;
+            this.grpReadError.TabIndex = 5;
             this.grpReadError.TabStop = false;
             this.grpReadError.Text = "読み取りエラーのとき";
             // 
@@ -204,7 +201,7 @@ namespace CommonSettingUI
             this.chkMultiImage.Location = new System.Drawing.Point(24, 294);
             this.chkMultiImage.Name = "chkMultiImage";
             this.chkMultiImage.Size = new System.Drawing.Size(132, 16);
-            this.chkMultiImage.TabIndex = 3;
+            this.chkMultiImage.TabIndex = 6;
             this.chkMultiImage.Text = "複数の画像を表示する";
             this.chkMultiImage.UseVisualStyleBackColor = true;
             // 
@@ -214,7 +211,7 @@ namespace CommonSettingUI
             this.chkRotatesImage.Location = new System.Drawing.Point(24, 316);
             this.chkRotatesImage.Name = "chkRotatesImage";
             this.chkRotatesImage.Size = new System.Drawing.Size(132, 16);
-            this.chkRotatesImage.TabIndex = 4;
+            this.chkRotatesImage.TabIndex = 7;
             this.chkRotatesImage.Text = "画像の向きを補正する";
             this.chkRotatesImage.UseVisualStyleBackColor = true;
             // 
@@ -224,7 +221,7 @@ namespace CommonSettingUI
             this.chkUsesImageAligner.Location = new System.Drawing.Point(24, 338);
             this.chkUsesImageAligner.Name = "chkUsesImageAligner";
             this.chkUsesImageAligner.Size = new System.Drawing.Size(132, 16);
-            this.chkUsesImageAligner.TabIndex = 5;
+            this.chkUsesImageAligner.TabIndex = 8;
             this.chkUsesImageAligner.Text = "画像の位置を補正する";
             this.chkUsesImageAligner.UseVisualStyleBackColor = true;
             // 
@@ -234,7 +231,7 @@ namespace CommonSettingUI
             this.chkReadPdfFile.Location = new System.Drawing.Point(24, 360);
             this.chkReadPdfFile.Name = "chkReadPdfFile";
             this.chkReadPdfFile.Size = new System.Drawing.Size(132, 16);
-            this.chkReadPdfFile.TabIndex = 6;
+            this.chkReadPdfFile.TabIndex = 9;
             this.chkReadPdfFile.Text = "PDFファイルを読み取る";
             this.chkReadPdfFile.UseVisualStyleBackColor = true;
             // 
@@ -244,7 +241,7 @@ namespace CommonSettingUI
             this.chkReadZipFile.Location = new System.Drawing.Point(24, 382);
             this.chkReadZipFile.Name = "chkReadZipFile";
             this.chkReadZipFile.Size = new System.Drawing.Size(132, 16);
-            this.chkReadZipFile.TabIndex = 7;
+            this.chkReadZipFile.TabIndex = 10;
             this.chkReadZipFile.Text = "ZIPファイルを読み取る";
             this.chkReadZipFile.UseVisualStyleBackColor = true;
             // 
@@ -254,7 +251,7 @@ namespace CommonSettingUI
             this.label2.Location = new System.Drawing.Point(22, 414);
             this.label2.Name = "label2";
             this.label2.Size = new System.Drawing.Size(53, 12);
-            this.label2.TabIndex = 8;
+            this.label2.TabIndex = 11;
             this.label2.Text = "検知感度";
             // 
             // trbSensitivity
@@ -264,14 +261,14 @@ namespace CommonSettingUI
             this.trbSensitivity.Minimum = -5;
             this.trbSensitivity.Name = "trbSensitivity";
             this.trbSensitivity.Size = new System.Drawing.Size(322, 45);
-            this.trbSensitivity.TabIndex = 9;
+            this.trbSensitivity.TabIndex = 12;
             // 
             // btnOK
             // 
             this.btnOK.Location = new System.Drawing.Point(256, 458);
             this.btnOK.Name = "btnOK";
             this.btnOK.Size = new System.Drawing.Size(75, 23);
-            this.btnOK.TabIndex = 10;
+            this.btnOK.TabIndex = 13;
             this.btnOK.Text = "OK";
             this.btnOK.UseVisualStyleBackColor = true;
             this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
@@ -281,7 +278,7 @@ namespace CommonSettingUI
             this.btnCancel.Location = new System.Drawing.Point(337, 458);
             this.btnCancel.Name = "btnCancel";
             this.btnCancel.Size = new System.Drawing.Size(75, 23);
-            this.btnCancel.TabIndex = 11;
+            this.btnCancel.TabIndex = 14;
             this.btnCancel.Text = "キャンセル";
             this.btnCancel.UseVisualStyleBackColor = true;
             this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
@@ -303,6 +300,9 @@ namespace CommonSettingUI
             this.Controls.Add(this.chkRotatesImage);
             this.Controls.Add(this.chkMultiImage);
             this.Controls.Add(this.grpReadError);
+            this.Controls.Add(this.btnWatchDirectory);
+            this.Controls.Add(this.txtWatchDirectoryPath);
+            this.Controls.Add(this.label1);
             this.Controls.Add(this.grpScanSnap);
             this.Controls.Add(this.grpReadMethod);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;

@@ -74,7 +74,7 @@ namespace CommonSettingUI
         {
             using (var dialog = new FolderBrowserDialog())
             {
-                dialog.Description = "ScanSnapの画像の保存先フォルダを選択してください。";
+                dialog.Description = "監視フォルダ（画像の保存先）を選択してください。";
                 dialog.SelectedPath = txtWatchDirectoryPath.Text;
                 if (dialog.ShowDialog(this) == DialogResult.OK)
                 {

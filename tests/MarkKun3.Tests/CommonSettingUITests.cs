@@ -87,8 +87,9 @@ namespace MarkKun3.Tests
 			return shown;
 		}
 
-		// The read-setting form as the new-folder dialog opens it: the chosen settings are saved to
-		// READSETTING.SSDATA; ScanSnap without its image folder is refused and nothing is saved.
+		// The read-setting form as the new-folder dialog opens it: the chosen settings, with the watch
+		// folder set for image-file reading, are saved to READSETTING.SSDATA; ScanSnap without its
+		// image folder is refused and nothing is saved.
 		[Fact]
 		public void ReadSetting_SavedByOK_AndScanSnapWithoutFolderRefused()
 		{
@@ -98,6 +99,9 @@ namespace MarkKun3.Tests
 				Get<RadioButton>(form, "rbtnJpegFile").Checked = true;
 				Get<RadioButton>(form, "rbtnErrorSkip").Checked = true;
 				Get<CheckBox>(form, "chkMultiImage").Checked = true;
+				var folder = Get<TextBox>(form, "txtWatchDirectoryPath");
+				Assert.True(folder.Enabled);
+				folder.Text = dir;
 				Assert.Null(Click(form, "btnOK_Click"));
 				Assert.Equal(DialogResult.OK, form.DialogResult);
 			}
@@ -106,6 +110,7 @@ namespace MarkKun3.Tests
 			Assert.False(saved.GetConnectScanSnap());
 			Assert.Equal(ReadErrorProcessing.skip, saved.GetReadErrorProcessing());
 			Assert.Equal(ReadImageMode.multiImage, saved.GetReadTargetMode());
+			Assert.Equal(dir, saved.GetWatchDirectoryPath());
 
 			using (var form = new FormSetReadSetting(readSetting, BaseDAO.DBType.SQLite, false))
 			{

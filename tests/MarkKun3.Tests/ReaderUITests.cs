@@ -111,7 +111,7 @@ namespace MarkKun3.Tests
         }
 
         // PDF turned on in the read-setting window (Tools menu); a PDF of two scanned sheets, one
-        // a page, dropped in the watch folder is read as two sheets.
+        // a page, dropped in the watch folder is read as two sheets, stored in page order.
         [Fact]
         public void FormReading_ReadsThePagesOfAPdf_OncePdfIsTurnedOnInTheReadSetting()
         {
@@ -129,9 +129,10 @@ namespace MarkKun3.Tests
             var pdf = new iTextSharp.text.Document(page, 0, 0, 0, 0);
             iTextSharp.text.pdf.PdfWriter.GetInstance(pdf, new FileStream(Path.Combine(f.dir, "sheets.pdf"), FileMode.Create));
             pdf.Open();
-            for (int i = 0; i < 2; i++)
+            ShippedSheet.Draw(f.sheetInfo, Path.Combine(f.dir, "sheet2.jpg"), "0345", "3");
+            foreach (string sheet in new[] { "sheet.jpg", "sheet2.jpg" })
             {
-                var image = iTextSharp.text.Image.GetInstance(File.ReadAllBytes(Path.Combine(f.dir, "sheet.jpg")));
+                var image = iTextSharp.text.Image.GetInstance(File.ReadAllBytes(Path.Combine(f.dir, sheet)));
                 image.ScaleAbsolute(page.Width, page.Height);
                 pdf.Add(image);
             }
@@ -143,7 +144,7 @@ namespace MarkKun3.Tests
                 ((Button)form.Controls.Find("btnExit", true)[0]).PerformClick();
             }
             var scanned = ScannedDataEntity.CreateScannedDataEntity(f.scanned, Core.BaseDAO.DBType.SQLite);
-            Assert.Equal(new[] { "2", "2" }, new[] { 1, 2 }.Select(s => scanned.GetScannedDataCell(s, "問1")["cellValue"]));
+            Assert.Equal(new[] { "0012", "0345" }, new[] { 1, 2 }.Select(s => scanned.GetScannedDataCell(s, "番号")["cellValue"]));
             if (!hadUserConfig) File.Delete(Core.ConfigControler.GetUserConfigFilePath());
             SQLiteConnection.ClearAllPools();
             Directory.Delete(f.dir, true);

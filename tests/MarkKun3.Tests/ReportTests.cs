@@ -34,8 +34,9 @@ namespace MarkKun3.Tests
         // examinees (of the unit's name list) and options two folders above the custom sheet
         // folder, for an exam also the subject-group file the window writes there, then each zip
         // unpacked to its temp folder with the window's password and made through
-        // CreateReportIF.CreateReport into one output folder. Returns the reports' labels.
-        string[] MakeShippedReports(string output, long unit = ScoredTestFixture.TestID)
+        // CreateReportIF.CreateReport into one output folder (only the report labelled
+        // <paramref name="only"/> when given). Returns the listed reports' labels.
+        string[] MakeShippedReports(string output, long unit = ScoredTestFixture.TestID, string only = null)
         {
             var units = new DataunitEntity(f.Scanned, BaseDAO.DBType.SQLite);
             string type = units.GetDataunitTypeName(unit);
@@ -66,8 +67,10 @@ namespace MarkKun3.Tests
             var labels = new List<string>();
             foreach (string zip in ReportCreatorIF.OutputFilesGetterIF.GetFiles_Standard(type))
             {
-                string name = Path.GetFileNameWithoutExtension(zip), temp = ReportCreatorIF.CreateReportIF.CreateZipTempDirectory(name.Replace("・", ""));
+                string name = Path.GetFileNameWithoutExtension(zip);
                 labels.Add(Regex.Replace(name, @"^r\d{2}" + type + "_", ""));
+                if (only != null && labels.Last() != only) continue;
+                string temp = ReportCreatorIF.CreateReportIF.CreateZipTempDirectory(name.Replace("・", ""));
                 ZipFileManager.ZipFileManager.OpenZip(zip, temp, "Mrk3");
                 Assert.True(ReportCreatorIF.CreateReportIF.CreateReport(f.Scanned, unit, f.Sheet, units, BaseDAO.DBType.SQLite,
                     new Dictionary<long, string> { { ScoredTestFixture.TestID, f.Dir }, { ScoredTestFixture.Test2ID, f.Dir } }, unit, Path.Combine(temp, name + ".xml"), temp, f.SheetInfo, BaseDAO.DBType.SQLite,
@@ -221,6 +224,17 @@ namespace MarkKun3.Tests
             Assert.Equal("", PageText(personal, 4));
             foreach (var (page, score) in new[] { (1, 10), (2, 5), (3, 0) })
                 Assert.Contains($"番 氏名 : 生徒{page}2024年4月1日教科・科目別結果教科名科目名配点得点①小テスト小テスト10{score}", PageText(covers, page));
+        }
+
+        // A test made inside an exam with the exam's own テスト作成 is a subject (教科): the output
+        // window lists the test's reports for it, and its results list holds its one student's score.
+        [Fact]
+        public void ShippedReportsOfATestMadeInsideAnExam()
+        {
+            string output = Path.Combine(f.Dir, "subject");
+            Assert.Equal(new[] { "個人成績表", "成績一覧表", "成績概要", "得点度数分布表", "問題別正答率・識別指数表", "問題別選択肢別解答率表", "正誤表・SP表", "未受験者一覧", "採点結果PDF" },
+                MakeShippedReports(output, ScoredTestFixture.Test2ID, "成績一覧表"));
+            Assert.Equal("0001 生徒1 0 0 1 50", Cells(Path.Combine(output, "小テスト2_成績一覧表.xlsx"), "全体", "A12:G14"));
         }
 
         static readonly string Exists = ResultDatasetCreator.GetColumnName_ExistsExamineeData();

@@ -48,9 +48,9 @@ namespace MarkKun3.Tests
 				sql.Add($"INSERT INTO QUESTIONTABLE VALUES ({i + 1}, 2, NULL, NULL, '問{i + 1}', '{i + 1}', {i + 1}, 1, {(i < 2 ? 0 : 11)}, '{i + 1}', {(i < 2 ? 5 : 0)}, 0, 'False')");
 			Exec(sql.ToArray());
 
-			// Test 4 (小テスト2) of the same sheet in the exam, read for student 1 alone, who leaves
-			// its one question (問1, 5 points) blank: 0 points.
-			Exec("INSERT INTO DATAUNIT VALUES (4, 3, '小テスト2', 3, 0)", $"INSERT INTO DATAUNITOPTION VALUES (5, 4, 'sheetType', '{ShippedSheet.Type}')", "INSERT INTO DATAUNITOPTION VALUES (6, 4, 'startDate', '2024/04/01')");
+			// Test 4 (小テスト2) of the same sheet, made with the exam's own テスト作成 (a subject, 教科),
+			// read for student 1 alone, who leaves its one question (問1, 5 points) blank: 0 points.
+			Exec("INSERT INTO DATAUNIT VALUES (4, 3, '小テスト2', 2, 0)", $"INSERT INTO DATAUNITOPTION VALUES (5, 4, 'sheetType', '{ShippedSheet.Type}')", "INSERT INTO DATAUNITOPTION VALUES (6, 4, 'startDate', '2024/04/01')");
 			CommonSettingIF.ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(new[] { ShippedSheet.Type }, Scanned, Test2ID, SheetInfo, Path.Combine(Dir, "sheet"), BaseDAO.DBType.SQLite, BaseDAO.DBType.SQLite);
 			Exec("INSERT INTO ImageFile VALUES (4, 4, 2, 1, '4.jpg', '4.jpg', '1101', 0, 1, 0, 'False')", "INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES (32, 4, 'ParentDataUnitID', '4')",
 				"INSERT INTO ScannedDataCell VALUES (4, 7, '0001', 0)", "INSERT INTO ScannedDataCell VALUES (4, 8, '', 0)", "INSERT INTO QUESTIONTABLE VALUES (6, 4, NULL, NULL, '問1', '1', 1, 1, 0, '1', 5, 0, 'False')");

@@ -44,6 +44,9 @@ CREATE TABLE TargetFilesSortItem (
 	targetFilesSortItem INTEGER,
 	orderNumber INTEGER
 );
+-- Image files are read in file-name order (ImageFilesSortItem.fileName = 0; 007 Sort_TargetFiles adds
+-- the write time after it).
+INSERT INTO TargetFilesSortItem (readSettingID, targetFilesSortItem, orderNumber) VALUES (1, 0, 1);
 CREATE TABLE OptionValue (
 	optionValueID INTEGER PRIMARY KEY,
 	attribute INTEGER,
