@@ -34,14 +34,7 @@ namespace MarkKun3.Tests
             Directory.CreateDirectory(Path.Combine(dir, "watch"));
             scanned = Copy("SCANNEDDATABOOK");
             sheetInfo = Copy("SHEETINFO");
-            string readSetting = Copy("READSETTING");
-            using (var conn = new SQLiteConnection("Data Source=" + readSetting + ";Pooling=False"))
-            using (var cmd = new SQLiteCommand("UPDATE ReadSetting SET watchDirectoryPath = @p, usesTwainScanner = 'False'", conn))
-            {
-                conn.Open();
-                cmd.Parameters.AddWithValue("@p", Path.Combine(dir, "watch"));
-                cmd.ExecuteNonQuery();
-            }
+            string readSetting = ShippedSheet.ReadSetting(dir, Path.Combine(dir, "watch"));
             Exec(scanned, "INSERT INTO DATAUNIT VALUES (10, 0, '数学', 5, 0), (100, 10, '第1回', 6, 0)");
             CommonSettingIF.ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(Types, Cs(scanned), 100, Cs(sheetInfo), dir, SQLite.SQLite, SQLite.SQLite, false);
             Exec(scanned, "INSERT INTO NAMELISTPROPERTY VALUES (1, 10, 0, '番号', 'True', 4, 4, 'False', 'False', ''), (2, 10, 1, '氏名', 'False', 0, 0, 'False', 'False', '')",
@@ -49,7 +42,7 @@ namespace MarkKun3.Tests
                 "INSERT INTO QUESTIONTABLE (QUESTIONID, PARENTID, QUESTIONNAME, LISTNUMBER, SCORINGTYPE, CORRECT, SCORE, SCOREDOWN) VALUES (1, 100, '問1', 1, 0, '1', 5, 0), (2, 100, '問2', 2, 0, '3', 5, 0)");
             ShippedSheet.Draw(Cs(sheetInfo), Path.Combine(dir, "1.jpg"), "0001", "1", "3|4", "1", "1", "1");
             ShippedSheet.Draw(Cs(sheetInfo), Path.Combine(dir, "2.jpg"), "0009", "2", "4", "1", "1", "");
-            using (var form = ReaderUITests.Read(new CommonReaderUI.FormReading(Cs(scanned), 100, Cs(readSetting), Cs(sheetInfo), dir, "第1回", dir,
+            using (var form = ReaderUITests.Read(new CommonReaderUI.FormReading(Cs(scanned), 100, readSetting, Cs(sheetInfo), dir, "第1回", dir,
                 new SheetSaveDirectoryPathCreatorForScoring(), SQLite.SQLite, SQLite.SQLite, SQLite.SQLite), dir, 1, "1.jpg", "2.jpg"))
                 ((Button)form.Controls.Find("btnExit", true)[0]).PerformClick();
         }

@@ -38,7 +38,7 @@ namespace MarkKun3.Tests
 		// ---- data units ----
 
 		// A unit as the program's windows make it: a key row with ID 0 and one option row per setting.
-		private static long AddUnit(ref DataunitEntity entity, long parentId, DataunitType type, string name, params string[] options)
+		internal static long AddUnit(ref DataunitEntity entity, long parentId, DataunitType type, string name, params string[] options)
 		{
 			DataSet ds = entity.GetDataunitDs(-1);
 			ds.Tables["DATAUNIT"].Rows.Add(0L, parentId, name, (long)type);

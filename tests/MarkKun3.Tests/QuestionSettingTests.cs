@@ -174,11 +174,7 @@ namespace MarkKun3.Tests
             string scanned = ShippedSheet.Copy(dir, "SCANNEDDATABOOK");
             var sheet = SheetInfoEntity.CreateSheetInfoEntity(ShippedSheet.Copy(dir, "SHEETINFO"), Path.Combine(dir, "sheet"), new[] { ShippedSheet.Type }, Core.BaseDAO.DBType.SQLite);
             var units = new DataunitEntity(scanned, Core.BaseDAO.DBType.SQLite);
-            DataSet ds = units.GetDataunitDs(-1);
-            ds.Tables["DATAUNIT"].Rows.Add(0L, 0L, "小テスト", (long)DataunitType.type3);
-            ds.Tables["DATAUNITOPTION"].Rows.Add(null, 0L, "sheetType", ShippedSheet.Type);
-            DataunitIF.DataunitManager.AddDataunit(ds, ref units);
-            var e = new QuestionSettingEntity(scanned, (long)ds.Tables["DATAUNIT"].Rows[0]["DATAUNITID"], sheet, ShippedSheet.Type, QuestionSettingEntity.DBType);
+            var e = new QuestionSettingEntity(scanned, DataunitAndNamelistTests.AddUnit(ref units, 0, DataunitType.type3, "小テスト", "sheetType", ShippedSheet.Type), sheet, ShippedSheet.Type, QuestionSettingEntity.DBType);
 
             var items = new[] { "設問", "正解", "配点", "採点タイプ" }.Select((n, i) => new ImportEntity.ImportItem { importItemName = n, targetColumnName = (i + 1) + "列目" }).ToList();
             DataTable Import(string file, out string alert)

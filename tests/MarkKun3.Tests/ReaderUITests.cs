@@ -19,15 +19,6 @@ namespace MarkKun3.Tests
     {
         static readonly string outDir = Path.GetDirectoryName(typeof(ReaderUITests).Assembly.Location);
 
-        static void Exec(SQLiteConnection conn, string sql, params object[] values)
-        {
-            using (var cmd = new SQLiteCommand(sql, conn))
-            {
-                for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
-                cmd.ExecuteNonQuery();
-            }
-        }
-
         /// <summary>
         /// A data folder as a new install makes it, set up for reading the shipped sheet as the
         /// program does (ScannedDataDefaultValueSetterIF); sheet.jpg is the scanned sheet (番号 0012,
@@ -40,14 +31,9 @@ namespace MarkKun3.Tests
             Directory.CreateDirectory(watch);
             Directory.CreateDirectory(Path.Combine(dir, "custom"));
             var scanned = ShippedSheet.Copy(dir, "SCANNEDDATABOOK");
-            var readSetting = ShippedSheet.Copy(dir, "READSETTING");
+            var readSetting = ShippedSheet.ReadSetting(dir, watch);
             var sheetInfo = ShippedSheet.Copy(dir, "SHEETINFO");
             CommonSettingIF.ScannedDataDefaultValueSetterIF.SetDefaultValue(new[] { ShippedSheet.Type }, scanned, sheetInfo, Path.Combine(dir, "custom"), Core.BaseDAO.DBType.SQLite, Core.BaseDAO.DBType.SQLite);
-            using (var conn = new SQLiteConnection(readSetting.Split(';')[0]))
-            {
-                conn.Open();
-                Exec(conn, "UPDATE ReadSetting SET watchDirectoryPath = @p0, usesTwainScanner = 'False'", watch);
-            }
 
             ShippedSheet.Draw(sheetInfo, Path.Combine(dir, "sheet.jpg"), "0012", "2", "", "1|3");
             using (var bmp = new Bitmap((int)(210 * ShippedSheet.Dpi / 25.4), (int)(297 * ShippedSheet.Dpi / 25.4)))
@@ -158,12 +144,7 @@ namespace MarkKun3.Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), "readerui" + Guid.NewGuid().ToString("N")), custom = Path.Combine(dir, "custom");
             Directory.CreateDirectory(Path.Combine(dir, "watch"));
-            string scanned = ShippedSheet.Copy(dir, "SCANNEDDATABOOK"), readSetting = ShippedSheet.Copy(dir, "READSETTING"), sheetInfo = ShippedSheet.Copy(dir, "SHEETINFO");
-            using (var conn = new SQLiteConnection(readSetting.Split(';')[0]))
-            {
-                conn.Open();
-                Exec(conn, "UPDATE ReadSetting SET watchDirectoryPath = @p0, usesTwainScanner = 'False'", Path.Combine(dir, "watch"));
-            }
+            string scanned = ShippedSheet.Copy(dir, "SCANNEDDATABOOK"), readSetting = ShippedSheet.ReadSetting(dir, Path.Combine(dir, "watch")), sheetInfo = ShippedSheet.Copy(dir, "SHEETINFO");
             var app = (Enums.SHEET_APP)int.Parse(Core.ConfigControler.GetAppConfigValue("SHEET_APP", ""));
             string type = CommonSettingIF.SelectScannedDataIF.GetCustomSheetsAndUseSheets(sheetInfo, custom, Core.BaseDAO.DBType.SQLite, app).Single()["type"].ToString();
             Assert.Equal(ShippedSheet.Type, type);
@@ -173,11 +154,7 @@ namespace MarkKun3.Tests
             var tests = new long[2];
             for (int t = 0; t < 2; t++)
             {
-                DataSet ds = units.GetDataunitDs(-1);
-                ds.Tables["DATAUNIT"].Rows.Add(0L, 0L, "test" + t, (long)DataunitType.type3);
-                ds.Tables["DATAUNITOPTION"].Rows.Add(null, 0L, "sheetType", type);
-                DataunitIF.DataunitManager.AddDataunit(ds, ref units);
-                tests[t] = (long)ds.Tables["DATAUNIT"].Rows[0]["DATAUNITID"];
+                tests[t] = DataunitAndNamelistTests.AddUnit(ref units, 0, DataunitType.type3, "test" + t, "sheetType", type);
                 CommonSettingIF.ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(new[] { type }, scanned, tests[t], sheetInfo, custom, Core.BaseDAO.DBType.SQLite, Core.BaseDAO.DBType.SQLite, false);
                 using (var form = Read(new FormReading(scanned, tests[t], readSetting, sheetInfo, custom, "test" + t, Path.Combine(dir, "save" + t), new SheetSaveDirectoryPathCreatorForScoring(),
                     Core.BaseDAO.DBType.SQLite, Core.BaseDAO.DBType.SQLite, Core.BaseDAO.DBType.SQLite), dir, 1, (t + 1) + ".jpg"))
@@ -207,11 +184,7 @@ namespace MarkKun3.Tests
         {
             var f = Folder();
             var units = new DataunitEntity(f.scanned, Core.BaseDAO.DBType.SQLite);
-            DataSet ds = units.GetDataunitDs(-1);
-            ds.Tables["DATAUNIT"].Rows.Add(0L, 0L, "test", (long)DataunitType.type3);
-            ds.Tables["DATAUNITOPTION"].Rows.Add(null, 0L, "sheetType", ShippedSheet.Type);
-            DataunitIF.DataunitManager.AddDataunit(ds, ref units);
-            long test = (long)ds.Tables["DATAUNIT"].Rows[0]["DATAUNITID"];
+            long test = DataunitAndNamelistTests.AddUnit(ref units, 0, DataunitType.type3, "test", "sheetType", ShippedSheet.Type);
             string save = Path.Combine(f.dir, "save");
             CommonSettingIF.ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(new[] { ShippedSheet.Type }, f.scanned, test, f.sheetInfo, "", Core.BaseDAO.DBType.SQLite, Core.BaseDAO.DBType.SQLite, false);
             using (var form = new FormReading(f.scanned, test, f.readSetting, f.sheetInfo, "", "正解配点シート読み取り", save, new SheetSaveDirectoryPathCreatorForScoring(),

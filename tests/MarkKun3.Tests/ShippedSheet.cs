@@ -43,6 +43,23 @@ namespace MarkKun3.Tests
         }
 
         /// <summary>
+        /// A copy of Components/READSETTING.SSDATA in <paramref name="dir"/> that reads the image files
+        /// dropped in <paramref name="watch"/> (no TWAIN scanner); its connection string.
+        /// </summary>
+        public static string ReadSetting(string dir, string watch)
+        {
+            string readSetting = Copy(dir, "READSETTING");
+            using (var conn = new SQLiteConnection(readSetting.Split(';')[0]))
+            using (var cmd = new SQLiteCommand("UPDATE ReadSetting SET watchDirectoryPath = @p, usesTwainScanner = 'False'", conn))
+            {
+                conn.Open();
+                cmd.Parameters.AddWithValue("@p", watch);
+                cmd.ExecuteNonQuery();
+            }
+            return readSetting;
+        }
+
+        /// <summary>
         /// Draws the shipped page into a JPEG at <paramref name="path"/> as a scanner saves it, with
         /// one value an item in the order of <see cref="Items"/>: 番号 one digit a column ("0012"),
         /// a question its choice ("2"), several joined by '|' ("1|3"), or "" for none; a seventh

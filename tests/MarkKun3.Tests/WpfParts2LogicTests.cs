@@ -188,27 +188,12 @@ namespace MarkKun3.Tests
 		{
 			string custom = Path.Combine(dir, "custom"), watch = Path.Combine(dir, "watch");
 			Directory.CreateDirectory(watch);
-			string readSetting = ShippedSheet.Copy(dir, "READSETTING"), sheetInfo = ShippedSheet.Copy(dir, "SHEETINFO");
-			using (var c = new SQLiteConnection(readSetting.Split(';')[0]))
-			using (var cmd = new SQLiteCommand("UPDATE ReadSetting SET watchDirectoryPath = @p, usesTwainScanner = 'False'", c))
-			{
-				c.Open();
-				cmd.Parameters.AddWithValue("@p", watch);
-				cmd.ExecuteNonQuery();
-			}
+			string readSetting = ShippedSheet.ReadSetting(dir, watch), sheetInfo = ShippedSheet.Copy(dir, "SHEETINFO");
 			var app = (Enums.SHEET_APP)int.Parse(ConfigControler.GetAppConfigValue("SHEET_APP", ""));
 			string[] subjects = CommonSettingIF.SelectScannedDataIF.GetCustomSheetsAndUseSheets(sheetInfo, custom, DBType.SQLite, app).Single()["kamokuType"].ToString().Split(',');
 			var units = new DataunitEntity(conn, DBType.SQLite);
-			long Add(long parent, DataunitType type, string name, params string[] options)
-			{
-				DataSet ds = units.GetDataunitDs(-1);
-				ds.Tables["DATAUNIT"].Rows.Add(0L, parent, name, (long)type);
-				for (int i = 0; i < options.Length; i += 2) ds.Tables["DATAUNITOPTION"].Rows.Add(null, 0L, options[i], options[i + 1]);
-				DataunitIF.DataunitManager.AddDataunit(ds, ref units);
-				return (long)ds.Tables["DATAUNIT"].Rows[0]["DATAUNITID"];
-			}
-			long exam = Add(0, DataunitType.type1, "実力");
-			foreach (string subject in subjects.Take(2)) Add(exam, DataunitType.type3, subject, "sheetType", ShippedSheet.Type, "科目", subject);
+			long exam = DataunitAndNamelistTests.AddUnit(ref units, 0, DataunitType.type1, "実力");
+			foreach (string subject in subjects.Take(2)) DataunitAndNamelistTests.AddUnit(ref units, exam, DataunitType.type3, subject, "sheetType", ShippedSheet.Type, "科目", subject);
 			ShippedSheet.Draw(sheetInfo, Path.Combine(dir, "1.jpg"), "0001", "1", "", "", "", "", subjects[0]);
 			ShippedSheet.Draw(sheetInfo, Path.Combine(dir, "2.jpg"), "0002", "2", "", "", "", "", subjects[1]);
 			ShippedSheet.Draw(sheetInfo, Path.Combine(dir, "3.jpg"), "0003", "3", "", "", "", "", subjects[0]);
