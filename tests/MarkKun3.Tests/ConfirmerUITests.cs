@@ -16,7 +16,7 @@ namespace MarkKun3.Tests
     // 006's confirming screens as the program opens them, over two sheets of data unit 100 read as
     // the read button does (the shipped layout set up for the unit, then FormReading, which saves the
     // images through SheetSaveDirectoryPathCreatorForScoring): sheet 1 read 番号 0001, 問1 "1" and a
-    // double mark in 問2, sheet 2 read 番号 0009, "2" and "4" and 問5 blank; the rest read 1. The name list of
+    // double mark in 問2, sheet 2 read 番号 0009, "2" and "4" and 問5 blank; the rest read 1, 科目 数学. The name list of
     // subject 10 holds 番号 0001 (山田); test 100 asks 問1 = 1 and 問2 = 3, 5 points each. All of it
     // in the one data file, as the program keeps it.
     // The correction form reads RootSaveDirectoryPath (its string conversion patterns), and its
@@ -40,8 +40,8 @@ namespace MarkKun3.Tests
             Exec(scanned, "INSERT INTO NAMELISTPROPERTY VALUES (1, 10, 0, '番号', 'True', 4, 4, 'False', 'False', ''), (2, 10, 1, '氏名', 'False', 0, 0, 'False', 'False', '')",
                 "INSERT INTO NAMELIST VALUES (1, 10, NULL)", "INSERT INTO NAMELISTATTRIBUTE VALUES (1, 10, 1, 1, '0001'), (2, 10, 1, 2, '山田')",
                 "INSERT INTO QUESTIONTABLE (QUESTIONID, PARENTID, QUESTIONNAME, LISTNUMBER, SCORINGTYPE, CORRECT, SCORE, SCOREDOWN) VALUES (1, 100, '問1', 1, 0, '1', 5, 0), (2, 100, '問2', 2, 0, '3', 5, 0)");
-            ShippedSheet.Draw(Cs(sheetInfo), Path.Combine(dir, "1.jpg"), "0001", "1", "3|4", "1", "1", "1");
-            ShippedSheet.Draw(Cs(sheetInfo), Path.Combine(dir, "2.jpg"), "0009", "2", "4", "1", "1", "");
+            ShippedSheet.Draw(Cs(sheetInfo), Path.Combine(dir, "1.jpg"), "0001", "1", "3|4", "1", "1", "1", "数学");
+            ShippedSheet.Draw(Cs(sheetInfo), Path.Combine(dir, "2.jpg"), "0009", "2", "4", "1", "1", "", "数学");
             using (var form = ReaderUITests.Read(new CommonReaderUI.FormReading(Cs(scanned), 100, readSetting, Cs(sheetInfo), dir, "第1回", dir,
                 new SheetSaveDirectoryPathCreatorForScoring(), SQLite.SQLite, SQLite.SQLite, SQLite.SQLite), dir, 1, "1.jpg", "2.jpg"))
                 ((Button)form.Controls.Find("btnExit", true)[0]).PerformClick();
@@ -133,8 +133,8 @@ namespace MarkKun3.Tests
         }
 
         // The data check as the main window opens it (CorrectData: the test, its sheet type, the read
-        // sheet type normal) over the examinees' sheets, sheet 1 reading a double mark in 問2: the next
-        // error is that cell; the answer corrected there, over the image the read saved, is saved on
+        // sheet type normal) over the examinees' sheets: it counts the double mark in 問2 and the blank
+        // 問5 (a marked subject is no error); the next error is the double mark; the answer corrected there, over the image the read saved, is saved on
         // commit and the score follows it.
         [Fact]
         public void DataCheck_DoubleMarkCorrectedAtTheNextError_IsSavedAndScored()
@@ -146,6 +146,7 @@ namespace MarkKun3.Tests
             {
                 form.Show();
                 var grid = Get<DataGridView>(form, "dgvScannedData");
+                Assert.Equal("2", Get<TextBox>(form, "tbxErrorCount").Text);
                 Invoke(form, "btnNextError_Click", form, EventArgs.Empty);
                 Assert.Equal(Row(grid, 1).Cells["問2"], grid.CurrentCell);
 

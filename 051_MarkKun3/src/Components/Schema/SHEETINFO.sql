@@ -248,6 +248,9 @@ INSERT INTO OptionValue VALUES (4, 65536, 1, 'freeFormat', 'FALSE');
 -- kamokuType: the subjects a test of this sheet in an exam is given (the test window's list, comma
 -- separated), the mark values of 科目; an exam's sort sends a sheet to the test of the subject marked.
 INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES (65536, 1, 'kamokuType', '国語,数学,英語');
+-- 科目 (category 7) reads a subject's name, two characters, or nothing (a plain test leaves it
+-- blank): the data check's digit check counts characters.
+INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES (4, 7, 'minDigit', '0'), (4, 7, 'maxDigit', '2');
 INSERT INTO SheetPage VALUES (1, 1, 'True', 'A4', 210, 297, 0, '1101', 1, 1);
 -- Identifier: four bars 3 x 5 mm, 6 mm apart along x from (95, 10); black = 1, so 1101 is bars at
 -- x 95, 101 and 113 and none at 107.
@@ -293,6 +296,7 @@ INSERT INTO MarkUnit VALUES
 -- 科目: subject s (国語, 数学, 英語) at x 100 + 10 (s - 1), y 40.
 INSERT INTO MarkUnit VALUES
 	(61, 10, 100, 40, 5, 3, '国語', 'False', 1, 2), (62, 10, 110, 40, 5, 3, '数学', 'False', 2, 2), (63, 10, 120, 40, 5, 3, '英語', 'False', 3, 2);
--- The part of the page the data check shows for each item (shown at 4 pixels a mm).
-INSERT INTO Part VALUES (1, 0, 25, 35, 40, 56, 0, 0, 160, 224), (2, 0, 25, 107, 45, 9, 0, 0, 180, 36), (3, 0, 25, 117, 45, 9, 0, 0, 180, 36), (4, 0, 25, 127, 45, 9, 0, 0, 180, 36), (5, 0, 25, 137, 45, 9, 0, 0, 180, 36), (6, 0, 25, 147, 45, 9, 0, 0, 180, 36), (7, 0, 95, 37, 35, 9, 0, 0, 140, 36);
+-- The part of the page the data check shows for each item (shown at 4 pixels a mm), 30 pixels
+-- down: the correction form's text box stands above it.
+INSERT INTO Part VALUES (1, 0, 25, 35, 40, 56, 0, 30, 160, 224), (2, 0, 25, 107, 45, 9, 0, 30, 180, 36), (3, 0, 25, 117, 45, 9, 0, 30, 180, 36), (4, 0, 25, 127, 45, 9, 0, 30, 180, 36), (5, 0, 25, 137, 45, 9, 0, 30, 180, 36), (6, 0, 25, 147, 45, 9, 0, 30, 180, 36), (7, 0, 95, 37, 35, 9, 0, 30, 140, 36);
 INSERT INTO Map_MarkCategory_Part VALUES (1, 1, 1), (2, 2, 1), (3, 3, 1), (4, 4, 1), (5, 5, 1), (6, 6, 1), (7, 7, 1);
