@@ -324,6 +324,8 @@ namespace QuestionSettingBL
         public static void ConvertQuestionSettingEntityToFreeFormat(ref QuestionSettingEntity questionSettingEntity, ref SheetInfoEntity sheetInfoEntity, string sheetType, DataTable changedQuestionDt, ref List<int> cancelScoringTypeList, bool isDigiRakuQuestionnaire, DataTable changedQuestionGroupOwnerDt)
         {
             DataTable displayDt = questionSettingEntity.DisplayQuestionSettingDt;
+            // The caller's entity (by ref) may hold only the old sheet: it is made again for sheetType first.
+            sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(sheetInfoEntity.connectionString, CustomSettingIF.CustomSettingDirectory.GetCustomSheetDirectoryPath(), new string[] { sheetType }, Core.BaseDAO.DBType.SQLite);
             questionSettingEntity.SetCategroyChoicesDt(sheetInfoEntity.GetMarkCategoryAndChoicesDt(sheetType, QuestionSettingEntity.GetDelimiter_Pipe()));
 
             if (changedQuestionDt != null && !ReferenceEquals(changedQuestionDt, displayDt))

@@ -158,6 +158,7 @@ namespace QuestionSettingUI
 				var list = new List<int>();
 
 				this.sheetType = ff.NewSheetType;
+				settingDataUnitDs(this.sheetType);
 				this.windowModel.ResetSheetTypeList(new string[] { this.sheetType });
 
 				// カテゴリを更新

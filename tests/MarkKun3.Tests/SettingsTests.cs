@@ -9,6 +9,7 @@ using CustomSettingBL;
 using CustomSettingIF;
 using Core;
 using Definition;
+using Definition.QuestionSetting;
 using Xunit;
 using static Definition.Enums;
 
@@ -106,6 +107,75 @@ namespace MarkKun3.Tests
 			Assert.Equal(new[] { 30.0, 40.0, 50.0, 20.0 }, new[] { "x", "y", "width", "height" }.Select(c => Math.Round(unit.Field<double>(c), 3)));
 			// The page's own option goes with it onto the new page.
 			Assert.Equal(new[] { "270" }, sheet.GetOptionValue(Enums.Attribute.SheetPage, (int)page.Field<long>("ID"), "turnSheetPageAngle"));
+		}
+
+		// A free-format sheet from a custom-settings package (CustomSetting/sheet/A4-5Q-F.sssetting as
+		// SheetInfoEntity.WriteXml writes it: A4-5Q's rows, freeFormat TRUE) on a new user's test: the
+		// answer sheet read as the question-setting window's ReadSheet reads it, two written-answer
+		// areas 記述1 and 記述2 saved as 018 FreeFormat saves them, then taken in as the window's
+		// SettingFreeformat does (the conversion, the save, the test's sheetType, the reload): the
+		// window's sheet holds the new sheet with the two areas, and the test is on the new sheet.
+		[Fact]
+		public void FreeFormatAreasOnAPackagedFreeFormatSheet_AreTakenIn_AndTheTestIsOnTheNewSheet()
+		{
+			const string type = "A4-5Q-F";
+			string customSheets = CustomSettingIF.CustomSettingDirectory.GetCustomSheetDirectoryPath(), watch = Path.Combine(dir, "watch");
+			Directory.CreateDirectory(customSheets);
+			Directory.CreateDirectory(watch);
+			string sheetInfo = ShippedSheet.Copy(dir, "SHEETINFO"), scanned = ShippedSheet.Copy(dir, "SCANNEDDATABOOK"), readSetting = ShippedSheet.ReadSetting(dir, watch);
+			var package = SheetInfoEntity.CreateSheetInfoEntity(sheetInfo, customSheets, new[] { ShippedSheet.Type }, BaseDAO.DBType.SQLite);
+			DataRow sheetRow = package.GetSheet(ShippedSheet.Type);
+			package.GetOptionValueRows(Enums.Attribute.Sheet, (int)sheetRow.Field<long>("ID")).Single(r => r.Field<string>("optionName") == "freeFormat")["optionValue"] = "TRUE";
+			sheetRow["type"] = type;
+			package.WriteXml(Path.Combine(customSheets, type + ".sssetting"));
+
+			var units = new DataunitEntity(scanned, BaseDAO.DBType.SQLite);
+			long test = DataunitAndNamelistTests.AddUnit(ref units, 0, DataunitType.type3, "小テスト", "sheetType", type);
+			ScannedDataDefaultValueSetterIF.SetDefaultValueUseDataUnit(new[] { type }, scanned, test, sheetInfo, customSheets, BaseDAO.DBType.SQLite, BaseDAO.DBType.SQLite, false);
+			ShippedSheet.Draw(sheetInfo, Path.Combine(dir, "answer.jpg"), "0000", "1", "2", "3", "4", "1");
+			using (var form = new CommonReaderUI.FormReading(scanned, test, readSetting, sheetInfo, customSheets, "正解配点シート読み取り", Path.Combine(dir, "save"), new SheetSaveDirectoryPathCreatorForScoring(),
+				BaseDAO.DBType.SQLite, BaseDAO.DBType.SQLite, BaseDAO.DBType.SQLite, 1, readSheettype.ansAndScoreSheets, readSheettype_DownloadSheet.normal, null, false, null, false))
+			{
+				form.Show();
+				File.Copy(Path.Combine(dir, "answer.jpg"), Path.Combine(dir, "answer.part"));
+				File.Move(Path.Combine(dir, "answer.part"), Path.Combine(form.GetWatchFolderPath(), "answer.jpg"));
+				var until = DateTime.Now.AddSeconds(60);
+				while (form.Visible && DateTime.Now < until) { System.Windows.Forms.Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+				Assert.Equal(1, form.totalSuccessCount);
+			}
+
+			// The window, as the main window opens it on the test.
+			DataSet dataunitDs = units.GetDataunitDs(test);
+			SheetInfoEntity sheet = SheetInfoEntity.CreateSheetInfoEntity(sheetInfo, customSheets, new[] { type }, BaseDAO.DBType.SQLite);
+			var setting = new QuestionSettingEntity(scanned, test, sheet, type, QuestionSettingEntity.DBType);
+
+			// 018 FreeFormat: each area drawn adds its question row, then the save writes the new sheet.
+			var ff = new DigiRakuFreeFormatIF.IF(sheet.connectionString, customSheets, new[] { type }, BaseDAO.DBType.SQLite, scanned, test, false);
+			DataTable display = setting.DisplayQuestionSettingDt.Copy(), areas = ff.createQuestionSettingDt();
+			List<string> marks = ff.getFreeFormatCategoryDrArray(1).Where(r => Convert.ToInt64(r["markGroupType"]) != (long)MarkGroupType.freeField).Select(r => r["displayName"].ToString()).ToList();
+			foreach (string name in new[] { "記述1", "記述2" })
+			{
+				display.Rows.Add(0L, test, name, null, null, "0,0", null, (int)QuestionSettingEntity.ScoringTypeEnum.judgeByUser);
+				ff.addRow_QuestionDt(ref areas, areas.Rows.Count + 1, name, 20, 200 + 30 * areas.Rows.Count, 100, 20, 1, name);
+			}
+			Assert.Equal("", ff.checkOutputSetting("kijutsu", marks, areas));
+			ff.OutputCustomFreeSheetInfo("kijutsu", areas, marks, new List<long> { 0 });
+			string newType = ff.newSheetType();
+			ff.reSetScannedDataEntity(new[] { newType });
+			Assert.True(File.Exists(Path.Combine(dir, "FreeFormat", newType + ".sssetting")));
+
+			// SettingFreeformat: the conversion (the window's sheet entity by ref) and the save, the
+			// test's sheetType as settingDataUnitDs stores it, then the window's entity made again.
+			var cancel = new List<int>();
+			QuestionSettingIF.QuestionSettingManager.ConvertQuestionSettingEntityToFreeFormat(ref setting, ref sheet, newType, display, ref cancel, false, setting.QuestionTableGroupOwner.Copy());
+			QuestionSettingIF.QuestionSettingManager.SaveQuestionSetting(ref setting, test, false);
+			dataunitDs.Tables[DataunitEntity.GetTableName_OptionTable()].AsEnumerable().Single(r => r[DataunitEntity.GetColumnName_OptionTable_OptionName()].ToString() == "sheetType")[DataunitEntity.GetColumnName_OptionTable_OptionValue()] = newType;
+			DataunitIF.DataunitManager.AddAndEditOption(dataunitDs, ref units);
+			setting = new QuestionSettingEntity(scanned, test, sheet, newType, QuestionSettingEntity.DBType);
+
+			Assert.Equal(new[] { "記述1", "記述2" }, sheet.GetFreeFieldMarkCategories().Select(r => r["displayName"].ToString()));
+			Assert.Equal(newType, new DataunitEntity(scanned, BaseDAO.DBType.SQLite).GetOptionValue(test, "sheetType"));
+			SQLiteConnection.ClearAllPools();
 		}
 
 		// 010 as the number-convert window saves: a pattern and the data unit's convert setting,
