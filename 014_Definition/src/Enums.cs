@@ -207,7 +207,10 @@ namespace Definition
             freeField = 0x40000,
             enquete = 0x80000,
             message = 0x100000,
-            page = 0x200000
+            page = 0x200000,
+            // A written-answer area of a free-format sheet: a question (answer), scored by hand
+            // (digitalScoring), drawn on the sheet's image (freeField).
+            FreeDescriptive = answer | digitalScoring | freeField
 
         }
 

@@ -73,7 +73,7 @@ namespace BeldeBex
             {
                 int pageNumber = i + 1;
                 var names = freeFormatIF.getFreeFormatCategoryDrArray(pageNumber)
-                    .Where(r => Convert.ToInt64(r["markGroupType"]) == (long)MarkGroupType.freeField)
+                    .Where(r => Convert.ToInt64(r["markGroupType"]) == (long)MarkGroupType.FreeDescriptive)
                     .Select(r => r["displayName"].ToString())
                     .ToList();
                 this.categoryNameListSD.Add(pageNumber, names);
@@ -121,7 +121,7 @@ namespace BeldeBex
             for (int i = 0; i < this.sheetPageCount; i++)
             {
                 foreach (DataRow category in freeFormatIF.getFreeFormatCategoryDrArray(i + 1)
-                    .Where(r => Convert.ToInt64(r["markGroupType"]) == (long)MarkGroupType.freeField))
+                    .Where(r => Convert.ToInt64(r["markGroupType"]) == (long)MarkGroupType.FreeDescriptive))
                 {
                     var row = this.displayQuestionSettingDt.NewRow();
                     row[nameColumn] = category["displayName"].ToString();
@@ -665,7 +665,7 @@ namespace BeldeBex
                     List<string> names = this.categoryNameListSD[page.Key];
                     ucSheetPage sheetPage = this.mem_ucSheetPageList[page.Key - 1];
                     this.printMarkCategoryDisplayNameList.AddRange(this.digiRakuFreeFormatIf.getFreeFormatCategoryDrArray(page.Key)
-                        .Where(r => Convert.ToInt64(r["markGroupType"]) != (long)MarkGroupType.freeField).Select(r => r["displayName"].ToString()));
+                        .Where(r => Convert.ToInt64(r["markGroupType"]) != (long)MarkGroupType.FreeDescriptive).Select(r => r["displayName"].ToString()));
                     for (int i = 0; i < page.Value.Count; i++)
                     {
                         var rectangle = page.Value[i].tmpRect;

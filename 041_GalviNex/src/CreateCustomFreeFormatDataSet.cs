@@ -324,7 +324,7 @@ namespace GalviNex
         public IEnumerable<DataRow> getFreeFormatPartDrArray(int pageNumber)
         {
             int sheetPageID = getSheetPageID(pageNumber);
-            var PartDrArray = sheetInfoEntity.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.freeField);
+            var PartDrArray = sheetInfoEntity.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.FreeDescriptive);
             return PartDrArray;
         }
 
@@ -345,7 +345,7 @@ namespace GalviNex
         public LocationAdjuster getAdjustPoint(int pageNumber, bool reverseFlag)
         {
             int sheetPageID = getSheetPageID(pageNumber);
-            IEnumerable<DataRow> partDrArray = sheetInfoEntity.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.freeField);
+            IEnumerable<DataRow> partDrArray = sheetInfoEntity.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.FreeDescriptive);
             DataRow sheetPage_dr = sheetInfoEntity.GetSheetPage(sheetPageID);
             IEnumerable<DataRow> baseAdjustPoint_drArray = sheetInfoEntity.GetAdjustPoint(sheetPage_dr.Field<object>("identifier").ToString(), sheetPage_dr.Field<long>("SheetID"));
             var iifDrArray = (scannedDataEntity as ScannedDataEntityUseDataUnit).GetCorrectAnswerImageFileNames();
@@ -1388,7 +1388,7 @@ namespace GalviNex
             {
                 DataRow markCategory_dr = markCategory_drArray[i];
                 //自由様式関係はコピーをしない
-                if (markCategory_dr.Field<long>("markGroupType") == (long)Enums.MarkGroupType.freeField)
+                if (markCategory_dr.Field<long>("markGroupType") == (long)Enums.MarkGroupType.FreeDescriptive)
                 {
                     continue;
                 }
@@ -1439,7 +1439,7 @@ namespace GalviNex
                 // of 0, or one above the page count, throws.
                 long baseSheetPageID = baseSheetPageIDList[(int)(row.Field<long>("areaIsFaceSide") - 1)];
                 long newSheetPageID = newSheetPageIDList[(int)(row.Field<long>("areaIsFaceSide") - 1)];
-                createCustomSheetInfoDataSet.AddMarkCategoryRow(NewMarkCategoryID, markCategoryName, row.Field<string>("category_displayCategoryName"), newSheetPageID, (long)Enums.ReadType.markArea, orderNumber, "", (long)Enums.CorrectType.noCorrect, "", "FALSE", "FALSE", "#65B64E", "回答", (long)Enums.MarkGroupType.freeField);
+                createCustomSheetInfoDataSet.AddMarkCategoryRow(NewMarkCategoryID, markCategoryName, row.Field<string>("category_displayCategoryName"), newSheetPageID, (long)Enums.ReadType.markArea, orderNumber, "", (long)Enums.CorrectType.noCorrect, "", "FALSE", "FALSE", "#65B64E", "回答", (long)Enums.MarkGroupType.FreeDescriptive);
                 orderNumber++;
 
                 DataRow mapMarkCategoryCombo_dr = categoryIDComboDt.NewRow();

@@ -885,7 +885,7 @@ namespace MarkKun3
                                 {
                                     if (drMarkCategory == null ||
                                         drMarkCategory.Field<long>("markGroupType") !=
-                                        (long)Enums.MarkGroupType.freeField)
+                                        (long)Enums.MarkGroupType.FreeDescriptive)
                                     {
                                         freeFormatMarkCategories.Add(drMarkCategory.Field<string>("displayName"));
                                     }

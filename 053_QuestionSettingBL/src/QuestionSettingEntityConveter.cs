@@ -315,8 +315,8 @@ namespace QuestionSettingBL
         #region フリーフォーマット
 
         /// <summary>
-        /// Takes the settings edited in the free-format window (changedQuestionDt, by question name)
-        /// into the question setting, reloads the category choices of the (new) sheet type and
+        /// Takes the settings edited in the free-format window (changedQuestionDt, by question name;
+        /// a name the setting lacks is added) into the question setting, reloads the category choices of the (new) sheet type and
         /// replaces the group owners with changedQuestionGroupOwnerDt. The display row index of
         /// every question still set to a written-answer scoring type whose category is no longer a
         /// digital-scoring field is added to cancelScoringTypeList.
@@ -335,7 +335,13 @@ namespace QuestionSettingBL
                 {
                     if (changedRow.RowState == DataRowState.Deleted) continue;
                     DataRow displayRow = FindDisplayRow(displayDt, changedRow[questionColumnName].ToString());
-                    if (displayRow == null) continue;
+                    if (displayRow == null)
+                    {
+                        // An area drawn in the free-format window is a new question of the new sheet.
+                        displayRow = displayDt.NewRow();
+                        displayRow[questionColumnName] = changedRow[questionColumnName];
+                        displayDt.Rows.Add(displayRow);
+                    }
                     foreach (DataColumn column in changedQuestionDt.Columns)
                     {
                         if (column.ColumnName != questionColumnName && displayDt.Columns.Contains(column.ColumnName) && !displayDt.Columns[column.ColumnName].ReadOnly)

@@ -88,7 +88,7 @@ namespace MarkKun3.Tests
 			string customSheets = Path.Combine(dir, "CustomSetting", "sheet");
 			var ff = new DigiRakuFreeFormatIF.IF(sheetInfo, customSheets, new[] { "T1" }, BaseDAO.DBType.SQLite, scanned, 1, false);
 			List<string> marks = ff.getFreeFormatCategoryDrArray(1)
-				.Where(r => Convert.ToInt64(r["markGroupType"]) != (long)MarkGroupType.freeField).Select(r => r["displayName"].ToString()).ToList();
+				.Where(r => Convert.ToInt64(r["markGroupType"]) != (long)MarkGroupType.FreeDescriptive).Select(r => r["displayName"].ToString()).ToList();
 			DataTable questions = ff.createQuestionSettingDt();
 			ff.addRow_QuestionDt(ref questions, 1, "番号", 30, 40, 50, 20, 1, "");
 			Assert.Contains("マークシートで使用されているため設定できません。\r\n番号", ff.checkOutputSetting("exam", marks, questions));
@@ -102,7 +102,7 @@ namespace MarkKun3.Tests
 			DataRow page = sheet.GetSheetPages((int)sheet.GetSheet("T1_exam").Field<long>("ID")).Single();
 			DataRow question = sheet.GetMarkCategories((int)page.Field<long>("ID")).Single(r => r.Field<long>("markGroupType") != (long)MarkGroupType.number);
 			Assert.Equal("問1", question.Field<string>("displayName"));
-			Assert.Equal((long)MarkGroupType.freeField, question.Field<long>("markGroupType"));
+			Assert.Equal((long)MarkGroupType.FreeDescriptive, question.Field<long>("markGroupType"));
 			DataRow unit = sheet.GetMarkUnits((int)sheet.GetMarkAreas((int)question.Field<long>("ID")).Single().Field<long>("ID")).Single();
 			Assert.Equal(new[] { 30.0, 40.0, 50.0, 20.0 }, new[] { "x", "y", "width", "height" }.Select(c => Math.Round(unit.Field<double>(c), 3)));
 			// The page's own option goes with it onto the new page.
@@ -114,7 +114,8 @@ namespace MarkKun3.Tests
 		// answer sheet read as the question-setting window's ReadSheet reads it, two written-answer
 		// areas 記述1 and 記述2 saved as 018 FreeFormat saves them, then taken in as the window's
 		// SettingFreeformat does (the conversion, the save, the test's sheetType, the reload): the
-		// window's sheet holds the new sheet with the two areas, and the test is on the new sheet.
+		// window's sheet holds the new sheet with the two areas, the test's questions hold them, scored
+		// by hand (no scoring type cancelled), and the test is on the new sheet.
 		[Fact]
 		public void FreeFormatAreasOnAPackagedFreeFormatSheet_AreTakenIn_AndTheTestIsOnTheNewSheet()
 		{
@@ -152,7 +153,7 @@ namespace MarkKun3.Tests
 			// 018 FreeFormat: each area drawn adds its question row, then the save writes the new sheet.
 			var ff = new DigiRakuFreeFormatIF.IF(sheet.connectionString, customSheets, new[] { type }, BaseDAO.DBType.SQLite, scanned, test, false);
 			DataTable display = setting.DisplayQuestionSettingDt.Copy(), areas = ff.createQuestionSettingDt();
-			List<string> marks = ff.getFreeFormatCategoryDrArray(1).Where(r => Convert.ToInt64(r["markGroupType"]) != (long)MarkGroupType.freeField).Select(r => r["displayName"].ToString()).ToList();
+			List<string> marks = ff.getFreeFormatCategoryDrArray(1).Where(r => Convert.ToInt64(r["markGroupType"]) != (long)MarkGroupType.FreeDescriptive).Select(r => r["displayName"].ToString()).ToList();
 			foreach (string name in new[] { "記述1", "記述2" })
 			{
 				display.Rows.Add(0L, test, name, null, null, "0,0", null, (int)QuestionSettingEntity.ScoringTypeEnum.judgeByUser);
@@ -168,12 +169,15 @@ namespace MarkKun3.Tests
 			// test's sheetType as settingDataUnitDs stores it, then the window's entity made again.
 			var cancel = new List<int>();
 			QuestionSettingIF.QuestionSettingManager.ConvertQuestionSettingEntityToFreeFormat(ref setting, ref sheet, newType, display, ref cancel, false, setting.QuestionTableGroupOwner.Copy());
+			Assert.Empty(cancel);
 			QuestionSettingIF.QuestionSettingManager.SaveQuestionSetting(ref setting, test, false);
 			dataunitDs.Tables[DataunitEntity.GetTableName_OptionTable()].AsEnumerable().Single(r => r[DataunitEntity.GetColumnName_OptionTable_OptionName()].ToString() == "sheetType")[DataunitEntity.GetColumnName_OptionTable_OptionValue()] = newType;
 			DataunitIF.DataunitManager.AddAndEditOption(dataunitDs, ref units);
 			setting = new QuestionSettingEntity(scanned, test, sheet, newType, QuestionSettingEntity.DBType);
 
 			Assert.Equal(new[] { "記述1", "記述2" }, sheet.GetFreeFieldMarkCategories().Select(r => r["displayName"].ToString()));
+			Assert.Equal(new[] { "問1", "問2", "問3", "問4", "問5", "記述1", "記述2" }, setting.QuestionDt.AsEnumerable().Select(r => r["QUESTIONNAME"].ToString()));
+			Assert.All(setting.DisplayQuestionSettingDt.AsEnumerable().Skip(5), r => Assert.Equal(((int)QuestionSettingEntity.ScoringTypeEnum.judgeByUser).ToString(), r[QuestionSettingEntity.GetColumnName_displayTable_ScoringType()]));
 			Assert.Equal(newType, new DataunitEntity(scanned, BaseDAO.DBType.SQLite).GetOptionValue(test, "sheetType"));
 			SQLiteConnection.ClearAllPools();
 		}
