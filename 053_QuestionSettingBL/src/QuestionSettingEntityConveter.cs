@@ -315,8 +315,8 @@ namespace QuestionSettingBL
         #region フリーフォーマット
 
         /// <summary>
-        /// Takes the settings edited in the free-format window (changedQuestionDt, by question name)
-        /// into the question setting, reloads the category choices of the (new) sheet type and
+        /// Takes the settings edited in the free-format window (changedQuestionDt, by question name;
+        /// a name the setting lacks is added) into the question setting, reloads the category choices of the (new) sheet type and
         /// replaces the group owners with changedQuestionGroupOwnerDt. The display row index of
         /// every question still set to a written-answer scoring type whose category is no longer a
         /// digital-scoring field is added to cancelScoringTypeList.
@@ -324,6 +324,8 @@ namespace QuestionSettingBL
         public static void ConvertQuestionSettingEntityToFreeFormat(ref QuestionSettingEntity questionSettingEntity, ref SheetInfoEntity sheetInfoEntity, string sheetType, DataTable changedQuestionDt, ref List<int> cancelScoringTypeList, bool isDigiRakuQuestionnaire, DataTable changedQuestionGroupOwnerDt)
         {
             DataTable displayDt = questionSettingEntity.DisplayQuestionSettingDt;
+            // The caller's entity (by ref) may hold only the old sheet: it is made again for sheetType first.
+            sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(sheetInfoEntity.connectionString, CustomSettingIF.CustomSettingDirectory.GetCustomSheetDirectoryPath(), new string[] { sheetType }, Core.BaseDAO.DBType.SQLite);
             questionSettingEntity.SetCategroyChoicesDt(sheetInfoEntity.GetMarkCategoryAndChoicesDt(sheetType, QuestionSettingEntity.GetDelimiter_Pipe()));
 
             if (changedQuestionDt != null && !ReferenceEquals(changedQuestionDt, displayDt))
@@ -333,7 +335,13 @@ namespace QuestionSettingBL
                 {
                     if (changedRow.RowState == DataRowState.Deleted) continue;
                     DataRow displayRow = FindDisplayRow(displayDt, changedRow[questionColumnName].ToString());
-                    if (displayRow == null) continue;
+                    if (displayRow == null)
+                    {
+                        // An area drawn in the free-format window is a new question of the new sheet.
+                        displayRow = displayDt.NewRow();
+                        displayRow[questionColumnName] = changedRow[questionColumnName];
+                        displayDt.Rows.Add(displayRow);
+                    }
                     foreach (DataColumn column in changedQuestionDt.Columns)
                     {
                         if (column.ColumnName != questionColumnName && displayDt.Columns.Contains(column.ColumnName) && !displayDt.Columns[column.ColumnName].ReadOnly)
