@@ -316,16 +316,15 @@ namespace QuestionSettingBL
 
         /// <summary>
         /// Takes the settings edited in the free-format window (changedQuestionDt, by question name;
-        /// a name the setting lacks is added) into the question setting, reloads the category choices of the (new) sheet type and
-        /// replaces the group owners with changedQuestionGroupOwnerDt. The display row index of
+        /// a name the setting lacks is added) into the question setting, reloads the category
+        /// choices of the (new) sheet type from sheetInfoEntity, which the caller has made for it,
+        /// and replaces the group owners with changedQuestionGroupOwnerDt. The display row index of
         /// every question still set to a written-answer scoring type whose category is no longer a
         /// digital-scoring field is added to cancelScoringTypeList.
         /// </summary>
         public static void ConvertQuestionSettingEntityToFreeFormat(ref QuestionSettingEntity questionSettingEntity, ref SheetInfoEntity sheetInfoEntity, string sheetType, DataTable changedQuestionDt, ref List<int> cancelScoringTypeList, bool isDigiRakuQuestionnaire, DataTable changedQuestionGroupOwnerDt)
         {
             DataTable displayDt = questionSettingEntity.DisplayQuestionSettingDt;
-            // The caller's entity (by ref) may hold only the old sheet: it is made again for sheetType first.
-            sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(sheetInfoEntity.connectionString, CustomSettingIF.CustomSettingDirectory.GetCustomSheetDirectoryPath(), new string[] { sheetType }, Core.BaseDAO.DBType.SQLite);
             questionSettingEntity.SetCategroyChoicesDt(sheetInfoEntity.GetMarkCategoryAndChoicesDt(sheetType, QuestionSettingEntity.GetDelimiter_Pipe()));
 
             if (changedQuestionDt != null && !ReferenceEquals(changedQuestionDt, displayDt))

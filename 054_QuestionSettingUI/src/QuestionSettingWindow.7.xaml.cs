@@ -159,6 +159,8 @@ namespace QuestionSettingUI
 
 				this.sheetType = ff.NewSheetType;
 				settingDataUnitDs(this.sheetType);
+				// The conversion reads the new sheet from the window's entity, as the settings import hands it in.
+				sheetInfoEntity = SheetInfoEntity.CreateSheetInfoEntity(sheetInfoEntity.connectionString, customSheetDirectoryPath, new string[] { this.sheetType }, BaseDAO.DBType.SQLite);
 				this.windowModel.ResetSheetTypeList(new string[] { this.sheetType });
 
 				// カテゴリを更新

@@ -165,8 +165,10 @@ namespace MarkKun3.Tests
 			ff.reSetScannedDataEntity(new[] { newType });
 			Assert.True(File.Exists(Path.Combine(dir, "FreeFormat", newType + ".sssetting")));
 
-			// SettingFreeformat: the conversion (the window's sheet entity by ref) and the save, the
-			// test's sheetType as settingDataUnitDs stores it, then the window's entity made again.
+			// SettingFreeformat: the window's sheet entity made for the new sheet, the conversion and
+			// the save, the test's sheetType as settingDataUnitDs stores it, then the window's entity
+			// made again.
+			sheet = SheetInfoEntity.CreateSheetInfoEntity(sheetInfo, customSheets, new[] { newType }, BaseDAO.DBType.SQLite);
 			var cancel = new List<int>();
 			QuestionSettingIF.QuestionSettingManager.ConvertQuestionSettingEntityToFreeFormat(ref setting, ref sheet, newType, display, ref cancel, false, setting.QuestionTableGroupOwner.Copy());
 			Assert.Empty(cancel);
