@@ -186,14 +186,14 @@ namespace AttendanceOutputBL
                     {
                         // When a student has several entries for one session, only the first is
                         // used; the rest are ignored.
-                        attStateName = enumerable.First().ToString();
+                        attStateName = enumerable.First() ?? "";
                     }
                     else
                     {
                         // A student with no scanned entry for the session counts as absent.
                         attStateName = "欠席";
                     }
-                    // An entry whose attendance value is null makes ToString throw.
+                    // An entry whose attendance value is null is stored as an empty string.
                     dr[displayWorkDt.TableName] = attStateName;
 
                     //出席 ⇒　出席の場合　
@@ -313,6 +313,7 @@ namespace AttendanceOutputBL
                 {
                     //出席のない場合
                     daisplayName = columnName;
+                    displayDt.Columns.Add(columnName, typeof(string));
                 }
                 workColumnNameList.Add(daisplayName);
             }
