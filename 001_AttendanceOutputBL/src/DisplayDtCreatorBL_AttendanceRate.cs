@@ -267,9 +267,8 @@ namespace AttendanceOutputBL
                 {
                     targetRule += " AND ";
                 }
-                // Values are placed without quotes or escaping, so this works only for numeric key
-                // values.
-                targetRule += colName + " = " + dispDr.Field<string>(colName);
+                // Values are quoted with single quotes doubled, and a null key becomes ''.
+                targetRule += colName + " = '" + (dispDr.Field<string>(colName) ?? "").Replace("'", "''") + "'";
             }
             // Only rows whose state is exactly '出席' are counted.
             targetRule += " AND [ID_SUBJECT] = " + subjectId.ToString() + " AND  [ATTENDANCEVALUE] = '出席'";
@@ -290,7 +289,7 @@ namespace AttendanceOutputBL
                 {
                     targetRule += " AND ";
                 }
-                targetRule += colName + " = " + dispDr.Field<string>(colName);
+                targetRule += colName + " = '" + (dispDr.Field<string>(colName) ?? "").Replace("'", "''") + "'";
             }
             targetRule += " AND [ID_SUBJECT] = " + subjectId.ToString();
             DataRow[] drList = subjectDt.Select(targetRule);
