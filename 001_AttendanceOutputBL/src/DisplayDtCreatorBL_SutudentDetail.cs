@@ -190,16 +190,16 @@ namespace AttendanceOutputBL
                             dispDr["氏名"] = subjectArray.Rows[0].Field<string>("氏名");
                         }
 
-                        dispDr["全体出席率_Attend"] = getAttendCount(subjectArray, "出席");
-                        dispDr["全体出席率_Total"] = getTotalCount(subjectArray);
+                        dispDr["全体出席率_Attend"] = dispDr.Field<int>("全体出席率_Attend") + getAttendCount(subjectArray, "出席");
+                        dispDr["全体出席率_Total"] = dispDr.Field<int>("全体出席率_Total") + getTotalCount(subjectArray);
 
-                        dispDr["30日間_Attend"] = getAttendCount(subjectArray, "出席", 30);
-                        dispDr["30日間_Total"] = getTotalCount(subjectArray, 30);
+                        dispDr["30日間_Attend"] = dispDr.Field<int>("30日間_Attend") + getAttendCount(subjectArray, "出席", 30);
+                        dispDr["30日間_Total"] = dispDr.Field<int>("30日間_Total") + getTotalCount(subjectArray, 30);
 
-                        dispDr["60日間_Attend"] = getAttendCount(subjectArray, "出席", 60);
-                        dispDr["60日間_Total"] = getTotalCount(subjectArray, 60);
+                        dispDr["60日間_Attend"] = dispDr.Field<int>("60日間_Attend") + getAttendCount(subjectArray, "出席", 60);
+                        dispDr["60日間_Total"] = dispDr.Field<int>("60日間_Total") + getTotalCount(subjectArray, 60);
 
-                        dispDr[colName_MaximumAbsenceCount] = getMaxAbsentCount(subjectArray);
+                        dispDr[colName_MaximumAbsenceCount] = Math.Max(dispDr.Field<int>(colName_MaximumAbsenceCount), getMaxAbsentCount(subjectArray));
 
                     }
 
@@ -348,7 +348,7 @@ namespace AttendanceOutputBL
                 }
 
                 // 検索条件を作成
-                FilterKey = FilterKey + columnName + " = " + dispDr.Field<string>(columnName);
+                FilterKey = FilterKey + columnName + " = '" + dispDr.Field<string>(columnName).Replace("'", "''") + "'";
             }
 
             return FilterKey;
@@ -365,7 +365,7 @@ namespace AttendanceOutputBL
                 {
                     FilterKey = FilterKey + " AND ";
                 }
-                FilterKey = FilterKey + columnName + " = " + dispDr.Field<string>(columnName);
+                FilterKey = FilterKey + columnName + " = '" + (dispDr.Field<string>(columnName) ?? "").Replace("'", "''") + "'";
             }
 
 
@@ -772,14 +772,14 @@ namespace AttendanceOutputBL
         }
 
         /// <summary>
-        /// Hides only the _Percent column. It expects setColumns to have created that column
-        /// without a "Visible" property already set.
+        /// Hides only the _Percent column. It expects that column to exist already; a "Visible"
+        /// property already set on it is overwritten.
         /// </summary>
         public static void setColumnsVisible(ref DataTable displayDt, string colName)
         {
             // _Percent
             DataColumn column = displayDt.Columns[colName + colName_Percent];
-            column.ExtendedProperties.Add("Visible", false.ToString());
+            column.ExtendedProperties["Visible"] = false.ToString();
         }
 
     }
