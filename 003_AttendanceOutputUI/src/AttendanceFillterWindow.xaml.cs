@@ -341,7 +341,7 @@ namespace AttendanceOutputUI
                 try
                 {
                     // dtを複製して、編集しないとinvalidお
-                    DataTable dt = this.displayDs.Tables[0].Copy();
+                    DataTable dt = this.displayDs.Tables[selectTabIndex].Copy();
                     // Hidden columns are removed before the format range is computed. The range
                     // then covers only the columns that are written.
                     removeColumnOutputDt(ref dt);
