@@ -95,7 +95,7 @@ namespace AttendanceOutputUI
 
 		private void dispatcherTimer_Tick(object sender, EventArgs e)
 		{
-			DrawingDataGrid(Properties.Settings.Default.BaselineRateValue);
+			DrawingDataGrid(Core.ConfigControler.GetUserConfigValue<int>("AttendanceBaselineRateValue", 50));
 		}
 
 		private void setDataTable()
@@ -160,7 +160,7 @@ namespace AttendanceOutputUI
 			scrollViewer.ScrollChanged += Scroll_ScrollChanged;
 
 			//ウィンドウを開いたときは、ボタンの文字に応じたバーの色塗る（rate基準にしてる）
-			DrawingDataGrid(Properties.Settings.Default.BaselineRateValue);
+			DrawingDataGrid(Core.ConfigControler.GetUserConfigValue<int>("AttendanceBaselineRateValue", 50));
 		}
 
 		private ScrollViewer GetScrollViewer(FrameworkElement fe)
@@ -191,7 +191,7 @@ namespace AttendanceOutputUI
 
 		private void Scroll_ScrollChanged(object sender, ScrollChangedEventArgs e)
 		{
-			DrawingDataGrid(Properties.Settings.Default.BaselineRateValue);
+			DrawingDataGrid(Core.ConfigControler.GetUserConfigValue<int>("AttendanceBaselineRateValue", 50));
 		}
 
 		private void dgScoringResullt_AutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
@@ -357,7 +357,7 @@ namespace AttendanceOutputUI
 		private void btnChangeDisplayRate_Click(object sender, RoutedEventArgs e)
 		{
 			setDisplayStr();
-			DrawingDataGrid(Properties.Settings.Default.BaselineRateValue);
+			DrawingDataGrid(Core.ConfigControler.GetUserConfigValue<int>("AttendanceBaselineRateValue", 50));
 		}
 
 		/// <summary>
@@ -439,7 +439,7 @@ namespace AttendanceOutputUI
 		private void MyEvent(object sender, EventArgs e)
 		{
 			updateTimer.Stop();
-			DrawingDataGrid(Properties.Settings.Default.BaselineRateValue);
+			DrawingDataGrid(Core.ConfigControler.GetUserConfigValue<int>("AttendanceBaselineRateValue", 50));
 		}
 
 		private void updateTimerStart()
