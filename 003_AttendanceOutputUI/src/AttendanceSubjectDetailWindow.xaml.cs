@@ -549,6 +549,7 @@ namespace AttendanceOutputUI
                 default:
                     break;
             }
+            dispatcherTimer.Start();
         }
 
         private void displayChangeStr_DisplaySymbol()
@@ -584,6 +585,7 @@ namespace AttendanceOutputUI
 
         private void dispatcherTimer_Tick(object sender, EventArgs e)
         {
+            dispatcherTimer.Stop();
             DrawingDataGrid(this.attSettingSymbolDt);
 
         }
