@@ -80,7 +80,11 @@ namespace AttendanceOutputUI
                 if (result < 0) result = 0;
             }
             // Writing back text that cannot be parsed as 0 keeps the text box and slider in step.
-            tbxSlideValue.Text = result.ToString();
+            if (tbxSlideValue.Text != result.ToString())
+            {
+                tbxSlideValue.Text = result.ToString();
+                tbxSlideValue.CaretIndex = tbxSlideValue.Text.Length;
+            }
             slider.Value = result;
         }
     }
