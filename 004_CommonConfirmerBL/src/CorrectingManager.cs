@@ -205,9 +205,9 @@ namespace CommonConfirmerBL
 
                         foreach (string file in csfiles)
                         {
-                            // File.Copy without overwrite throws IOException if a file with the
-                            // same name already exists in the save directory.
-                            File.Copy(file, Path.Combine(currentDirectoryPath, Path.GetFileName(file)));
+                            // A file with the same name already in the save directory is
+                            // overwritten.
+                            File.Copy(file, Path.Combine(currentDirectoryPath, Path.GetFileName(file)), true);
                         }
                     }
 
@@ -1373,9 +1373,8 @@ namespace CommonConfirmerBL
             }
             else
             {
-                // A value that is not an integer throws here. Nothing in CheckError2 or
-                // CreateErrorTable catches it, so it ends the whole error pass.
-                throw new ArgumentException();
+                // A value that is not an integer is flagged as a range error.
+                return true;
             }
         }
 
@@ -1678,8 +1677,8 @@ namespace CommonConfirmerBL
                     }
 
 
-                    // Each error cell yields one panel item that bundles every group in the same
-                    // correct group, all taken from the same page image.
+                    // Each correct group with an error yields one panel item that bundles every
+                    // group in it, all taken from the same page image.
                     DataRow[] groups = scannedDataEntity.GetGroupsInSameCorrectGroup(groupID);
                     DataRow[] adjustPoints = scannedDataEntity.GetImageAdjustPoint(imageFileOrderNumber);
                     DataRow sheetRow = sheetInfoEntity.GetSheet(scannedDataPageRow.Field<string>("sheetType"));
@@ -1698,6 +1697,7 @@ namespace CommonConfirmerBL
                     foreach (DataRow group in groups)
                     {
                         int gp_id = (int)group.Field<long>("groupID");
+                        sameGroupJoined.Add(gp_id + sheetOrderNumber * 10000);
                         string diplay_name = group.Field<string>("displayName");
                         DataRow[] parts = GetParts(gp_id);
 
