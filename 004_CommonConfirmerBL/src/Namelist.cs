@@ -281,7 +281,7 @@ namespace CommonConfirmerBL
             //List<DataRow[]>にキー項目一致データを格納し、insertRowにセットする。
             List<DataRow[]> alldrs = new List<DataRow[]>();
             // namelistEntitys is only assigned by the constructor that takes ExamDataunitIds.
-            foreach (var namelistentity in this.namelistEntitys)
+            foreach (var namelistentity in this.namelistEntitys ?? new List<NamelistEntity>())
             {
                 List<string> propertyname = NamelistEntity.GetKeyValueList(dic, namelistentity);
                 alldrs.Add(namelistentity.SelectDataRowsFromDisplayNamelistDtByKeyValueList(propertyname) );
