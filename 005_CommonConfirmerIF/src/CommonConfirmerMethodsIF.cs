@@ -88,11 +88,10 @@ namespace CommonConfirmerIF
                     FileControler fileControler = new FileControler();
                     outputFolderPath = fileControler.CreateFolder(outputFolderPath);
 
-                    // Only the first template is passed, with the fixed name "kari" instead of a
-                    // path inside outputFolderPath. ShowDialog blocks until the export delegate
-                    // has finished.
+                    // Each template is written to a file of the same name inside outputFolderPath.
+                    // ShowDialog blocks until the export delegate has finished.
                     using (var loadingRing = new FormLoadingRing(
-                          (sender2, e2) => { Output.Export(mappingFilePath, readDataFolderPath, scannedDataEntity, sheetInfoEntity, "kari", dTable, templateFilePaths.FirstOrDefault(), _insertRowNumber); },
+                          (sender2, e2) => { foreach (var templatePath in templateFilePaths) { Output.Export(mappingFilePath, readDataFolderPath, scannedDataEntity, sheetInfoEntity, Path.Combine(outputFolderPath, Path.GetFileName(templatePath)), dTable, templatePath, _insertRowNumber); } },
                            null
                             ))
                     {
