@@ -101,6 +101,10 @@ namespace CommonConfirmerUI
                         GradeClassNumerGroupList = new List<DataRow>();
                         displayCellValues = new List<string>();
 
+                        // 今回の設問を新しいグループの先頭として保管
+                        GradeClassNumerGroupList.Add(group);
+                        displayCellValues.Add(cellValue);
+
                     }
                     else
                     {
@@ -119,6 +123,7 @@ namespace CommonConfirmerUI
 
                             // 表示用パネルの作成
                             correctPanel = CreateGradeClassNumberGroupPanel(GradeClassNumerGroupList, sheetOrderNumber, imageFileDirectoryPath, scannedDataEntity, sheetInfoEntity, displayCellValues, markGroupName);
+                            GradeClassNumerGroupList = new List<DataRow>();
                         }
                         else
                         {
@@ -133,6 +138,14 @@ namespace CommonConfirmerUI
                 }
 
 
+                // 通常の設問の前に保留中のグループを表示する
+                if (correctPanel == null && GradeClassNumerGroupList.Count > 0)
+                {
+                    ControlAdder.AddControlHorizontal(this, CreateGradeClassNumberGroupPanel(GradeClassNumerGroupList, sheetOrderNumber, imageFileDirectoryPath, scannedDataEntity, sheetInfoEntity, displayCellValues, markGroupName), 0);
+                    GradeClassNumerGroupList = new List<DataRow>();
+                    displayCellValues = new List<string>();
+                }
+
                 // nullだった場合は、通常の表示に戻す。2021/06/21
                 if ((correctPanel == null))
                 {
@@ -142,6 +155,12 @@ namespace CommonConfirmerUI
 
                 ControlAdder.AddControlHorizontal(this, correctPanel, 0);
 
+            }
+
+            // 保留中のグループが残っている場合は表示する
+            if (GradeClassNumerGroupList.Count > 0)
+            {
+                ControlAdder.AddControlHorizontal(this, CreateGradeClassNumberGroupPanel(GradeClassNumerGroupList, sheetOrderNumber, imageFileDirectoryPath, scannedDataEntity, sheetInfoEntity, displayCellValues, markGroupName), 0);
             }
 
         }
