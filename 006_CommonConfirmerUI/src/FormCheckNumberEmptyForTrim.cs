@@ -105,7 +105,7 @@ namespace CommonConfirmerUI
             // would fail.
             if (this.mapTrimnSheetNameDt.Rows.Count > 0) {
 
-                string[,] colDef = new string[,]{   {"partIdx","System.Int16"}, {"DataListID","System.Int16"}, {"rowIdx","System.Int16"}, {"rowNo","System.Int16"},
+                string[,] colDef = new string[,]{   {"No","System.Int32"}, {"partIdx","System.Int16"}, {"DataListID","System.Int16"}, {"rowIdx","System.Int16"}, {"rowNo","System.Int16"},
                             {"x","System.Single"},{"y","System.Single"},{"width","System.Single"},{"height","System.Single"},
                             { "isDeleate","System.Boolean"},{"jpgFileName0","System.String"},{"jpgFileName1","System.String"}};
 
