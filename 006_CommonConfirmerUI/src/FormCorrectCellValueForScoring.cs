@@ -185,10 +185,11 @@ namespace CommonConfirmerUI
             {
                 var correctGroupCorrectPanel = (CorrectGroupCorrectPanel)panelList.First();
                 CorrectCellValueFromPanel2(sheetOrderNumber, columnNameList, correctGroupCorrectPanel, scannedDataEntity);
+                this.AddNameListSheetOrderNumbers = new List<int>();
                 if ((correctGroupCorrectPanel as CorrectGroupCorrectPanelForScoring).checkAddToNameList)
                 {
-                    // When the box is not ticked the property keeps its earlier value, which is
-                    // the empty list unless an earlier save set it.
+                    // When the box is not ticked the property stays the empty list set just
+                    // above.
                     this.AddNameListSheetOrderNumbers = new int[] { sheetOrderNumber };
                 }
                 foreach (var shownColumnName in columnNameList)
