@@ -91,8 +91,8 @@ namespace CommonConfirmerUI
 																						ReadErrorType.NoError,
 																						SheetSaveDirectoryPathCreator.FileType.Image);
 					string parentImage = Path.Combine(parentImageFileDirectoryPath, parentImageFileRow.Field<string>("fileName"));
-					// Each entry in this branch carries the sheet definition angle.
-					imagePathList.Add(new Tuple<string, int>(parentImage, sheetAngle));
+					// Each entry in this branch carries its own scanned page angle.
+					imagePathList.Add(new Tuple<string, int>(parentImage, parentAngle));
 				}
 				parentImagePath = imagePathList;
 			}
