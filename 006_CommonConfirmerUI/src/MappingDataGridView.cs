@@ -959,7 +959,7 @@ namespace CommonConfirmerUI {
             /// </summary>
             public override string ToString() {
                 if ((this.targetRowIndex < this.targetDataGridView.RowCount && this.targetColumnIndex < this.targetDataGridView.ColumnCount))
-                    return this.targetDataGridView[this.targetColumnIndex, this.targetRowIndex].Value.ToString();
+                    return Convert.ToString(this.targetDataGridView[this.targetColumnIndex, this.targetRowIndex].Value);
                 else
                     return "";
             }
