@@ -347,7 +347,7 @@ namespace CommonConfirmerUI
                     string tmpTxt = displayCellValue;
                     // Parsing goes backward one character per digit, so values shorter than the
                     // digit count are not parsed.
-                    if (readText.Length >= maxDigit)
+                    if (Regex.Replace(readText, @"\([^)]*\)", "_").Length >= maxDigit)
                     {
                         List<digitDataForDM> digitDataForDMs = getDigitDataForDM(maxDigit, readText, out tmpTxt);
                         int boxWidth;
