@@ -80,7 +80,7 @@ namespace CommonConfirmerUI
                 // RowFilter treats * and % as wildcards, so each is bracketed to match literally
                 // and a single quote is doubled. For example, "O'N*" becomes "[氏名] LIKE
                 // '*O''N[*]*'", a contains-match on the trimmed text.
-                filter = "[氏名] LIKE '*" + filterText.Replace("*","[*]").Replace("%", "[%]").Replace("'", "''") + "*'";
+                filter = "[氏名] LIKE '*" + string.Concat(filterText.Select(c => c == '[' || c == ']' || c == '*' || c == '%' ? "[" + c + "]" : c.ToString())).Replace("'", "''") + "*'";
             }
 
             // チェックボックスの判定
