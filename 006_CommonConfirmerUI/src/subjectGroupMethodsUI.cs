@@ -786,7 +786,7 @@ namespace CommonConfirmerUI
         {
             List<String> examGroupList = new List<String>();
 
-            String tableName = "tableName_subjectGroup";
+            String tableName = "tableName_examType";
             DataRow[] groupRows = dataSet.Tables[tableName].AsEnumerable()
                      .Select(row => new { row, unitIDstr = row.Field<String>(ColumnName_unitIdStr()) })
                      .Select(e => new { e, examTypeNameStr = e.row.Field<String>(ColumnName_examTypeNameStr()) })
