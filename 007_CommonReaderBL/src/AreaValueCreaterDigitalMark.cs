@@ -75,7 +75,10 @@ namespace CommonReaderBL
                 {
                     if (rIdx == rStr.Length)
                     {
-                        ret = rStr[0];//出席
+                        // 記載がなかった場合は出席とする
+                        if (ret == "?")
+                            ret = rStr[0];//出席
+                        break;
                     }
                     else if (ret == tStr[rIdx])
                     {
