@@ -358,8 +358,8 @@ namespace CommonReaderBL
 
             DataRow[] markCategoryRows = scannedDataEntity.GetUsedMarkCategory(groupID);
 
-            // Each category value is joined with '|' in the order returned; an empty first value
-            // adds no separator, so "" then "A" gives "A", while "A" then "" gives "A|".
+            // Each category value is joined with '|' in the order returned; empty values keep
+            // their position, so "" then "A" gives "|A", while "A" then "" gives "A|".
             foreach (DataRow row in markCategoryRows)
             {
                 int markCategoryID = (int)row.Field<long>("markCategoryID");
@@ -375,7 +375,7 @@ namespace CommonReaderBL
                     scannedDataEntity,
                     readSettingEntity);
 
-                if (retCellValue.Length > 0)
+                if (row != markCategoryRows[0])
                     retCellValue += "|";
 
                 retCellValue += categoryValue;
