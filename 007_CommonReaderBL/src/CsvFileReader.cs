@@ -153,10 +153,10 @@ namespace CommonReaderBL
                                 // empty and an empty cell is still written for the group.
                                 if (dt.Rows[0][col_i].ToString() == displayName)
                                 {
-                                    // This compares the DataColumn name, not the row 0 title, so
-                                    // the code-table decode runs only when the column itself is
-                                    // named "番号".
-                                    if ("番号" == dt.Columns[col_i].ColumnName)
+                                    // This compares the row 0 title, not the DataColumn name, so
+                                    // the code-table decode runs when the column title is
+                                    // "番号".
+                                    if ("番号" == dt.Rows[0][col_i].ToString())
                                     {
                                         CellValue = sc.Decode(dt.Rows[row][col_i].ToString(), "番号");
                                     }
