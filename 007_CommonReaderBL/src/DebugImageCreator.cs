@@ -128,6 +128,7 @@ namespace CommonReaderBL
 
             if (disposing)
             {
+                img.Dispose();
             }
 
             disposed = true;
