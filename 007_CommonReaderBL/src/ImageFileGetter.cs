@@ -50,15 +50,18 @@ namespace CommonReaderBL
             srcTargetFiles.Columns.Add(ImageFilesSortItem.lastWriteTime.ToString(), typeof(DateTime));
             srcTargetFiles.Columns.Add(ImageFilesSortItem.fileName.ToString(), typeof(int));
 
+            HashSet<string> addedFilePaths = new HashSet<string>();
             foreach (string tExtension in targetExtension)
             {
                 // Each extension becomes a wildcard pattern, so ".png" gives "*.png". If two
-                // extensions match the same file, that file is listed twice.
+                // extensions match the same file, that file is listed only once.
                 string extensionString = "*" + tExtension;
                 string[] files = Directory.GetFiles(wDirPath, extensionString, searchOption);
                 foreach (string file in files)
                 {
                     FileInfo fInfo = new System.IO.FileInfo(file);
+                    if (!addedFilePaths.Add(fInfo.FullName))
+                        continue;
                     DataRow srcTargetFilesRow = srcTargetFiles.NewRow();
                     srcTargetFilesRow.SetField("filePath", fInfo.FullName);
                     srcTargetFilesRow.SetField("fileNameString", fInfo.Name);
