@@ -1203,7 +1203,7 @@ namespace CommonReaderBL
                 Double width = ImageControler.ConvertPixelToMillimeter((Double)((maxX - minX)), (Double)horizontalResolution);
                 Double height = ImageControler.ConvertPixelToMillimeter((Double)((maxY - minY)), (Double)verticalResolution);
                 Double pointXmm = left + (width / 2.0);
-                Double pointYmm = top - (height / 2.0);
+                Double pointYmm = top + (height / 2.0);
                 imgAdjustPointX = pointXmm;
                 imgAdjustPointY = pointYmm;
                 return true;
