@@ -310,10 +310,11 @@ namespace CommonReaderBL
                     offset += temp;
                 }
 
-                // A sparse second pass runs only when the dense pass found 3 or less. It adds to
-                // the same total, so any row it reads again is counted twice.
+                // A sparse second pass runs only when the dense pass found 3 or less. Its sum
+                // replaces the dense total, so no row is counted twice.
                 if (totalValue <= JUDGEVALUE_THRESHOLD)
                 {
+                    totalValue = 0;
                     offset = offBits + 4 * (bmpWidth * uy + ux);
                     // The row interval is 3 mm converted with the vertical resolution, because the
                     // pass steps down rows.
