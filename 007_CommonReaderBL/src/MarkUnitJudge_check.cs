@@ -210,7 +210,7 @@ namespace CommonReaderBL
             // →結果、下地と記入の間に演算を行い、値が突出して大きい枠線を消しておく。
             //   演算がうまくいっても、枠線消失により、溝がなくて実線化しているものは認識できないかもしれない。
             // 色の差分をとり、枠線を消す。
-            uint position = (uint)offBits + (uint)(PIXELFORMAT_BYTESIZE * (bmpWidth * unitY + unitX));
+            uint position = (uint)offBits + (uint)(int)(PIXELFORMAT_BYTESIZE * (bmpWidth * unitY + unitX));
             // A row or column counts as a border line when at least 70% of the unit width is not
             // whitish. The column pass also uses the width for this limit.
             double ok = (unitWidth * 0.7);
@@ -228,7 +228,7 @@ namespace CommonReaderBL
                 int checkCount = 0;
                 for (int checkx = 0; checkx < unitWidth; checkx++)
                 {
-                    if (!pixelJudge.JudgeWhitish(byteArray[position + 2], byteArray[position + 1], byteArray[position + 0]))
+                    if (position < byteArray.Length - 2 && !pixelJudge.JudgeWhitish(byteArray[position + 2], byteArray[position + 1], byteArray[position + 0]))
                     {
                         checkCount++;//塗り密度が濃すぎると枠線消去のトリガーとなる
                     }
@@ -242,7 +242,7 @@ namespace CommonReaderBL
                     //横移動
                     for (int checkx = 0; checkx <= unitWidth; checkx++)
                     {
-                        if (pixelJudge.JudgeCheckMarkEdge(byteArray[rewind + 2], byteArray[rewind + 1], byteArray[rewind]))
+                        if (rewind < byteArray.Length - 2 && pixelJudge.JudgeCheckMarkEdge(byteArray[rewind + 2], byteArray[rewind + 1], byteArray[rewind]))
                         {
                             removeTempList.Add(rewind + 2);     //XBGR(32bit)なのでX
                             removeTempList.Add(rewind + 1);     //XBGR(32bit)なのでB
@@ -254,7 +254,7 @@ namespace CommonReaderBL
                 position -= (uint)nextline;
             }
 
-            position = (uint)offBits + (uint)(PIXELFORMAT_BYTESIZE * (bmpWidth * unitY + unitX));
+            position = (uint)offBits + (uint)(int)(PIXELFORMAT_BYTESIZE * (bmpWidth * unitY + unitX));
             // Between columns the step is one image row, because the column scan moves straight
             // down the image.
             nextline = PIXELFORMAT_BYTESIZE * (bmpWidth);
@@ -267,7 +267,7 @@ namespace CommonReaderBL
                 int checkCount = 0;
                 for (int i = 0; i < unitHeight; i++)
                 {
-                    if (!pixelJudge.JudgeWhitish(byteArray[positionTemp + 2], byteArray[positionTemp + 1], byteArray[positionTemp + 0]))
+                    if (positionTemp < byteArray.Length - 2 && !pixelJudge.JudgeWhitish(byteArray[positionTemp + 2], byteArray[positionTemp + 1], byteArray[positionTemp + 0]))
                     {
                         checkCount++;//塗り密度が濃すぎると枠線消去のトリガーとなる
                     }
@@ -279,7 +279,7 @@ namespace CommonReaderBL
                     //縦移動
                     for (int i = 0; i < unitHeight; i++)
                     {
-                        if (pixelJudge.JudgeCheckMarkEdge(byteArray[rewind + 2], byteArray[rewind + 1], byteArray[rewind]))
+                        if (rewind < byteArray.Length - 2 && pixelJudge.JudgeCheckMarkEdge(byteArray[rewind + 2], byteArray[rewind + 1], byteArray[rewind]))
                         {
                             removeTempList.Add(rewind + 2);     //XBGR(32bit)なのでX
                             removeTempList.Add(rewind + 1);     //XBGR(32bit)なのでB
