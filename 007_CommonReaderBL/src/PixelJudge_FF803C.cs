@@ -33,7 +33,7 @@ namespace CommonReaderBL
     public override bool JudgeBlackish(int redInt, int greenInt, int blueInt)
     {
       // # (255,128,60) 予備比色2
-      if (greenInt < 240)
+      if (redInt < 240)
       {
         return true;
       }
