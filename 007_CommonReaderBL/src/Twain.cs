@@ -739,6 +739,10 @@ namespace CommonReaderBL
                 case TwainCommand.CloseOk:
                     try
                     {
+                        // The values chosen in the dialog are read first, so the write-back below
+                        // keeps them.
+                        CloseUI();
+                        SetSettings(SetMode.GetSetting);
                         TwainCloseAll();
                         StartScanning(false);
                         if (msgfilter)
@@ -1843,6 +1847,7 @@ namespace CommonReaderBL
         private string TransferPictures()
         {
             string errorCode = "";
+            IntPtr lockedBuf = IntPtr.Zero;
 
             try
             {
@@ -1916,11 +1921,13 @@ namespace CommonReaderBL
                         imgGDIHandList.Add(hbitmap);
                         IntPtr bufPtr = (IntPtr)imgGDIHandList[imgGDIListCount];
                         IntPtr handle = GlobalLock(bufPtr);
+                        lockedBuf = bufPtr;
                         IntPtr mem_size = GetPixelInfo(handle);
 
                         //画像保存
                         String jpegfile = Path.Combine(watchFolder, (num + imgGDIListCount) + ".jpg");
-                        String tempfile = Path.GetTempFileName() + ".jpg";
+                        String tempbase = Path.GetTempFileName();
+                        String tempfile = tempbase + ".jpg";
                         // The locked pointer is the BITMAPINFO. GetPixelInfo gives the start of
                         // the pixel bits that follow it.
                         SaveDIBAs(tempfile, handle, mem_size);
@@ -1930,10 +1937,12 @@ namespace CommonReaderBL
 
                         //テンポラリファイル削除
                         File.Delete(tempfile);
+                        File.Delete(tempbase);
 
                         imgNameList.Add(jpegfile);
                         GlobalUnlock(bufPtr);
                         GlobalFree(bufPtr);
+                        lockedBuf = IntPtr.Zero;
                         ReturnProcess();
                         imgGDIListCount++;
                     }
@@ -1951,6 +1960,17 @@ namespace CommonReaderBL
             }
             catch
             {
+                errorCode = TwRC.Failure.ToString();
+                if (lockedBuf != IntPtr.Zero)
+                {
+                    GlobalUnlock(lockedBuf);
+                    GlobalFree(lockedBuf);
+                }
+                if (pxfr != null)
+                {
+                    DSpxfer(appId, srcds, TwDG.Control, TwDAT.PendingXfers, TwMSG.Reset, pxfr);
+                }
+                CallReadersStopWatchingProcess();
                 TwainCloseAll();
             }
             return errorCode;
