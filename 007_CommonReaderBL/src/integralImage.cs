@@ -34,9 +34,9 @@ namespace CommonReaderBL
                 eWidth = bmpWidth;
             }
 
-            // The array is sized width × height. Indexes also add offBits - 1, so offBits must
-            // stay small enough for every index to fit.
-            System.Array.Resize(ref _integralBmpBytes, bmpHeight * bmpWidth);
+            // The array is sized width × height plus offBits, because indexes also add
+            // offBits - 1.
+            System.Array.Resize(ref _integralBmpBytes, bmpHeight * bmpWidth + (int)offBits);
             _OffBits = offBits;
             _bW3 = bmpWidth;
             _imgWidth = bmpWidth;
@@ -144,17 +144,17 @@ namespace CommonReaderBL
         {
             int _return = 0;
             {
-                int _integralValueYb = _imgWidth * (sXYInt_y - 1) + (sXYInt_x - 1);
-                long _integralValueY = _OffBits + _integralValueYb;
+                int _integralValueYb = _imgWidth * (sXYInt_y + 1) + (sXYInt_x - 1);
+                long _integralValueY = _OffBits - 1 + _integralValueYb;
 
                 int _integralValueXb = _imgWidth * eXYInt_y + (sXYInt_x - 1);
-                long _integralValueX = _OffBits + _integralValueXb;
+                long _integralValueX = _OffBits - 1 + _integralValueXb;
 
-                int _integralValueVb = _imgWidth * (sXYInt_y - 1) + eXYInt_x;
-                long _integralValueV = _OffBits + _integralValueVb;
+                int _integralValueVb = _imgWidth * (sXYInt_y + 1) + eXYInt_x;
+                long _integralValueV = _OffBits - 1 + _integralValueVb;
 
                 int integralValueHeadb = _imgWidth * eXYInt_y + eXYInt_x;
-                long integralValueHead = _OffBits + integralValueHeadb;
+                long integralValueHead = _OffBits - 1 + integralValueHeadb;
 
 
                 int _integralValueY2 = this._integralBmpBytes[_integralValueY];
