@@ -434,7 +434,7 @@ namespace CommonReaderUI
             // The totals grow only here. The next StartReading shows them through CountReSet and
             // passes the success total to ReadingStart.
             totalSuccessCount += currentSuccessCount;
-            totalErrorCount += errorRow.Count();
+            totalErrorCount += isErrorRow ? 0 : errorRow.Count();
 
             splitContainer1.Visible = false;
             //読み取り制限件数に達した場合は終了する
