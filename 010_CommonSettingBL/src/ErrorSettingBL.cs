@@ -47,9 +47,9 @@ namespace CommonSettingBL
                 // A new row takes its generated ID as its order number, so new definitions sort in
                 // creation order.
                 targetRow.SetField("orderNumber", newID);
-                // A new row starts with only this flag set, even when isCheckError is false, so
-                // turning a check off for a group with no row still records the flag as on.
-                targetRow.SetField("checkError", (int)markErrorType);
+                // A new row starts with only this flag set when isCheckError is true, and with no
+                // flags set otherwise.
+                targetRow.SetField("checkError", isCheckError ? (int)markErrorType : 0);
                 this.scannedDataEntity.AddColumnErrorRow(targetRow);
             }
             else
