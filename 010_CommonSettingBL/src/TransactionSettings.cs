@@ -168,9 +168,9 @@ namespace CommonSettingBL
                 DataTable file = dao.GetImageFile();
 
                 var order =  file.AsEnumerable().Where(x => x["readErrorType"].ToString() == "0").Select(x => x);
-                // CopyToDataTable throws when no rows pass the filter, so a folder with no
-                // error-free images fails repair.
-                DataTable copyDT = order.CopyToDataTable();
+                // CopyToDataTable throws when no rows pass the filter, so an empty copy of the
+                // schema is used instead and such a folder is repaired with a count of 0.
+                DataTable copyDT = order.Any() ? order.CopyToDataTable() : file.Clone();
 
                 //部数の取得
                 DataTable dt = copyDT.DefaultView.ToTable(true, "sheetOrderNumber");
