@@ -240,7 +240,8 @@ namespace CommonSettingUI
                                 }
                                 else
                                 {
-                                    if (Convert.ToBoolean(sheetTypeRows[i]["visibleSheetType"].ToString()))
+                                    bool rowVisible;
+                                    if (!bool.TryParse(sheetTypeRows[i]["visibleSheetType"].ToString(), out rowVisible) || rowVisible)
                                     {
                                         this.lbxExtractionSheets.Items.Add(currentValue);
                                     }
