@@ -30,9 +30,10 @@ namespace CommonSettingBL
             foreach (DataRow saveSettingRow in convertSettingTable.Rows)
             {
                 var dictionaryName = saveSettingRow.Field<string>("dictionaryName");
-                // The dictionary is looked up by table name in the DataSet; if no table has that
-                // name, the indexer returns null and the inner loop throws.
+                // The dictionary is looked up by table name in the DataSet; a setting whose pattern
+                // was deleted finds no table and adds no rows.
                 DataTable pattern = columnValueDictionaryValueTable.Tables[dictionaryName];
+                if (pattern == null) continue;
                 //パターンファイル数分
                 foreach (DataRow row in pattern.Rows)
                 {

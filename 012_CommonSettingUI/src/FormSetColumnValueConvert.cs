@@ -288,6 +288,16 @@ namespace CommonSettingUI
 
         private void btnDeleteDictionary_Click(object sender, EventArgs e)
         {
+            //辞書の実体も削除
+            foreach (DataGridViewRow row in dgvDictionary.SelectedRows)
+            {
+                var value = row.Cells[dgvcDictionaryName2.Name].Value;
+                if (value != null && this.columnValueDictionaryDataSet.Tables.Contains(value.ToString()))
+                {
+                    this.columnValueDictionaryDataSet.Tables.Remove(value.ToString());
+                }
+            }
+
             //DGVから選択行を削除
             FormControler.DeleteSelectedDataGridViewRow(ref dgvDictionary);
         }
