@@ -315,10 +315,10 @@ namespace CommonSettingUI
                     }
                 }
             }
-            else
+            else if (answerErrorSettingTable != null)
             {
-                // This relies on answerErrorSettingTable having been built by
-                // SetValueEntityToControl. A blank error is written only when true, but a mark
+                // This uses answerErrorSettingTable as built by SetValueEntityToControl, and writes
+                // nothing when it was never built. A blank error is written only when true, but a mark
                 // count error is written for every row, including the 1..1 default.
                 foreach (DataRow row in answerErrorSettingTable.Rows)
                 {
