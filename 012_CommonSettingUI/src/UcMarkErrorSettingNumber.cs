@@ -137,6 +137,8 @@ namespace CommonSettingUI
             // Start from "not used" so the duplication check stays off when no column carries a
             // duplication setting. This overrides the designer default of Checked = true.
             rbtnNotUseDuplicationErrorCheck.Checked = true;
+            // The digit check likewise starts as "not used" until a column carries a digit setting.
+            rbtnNotUseDigitErrorCheck.Checked = true;
             // With no display columns there is nothing to check for duplicates, so the duplication
             // group is hidden.
             if (columnDisplayNames.Count() == 0)
@@ -259,9 +261,8 @@ namespace CommonSettingUI
                 if (digitSetting != null)
                 {
 
-                    // Both digit radio buttons sit in panel1, so each column overwrites the choice
-                    // and the last column in the loop decides whether the digit check shows as on
-                    // or off.
+                    // Both digit radio buttons sit in panel1; the digit check shows as on when any
+                    // column carries a digit setting.
                     rbtnUseDigitErrorCheck.Checked = true;
 
                     int minDigit = Convert.ToInt32(digitSetting.GetOptionValue("MinMarkDigit"));
@@ -343,7 +344,7 @@ namespace CommonSettingUI
                     else
                     {
                         // 桁数エラー設定がない場合、マークに対して、配下の一番大きい桁数に設定する。
-                        rbtnNotUseDigitErrorCheck.Checked = true;
+                        rbtnNotUseDigitErrorCheck.Checked = !rbtnUseDigitErrorCheck.Checked;
                         // With no digit setting for this column, both limits default to maxDigit;
                         // maxDigit 0 gives 0 and 0.
                         dgvMinDigit.Value = maxDigit.ToString();
