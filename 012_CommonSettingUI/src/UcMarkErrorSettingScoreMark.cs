@@ -174,7 +174,7 @@ namespace CommonSettingUI
 					}
 				}
 			}
-			else
+			else if (this.answerErrorSettingTable != null)
 			{
 				// 個別設定
 				foreach (DataRow dr in this.answerErrorSettingTable.Rows)
