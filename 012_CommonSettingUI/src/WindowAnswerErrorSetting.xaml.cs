@@ -114,8 +114,8 @@ namespace CommonSettingUI
                 cmbRangeEnd.Items.Add(item.Field<string>("ColumnName"));
             }
 
-            // With an empty table both combo boxes stay at index -1, and the range button would
-            // then index Rows[-1] and throw.
+            // With an empty table both combo boxes stay at index -1, and the range button then
+            // applies to no row.
             if (dt.Rows.Count > 0)
             {
                 cmbRangeStart.SelectedIndex = 0;
@@ -138,7 +138,7 @@ namespace CommonSettingUI
             // rows 2 through 5 inclusive.
             indexList.Sort();
 
-            for (int i = indexList[0]; i <= indexList[1]; i++)
+            for (int i = Math.Max(indexList[0], 0); i <= indexList[1]; i++)
             {
                 var dRow = dTable.Rows[i];
 
