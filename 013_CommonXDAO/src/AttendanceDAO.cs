@@ -68,7 +68,7 @@ namespace CommonXDAO
 
             //INSERT INTO ATTENDANCE (DATAUNITID_SUBJECT,DATAUNITID_WORK,SHEETORDERNUMBER,VALUES) VALUES ({0},{1},{2},'{3}');
             queryStr = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
-            queryStr = String.Format(queryStr, DATAUNITID_SUBJECT, DATAUNIT_WORK, sheetOrderNumber, VALUES);
+            queryStr = String.Format(queryStr, DATAUNITID_SUBJECT, DATAUNIT_WORK, sheetOrderNumber, EscapeSqlText(VALUES));
             base.ExecuteNonQuery(queryStr);
         }
 
@@ -78,8 +78,13 @@ namespace CommonXDAO
 
             //INSERT INTO ATTENDANCEATTRIBUTE (ATTRIBUTEID,PARENTID,ORDERNUM,SHEETORDERNUMBER,VALUE) VALUES ({0},{1},{2},{3},'{4}');
             queryStr = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
-            queryStr = String.Format(queryStr, ATTRIBUTEID, PARENTID, ORDERNUM, sheetOrderNumber, VALUE);
+            queryStr = String.Format(queryStr, ATTRIBUTEID, PARENTID, ORDERNUM, sheetOrderNumber, EscapeSqlText(VALUE));
             base.ExecuteNonQuery(queryStr);
+        }
+
+        private static string EscapeSqlText(string text)
+        {
+            return text == null ? null : text.Replace("'", "''");
         }
 
 
@@ -227,6 +232,7 @@ namespace CommonXDAO
         public DataTable getSameSettingSubject(String yearID,String subjectName,String dayStr,String HourStr, String subjectID)
         {
             string queryStr;
+            subjectName = EscapeSqlText(subjectName);
 
             queryStr = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             queryStr = String.Format(queryStr, yearID, subjectName, dayStr, HourStr, subjectID);            
