@@ -87,7 +87,7 @@ namespace CommonXDAO
 		{
 			foreach (DataRow dr in scoringCriteriaTable.Rows)
 			{
-				DeleteScoringCriteriaRow(dr, true);
+				DeleteScoringCriteriaRow(dr, remove);
 			}
 		}
 
@@ -160,7 +160,7 @@ namespace CommonXDAO
 		
 		private long InsertOptionValue(long attribute, long targetID, string optionName, string optionValue)
 		{
-			optionValue = optionValue.Replace("'", "''");
+			optionValue = (optionValue ?? "").Replace("'", "''");
 
 			string query = xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
 			query = string.Format(query, attribute, targetID, optionName, optionValue);
@@ -179,7 +179,7 @@ namespace CommonXDAO
 
 		private void UpdateOptionValue(long optionValueID, string optionValue)
 		{
-			optionValue = optionValue.Replace("'", "''");
+			optionValue = (optionValue ?? "").Replace("'", "''");
 
 			string query = xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
 			query = string.Format(query, optionValueID, optionValue);
