@@ -32,7 +32,7 @@ namespace Definition
             string filePath = Path.Combine(directoryPath, "DecisionSymbols.xml");
             if(!File.Exists(filePath))
             {
-                File.Copy("DecisionSymbols.xml", filePath);
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DecisionSymbols.xml"), filePath);
             }
 
             // ファイルを読み込む
