@@ -371,7 +371,7 @@ namespace Definition
 					}
 				}
 				// Every saved type is tried with every saved colour, so repeated entries in the
-				// lists would make Add throw on a duplicate key. Values that fail to parse are
+				// lists set the same key again. Values that fail to parse are
 				// skipped without error.
 				foreach (var color in colorList)
 				{
@@ -381,7 +381,7 @@ namespace Definition
 					if (double.TryParse(value, out thresholdValue))
 					{
 						var type = new Tuple<Enums.MarkUnitType, string>(unitType, color);
-						this.threshold.Add(type, thresholdValue);
+						this.threshold[type] = thresholdValue;
 					}
 				}
 			}
