@@ -159,8 +159,7 @@ namespace Definition
 
         /// <summary>
         /// Lays out the default properties: one key row per entry of basePropertyList, in list
-        /// order, and then a non-key name row last. Keys come first, which is the order
-        /// GetKeyValueList relies on. PROPERTYID is 0 in every row. ISKEY, checkDigit and
+        /// order, and then a non-key name row last. Keys come first. PROPERTYID is 0 in every row. ISKEY, checkDigit and
         /// checkFormat are string columns, so the booleans are kept as "True"/"False", which
         /// bool.Parse reads back.
         /// </summary>
@@ -411,16 +410,13 @@ namespace Definition
         /// </summary>
         public static List<string> GetKeyValueList(DataRow displayElectionSettingDr, ElectionSettingEntity ElectionEntity)
         {
-            // Takes the names of the first N property rows, where N is the key count. The list
-            // therefore holds the key values only while key properties come first in PropertyDt,
-            // as createBasePropertiesDt lays them out. The display row must have a column for each
-            // of those names.
+            // Takes the key property names in PropertyDt order, as GetKeyPropertyElectionSetting
+            // returns them. The display row must have a column for each of those names.
             var keyValueList = new List<string>();
             var keyPropertyNameList = ElectionEntity.GetKeyPropertyElectionSetting();
             for (int i = 0; i < keyPropertyNameList.Count; i++)
             {
-                var dr = ElectionEntity.PropertyDt.Rows[i];
-                var valueName = dr[GetColumnName_property_PROPERTYNAME()].ToString();
+                var valueName = keyPropertyNameList[i];
                 keyValueList.Add(displayElectionSettingDr[valueName].ToString());
             }
 
@@ -432,14 +428,13 @@ namespace Definition
         /// </summary>
         public static List<string> GetKeyValueList(Dictionary<string, string> examineeDictionary, ElectionSettingEntity ElectionEntity)
         {
-            // Follows the same positional rule as the DataRow overload. A name missing from the
+            // Follows the same key order as the DataRow overload. A name missing from the
             // dictionary throws KeyNotFoundException.
             var keyValueList = new List<string>();
             var keyPropertyNameList = ElectionEntity.GetKeyPropertyElectionSetting();
             for (int i = 0; i < keyPropertyNameList.Count; i++)
             {
-                var dr = ElectionEntity.PropertyDt.Rows[i];
-                var valueName = dr[GetColumnName_property_PROPERTYNAME()].ToString();
+                var valueName = keyPropertyNameList[i];
                 keyValueList.Add(examineeDictionary[valueName]);
             }
 
@@ -583,8 +578,8 @@ namespace Definition
 
             if (disposing)
             {
-                dataset.Dispose();
-                DisplayElectionSettingDt.Dispose();
+                dataset?.Dispose();
+                DisplayElectionSettingDt?.Dispose();
             }
 
             disposed = true;
