@@ -510,14 +510,20 @@ namespace Definition
 				settings.Indent = true;
 				settings.Encoding = Encoding.UTF8;
 
-				var writer = XmlWriter.Create(fileName, settings);
-				// The schema is written with the data so that a load restores the long column
-				// types, which the ID lookups depend on.
-				dataSet.WriteXml(writer, XmlWriteMode.WriteSchema);
-				writer.Close();
-
-				dataSet.Tables.Remove(markErrorSettingTable);
-				dataSet.Tables.Remove(markErrorOptionValueTable);
+				try
+				{
+					using (var writer = XmlWriter.Create(fileName, settings))
+					{
+						// The schema is written with the data so that a load restores the long column
+						// types, which the ID lookups depend on.
+						dataSet.WriteXml(writer, XmlWriteMode.WriteSchema);
+					}
+				}
+				finally
+				{
+					dataSet.Tables.Remove(markErrorSettingTable);
+					dataSet.Tables.Remove(markErrorOptionValueTable);
+				}
 			}
 
 			if (this.markErrorDifinitionEntity != null)
