@@ -139,8 +139,8 @@ namespace Definition
         {
             string[] sheetTypes = scannedDataEntity.GetSheetTypes();//この名前で出力設定ファイルの folder 名を判定します。
 
-            // Copies without overwrite, so once the first file lands at the destination, any
-            // further file in the same or a later sheet-type folder makes File.Copy throw.
+            // Copies the first file found and stops there, so any further file in the same or a
+            // later sheet-type folder is not used.
             foreach (string sheetType in sheetTypes)
             {
                 string sheetConfigFolderPath =Path.Combine(Path.Combine(ConfigControler.GetUserConfigDirectoryPath(), "CustomSetting", "outputSetting"), sheetType);
@@ -150,6 +150,7 @@ namespace Definition
                     foreach (string settingFilePath in settingFilePaths)
                     {
                         File.Copy(settingFilePath, destSettingFilePath);//出力設定ファイルをコピー先にコピーします。
+                        return;
                     }
                 }
             }
