@@ -116,8 +116,11 @@ namespace Definition.QuestionSetting
                     startQuestionNameStr += startCategoryColumnName + ",";
                     endQuestionNameStr += endCategoryColumnName + ",";
                 }
-                startQuestionNameStr = startQuestionNameStr.Substring(0, startQuestionNameStr.Length - 1);
-                endQuestionNameStr = endQuestionNameStr.Substring(0, endQuestionNameStr.Length - 1);
+                if (rows3.Length > 0)
+                {
+                    startQuestionNameStr = startQuestionNameStr.Substring(0, startQuestionNameStr.Length - 1);
+                    endQuestionNameStr = endQuestionNameStr.Substring(0, endQuestionNameStr.Length - 1);
+                }
 
                 targetQuestionNameList = new List<string>();
                 foreach (RangeCategoryName rcn in rangeList)
