@@ -85,12 +85,17 @@ namespace Definition.QuestionSetting
         private void addCategoryItem(List<string> currentCategoryItemNameList)
         {
             List<string> categoryNameList = new List<string>();
+            int maxOrderNumber = 1;
             for (int i = 0; i < OrderDt.Rows.Count; i++)
             {
                 categoryNameList.Add(OrderDt.Rows[i]["分類"].ToString());
+                int existingNumber;
+                if (int.TryParse(OrderDt.Rows[i]["No"].ToString(), out existingNumber) && existingNumber >= maxOrderNumber)
+                {
+                    maxOrderNumber = existingNumber + 1;
+                }
             }
 
-            int maxOrderNumber = OrderDt.Rows.Count + 1;
             for (int i = 0; i < currentCategoryItemNameList.Count; i++)
             {
                 string currentCategory = currentCategoryItemNameList[i];
