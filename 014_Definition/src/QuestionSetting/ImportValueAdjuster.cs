@@ -62,7 +62,7 @@ namespace Definition.QuestionSetting
                 for (int i = 0; i < correctArray.Length; i++)
                 {
                     //入力された正解値
-                    string compCorrect = correctArray[i];
+                    string compCorrect = correctArray[i].Trim();
 
                     //全角も考慮
                     //ベースとなる値（スペース削った、半角的な）
