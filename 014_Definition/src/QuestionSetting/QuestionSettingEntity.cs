@@ -1545,10 +1545,10 @@ namespace Definition.QuestionSetting
         {
             var result = new List<string>();
 
-            // A repeat row follows the last non-repeat row: it is left out after Skip and kept
-            // after none or any other type. before is not updated on repeat, so a chain of repeats
-            // after a Skip is all left out. Example: normal, Skip, repeat, repeat, none, repeat
-            // lists rows 0 and 5.
+            // A repeat row follows the last non-repeat row: it is left out after none and kept
+            // after Skip or any other type. before is not updated on repeat, so a chain of repeats
+            // after a none is all left out. Example: normal, Skip, repeat, repeat, none, repeat
+            // lists rows 0, 2 and 3.
             var before = ScoringTypeEnum.normal;
             foreach (DataRow dr in this.QuestionDt.Rows)
             {
@@ -1562,7 +1562,7 @@ namespace Definition.QuestionSetting
                         before = current;
                         break;
                     case ScoringTypeEnum.repeat:
-                        if (before != ScoringTypeEnum.Skip)
+                        if (before != ScoringTypeEnum.none)
                         {
                             result.Add(dr[GetColumnName_QUESTIONTABLE_QUESTIONNAME()].ToString());
                         }
@@ -1685,8 +1685,10 @@ namespace Definition.QuestionSetting
         {
 
             //新しく設問テーブルカラム追加に伴い、カテゴリ項目の管理ができないので全てリセットする。
-            foreach (DataRow dr in this.QuestionCategoryDt.Rows)
+            for (int i = this.QuestionCategoryDt.Rows.Count - 1; i >= 0; i--)
             {
+                DataRow dr = this.QuestionCategoryDt.Rows[i];
+                if (dr.RowState == DataRowState.Deleted) continue;
                 var s = dr[columnName_QuestionCategory_CategoryName].ToString();
                 // Each category name must exist as a display column, or Columns.Remove throws
                 // ArgumentException.
