@@ -141,9 +141,9 @@ namespace Definition
                         scannedDataDAO.UpdateOptionValueToUnitValue_subjectValue(sourceID, sheetType, destID, subjectValue);
 
                         // The new order starts one past the destination's current maximum, e.g. a
-                        // max of 3 gives 4, so the first page-1 sheet becomes 5.
+                        // max of 3 gives 4 for the first page-1 sheet.
                         int sheetOrderNumberMax = scannedDataDAO.GetsheetOrderNumberMax(destID) + 1;
-                        var sheetOrderNumber = sheetOrderNumberMax;
+                        var sheetOrderNumber = sheetOrderNumberMax - 1;
                         foreach (DataRow dr in dt.Rows)
                         {
                             //ソート後のシート順
@@ -276,7 +276,7 @@ namespace Definition
                             // Read per sheet type, so the L and R sheets of SN-0431 each continue
                             // from the order left by the other.
                             int sheetOrderNumberMax = scannedDataDAO.GetsheetOrderNumberMax(destID) + 1;
-                            var sheetOrderNumber = sheetOrderNumberMax;
+                            var sheetOrderNumber = sheetOrderNumberMax - 1;
                             foreach (DataRow dr in dt.Rows)
                             {
                                 //ソート後のシート順
