@@ -122,7 +122,7 @@ namespace Definition
         public string[] GetUsedColumnDisplayNames_TargetGroupType(Enums.MarkGroupType targetGroupType, bool? isKey = null)
         {
             var ds = scannedDataSet;
-            // Same filtering and ordering as GetUsedColumnDisplayNames.
+            // Same filtering and ordering as GetUsedColumnDisplayNames, plus a filter on the target mark group type.
             var columns = ds.Tables["Groups"].AsEnumerable()
                 .Where(gp => isKey.HasValue ? Convert.ToBoolean(gp.Field<object>("isKey")) == isKey : true)
                 .GroupJoin(
@@ -133,6 +133,7 @@ namespace Definition
                     (gp, categories) => new { gp, categories }
                 )
                 .Where(c => c.categories.Count() > 0)
+                .Where(c => (Convert.ToInt64(c.categories.First().Field<object>("markGroupType")) & (long)targetGroupType) != 0)
                 .Join(
                     ds.Tables["ScannedDataPage"].AsEnumerable(),
                     c => c.gp.Field<Int64>("scannedDataPageID"),
