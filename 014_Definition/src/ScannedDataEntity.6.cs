@@ -61,17 +61,17 @@ namespace Definition
         /// <returns>グループ名</returns>
         public MarkGroupType[] GetMarkGroupNames(string sheetType)
         {
-            // The sheetType parameter is not applied in this query, so names are collected from
-            // every page. The value selected is markGroupName cast to MarkGroupType, and
-            // Field<Int64> requires that column to hold an Int64.
+            // Only pages of the given sheetType are used. The value selected is markGroupType cast
+            // to MarkGroupType, and Field<Int64> requires that column to hold an Int64.
             var resGroupNames = from page in this.scannedDataSet.Tables["ScannedDataPage"].AsEnumerable()
+                                           where page.Field<string>("sheetType") == sheetType
                                            join gp in this.scannedDataSet.Tables["Groups"].AsEnumerable()
                                            on page.Field<Int64>("scannedDataPageID") equals gp.Field<Int64>("scannedDataPageID")
                                            select new { page, gp }
                                  into c
                                  join category in this.scannedDataSet.Tables["MarkCategory"].AsEnumerable()
                                  on c.gp.Field<Int64>("groupID") equals category.Field<Int64>("groupID")
-                                 select (MarkGroupType)category.Field<Int64>("markGroupName");
+                                 select (MarkGroupType)category.Field<Int64>("markGroupType");
 
             return resGroupNames.Distinct().ToArray();
         }
