@@ -57,9 +57,8 @@ namespace Definition
             var rows = scannedDataSet.Tables["Part"].AsEnumerable();
             var join = select0.AsEnumerable().Join(rows, x0 => x0, x1 => x1.Field<Int64>("partsID"), (x0, x1) => x1);
             // CopyToDataTable throws InvalidOperationException when the sequence has no rows, so a
-            // sheet type with no matching parts raises an exception here instead of returning an
-            // empty table.
-            return join.CopyToDataTable();
+            // sheet type with no matching parts gets an empty table with the Part schema instead.
+            return join.Any() ? join.CopyToDataTable() : scannedDataSet.Tables["Part"].Clone();
         }
         /// <summary>
         /// Returns a deferred query, so it runs against the tables as they are when it is
@@ -74,7 +73,7 @@ namespace Definition
             var rows2 = scannedDataSet.Tables["MarkCategory"].AsEnumerable();
             var rows3 = scannedDataSet.Tables["MapMarkCategoryPart"].AsEnumerable();
             var join0 = rows0.Join(rows1, x0 => x0.Field<Int64>("groupID"), x1 => x1.Field<Int64>("groupID"), (x0, x1) => new { row0 = x0, row1 = x1 })
-            .Where(x => (x.row0.Field<Int64>("isKey") != 0) == isKey);
+            .Where(x => isKey == null || (x.row0.Field<Int64>("isKey") != 0) == isKey);
             var join1 = join0.Join(rows2, x0 => x0.row1.Field<Int64>("categoryID"), x1 => x1.Field<Int64>("markCategoryId"), (x0, x1) => new { row0 = x0.row0, row1 = x0.row1, row2 = x1 });
             var join2 = join1.Join(rows3, x0 => x0.row2.Field<Int64>("markCategoryId"), x1 => x1.Field<Int64>("markCategoryId"), (x0, x1) => new { row0 = x0.row0, row1 = x0.row1, row2 = x0.row2, row3 = x1 });
             var orderBy = join2.OrderBy(x => x.row3.Field<long>("partsID"));
@@ -306,8 +305,8 @@ namespace Definition
 
         /// <summary>
         /// Removes only the first row with the given ID, and the break also stops the loop before
-        /// the modified collection is enumerated again. The option cache is not updated, so a
-        /// cached lookup can still return the removed row.
+        /// the modified collection is enumerated again. The option cache entry is dropped when it
+        /// holds the removed row.
         /// </summary>
         public void DeleteOptionValue(int optionValueID)
         {
@@ -315,6 +314,12 @@ namespace Definition
             {
                 if (((DataRow)row).Field<Int64>("optionValueID") == optionValueID)
                 {
+                    var removed = (DataRow)row;
+                    var key = new Tuple<Enums.Attribute, Int64, String>((Enums.Attribute)removed.Field<Int64>("attribute"), removed.Field<Int64>("targetID"), removed.Field<String>("optionName"));
+                    if (dictOptionValue.ContainsKey(key) && ReferenceEquals(dictOptionValue[key], removed))
+                    {
+                        dictOptionValue.Remove(key);
+                    }
                     scannedDataSet.Tables["OptionValue"].Rows.Remove((DataRow)row);
                     break;
                 }
