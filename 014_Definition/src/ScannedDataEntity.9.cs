@@ -93,6 +93,7 @@ namespace Definition
                                   join row2 in scannedDataSet.Tables["OptionValue"].AsEnumerable()
                                   on row1.Field<long>("optionValueID") equals row2.Field<long>("targetID")
                                   where row2.Field<long>("attribute") == (long)Attribute.OptionValue                                 
+                                  where Regex.IsMatch(row2.Field<string>("optionName"), "^[0-9]$")
                                   select row2;
 
                 foreach (var row in stringDataRow)
@@ -382,7 +383,7 @@ namespace Definition
             DeleteImageFile(currentSaveDirectoryPath, sheetSaveDirectoryPathCreator);
             foreach (DataTable dt in this.scannedDataSet.Tables)
             {
-                for (int i = 0; i < dt.Rows.Count; i++)
+                for (int i = dt.Rows.Count - 1; i >= 0; i--)
                 {
                     // Delete marks rows so that UpdateDataBase can issue the deletes. Every table
                     // in the data set is cleared, not just the scan tables.
@@ -410,7 +411,7 @@ namespace Definition
                         case "ImageFile":
                         case "ScannedDataCell":
                         case "FrameLessLockSheet":
-                            for (int i = 0; i < dt.Rows.Count; i++)
+                            for (int i = dt.Rows.Count - 1; i >= 0; i--)
                             {
                                 dt.Rows[i].Delete();
                             }
@@ -458,9 +459,9 @@ namespace Definition
             var prunedImageFiles = this.scannedDataSet.Tables["ImageFile"].AsEnumerable();
 
             //最終行：データが入っていない場合があるので、非表示
-            if (!includeLastSheet)
+            if (!includeLastSheet && prunedImageFiles.Any())
             {
-                // Max throws InvalidOperationException when the ImageFile table has no rows. The
+                // This step is skipped when the ImageFile table has no rows. The
                 // last sheet is found before errors are filtered, so it is the highest
                 // sheetOrderNumber among all images.
                 long maxSheetOrderNumber = prunedImageFiles.Select(row => row.Field<long>("sheetOrderNumber")).Max();
