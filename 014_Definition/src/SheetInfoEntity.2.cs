@@ -231,7 +231,9 @@ namespace Definition
 			long ID = 0;
 			// Returns 0 when the table itself is null.
 			if (markCategory != null) {
-				ID = (Int64)markCategory.Compute("Max(ID)", "");
+				object maxCategoryID = markCategory.Compute("Max(ID)", "");
+				if (maxCategoryID != DBNull.Value)
+					ID = (Int64)maxCategoryID;
 			}
 			
 			return ID;
@@ -383,7 +385,9 @@ namespace Definition
 			long ID = 0;
 			if (markArea != null) {
 				// Returns 0 when the table itself is null.
-				ID = (Int64)markArea.Compute("Max(ID)", "");
+				object maxAreaID = markArea.Compute("Max(ID)", "");
+				if (maxAreaID != DBNull.Value)
+					ID = (Int64)maxAreaID;
 			}
 			return ID;
 		}
