@@ -130,7 +130,8 @@ namespace Definition
             if(markUnit !=null)
             {
                 // A null table gives 0.
-                result = (Int64)markUnit.Compute("Max(ID)",null);
+                object maxUnitID = markUnit.Compute("Max(ID)",null);
+                if (maxUnitID != DBNull.Value) result = (Int64)maxUnitID;
             }
             return result;
         }
@@ -152,7 +153,8 @@ namespace Definition
             Int64 result = 0;
             if (part != null)
             {
-                result = (Int64)part.Compute("Max(ID)", null);
+                object maxPartID = part.Compute("Max(ID)", null);
+                if (maxPartID != DBNull.Value) result = (Int64)maxPartID;
             }
             return result;
         }
