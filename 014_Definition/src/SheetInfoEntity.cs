@@ -740,10 +740,14 @@ namespace Definition
         {
             long sheetID = 0;
 
-            // Returns 0 only when the Sheet table is absent.
+            // Returns 0 when the Sheet table is absent or has no rows.
             if (this.sheet != null)
             {
-                sheetID = (long)this.sheet.Compute("Max(ID)", null);
+                object maxID = this.sheet.Compute("Max(ID)", null);
+                if (maxID != DBNull.Value)
+                {
+                    sheetID = Convert.ToInt64(maxID);
+                }
             }
 
             return sheetID;
@@ -868,10 +872,14 @@ namespace Definition
         {
             long sheetPageID = 0;
 
-            // Returns 0 only when the SheetPage table is absent.
+            // Returns 0 when the SheetPage table is absent or has no rows.
             if (this.sheetPage != null)
             {
-                sheetPageID = (long)this.sheetPage.Compute("Max(ID)", null);
+                object maxID = this.sheetPage.Compute("Max(ID)", null);
+                if (maxID != DBNull.Value)
+                {
+                    sheetPageID = Convert.ToInt64(maxID);
+                }
             }
 
             return sheetPageID;
