@@ -22,12 +22,12 @@ namespace DigiRakuCore
                 TextBlock txtBlock = new TextBlock();
                 // Color defaults to all channels zero, which makes the new stamp's text fully
                 // transparent until a colour is set elsewhere.
-                sti = GetStamp(text, txtBlock, dX, dY, fontSize, new Color(), true, rotateAngle, "", 1.0, 1.0, 0.0);
+                sti = GetStamp(text, txtBlock, dX, dY, fontSize, new Color(), true, rotateAngle, "", 1.0, 1.0, null);
             }
             else
             {
                 TategakiMultiline txtBlock = new TategakiMultiline();
-                sti = GetStamp(text, txtBlock, dX, dY, fontSize, new Color(), true, rotateAngle, "", 1.0, 1.0, 0.0);
+                sti = GetStamp(text, txtBlock, dX, dY, fontSize, new Color(), true, rotateAngle, "", 1.0, 1.0, null);
             }
 
             return sti;
@@ -68,8 +68,8 @@ namespace DigiRakuCore
         /// <returns></returns>
         private static StampItem GetControl(System.Windows.FrameworkElement element, bool selected, string remark, Definition.Enums.RotateEnum rotateAngle, double scaleHorizontal = 1.0, double scaleVertical = 1.0, double? dRotateAngle = null)
         {
-            // An explicit dRotateAngle overrides the enum angle; getStampItem passes 0.0, so its
-            // rotateAngle argument is never used.
+            // An explicit dRotateAngle overrides the enum angle; getStampItem passes none, so its
+            // rotateAngle argument is used.
             var control = new StampItem(element, dRotateAngle ?? (int)rotateAngle);
             try
             {
