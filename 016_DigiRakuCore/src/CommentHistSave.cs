@@ -45,9 +45,13 @@ namespace DigiRakuCore
         {
             List<string> lstRowData = getCommentHistList();
             lstRowData.Sort();
-            // The new comment is appended after the sorted existing entries and only the first ten
-            // are written, so with ten entries already saved the new one is dropped.
+            // The new comment is appended after the sorted existing entries; with ten entries
+            // already saved the oldest, first after sorting, is dropped so the new one is written.
             lstRowData.Add(sNewCommentHistory);
+            if (lstRowData.Count > MAX_COMMENT_HISTORY_SENTENCE_COUNT)
+            {
+                lstRowData.RemoveAt(0);
+            }
 
             for (int i = 0; i < MAX_COMMENT_HISTORY_SENTENCE_COUNT; i++)
             {
