@@ -233,10 +233,12 @@ namespace DigiRakuCore
             RotateStamp();
             if (this.isGroup)
             {
+                Strokes.StrokesChanged -= Strokes_StrokesChanged;
                 Strokes.StrokesChanged += Strokes_StrokesChanged;
             }
             else
             {
+                this.Strokes.StrokesChanged -= Strokes_StrokesChanged;
                 this.Strokes.StrokesChanged += Strokes_StrokesChanged;
             }
         }
@@ -1348,6 +1350,7 @@ namespace DigiRakuCore
         {
             if (bufferIndex >= 1)
             {
+                int startIndex = bufferIndex;
                 try
                 {
                     // For a group, the handler is detached from every linked canvas and
@@ -1383,7 +1386,7 @@ namespace DigiRakuCore
                     // again in finally.
                     try
                     {
-                        bufferIndex--;
+                        bufferIndex = startIndex - 1;
                         this.Strokes.Remove(strokes_AddedBuffer[bufferIndex]);
                     }
                     catch
@@ -1393,9 +1396,15 @@ namespace DigiRakuCore
                     finally
                     {
                         // On a group canvas, groupBufferControl(true) has already detached the
-                        // handlers and set isGroupErasin. This path attaches the handler again but
-                        // leaves isGroupErasin set, so later changes are not recorded.
-                        this.Strokes.StrokesChanged += new StrokeCollectionChangedEventHandler(Strokes_StrokesChanged);
+                        // handlers and set isGroupErasin, so both are restored here.
+                        if (isGroup)
+                        {
+                            groupBufferControl(false);
+                        }
+                        else
+                        {
+                            this.Strokes.StrokesChanged += new StrokeCollectionChangedEventHandler(Strokes_StrokesChanged);
+                        }
                     }
 
                 }
@@ -1453,9 +1462,11 @@ namespace DigiRakuCore
                 }
                 else
                 {
+                    canvas.Strokes.StrokesChanged -= Strokes_StrokesChanged;
                     canvas.Strokes.StrokesChanged += Strokes_StrokesChanged;
                 }
                 canvas.isGroupErasin = isControl;
+                canvas.bufferIndex = bufferIndex;
             }
         }
 
@@ -1862,6 +1873,7 @@ namespace DigiRakuCore
                     }
                     break;
             }
+            TextStampAddMode = textStampAddMode.Normal;
         }
         /// <summary>
         /// グループで編集されたときのスタンプ動かす制御
