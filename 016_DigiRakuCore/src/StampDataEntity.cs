@@ -65,8 +65,8 @@ namespace DigiRakuCore
         public void SaveStampData(string filePath)
         {
             // Makes up to six attempts. After a failure the partial file is deleted before the
-            // next try. If every attempt fails, the method returns without throwing and leaves no
-            // file.
+            // next try. If every attempt fails, the file is deleted and the last exception is
+            // rethrown to the caller.
             for (int i = 0; i <= 5; i++)
             {
                 try
@@ -97,6 +97,10 @@ namespace DigiRakuCore
                     // Delete can also throw here, for example when the file is still locked, and
                     // that exception leaves the loop.
                     new FileInfo(filePath).Delete();
+                    if (i == 5)
+                    {
+                        throw;
+                    }
                     continue;
                 }
             }
