@@ -357,9 +357,8 @@ namespace DigiRakuCore
             // Scale is (base + total delta + new delta) / base. For example, base 100, total 20,
             // new 10 gives 1.3.
             double tmpScaleHorizontal = (startWidth + this.deltaWidth + deltaWidth) / startWidth;//拡大倍率の計算
-            // The vertical scale is calculated from width values, the same as the horizontal
-            // scale.
-            double tmpScaleVertical = (startWidth + this.deltaWidth + deltaWidth) / startWidth;//拡大倍率の計算
+            // The vertical scale is calculated the same way from height values.
+            double tmpScaleVertical = (startHeight + this.deltaHeight + deltaHeight) / startHeight;//拡大倍率の計算
             // Only scales strictly between 0.1 and 100 are taken. Otherwise the delta is not
             // accumulated and the previous scale stays.
             if (0.1 < tmpScaleHorizontal && tmpScaleHorizontal < 100)//一定以下，もしくは一定以上（つまり0か無限）になるのを防止
