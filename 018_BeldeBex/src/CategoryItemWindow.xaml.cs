@@ -338,9 +338,9 @@ namespace BeldeBex
                                 // item row is deleted.
                                 foreach (DataRow displayQuestionSettingDr in displayQuestionSettingDt.Rows)
                                 {
-                                    if (displayQuestionSettingDr[originalCategoryName].ToString() == itemName)
+                                    if (displayQuestionSettingDr[categoryName].ToString() == itemName)
                                     {
-                                        displayQuestionSettingDr[originalCategoryName] = "";
+                                        displayQuestionSettingDr[categoryName] = "";
                                     }
                                 }
                                 // Delete only marks a loaded row; a row added in this session is
@@ -367,7 +367,7 @@ namespace BeldeBex
                             {
                                 if (dr.RowState == DataRowState.Deleted) continue;
                                 if (changedCategoryItemDr.Contains(dr)) continue;
-                                if (dr["QUESTIONCATEGORYNAME"].ToString() == originalCategoryName && dr["QUESTIONCATEGORYITEMNAME"].ToString() == originItemName)
+                                if (long.Parse(dr["PARENTID"].ToString()) == parentID && dr["QUESTIONCATEGORYNAME"].ToString() == originalCategoryName && dr["QUESTIONCATEGORYITEMNAME"].ToString() == originItemName)
                                 {
                                     // 同じ項目名を使用している設問も一緒に変更する
                                     foreach (DataRow displayQuestionSettingDr in displayQuestionSettingDt.Rows)
@@ -418,7 +418,7 @@ namespace BeldeBex
                             // this loop, and the new item name because the rename loop above
                             // already wrote it. Rows added above already hold i + 1, so missing
                             // them after a category rename leaves their order right.
-                            if (dr["QUESTIONCATEGORYNAME"].ToString() == originalCategoryName && dr["QUESTIONCATEGORYITEMNAME"].ToString() == itemName)
+                            if (long.Parse(dr["PARENTID"].ToString()) == parentID && dr["QUESTIONCATEGORYNAME"].ToString() == originalCategoryName && dr["QUESTIONCATEGORYITEMNAME"].ToString() == itemName)
                             {
                                 dr["QUESTIONCATEGORYITEMORDER"] = i + 1;
                                 break;
@@ -430,7 +430,7 @@ namespace BeldeBex
                     foreach (DataRow dr in this.questionCategoryItem.Rows)
                     {
                         if (dr.RowState == DataRowState.Deleted) continue;
-                        if (dr["QUESTIONCATEGORYNAME"].ToString() == originalCategoryName)
+                        if (long.Parse(dr["PARENTID"].ToString()) == parentID && dr["QUESTIONCATEGORYNAME"].ToString() == originalCategoryName)
                         {
                             dr["QUESTIONCATEGORYNAME"] = categoryName;
                         }
