@@ -543,10 +543,10 @@ namespace BeldeBex
 
                         //CharRecSetting Set
                         int charRecOffset = mem_ucSheetPage.InsertIndex;
-                        // On pages after the first, the offset adds the name count of the previous
-                        // page.
-                        if (selectionPageNumber != 1)
-                            charRecOffset = mem_ucSheetPage.InsertIndex + categoryNameListSD[selectionPageNumber - 1].Count;
+                        // On pages after the first, the offset adds the settings of all earlier
+                        // pages.
+                        for (int p = 1; p < selectionPageNumber; p++)
+                            charRecOffset += charRecSettingList.Where(x => x.PageNumber == p).Count();
 
                         if (charRecSettingList_removeList.Count > i)
                         {
