@@ -333,6 +333,7 @@ namespace BeldeBex
             frameLessRec.TabRecName = tabRecName;
             foreach (var dic in recListSd)
             {
+                recList = new List<createRectangle>();
                 foreach (var cRec in dic.Value)
                 {
                     var createRec = new createRectangle
