@@ -156,9 +156,12 @@ namespace BeldeBex
                         if (this.selectionPageNumber != 1)
                         {
                             // The recognition list runs across pages, so on pages after the first,
-                            // the name count of the page before is added. For example, page 2 with
+                            // the name counts of all earlier pages are added. For example, page 2 with
                             // 5 names on page 1 and InsertIndex 3 gives 8.
-                            csrlWIdx = this.mem_ucSheetPage.InsertIndex + categoryNameListSD[this.selectionPageNumber - 1].Count;
+                            for (int p = 1; p < this.selectionPageNumber; p++)
+                            {
+                                csrlWIdx += categoryNameListSD[p].Count;
+                            }
                         }
 
                         //CharacterRecognitionSettingWindowのリスト修正
