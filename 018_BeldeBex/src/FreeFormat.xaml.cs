@@ -112,13 +112,16 @@ namespace BeldeBex
                     // name keeps its old number.
                     row["LISTNUMBER"] = tmpIndex;
                 }
-                if (addCategoryNameList.Count > 0)
+                if (addCategoryNameList.Count > i)
                 {
-                    categoryNameListSD[selectionPageNumber].Insert(id, addCategoryNameList[i]);
-                }
-                else
-                {
-                    categoryNameListSD[selectionPageNumber].Add(addCategoryNameList[i]);
+                    if (categoryNameListSD[selectionPageNumber].Count > id)
+                    {
+                        categoryNameListSD[selectionPageNumber].Insert(id, addCategoryNameList[i]);
+                    }
+                    else
+                    {
+                        categoryNameListSD[selectionPageNumber].Add(addCategoryNameList[i]);
+                    }
                 }
             
                 // Insert when the position is inside the table and append when it is at or past
@@ -772,7 +775,7 @@ namespace BeldeBex
                                     // + j.
                                     categoryNameListSD[selectionPageNumber][i + j] = splittedDatas[splittedDatasIndex];
                                     
-                                    mem_ucSheetPage.chgTmpRectListTextBlock(splittedDatasIndex, QuestionSettingEntity.GetColumnName_displayTable_QuestionName(), splittedDatas[splittedDatasIndex], false);
+                                    mem_ucSheetPage.chgTmpRectListTextBlock(i + j, QuestionSettingEntity.GetColumnName_displayTable_QuestionName(), splittedDatas[splittedDatasIndex], false);
 
                                     // The setting index is the group's list number plus the child
                                     // position.
