@@ -84,13 +84,7 @@ namespace BeldeBex
             // steps, so their coordinates match cropImage.
             foreach (Point tmpPoint in redPoints)
             {
-                var pixel = cropImage.Get<OpenCvSharp.Vec3b>(tmpPoint.Y, tmpPoint.X);
-
-                pixel[0] = 0x00;
-                pixel[1] = 0x00;
-                pixel[2] = 0x00;
-
-                cropImage.Set<OpenCvSharp.Vec3b>(tmpPoint.Y, tmpPoint.X, pixel);
+                cropImage.Set<byte>(tmpPoint.Y, tmpPoint.X, 0);
             }
 
 
@@ -150,20 +144,14 @@ namespace BeldeBex
             for (int i = 0; i < 7; i++)
             {
                 OpenCvSharp.Point[][] contours;
-                contours = cropImage.Clone().FindContoursAsArray(RetrievalModes.List, ContourApproximationModes.ApproxSimple);
+                contours = cropImage.Clone().FindContoursAsArray(RetrievalModes.List, ContourApproximationModes.ApproxNone);
                 for (int j = 0; j < contours.Count(); j++)
                 {
                     for (int k = 0; k < contours[j].Count(); k++)
                     {
                         pointList.Add(contours[j][k]);
 
-                        var pixel = cropImage.Get<OpenCvSharp.Vec3b>(contours[j][k].Y, contours[j][k].X);
-
-                        pixel[0] = 0x00;
-                        pixel[1] = 0x00;
-                        pixel[2] = 0x00;
-
-                        cropImage.Set<OpenCvSharp.Vec3b>(contours[j][k].Y, contours[j][k].X, pixel);
+                        cropImage.Set<byte>(contours[j][k].Y, contours[j][k].X, 0);
                     }
                 }
             }
@@ -171,20 +159,14 @@ namespace BeldeBex
             for (int i = 0; i < 7; i++)
             {
                 OpenCvSharp.Point[][] contours;
-                contours = cropImage2.Clone().FindContoursAsArray(RetrievalModes.List, ContourApproximationModes.ApproxSimple);
+                contours = cropImage2.Clone().FindContoursAsArray(RetrievalModes.List, ContourApproximationModes.ApproxNone);
                 for (int j = 0; j < contours.Count(); j++)
                 {
                     for (int k = 0; k < contours[j].Count(); k++)
                     {
                         pointList.Add(contours[j][k]);
 
-                        var pixel = cropImage2.Get<OpenCvSharp.Vec3b>(contours[j][k].Y, contours[j][k].X);
-
-                        pixel[0] = 0x00;
-                        pixel[1] = 0x00;
-                        pixel[2] = 0x00;
-
-                        cropImage2.Set<OpenCvSharp.Vec3b>(contours[j][k].Y, contours[j][k].X, pixel);
+                        cropImage2.Set<byte>(contours[j][k].Y, contours[j][k].X, 0);
                     }
                 }
             }
@@ -637,20 +619,13 @@ namespace BeldeBex
             double[,] matrix = new double[2, 3];
             matrix[0, 0] = trans.At<double>(0, 0);
             matrix[0, 1] = trans.At<double>(0, 1);
-            // The translation is replaced outright, not added to the centre-based term from
-            // GetRotationMatrix2D. It is set to the new width or height only when that side grows
-            // or the angle is exactly 180, and to 0 otherwise. Callers rely on this exact
-            // placement because every mask and point set goes through the same call.
-            if (angle == 180 || width - src.Cols > 0)
-                matrix[0, 2] = width;
-            else
-                matrix[0, 2] = 0;
+            // The centre-based translation from GetRotationMatrix2D is shifted by half the growth
+            // in width and height, so the rotated image stays centred in the output. Callers rely
+            // on this exact placement because every mask and point set goes through the same call.
+            matrix[0, 2] = trans.At<double>(0, 2) + (width - src.Cols) / 2.0;
             matrix[1, 0] = trans.At<double>(1, 0);
             matrix[1, 1] = trans.At<double>(1, 1);
-            if (angle == 180 || height - src.Rows > 0)
-                matrix[1, 2] = height;
-            else
-                matrix[1, 2] = 0;
+            matrix[1, 2] = trans.At<double>(1, 2) + (height - src.Rows) / 2.0;
             InputArray mat = InputArray.Create(matrix);
             Cv2.WarpAffine(src, dest, mat, new Size(width, height));
         }
