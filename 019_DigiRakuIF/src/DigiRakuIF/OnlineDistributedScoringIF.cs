@@ -39,7 +39,10 @@ namespace DigiRakuIF
             //回収する件数が0Byte未満、または鍵付ファイルが存在する場合→出力不可
             if (filePath != null)
             {
-                OnlineImportResult(filePath, rootSaveDirectoryPath, w, dataUnitID);
+                if (!OnlineImportResult(filePath, rootSaveDirectoryPath, w, dataUnitID))
+                {
+                    return null;
+                }
             }
 
             return filePath;
