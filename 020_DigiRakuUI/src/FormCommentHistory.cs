@@ -190,10 +190,9 @@ namespace DigiRakuUI
                 }
 
                 // 選択されているか
-                if (dgCommentHistory.SelectedRows.Count > 0)
                 {
                     // 選択した場合
-                    if (i == dgCommentHistory.SelectedRows[0].Index)
+                    if (dgCommentHistory.SelectedRows.Count > 0 && i == dgCommentHistory.SelectedRows[0].Index)
                     {
                         // 現在の日時を取得して書き換え
                         sSelectCommentHist = String.Format("{0},{1},{2},{3},{4}", DateTime.Now.ToString("yyyyMMdd_HHmmss"),
@@ -219,7 +218,10 @@ namespace DigiRakuUI
             }
 
             // 選択した行を末尾に追加
-            clFileList.Add(sSelectCommentHist);
+            if (sSelectCommentHist != "")
+            {
+                clFileList.Add(sSelectCommentHist);
+            }
 
             // ファイル保存
             CommentHistSave.saveCommentHistAll(clFileList);
