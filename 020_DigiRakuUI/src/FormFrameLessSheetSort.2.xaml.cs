@@ -47,8 +47,8 @@ namespace DigiRakuUI
                             FrontFileOrderNumber = -1,
                             BackFileOrderNumber = -1,
                             SheetOrderNumber = -1,
-                            FrontRotation = this.beforeDataList[1].FrontRotation,
-                            BackRotation = this.beforeDataList[1].BackRotation
+                            FrontRotation = this.beforeDataList[0].FrontRotation,
+                            BackRotation = this.beforeDataList[0].BackRotation
                         });
                     }
                     else
@@ -58,7 +58,7 @@ namespace DigiRakuUI
                             No = frameLessBindingItems[i].No,
                             FrontFileOrderNumber = -1,
                             SheetOrderNumber = -1,
-                            FrontRotation = this.beforeDataList[1].FrontRotation
+                            FrontRotation = this.beforeDataList[0].FrontRotation
                         });
                     }
                 }
