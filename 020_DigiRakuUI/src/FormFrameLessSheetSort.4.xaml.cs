@@ -704,7 +704,7 @@ namespace DigiRakuUI
         private int checkSameData(ObservableCollection<FrameLessBindingItem> tmpFlbItems, FrameLessBindingItem flbItem)
         {
             return tmpFlbItems.AsEnumerable()
-                                    .Where(item => item.No == flbItem.No && item.NameListSetting.lblGrade.Content == flbItem.NameListSetting.lblGrade.Content)
+                                    .Where(item => item.No == flbItem.No && object.Equals(item.NameListSetting.lblGrade.Content, flbItem.NameListSetting.lblGrade.Content))
                                     .Count();
         }
 
