@@ -571,10 +571,10 @@ namespace DigiRakuUI
             for (int i = 0; i < reScanDataList.Count; i++)
             {
                 string fExtension = System.IO.Path.GetExtension(reScanDataList[i].FrontImageFilePath);
-                // The timestamp carries seven fractional digits, so files copied in quick
-                // succession get distinct names that sort in copy order. Front and back share the
-                // same stamp and differ only by the _1 or _2 suffix.
-                string strTime = System.DateTime.Now.ToString("yyyyMMdd_HHmmss_fffffff");
+                // The timestamp is followed by the zero-padded list index, so files copied in
+                // quick succession get distinct names that sort in copy order. Front and back
+                // share the same stamp and differ only by the _1 or _2 suffix.
+                string strTime = System.DateTime.Now.ToString("yyyyMMdd_HHmmss_fffffff") + "_" + i.ToString("D6");
                 string fName = strTime + "_1" + fExtension;
                 string destPath = System.IO.Path.Combine(reScanDirectoryPath, fName);
                 if (!System.IO.Directory.Exists(reScanDirectoryPath))
