@@ -549,14 +549,18 @@ namespace DigiRakuUI
                     }
                 }
 
-                // There is no leading space here, so this clause only parses when at least one key
-                // condition came before it.
-                lq += "AND isLocked = False";
+                // The lock condition is joined with AND only when a key condition came before it.
+                if (lq.Length > 0)
+                {
+                    lq += " AND ";
+                }
+                lq += "isLocked = False";
                 //未ロックかつ座標情報もない場合
                 DataRow[] lackDataRow = filterNamelistDt.Select(lq);
                 if (lackDataRow.Length > 0)
                 {
                     List<int> notInputedName01s = new List<int>();
+                    List<int> usedRowIndexes = new List<int>();
                     int sheetOrderNumberIndex = NamelistDt.Columns.IndexOf("sheetOrderNumber");
                     foreach (DataRow row01 in lackDataRow)
                     {
@@ -564,7 +568,8 @@ namespace DigiRakuUI
                         {
                             DataRow notInputedNameList = NamelistDt.Rows[i02];
                             if (notInputedNameList["isAbsence"].ToString() == "False"
-                                && notInputedNameList["isLocked"].ToString() != "True")
+                                && notInputedNameList["isLocked"].ToString() != "True"
+                                && !usedRowIndexes.Contains(i02))
                             {
                                 // Copies only the columns from sheetOrderNumber onward, so the
                                 // roster's identity columns before it are kept.
@@ -573,9 +578,9 @@ namespace DigiRakuUI
                                     string columnName = NamelistDt.Columns[j01].ColumnName;
                                     notInputedNameList[columnName] = row01[columnName];
                                 }
-                                // The inner loop stops at the first free roster row. The same free
-                                // row can be chosen again for the next blank sheet, because this
-                                // pass never sets its isLocked.
+                                // The inner loop stops at the first free roster row. A row already
+                                // used in this pass is not chosen again for the next blank sheet.
+                                usedRowIndexes.Add(i02);
                                 notInputedName01s.Add(int.Parse(row01["sheetOrderNumber"].ToString()));
                                 orderNumberCount += 1;
                                 break;
