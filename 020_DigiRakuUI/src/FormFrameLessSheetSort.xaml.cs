@@ -386,11 +386,9 @@ namespace DigiRakuUI
             if (!isBtnControlling) {
                 var selectedItem = (UcFrameLessSheetListViewItem)sender;
                 ResetDragDrop();
-                if (selectedItem != null) {
+                if (selectedItem != null && selectedItem.ImageFileOrderNumber != -1 && selectedItem.ImageFilePath != null) {
                     var imagePathList = new List<Tuple<string, int>>();
                     // Looks up the page's stored angle through the image file's scannedDataPageID.
-                    // A placeholder item with ImageFileOrderNumber -1 depends on what GetImageFile
-                    // returns for that value.
                     var imageDr = scannedDataEntity.GetImageFile((int)selectedItem.ImageFileOrderNumber);
                     string path = selectedItem.ImageFilePath;
                     int agnle = Convert.ToInt32(scannedDataEntity.GetScannedDataPage(Convert.ToInt32(imageDr["scannedDataPageID"]))["angle"]);
