@@ -252,7 +252,7 @@ namespace DigiRakuUI
                                 scaleVertical = Convert.ToDouble(stampData.GetProperty("ScaleVertical"));
                             }
                             // The group time reaches the image here and through
-                            // imageInfo.GroupImageAddTime. AddImageStamp passes an empty string on
+                            // imageInfo.GroupImageAddTime. AddImageStamp passes the group time on
                             // to AddControl.
                             AddImageStamp(lstStampItem, imageInfo, locationX, locationY, false, (int)rotateAngle * -1, remark, scaleHorizontal, scaleVertical, groupTextAddTime); ;
                             break;
@@ -368,7 +368,7 @@ namespace DigiRakuUI
 
             image.Opacity = ConfigControler.GetUserConfigOrApplicationConfigValue<double>("OpacityCorrectImage", 1.0d);
 
-            lstStampItem = AddControl(lstStampItem, image, selected, remark, scaleHorizontal, scaleVertical, tmpRotateEnum, "");
+            lstStampItem = AddControl(lstStampItem, image, selected, remark, scaleHorizontal, scaleVertical, tmpRotateEnum, groupTextAddTime);
         }
         /// <summary>
         /// スタンプリストにスタンプを追加する共通処理を行うプライベートメソッドとメソッドの数が多くなり、
