@@ -678,8 +678,8 @@ namespace DigiRakuUI
                 || popup_questionnaire_none.IsOpen)
             {
                 // This popup is stopped only when the filter shows everything and confirmed images
-                // are visible. SelectedItem must not be null here, or the call throws.
-                if (cmbFilterQuestionnaireText.SelectedItem.ToString() == "すべて" &&
+                // are visible. With no selected item, the popup stays open.
+                if (cmbFilterQuestionnaireText.SelectedItem?.ToString() == "すべて" &&
                    chkVisibleConfirmedImage.IsChecked == true &&
                    timer != null)
                 {
