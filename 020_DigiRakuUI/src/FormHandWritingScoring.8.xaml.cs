@@ -42,6 +42,7 @@ namespace DigiRakuUI
                 symbolCorrect = GroupSymbolCorrect[0];
                 symbolIncorrect = GroupSymbolIncorrect[0];
                 symbolPartial = GroupSymbolPartial[0];
+                scoringType = GroupScoringType[0];
 
                 string filePath = "";
                 // Finds which sheet the clicked panel belongs to by matching its file path. It is
