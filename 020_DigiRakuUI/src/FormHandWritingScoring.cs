@@ -734,7 +734,7 @@ namespace DigiRakuUI
                                 var imageSource = ImageControler.GetImageSouceNotLock(filePath1);
                                 Image image;
                                 targetImagePanel.AddChildElement(imageSource, out image);
-                                stampImageList[index] = image;
+                                stampImageList[n] = image;
                             }
                             else
                             {
