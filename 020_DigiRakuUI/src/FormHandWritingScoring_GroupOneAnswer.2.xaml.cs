@@ -556,7 +556,7 @@ namespace DigiRakuUI
                         bool add = false;
                         for (int l = 0; l < strokeCollection.Count; l++)
                         {
-                            if (strokeCollection[l].StylusPoints.Count == stroke.StylusPoints.Count)
+                            if (strokeCollection[l].StylusPoints.Count == stroke.StylusPoints.Count && strokeCollection[l].StylusPoints.SequenceEqual(stroke.StylusPoints))
                             {
                                 add = true;
                             }
@@ -570,7 +570,7 @@ namespace DigiRakuUI
                 for (int i = 0; i < GroupInkCanvas.Count; i++)
                 {
 
-                    foreach (Stroke stroke in ((InkCanvas)GroupInkCanvas[strokeNum]).Strokes)
+                    foreach (Stroke stroke in ((InkCanvas)GroupInkCanvas[i]).Strokes)
                     {
                         try
                         {
