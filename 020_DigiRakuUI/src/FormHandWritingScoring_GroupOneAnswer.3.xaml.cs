@@ -123,10 +123,9 @@ namespace DigiRakuUI
                     InputScoreList[SelectedIndex] = score;
                 }
 
-                // Every answer still at zero takes this score, so one typed value fills all
-                // ungraded answers in the group. An answer whose real score is zero is also
-                // overwritten.
-                InputScoreList = InputScoreList.Select(x => x == 0 ? score : x).ToList();
+                // Only the answer the score was typed for takes this score; the other answers
+                // in the group keep their own scores.
+                InputScoreList = InputScoreList.Select((x, i) => i == SelectedIndex ? score : x).ToList();
                 ucHandWritingScoring.ontbx_keyDown = false;
             }
 
