@@ -161,9 +161,7 @@ namespace DigiRakuUI
             set
             {
                 _groupAllotment = value;
-                // List<Decimal>.ToString() yields the type name, not the values, so this label
-                // does not show the group allotments.
-                lblAllotment.Content = _groupAllotment.ToString();
+                lblAllotment.Content = string.Join(", ", _groupAllotment);
             }
         }
 
@@ -179,9 +177,7 @@ namespace DigiRakuUI
             set
             {
                 _groupAllotmentPartial = value;
-                // As with GroupAllotment, the label receives the list's type name rather than a
-                // number.
-                lblAllotmentPartial.Content = _groupAllotmentPartial.ToString();
+                lblAllotmentPartial.Content = string.Join(", ", _groupAllotmentPartial);
             }
         }
 

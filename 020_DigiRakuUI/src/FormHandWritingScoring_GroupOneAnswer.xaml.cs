@@ -354,7 +354,7 @@ namespace DigiRakuUI
             set
             {
                 _groupAllotment = value;
-                lblAllotment.Content = _groupAllotment.ToString();
+                lblAllotment.Content = string.Join(", ", _groupAllotment);
             }
         }
 
@@ -368,7 +368,7 @@ namespace DigiRakuUI
             set
             {
                 _groupAllotmentPartial = value;
-                lblAllotmentPartial.Content = _groupAllotmentPartial.ToString();
+                lblAllotmentPartial.Content = string.Join(", ", _groupAllotmentPartial);
             }
         }
 
