@@ -25,7 +25,9 @@ namespace DigiRakuUI
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             //自動保存チェックボックスの初期値を設定
-            cbxAutoSave.IsChecked = Convert.ToBoolean(ConfigControler.GetUserConfigValue("UseAutoSave", ""));
+            bool useAutoSave;
+            bool.TryParse(ConfigControler.GetUserConfigValue("UseAutoSave", ""), out useAutoSave);
+            cbxAutoSave.IsChecked = useAutoSave;
         }
 
         /// <summary>
