@@ -1022,7 +1022,7 @@ namespace DigiRakuUI
                     this.tbtnWeight_Thin.Visibility = Visibility.Hidden;
                     this.tbtnWeight_Medium.Visibility = Visibility.Hidden;
                     this.tbtnWeight_Thick.Visibility = Visibility.Hidden;
-                    this.cmbFontSize.Visibility = Visibility.Collapsed;
+                    this.cmbFontSize.Visibility = Visibility.Visible;
 
                     this.ellipseThin.Stroke = null;
                     this.ellipseMedium.Stroke = null;
