@@ -972,7 +972,21 @@ namespace DigiRakuUI {
                     {
                         DigiRakuCore.InkAndStampCanvas inkCanvas = new DigiRakuCore.InkAndStampCanvas();
                         inkCanvas.StampRotateAngle = (double)rotateAngle;
-                        inkCanvas.TextStampLoad(stampPath, true, null);
+                        try
+                        {
+                            inkCanvas.TextStampLoad(stampPath, true, null);
+                        } catch(DigiRakuCore.AggregateStampLoadException ex)
+                        {
+                            string saveDirectory = Core.ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", "");
+                            if (saveDirectory == null || !System.IO.Directory.Exists(saveDirectory))
+                            {
+                                saveDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                            }
+                            saveDirectory = System.IO.Path.Combine(saveDirectory, "Log");
+                            Core.OutputException.OutputExceptionFile(ex, saveDirectory, true);
+
+                            Core.Forms.ErrorMessageWindow.Show(parentWindow, Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), "コメントの読み込みに失敗しました", ex.ToString());
+                        }
 
                         // Here the temporary path is built from the stamp path, and the output
                         // name swaps ".stamp" rather than ".isf".
