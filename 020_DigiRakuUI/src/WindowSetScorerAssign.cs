@@ -123,7 +123,7 @@ namespace DigiRakuUI {
             ScorerName.Content = this.scorerName;
 
             // 既存の登録が存在する場合は登録内容を読み込んで表示する
-            if (preScorerTable.AsEnumerable().Where(x => x["SCORERID"].ToString() == dataFolderUserID.ToString()).Select(x => x).Any()) {
+            if (preScorerTable.AsEnumerable().Where(x => x["DATAUNITID"].ToString() == dataUnitID.ToString() && x["SCORERID"].ToString() == dataFolderUserID.ToString()).Select(x => x).Any()) {
                 cbxAssign.IsChecked = true;
 
                 // Question rows for this test and scorer in saved order; an "all" assignment is
@@ -136,7 +136,7 @@ namespace DigiRakuUI {
 
                 // Only the first row is checked for "all", since the "all" form is always saved as
                 // a single row.
-                if (preScorerRecordsQ.First()["rangeValue"].ToString() == "all") {
+                if (preScorerRecordsQ.FirstOrDefault()?["rangeValue"].ToString() == "all") {
                     rbtQuestionAll.IsChecked = true;
                     questionCmbBoxenable(false);
                     btnAddQuestionRange.IsEnabled = false;
@@ -204,7 +204,7 @@ namespace DigiRakuUI {
                                             && p["rangeType"].ToString() == "SheetSerialNumberRange")
                                         .OrderBy(p => p["orderNumber"]);
 
-                if (preScorerRecordsA.First()["rangeValue"].ToString() == "all") {
+                if (preScorerRecordsA.FirstOrDefault()?["rangeValue"].ToString() == "all") {
                     rbtSheetAll.IsChecked = true;
                     sheetCmbBoxenable(false);
                     btnAddSheetRange.IsEnabled = false;
