@@ -19,6 +19,11 @@ namespace DigiRakuUI
         private ScoringTagColors.ScoringTagColorEnum lastSetColor;
 
         /// <summary>
+        /// Loaded handler that applies the colour set before load, or null when none is waiting.
+        /// </summary>
+        private RoutedEventHandler pendingLoadedHandler;
+
+        /// <summary>
         /// 表示色
         /// </summary>
         public ScoringTagColors.ScoringTagColorEnum ScoringTagColor
@@ -27,7 +32,7 @@ namespace DigiRakuUI
             set
             {
                 // The colour is applied only when it differs from lastSetColor. Before load,
-                // lastSetColor is not updated, so every differing set adds another Loaded handler.
+                // lastSetColor is not updated, so a differing set replaces the pending Loaded handler.
                 if (this.lastSetColor != value)
                 {
                     SetTagColor(value);
@@ -191,7 +196,7 @@ namespace DigiRakuUI
         private void SetTagColor(ScoringTagColors.ScoringTagColorEnum color)
         {
             // Before load, the work is deferred to the Loaded event with the same colour. That
-            // handler is never detached.
+            // handler replaces any earlier one and detaches itself when it runs.
             if (this.IsLoaded)
             {
                 // Only one colour is kept, chosen in the order Blue, Red, Green, Yellow. For
@@ -239,7 +244,14 @@ namespace DigiRakuUI
             }
             else
             {
-                this.Loaded += (sender, e) => SetTagColor(color);
+                this.Loaded -= this.pendingLoadedHandler;
+                this.pendingLoadedHandler = (sender, e) =>
+                {
+                    this.Loaded -= this.pendingLoadedHandler;
+                    this.pendingLoadedHandler = null;
+                    SetTagColor(color);
+                };
+                this.Loaded += this.pendingLoadedHandler;
             }
         }
 
