@@ -629,16 +629,12 @@ namespace Core
         /// <param name="destImageFilePath">変換先 8bitカラー bitmapファイル</param>
         public static void CreateIndexColorImage(string orgImageFilePath, string destImageFilePath)
         {
-            // Drawing onto the 8-bit bitmap goes through Graphics.FromImage. The result is saved
-            // as JPEG, not as an indexed BMP.
+            // The 8-bit bitmap is made by converting the source bitmap with Clone. The result is
+            // saved as JPEG, not as an indexed BMP.
             using (System.Drawing.Image orgImage = System.Drawing.Image.FromFile(orgImageFilePath))
             using (System.Drawing.Bitmap orgBitmap = new System.Drawing.Bitmap(orgImage))
-            using (System.Drawing.Bitmap destBitmap = new System.Drawing.Bitmap(orgImage.Width, orgImage.Height, System.Drawing.Imaging.PixelFormat.Format8bppIndexed))
+            using (System.Drawing.Bitmap destBitmap = orgBitmap.Clone(new System.Drawing.Rectangle(0, 0, orgBitmap.Width, orgBitmap.Height), System.Drawing.Imaging.PixelFormat.Format8bppIndexed))
             {
-                using (System.Drawing.Graphics graph = System.Drawing.Graphics.FromImage(destBitmap))
-                {
-                    graph.DrawImage(orgImage, 0, 0);
-                }
                 destBitmap.Save(destImageFilePath, System.Drawing.Imaging.ImageFormat.Jpeg);
                 destBitmap.Dispose();
             }
@@ -1593,7 +1589,7 @@ namespace Core
             double theta = ConfigControler.GetUserConfigOrApplicationConfigValue("HoughLines_theta", 90.0);
             int threshold = (int)ConfigControler.GetUserConfigOrApplicationConfigValue("HoughLines_threshold", 100);
             //しきい値で2値化
-            OpenCvSharp.Cv2.Threshold(img, img, brightness, 255, OpenCvSharp.ThresholdTypes.Binary);
+            OpenCvSharp.Cv2.Threshold(img, img, brightness, 255, OpenCvSharp.ThresholdTypes.BinaryInv);
             // Lines are found on the thresholded image. This must happen before the background
             // task inverts and disposes img.
             var lineSegments = img.HoughLinesP(rho, (Math.PI / 180) * theta, threshold, minLineLength, maxLineGap);
