@@ -337,7 +337,7 @@ namespace Core
                 // 333333 and each chunk is 999999 cells.
                 if (rowsCount > maxRow)
                 {
-                    // The offset i counts flat elements, not rows. Array.ConstrainedCopy walks a
+                    // The offset i counts flat elements, not rows. Array.Copy walks a
                     // multi-dimensional array in row-major order, so a block of colsCount * maxRow
                     // elements starting at i is always a run of whole rows.
                     for (int i = 0; i < ((Array)valArray).Length; i += colsCount * maxRow)
@@ -355,13 +355,13 @@ namespace Core
                             maxRow = dataLength / colsCount;
                             // Both sides of this comparison are the same expression, so it never
                             // returns. A leftover that is not a multiple of colsCount makes
-                            // dataLength larger than the sliced array, and ConstrainedCopy then
+                            // dataLength larger than the sliced array, and Array.Copy then
                             // throws.
                             if (maxRow != dataLength / colsCount)
                                 return;
                         }
                         object[,] slicedArray = new object[maxRow, colsCount];
-                        Array.ConstrainedCopy((Array)valArray, i, (Array)slicedArray, 0, dataLength);
+                        Array.Copy((Array)valArray, i + ((Array)valArray).GetLowerBound(0), (Array)slicedArray, 0, dataLength);
                         // Each chunk is written through a recursive call. Its start row is r plus
                         // the number of rows already written, which is i / colsCount. Each chunk
                         // is at most maxRow rows, so the recursive call never splits it again.
