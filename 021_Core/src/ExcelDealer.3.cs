@@ -52,7 +52,7 @@ namespace Core
                 myrange = xlSheet.Cells;
                 // Reading Borders.Color on the whole sheet's cells can throw for a sheet that does
                 // not exist, before any size is changed.
-                int cellcolor = Convert.ToInt32(myrange.Borders.Color);
+                object cellcolor = myrange.Borders.Color;
 
                 this.xlRange = (Excel.Range)myrange[r, c];
                 xlRange.RowHeight = cellHeight;
