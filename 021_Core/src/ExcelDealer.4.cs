@@ -162,16 +162,16 @@ namespace Core{
                 cells = wSheet.Cells;
 
                 xlRange = cells[r, c];
-                // A count below 1 means the full sheet height. Example: rCount 0 with r = 5 asks
+                // A count below 1 means every row to the sheet end. Example: rCount 0 with r = 5 asks
                 // for every row from row 5 onward.
                 if (rCount < 1)
                 {
-                    rCount = cells.Rows.Count;
+                    rCount = cells.Rows.Count - r + 1;
                 }
                 // A count below 1 means the full sheet width from column c.
                 if (cCount < 1)
                 {
-                    cCount = cells.Columns.Count;
+                    cCount = cells.Columns.Count - c + 1;
                 }
                 // Resize keeps the top-left cell at (r, c). Example: r=2, c=3, rCount=4, cCount=2
                 // gives C2:D5.
@@ -269,15 +269,15 @@ namespace Core{
                 // The field now points at the insert anchor, replacing the copy-source anchor.
                 // From here on only the insert-side ranges are held in xlRange and xlRange2.
                 xlRange = inCels[insertArea.rNum, insertArea.cNum];
-                // Only the insert area gets the whole-sheet fallback for counts below 1. The copy
+                // Only the insert area gets the to-sheet-end fallback for counts below 1. The copy
                 // area's counts are passed to Resize unchanged.
                 if (insertArea.rCount < 1)
                 {
-                    insertArea.rCount = inCels.Rows.Count;
+                    insertArea.rCount = inCels.Rows.Count - insertArea.rNum + 1;
                 }
                 if (insertArea.cCount < 1)
                 {
-                    insertArea.cCount = inCels.Columns.Count;
+                    insertArea.cCount = inCels.Columns.Count - insertArea.cNum + 1;
                 }
                 xlRange2 = xlRange.Resize[insertArea.rCount, insertArea.cCount];
 
@@ -336,14 +336,14 @@ namespace Core{
                 cells = wSheet.Cells;
                 
                 xlRange = cells[deleateArea.rNum, deleateArea.cNum];
-                // A count below 1 widens the block to the full sheet height or width.
+                // A count below 1 widens the block to the sheet's last row or column.
                 if (deleateArea.rCount < 1)
                 {
-                    deleateArea.rCount = cells.Rows.Count;
+                    deleateArea.rCount = cells.Rows.Count - deleateArea.rNum + 1;
                 }
                 if (deleateArea.cCount < 1)
                 {
-                    deleateArea.cCount = cells.Columns.Count;
+                    deleateArea.cCount = cells.Columns.Count - deleateArea.cNum + 1;
                 }
                 xlRange2 = xlRange.Resize[deleateArea.rCount, deleateArea.cCount];
 
