@@ -238,7 +238,7 @@ namespace Core
             this.xlApp.Visible = true;
             this.xlSheet2.Activate();
             
-            Excel.Range copyRange = this.xlSheet2.Range[this.xlSheet2.Cells[(object)copyC1, (object)copyR1], this.xlSheet2.Cells[(object)copyC2, (object)copyR2]];
+            Excel.Range copyRange = this.xlSheet2.Range[this.xlSheet2.Cells[(object)copyR1, (object)copyC1], this.xlSheet2.Cells[(object)copyR2, (object)copyC2]];
             // The pause gives Excel time to render the newly opened, activated sheet before it is
             // captured as a picture.
             Thread.Sleep(2000);
