@@ -93,13 +93,13 @@ namespace Core
                 chartObj = ((Worksheet)xlWorksheet).ChartObjects(chartIndex) as ChartObject;
                 chart = chartObj.Chart;
                 series = chart.SeriesCollection(seriesIndex) as Series;
-                // The same formula is written in A1, local, R1C1 and local R1C1 forms, so
-                // formulaStr must parse in both the invariant and the user's locale syntax, and
-                // formulaR1C1 in both R1C1 forms.
+                // The same formula is written in A1, local, R1C1 and local R1C1 forms; each local
+                // form is read back from Excel after its invariant form is set, so formulaStr and
+                // formulaR1C1 use the invariant syntax.
                 series.Formula = formulaStr;
-                series.FormulaLocal = formulaStr;
+                series.FormulaLocal = series.FormulaLocal;
                 series.FormulaR1C1 = formulaR1C1;
-                series.FormulaR1C1Local = formulaR1C1;
+                series.FormulaR1C1Local = series.FormulaR1C1Local;
             }
             finally
             {
