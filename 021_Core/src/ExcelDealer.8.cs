@@ -158,12 +158,13 @@ namespace Core
             if (xlApp != null)
             {
                 // The printer is switched only when a port was found and the current printer name
-                // does not start with printerName. Every other case throws.
+                // does not start with printerName. A name that already matches is left as it is;
+                // a missing port otherwise throws.
                 if (!xlApp.ActivePrinter.StartsWith(printerName) && portName != "")
                 {
                     xlApp.ActivePrinter = printerName + " on " + portName;
                 }
-                else
+                else if (!xlApp.ActivePrinter.StartsWith(printerName))
                 {
                     throw new Exception("既存のプリンタに設定できませんでした。\r\n プリンタ名：" + printerName);
                 }
