@@ -20,15 +20,15 @@ namespace Core
             /// <summary>
             /// 2010(与2003没有区别)文件格式
             /// </summary>
-            XlsxOrXls = XlFileFormat.xlWorkbookDefault,
+            XlsxOrXls = (int)XlFileFormat.xlWorkbookDefault,
             /// <summary>
             /// 2003文件格式(Excel2007及其以上版本生成的文件不能保存为*.xls的Excel97-2003)
             /// </summary>
-            Xls = XlFileFormat.xlWorkbookNormal,
+            Xls = (int)XlFileFormat.xlWorkbookNormal,
             /// <summary>
             /// CSV格式
             /// </summary>
-            Csv = XlFileFormat.xlCSV
+            Csv = (int)XlFileFormat.xlCSV
         }
 
         #endregion
