@@ -387,7 +387,7 @@ namespace Core
                     for (int i = 0; i < lastCol; i++)
                     {
                         Excel.Range cell = ss.Cells[1, i + 1];
-                        dt.Columns[i].ColumnName = cell.Value2;
+                        dt.Columns[i].ColumnName = Convert.ToString((object)cell.Value2);
                     }
                     Excel.Range range = ss.Range["A2"].Resize[lastRow, lastCol];
                     for (int i = 2; i <= lastRow; i++)
