@@ -17,8 +17,23 @@ namespace Core
         public FileContentsGetter_Excel(string filePath)
         {
             dealer = new ExcelDealer();
-            dealer.StartupExcelProcess(false, false);
-            dealer.OpenExcelFile(filePath);
+            try
+            {
+                dealer.StartupExcelProcess(false, false);
+                dealer.OpenExcelFile(filePath);
+            }
+            catch
+            {
+                try
+                {
+                    dealer.QuitExcelApplication();
+                }
+                finally
+                {
+                    dealer.Dispose();
+                }
+                throw;
+            }
             return;
         }
 
