@@ -97,6 +97,8 @@ namespace Core
                 var ds = new DataSet();
                 foreach (var worksheet in excelPackage.Workbook.Worksheets)
                 {
+                    if (worksheet.Dimension == null)
+                        continue;
                     var dt = new DataTable(worksheet.Name);
                     // Header text comes from row 1. A blank header cell has a null Value and
                     // throws on ToString, and a repeated header throws when added as a column.
