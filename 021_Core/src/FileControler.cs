@@ -57,7 +57,7 @@ namespace Core
 
 			if (overwrite == false)
 			{
-				destinationFileName = RenameFile(destinationDirectoryPath, destinationFileName, 2);
+				destinationFileName = Path.GetFileName(RenameFile(destinationDirectoryPath, destinationFileName, 2));
 			}
 			string destinationFilePath = Path.Combine(destinationDirectoryPath, destinationFileName);
 
@@ -99,7 +99,7 @@ namespace Core
 		{
 			if (overwrite == false)
 			{
-				destinationFileName = RenameFile(destinationDirectoryPath, destinationFileName, 2);
+				destinationFileName = Path.GetFileName(RenameFile(destinationDirectoryPath, destinationFileName, 2));
 			}
 			string destinationFilePath = Path.Combine(destinationDirectoryPath, destinationFileName);
 
