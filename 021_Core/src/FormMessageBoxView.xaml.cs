@@ -6,6 +6,7 @@ using System.Windows.Interop;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
+using System.Runtime.InteropServices;
 
 namespace Core
 {
@@ -182,6 +183,10 @@ namespace Core
             this.Close();
         }
 
+        [DllImport( "gdi32.dll" )]
+        [return: MarshalAs( UnmanagedType.Bool )]
+        private static extern bool DeleteObject( IntPtr hObject );
+
         //icon画像の貼り付け
         private void Window_Loaded( object sender, RoutedEventArgs e )
         {
@@ -202,7 +207,9 @@ namespace Core
                 p, IntPtr.Zero, Int32Rect.Empty,
                 System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions() );
 
+            DeleteObject( p );
             g.Dispose();
+            bmp.Dispose();
         }
 
 
