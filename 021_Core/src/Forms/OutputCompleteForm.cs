@@ -72,7 +72,7 @@ namespace Core.Forms
 
 		public static DialogResult Show(string text, string caption, string formText, string outputFolderPath, Window owner)
 		{
-			MessageBoxResult messageBoxResult = System.Windows.MessageBox.Show(owner, text, caption, MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
+			MessageBoxResult messageBoxResult = System.Windows.MessageBox.Show(owner, caption + "\r\n" + text, formText, MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
 			if (messageBoxResult == MessageBoxResult.Yes)
 			{
 				Process.Start(outputFolderPath);
