@@ -31,6 +31,8 @@ namespace Core
                     this.Add((T) Convert.ChangeType(reader.Value, typeof(T)));
                 }
             }
+            innerReader.Close();
+            reader.Read();
         }
 
         /// <summary>
