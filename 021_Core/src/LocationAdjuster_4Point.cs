@@ -143,8 +143,8 @@ namespace Core
                 targetP2.X = (sheetPointL.Y - sheetPointT.Y + (sheetPointB.Y - sheetPointT.Y) * sheetPointT.X / (sheetPointB.X - sheetPointT.X) - (sheetPointR.Y - sheetPointL.Y) * sheetPointL.X / (sheetPointR.X - sheetPointL.X)) / ((sheetPointB.Y - sheetPointT.Y) / (sheetPointB.X - sheetPointT.X) - (sheetPointR.Y - sheetPointL.Y) / (sheetPointR.X - sheetPointL.X));
             }
 
-            // Y comes from the L-R line interpolated at the target's X.
-            targetP2.Y = sheetPointL.Y + (sheetPointR.Y - sheetPointL.Y) * (target.X - sheetPointL.X) / (sheetPointR.X - sheetPointL.X);
+            // Y comes from the L-R line interpolated at the computed X.
+            targetP2.Y = sheetPointL.Y + (sheetPointR.Y - sheetPointL.Y) * (targetP2.X - sheetPointL.X) / (sheetPointR.X - sheetPointL.X);
 
             // Results are clamped at zero; no upper limit is applied.
             if (targetP2.X < 0) targetP2.X = 0;
