@@ -331,13 +331,18 @@ namespace Core
                     cell.Value = outputValue;
                 }
 
-                // Unlike the other exporters, this loop indexes Rows directly and does not skip
-                // deleted rows.
+                // Unlike the other exporters, this loop indexes Rows directly; deleted rows are
+                // skipped.
+                int rowNum = 1;
                 for (int i = 0; i <= dTable.Rows.Count - 1; i++)
                 {
+                    if (dTable.Rows[i].RowState == DataRowState.Deleted)
+                    {
+                        continue;
+                    }
                     // Data starts on sheet row 2 because row 1 holds the headers, and
                     // numberFormatList ranges use these sheet coordinates.
-                    int rowNum = i + 2;
+                    rowNum++;
                     var row1 = worksheet.Row(rowNum);
                     for (int j = 0; j <= dTable.Columns.Count - 1; j++)
                     {
