@@ -108,7 +108,8 @@ namespace Core
 
                 int start_colNo = 3;
                 rowNumber_write = 10;
-                for( int i = 0; i < collectTable.Rows.Count; i++ )
+                int collectCount_written = collectTable.AsEnumerable().Count( r => r.RowState != DataRowState.Deleted );
+                for( int i = 0; i < collectCount_written; i++ )
                 {
                     //Excelの列「C」から
                     IXLCell cell_No = row_No.Cell( start_colNo + i );
@@ -123,7 +124,7 @@ namespace Core
                     cell_Number.FormulaA1 = "参照!C" + ( rowNumber_write + i ).ToString();
                 }
                 //候補者数 +2つ
-                string endToAlphabet2 = changeNumberToAlphabet( collectTable.Rows.Count + 2 );
+                string endToAlphabet2 = changeNumberToAlphabet( collectCount_written + 2 );
                 //No.行を結合
                 worksheet.Range( "C2:" + endToAlphabet2 + "2" ).Merge();
                 //選挙結果枠線
@@ -147,7 +148,7 @@ namespace Core
                 int rank = 1;
                 int start_colNo_4 = 2;
                 // This is the last data row on 参照; for example, 4 candidates fill rows 10 to 13.
-                int end_rowNumber_write = rowNumber_write + collectTable.Rows.Count - 1;     //rowNumber_writeは「10」
+                int end_rowNumber_write = rowNumber_write + collectCount_written - 1;     //rowNumber_writeは「10」
                 foreach( DataRow r in list_collect )
                 {
                     row = worksheet.Row( rowNumber_write );
