@@ -270,7 +270,7 @@ namespace Core
                     if (isUsedMonoImage)
                     {
                         // The mono image already starts at the crop origin, so the hidden-data
-                        // rectangles are clipped to Rect_mm and moved into that local coordinate
+                        // rectangles are clipped to the crop area and moved into that local coordinate
                         // space.
                         List<Rect> tmpRectList = new List<Rect>();
                         if ((RectList_HiddenExamineeData != null) && RectList_HiddenExamineeData.Any())
@@ -278,14 +278,13 @@ namespace Core
                             for (int i = 0; i < RectList_HiddenExamineeData.Count(); i++)
                             {
                                 Rect tmpRect = RectList_HiddenExamineeData[i];
-                                // Rectangles are clipped to Rect_mm without the extension, so with
-                                // a non-zero extension the offsets are measured from the
-                                // unextended corner.
-                                Rect crossingRect = Rect.Intersect(Rect_mm, tmpRect);
+                                // Rectangles are clipped to the crop area including the extension,
+                                // so the offsets are measured from the extended corner.
+                                Rect crossingRect = Rect.Intersect(rect_mm, tmpRect);
                                 if (!crossingRect.IsEmpty)
                                 {
-                                    tmpRect.X = crossingRect.X - Rect_mm.X;
-                                    tmpRect.Y = crossingRect.Y - Rect_mm.Y;
+                                    tmpRect.X = crossingRect.X - rect_mm.X;
+                                    tmpRect.Y = crossingRect.Y - rect_mm.Y;
                                     tmpRect.Width = crossingRect.Width;
                                     tmpRect.Height = crossingRect.Height;
                                     tmpRectList.Add(tmpRect);
