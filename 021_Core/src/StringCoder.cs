@@ -85,6 +85,7 @@ namespace Core
                 foreach (var srcRow in srcTable.Rows)
                 {
                     // 元の値を取得
+                    if (((DataRow)srcRow)[column] is DBNull) continue;
                     var beforeValue = ((DataRow)srcRow)[column].ToString();
                     // 全てのMappingを突っ込んで置換を行う
                     foreach (var mapping in mappings)
