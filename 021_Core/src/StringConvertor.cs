@@ -102,8 +102,8 @@ namespace Core
             {
                 int startPosition = int.Parse(row.Field<string>("StartDigit"));
                 string patternName = row.Field<string>("PatternName");
-                // Rows whose PatternName is empty were never loaded, so they throw
-                // KeyNotFoundException here.
+                // Rows whose PatternName is empty were never loaded, so they are skipped here.
+                if (string.IsNullOrEmpty(patternName)) continue;
                 DataTable convertPatternTable = patternDataSetDictionary[patternName];
 
                 foreach (DataRow patternRow in convertPatternTable.Rows)
@@ -165,6 +165,7 @@ namespace Core
                         {
                             int startPosition = int.Parse(row.Field<string>("StartDigit"));
                             string patternName = row.Field<string>("PatternName");
+                            if (string.IsNullOrEmpty(patternName)) continue;
                             DataTable convertPatternTable = patternDataSetDictionary[patternName];
                             foreach (DataRow patternRow in convertPatternTable.Rows)
                             {
@@ -216,6 +217,7 @@ namespace Core
             {
                 int startPosition = int.Parse(row.Field<string>("StartDigit"));
                 string patternName = row.Field<string>("PatternName");
+                if (string.IsNullOrEmpty(patternName)) continue;
                 DataTable convertPattern = patternDataSetDictionary[patternName];
 
                 foreach (DataRow patternRow in convertPattern.Rows)
