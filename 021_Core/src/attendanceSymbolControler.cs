@@ -67,7 +67,7 @@ namespace Core
         /// </summary>
         public static T GetAppConfigValue<T>(string targetKey, T defaultValue) where T : IConvertible
         {
-            var stringNmber = attendanceSymbolControler.GetAppConfigValue(targetKey, defaultValue.ToString());
+            var stringNmber = attendanceSymbolControler.GetAppConfigValue(targetKey, defaultValue.ToString(CultureInfo.InvariantCulture));
             return (T)Convert.ChangeType(stringNmber, typeof(T), CultureInfo.InvariantCulture);
         }
 
@@ -225,8 +225,8 @@ namespace Core
 
         /// <summary>
         /// Returns the rows stored for one data unit as a detached copy. When the unit has none,
-        /// the base rows are appended to attendanceSymbolDt under that unit ID and the base table
-        /// itself is returned, so a caller that edits that result changes the shared base table.
+        /// the base rows are appended to attendanceSymbolDt under that unit ID and a detached copy
+        /// of the base table is returned.
         /// </summary>
         public static DataTable getAttendanceSettingFromLocal(long dataunitID)
         {
@@ -247,7 +247,7 @@ namespace Core
             // The added rows are kept only in memory. Nothing is written to disk until
             // setAttendanceSettingForLocal saves attendanceSymbolDt.
             attendanceSymbolControler.addAttendanceSymbolSetting(attendanceSymbolControler.baseAttendanceSymbolDt, dataunitID);
-            return attendanceSymbolControler.baseAttendanceSymbolDt;
+            return attendanceSymbolControler.baseAttendanceSymbolDt.Copy();
         }
 
         public static DataTable getAttendanceSettingFromBace()
@@ -305,9 +305,9 @@ namespace Core
                 }
                 else
                 {
-                    // When the unit has no rows yet, base rows are added and setAttndanceSymbolDt
-                    // is not used on this path.
-                    attendanceSymbolControler.addAttendanceSymbolSetting(attendanceSymbolControler.baseAttendanceSymbolDt, dataunitID);
+                    // When the unit has no rows yet, the rows of setAttndanceSymbolDt are added
+                    // under this unit ID.
+                    attendanceSymbolControler.addAttendanceSymbolSetting(setAttndanceSymbolDt, dataunitID);
                 }
             }
             attendanceSymbolControler.attendanceSymbolDt.WriteXml(newAttendancePath, XmlWriteMode.WriteSchema);
