@@ -74,7 +74,7 @@ namespace DataFolderBL
             foreach (DataRow row in result.Rows)
             {
                 // WORKINGSTATE is unboxed straight to long, so the column must hold Int64; the
-                // removal methods store -1 there, which has no case in GetWorkingStateDisplayName.
+                // removal methods store -1 there, which is WorkingState.exit, shown as 終了.
                 var workingState = (WorkingState)(long)row["作業"];
                 row["作業内容"] = GetWorkingStateDisplayName(workingState);
             }
@@ -271,9 +271,9 @@ namespace DataFolderBL
                 row["WORKINGDATAUNITID"] = dataunitID;
             }
 
-            // The online table is saved through UpdateWorkingUser, not UpdateWorkingUserOnline as
-            // in InsertOnlineWorkingUser.
-            dao.UpdateWorkingUser(newDt);
+            // The online table is saved through UpdateWorkingUserOnline, as in
+            // InsertOnlineWorkingUser.
+            dao.UpdateWorkingUserOnline(newDt);
         }
 
         public static void RemoveWorkingUser(ScannedDataDAO dao, Definition.License.License userLicense)
@@ -340,7 +340,7 @@ namespace DataFolderBL
                 row["WORKINGUSERLASTACCESSTIME"] = DateTime.Now.ToString("yyyy年MM月dd日HH時mm分ss秒");
             }
 
-            dao.UpdateWorkingUser(newDt);
+            dao.UpdateWorkingUserOnline(newDt);
         }
 
         /// <summary>
@@ -361,12 +361,12 @@ namespace DataFolderBL
                 row["WORKINGUSERLASTACCESSTIME"] = DateTime.Now.ToString("yyyy年MM月dd日HH時mm分ss秒");
             }
 
-            dao.UpdateWorkingUser(newDt);
+            dao.UpdateWorkingUserOnline(newDt);
         }
 
         /// <summary>
-        /// Maps a state to its on-screen label; any value without a case, including the -1 written
-        /// by the removal methods, throws ArgumentOutOfRangeException.
+        /// Maps a state to its on-screen label (the -1 written by the removal methods is exit);
+        /// any value without a case throws ArgumentOutOfRangeException.
         /// </summary>
         public static string GetWorkingStateDisplayName(WorkingState workingState)
         {
