@@ -136,6 +136,7 @@ namespace NamelistUI
                         {
                             #region 編集・追加の影響を受ける試験名簿の検索＆更新
 
+                            List<NamelistEntity> effectEntityList = new List<NamelistEntity>();
                             foreach (NamelistEntity effectNameList in NamelistEntitys)
                             {
                                 // Each other list is searched for rows matching the entered
@@ -168,6 +169,7 @@ namespace NamelistUI
 
                                         long nameListID2 = long.Parse(row["NAMELISTID"].ToString());
                                         nameLisIDtList.Add(nameListID2);
+                                        effectEntityList.Add(effectNameList);
 
                                         // The confirmation line's suffix depends on the data unit
                                         // type of the list's parent.
@@ -195,21 +197,13 @@ namespace NamelistUI
                             }
                             #endregion
 
-                            // parentIdList and nameLisIDtList are filled in pairs, and this loop
-                            // consumes ids by position as it walks lists matching a recorded
-                            // parent. The pairing holds when each list contributes at most one
-                            // affected row and parent ids are distinct; otherwise index can drift
-                            // or exceed the id list.
-                            int index = 0;
-                            for (int i = 0; i < NamelistEntitys.Count; i++)
+                            // nameLisIDtList and effectEntityList are filled in pairs, and this
+                            // loop applies each recorded row id to the list it was found in.
+                            for (int i = 0; i < nameLisIDtList.Count; i++)
                             {
-                                if (parentIdList.Contains(NamelistEntitys[i].ParentID))
-                                {
-                                    NamelistEntity namelistEntity2 = NamelistEntitys[i];
-                                    long tagNameListID = nameLisIDtList[index];
-                                    NamelistManager.EditExaminee(tagNameListID, propertyValues, ref namelistEntity2);
-                                    index++;
-                                }
+                                NamelistEntity namelistEntity2 = effectEntityList[i];
+                                long tagNameListID = nameLisIDtList[i];
+                                NamelistManager.EditExaminee(tagNameListID, propertyValues, ref namelistEntity2);
                             }
                         }
 
@@ -242,6 +236,7 @@ namespace NamelistUI
                         {
                             #region 編集・追加の影響を受ける試験名簿の検索＆更新
 
+                            List<NamelistEntity> effectEntityList = new List<NamelistEntity>();
                             foreach (NamelistEntity effectNameList in NamelistEntitys)
                             {
                                 DataRow[] effectRows = NamelistManager.GetTargetRow(propertyValues, effectNameList);
@@ -268,6 +263,7 @@ namespace NamelistUI
 
                                         long nameListID = long.Parse(row["NAMELISTID"].ToString());
                                         nameLisIDtList.Add(nameListID);
+                                        effectEntityList.Add(effectNameList);
 
                                         if (dataunitEntity.GetDataunitType(parentID) == DataunitType.type1)
                                         {
@@ -291,16 +287,11 @@ namespace NamelistUI
                             }
                             #endregion
 
-                            int index = 0;
-                            for (int i = 0; i < NamelistEntitys.Count; i++)
+                            for (int i = 0; i < nameLisIDtList.Count; i++)
                             {
-                                if (parentIdList.Contains(NamelistEntitys[i].ParentID))
-                                {
-                                    NamelistEntity namelistEntity2 = NamelistEntitys[i];
-                                    long tagNameListID = nameLisIDtList[index];
-                                    NamelistManager.EditExaminee(tagNameListID, propertyValues, ref namelistEntity2);
-                                    index++;
-                                }
+                                NamelistEntity namelistEntity2 = effectEntityList[i];
+                                long tagNameListID = nameLisIDtList[i];
+                                NamelistManager.EditExaminee(tagNameListID, propertyValues, ref namelistEntity2);
                             }
                         }
 
