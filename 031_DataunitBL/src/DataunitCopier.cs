@@ -135,6 +135,7 @@ namespace DataunitBL
             {
                 CopyExamType(rootSaveDirectoryPath, sourceExamID, newExamID);
             }
+            DateTime lastStampTime = DateTime.MinValue;
 
             //テスト単位での処理
             if (copyTestNamelist || copyTestQuestionSetting_Category || copyTestQuestionSetting_Question)
@@ -204,8 +205,15 @@ namespace DataunitBL
                     string isSelf = "";
                     long newTestID = 0;
                     // Taken once per test. For example, base "ABC" gives the setting name
-                    // "ABC_yyyyMMddHHmmss", with the digits of the current time.
-                    string dateTimeNow = DateTime.Now.ToString("yyyyMMddHHmmss");
+                    // "ABC_yyyyMMddHHmmss", with the digits of the current time, moved on by one
+                    // second when an earlier test of this copy already used that second.
+                    DateTime stampTime = DateTime.Now;
+                    if (stampTime < lastStampTime.AddSeconds(1))
+                    {
+                        stampTime = lastStampTime.AddSeconds(1);
+                    }
+                    lastStampTime = stampTime;
+                    string dateTimeNow = stampTime.ToString("yyyyMMddHHmmss");
                     string[] settingName = new string[] { sheetTypeName[0] + "_" + dateTimeNow };
                     if (FreeFormatOptionValue.Length != 0)
                     {
