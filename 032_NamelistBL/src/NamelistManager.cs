@@ -846,6 +846,13 @@ namespace NamelistBL
                 }
                 else
                 {
+                    // 属性テーブルから属性を削除
+                    DataRow[] attributeDr = namelistEntity.AttributeDt.Select(NamelistEntity.GetColumnName_attribute_NAMELISTPROPERTYID() + " = " + row[NamelistEntity.GetColumnName_property_PROPERTYID()].ToString());
+                    foreach (DataRow dr in attributeDr)
+                    {
+                        dr.Delete();
+                    }
+
                     // Delete() only marks a loaded row for removal; UpdateNAMELISTPROPERTY below
                     // turns that mark into a database delete.
                     row.Delete();
