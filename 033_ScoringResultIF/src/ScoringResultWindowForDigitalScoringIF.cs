@@ -408,7 +408,7 @@ namespace ScoringResultIF
         /// </summary>
         private static void createPDF_Manaba_一人分毎に一ファイル(SheetInfoEntity sheetInfoEntity, string connStringScannedData, string connStringQuestionSetting, long testID, string sheetType, string currentSaveDirectoryPath, DataTable displayDT, string outPutDirectoryPath, bool isCheckedOutputCategoryScore, bool isCheckedOutputScoringResultBinarization, bool isCheckedOutputTotalScoringFrameOutput, bool isCheckedOutputCategoryScoringFrameOutput, DownloadDataEntity_GGLCLSRM downloadDataEntity_GGLCLSRM, Window owner)
         {
-            DigitalScoring.ScoringResultPdfCreatorIF.OutputScoringResultPDF(sheetInfoEntity, connStringScannedData, connStringScannedData, testID, sheetType, currentSaveDirectoryPath, displayDT, outPutDirectoryPath, isCheckedOutputCategoryScore, isCheckedOutputScoringResultBinarization, isCheckedOutputTotalScoringFrameOutput, isCheckedOutputCategoryScoringFrameOutput,owner,downloadDataEntity_GGLCLSRM,isFrameLess,isPrideren);
+            DigitalScoring.ScoringResultPdfCreatorIF.OutputScoringResultPDF(sheetInfoEntity, connStringScannedData, connStringQuestionSetting, testID, sheetType, currentSaveDirectoryPath, displayDT, outPutDirectoryPath, isCheckedOutputCategoryScore, isCheckedOutputScoringResultBinarization, isCheckedOutputTotalScoringFrameOutput, isCheckedOutputCategoryScoringFrameOutput,owner,downloadDataEntity_GGLCLSRM,isFrameLess,isPrideren);
         }
 
         /// <summary>
