@@ -145,6 +145,20 @@ namespace ImporterBL
             for ( int i = 0 ; i < importItemList.Count ; i++ )
             {
                 ImportEntity.ImportItem importItem = importItemList[ i ];
+                if ( importItem.key && importItem.importItemName != "氏名" )
+                {
+                    string keyColumnName = "比較キー" + i.ToString();
+                    dataDt.Columns.Add( keyColumnName , typeof( string ) );
+                    foreach ( DataRow keyRow in dataDt.Rows )
+                        keyRow[ keyColumnName ] = Strings.StrConv( keyRow[ importItem.importItemName ].ToString() , VbStrConv.Narrow , 1041 );
+                    if ( sortColumnName.Length > 0 )
+                        sortColumnName += ",";
+                    sortColumnName += "[" + keyColumnName + "]";
+                }
+            }
+            for ( int i = 0 ; i < importItemList.Count ; i++ )
+            {
+                ImportEntity.ImportItem importItem = importItemList[ i ];
                 if ( importItem.checkDigit )
                 {
                     if ( sortColumnName.Length > 0 )
@@ -154,7 +168,8 @@ namespace ImporterBL
             }
             if ( sortColumnName.Length > 0 )
             {
-                // Sorting on every digit-checked column puts rows with equal key values next to
+                // Sorting first on the width-normalized key columns, then on every digit-checked
+                // column, puts rows with equal key values next to
                 // each other. The duplicate scan below relies on that, because it only walks
                 // forward while rows keep matching.
                 using ( DataView dv = new DataView( dataDt , "" , sortColumnName , DataViewRowState.CurrentRows ) )
