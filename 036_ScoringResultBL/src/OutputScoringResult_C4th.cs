@@ -103,7 +103,6 @@ namespace ScoringResultBL
 
                             rowIndex++;
                         }
-                        package.Save();
 
                         // The @ prefix has no effect here because outputDirectoryPath is a
                         // variable; the value is used as a file path, not a directory.
