@@ -130,7 +130,7 @@ namespace SevenZip
 		}
 	}
 
-	public class SevenZipExtractor
+	public class SevenZipExtractor : IDisposable
 	{
 		private readonly string archiveFullName;
 		private readonly string password;
@@ -166,6 +166,11 @@ namespace SevenZip
 				}
 			}
 			ExtractionFinished?.Invoke(this, EventArgs.Empty);
+		}
+
+		/// <summary>Nothing is held between calls: each extraction opens and closes the archive.</summary>
+		public void Dispose()
+		{
 		}
 	}
 }

@@ -396,10 +396,10 @@ namespace Core
         {
             using (var zip = new ZipFile(Encoding.GetEncoding("shift_jis")))
             {
-                // The password is set even when it is empty. Unlike SaveZip64, there is no
+                // The password is set only when one is given. Unlike SaveZip64, there is no
                 // character check here and no Zip64 option, so the archive keeps the ordinary zip
                 // size limits.
-                zip.Password = password;
+                if (!string.IsNullOrEmpty(password)) zip.Password = password;
 
                 // 圧縮レベル
                 zip.CompressionLevel = CompressionLevel.Level9;

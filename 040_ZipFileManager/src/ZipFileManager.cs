@@ -77,7 +77,7 @@ namespace ZipFileManager
 			using (ZipFile zip = new ZipFile(Encoding.GetEncoding(encodeName)))
 			{
 				//パスワードの参照
-				zip.Password = password;
+				if (!String.IsNullOrEmpty(password)) zip.Password = password;
 
 				//圧縮率を設定
 				zip.CompressionLevel = (Ionic.Zlib.CompressionLevel)compressionLevel;
@@ -108,7 +108,7 @@ namespace ZipFileManager
 			using (ZipFile zip = new ZipFile(Encoding.GetEncoding(encodeName)))
 			{
 				//パスワードの参照
-				zip.Password = password;
+				if (!String.IsNullOrEmpty(password)) zip.Password = password;
 
 				//圧縮率を設定
 				zip.CompressionLevel = (Ionic.Zlib.CompressionLevel)compressionLevel;
@@ -514,7 +514,14 @@ namespace ZipFileManager
                 tmp.ExtractionFinished += (sender, args) =>
                 {
                 };
-                tmp.ExtractArchive(destDirectoryPath);
+                try
+                {
+                    tmp.ExtractArchive(destDirectoryPath);
+                }
+                finally
+                {
+                    tmp.Dispose();
+                }
 
                 //取りあえず正常に終了したらnullを返す
                 return (null);
