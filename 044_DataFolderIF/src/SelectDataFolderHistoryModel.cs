@@ -118,6 +118,10 @@ namespace DataFolderIF
             //historyデータの削除
             DataTable xmlDataTable = new DataTable("History");
             string historyConfigPath = Path.Combine(ConfigControler.GetUserConfigDirectoryPath(), "SaveDirectoryHistory.config");
+            if (!File.Exists(historyConfigPath))
+            {
+                return;
+            }
             xmlDataTable.ReadXml(historyConfigPath);
             // Rows are matched by FolderPath (index 1), the same column the grid selection reads.
             for (int i = xmlDataTable.Rows.Count - 1; -1 < i; i--)
