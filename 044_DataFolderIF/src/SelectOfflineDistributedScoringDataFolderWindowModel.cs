@@ -197,7 +197,7 @@ namespace DataFolderIF
                 // recursively after read-only attributes are cleared.
                 string targetFolderPath = Path.Combine(offlineDistributedScoringFolderPath, fileName);
 
-                if (Directory.Exists(targetFolderPath))
+                if (!string.IsNullOrEmpty(fileName) && Directory.Exists(targetFolderPath))
                 {
                     Core.FileControler.RemoveAttribute_Readonly(targetFolderPath);
                     Directory.Delete(targetFolderPath, true);
