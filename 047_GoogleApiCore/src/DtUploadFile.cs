@@ -67,7 +67,7 @@ namespace GoogleApiCore
                 // Field<string> reads DBNull as null, so a null argument matches rows stored with
                 // null; no match yields an empty sequence.
                 EnumerableRowCollection<string> results =
-                    DriveFileIdTable.AsEnumerable()
+                    DriveFileIdTable.Copy().AsEnumerable()
                         .Where(dfDr => dfDr.Field<string>("courseId") == courseId && dfDr.Field<string>("userId") == userId)             // 絞り込み
                         .Select(dfDr => dfDr.Field<string>("driveFileId"));　　　　// 抽出
                 return results;
