@@ -1,8 +1,11 @@
+using System.Runtime.InteropServices;
+
 namespace MelveLorLib {
 	/// <summary>
 	/// The field order must follow the file header layout: type, size, two reserved words, then the
 	/// offset to the pixels.
 	/// </summary>
+	[StructLayout(LayoutKind.Sequential, Pack = 1)]
 	public struct BITMAPFILEHEADER {
 		//****************************************************************
 		//*	CLASS NAME   : BITMAPFILEHEADER
