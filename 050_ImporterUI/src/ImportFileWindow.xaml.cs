@@ -182,10 +182,9 @@ namespace ImporterUI
                 {
                     var sheetPage = this.scannedDataEntity.GetSheetPage();
                     var sheetPageDr = sheetPage[i - 1];
-                    // When the indexed page is SN-0431 and there are two or more pages, the next
-                    // page is used instead. On the second loop pass this reads sheetPage[2], which
-                    // must exist.
-                    if (sheetPage.Length > 1 && sheetPage[i - 1]["sheetType"].ToString() == "SN-0431")
+                    // When the indexed page is SN-0431 and a page follows it, the next page is
+                    // used instead.
+                    if (sheetPage.Length > i && sheetPage[i - 1]["sheetType"].ToString() == "SN-0431")
                     {
                         sheetPageDr = sheetPage[i];
                     }
@@ -827,16 +826,15 @@ namespace ImporterUI
                 // タイトル取込
                 List<Definition.ImportEntity.ImportItem> titleList = CreateDefaultItemList();
                 titleDt = importEntity.GetFileContentsDt(titleList, cmbTargetSheet.Text, (int)cmbTitleRow.SelectedValue - 1, (int)cmbTitleRow.SelectedValue - 1);
-                // Index i relies on the order of titleList matching importItemList. titleList
-                // skips items mapped to "登録しない", so key items keep their registered names only
-                // while earlier items are all mapped.
-                for (int i = 0; i < importItemList.Count; i++)
+                // Index i follows titleList, whose order matches the columns of titleDt. titleList
+                // skips items mapped to "登録しない".
+                for (int i = 0; i < titleList.Count; i++)
                 {
-                    if (importItemList[i].key)
+                    if (titleList[i].key)
                     {
                         // Key columns keep their fixed item name instead of the header text read
                         // from the file.
-                        titleDt.Rows[0][i] = importItemList[i].importItemName;
+                        titleDt.Rows[0][i] = titleList[i].importItemName;
                     }
                 }
             }
@@ -1243,7 +1241,7 @@ namespace ImporterUI
 
             // タイトル行の列要素に display name が格納されていないか調べる
             bool existDisplayNameOnTitleRow = false;
-            for (int i = 0; i < dummyTbl.Columns.Count; i++)
+            for (int i = 0; cmbTitleRow.SelectedValue != null && i < dummyTbl.Columns.Count; i++)
             {
                 string displayName = dummyTbl.Rows[int.Parse(cmbTitleRow.SelectedValue.ToString()) - 1][i].ToString();
                 if (this.displayColumnNameList.Contains(displayName))
@@ -1273,7 +1271,7 @@ namespace ImporterUI
                 ucImportFile.cmbAttribute.SelectedIndex = dummyTbl.Columns.Count;
 
                 //タイトル行の各列から設問名に一致する列の位置を算出してコンボボックスに入力する。
-                for (int i = 0; i < dummyTbl.Columns.Count; i++)
+                for (int i = 0; cmbTitleRow.SelectedValue != null && i < dummyTbl.Columns.Count; i++)
                 {
                     string displayName = dummyTbl.Rows[int.Parse(cmbTitleRow.SelectedValue.ToString()) - 1][i].ToString();
                     if (this.displayColumnNameList[entryNo] == displayName)
