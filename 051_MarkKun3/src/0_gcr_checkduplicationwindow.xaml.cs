@@ -98,13 +98,13 @@ namespace MarkKun3
             StackPanel tmpStackPanel = new StackPanel();
             tmpStackPanel.Orientation = System.Windows.Controls.Orientation.Horizontal;
 
+            tabItemDict[tabIndex].Clear();
             foreach (DataRow row in drList)
             {
                 ucTabControl_DuplicateStudent uc = new ucTabControl_DuplicateStudent(scannedDataEntity, row.Field<long>("ImageFileOrderNumber"), currentSaveDirectoryPath, this);
                 tmpStackPanel.Children.Add(uc);
-                // The order numbers are appended again each time the tab is rebuilt. A tab shown
-                // twice therefore lists every number twice, and Count no longer equals the number
-                // of sheets.
+                // The list is emptied before the tab is rebuilt, so each number appears once
+                // and Count equals the number of sheets.
                 tabItemDict[tabIndex].Add(row.Field<long>("ImageFileOrderNumber"));
             }
             sv.Content = tmpStackPanel;
