@@ -198,6 +198,7 @@ namespace MarkKun3
                     btnAllUnCheck.IsEnabled = true;
                     btnNext.IsEnabled = true;
                     btnReturn.IsEnabled = true;
+                    isSettingCbxCheckByApplication = false;
                 }
                 else
                 {
@@ -310,7 +311,7 @@ namespace MarkKun3
                 saveDir = System.IO.Path.Combine(saveDir, "Log");
                 Core.OutputException.OutputExceptionFile(ex, saveDir, true);
 
-                SetAccount_Await();
+                btnAccount.IsEnabled = true;
 
                 Core.Forms.ErrorMessageWindow.Show(this, Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName"), "エラーが発生しました。" + Environment.NewLine + "Googleアカウントの権限を確認してください。", ex.ToString());
             }
@@ -326,7 +327,7 @@ namespace MarkKun3
         {
             // Cancelling the token ends the pending account sign-in, so DoAsync does not keep
             // waiting after the window has gone.
-            if ((tokenSource != null) && isChangingAccount) { tokenSource.Cancel(); }//アカウント変更中に閉じた時にトークンキャンセル
+            if ((tokenSource != null) && isChangingAccount) { try { tokenSource.Cancel(); } catch (ObjectDisposedException) { } }//アカウント変更中に閉じた時にトークンキャンセル
 
             // The selected ids are saved on every close, including the title bar close button, so
             // the caller can read them whatever the DialogResult is.
