@@ -410,7 +410,10 @@ namespace MarkKun3 {
               foreach(DataRow dr in importDt.Rows) {
                 //取得した行から設問名に対応したカラムの1つのデータを取得
                 string stringBeforeConvert = dr.Field<string>(questionName);
-                // Every cell must parse as a number after narrowing; an empty or symbolic cell
+                if(string.IsNullOrWhiteSpace(stringBeforeConvert)) {
+                  continue;
+                }
+                // Every non-empty cell must parse as a number after narrowing; a symbolic cell
                 // makes decimal.Parse throw.
                 decimal dataValue = decimal.Parse(Strings.StrConv(stringBeforeConvert, VbStrConv.Narrow, 1041));
                 if(dataValue == freeformatScore) {
