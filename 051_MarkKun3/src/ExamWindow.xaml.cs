@@ -744,8 +744,8 @@ namespace MarkKun3
 			#endregion
 			
 			//---20130701 桁数が全て0の場合は保存しない---
-			if ((this.rdbGradeClassNumber.IsChecked == true || this.rdbCustom.IsChecked == true )
-				&& (this.ucCustomizeNumberList[0].gbxNumber.Visibility == Visibility.Visible))
+			if (this.rdbGradeClassNumber.IsChecked == true
+				|| (this.rdbCustom.IsChecked == true && this.ucCustomizeNumberList.Count > 0 && this.ucCustomizeNumberList[0].gbxNumber.Visibility == Visibility.Visible))
 			{
 				bool isValidated = false;//有効な番号がチェックを行う。
 				//学年組タイプとユーザー指定の時UcNumberListを判定する。
