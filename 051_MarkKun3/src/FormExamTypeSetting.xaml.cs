@@ -288,9 +288,10 @@ namespace MarkKun3
                 if (this.cmbWeightScore.Text.Contains("/"))
                 {
                     string[] splitStrArray = result.Split('/');
-                    if (splitStrArray.Length == 2)
+                    double num, den;
+                    if (splitStrArray.Length == 2 && double.TryParse(splitStrArray[0], out num) && double.TryParse(splitStrArray[1], out den))
                     {
-                        wPoint = (double.Parse(splitStrArray[0]) / double.Parse(splitStrArray[1]));
+                        wPoint = (num / den);
                     }
                     else
                     {
@@ -305,9 +306,12 @@ namespace MarkKun3
                 }
                 else
                 {
-                    // Anything left that is not a valid number, such as "1.2.3", makes
-                    // double.Parse throw.
-                    wPoint = double.Parse(result);
+                    // Anything left that is not a valid number, such as "1.2.3", is taken
+                    // as 1.
+                    if (!double.TryParse(result, out wPoint))
+                    {
+                        wPoint = 1;
+                    }
 
                 }
 
@@ -372,9 +376,10 @@ namespace MarkKun3
                 if (this.cmbWeightScore.Text.Contains("/"))
                 {
                     string[] splitStrArray = result.Split('/');
-                    if (splitStrArray.Length == 2)
+                    double num, den;
+                    if (splitStrArray.Length == 2 && double.TryParse(splitStrArray[0], out num) && double.TryParse(splitStrArray[1], out den))
                     {
-                        wPoint = (double.Parse(splitStrArray[0]) / double.Parse(splitStrArray[1]));
+                        wPoint = (num / den);
                     }
                     else
                     {
@@ -389,7 +394,10 @@ namespace MarkKun3
                 }
                 else
                 {
-                    wPoint = double.Parse(result);
+                    if (!double.TryParse(result, out wPoint))
+                    {
+                        wPoint = 1;
+                    }
 
                 }
 
@@ -482,13 +490,19 @@ namespace MarkKun3
         {
             // The two source lists are mutually exclusive. This keeps the add button from adding
             // both a subject and a group in one click.
-            this.lvwSGList.UnselectAll();
+            if (e.AddedItems.Count > 0)
+            {
+                this.lvwSGList.UnselectAll();
+            }
             this.UpdatecmbSelectCount();
         }
 
         private void lvwSGList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            lvwSubjectList.UnselectAll();
+            if (e.AddedItems.Count > 0)
+            {
+                lvwSubjectList.UnselectAll();
+            }
             this.UpdatecmbSelectCount();
         }
 
@@ -503,8 +517,8 @@ namespace MarkKun3
             if (lvwEPList.SelectedItems.Count != 0)
             {
                 // Delete marks the row, and UpdatelvwEPList then merges that state into
-                // examDataTable. The row index assumes the list view order matches dispTable.Rows.
-                dispTable.Rows[lvwEPList.SelectedIndex].Delete();
+                // examDataTable. The selected item is the row's view, since deleted rows stay in dispTable.Rows.
+                ((DataRowView)lvwEPList.SelectedItem).Row.Delete();
 
 
                 this.UpdatelvwEPList();
@@ -672,6 +686,10 @@ namespace MarkKun3
             {
                 // The total is the plain sum of the 点数 column of the rows shown. For example, rows
                 // of 100, 50 and 25 display 175. A non-numeric 点数 value makes double.Parse throw.
+                if (dispTable.Rows[i].RowState == DataRowState.Deleted)
+                {
+                    continue;
+                }
                 totalScore += double.Parse(dispTable.Rows[i]["点数"].ToString());
             }
 
@@ -697,9 +715,14 @@ namespace MarkKun3
                 int typeNum = this.getSelectIndexNum();
                 for (int i = 0; i < this.dispTable.Rows.Count; i++)
                 {
+                    if (this.dispTable.Rows[i].RowState == DataRowState.Deleted)
+                    {
+                        continue;
+                    }
                     this.dispTable.Rows[i][sgM.ColumnName_examTypeNameStr()] = newTypeName;
                 }
                 this.examtypeDict[typeNum] = newTypeName;
+                this.UpdatelvwEPList();
 
             }
 
@@ -854,6 +877,10 @@ namespace MarkKun3
 
                 this.dispTable = dispTable;
 
+            }
+            else
+            {
+                this.dispTable = this.examDataTable.Clone();
             }
 
 
