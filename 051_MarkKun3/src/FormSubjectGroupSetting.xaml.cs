@@ -143,9 +143,10 @@ namespace MarkKun3
                 //何が選択されたか調べる
                 if (result == System.Windows.Forms.DialogResult.Yes)
                 {
-                    // The list view shows dt.DefaultView in row order, so SelectedIndex is taken
-                    // as the index into dt.Rows.
-                    string groupId = dt.Rows[lviewSubject.SelectedIndex][sgM.ColumnName_subjectGroupIDStr()].ToString();
+                    // The list view shows dt.DefaultView, so SelectedIndex is taken
+                    // as the index into that view.
+                    DataRow selectedRow = dt.DefaultView[lviewSubject.SelectedIndex].Row;
+                    string groupId = selectedRow[sgM.ColumnName_subjectGroupIDStr()].ToString();
 
                     // Exam-type rows belonging to the group are deleted along with it so none
                     // point at a group that no longer exists.
@@ -162,7 +163,7 @@ namespace MarkKun3
                     }
                     // The row is deleted in the working copy only, then pushed to the shared table
                     // by the same delete-all-then-merge step used on return.
-                    dt.Rows[lviewSubject.SelectedIndex].Delete();
+                    selectedRow.Delete();
 
                     string tableName = "tableName_subjectGroup";
                     DataRow[] delRows = sgM.dataSet.Tables[tableName].Select(sgM.ColumnName_unitIdStr() + "= '" + testId.ToString() + "'");
@@ -198,11 +199,12 @@ namespace MarkKun3
             string subjectGroupId = "";
             string subjectGroupName = "";
             bool scoreChangeType = false;
-            subjectGroupId = dt.Rows[lviewSubject.SelectedIndex][sgM.ColumnName_subjectGroupIDStr()].ToString();
-            subjectGroupName = dt.Rows[lviewSubject.SelectedIndex][sgM.ColumnName_subjectGroupNameStr()].ToString();
+            DataRow selectedRow = dt.DefaultView[lviewSubject.SelectedIndex].Row;
+            subjectGroupId = selectedRow[sgM.ColumnName_subjectGroupIDStr()].ToString();
+            subjectGroupName = selectedRow[sgM.ColumnName_subjectGroupNameStr()].ToString();
             // The stored value must read "True" or "False" in any case; other text makes
             // bool.Parse throw.
-            scoreChangeType = bool.Parse(dt.Rows[lviewSubject.SelectedIndex][sgM.ColumnName_scoreChangeTypeStr()].ToString());
+            scoreChangeType = bool.Parse(selectedRow[sgM.ColumnName_scoreChangeTypeStr()].ToString());
 
             FormRCSubjectGroup frcSG = new FormRCSubjectGroup(dataUnitEntity, sgM, testId, subjectGroupId, subjectGroupName, scoreChangeType, this.Top, this.Left, isSelfCheck);
             frcSG.ShowDialog();
@@ -232,7 +234,7 @@ namespace MarkKun3
         {
             if (lviewSubject.SelectedIndex != -1)
             {
-                DataRow row = dt.Rows[lviewSubject.SelectedIndex];
+                DataRow row = dt.DefaultView[lviewSubject.SelectedIndex].Row;
 
                 // Only the working copy is reordered; the new order reaches the shared table when
                 // the return button merges it.
@@ -251,7 +253,7 @@ namespace MarkKun3
         {
             if (lviewSubject.SelectedIndex != -1)
             {
-                DataRow row = dt.Rows[lviewSubject.SelectedIndex];
+                DataRow row = dt.DefaultView[lviewSubject.SelectedIndex].Row;
 
                 sgM.changeRow(dt, row, "down");
 
