@@ -118,11 +118,13 @@ namespace MarkKun3
                     else
                     {
                         Core.Forms.ErrorMessageWindow.Show(this, Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName"), "エラーが発生しました。" + Environment.NewLine + "Googleアカウントの権限を確認してください。", markSheetDownloader.Exception_StudentTask.ToString());
+                        btnAccount.IsEnabled = true;
                     }
                 }
             }
             catch (OperationCanceledException ex)
             {
+                btnAccount.IsEnabled = true;
                 Console.WriteLine("Googleアカウントの選択が取り消されました");
 
             }
@@ -293,11 +295,13 @@ namespace MarkKun3
                         else
                         {
                             MessageBox.Show("Googleアカウントの選択が取り消されたか、タイムアウトしました。" + Environment.NewLine + "帳票アップロー設定画面より、アカウントの選択を行ってください。", Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                            btnAccount.IsEnabled = true;
                         }
                     }
                 }
                 catch (OperationCanceledException ex)
                 {
+                    btnAccount.IsEnabled = true;
                     Console.WriteLine("Googleアカウントの選択が取り消されました");
                 }
             }

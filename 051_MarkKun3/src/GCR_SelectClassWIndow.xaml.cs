@@ -122,11 +122,17 @@ namespace MarkKun3
                     {
                         loadedWindow();
                     }
+                    else
+                    {
+                        btnAccount.IsEnabled = true;
+                    }
                 }
             }
             catch (OperationCanceledException)
             {
                 //ユーザーが認証プロセスをキャンセルしたことを表す例外
+                isChangingAccount = false;
+                btnAccount.IsEnabled = true;
 
                 Console.WriteLine("Googleアカウントの選択が取り消されました");
             }
@@ -280,14 +286,14 @@ namespace MarkKun3
 
             //トークン保存ディレクトリ削除
             string tokenDirectorys = Definition.ReportUploadDefs.tokenDirectory();
-            // The stored tokens are removed so DoAsync asks for an account again instead of
-            // reusing the last one.
-            if (Directory.Exists(tokenDirectorys))
-            {
-                Directory.Delete(tokenDirectorys, true);
-            }
             try
             {
+                // The stored tokens are removed so DoAsync asks for an account again instead of
+                // reusing the last one.
+                if (Directory.Exists(tokenDirectorys))
+                {
+                    Directory.Delete(tokenDirectorys, true);
+                }
                 // tokenSource is replaced on each sign-in so the Closing handler cancels the one
                 // currently running.
                 using (tokenSource = new CancellationTokenSource())
@@ -307,14 +313,29 @@ namespace MarkKun3
                     {
                         System.Windows.MessageBox.Show("Googleアカウントの選択が取り消されたか、タイムアウトしました。" + Environment.NewLine +
                             "帳票アップロー設定画面より、アカウントの選択を行ってください。", Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName"), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
+                        btnAccount.IsEnabled = true;
                     }
                 }
             }
             catch (OperationCanceledException)
             {
                 //ユーザーが認証プロセスをキャンセルしたことを表す例外
+                isChangingAccount = false;
+                btnAccount.IsEnabled = true;
 
                 Console.WriteLine("Googleアカウントの選択が取り消されました");
+            }
+            catch (Exception ex)
+            {
+                isChangingAccount = false;
+                string saveDirectory = Core.ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", "");
+                if (saveDirectory == null || !Directory.Exists(saveDirectory))
+                {
+                    saveDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                }
+                saveDirectory = System.IO.Path.Combine(saveDirectory, "Log");
+                Core.OutputException.OutputExceptionFile(ex, saveDirectory, true);
+                btnAccount.IsEnabled = true;
             }
         }
 
