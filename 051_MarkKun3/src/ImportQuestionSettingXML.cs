@@ -322,7 +322,7 @@ namespace MarkKun3
                 {
                     // The wrapper holds only this master, so the recursion creates it and its
                     // whole subtree under topDataID.
-                    var addXmlNode = GetParetChildNode(topNode, nowNode);
+                    var addXmlNode = GetParetChildNode(topNode, nowNode.CloneNode(true));
                     RecursiveShowToTreeNode(addXmlNode, topDataID, dataunitEntity, sheetInfoEntity, ref addExamIDList);
                     addNodeNum += 1;
                 }
@@ -344,7 +344,7 @@ namespace MarkKun3
                                 var nowFolderId = GetDataUnitID(dataunitEntity.OptionDt, "qFolderCode", qFolderCode);
                                 if (nowFolderId < 0)
                                 {
-                                    var addXmlNode = GetParetChildNode(nowNode, nowMasterNode);
+                                    var addXmlNode = GetParetChildNode(nowNode, nowMasterNode.CloneNode(true));
                                     RecursiveShowToTreeNode(addXmlNode, nowMasterId, dataunitEntity, sheetInfoEntity, ref addExamIDList);
                                 }
                                 break;
@@ -355,7 +355,7 @@ namespace MarkKun3
                                 {
                                     // nowMasterNode.ParentNode is nowNode here, so this builds the
                                     // same wrapper as the folder case.
-                                    var addXmlNode = GetParetChildNode(nowMasterNode.ParentNode, nowMasterNode);
+                                    var addXmlNode = GetParetChildNode(nowMasterNode.ParentNode, nowMasterNode.CloneNode(true));
                                     RecursiveShowToTreeNode(addXmlNode, nowMasterId, dataunitEntity, sheetInfoEntity, ref addExamIDList);
                                 }
                                 break;
