@@ -1198,9 +1198,8 @@ namespace MarkKun3
             else
             {
                 ucWork.btnOutput.Visibility = Visibility.Visible;
-                // Outside the restricted free case existReport stays false, so the output button
-                // is collapsed below when answer settings are used.
-                existReport = false;
+                // Outside the restricted free case a report is always available.
+                existReport = true;
             }
             // Buttons are configured only for a single selection. Multiple selections disable the
             // work actions.
@@ -1332,7 +1331,7 @@ namespace MarkKun3
             else
             {
                 ucWork.btnOutput.Visibility = Visibility.Visible;
-                existReport = false;
+                existReport = true;
             }
             //利用できるボタン----------------------------------------------------------↓//
 
@@ -2937,8 +2936,11 @@ namespace MarkKun3
                 ds.Tables.Add(dt);
                 DataunitManager.AddAndEditOption(ds, ref dataunitEntity);
                 test.Visibility = Visibility.Collapsed;
-                // Selection moves to the parent, which assumes the hidden item has one.
-                test.parent.IsSelected = true;
+                // Selection moves to the parent when the hidden item has one.
+                if (test.parent != null)
+                {
+                    test.parent.IsSelected = true;
+                }
             }
         }
 
