@@ -238,7 +238,7 @@ namespace MarkKun3
             else
             {
                 //科目情報
-                cMenu.Items.Add(getMenuItem(markKunSetting.textQuestionnaireNameQ + "情報変更", new RoutedEventHandler(EditSubject_Click))); //アンケート
+                cMenu.Items.Add(getMenuItem(markKunSetting.textQuestionnaireNameQ + "情報変更", new RoutedEventHandler(EditQuestionnaire_Click))); //アンケート
             }
             
             //削除
@@ -511,7 +511,7 @@ namespace MarkKun3
 
             if (ret == true)
             {
-                TestData parent = GetTestData(w.ucTvData.tvData, parentID); //親フォルダデータ
+                TestData parent = parentID > 0 ? GetTestData(w.ucTvData.tvData, parentID) : null; //親フォルダデータ
                 SetTestData(w, fw.dataunitDs, parentID);
             }
 
@@ -539,13 +539,13 @@ namespace MarkKun3
         }
 
         /// <summary>
-        /// unitID comes from the tree's current selection, independent of parentID, so a node must
-        /// be selected. As written, ToTop calls also take it from the selection.
+        /// unitID comes from the tree's current selection, independent of parentID. With no
+        /// selection it falls back to parentID. As written, ToTop calls also take it from the selection.
         /// </summary>
         public static void CallCreateExamWindow(MainWindow w, long parentID)
         {
             TestData parentTestData = w.ucTvData.tvData.SelectedItem as TestData;
-            long unitID = parentTestData.id;
+            long unitID = parentTestData != null ? parentTestData.id : parentID;
 
             DataSet dSet = w.dataunitEntity.GetDataunitDs(-1);
             //試験型の作成
@@ -559,7 +559,7 @@ namespace MarkKun3
             {
                 if (w.markKunSetting.copyNamelist_Exam)
                 {
-                    TestData parent = GetTestData(w.ucTvData.tvData, parentID); //親フォルダデータ
+                    TestData parent = parentID > 0 ? GetTestData(w.ucTvData.tvData, parentID) : null; //親フォルダデータ
                     TestData testData = CreateTestData(ew.dataunitDs, parent, w.dataunitEntity);
                     //名簿コピー
                     DataTable prpDt = GetNamelistBasePropertiesDt(w, testData);
@@ -664,7 +664,7 @@ namespace MarkKun3
                 // tree node is created.
                 if (w.markKunSetting.copyNamelist_Test)
                 {
-                    TestData parent = GetTestData(w.ucTvData.tvData, parentID); //親フォルダデータ
+                    TestData parent = parentID > 0 ? GetTestData(w.ucTvData.tvData, parentID) : null; //親フォルダデータ
                     TestData testData = CreateTestData(tw.dataunitDs, parent, w.dataunitEntity);
                     DataTable prpDt = GetNamelistBasePropertiesDt(w, testData);
                     MainModel.CopyNamelist_Me(w.settingConnectionString, testData, prpDt, w.dataunitEntity, w.markKunSettingFilePath);
@@ -695,9 +695,8 @@ namespace MarkKun3
         /// </summary>
         public static void SetTestData(MainWindow w, DataSet dataUnitDs, long parentID)
         {
-            // This lookup runs for parentID 0 as well. Without a node of id 0 it throws
-            // ArgumentOutOfRangeException before anything is added.
-            TestData parentTest = GetTestData(w.ucTvData.tvData, parentID); //親フォルダデータ
+            // This lookup runs only for a positive parentID; the top level has no parent node.
+            TestData parentTest = parentID > 0 ? GetTestData(w.ucTvData.tvData, parentID) : null; //親フォルダデータ
             TestData testData = CreateTestData(dataUnitDs, parentTest, w.dataunitEntity);            //生成したデータのテストデータ変換
 
             //親フォルダの指定があれば、親フォルダへ入れる。
