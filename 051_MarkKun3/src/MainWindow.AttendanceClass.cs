@@ -853,7 +853,9 @@ namespace MarkKun3
             // 親ID（parentID)を引数として、このメソッドを呼び出す
 
             //yeardataunitでは０にすることで、
-            TestData targetTestId = GetTestData(w.ucTvData.tvData, parentID);
+            TestData targetTestId = w.ucTvData == null
+                ? w.getTargetTestData(parentID, parentTestType)
+                : GetTestData(w.ucTvData.tvData, parentID);
 
             // 全く新しいtestDataを作成する。
             TestData test = CreateTestData(dataUnitDs, targetTestId, w.dataunitEntity);
@@ -884,7 +886,7 @@ namespace MarkKun3
 
             // && binds tighter than ||, so this means root, or a direct child of a top folder.
             // Only those cases scroll to the end, since new items there are appended last.
-            if (parentID == 0 || parentID > 0 && test.parent.testType == TestData.EnumTestType.topFolder)
+            if (w.ucTvData != null && (parentID == 0 || parentID > 0 && test.parent.testType == TestData.EnumTestType.topFolder))
             {
                 //一番下の部分までスクロールさせる。
                 ScrollViewer sv = w.GetFirstVisualChild<ScrollViewer>(w.ucTvData.tvData);
