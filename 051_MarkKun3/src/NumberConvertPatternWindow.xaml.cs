@@ -113,6 +113,8 @@ namespace MarkKun3
                 return;
             }
 
+            dgPattern.CommitEdit(DataGridEditingUnit.Row, true);
+
             string errorMes = CheckImportData();
 
             if (errorMes.Length > 0)
@@ -325,7 +327,7 @@ namespace MarkKun3
 
             for (int i = 0; i < _patternDt.Rows.Count; i++)
             {
-                string baseValue = _patternDt.Rows[i][0].ToString();
+                string baseValue = Strings.StrConv(_patternDt.Rows[i][0].ToString(), VbStrConv.Narrow, 1041);
                 // A value already reported is skipped, so a group of equal inputs yields one
                 // entry. For example, equal rows 1, 3 and 5 give "1行目と3行目と5行目" once, not also
                 // "3行目と5行目".
@@ -334,7 +336,7 @@ namespace MarkKun3
                     string compareMess = "";
                     for (int j = i + 1; j < _patternDt.Rows.Count; j++)
                     {
-                        string compareValue = _patternDt.Rows[j][0].ToString();
+                        string compareValue = Strings.StrConv(_patternDt.Rows[j][0].ToString(), VbStrConv.Narrow, 1041);
                         if (baseValue == compareValue)
                         {
                             // Only later rows are scanned, since any earlier match would already
