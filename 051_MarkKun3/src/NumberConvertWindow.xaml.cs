@@ -95,9 +95,9 @@ namespace MarkKun3
             cmbNumberType.DataContext = _numbeTyperDt;
             cmbNumberType.DisplayMemberPath = "numberTypeName";
             // Setting the index here raises SelectionChanged, which already fills cmbStartDigit.
-            // The loop below then adds the same digits a second time, and the later clear in the
-            // handler is what removes the duplicates.
+            // The list is cleared before the loop below, so the digits appear only once.
             cmbNumberType.SelectedIndex = 0;
+            cmbStartDigit.Items.Clear();
             // The start-digit choices run from 1 up to the group's digit count. Example: a value
             // of 8 gives the items 1 to 8. The first row of numberTypeDt must exist and hold an
             // integer in "digit".
@@ -222,17 +222,23 @@ namespace MarkKun3
                     dr["PatternName"] = patternEditWindow.patternName;
                     dr["BeforeValueLength"] = patternEditWindow.beforeValueLength;
                     dr["Details"] = _numConvert.GetPatterDetails(patternEditWindow.patternDt);
-                    // A rename has to reach the digit settings shown here, because they refer to
-                    // patterns only by name. Only this digit group's table is updated. Settings in
-                    // other groups keep the old name.
+                    // A rename has to reach the digit settings, because they refer to
+                    // patterns only by name. Every digit group's table is updated.
                     if (currentName != patternEditWindow.patternName)
                     {
-                        foreach (DataRow da in stringConvertSettingDt.Rows)
+                        foreach (DataTable settingDt in _numConvert.stringConvertSettingDs.Tables)
                         {
-                            string dataName = da["PatternName"].ToString();
-                            if (currentName == dataName)
+                            foreach (DataRow da in settingDt.Rows)
                             {
-                                da["PatternName"] = patternEditWindow.patternName;
+                                if (da.RowState == DataRowState.Deleted)
+                                {
+                                    continue;
+                                }
+                                string dataName = da["PatternName"].ToString();
+                                if (currentName == dataName)
+                                {
+                                    da["PatternName"] = patternEditWindow.patternName;
+                                }
                             }
                         }
                     }
@@ -378,7 +384,7 @@ namespace MarkKun3
         private void dgStringConvertSetting_Delete_Click(object sender, RoutedEventArgs e)
         {
             //ListViewで物理的に選択されている順番でインデックスを配列に格納
-            int[] selectedIdxs = dgStringConvertSetting.SelectedItems.OfType<DataRowView>().Select(i => dgStringConvertSetting.Items.IndexOf(i)).ToArray();
+            int[] selectedIdxs = dgStringConvertSetting.SelectedItems.OfType<DataRowView>().Select(i => stringConvertSettingDt.Rows.IndexOf(i.Row)).ToArray();
             //sortされないため、並び替えをして、後ろから消していく
             Array.Sort(selectedIdxs);
             // Rows are removed from the highest index down, so the positions still to be removed
