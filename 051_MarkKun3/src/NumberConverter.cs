@@ -121,7 +121,7 @@ namespace MarkKun3
         public void SetStringConvertSettingDataset_ischildren(long dataUnitID, string connStringScannedData, MainModel.numberType numberType)
         {
 
-            for (int i = 0; i < _stringConvertSettingDs.Tables.Count; i++)
+            for (int i = _stringConvertSettingDs.Tables.Count - 1; i >= 0; i--)
             {
                 DataTable dt = _stringConvertSettingDs.Tables[i];
                 _stringConvertSettingDs.Tables.Remove(dt.TableName);
