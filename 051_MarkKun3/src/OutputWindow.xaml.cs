@@ -1707,9 +1707,12 @@ namespace MarkKun3
 					try
 					{
 						int progressMax = cbxList_Standard.Where(c => c.IsChecked == true).Count();
-						// cbxList_Customs is counted without a null check here, unlike
+						// cbxList_Customs is null when no custom report files exist, as in
 						// getOutputCbxList.
-						progressMax += cbxList_Customs.Where(c => c.IsChecked == true).Count();
+						if (cbxList_Customs != null)
+						{
+							progressMax += cbxList_Customs.Where(c => c.IsChecked == true).Count();
+						}
 						progressWindow.Left = loadingRingLocation.X - progressWindow.Width / 2;
 						progressWindow.Top = loadingRingLocation.Y - progressWindow.Height / 2;
 						progressWindow.Title = "帳票出力";
@@ -1725,7 +1728,10 @@ namespace MarkKun3
 						#endregion
 
 						#region カスタマイズ帳票出力処理
-						outputReport_Check(cbxList_Customs, outputTempDirectory, ref output, ref failedReportList, loadingRingLocation, progressWindow);
+						if (cbxList_Customs != null)
+						{
+							outputReport_Check(cbxList_Customs, outputTempDirectory, ref output, ref failedReportList, loadingRingLocation, progressWindow);
+						}
 						#endregion
 					}
 					finally
@@ -2439,7 +2445,10 @@ namespace MarkKun3
 					try
 					{
 						int progressMax = cbxList_Standard.Where(c => c.IsChecked == true).Count();
-						progressMax += cbxList_Customs.Where(c => c.IsChecked == true).Count();
+						if (cbxList_Customs != null)
+						{
+							progressMax += cbxList_Customs.Where(c => c.IsChecked == true).Count();
+						}
 						progressWindow.Left = loadingRingLocation.X - progressWindow.Width / 2;
 						progressWindow.Top = loadingRingLocation.Y - progressWindow.Height / 2;
 						progressWindow.Title = "帳票出力";
@@ -2697,7 +2706,10 @@ namespace MarkKun3
 						{
 							// 出力するフォルダをチェック数から計算する
 							int progressMax = cbxList_Standard.Where(c => c.IsChecked == true).Count();
-							progressMax += cbxList_Customs.Where(c => c.IsChecked == true).Count();
+							if (cbxList_Customs != null)
+							{
+								progressMax += cbxList_Customs.Where(c => c.IsChecked == true).Count();
+							}
 							progressWindow.Left = loadingRingLocation.X - progressWindow.Width / 2;
 							progressWindow.Top = loadingRingLocation.Y - progressWindow.Height / 2;
 							progressWindow.Title = "帳票出力";
