@@ -536,7 +536,7 @@ namespace MarkKun3
                     //SNマークシートを削除する
                     for (int i = this.sheetDt.Rows.Count - 1; i >= 0; i--)
                     {
-                        if ((!this.sheetDt.Rows[i].IsNull("markGroupType") && (((long)this.sheetDt.Rows[i]["markGroupType"] | (1 << 0)) == (1 << 0))
+                        if ((!this.sheetDt.Rows[i].IsNull("markGroupType") && (((long)this.sheetDt.Rows[i]["markGroupType"] & (1 << 0)) == (1 << 0))
                             || this.customizeSheetList.Contains(this.sheetDt.Rows[i]["type"].ToString())
                             || this.sheetDt.Rows[i]["markGroupType"].ToString().Length == 0))
                         {
@@ -757,9 +757,13 @@ namespace MarkKun3
                         }
                         break;
                 }
-                RecursiveShowToTreeNodeForDigitalScoring(node, parentID, dataunitEntity, sheetInfoEntity, ref addExamIDList,
+                XmlNode childResult = RecursiveShowToTreeNodeForDigitalScoring(node, parentID, dataunitEntity, sheetInfoEntity, ref addExamIDList,
                     settingConnectionString, readSettingConnectionString, targetSubjectName, ref subjectName, targetGrade,
                     ref grade, times);
+                if (childResult != null)
+                {
+                    result = childResult;
+                }
 
 
             }
