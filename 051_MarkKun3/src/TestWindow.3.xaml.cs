@@ -298,9 +298,9 @@ namespace MarkKun3
 
             this.SetNorderoControls();
 
-            // Print sets use the frameless path of setNumberControl, which restores the frameless
+            // Print sets use the print-set path of setNumberControl, which restores the print-set
             // grade, class and number values.
-            this.setNumberControl(false, true);
+            this.setNumberControl(true, false);
         }
 
         private void SetNorderoControls()
