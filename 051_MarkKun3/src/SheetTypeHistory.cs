@@ -61,7 +61,7 @@ namespace MarkKun3
             switch (numberType.Value)
             {
                 case MainModel.numberType.number:
-                    return markGroupType >= 0 && (markGroupType | 1L) == 1L;
+                    return markGroupType >= 0 && (markGroupType & 1L) == 1L;
                 case MainModel.numberType.gradeClassNumber:
                     return markGroupType >= 0 && (markGroupType & 4L) == 4L;
                 case MainModel.numberType.customize:

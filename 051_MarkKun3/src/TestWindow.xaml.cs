@@ -568,11 +568,10 @@ namespace MarkKun3
 
                                 // cmbSheetTypeに入っている値を削除
                                 for (int i = this.sheetDt.Rows.Count - 1; i >= 0 ; --i) {
-                                    // Bitwise OR with 1 equals 1 only when markGroupType is 0 or
-                                    // 1, so this removes just those rows. It keeps any row
-                                    // carrying another bit, unless the sheet type is listed in
-                                    // customizeSheetList.
-                                    if (!this.sheetDt.Rows[i].IsNull("markGroupType") && ((long)this.sheetDt.Rows[i]["markGroupType"] | 1L) == 1L) {
+                                    // This tests the number bit: any row with bit 1 set is
+                                    // removed, whatever other bits it carries, unless the sheet
+                                    // type is listed in customizeSheetList.
+                                    if (!this.sheetDt.Rows[i].IsNull("markGroupType") && ((long)this.sheetDt.Rows[i]["markGroupType"] & 1L) == 1L) {
                                         if (!customizeSheetList.Contains(this.sheetDt.Rows[i]["type"].ToString())) {
                                             this.sheetDt.Rows.Remove(this.sheetDt.Rows[i]);
                                         }
@@ -602,7 +601,7 @@ namespace MarkKun3
 
                                 // cmbSheetTypeに入っている値を削除
                                 for (int i = this.sheetDt.Rows.Count - 1; i >= 0 ; --i) {
-                                    // Unlike the number case, this tests a single bit: any row
+                                    // Like the number case, this tests a single bit: any row
                                     // with bit 4 set is removed unless its type is in
                                     // customizeSheetList. For example, markGroupType 5 (bits 1 and
                                     // 4) is removed here.
