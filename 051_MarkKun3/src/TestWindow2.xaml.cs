@@ -629,9 +629,9 @@ namespace MarkKun3
                         {
                             // A configured index of -1 leaves nothing selected and records no
                             // subject.
-                            cmbKamoku.SelectedIndex = kamokuSelectedIndex;
+                            cmbKamoku.SelectedIndex = kamokuSelectedIndex < cmbKamoku.Items.Count ? kamokuSelectedIndex : -1;
                             //選んだ科目を記録
-                            if (kamokuSelectedIndex > -1)
+                            if (kamokuSelectedIndex > -1 && kamokuSelectedIndex < cmbKamoku.Items.Count)
                             {
                                 selectKamoku = cmbKamoku.Items[kamokuSelectedIndex].ToString();
                             }
