@@ -572,9 +572,9 @@ namespace MarkKun3
             object tmp2 = y;
             if (this._direction != ListSortDirection.Ascending)
             {
-                return base.Compare(1, 2);
+                return base.Compare(tmp2, tmp1);
             }
-            return base.Compare(1, 2);
+            return base.Compare(tmp1, tmp2);
         }
     }
     /// <summary>
@@ -627,9 +627,9 @@ namespace MarkKun3
             }
             //部分文字列が全部同じ時は長さで比較
             if (b.Length > a.Length)
-                return 1;
-            else if (a.Length > b.Length)
                 return -1;
+            else if (a.Length > b.Length)
+                return 1;
             else
                 return 0;
         }
