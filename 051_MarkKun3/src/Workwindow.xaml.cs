@@ -179,6 +179,7 @@ namespace MarkKun3
                             }
 
                             sheetDt.Rows.Add(newRow);
+                            baseSheetDt.ImportRow(newRow);
                             cmbSheetType.SelectedIndex = sheetDt.Rows.Count - 1;
                             break;
                         }
