@@ -40,7 +40,7 @@ namespace PdfDealer
             pdfContentByte.SaveState();
 
             // Phase 0, 2 pt on and 2 pt off.
-            pdfContentByte.SetLineDash(0f, 2f, 2f);
+            pdfContentByte.SetLineDash(2f, 2f, 0f);
 
             // Turns off the cell's own border so the dashed lines are not drawn over solid ones.
             cell.Border = 0;
