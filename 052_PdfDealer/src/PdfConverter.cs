@@ -74,23 +74,27 @@ namespace PdfDealer
                 Path.Combine(Path.GetDirectoryName(pdfFile), timeStamp),
                 ".pdf");
 
-            // The PDF is renamed in place to the timestamp name; if Convert throws, the move back
-            // is never reached and the file keeps the timestamp name.
+            // The PDF is renamed in place to the timestamp name; the move back runs even if
+            // Convert throws.
             File.Move(pdfFile, tempFilePath);
 
-            converter.Convert(tempFilePath, conversionImageFilesBaseName);
-
-            // Restores the original name so later code and callers still find the PDF at pdfFile.
-            File.Move(tempFilePath, pdfFile);
+            try
+            {
+                converter.Convert(tempFilePath, conversionImageFilesBaseName);
+            }
+            finally
+            {
+                // Restores the original name so later code and callers still find the PDF at pdfFile.
+                File.Move(tempFilePath, pdfFile);
+            }
 
 
             // 拡張子を除くファイル名
             string fileName = Path.GetFileNameWithoutExtension(pdfFile);
 
 
-            // Picks up every JPEG in destFolder, not only the ones just rendered, so any file
-            // already there is renamed and returned too.
-            IEnumerable<string> availableJpgFilePaths = System.IO.Directory.GetFiles(destFolder, "*.jpg");
+            // Picks up only the JPEGs in destFolder whose names start with this run's timestamp.
+            IEnumerable<string> availableJpgFilePaths = System.IO.Directory.GetFiles(destFolder, timeStamp + "*.jpg");
 
 
             List<string> tempJpgFilePath = availableJpgFilePaths.ToList();
@@ -142,6 +146,7 @@ namespace PdfDealer
             // Collects the images of all pages in content order, so the list position follows
             // images, not pages.
             List<PdfImageObject> imageList = new List<PdfImageObject>();
+            List<int> imagePageNumbers = new List<int>();
 
             List<string> imagefiles = new List<string>();
 
@@ -154,6 +159,10 @@ namespace PdfDealer
                 for (int pageNumber = 1; pageNumber < reader.NumberOfPages + 1; pageNumber++)
                 {
                     parser.ProcessContent(pageNumber, new ImageRenderListener(imageList));
+                    while (imagePageNumbers.Count < imageList.Count)
+                    {
+                        imagePageNumbers.Add(pageNumber);
+                    }
                 }
 
                 int i = 1;
@@ -174,7 +183,7 @@ namespace PdfDealer
                     using (Bitmap image2x = new Bitmap(image.GetDrawingImage()))
                     {
                         //ページデータを取得
-                        iTextSharp.text.Rectangle pdfPage = reader.GetPageSize(i);
+                        iTextSharp.text.Rectangle pdfPage = reader.GetPageSize(imagePageNumbers[i - 1]);
                         //PDFページサイズ（pt)を解像度用の前手（mm)に変換
                         SizeF pageSize = new SizeF(
                             pageSizeToMilli(pdfPage.Width),
