@@ -518,12 +518,19 @@ namespace PdfDealer
                 doc.SetPageSize(pdfReader.GetPageSizeWithRotation(j));
                 doc.NewPage();
                 PdfImportedPage importedPage = pw.GetImportedPage(pdfReader, j);
-                // Pages with no rotation are copied as they are; any other rotation is drawn
-                // turned by 90° and moved up by the page height, which gives the right result for
-                // 90° only.
+                // Pages with no rotation are copied as they are; rotated pages are drawn turned by
+                // their rotation and moved back onto the page.
                 if (pdfReader.GetPageRotation(j) == 0)
                 {
                     pcb.AddTemplate(importedPage, 1, 0, 0, 1, 0, 0);
+                }
+                else if (pdfReader.GetPageRotation(j) == 180)
+                {
+                    pcb.AddTemplate(importedPage, -1, 0, 0, -1, pdfReader.GetPageSizeWithRotation(j).Width, pdfReader.GetPageSizeWithRotation(j).Height);
+                }
+                else if (pdfReader.GetPageRotation(j) == 270)
+                {
+                    pcb.AddTemplate(importedPage, 0, 1, -1, 0, pdfReader.GetPageSizeWithRotation(j).Width, 0);
                 }
                 else
                 {
