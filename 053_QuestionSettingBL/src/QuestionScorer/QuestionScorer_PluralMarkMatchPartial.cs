@@ -42,6 +42,7 @@ namespace QuestionSettingBL.QuestionScorer {
             string[] markValues = markValueList[ 0 ].Split( delimiterString.ToCharArray() );
             int correctCount = 0;
             int totalMarkCount = 0;
+            HashSet<string> countedMarks = new HashSet<string>();
             foreach( string markValue in markValues ) {
                 // Empty pieces, as from "A||C", are not counted as marks.
                 if( markValue.Length > 0 ) {
@@ -52,11 +53,13 @@ namespace QuestionSettingBL.QuestionScorer {
                 if( totalMarkCount > correctAnswers.Length ) {
                     return 0;
                 }
-                // Each mark is counted once, but repeated marks each count. Marks "A|A" against
-                // "A|C" give 2.
+                // Each mark is counted once, and repeated marks count only once. Marks "A|A" against
+                // "A|C" give 1.
                 foreach( string correctAnswer in correctAnswers ) {
                     if( markValue == correctAnswer ) {
-                        correctCount++;
+                        if( countedMarks.Add( markValue ) ) {
+                            correctCount++;
+                        }
                         break;
                     }
                 }
