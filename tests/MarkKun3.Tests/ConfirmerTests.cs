@@ -83,6 +83,20 @@ namespace MarkKun3.Tests
             Assert.Equal((long)CorrectStateType.corrected_saved, stored["cellState"]);
         }
 
+        // A custom range rule (1 to 5) on 問2: the double mark "1|3" of sheet 2 is no number and is
+        // flagged as out of range instead of ending the error pass.
+        [Fact]
+        public void RangeRuleOnDoubleMark_FlagsTheCell()
+        {
+            var setting = new MarkErrorSettingEntity();
+            setting.LoadFromXml(dir);
+            setting.SetMarkRangeError("問2", 1, 5, "範囲外");
+            setting.SaveToXml(dir);
+
+            var manager = new CorrectingManager(dir, Scanned(), Sheet(), Types);
+            Assert.Contains(manager.GetMarkErrorJudgeType(manager.GetCellError(2, "問2").MarkErrorNumber), t => t.Item2 == ErrorJudgeType.markRangeError);
+        }
+
         // 005's job, as the confirming window calls it: the grid shows the corrected value, and the
         // cell colours follow the cell's state (unedited error, corrected error, corrected, confirmed).
         [Fact]

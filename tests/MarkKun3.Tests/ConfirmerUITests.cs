@@ -213,5 +213,27 @@ namespace MarkKun3.Tests
             Assert.Equal("3", saved.GetScannedDataCell(1, "問2")["cellValue"]);
             Assert.Equal("", saved.GetScannedDataCell(1, "問1")["cellValue"]);
         }
+
+        // The name list the scoring correction shows (UcNamelist, as CorrectGroupCorrectPanelForScoring
+        // builds it): a name typed into its search box with a bracket filters the list instead of
+        // throwing.
+        [Fact]
+        public void NameList_SearchWithBracket_FiltersTheList()
+        {
+            var names = new DataTable();
+            names.Columns.Add("番号", typeof(string));
+            names.Columns.Add("氏名", typeof(string));
+            names.Rows.Add("0001", "山田[太郎]");
+            names.Rows.Add("0002", "佐藤");
+            using (var form = new Form())
+            {
+                var list = new UcNamelist(names, Cs(scanned), null, false);
+                form.Controls.Add(list);
+                form.Show();
+                var grid = (DataGridView)list.Controls.Find("dgvNameList", true)[0];
+                ((TextBox)list.Controls.Find("tbxFilter", true)[0]).Text = "田[太";
+                Assert.Equal(new[] { "0001" }, grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells["番号"].Value).ToArray());
+            }
+        }
     }
 }

@@ -91,5 +91,29 @@ namespace MarkKun3.Tests
             Assert.Equal(10, dt.Rows[0]["数学" + DisplayDtCreatorBL_AttendanceRate.colName_Total]);
             Assert.Equal(0, dt.Rows[1]["数学" + DisplayDtCreatorBL_AttendanceRate.colName_Total]);
         }
+
+        // The symbol window of one subject edits the table it is given; a subject opened after it
+        // still starts from the default symbols.
+        [Fact]
+        public void AttendanceSymbols_EditedForOneSubject_LeaveTheDefaultsOfTheNext()
+        {
+            string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "attsymbol_" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(root);
+            try
+            {
+                Core.attendanceSymbolControler.CreateAttendanceSymbolFile(root);
+                string col = Core.attendanceSymbolControler.col_DisplaySymbol;
+                DataTable first = Core.attendanceSymbolControler.getAttendanceSettingFromLocal(900001);
+                string symbol = first.Rows[0][col].ToString();
+                first.Rows[0][col] = symbol + "!";
+
+                DataTable next = Core.attendanceSymbolControler.getAttendanceSettingFromLocal(900002);
+                Assert.Equal(symbol, next.Rows[0][col]);
+            }
+            finally
+            {
+                System.IO.Directory.Delete(root, true);
+            }
+        }
     }
 }

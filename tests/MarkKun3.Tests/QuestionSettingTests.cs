@@ -117,6 +117,39 @@ namespace MarkKun3.Tests
             Assert.EndsWith("問1", shown);
         }
 
+        // The questions a combined test lists: a repeat row after an unused question is left out,
+        // one after a Skip question is kept.
+        [Fact]
+        public void UsedQuestionNames_LeaveOutTheRepeatAfterAnUnusedQuestionOnly()
+        {
+            var ds = new DataSet();
+            var q = ds.Tables.Add("QUESTIONTABLE");
+            q.Columns.Add("QUESTIONNAME"); q.Columns.Add("SCORINGTYPE", typeof(long));
+            q.Rows.Add("問1", (long)T.normal); q.Rows.Add("問2", (long)T.none); q.Rows.Add("問3", (long)T.repeat);
+            q.Rows.Add("問4", (long)T.Skip); q.Rows.Add("問5", (long)T.repeat);
+            Assert.Equal(new[] { "問1", "問5" }, Fill<QuestionSettingEntity>("dataset", ds).GetUsesQuestionNameList());
+        }
+
+        // A scoring criterion added with its score cell left empty is saved as the setting window
+        // saves it, and reads back with an empty score.
+        [Fact]
+        public void ScoringCriterionWithAnEmptyScore_IsSavedAndReadBack()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "qscriteria" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string scanned = ShippedSheet.Copy(dir, "SCANNEDDATABOOK");
+            var criteria = Setting(Sheet).GetScoringCriteriaTable(3);
+            criteria.Rows.Add(null, "丁寧に書けている", null, "1");
+            using (var dao = new CommonXDAO.ScoringCriteriaDAO(scanned))
+            {
+                dao.SaveScoringCriteria(criteria, 4, false);
+                var saved = dao.GetScoringCriteria(4);
+                Assert.Equal("丁寧に書けている||1", string.Join("|", saved.Rows[0]["Text"], saved.Rows[0]["Score"], saved.Rows[0]["OrderNumber"]));
+            }
+            System.Data.SQLite.SQLiteConnection.ClearAllPools();
+            Directory.Delete(dir, true);
+        }
+
         [Fact]
         public void CategoryItemsMoveOneStepThroughIF()
         {

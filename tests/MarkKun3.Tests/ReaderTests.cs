@@ -136,6 +136,20 @@ namespace MarkKun3.Tests
             Directory.Delete(dir, true);
         }
 
+        // A sheet scanned skewed and shifted (image x = sheet x + 20, image y = sheet y + x / 10):
+        // a mark area is looked for where the 4 adjust points put it.
+        [Fact]
+        public void FourPointAdjuster_SkewedShiftedSheet_MapsTheAreaOntoTheImage()
+        {
+            var sheet = T(null, "AdjustPoint", "X# Y#", new object[] { 0.0, 0.0 }, new object[] { 100.0, 0.0 }, new object[] { 0.0, 100.0 }, new object[] { 100.0, 100.0 });
+            var image = T(null, "AdjustPoint", "X# Y#", new object[] { 20.0, 0.0 }, new object[] { 120.0, 10.0 }, new object[] { 20.0, 100.0 }, new object[] { 120.0, 110.0 });
+            var adjuster = LocationAdjuster.NewLocationAdjuster(sheet.Select(), image.Select(), 100, 100, false);
+
+            var area = adjuster.Adjust(new RectangleF(50, 50, 10, 10));
+            Assert.Equal(70, area.X, 3);
+            Assert.Equal(55, area.Y, 3);
+        }
+
         // No TWAIN source manager on this machine: the code's own no-source path answers.
         [Fact]
         public void Twain_NoSourceManager_FailsToOpenDsmAndReenablesTheForm()

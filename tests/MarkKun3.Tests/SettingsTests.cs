@@ -211,6 +211,30 @@ namespace MarkKun3.Tests
 			Assert.Empty(StringConvertSettingIF.GetStringConvertSettingTable(ScannedDataEntityUseDataUnit.CreateScannedDataEntity(scanned, 2, BaseDAO.DBType.SQLite, false)).Rows);
 		}
 
+		// A convert setting row left without a pattern converts nothing; the column's other rows
+		// still apply, for one value and for the confirmer's whole table.
+		[Fact]
+		public void StringConvertSetting_RowWithoutPattern_IsPassedOver()
+		{
+			string patterns = Path.Combine(dir, "StringConvertPattern");
+			Directory.CreateDirectory(patterns);
+			var pattern = new DataTable { Columns = { "BeforeValue", "AfterValue" } };
+			pattern.Rows.Add("B", "2");
+			StringConvertSettingIF.SavePatternTable(patterns, "記号", pattern, "");
+
+			var entity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(Db("SCANNEDDATABOOK.SSDATA"), 1, BaseDAO.DBType.SQLite);
+			DataTable setting = StringConvertSettingIF.GetStringConvertSettingTable(entity);
+			setting.Rows.Add("番号", "1", "");
+			setting.Rows.Add("番号", "2", "記号");
+			var convertor = new StringConvertor(patterns, setting);
+			Assert.Equal("1234", convertor.Encode("1B34", "番号"));
+
+			var display = new DataTable { Columns = { "番号" } };
+			display.Rows.Add("1B34");
+			convertor.Encode(ref display);
+			Assert.Equal("1234", display.Rows[0]["番号"]);
+		}
+
 		// 010's error settings as the mark-error window sets them: mark checks stand on the group,
 		// the key's duplication check on its correct group, even where the two share an ID.
 		[Fact]
@@ -227,6 +251,18 @@ namespace MarkKun3.Tests
 			errors.SetDuplicationErrorSetting(true);
 			Assert.True(errors.GetDuplicationErrorSetting());
 			Assert.Equal((int)ErrorJudgeType.noMarkError, Convert.ToInt32(entity.GetMarkErrorDefinition(1, TargetTable.group)["checkError"]));
+			errors.SetDuplicationErrorSetting(false);
+			Assert.False(errors.GetDuplicationErrorSetting());
+		}
+
+		// A check turned off for a group that has no error definition yet stays off.
+		[Fact]
+		public void ErrorSetting_TurnedOffOnAGroupWithoutDefinition_StaysOff()
+		{
+			string scanned = Db("SCANNEDDATABOOK.SSDATA", "INSERT INTO ScannedDataPage (scannedDataPageID) VALUES (1)",
+				"INSERT INTO Groups (groupID, scannedDataPageID, correctGroupID, isKey) VALUES (1, 1, 1, 'True')", "INSERT INTO CorrectGroup (correctGroupID, isKey) VALUES (1, 'True')",
+				"INSERT INTO OptionValue VALUES (1, 16, 1, 'ParentDataUnitID', '1')", "INSERT INTO OptionValue VALUES (2, 64, 1, 'ParentDataUnitID', '1')");
+			var errors = new ErrorSettingIF(ScannedDataEntityUseDataUnit.CreateScannedDataEntity(scanned, 1, BaseDAO.DBType.SQLite));
 			errors.SetDuplicationErrorSetting(false);
 			Assert.False(errors.GetDuplicationErrorSetting());
 		}
@@ -315,6 +351,24 @@ namespace MarkKun3.Tests
 			info.Rows[0]["appName"] = "MarkKun3";
 			info.WriteXml(Path.Combine(package, "CustomSettingInfo.sssetting"), XmlWriteMode.WriteSchema);
 			Assert.True(importer.JudgeAppAndVersion(package));
+		}
+
+		// 018 auto-detecting answer areas on a page shown turned by 90 degrees: the sheet page builds
+		// findRectangle with the page image, its size and the display angle; the frame on the
+		// portrait image is found on the turned (landscape) image, a 100 x 60 frame as 60 x 100.
+		[Fact]
+		public void FreeFormatAreaDetection_OnAPageTurned90Degrees_FindsTheFrame()
+		{
+			string image = Path.Combine(dir, "page.png");
+			using (var page = new OpenCvSharp.Mat(300, 200, OpenCvSharp.MatType.CV_8UC3, OpenCvSharp.Scalar.White))
+			{
+				OpenCvSharp.Cv2.Rectangle(page, new OpenCvSharp.Rect(20, 30, 100, 60), OpenCvSharp.Scalar.Black, 3);
+				OpenCvSharp.Cv2.ImWrite(image, page);
+			}
+			Type finderType = typeof(ConfigControler).Assembly.GetType("BeldeBex.findRectangle");
+			object finder = Activator.CreateInstance(finderType, new object[] { image, 200.0, 300.0, 90.0 });
+			var rects = (OpenCvSharp.Rect[])finderType.GetProperty("mem_RectArray").GetValue(finder);
+			Assert.Contains(rects, r => Math.Abs(r.Width - 62) <= 3 && Math.Abs(r.Height - 102) <= 3);
 		}
 	}
 }

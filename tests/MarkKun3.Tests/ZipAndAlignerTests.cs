@@ -59,6 +59,17 @@ namespace MarkKun3.Tests
 			Assert.Throws<ArgumentException>(() => Zfm7.OpenZip(zip, Path.Combine(dir, "y"), "パス"));
 		}
 
+		// As the offline distributed scoring export saves (no password): the entries are plain, so any
+		// zip tool opens the file without asking for a password.
+		[Fact]
+		public void SaveZip_Folder_without_a_password_writes_unencrypted_entries()
+		{
+			var zip = Path.Combine(dir, "plain.zip");
+			Assert.True(Zfm.SaveZip_Folder(MakeFolder(), zip));
+			using (var read = Ionic.Zip.ZipFile.Read(zip))
+				Assert.All(read.Entries, e => Assert.False(e.UsesEncryption, e.FileName));
+		}
+
 		[Fact]
 		public void Seven_SaveZip_Folder_as_zip_then_OpenZip_gives_back_the_folder_contents()
 		{
