@@ -118,11 +118,13 @@ namespace MarkKun3
                     else
                     {
                         Core.Forms.ErrorMessageWindow.Show(this, Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName"), "エラーが発生しました。" + Environment.NewLine + "Googleアカウントの権限を確認してください。", markSheetDownloader.Exception_StudentTask.ToString());
+                        btnAccount.IsEnabled = true;
                     }
                 }
             }
             catch (OperationCanceledException ex)
             {
+                btnAccount.IsEnabled = true;
                 Console.WriteLine("Googleアカウントの選択が取り消されました");
 
             }
@@ -198,6 +200,7 @@ namespace MarkKun3
                     btnAllUnCheck.IsEnabled = true;
                     btnNext.IsEnabled = true;
                     btnReturn.IsEnabled = true;
+                    isSettingCbxCheckByApplication = false;
                 }
                 else
                 {
@@ -292,11 +295,13 @@ namespace MarkKun3
                         else
                         {
                             MessageBox.Show("Googleアカウントの選択が取り消されたか、タイムアウトしました。" + Environment.NewLine + "帳票アップロー設定画面より、アカウントの選択を行ってください。", Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                            btnAccount.IsEnabled = true;
                         }
                     }
                 }
                 catch (OperationCanceledException ex)
                 {
+                    btnAccount.IsEnabled = true;
                     Console.WriteLine("Googleアカウントの選択が取り消されました");
                 }
             }
@@ -310,7 +315,7 @@ namespace MarkKun3
                 saveDir = System.IO.Path.Combine(saveDir, "Log");
                 Core.OutputException.OutputExceptionFile(ex, saveDir, true);
 
-                SetAccount_Await();
+                btnAccount.IsEnabled = true;
 
                 Core.Forms.ErrorMessageWindow.Show(this, Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName"), "エラーが発生しました。" + Environment.NewLine + "Googleアカウントの権限を確認してください。", ex.ToString());
             }
@@ -326,7 +331,7 @@ namespace MarkKun3
         {
             // Cancelling the token ends the pending account sign-in, so DoAsync does not keep
             // waiting after the window has gone.
-            if ((tokenSource != null) && isChangingAccount) { tokenSource.Cancel(); }//アカウント変更中に閉じた時にトークンキャンセル
+            if ((tokenSource != null) && isChangingAccount) { try { tokenSource.Cancel(); } catch (ObjectDisposedException) { } }//アカウント変更中に閉じた時にトークンキャンセル
 
             // The selected ids are saved on every close, including the title bar close button, so
             // the caller can read them whatever the DialogResult is.
