@@ -689,26 +689,7 @@ namespace DigiRakuUI {
                         if (System.IO.File.Exists(stampPath))
                         {
                             //23' 5/27 新ライブラリに移行で読み込み部分が別になっているので集約された方を呼ぶ
-                            try
-                            {
-                                // A stamp load failure is logged and shown to the user, then
-                                // processing continues. The canvas, possibly empty, is still
-                                // rendered, so the image still appears.
-                                inkCanvas.TextStampLoad(stampPath, true, null);
-                            } catch(DigiRakuCore.AggregateStampLoadException ex)
-                            {
-                                string saveDirectory = Core.ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", "");
-                                // The log goes under the configured save folder, or under the
-                                // desktop when that folder is unset or missing.
-                                if (saveDirectory == null || !System.IO.Directory.Exists(saveDirectory))
-                                {
-                                    saveDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-                                }
-                                saveDirectory = System.IO.Path.Combine(saveDirectory, "Log");
-                                Core.OutputException.OutputExceptionFile(ex, saveDirectory, true);
-
-                                Core.Forms.ErrorMessageWindow.Show(parentWindow, Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), "コメントの読み込みに失敗しました", ex.ToString());
-                            }
+                            textStampLoad(inkCanvas, stampPath, parentWindow);
                         }
 
                         //ストロークファイルが格納されているフォルダのパスを取得する。
@@ -786,6 +767,31 @@ namespace DigiRakuUI {
                         }
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// A stamp load failure is logged and shown to the user, then processing continues. The
+        /// canvas, possibly empty, is still rendered, so the image still appears.
+        /// </summary>
+        private static void textStampLoad(DigiRakuCore.InkAndStampCanvas inkCanvas, string stampPath, Window parentWindow)
+        {
+            try
+            {
+                inkCanvas.TextStampLoad(stampPath, true, null);
+            } catch(DigiRakuCore.AggregateStampLoadException ex)
+            {
+                string saveDirectory = Core.ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", "");
+                // The log goes under the configured save folder, or under the
+                // desktop when that folder is unset or missing.
+                if (saveDirectory == null || !System.IO.Directory.Exists(saveDirectory))
+                {
+                    saveDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                }
+                saveDirectory = System.IO.Path.Combine(saveDirectory, "Log");
+                Core.OutputException.OutputExceptionFile(ex, saveDirectory, true);
+
+                Core.Forms.ErrorMessageWindow.Show(parentWindow, Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), "コメントの読み込みに失敗しました", ex.ToString());
             }
         }
 
@@ -972,21 +978,7 @@ namespace DigiRakuUI {
                     {
                         DigiRakuCore.InkAndStampCanvas inkCanvas = new DigiRakuCore.InkAndStampCanvas();
                         inkCanvas.StampRotateAngle = (double)rotateAngle;
-                        try
-                        {
-                            inkCanvas.TextStampLoad(stampPath, true, null);
-                        } catch(DigiRakuCore.AggregateStampLoadException ex)
-                        {
-                            string saveDirectory = Core.ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", "");
-                            if (saveDirectory == null || !System.IO.Directory.Exists(saveDirectory))
-                            {
-                                saveDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-                            }
-                            saveDirectory = System.IO.Path.Combine(saveDirectory, "Log");
-                            Core.OutputException.OutputExceptionFile(ex, saveDirectory, true);
-
-                            Core.Forms.ErrorMessageWindow.Show(parentWindow, Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), "コメントの読み込みに失敗しました", ex.ToString());
-                        }
+                        textStampLoad(inkCanvas, stampPath, parentWindow);
 
                         // Here the temporary path is built from the stamp path, and the output
                         // name swaps ".stamp" rather than ".isf".
