@@ -96,11 +96,11 @@ namespace QuestionSettingBL.QuestionScorer
                 {
                     //配点のほうが判定できたのであればreturn
                     decimal correctScore = QuestionPointGetter.GetQuestionScore(questionSettingDs);
-                    // A part equal to the full configured score stops checking, so later parts go
-                    // unchecked but are still summed in GetScore.
+                    // A part equal to the full configured score ends checking; it is correct only
+                    // when it is the sole part.
                     if (correctScore == num)
                     {
-                        errataList.Add(true.ToString());
+                        errataList.Add((markValueList.Count == 1).ToString());
                         // Returning early gives a list shorter than the number of parts; callers
                         // only look for any False.
                         return errataList;
