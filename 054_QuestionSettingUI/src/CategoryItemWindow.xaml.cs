@@ -400,11 +400,10 @@ namespace QuestionSettingUI {
 
                                     //②-分類が使用されている定型文設定データがあれば使用していた箇所を空白の至へ
                                     foreach (DataRow questionSettingDr in questionSettingEntity.DisplayQuestionSettingDt.Rows) {
-                                        // Phrase columns are keyed by category name; here the old
-                                        // name is used, while the rename loop below uses the new
-                                        // one.
-                                        if (questionSettingDr[originalCategoryName].ToString() == itemName ) {
-                                            questionSettingDr[originalCategoryName] = "";
+                                        // Phrase columns are keyed by category name; here the new
+                                        // name is used, as in the rename loop below.
+                                        if (questionSettingDr[newCategoryName].ToString() == itemName ) {
+                                            questionSettingDr[newCategoryName] = "";
                                         }
                                     }
 
