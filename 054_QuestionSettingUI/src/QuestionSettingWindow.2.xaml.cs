@@ -415,9 +415,8 @@ namespace QuestionSettingUI
 
         private void cmbScorer_PreviewMouseUp(object sender, RoutedEventArgs e)
         {
-            // Records the row under the mouse before the selection changes, because
-            // cmbScorer_SelectionChanged works on selectedIndex rather than on the combo box's own
-            // row.
+            // Records the row under the mouse before the selection changes;
+            // cmbScorer_SelectionChanged uses the combo box's own row when it can find it.
             selectedIndex = dataGrid.Items.IndexOf(dataGrid.CurrentItem);
         }
 
@@ -426,6 +425,16 @@ namespace QuestionSettingUI
             DataTable dt = this.dataGrid.DataContext as DataTable;
             ComboBox cmb = sender as ComboBox;
             int cmb_index = this.dataGrid.Items.IndexOf(cmb);
+            DataGridRow cmbRow = cmb != null ? DataGridRow.GetRowContainingElement(cmb) : null;
+            if (cmbRow != null)
+            {
+                selectedIndex = this.dataGrid.ItemContainerGenerator.IndexFromContainer(cmbRow);
+            }
+            if (selectedIndex < 0 || selectedIndex >= this.dataGrid.Items.Count)
+            {
+                this.isEdited = true;
+                return;
+            }
 
             // 選択された行の問題名を取得
             FrameworkElement qn = this.dataGrid.Columns[4].GetCellContent(this.dataGrid.Items[selectedIndex]);
