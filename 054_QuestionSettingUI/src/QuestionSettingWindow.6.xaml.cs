@@ -629,7 +629,7 @@ namespace QuestionSettingUI
                         {
                             // Turns off event handling while the grid is rebound, so
                             // SelectionChanged does not react to the bulk update. It is turned
-                            // back on only when the load succeeds.
+                            // back on after the load, whether or not it succeeds.
                             hasUserHandle = false;
                             if (windowModel.SetCorrectAnswerAndScoreFromMarkSheet(readSheetSettingWindow.GetReadCount, ref questionSettingEntity)) //ゴーストフォルダを読み込む
                             {
@@ -658,6 +658,7 @@ namespace QuestionSettingUI
                                     btnDisplayReadSheet.Visibility = Visibility.Hidden;
                                 }
                             }
+                            hasUserHandle = true;
                         }
                         else
                         {
