@@ -333,8 +333,7 @@ namespace QuestionSettingUI
 
 			if (questionSettingEntity.checkGroupSkip())
 			{
-				// Closing is cancelled here, but the unsaved-changes prompt and the timer shutdown
-				// below still run.
+				// Closing is cancelled here, but the unsaved-changes prompt below still runs.
 				e.Cancel = true;
 				string logString = "グループ設定の中にスキップ設問が存在します。\r\nグループ全体をスキップにするか、解除してください。";
 				MessageBox.Show(logString, "確認", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -376,12 +375,12 @@ namespace QuestionSettingUI
 						break;
 				}
 			}
-            // The auto-update timer is stopped whatever e.Cancel ends up as. The lock keeps this
+            // The auto-update timer is stopped only when the window really closes. The lock keeps this
             // in step with the timer's own access to the field.
             lock (updateTimerLock)
             {
                 // 自動更新用バックグラウンドスレッドを終了
-                if (updateTimer != null)
+                if (!e.Cancel && updateTimer != null)
                 {
                     updateTimer.Stop();
                     updateTimer.Dispose();
