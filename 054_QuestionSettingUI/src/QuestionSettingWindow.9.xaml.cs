@@ -86,7 +86,7 @@ namespace QuestionSettingUI
                 // otherwise -1 is passed to mean no question name type.
                 if (questionNameTypeOption.Length != 0 && questionNameTypeOption[0] == "1")
                 {
-                    questionNameType = co.cn.cmbQuestionNameType.SelectedIndex;
+                    questionNameType = (int)co.cn.cmbQuestionNameType.Dispatcher.Invoke(new Func<int>(() => co.cn.cmbQuestionNameType.SelectedIndex));
                 }
 
                 long sheetPageCount = co.cn.getSheetPageCount();
