@@ -277,8 +277,8 @@ namespace QuestionSettingUI
                         // grader entry or scoring types 17 and 18, while other editions only
                         // reject grader names missing from the registered list.
                         appEdition = Definition.License.License.GetLicense().AppEdition;
-                        // getGraderList throws for any application name other than the two
-                        // handled, so this step fails on other builds and the exception goes to
+                        // getGraderList throws for any application name other than the digital-scoring
+                        // editions' names, so this step fails on other builds and the exception goes to
                         // the outer catch.
                         dicGrader = getGraderList();
 
@@ -497,11 +497,11 @@ namespace QuestionSettingUI
                         {
                             maxDisplayIndex++;
                         }
-                        // If saving fails, the method returns without rolling back; only
-                        // exceptions start the restore in the catch block.
+                        // If saving fails, an exception is thrown so the catch block
+                        // restores the backup.
                         if (!saveQuestionSetting(true))
                         {
-                            return;
+                            throw new InvalidOperationException("正解配点情報の保存に失敗しました。");
                         }
                         isEdited = false;
 
@@ -724,6 +724,7 @@ namespace QuestionSettingUI
                 DataTable userDt = sd.GetDataFolderUserDt();
                 switch (ConfigControler.GetAppConfigValue("ApplicationDisplayName"))
                 {
+                    case "デジらく採点":
                     case "デジらく採点2":
                         getGraderList_DGRK(userDt, out dicGrader);
                         break;
