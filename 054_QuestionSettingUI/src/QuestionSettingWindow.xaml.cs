@@ -112,6 +112,8 @@ namespace QuestionSettingUI
             readSheetCount = GetReadSheetCount(connectionString, parentId, Definition.QuestionSetting.QuestionSettingEntity.DBType);
             this.withScorer = withScorer;
 
+            createQuestionSettingEntity();
+
             saved = false;
 
             this.isDigiRakuQuestionnaire = isDigiRakuQuestionnaire;
