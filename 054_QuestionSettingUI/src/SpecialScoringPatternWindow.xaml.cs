@@ -395,8 +395,11 @@ namespace QuestionSettingUI {
         /// </summary>
         private void SetPointDt() {
             for (var rowIndex = 0; rowIndex < rowDt.Rows.Count; rowIndex++) {
-                // Row i of pointDt takes the score of question row i. This expects pointDt to have
-                // at least as many rows as rowDt.
+                // Row i of pointDt takes the score of question row i. Question rows beyond the
+                // rows of pointDt are not shown.
+                if (rowIndex >= pointDt.Rows.Count) {
+                    break;
+                }
                 var score = (string)rowDt.Rows[rowIndex][QuestionSettingEntity.GetColumnName_displayTable_Score()];
                 pointDt.Rows[rowIndex][1] = score;
             }
@@ -592,7 +595,7 @@ namespace QuestionSettingUI {
                 var markLabels = ((string)rowDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_Choices()]).Split(Convert.ToChar(QuestionSettingEntity.GetDelimiter_Pipe()));
                 var correctAnswer = "";
                 var isCorrect = false;
-                for (var j = 0; j < correctMarkDt.Columns.Count; j++) {
+                for (var j = 0; j < correctMarkDt.Columns.Count && j < markLabels.Length; j++) {
                     if (correctMarkDt.Rows[i][j].ToString() == "●") {
                         if (isCorrect) {
                             correctAnswer += ",";
@@ -951,7 +954,7 @@ namespace QuestionSettingUI {
                 var markLabels = ((string)rowDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_Choices()]).
                     Split(Convert.ToChar(QuestionSettingEntity.GetDelimiter_Pipe()));
                 var isCorrect = false;
-                for (var j = 0; j < correctMarkDt.Columns.Count; j++) {
+                for (var j = 0; j < correctMarkDt.Columns.Count && j < markLabels.Length; j++) {
                     if (correctMarkDt.Rows[i][j].ToString() == "●") {
                         if (isCorrect) {
                             correctValueList += ",";
