@@ -93,6 +93,11 @@ namespace QuestionSettingUI
             // 採点者リスト
             string scorer = cmbScorerList.Text;
 
+            if (startIndex < 0)
+            {
+                return;
+            }
+
             // 開始の行から終了の行までの採点者を設定する
             for (int i = startIndex; i <= endIndex; i++)
             {
