@@ -103,9 +103,12 @@ namespace ReadSheetSorter
         private void srcDataList_CurrentCellChanged(object sender, EventArgs e)
         {
             this.srcDataList.Focus();
-            // CurrentCellChanged also fires when the grid is rebound or cleared; then CurrentItem
-            // is not in Items and the index is -1.
-            int index = this.srcDataList.Items.IndexOf(this.srcDataList.CurrentItem);
+            // The current item is looked up in the bound table, not in the (possibly sorted)
+            // view. CurrentCellChanged also fires when the grid is rebound or cleared; then the
+            // current row is not in that table and the index is -1.
+            var currentRow = this.srcDataList.CurrentItem as DataRowView;
+            var boundTable = this.srcDataList.DataContext as DataTable;
+            int index = currentRow == null || boundTable == null ? -1 : boundTable.Rows.IndexOf(currentRow.Row);
             if(index < 0) 
             {
                 return;
@@ -129,12 +132,12 @@ namespace ReadSheetSorter
             var rowIndex = new List<int>();
             foreach (DataGridCellInfo cell in this.srcDataList.SelectedCells)
             {
-                // ContainerFromItem returns null for rows that are virtualized off screen, so
-                // selected cells in those rows are skipped and are neither moved nor deleted.
-                var rowContainer = this.srcDataList.ItemContainerGenerator.ContainerFromItem(cell.Item) as DataGridRow;
-                if (rowContainer != null)
+                // Each selected cell's item is mapped to its row in the bound table, so rows
+                // scrolled off screen and rows of a sorted view are taken as well.
+                var rowView = cell.Item as DataRowView;
+                if (rowView != null)
                 {
-                    var indexRow = rowContainer.GetIndex();
+                    var indexRow = rowView.Row.Table.Rows.IndexOf(rowView.Row);
                     // Several selected cells can belong to one row; each row index is kept once so
                     // a record is handled only once.
                     if (!rowIndex.Contains(indexRow))
@@ -149,9 +152,9 @@ namespace ReadSheetSorter
                 MessageBox.Show("振り分けをする読み取りデータを選択してください。", this.Title, MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
-            // Moving records to the test they are already in is refused before anything is
-            // changed.
-            if(this.cmbSrcData.SelectedIndex == this.cmbDestData.SelectedIndex)
+            // Moving records to the test they are already in, or with no destination chosen, is
+            // refused before anything is changed.
+            if(this.cmbDestData.SelectedIndex < 0 || this.cmbSrcData.SelectedIndex == this.cmbDestData.SelectedIndex)
             {
                 MessageBox.Show("振り分けを行うテストと振り分け先のテストが同じです。", this.Title, MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
@@ -241,7 +244,9 @@ namespace ReadSheetSorter
         {
             // The viewer opens the scanned files of the current row, not of the image that was
             // clicked, so every image of one row opens the same set.
-            int index = this.srcDataList.Items.IndexOf(this.srcDataList.CurrentItem);
+            var currentRow = this.srcDataList.CurrentItem as DataRowView;
+            var boundTable = this.srcDataList.DataContext as DataTable;
+            int index = currentRow == null || boundTable == null ? -1 : boundTable.Rows.IndexOf(currentRow.Row);
             if(index < 0)
             {
                 return;
@@ -260,10 +265,10 @@ namespace ReadSheetSorter
             var rowIndex = new List<int>();
             foreach (DataGridCellInfo cell in this.srcDataList.SelectedCells)
             {
-                var rowContainer = this.srcDataList.ItemContainerGenerator.ContainerFromItem(cell.Item) as DataGridRow;
-                if (rowContainer != null)
+                var rowView = cell.Item as DataRowView;
+                if (rowView != null)
                 {
-                    var indexRow = rowContainer.GetIndex();
+                    var indexRow = rowView.Row.Table.Rows.IndexOf(rowView.Row);
                     if (!rowIndex.Contains(indexRow))
                     {
                         rowIndex.Add(indexRow);
