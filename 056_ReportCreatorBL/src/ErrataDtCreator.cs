@@ -93,17 +93,16 @@ namespace ReportCreatorBL
                         {
                             var uraResult_ColumnName = columnDt.Rows[j][0].ToString();
 
-                            // The skip check and the column creation both use the first column
-                            // name of the question, so a skipped question leaves all of its cells
-                            // unset.
+                            // The skip check uses the first column name of the question, so a
+                            // skipped question leaves all of its cells unset.
                             if (skipQuestionNameList.Contains(digit_ColumnName))
                             {
                                 continue;
                             }
 
-                            if (!errataDt.Columns.Cast<DataColumn>().Select(x => x.ColumnName).Contains(digit_ColumnName))
+                            if (!errataDt.Columns.Cast<DataColumn>().Select(x => x.ColumnName).Contains(uraResult_ColumnName))
                             {
-                                errataDt.Columns.Add(digit_ColumnName, typeof(string));
+                                errataDt.Columns.Add(uraResult_ColumnName, typeof(string));
                             }
 
                             errataRow[uraResult_ColumnName] = errata_List[j];
