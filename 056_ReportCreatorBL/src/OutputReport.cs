@@ -345,7 +345,10 @@ namespace ReportCreatorBL
                 XmlNodeList selectWorkSheetNameNode = xCon.getSelectNodes(selectNodeOfSelectWorkSheetName);
                 selectWorkSheetName = selectWorkSheetNameNode[0].InnerText;
                 selectWorkSheetName = editExcelWorkSheetName(selectWorkSheetName);
-                selectWorkSheetName = selectWorkSheetName.Substring(31);
+                if (selectWorkSheetName.Length > 31)
+                {
+                    selectWorkSheetName = selectWorkSheetName.Substring(0, 31);
+                }
                 List<string> existSheetList = xDlr.GetSheetNameList();
                 for (int i = 0; i < existSheetList.Count; i++)
                 {
@@ -523,6 +526,10 @@ namespace ReportCreatorBL
             List<string> value = new List<string>();
             string tStr = retValue;
             value.Add(tStr.Trim());
+            if (string.IsNullOrEmpty(retValue))
+            {
+                return retValue;
+            }
             string DirName = Path.GetDirectoryName(retValue);
             while (DirName.Length > 0)
             {
