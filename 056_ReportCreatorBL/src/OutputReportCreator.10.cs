@@ -245,7 +245,7 @@ namespace ReportCreatorBL {
 				// putPath is already rooted, so Path.Combine returns it and outputFileDir has no
 				// effect here.
 				string newFile = Path.Combine(outputFileDir, putPath + @"\" + fileNames[i] + "_個人成績表.pdf");
-				string[] resourceFiles = Directory.GetFiles(outputFileDir, "*" + fileNames[i] + "_個人成績表sa.pdf", SearchOption.TopDirectoryOnly);
+				string[] resourceFiles = Directory.GetFiles(outputFileDir, "*_" + fileNames[i] + "_個人成績表sa.pdf", SearchOption.TopDirectoryOnly);
 				try {
 					Merge(newFile, resourceFiles);
 					outPutFileName = newFile;
