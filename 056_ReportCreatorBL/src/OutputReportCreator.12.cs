@@ -167,6 +167,7 @@ namespace ReportCreatorBL
         private Boolean createErrataSPReport_Exam(string tmpFileName, string outputFileDir)
         {
             Boolean hasError = false;
+            Boolean anyFailed = false;
 
             var testDataunitList = this.dataUnitEntity.GetChildDataunitIdList_removeJikosaiten(this.DataUnitId, this.dataUnitEntity);
 
@@ -198,15 +199,15 @@ namespace ReportCreatorBL
                     System.IO.File.Delete(copyFileName);
                 }
 
-                // hasError is true on success, despite its name. So this loop stops after the
-                // first test that fails or has no attending examinees, and the caller receives
-                // true only if the last processed test succeeded.
+                // hasError is true on success, despite its name. A test that fails or has no
+                // attending examinees is recorded, and the remaining tests are still processed.
+                // The caller receives true only if every processed test succeeded.
                 if (!hasError)
-                    break;
+                    anyFailed = true;
 
             } // foreach
 
-            return hasError;
+            return hasError && !anyFailed;
         }
 
         private Boolean createErrataSPReport_Test(string tmpFileName, string outputFileDir, Int64 dataunitId)

@@ -175,6 +175,7 @@ namespace ReportCreatorBL
         public bool createErrataSPReport_Exam(string tmpFileName, string outputFileDir, long dataUnitID_exam, string choiceXmlPass)
         {
             bool b = false;
+            bool anyFailed = false;
             
             List<long> idList = dataUnitEntity.GetChildDataunitIdList_removeJikosaiten(dataUnitID_exam, dataUnitEntity);
             List<string> dirPathList = new List<string>();
@@ -205,13 +206,15 @@ namespace ReportCreatorBL
                 }
 
                 b = createErrataSPReport_Test(tempfile, testDir, dataunitId, ReportUploadDefs.uploadTypeEnum.none, choiceXmlPass);
+                // A test that fails or has no attending examinees is recorded, and the remaining
+                // tests are still processed; true only if every processed test succeeded.
                 if (!b)
                 {
-                    break;
+                    anyFailed = true;
                 }
             }
 
-            return b;
+            return b && !anyFailed;
         }
 
         /// <summary>
