@@ -71,7 +71,7 @@ namespace ReportCreatorBL
                 //開始及び縦位置
                 int maxNum = 12;
                 float pointY_hyou = 6;
-                List<decimal> otherData_ScoreList = new List<decimal>();
+                List<decimal?> otherData_ScoreList = new List<decimal?>();
                 {
                     for (int categoryCounter = 0; categoryCounter < maxNum; categoryCounter++)
                     {
@@ -106,8 +106,7 @@ namespace ReportCreatorBL
                             decimal categoryTestResult = this.reportItemCreator.GetExamineeScore_Tests(dt因子資格等, thisTestId);
                             itextCellList_BD[(cellNum + 4)].setTextToCell(categoryTestResult.ToString());
 
-                            // Scores are added only for rows that have a name, so index i here
-                            // means the i-th named subject, not categoryItem i+1.
+                            // Index i here means categoryItem i+1; rows without a name hold null.
                             otherData_ScoreList.Add(categoryTestResult);
                         }
                         else
@@ -116,6 +115,7 @@ namespace ReportCreatorBL
                             itextCellList_BD[(cellNum + 2)].setTextToCell("");
                             itextCellList_BD[(cellNum + 3)].setTextToCell("");
                             itextCellList_BD[(cellNum + 4)].setTextToCell("");
+                            otherData_ScoreList.Add(null);
                         }
                         cellNum = (cellNum + 5);
                     }
@@ -141,11 +141,11 @@ namespace ReportCreatorBL
                         int category_cellColor = cellColor_white;
                         string categoryItem = reportItemCreator.GetJikoSaitenScore(dt因子資格等);
 
-                        if (otherData_ScoreList.Count >= categoryCounter)
+                        if (otherData_ScoreList.Count >= categoryCounter && otherData_ScoreList[categoryCounter - 1].HasValue)
                         {
                             // The comparison is on text: the decimal score's ToString against the
                             // self-graded string. A cell turns red whenever the two texts differ.
-                            // Categories past the number of collected scores are never marked.
+                            // Categories without a collected score are never marked.
                             if (otherData_ScoreList[categoryCounter - 1].ToString() != categoryItem)
                             {
                                 category_cellColor = cellColor_red;
@@ -187,9 +187,9 @@ namespace ReportCreatorBL
                         for (int otherCounter = 0; otherCounter < getChoiceOutputRows.Count(); otherCounter++)
                         {
                             string categoryOutput = "";
-                            // Subjects beyond the number of scored subjects get blank cells, so
+                            // Subjects without a score get blank cells, so
                             // the grid stays filled to 12 rows.
-                            if (categoryCounter < otherData_ScoreList.Count)
+                            if (categoryCounter < otherData_ScoreList.Count && otherData_ScoreList[categoryCounter].HasValue)
                             {
                                 categoryOutput = reportItemCreator.getChoiceOutPut_Exam(dt因子資格等, getChoiceOutputRows[otherCounter], thisTestId);
 
