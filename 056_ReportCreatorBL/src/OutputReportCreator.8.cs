@@ -351,6 +351,7 @@ namespace ReportCreatorBL
 
             //大問単位正答グラフ作成
             List<(string, decimal, decimal)> categoryStates = new List<(string, decimal, decimal)>();
+            List<int> categoryNums = new List<int>();
             if (isOutputCategoryChart)
             {
                 //大問名を取得
@@ -367,6 +368,7 @@ namespace ReportCreatorBL
                         categoryStates.Add(
                             (categoryItemName, reportItemCreator.GetPointAllocation_Category(dt2),
                                 reportItemCreator.GetAverage_Category(dt2)));
+                        categoryNums.Add(i);
 
                         //レーダーグラフに変更
                         if (i == 1 && categoryItemName.Length > 0)
@@ -436,9 +438,9 @@ namespace ReportCreatorBL
                         //範囲毎の人数
                         work[0, i] = reportItemCreator.GetScoreRateFrequencyPercentage_Test(dt3);
 
-                        // Bounds move up before the histogram value below is fetched, so that
-                        // fetch reads the next band: i = 0 reads 10 < x <= 20, and the last pass
-                        // reads 100 < x <= 110.
+                        // Only the bound variables move up here; dt3 takes them at the top of the
+                        // next pass, so the histogram value fetched below still reads the current
+                        // band: i = 0 reads 0 <= x <= 10, and the last pass reads 90 < x <= 100.
                         intMax += 10;
                         intMin += 10;
 
@@ -469,7 +471,7 @@ namespace ReportCreatorBL
 
 
 
-            // Circled numbers label up to 12 sections, picked by the section's 1-based position.
+            // Circled numbers label up to 12 sections, picked by the section number (1_<i>).
             string[] xValues = { "①", "②", "③", "④", "⑤", "⑥", "⑦", "⑧", "⑨", "⑩", "⑪", "⑫" };
 
             List<decimal> yValues_average = new List<decimal>();
@@ -500,14 +502,13 @@ namespace ReportCreatorBL
                     {
                         // IndexOf finds the first matching tuple; two sections with the same name,
                         // full marks and average would both map to the first index.
-                        int index = categoryStates.IndexOf(item) + 1;
+                        int index = categoryNums[categoryStates.IndexOf(item)];
 
                         //名前があったら
                         if (item.Item1.Length > 0)
                         {
-                            // The key is rebuilt from the list position, which matches "1_<i>"
-                            // from the name loop only if no earlier section was skipped for an
-                            // empty name.
+                            // The key uses the section number recorded in the name loop, so it
+                            // matches "1_<i>" even when an earlier section was skipped.
                             dt2.Rows[0]["categoryItemName"] = "1_" + index;
                             decimal examScore = reportItemCreator.GetExamineeScore_Category(dt2);
 
