@@ -512,7 +512,7 @@ namespace ReportCreatorBL
                             string folderId = Uploader.GetDriveFolderID(studentName_forFilePath, folderName_examResultMerge);
 
                             string copiedPath = Path.Combine(outputFileDir_Upload, Path.GetFileName(outputFilePath_mergePDF));
-                            File.Copy(outputFilePath_mergePDF, copiedPath);
+                            File.Copy(outputFilePath_mergePDF, copiedPath, true);
 
                             UploadTaskList.AddRange(Uploader.GetUploadFileTaskList(copiedPath, folderId, courseId_testProfile, "", ""));
                         }
@@ -528,7 +528,7 @@ namespace ReportCreatorBL
                             }
 
                             string copiedPath = Path.Combine(outputFileDir_Upload, Path.GetFileName(outputFilePath_mergePDF));
-                            File.Copy(outputFilePath_mergePDF, copiedPath);
+                            File.Copy(outputFilePath_mergePDF, copiedPath, true);
 
                             // Every teacher submission row gets the same merged copy.
                             EnumerableRowCollection<DataRow> studentDrs = UploaderEntity.getSubmissionDataRow_teacher();

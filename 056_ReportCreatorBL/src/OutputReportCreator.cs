@@ -462,9 +462,8 @@ namespace ReportCreatorBL
                         string parentId = Uploader.GetDriveFolderID(DateTime.Parse(this.reportItemCreator.GetTestPropertyValue(this.DataUnitId, "startDate")).ToString("yyyy年M月d日") + " " + reportItemCreator.GetTestName(this.DataUnitId) ,testFolderPath);
                         //ファイルをコピー
                         string filePath = Path.Combine(uploadDir, Path.GetFileName(saitenFilePath));
-                        // File.Copy without overwrite throws if a file of the same name is already
-                        // in the upload folder.
-                        File.Copy(saitenFilePath, filePath);
+                        // File.Copy replaces a file of the same name already in the upload folder.
+                        File.Copy(saitenFilePath, filePath, true);
                         this.UploadTaskList.AddRange(Uploader.GetUploadFileTaskList(filePath, parentId, fileId));
 
                     }else if(upTypeEnum == ReportUploadDefs.uploadTypeEnum.microsoftTeams){
@@ -477,13 +476,13 @@ namespace ReportCreatorBL
                         }
                         string filePath = Path.Combine(uploadDir, Path.GetFileName(saitenFilePath));
                         // The same overwrite rule applies here as in the drive branch.
-                        File.Copy(saitenFilePath, filePath);
+                        File.Copy(saitenFilePath, filePath, true);
                         EnumerableRowCollection<DataRow> subList = this.UploaderEntity.getSubmissionDataRow_teacher();
                         // One upload is requested for every teacher submission row, each addressed
                         // by its driveId and itemId.
                         foreach (DataRow submission in subList)
                         {
-                            Uploader.GetUploadFileTaskList_Teams(filePath, submission.Field<string>("driveId"), submission.Field<string>("itemId"), Path.GetFileName(filePath));
+                            this.UploadTaskList.Add(Uploader.GetUploadFileTaskList_Teams(filePath, submission.Field<string>("driveId"), submission.Field<string>("itemId"), Path.GetFileName(filePath)));
                         }
 
 

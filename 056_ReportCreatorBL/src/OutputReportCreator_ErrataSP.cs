@@ -437,7 +437,7 @@ namespace ReportCreatorBL
                     var teID = Uploader.GetDriveFolderID(DateTime.Parse(reportItemCreator.GetTestPropertyValue(dataunitId, "startDate")).ToString("yyyy年M月d日") + " " + reportItemCreator.GetTestName(dataunitId), exID);
                     //添付書類のアップロード
                     string from = Path.Combine(tempfolder, Path.GetFileName(newTestFilePass));
-                    File.Copy(newTestFilePass, from);
+                    File.Copy(newTestFilePass, from, true);
                     UploadTaskList.AddRange(Uploader.GetUploadFileTaskList(from, teID, "0", "", ""));
                 }
                 else if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.microsoftTeams)
@@ -448,7 +448,7 @@ namespace ReportCreatorBL
                         Directory.CreateDirectory(tempfolder);
                     }
                     string from = Path.Combine(tempfolder, Path.GetFileName(newTestFilePass));
-                    File.Copy(newTestFilePass, from);
+                    File.Copy(newTestFilePass, from, true);
 
                     var submissionList = UploaderEntity.getSubmissionDataRow_teacher();
                     foreach (DataRow dr in submissionList)

@@ -226,9 +226,8 @@ namespace ReportCreatorBL
                         System.IO.Directory.CreateDirectory(up_dir_path);
                     }
                     string up_file_path = Path.Combine(up_dir_path, Path.GetFileName(outFilePath));
-                    // File.Copy here does not overwrite, so an existing file of the same name in
-                    // the upload folder throws, and the error is logged.
-                    System.IO.File.Copy(outFilePath, up_file_path);
+                    // File.Copy replaces a file of the same name already in the upload folder.
+                    System.IO.File.Copy(outFilePath, up_file_path, true);
 
                     EnumerableRowCollection<DataRow> submissions = UploaderEntity.getSubmissionDataRow_teacher();
                     // アップロードを個別タスク(教員)単位で実施 

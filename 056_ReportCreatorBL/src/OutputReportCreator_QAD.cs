@@ -289,9 +289,8 @@ namespace ReportCreatorBL
                         System.IO.Directory.CreateDirectory(rootCopyDir);
                     }
                     var copyDir = System.IO.Path.Combine(rootCopyDir, System.IO.Path.GetFileName(outPutFilePath));   
-                    // File.Copy here is called without overwrite, so an existing file of the same
-                    // name in "upload" throws. That exception is caught and logged.
-                    System.IO.File.Copy(outPutFilePath, copyDir);
+                    // File.Copy replaces a file of the same name already in "upload".
+                    System.IO.File.Copy(outPutFilePath, copyDir, true);
 
 
                     var submissionRow = this.UploaderEntity.getSubmissionDataRow_teacher();

@@ -292,9 +292,8 @@ namespace ReportCreatorBL
                         Directory.CreateDirectory(copyDir);
                     }
                     string copyFile = Path.Combine(copyDir, Path.GetFileName(outputFilePass_ForPackage));
-                    // File.Copy without overwrite throws if the file already exists in the upload
-                    // folder. That exception is caught below and the method returns false.
-                    File.Copy(outputFilePass_ForPackage, copyFile);
+                    // File.Copy replaces a file of the same name already in the upload folder.
+                    File.Copy(outputFilePass_ForPackage, copyFile, true);
                     
                     EnumerableRowCollection<DataRow> submissionDataRow = UploaderEntity.getSubmissionDataRow_teacher();
                     // The same copied file is queued once for each teacher submission row.

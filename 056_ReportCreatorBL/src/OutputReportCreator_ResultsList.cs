@@ -356,9 +356,8 @@ namespace ReportCreatorBL
                     }
 
                     string copyFile = Path.Combine(tempTeamsDir, System.IO.Path.GetFileName(outPutFileName));
-                    // File.Copy without overwrite: it throws if a file of that name is already in
-                    // the upload folder, and the catch then returns false.
-                    System.IO.File.Copy(outPutFileName, copyFile);
+                    // File.Copy replaces a file of that name already in the upload folder.
+                    System.IO.File.Copy(outPutFileName, copyFile, true);
                     EnumerableRowCollection<DataRow> knStdList = UploaderEntity.getSubmissionDataRow_teacher();
                     // One upload per teacher row, each using that row's driveId and itemId.
                     foreach (DataRow teacherRow in knStdList)
