@@ -293,9 +293,9 @@ namespace ReportCreatorBL
                         Directory.CreateDirectory(uploadDir);
 
                     var teamsuploadPath = Path.Combine(uploadDir, Path.GetFileName(outputFilePath));
-                    // The copy does not overwrite, so an existing file of the same name in
-                    // "upload" throws. Rerunning into the same output folder therefore fails here.
-                    File.Copy(outputFilePath, teamsuploadPath);
+                    // The copy overwrites an existing file of the same name in "upload", so
+                    // rerunning into the same output folder replaces it.
+                    File.Copy(outputFilePath, teamsuploadPath, true);
 
                     var upDataRow = UploaderEntity.getSubmissionDataRow_teacher();
                     foreach (var dr_sub in upDataRow)
