@@ -402,6 +402,7 @@ namespace ReportCreatorBL
                                         if (isExist_ImageFilePath.Keys.Contains(dataunitId))
                                         {
                                             imageFileDir = isExist_ImageFilePath[dataunitId];
+                                            isExistOldKamokuData = reportItemCreator.isExistOldKamkuData();
                                         }
                                         else
                                         {
@@ -424,9 +425,8 @@ namespace ReportCreatorBL
                                                 }
                                             }
 
-                                            // Taken only when the chart is first built; examinees
-                                            // that reuse the cached folder keep the default true
-                                            // here.
+                                            // Taken here when the chart is first built; examinees
+                                            // that reuse the cached folder read it again above.
                                             isExistOldKamokuData = reportItemCreator.isExistOldKamkuData();
 
                                             // Charts are drawn for the whole id list in one go,
