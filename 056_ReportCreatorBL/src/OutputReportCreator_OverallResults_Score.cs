@@ -1153,6 +1153,11 @@ namespace ReportCreatorBL
             {
                 this_Dt.Columns.Remove(removeCol);
             }
+            int colOrdinal = 0;
+            foreach (DataColumn shukeiCol in shukeiDt.Columns)
+            {
+                if (this_Dt.Columns.Contains(shukeiCol.ColumnName)) { this_Dt.Columns[shukeiCol.ColumnName].SetOrdinal(colOrdinal++); }
+            }
             //数値
             for (int j = 0; j < this_Dt.Rows.Count; j++)
             {
