@@ -628,7 +628,7 @@ namespace ReportCreatorBL
                         Directory.CreateDirectory(outputDir);
                     }
                     var upOutputPath = Path.Combine(outputDir, Path.GetFileName(outPutFilePath));
-                    File.Copy(outPutFilePath, upOutputPath);
+                    File.Copy(outPutFilePath, upOutputPath, true);
 
                     //アップロード先
                     var students = UploaderEntity.getSubmissionDataRow_teacher();
