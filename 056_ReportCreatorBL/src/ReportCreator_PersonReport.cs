@@ -284,8 +284,8 @@ namespace ReportCreatorBL
                     scoreRange[0] = "テスト1";
                     dtScoreRate.Rows.Add(scoreRange);
 
-                    // The bands are 0–10, 10–20, … 90–100 in percent, each using the inclusive
-                    // comparisons min >= and max <=.
+                    // The bands are 0–10, 10–20, … 90–100 in percent. The first band uses min >=
+                    // and max <=; later bands use min > and max <=.
                     int max = 10;
                     int min = 0;
                     string maxSign = "<=";
@@ -302,12 +302,12 @@ namespace ReportCreatorBL
                         sheet.Cells[row_cnt, 61].Value = reportItemCreator.GetScoreRateFrequencyPercentage_Test(dtScoreRate);
                         row_cnt += 1;
 
-                        // Both bounds move up by 10, so neighbouring bands share an edge value.
-                        // The sign strings are reassigned but never change.
+                        // Both bounds move up by 10. After the first band the lower bound is
+                        // exclusive, so an edge value belongs to the lower band only.
                         max = max + 10;
                         min = min + 10;
                         maxSign = "<=";
-                        minSign = ">=";
+                        minSign = ">";
                     }
                     // 得点分布のセットここまで
 
@@ -1158,7 +1158,7 @@ namespace ReportCreatorBL
                         max = max + 10;
                         min = min + 10;
                         maxSign = "<=";
-                        minSign = ">=";
+                        minSign = ">";
                     }
                     // 得点分布のセットここまで
 
