@@ -1014,7 +1014,10 @@ namespace ReportCreatorBL
             foreach (long examineeExamineeId in getOrigExamineeExamineeIdList)
             {
                 // 出席ＩＤを配列に一通り入れる。
-                dttemp_Temp_bunyaSougougene.Rows[0][ReportItemCreator.columnName_ExamineeId] = examineeExamineeId;
+                foreach (DataRow dr in dttemp_Temp_bunyaSougougene.Rows)
+                {
+                    dr[ReportItemCreator.columnName_ExamineeId] = examineeExamineeId;
+                }
                 foreach (DataRow dr in dttemp_Temp_bunyaSougougene.Rows)
                 {
                     long examineeId = long.Parse(dr[ReportItemCreator.columnName_ExamineeId].ToString());
