@@ -131,14 +131,15 @@ namespace ReportCreatorBL
             //自身が1科目目の成績があるか
             bool hasData = false;
 
+            DataTable dtTemp = dt.Copy();
             for (int i = 0; i < examineeIdList.Count; i++)
             {
                 if (examineeIdList[i] != examineeId)
                 {
-                    // This variant has no copy, so the caller's row 0 ends up holding the last
-                    // examinee ID in the list.
-                    dt.Rows[0][columnName_ExamineeId] = examineeIdList[i];
-                    var tempScore = GetExamineeScore_Kyouka_Sougou_jikosaiten(dt);
+                    // This variant writes into a copy, so the caller's row 0 keeps its own
+                    // examinee ID.
+                    dtTemp.Rows[0][columnName_ExamineeId] = examineeIdList[i];
+                    var tempScore = GetExamineeScore_Kyouka_Sougou_jikosaiten(dtTemp);
                     if (tempScore == "-") continue;
 
                     decimal tempScore_d = decimal.Parse(tempScore);
@@ -739,13 +740,13 @@ namespace ReportCreatorBL
                     .Select(c => new { c, jyukenID = c.row.Field<string>("受験型ID") })
                     .Where(c => c.c.unitID == parentDataunitId.ToString() && c.jyukenID == examID).Select(c => c.c.row);
 
-                // An exam type with no requirement rows gets an empty array. Execution then still
-                // falls through to the examinee loop below; with zero rows every examinee keeps
-                // add == true, so a second array is appended for this same exam type.
+                // An exam type with no requirement rows gets an empty array and skips the
+                // examinee loop below.
                 if (rows.ToArray().Length == 0)
                 {
                     long[] idattend = new long[0];
                     ExamineeIdList_Attending_Exam.Add(idattend);
+                    continue;
                 }
 
                 for (int j = 0; j < ExamineeArray1.Count; j++)
@@ -1067,6 +1068,7 @@ namespace ReportCreatorBL
             }
 
             ExamineeAve_Tests_Sougou = new List<string>();
+            dt = dt.Copy();
 
             for (int examI = 0; examI < getExamCount(); examI++)
             {
@@ -1081,12 +1083,13 @@ namespace ReportCreatorBL
                     continue;
                 }
 
+                int scoredCount = 0;
                 decimal score;
                 score = 0;
 
                 // The examinee ID column is dropped and re-added, so it loses any typed definition
-                // and accepts the long IDs assigned below. This changes the caller's table, not a
-                // copy.
+                // and accepts the long IDs assigned below. This changes a copy, not the caller's
+                // table.
                 if (dt.Columns.Contains(columnName_ExamineeId))
                 {
                     dt.Columns.Remove(columnName_ExamineeId);
@@ -1111,12 +1114,13 @@ namespace ReportCreatorBL
                     decimal myScore_d = decimal.Parse(myScore);
 
                     score = score + myScore_d;
+                    scoredCount++;
                 }
 
-                // The sum is divided by the full length of the attending list, including examinees
+                // The sum is divided by the number of attendees with a score, leaving out examinees
                 // whose score came back as "-". With 4 attendees scoring 60, 70 and 80 and one
-                // "-", the result is 210 / 4 = 52.5.
-                score = score / ExamineeArray1.Length;
+                // "-", the result is 210 / 3 = 70.
+                score = scoredCount == 0 ? 0 : score / scoredCount;
 
                 ExamineeAve_Tests_Sougou.Add(score.ToString());
             }
