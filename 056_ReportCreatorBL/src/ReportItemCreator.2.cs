@@ -51,18 +51,18 @@ namespace ReportCreatorBL
                             return GetAverage_Test(dt).ToString();
                         case "得点率自分":
                             decimal examinee = GetExamineeScore_Test(dt);
-                            // A zero score short-circuits to "0" before dividing. A nonzero score
-                            // with a zero point allocation still divides and throws
-                            // DivideByZeroException here; the overload taking categoryStr also
-                            // requires allocation > 0.
-                            if (examinee != 0)
-                                return (examinee / GetPointAllocation_Test(dt)).ToString();
+                            // A zero score or a zero point allocation returns "0" without
+                            // dividing, as the overload taking categoryStr does.
+                            decimal examineeAllocation = GetPointAllocation_Test(dt);
+                            if (examinee != 0 && examineeAllocation > 0)
+                                return (examinee / examineeAllocation).ToString();
                             else
                                 return "0";
                         case "得点率全体平均":
                             decimal hyouka = GetAverage_Test(dt);
-                            if (hyouka != 0)
-                                return (hyouka / GetPointAllocation_Test(dt)).ToString();
+                            decimal hyoukaAllocation = GetPointAllocation_Test(dt);
+                            if (hyouka != 0 && hyoukaAllocation > 0)
+                                return (hyouka / hyoukaAllocation).ToString();
                             else
                                 return "0";
                         case "偏差値":
@@ -177,33 +177,34 @@ namespace ReportCreatorBL
                     switch (item)
                     {
                         case "平均点":
-                            // testId defaults to -100 when omitted. That value is forwarded only
-                            // to the average; the rate, deviation, rank, maximum and minimum items
-                            // here call the overloads without it.
+                            // testId defaults to -100 when omitted. That value is forwarded to
+                            // every item here, as in the overload taking categoryStr.
                             return GetAverage_Tests(dt, testId).ToString();
                         case "得点率自分":
-                            decimal examinee = GetExamineeScore_Tests(dt);
-                            if (examinee != 0)
-                                return (examinee / GetPointAllocation_Tests(dt)).ToString();
+                            decimal examinee = GetExamineeScore_Tests(dt, testId);
+                            decimal examineeAllocation = GetPointAllocation_Tests(dt, testId);
+                            if (examinee != 0 && examineeAllocation > 0)
+                                return (examinee / examineeAllocation).ToString();
                             else
                                 return "0";
                         case "得点率全体平均":
-                            decimal hyouka = GetAverage_Tests(dt);
-                            if (hyouka != 0)
-                                return (hyouka / GetPointAllocation_Tests(dt)).ToString();
+                            decimal hyouka = GetAverage_Tests(dt, testId);
+                            decimal hyoukaAllocation = GetPointAllocation_Tests(dt, testId);
+                            if (hyouka != 0 && hyoukaAllocation > 0)
+                                return (hyouka / hyoukaAllocation).ToString();
                             else
                                 return "0";
                         case "偏差値":
-                            return GetExamineeDeviation_Tests(dt).ToString();
+                            return GetExamineeDeviation_Tests(dt, testId).ToString();
                         case "順位":
                             DataTable copiedtable = dt.Copy();
                             if (copiedtable.Columns.Contains(columnName_ExamineePropertyName))
                                 copiedtable.Columns.Remove(columnName_ExamineePropertyName);
-                            return GetExamineeRankCount_Tests(copiedtable).ToString();
+                            return GetExamineeRankCount_Tests(copiedtable, testId).ToString();
                         case "最高点":
-                            return GetMaximumScore_Tests(dt).ToString();
+                            return GetMaximumScore_Tests(dt, testId).ToString();
                         case "最低点":
-                            return GetMinimumScore_Tests(dt).ToString();
+                            return GetMinimumScore_Tests(dt, testId).ToString();
                         default:
                             return "";
                     }
