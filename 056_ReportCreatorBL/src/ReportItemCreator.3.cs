@@ -591,7 +591,7 @@ namespace ReportCreatorBL
             //平均
             decimal average = GetAverage_Test(dt);
 
-            // Works on a copy so that writing each examinee id into row 0 does not change the
+            // Works on a copy so that writing each examinee id into its rows does not change the
             // caller's table.
             DataTable workDt = dt.Copy();
             if (!workDt.Columns.Contains(columnName_ExamineeId))
@@ -607,7 +607,10 @@ namespace ReportCreatorBL
             // 1. For example, scores 60 and 80 with mean 70 give sqrt((100 + 100) / 2) = 10.
             foreach (long examineeId in examineeIdList)
             {
-                workDt.Rows[0][columnName_ExamineeId] = examineeId;
+                foreach (DataRow row in workDt.Rows)
+                {
+                    row[columnName_ExamineeId] = examineeId;
+                }
                 // Non-attendees are neither counted nor added to the sum, so the divisor matches
                 // the set the average is expected to come from.
                 if (GetExamineeAttendance_Test(workDt))
@@ -661,7 +664,10 @@ namespace ReportCreatorBL
             {
                 foreach (long examineeId in examineeTestIdList_attending)
                 {
-                    workDt.Rows[0][columnName_ExamineeId] = examineeId;
+                    foreach (DataRow row in workDt.Rows)
+                    {
+                        row[columnName_ExamineeId] = examineeId;
+                    }
                     if (GetExamineeAttendance_Test_id(workDt, testId))
                     {
                         decimal score = GetExamineeScore_Test_id(workDt, testId);
@@ -709,7 +715,10 @@ namespace ReportCreatorBL
             {
                 foreach (long examineeId in examineeTestIdList_attending)
                 {
-                    workDt.Rows[0][columnName_ExamineeId] = examineeId;
+                    foreach (DataRow row in workDt.Rows)
+                    {
+                        row[columnName_ExamineeId] = examineeId;
+                    }
                     if (GetExamineeAttendance_Test_id(workDt, testId))
                     {
                         decimal score = GetExamineeScore_Category_id(workDt, testId);
@@ -769,7 +778,10 @@ namespace ReportCreatorBL
 
             foreach (long examineeId in examineeIdList)
             {
-                workDt.Rows[0][columnName_ExamineeId] = examineeId;
+                foreach (DataRow row in workDt.Rows)
+                {
+                    row[columnName_ExamineeId] = examineeId;
+                }
                 if (!GetExamineeAttendance_Test(workDt))
                 {
                     continue;
@@ -842,7 +854,10 @@ namespace ReportCreatorBL
 
                 foreach (long examineeId in examineeIdList)
                 {
-                    workDt.Rows[0][columnName_ExamineeId] = examineeId;
+                    foreach (DataRow row in workDt.Rows)
+                    {
+                        row[columnName_ExamineeId] = examineeId;
+                    }
                     if (!GetExamineeAttendance_Test(workDt))
                     {
                         continue;
