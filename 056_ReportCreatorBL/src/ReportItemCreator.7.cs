@@ -100,6 +100,10 @@ namespace ReportCreatorBL
             // This is the population deviation: the squared distances from the pooled average are
             // divided by the count, not count − 1. Example: scores 4 and 8 with average 6 give
             // (4+4)/2 = 4, and the square root is 2.
+            if (coutTmp == 0)
+            {
+                return 0;
+            }
             return Math.Sqrt((double)((double)tmp / coutTmp));
         }
 
@@ -308,10 +312,6 @@ namespace ReportCreatorBL
                             if (bool.TryParse(errataDr[questionName].ToString(), out errataFlg) && errataFlg)
                             {
                                 totalErrataCount++;
-                            }
-                            else
-                            {
-                                return "";
                             }
                             break;
                         }
