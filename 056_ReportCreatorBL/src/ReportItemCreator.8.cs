@@ -40,7 +40,7 @@ namespace ReportCreatorBL
             DataTable dtCopy = dt.Copy();
 
             //偏差値=(回答者の素点-全員の教科平均点)➗全員の教科標準偏差点×10＋50
-            double doubleDenominator = GetStandardDiviation_Tests(dtCopy);
+            double doubleDenominator = GetStandardDiviation_Tests(dtCopy, testId);
             // A zero standard deviation means every score is equal, so 50 is returned instead of
             // dividing by zero.
             if (doubleDenominator == 0)
