@@ -157,8 +157,10 @@ namespace ReportCreatorBL
             }
             // Average per attended score multiplied by the number of selected subjects, giving an
             // average for the combined total. Example: scores 60 and 80 over two attendances, with
-            // two subjects listed, give 70 × 2 = 140. If no score was read, eCount is 0 and the
-            // division throws.
+            // two subjects listed, give 70 × 2 = 140. If no score was read, the average is 0.
+            if (eCount == 0) {
+                return "0";
+            }
             return ((score / eCount) * testKokugoKtyoka.Length).ToString();
 
         }
@@ -230,7 +232,7 @@ namespace ReportCreatorBL
                             addColName = dri["テストID"].ToString();
                         }
                         resultdt.Columns.Add(addColName);
-                        if (dri["選択数"].ToString() != "必須") {
+                        if (dri["選択数"].ToString() != "必須" && !dri["選択数"].ToString().Contains("文")) {
                             kyoukaOs = int.Parse(dri["選択数"].ToString());
                         } else {
                             kyoukaOs = 1;
