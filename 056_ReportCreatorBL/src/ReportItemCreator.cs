@@ -922,14 +922,15 @@ namespace ReportCreatorBL
                 //大問が使われているか
                 DataRow[] rows = dataUnitEntity.OptionDt.Select("DATAUNITID =" + testID.ToString() + " AND DATAUNITOPTIONNAME = 'isBigQuestionChoice'");
                 // When the isBigQuestionChoice option is "True", the perfectScore option of that
-                // test is returned at once: earlier sums and later rows are discarded. If that
+                // test is added in place of its PointAllocation. If that
                 // option row is missing, rows2[0] throws, and a non-numeric value makes
                 // decimal.Parse throw.
                 if (rows.Length != 0 && rows[0]["DATAUNITOPTIONTYPE"].ToString() == "True")
                 {
                     DataRow[] rows2 = dataUnitEntity.OptionDt.Select("DATAUNITID =" + testID.ToString() + " AND DATAUNITOPTIONNAME = 'perfectScore'");
                     decimal score = decimal.Parse(rows2[0]["DATAUNITOPTIONTYPE"].ToString());
-                    return score;
+                    returnValue += score;
+                    continue;
                 }
 
                 // Sums PointAllocation over every row of dt. Example: rows for tests with 50 and
