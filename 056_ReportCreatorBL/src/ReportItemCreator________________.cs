@@ -6,6 +6,9 @@ namespace ReportCreatorBL
 {
     public partial class ReportItemCreator
     {
+        // 全体集計した平均点・標準偏差のdt(属性別集計で作り直したaveDevDtは使い回さない)
+        private System.Data.DataTable deviationCacheDt;
+
         /// <summary>
         /// 他科目偏差値 総合(配点比)・自己採点用
         /// </summary>
@@ -57,7 +60,7 @@ namespace ReportCreatorBL
             }
 
             //初回または属性別集計の場合
-            if (this.aveDevDt == null || dt.Columns.Contains(columnName_ExamineePropertyName))
+            if (this.aveDevDt == null || dt.Columns.Contains(columnName_ExamineePropertyName) || this.aveDevDt != this.deviationCacheDt)
             {
                 // 平均点・標準偏差合格者の平均点を記録するdtの作成
                 aveDevDt = scoreDt.Clone();
@@ -120,6 +123,7 @@ namespace ReportCreatorBL
                     }
 
                 }
+                this.deviationCacheDt = dt.Columns.Contains(columnName_ExamineePropertyName) ? null : aveDevDt;
             }
 
             // 算出した平均と標準偏差を元に偏差値を演算
@@ -189,7 +193,7 @@ namespace ReportCreatorBL
             }
 
             //初回または属性別集計の場合
-            if (this.aveDevDt == null || dt.Columns.Contains(columnName_ExamineePropertyName))
+            if (this.aveDevDt == null || dt.Columns.Contains(columnName_ExamineePropertyName) || this.aveDevDt != this.deviationCacheDt)
             {
                 // 平均点・標準偏差合格者の平均点を記録するdtの作成
                 aveDevDt = scoreDt.Clone();
@@ -250,6 +254,7 @@ namespace ReportCreatorBL
                     }
 
                 }
+                this.deviationCacheDt = dt.Columns.Contains(columnName_ExamineePropertyName) ? null : aveDevDt;
             }
 
             // This returns an empty string when the subject had no scores.
@@ -390,7 +395,7 @@ namespace ReportCreatorBL
             // 他教科は選択による欠席者が発生するため、それをふまえた平均点を算出
 
             //属性別集計の場合
-            if (this.aveDevDt == null || dt.Columns.Contains(columnName_ExamineePropertyName))
+            if (this.aveDevDt == null || dt.Columns.Contains(columnName_ExamineePropertyName) || this.aveDevDt != this.deviationCacheDt)
             {
 
                 // 属性による除外者を取得する
@@ -421,7 +426,7 @@ namespace ReportCreatorBL
                             for (int j = 0; j < scoreDt.Rows.Count; j++)
                             {
                                 // 属性による除外対象者は計算対象から除外する
-                                if (dt.Columns.Contains(columnName_ExamineePropertyName) && excludeList.Contains(long.Parse(scoreDt.Rows[j]["columnName_namelist_NAMELISTID"].ToString()))) continue;
+                                if (dt.Columns.Contains(columnName_ExamineePropertyName) && excludeList.Contains(long.Parse(scoreDt.Rows[j][Definition.NamelistEntity.GetColumnName_displayDt_Id()].ToString()))) continue;
                                 if (subjectScoreDt.Rows[j][kamoArry[ii].ToString()].ToString() != "")
                                 {
                                     sum += decimal.Parse(subjectScoreDt.Rows[j][kamoArry[ii].ToString()].ToString());
@@ -440,7 +445,7 @@ namespace ReportCreatorBL
                             for (int j = 0; j < scoreDt.Rows.Count; j++)
                             {
                                 // 配点未入力、配点0、属性による除外対象者はスキップ
-                                if (dt.Columns.Contains(columnName_ExamineePropertyName) && excludeList.Contains(long.Parse(scoreDt.Rows[j]["columnName_namelist_NAMELISTID"].ToString()))) continue;
+                                if (dt.Columns.Contains(columnName_ExamineePropertyName) && excludeList.Contains(long.Parse(scoreDt.Rows[j][Definition.NamelistEntity.GetColumnName_displayDt_Id()].ToString()))) continue;
                                 if (scoreDt.Rows[j][i].ToString() != "")
                                 {
                                     hensa = hensa + (((decimal.Parse(scoreDt.Rows[j][i].ToString())) - kamokuHeikin) * ((decimal.Parse(scoreDt.Rows[j][i].ToString())) - kamokuHeikin));
@@ -459,6 +464,7 @@ namespace ReportCreatorBL
                     }
 
                 }
+                this.deviationCacheDt = dt.Columns.Contains(columnName_ExamineePropertyName) ? null : aveDevDt;
             }
 
             // This returns an empty string when the subject had no scores.
@@ -809,7 +815,7 @@ namespace ReportCreatorBL
             {
                 int choose = 1;
                 int i1_Sougou = 0;
-                if (drs[i]["選択数"].ToString() != "必須")
+                if (drs[i]["選択数"].ToString() != "必須" && !drs[i]["選択数"].ToString().Contains("文"))
                 {
                     choose = int.Parse(drs[i]["選択数"].ToString());
                 }
