@@ -49,6 +49,7 @@ namespace ReportCreatorBL
         private Dictionary<long, Definition.SheetInfoEntity> sheetInfoEntityDictionary;
         [Obsolete]
         private List<Definition.QuestionSetting.QuestionSettingEntity> questionSettingEntityList;
+        private long? questionSettingEntityListTestID;
         private DataSet rankDataSet;
 
         public Dictionary<long, List<DataSet>> dsListDic;
@@ -117,8 +118,11 @@ namespace ReportCreatorBL
         }
         public List<Definition.QuestionSetting.QuestionSettingEntity> GetQuestionSettingEntityList(long testID)
         {
-            if (questionSettingEntityList == null)
+            if (questionSettingEntityList == null || questionSettingEntityListTestID != testID)
+            {
                 questionSettingEntityList = new QuestionSettingEntityListCreator().CreateQuestionSettingEntityList(connectionString_Master, testID, GetSheetInfoEntity(testID), dataunitEntity, dbType_Master);
+                questionSettingEntityListTestID = testID;
+            }
 
             
             if (questionSettingEntityList.Count == 1)
