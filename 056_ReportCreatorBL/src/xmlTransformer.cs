@@ -219,9 +219,6 @@ namespace ReportCreatorBL
 
                 var InsertHeightCountNodes = ctrler.getSelectNodes("//InsertHeightCount");
                 this.setMemberCount(InsertHeightCountNodes);
-
-                var loopstepNodes = ctrler.getSelectNodes("//LoopStep");
-                this.setMemberCount(loopstepNodes);
                 
                 // The evaluated template is saved under a name built from the current time, in the
                 // same directory as the input. The input file itself is left as it was.
