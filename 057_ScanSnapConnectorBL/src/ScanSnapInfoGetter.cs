@@ -63,7 +63,7 @@ namespace ScanSnapConnectorBL
             {
                 if (scanSnapManager_registryKey != null)
                 {
-                    scanSnapManager_path = scanSnapManager_registryKey.GetValue("Path").ToString();
+                    scanSnapManager_path = Convert.ToString(scanSnapManager_registryKey.GetValue("Path"));
                     scanSnapManager_registryKey.Close();
                     scanSnapManager_registryKey.Flush();
                 }
