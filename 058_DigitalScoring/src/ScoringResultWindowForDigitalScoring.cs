@@ -370,7 +370,7 @@ namespace DigitalScoring
             this.cbxAttendant.Width = 60;
             this.cbxAttendant.Margin = new Thickness(-317, 25, 5, 0);
             // The absentee toggle is live only for the two listed application names. Otherwise it
-            // stays unchecked and no handlers are attached, so toggling it never switches tables.
+            // stays unchecked and hidden, with no handlers attached.
             if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "デジらく採点2" || ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "デジらく採点2 普通紙対応版")
             {
                 if (isDigiRakuQuestionnaire == true)
@@ -389,7 +389,7 @@ namespace DigitalScoring
             else
             {
                 this.cbxAttendant.IsChecked = false;
-                this.cbxAttendant.Visibility = Visibility.Visible;
+                this.cbxAttendant.Visibility = Visibility.Collapsed;
             }
             outputChoicePanel.Children.Add(this.cbxAttendant);
 
@@ -2429,7 +2429,7 @@ namespace DigitalScoring
                 }
                 this.cmbSort.IsEnabled = true;
 
-                this.isWhereOutput = true;
+                this.isWhereOutput = this.rbtnOutputScore.IsChecked != true;
 
             }
         }
