@@ -68,6 +68,14 @@ namespace MarkKun3.Tests
             Assert.Equal(3m, ScorerIF.GetScore(Marks("", "", "", "", "", ""), e));
         }
 
+        // 書き込み欄加算 read as the full points and another part: a wrong entry, not 5+3 on a 5-point question.
+        [Fact]
+        public void MarkScoreAdd_FullPointsWithAnotherPart_ScoresNothing()
+        {
+            // 3 is the blank-is-right question's; 問6 adds nothing.
+            Assert.Equal(3m, ScorerIF.GetScore(Marks("", "", "", "", "", "5|3"), Setting(Sheet)));
+        }
+
         [Fact]
         public void EachScoringTypeGetsItsOwnScorer()
         {
