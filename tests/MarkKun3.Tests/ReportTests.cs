@@ -36,7 +36,7 @@ namespace MarkKun3.Tests
         // unpacked to its temp folder with the window's password and made through
         // CreateReportIF.CreateReport into one output folder (only the report labelled
         // <paramref name="only"/> when given). Returns the listed reports' labels.
-        string[] MakeShippedReports(string output, long unit = ScoredTestFixture.TestID, string only = null)
+        string[] MakeShippedReports(string output, long unit = ScoredTestFixture.TestID, string only = null, bool made = true)
         {
             var units = new DataunitEntity(f.Scanned, BaseDAO.DBType.SQLite);
             string type = units.GetDataunitTypeName(unit);
@@ -72,7 +72,7 @@ namespace MarkKun3.Tests
                 if (only != null && labels.Last() != only) continue;
                 string temp = ReportCreatorIF.CreateReportIF.CreateZipTempDirectory(name.Replace("・", ""));
                 ZipFileManager.ZipFileManager.OpenZip(zip, temp, "Mrk3");
-                Assert.True(ReportCreatorIF.CreateReportIF.CreateReport(f.Scanned, unit, f.Sheet, units, BaseDAO.DBType.SQLite,
+                Assert.True(made == ReportCreatorIF.CreateReportIF.CreateReport(f.Scanned, unit, f.Sheet, units, BaseDAO.DBType.SQLite,
                     new Dictionary<long, string> { { ScoredTestFixture.TestID, f.Dir }, { ScoredTestFixture.Test2ID, f.Dir } }, unit, Path.Combine(temp, name + ".xml"), temp, f.SheetInfo, BaseDAO.DBType.SQLite,
                     Path.Combine(f.Dir, "CustomSetting", "sheet"), choiceXml, "app", null, null, null, new System.Drawing.Point(0, 0), null, false, output), labels.Last());
                 Directory.Delete(temp, true);
@@ -235,6 +235,28 @@ namespace MarkKun3.Tests
             Assert.Equal(new[] { "個人成績表", "成績一覧表", "成績概要", "得点度数分布表", "問題別正答率・識別指数表", "問題別選択肢別解答率表", "正誤表・SP表", "未受験者一覧", "採点結果PDF" },
                 MakeShippedReports(output, ScoredTestFixture.Test2ID, "成績一覧表"));
             Assert.Equal("0001 生徒1 0 0 1 50", Cells(Path.Combine(output, "小テスト2_成績一覧表.xlsx"), "全体", "A12:G14"));
+        }
+
+        // The exam's right/wrong (SP) report when its first test (小テスト) has nobody attending (its
+        // sheets read with numbers not in the name list): that test fails, and the next test
+        // (小テスト2, student 1) still gets its report in its own folder.
+        [Fact]
+        public void ExamSPReportGoesOnPastATestWithoutAttendees()
+        {
+            void Numbers(string prefix)
+            {
+                using (var conn = new System.Data.SQLite.SQLiteConnection(f.Scanned.Split(';')[0]))
+                {
+                    conn.Open();
+                    for (int s = 1; s <= 3; s++)
+                        using (var cmd = new System.Data.SQLite.SQLiteCommand($"UPDATE ScannedDataCell SET cellValue = '{prefix}{s}' WHERE imageFileOrderNumber = {s} AND groupID = 1", conn)) cmd.ExecuteNonQuery();
+                }
+            }
+            string output = Path.Combine(f.Dir, "examSP");
+            Numbers("009");
+            try { MakeShippedReports(output, ScoredTestFixture.ExamID, "正誤表・SP表", false); }
+            finally { Numbers("000"); }
+            Assert.True(File.Exists(Path.Combine(output, "小テスト2", "小テスト2_正誤表(SP表).xlsx")));
         }
 
         static readonly string Exists = ResultDatasetCreator.GetColumnName_ExistsExamineeData();
