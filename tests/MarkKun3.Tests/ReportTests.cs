@@ -259,6 +259,43 @@ namespace MarkKun3.Tests
             Assert.True(File.Exists(Path.Combine(output, "小テスト2", "小テスト2_正誤表(SP表).xlsx")));
         }
 
+        // A custom report's discrimination index of 問1 (a template cell's method, called as the
+        // report does through OutputReport): of the three students the upper quarter (rank ≤ 0.75)
+        // is empty and the lower (rank ≥ 2.25) is student 3, who got 問1 wrong, so 0 - 0 = 0; a
+        // wrong answer in the lower quarter leaves that student uncounted, as in the upper one.
+        [Fact]
+        public void CustomReport_DiscriminationIndexWithAWrongAnswerInTheLowerQuarter()
+        {
+            var units = new DataunitEntity(f.Scanned, BaseDAO.DBType.SQLite);
+            using (var report = new OutputReport(f.Scanned, ScoredTestFixture.TestID, f.Sheet, BaseDAO.DBType.SQLite, new Dictionary<long, string> { { ScoredTestFixture.TestID, f.Dir } },
+                ScoredTestFixture.TestID, f.SheetInfo, BaseDAO.DBType.SQLite, Path.Combine(f.Dir, "CustomSetting", "sheet"), ScoredTestFixture.TestID, units, null))
+            {
+                var argument = new DataTable();
+                argument.Columns.Add("テスト");
+                argument.Columns.Add("QuestionNumber");
+                argument.Rows.Add("テスト1", "1");
+                Assert.Equal("0", report.callUpTargetMethod("GetDiscriminationIndex_Test_SameFolder_SameTestName", new object[] { argument }));
+            }
+        }
+
+        // A custom exam report's standard deviation over both its tests (two argument rows,
+        // テスト1 and テスト2): the students' totals 10 + 0, 5 and 0 around the summed average 5
+        // give sqrt(50 / 3) ≈ 4.1, each examinee's id written into every row.
+        [Fact]
+        public void CustomReport_StandardDeviationOverTwoTests()
+        {
+            var units = new DataunitEntity(f.Scanned, BaseDAO.DBType.SQLite);
+            using (var report = new OutputReport(f.Scanned, ScoredTestFixture.ExamID, f.Sheet, BaseDAO.DBType.SQLite, new Dictionary<long, string> { { ScoredTestFixture.TestID, f.Dir }, { ScoredTestFixture.Test2ID, f.Dir } },
+                ScoredTestFixture.ExamID, f.SheetInfo, BaseDAO.DBType.SQLite, Path.Combine(f.Dir, "CustomSetting", "sheet"), ScoredTestFixture.ExamID, units, null))
+            {
+                var argument = new DataTable();
+                argument.Columns.Add("テスト");
+                argument.Rows.Add("テスト1");
+                argument.Rows.Add("テスト2");
+                Assert.Equal(4.1, Math.Round((double)report.callUpTargetMethod("GetStandardDiviation_Test", new object[] { argument }), 1));
+            }
+        }
+
         static readonly string Exists = ResultDatasetCreator.GetColumnName_ExistsExamineeData();
 
         // The report settings name attributes as 属性1, 属性2 … : the name-list columns after 氏名
