@@ -175,6 +175,7 @@ namespace ReportCreatorBL
         public bool createErrataSPReport_Exam(string tmpFileName, string outputFileDir, long dataUnitID_exam, string choiceXmlPass)
         {
             bool b = false;
+            bool anyFailed = false;
             
             List<long> idList = dataUnitEntity.GetChildDataunitIdList_removeJikosaiten(dataUnitID_exam, dataUnitEntity);
             List<string> dirPathList = new List<string>();
@@ -205,13 +206,15 @@ namespace ReportCreatorBL
                 }
 
                 b = createErrataSPReport_Test(tempfile, testDir, dataunitId, ReportUploadDefs.uploadTypeEnum.none, choiceXmlPass);
+                // A test that fails or has no attending examinees is recorded, and the remaining
+                // tests are still processed; true only if every processed test succeeded.
                 if (!b)
                 {
-                    break;
+                    anyFailed = true;
                 }
             }
 
-            return b;
+            return b && !anyFailed;
         }
 
         /// <summary>
@@ -434,7 +437,7 @@ namespace ReportCreatorBL
                     var teID = Uploader.GetDriveFolderID(DateTime.Parse(reportItemCreator.GetTestPropertyValue(dataunitId, "startDate")).ToString("yyyy年M月d日") + " " + reportItemCreator.GetTestName(dataunitId), exID);
                     //添付書類のアップロード
                     string from = Path.Combine(tempfolder, Path.GetFileName(newTestFilePass));
-                    File.Copy(newTestFilePass, from);
+                    File.Copy(newTestFilePass, from, true);
                     UploadTaskList.AddRange(Uploader.GetUploadFileTaskList(from, teID, "0", "", ""));
                 }
                 else if (upTypeEnum == ReportUploadDefs.uploadTypeEnum.microsoftTeams)
@@ -445,7 +448,7 @@ namespace ReportCreatorBL
                         Directory.CreateDirectory(tempfolder);
                     }
                     string from = Path.Combine(tempfolder, Path.GetFileName(newTestFilePass));
-                    File.Copy(newTestFilePass, from);
+                    File.Copy(newTestFilePass, from, true);
 
                     var submissionList = UploaderEntity.getSubmissionDataRow_teacher();
                     foreach (DataRow dr in submissionList)
