@@ -103,12 +103,8 @@ namespace ReadSheetSorter
         private void srcDataList_CurrentCellChanged(object sender, EventArgs e)
         {
             this.srcDataList.Focus();
-            // The current item is looked up in the bound table, not in the (possibly sorted)
-            // view. CurrentCellChanged also fires when the grid is rebound or cleared; then the
-            // current row is not in that table and the index is -1.
-            var currentRow = this.srcDataList.CurrentItem as DataRowView;
-            var boundTable = this.srcDataList.DataContext as DataTable;
-            int index = currentRow == null || boundTable == null ? -1 : boundTable.Rows.IndexOf(currentRow.Row);
+            // CurrentCellChanged also fires when the grid is rebound or cleared; then the index is -1.
+            int index = currentRowIndex();
             if(index < 0) 
             {
                 return;
@@ -240,13 +236,19 @@ namespace ReadSheetSorter
 
             this.stackPanelImage.Children.Clear();
         }
+        // The current item is looked up in the bound table, not in the (possibly sorted) view;
+        // -1 when there is no current row of that table (the grid was rebound or cleared).
+        private int currentRowIndex()
+        {
+            var currentRow = this.srcDataList.CurrentItem as DataRowView;
+            var boundTable = this.srcDataList.DataContext as DataTable;
+            return currentRow == null || boundTable == null ? -1 : boundTable.Rows.IndexOf(currentRow.Row);
+        }
         private void image_MouseDown(object sender, EventArgs e)
         {
             // The viewer opens the scanned files of the current row, not of the image that was
             // clicked, so every image of one row opens the same set.
-            var currentRow = this.srcDataList.CurrentItem as DataRowView;
-            var boundTable = this.srcDataList.DataContext as DataTable;
-            int index = currentRow == null || boundTable == null ? -1 : boundTable.Rows.IndexOf(currentRow.Row);
+            int index = currentRowIndex();
             if(index < 0)
             {
                 return;

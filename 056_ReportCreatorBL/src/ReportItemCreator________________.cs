@@ -6,8 +6,8 @@ namespace ReportCreatorBL
 {
     public partial class ReportItemCreator
     {
-        // 全体集計した平均点・標準偏差のdt(属性別集計で作り直したaveDevDtは使い回さない)
-        private System.Data.DataTable deviationCacheDt;
+        // aveDevDtが属性別集計で作られたか(そのaveDevDtは全体集計に使い回さない)
+        private bool aveDevDtFiltered;
 
         /// <summary>
         /// 他科目偏差値 総合(配点比)・自己採点用
@@ -60,7 +60,7 @@ namespace ReportCreatorBL
             }
 
             //初回または属性別集計の場合
-            if (this.aveDevDt == null || dt.Columns.Contains(columnName_ExamineePropertyName) || this.aveDevDt != this.deviationCacheDt)
+            if (this.aveDevDt == null || dt.Columns.Contains(columnName_ExamineePropertyName) || this.aveDevDtFiltered)
             {
                 // 平均点・標準偏差合格者の平均点を記録するdtの作成
                 aveDevDt = scoreDt.Clone();
@@ -123,7 +123,7 @@ namespace ReportCreatorBL
                     }
 
                 }
-                this.deviationCacheDt = dt.Columns.Contains(columnName_ExamineePropertyName) ? null : aveDevDt;
+                this.aveDevDtFiltered = dt.Columns.Contains(columnName_ExamineePropertyName);
             }
 
             // 算出した平均と標準偏差を元に偏差値を演算
@@ -193,7 +193,7 @@ namespace ReportCreatorBL
             }
 
             //初回または属性別集計の場合
-            if (this.aveDevDt == null || dt.Columns.Contains(columnName_ExamineePropertyName) || this.aveDevDt != this.deviationCacheDt)
+            if (this.aveDevDt == null || dt.Columns.Contains(columnName_ExamineePropertyName) || this.aveDevDtFiltered)
             {
                 // 平均点・標準偏差合格者の平均点を記録するdtの作成
                 aveDevDt = scoreDt.Clone();
@@ -254,7 +254,7 @@ namespace ReportCreatorBL
                     }
 
                 }
-                this.deviationCacheDt = dt.Columns.Contains(columnName_ExamineePropertyName) ? null : aveDevDt;
+                this.aveDevDtFiltered = dt.Columns.Contains(columnName_ExamineePropertyName);
             }
 
             // This returns an empty string when the subject had no scores.
@@ -395,7 +395,7 @@ namespace ReportCreatorBL
             // 他教科は選択による欠席者が発生するため、それをふまえた平均点を算出
 
             //属性別集計の場合
-            if (this.aveDevDt == null || dt.Columns.Contains(columnName_ExamineePropertyName) || this.aveDevDt != this.deviationCacheDt)
+            if (this.aveDevDt == null || dt.Columns.Contains(columnName_ExamineePropertyName) || this.aveDevDtFiltered)
             {
 
                 // 属性による除外者を取得する
@@ -464,7 +464,7 @@ namespace ReportCreatorBL
                     }
 
                 }
-                this.deviationCacheDt = dt.Columns.Contains(columnName_ExamineePropertyName) ? null : aveDevDt;
+                this.aveDevDtFiltered = dt.Columns.Contains(columnName_ExamineePropertyName);
             }
 
             // This returns an empty string when the subject had no scores.
