@@ -1,6 +1,6 @@
 // Stands in for the MSHTML interop types (namespace MSHTML) of the Internet Explorer engine that hosts
 // the WPF WebBrowser's documents; no registry here serves that interop assembly, and the host engine
-// itself exists only on Windows. Only the members 018_BeldeBex (WindowFreeFormatManual) calls: a
+// itself exists only on Windows. Only the members BeldeBex (WindowFreeFormatManual) calls: a
 // document's getElementById and an element's scrollIntoView. These are plain interfaces: the COM document
 // a Windows WebBrowser holds does not implement them, so the cast of web.Document to HTMLDocument fails
 // until the real interop assembly replaces this file.

@@ -7,8 +7,8 @@
 // client's authentication provider on its request message (as the real client does), then fails
 // the way a refused sign-in fails (ServiceException, 401 Unauthorized, code
 // "InvalidAuthenticationToken"), so the callers' own error paths run. Nothing is sent anywhere.
-// Only the members 062_GraphAPI calls (and the names, mail addresses, submission students and
-// resources folders that GoogleApiCore.ReportUploader and 051's Teams upload window read) are here.
+// Only the members GraphAPI calls (and the names, mail addresses, submission students and
+// resources folders that GoogleApiCore.ReportUploader and MarkKun3's Teams upload window read) are here.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,5 @@
 // Stands in for SevenZipSharp (namespace SevenZip), a wrapper of the native 7-Zip library, which no
-// registry here serves (nor the native 7z library). Only the members 040_ZipFileManager calls.
+// registry here serves (nor the native 7z library). Only the members ZipFileManager calls.
 // Reading hands the work on to SharpCompress (7z, zip, tar, gzip, rar ...); writing hands it on to
 // DotNetZip, for the zip format the callers ask for (ZipFileManagerSeven.ArchiveFormat.Zip). DotNetZip
 // writes Deflate, BZip2 or stored entries, so LZMA/LZMA2/PPMd/Deflate64 asked for a zip are written

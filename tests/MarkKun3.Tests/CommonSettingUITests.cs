@@ -13,7 +13,7 @@ using static Definition.Enums;
 
 namespace MarkKun3.Tests
 {
-	// 012's setting forms as the program makes them, driven through their own handlers.
+	// CommonSettingUI's setting forms as the program makes them, driven through their own handlers.
 	public class CommonSettingUITests : IDisposable
 	{
 		private static readonly string components = Path.Combine(Path.GetDirectoryName(typeof(CommonSettingUITests).Assembly.Location), "Components");

@@ -62,7 +62,7 @@ namespace MarkKun3.Tests
         ScannedDataEntity Scanned() => new ScannedDataEntity(Cs(scanned), Core.BaseDAO.DBType.SQLite);
         SheetInfoEntity Sheet() => SheetInfoEntity.CreateSheetInfoEntity(Cs(sheetInfo), dir, dir, Types, Core.BaseDAO.DBType.SQLite);
 
-        // 004's job: the blank read of sheet 1 is a no-mark error; typed in, it is saved to the scanned
+        // CommonConfirmerBL's job: the blank read of sheet 1 is a no-mark error; typed in, it is saved to the scanned
         // data and no longer counted, and the cell is marked corrected.
         [Fact]
         public void ReadErrorCorrectedThroughCorrectingManager_IsStoredAndNoLongerCounted()
@@ -97,7 +97,7 @@ namespace MarkKun3.Tests
             Assert.Contains(manager.GetMarkErrorJudgeType(manager.GetCellError(2, "問2").MarkErrorNumber), t => t.Item2 == ErrorJudgeType.markRangeError);
         }
 
-        // 005's job, as the confirming window calls it: the grid shows the corrected value, and the
+        // CommonConfirmerIF's job, as the confirming window calls it: the grid shows the corrected value, and the
         // cell colours follow the cell's state (unedited error, corrected error, corrected, confirmed).
         [Fact]
         public void ConfirmerShowsCorrectedValueThroughCommonConfirmerIF()

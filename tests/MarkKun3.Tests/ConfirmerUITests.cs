@@ -13,7 +13,7 @@ using SQLite = Core.BaseDAO.DBType;
 
 namespace MarkKun3.Tests
 {
-    // 006's confirming screens as the program opens them, over two sheets of data unit 100 read as
+    // CommonConfirmerUI's confirming screens as the program opens them, over two sheets of data unit 100 read as
     // the read button does (the shipped layout set up for the unit, then FormReading, which saves the
     // images through SheetSaveDirectoryPathCreatorForScoring): sheet 1 read 番号 0001, 問1 "1" and a
     // double mark in 問2, sheet 2 read 番号 0009, "2" and "4" and 問5 blank; the rest read 1, 科目 数学. The name list of

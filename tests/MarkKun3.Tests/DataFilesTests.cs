@@ -36,7 +36,7 @@ namespace MarkKun3.Tests
 		{
 			var root = SourceRoot();
 			var missing = new List<string>();
-			foreach (var file in Directory.GetFiles(Path.Combine(root, "013_CommonXDAO", "src"), "*.cs").Concat(Directory.GetFiles(Path.Combine(root, "017_DigiRakuDAO", "src"), "*.cs")))
+			foreach (var file in Directory.GetFiles(Path.Combine(root, "src", "CommonXDAO"), "*.cs").Concat(Directory.GetFiles(Path.Combine(root, "src", "DigiRakuDAO"), "*.cs")))
 			{
 				var src = File.ReadAllText(file);
 				var queryFile = Regex.Match(src, "\"(\\w+Query)\\.sssetting\"");

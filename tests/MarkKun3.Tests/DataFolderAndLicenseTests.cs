@@ -120,7 +120,7 @@ namespace MarkKun3.Tests
 		}
 
 		// Working state through DataFolderIF: an unregistered licence writes none; a known user's
-		// online merge (as 015's merge of distributed scoring sets it) is found, then ended.
+		// online merge (as DigiRakuBL's merge of distributed scoring sets it) is found, then ended.
 		[Fact]
 		public void WorkingStateIsWrittenOnlyBehindTheLicenceAndAMergeIsFoundUntilItEnds()
 		{

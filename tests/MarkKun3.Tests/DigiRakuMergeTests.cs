@@ -61,7 +61,7 @@ namespace MarkKun3.Tests
 			}
 		}
 
-		// 015's job as the digital-scoring main window calls it (019 ScoringMergeIF): the scorers
+		// DigiRakuBL's job as the digital-scoring main window calls it (DigiRakuIF's ScoringMergeIF): the scorers
 		// agree on Q1 (○) and disagree on Q2 (○ / ×). Q1 takes the agreed value; Q2 is the one
 		// conflict reported and shows both values.
 		[Fact]
@@ -100,9 +100,9 @@ namespace MarkKun3.Tests
 			Assert.Equal("×", Scalar("SELECT cellValue FROM ScannedDataCell WHERE groupID = 3"));
 		}
 
-		// 017's job: the individual cell value table, made again where a data file has lost it, keeps
+		// DigiRakuDAO's job: the individual cell value table, made again where a data file has lost it, keeps
 		// a value the DAO writes; a scoring tag (blue and red on 1.jpg's Q1 for A1111) is saved and
-		// read back by that scorer only, and a changed colour is saved over it (019 ScoringTagIF, as
+		// read back by that scorer only, and a changed colour is saved over it (DigiRakuIF's ScoringTagIF, as
 		// the hand-writing scoring window uses it).
 		[Fact]
 		public void ScoringTagAndIndividualCellValue_StoredAndReadBack()
@@ -128,8 +128,8 @@ namespace MarkKun3.Tests
 			Assert.Equal(Tag.yellow, new ScoringTagIF(cs, "Q1", "A1111", TestID).GetScoringTagColor("1.jpg"));
 		}
 
-		// 013's job as the scorer setting saves it: the rows ScorerEntity.UpdateData writes go in
-		// through ScorerDAO (both sub users on Q1 of sheet 1) and are read back through 019's ScorerIF
+		// CommonXDAO's job as the scorer setting saves it: the rows ScorerEntity.UpdateData writes go in
+		// through ScorerDAO (both sub users on Q1 of sheet 1) and are read back through DigiRakuIF's ScorerIF
 		// by name and licence code in their order, Q2 unassigned. UpdateData itself refuses read
 		// answers under this build's application name: only the digital-scoring editions' names give
 		// the administrator's serial, and nothing is written then.

@@ -10,7 +10,7 @@ using static Definition.Enums;
 
 namespace MarkKun3.Tests
 {
-	// 051's windows' own logic: the publisher-test data (NorderoSetting), the combined-result checks
+	// MarkKun3's windows' own logic: the publisher-test data (NorderoSetting), the combined-result checks
 	// (CombineTest) and the Classroom submissions a test took in (DownloadDataEntity_GGLCLSRM).
 	[Collection("RootSaveDirectoryPath")]
 	public class MainWindowsLogicTests : IDisposable

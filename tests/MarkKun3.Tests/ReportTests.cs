@@ -152,7 +152,7 @@ namespace MarkKun3.Tests
             }
         }
 
-        // 056 as the output window lists and makes the standard reports of a scored test of three
+        // ReportCreatorBL's as the output window lists and makes the standard reports of a scored test of three
         // students (10, 5 and 0 points of 10: 問1 right for the first two, 問2 right for the
         // first and left blank by the third), each from its shipped setting. The workbooks hold
         // the counts, averages, rates, ranks, bands and marks of those scores and list nobody

@@ -83,7 +83,7 @@ namespace MarkKun3.Tests
 		DataTable Display() => ScoringResultIF.DisplayDtCreatorIF.CreateDisplayDt(ScoredTestFixture.TestID, ScoredTestFixture.ExamID, f.Sheet, ShippedSheet.Type,
 			f.Scanned, BaseDAO.DBType.SQLite, f.Dir, f.Scanned, BaseDAO.DBType.SQLite, f.Scanned, BaseDAO.DBType.SQLite, "0|0|1", null);
 
-		// 033 as the scoring-result window asks for its table: the correct-answer and points rows
+		// ScoringResultIF's as the scoring-result window asks for its table: the correct-answer and points rows
 		// first, then one row a student with the name from the name list and the score; 問3
 		// (counted nowhere, 0 points) is left out.
 		[Fact]
@@ -97,7 +97,7 @@ namespace MarkKun3.Tests
 			Assert.Equal(new[] { "生徒1:10", "生徒2:5", "生徒3:0" }, students);
 		}
 
-		// 036 drops the questions counted nowhere with 0 points, and the 年/クラス/番号 columns whose
+		// ScoringResultBL's drops the questions counted nowhere with 0 points, and the 年/クラス/番号 columns whose
 		// digit count is 0 ("年|クラス|番号"), and only those.
 		[Fact]
 		public void NumberColumnsWithNoDigitsAreDropped()
@@ -109,7 +109,7 @@ namespace MarkKun3.Tests
 			Assert.Equal(new[] { "クラス", "問1", "問2" }, dt.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
 		}
 
-		// 036's C4th file (EPPlus): three header rows, the full-marks row, then each student with
+		// ScoringResultBL's C4th file (EPPlus): three header rows, the full-marks row, then each student with
 		// year and class written as text ("1年", "2組") and the scores of the chosen category items.
 		[Fact]
 		public void C4thFileHoldsHeaderFullMarksAndStudents()
@@ -131,7 +131,7 @@ namespace MarkKun3.Tests
 			}
 		}
 
-		// 033's file output picks the writer by extension; CSV carries the column names and rows,
+		// ScoringResultIF's file output picks the writer by extension; CSV carries the column names and rows,
 		// any other extension is refused before anything is written.
 		[Fact]
 		public void FileCreatorWritesCsvAndRefusesOtherExtensions()
@@ -146,7 +146,7 @@ namespace MarkKun3.Tests
 			Assert.False(File.Exists(Path.Combine(f.Dir, "result.txt")));
 		}
 
-		// 022: a test's customised reports come from its sheet type's folder under the report
+		// ReportCreatorIF: a test's customised reports come from its sheet type's folder under the report
 		// folder when there is one.
 		[Fact]
 		public void ReportFolderOfATestFollowsItsSheetType()

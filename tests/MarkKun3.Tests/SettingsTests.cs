@@ -77,7 +77,7 @@ namespace MarkKun3.Tests
 			}.Concat(new[] { "12, 12", "192, 12", "12, 282", "192, 282" }.Select((c, i) => $"INSERT INTO ImageAdjustPoint VALUES ({i + 1}, 1, {i + 1}, {c})")).ToArray());
 		}
 
-		// 041 through 037 as the free-format window saves: an area may not take the name of one of
+		// GalviNex's through DigiRakuFreeFormatIF's as the free-format window saves: an area may not take the name of one of
 		// the base sheet's mark categories (the list the window builds from each page: every
 		// category but the free fields); the new sheet file holds the base page and one
 		// free-description question, and is read back as a sheet through SheetInfoSchema.xsd.
@@ -112,7 +112,7 @@ namespace MarkKun3.Tests
 		// A free-format sheet from a custom-settings package (CustomSetting/sheet/A4-5Q-F.sssetting as
 		// SheetInfoEntity.WriteXml writes it: A4-5Q's rows, freeFormat TRUE) on a new user's test: the
 		// answer sheet read as the question-setting window's ReadSheet reads it, two written-answer
-		// areas 記述1 and 記述2 saved as 018 FreeFormat saves them, then taken in as the window's
+		// areas 記述1 and 記述2 saved as BeldeBex's FreeFormat saves them, then taken in as the window's
 		// SettingFreeformat does (the conversion, the save, the test's sheetType, the reload): the
 		// window's sheet holds the new sheet with the two areas, the test's questions hold them, scored
 		// by hand (no scoring type cancelled), and the test is on the new sheet.
@@ -150,7 +150,7 @@ namespace MarkKun3.Tests
 			SheetInfoEntity sheet = SheetInfoEntity.CreateSheetInfoEntity(sheetInfo, customSheets, new[] { type }, BaseDAO.DBType.SQLite);
 			var setting = new QuestionSettingEntity(scanned, test, sheet, type, QuestionSettingEntity.DBType);
 
-			// 018 FreeFormat: each area drawn adds its question row, then the save writes the new sheet.
+			// BeldeBex's FreeFormat: each area drawn adds its question row, then the save writes the new sheet.
 			var ff = new DigiRakuFreeFormatIF.IF(sheet.connectionString, customSheets, new[] { type }, BaseDAO.DBType.SQLite, scanned, test, false);
 			DataTable display = setting.DisplayQuestionSettingDt.Copy(), areas = ff.createQuestionSettingDt();
 			List<string> marks = ff.getFreeFormatCategoryDrArray(1).Where(r => Convert.ToInt64(r["markGroupType"]) != (long)MarkGroupType.FreeDescriptive).Select(r => r["displayName"].ToString()).ToList();
@@ -184,7 +184,7 @@ namespace MarkKun3.Tests
 			SQLiteConnection.ClearAllPools();
 		}
 
-		// 010 as the number-convert window saves: a pattern and the data unit's convert setting,
+		// CommonSettingBL's as the number-convert window saves: a pattern and the data unit's convert setting,
 		// read back, change what the convert applies to that column only, and to that data unit only.
 		[Fact]
 		public void StringConvertSetting_SavedAndReadBack_ChangesTheConvert()
@@ -235,7 +235,7 @@ namespace MarkKun3.Tests
 			Assert.Equal("1234", display.Rows[0]["番号"]);
 		}
 
-		// 010's error settings as the mark-error window sets them: mark checks stand on the group,
+		// CommonSettingBL's error settings as the mark-error window sets them: mark checks stand on the group,
 		// the key's duplication check on its correct group, even where the two share an ID.
 		[Fact]
 		public void ErrorSetting_DuplicationStandsOnTheKeyCorrectGroup()
@@ -267,7 +267,7 @@ namespace MarkKun3.Tests
 			Assert.False(errors.GetDuplicationErrorSetting());
 		}
 
-		// 011 as the read-setting window saves: the ScanSnap mode "settings only", the error
+		// CommonSettingIF's as the read-setting window saves: the ScanSnap mode "settings only", the error
 		// handling and the multi-image mode are stored and read back.
 		[Fact]
 		public void ReadSetting_SavedThroughCommonSettingIF_IsReadBack()
@@ -288,7 +288,7 @@ namespace MarkKun3.Tests
 			Assert.Equal(ReadImageMode.multiImage, again.GetReadTargetMode());
 		}
 
-		// 011's sheet list: custom sheet files (DataSet XML read through SheetInfoSchema.xsd) come
+		// CommonSettingIF's sheet list: custom sheet files (DataSet XML read through SheetInfoSchema.xsd) come
 		// first, then the shipped sheets made for this application (SHEET_APP holds its bit), the
 		// template's own among them.
 		[Fact]
@@ -353,7 +353,7 @@ namespace MarkKun3.Tests
 			Assert.True(importer.JudgeAppAndVersion(package));
 		}
 
-		// 018 auto-detecting answer areas on a page shown turned by 90 degrees: the sheet page builds
+		// BeldeBex's auto-detecting answer areas on a page shown turned by 90 degrees: the sheet page builds
 		// findRectangle with the page image, its size and the display angle; the frame on the
 		// portrait image is found on the turned (landscape) image, a 100 x 60 frame as 60 x 100.
 		[Fact]

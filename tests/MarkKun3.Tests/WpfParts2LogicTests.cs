@@ -12,7 +12,7 @@ using DBType = Core.BaseDAO.DBType;
 
 namespace MarkKun3.Tests
 {
-	// 055, the read-data sorter: exam 1 with subject tests 2 (国語, 科目 "1") and 3 (数学, 科目 "2"), sheet
+	// ReadSheetSorter, the read-data sorter: exam 1 with subject tests 2 (国語, 科目 "1") and 3 (数学, 科目 "2"), sheet
 	// type T1, one page per unit (page ID = unit ID) with a key column 番号 and a 科目 column. The exam
 	// holds sheet 1 (0101, subject 1, image a.jpg with its threshold rows and a mark unit's value with
 	// its option) and sheet 2 (0102, subject 9); test 2 holds sheet 1 (0103, subject 1). The

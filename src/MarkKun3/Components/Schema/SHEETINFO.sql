@@ -1,8 +1,8 @@
 -- Schema of Components/SHEETINFO.SSDATA, the sheet layouts the program ships. The program copies it
 -- over the user's copy on every start (MainModel.SetSheetInfoConnectionStringOnWindowLoaded) and
--- reads it through 013_CommonXDAO/src/Queries/SheetInfoQuery.sssetting. The build (target
+-- reads it through src/CommonXDAO/Queries/SheetInfoQuery.sssetting. The build (target
 -- MakeSsdataTemplates in MarkKun3.csproj) runs this script on an empty SQLite file.
--- The layout tables have the columns CreateCustomSheetInfoDataSet (021_Core) fills for custom sheets.
+-- The layout tables have the columns CreateCustomSheetInfoDataSet (Core) fills for custom sheets.
 -- Groups, CorrectGroup, ColumnError, ColumnErrorOption, IsUsed and ScannedDataPage hold each sheet's
 -- rows for the tables of the same name in SCANNEDDATABOOK.SSDATA (same columns; sheetID names the sheet).
 -- One sheet layout ships: its rows stand at the end of this file.

@@ -1,7 +1,7 @@
 -- Schema of Components/SCANNEDDATABOOK.SSDATA, the template copied into every data folder.
 -- The build (target MakeSsdataTemplates in MarkKun3.csproj) runs this script on an empty SQLite
 -- file. Tables start empty. Table and column names are the ones the queries in
--- 013_CommonXDAO/src/Queries/*.sssetting and the entities (014_Definition) use.
+-- src/CommonXDAO/Queries/*.sssetting and the entities (Definition) use.
 -- Rows of ScannedDataPage, ImageFile, CorrectGroup, ColumnError, IsUsed and OptionValue belong to
 -- a test through an OptionValue row (attribute = Enums.Attribute of the table, targetID = the
 -- row's ID, optionName = 'ParentDataUnitID', optionValue = the test's DATAUNITID).
@@ -158,7 +158,7 @@ CREATE TABLE ScannedDataCell (
 	cellState INTEGER,
 	PRIMARY KEY (imageFileOrderNumber, groupID)
 );
--- The value read from each mark unit: the columns UnitValueCollection (014 Definition.cs) loads and saves.
+-- The value read from each mark unit: the columns UnitValueCollection (Definition's Definition.cs) loads and saves.
 CREATE TABLE UnitValue (
 	unitValueID INTEGER PRIMARY KEY,
 	markCategoryID INTEGER,

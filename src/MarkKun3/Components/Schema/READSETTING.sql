@@ -1,6 +1,6 @@
 -- Schema of Components/READSETTING.SSDATA, the reading settings template copied into the data folder
 -- (MainModel.SetReadSettingConnectionString) and read through
--- 013_CommonXDAO/src/Queries/ReadSettingQuery.sssetting. The build (target MakeSsdataTemplates in
+-- src/CommonXDAO/Queries/ReadSettingQuery.sssetting. The build (target MakeSsdataTemplates in
 -- MarkKun3.csproj) runs this script on an empty SQLite file.
 -- ReadSettingEntity reads ReadSetting.Rows[0], so the table ships with its one row of defaults.
 
@@ -44,7 +44,7 @@ CREATE TABLE TargetFilesSortItem (
 	targetFilesSortItem INTEGER,
 	orderNumber INTEGER
 );
--- Image files are read in file-name order (ImageFilesSortItem.fileName = 0; 007 Sort_TargetFiles adds
+-- Image files are read in file-name order (ImageFilesSortItem.fileName = 0; CommonReaderBL's Sort_TargetFiles adds
 -- the write time after it).
 INSERT INTO TargetFilesSortItem (readSettingID, targetFilesSortItem, orderNumber) VALUES (1, 0, 1);
 CREATE TABLE OptionValue (
