@@ -122,18 +122,18 @@ namespace CommonConfirmerUI
             }
             else
             {
-                string vvv = "";
+                string verticalText = "";
                 foreach (char c in text)
                 {
-                    vvv += c + "\n";
+                    verticalText += c + "\n";
                 }
-                if (vvv.Length > 0)
+                if (verticalText.Length > 0)
                 {
                     // Drops the trailing newline so no blank last line is left, e.g. "AB" becomes
                     // "A\nB\n" and then "A\nB".
-                    vvv = vvv.Substring(0, vvv.Length - 1);
+                    verticalText = verticalText.Substring(0, verticalText.Length - 1);
                 }
-                return vvv;
+                return verticalText;
             }
         }
 

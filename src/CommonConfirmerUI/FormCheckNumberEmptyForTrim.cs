@@ -86,12 +86,12 @@ namespace CommonConfirmerUI
 
             // The column follows the side toggle. While the button reads "表面を表示", the back image
             // is showing, so boxes are looked up by jpgFileName1; otherwise by jpgFileName0.
-            var aiDispDt = "jpgFileName0";
-            if (this.btnChangeSide.Text.Contains("表面")) { aiDispDt = "jpgFileName1"; }
+            var jpgFileNameColumn = "jpgFileName0";
+            if (this.btnChangeSide.Text.Contains("表面")) { jpgFileNameColumn = "jpgFileName1"; }
 
             // Single quotes in the file name are doubled so the name stays a valid string literal
             // inside the DataTable.Select filter; a null name matches as an empty string.
-            DataRow[] rectRows = this._rectDt.Select("[" + aiDispDt + "] = '" + (targetSheetName ?? "").Replace("'", "''") + "'");
+            DataRow[] rectRows = this._rectDt.Select("[" + jpgFileNameColumn + "] = '" + (targetSheetName ?? "").Replace("'", "''") + "'");
             return rectRows;
 
         }

@@ -1704,15 +1704,15 @@ namespace CommonConfirmerUI
 
             // Every dataunit of type 1 is copied, then given this test's unitID, a selection flag
             // and a start date.
-            DataRow[] rowww = dataUnitEntity.KeyDt.Select("DATAUNITTYPE = '1'");
+            DataRow[] examKeyRows = dataUnitEntity.KeyDt.Select("DATAUNITTYPE = '1'");
             tempDt = dataUnitEntity.KeyDt.Clone();
 
-            for (int i = 0; i < rowww.Length; i++)
+            for (int i = 0; i < examKeyRows.Length; i++)
             {
                 examRow = tempDt.NewRow();
-                for (int j = 0; j < rowww[i].ItemArray.Length; j++)
+                for (int j = 0; j < examKeyRows[i].ItemArray.Length; j++)
                 {
-                    examRow[j] = rowww[i][j];
+                    examRow[j] = examKeyRows[i][j];
                 }
                 tempDt.Rows.Add(examRow);
             }
@@ -1743,14 +1743,14 @@ namespace CommonConfirmerUI
                 }
                 // The date is the first startDate option found for the dataunit. Dataunits without
                 // one keep a null date.
-                DataRow[] rrrow = dataUnitEntity.OptionDt.Select("DATAUNITOPTIONNAME = 'startDate'");
+                DataRow[] startDateOptionRows = dataUnitEntity.OptionDt.Select("DATAUNITOPTIONNAME = 'startDate'");
 
-                for (int j2 = 0; j2 < rrrow.Length; j2++)
+                for (int j2 = 0; j2 < startDateOptionRows.Length; j2++)
                 {
 
-                    if (rrrow[j2]["DATAUNITID"].ToString() == tempDt.Rows[i]["DATAUNITID"].ToString())
+                    if (startDateOptionRows[j2]["DATAUNITID"].ToString() == tempDt.Rows[i]["DATAUNITID"].ToString())
                     {
-                        tempDt.Rows[i]["dateCol"] = rrrow[j2]["DATAUNITOPTIONTYPE"].ToString();
+                        tempDt.Rows[i]["dateCol"] = startDateOptionRows[j2]["DATAUNITOPTIONTYPE"].ToString();
                         break;
                     }
                 }
