@@ -417,7 +417,7 @@ namespace CommonReaderUI
             // where the last one ended.
             FrameLessSheetSide = commonReaderIF.GetFrameLessSheetSide();
 
-            ucReadResultPanel1.setReadResult2(GroupNo, currentSuccessCount, SuccessCountBySheetType, errorRow, isErrorRow, IsSuccessCountBySheetType);
+            ucReadResultPanel1.setReadResult(GroupNo, currentSuccessCount, SuccessCountBySheetType, errorRow, isErrorRow, IsSuccessCountBySheetType);
             //読み取り結果の設定
             //読み取り結果画面を表示
 

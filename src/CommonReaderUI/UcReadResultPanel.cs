@@ -34,7 +34,7 @@ namespace CommonReaderUI
         /// <param name="errorRows">読み取りエラーの画像ファイルの行</param>
         /// <param name="isErrorRowNull">errorRowsがnullか</param>
         /// <param name="isSuccessCountBySheetTypeNull">successCountBySheetTypeがnullか</param>
-        public void setReadResult2(int groupNo, int successCount, Dictionary<string, int> successCountBySheetType, DataRow[] errorRows, bool isErrorRowNull, bool isSuccessCountBySheetTypeNull)
+        public void setReadResult(int groupNo, int successCount, Dictionary<string, int> successCountBySheetType, DataRow[] errorRows, bool isErrorRowNull, bool isSuccessCountBySheetTypeNull)
         {
             this.groupNo = groupNo;
             this.successCount = successCount;

@@ -189,7 +189,7 @@ namespace GoogleApiCore
         }
 
         /// <summary>The profile photo URL of the signed-in teacher.</summary>
-        public string GetTeacherPhotoUrl2()
+        public string GetTeacherPhotoUrl()
         {
             return classroomService.UserProfiles.Get("me").Execute().PhotoUrl ?? "";
         }

@@ -156,7 +156,7 @@ namespace MarkKun3
                 CourseDt = null;
 
                 isSettingCbxCheckByApplication = true;
-                string teacherPhotoUrl = markSheetDownloader.GetTeacherPhotoUrl2();
+                string teacherPhotoUrl = markSheetDownloader.GetTeacherPhotoUrl();
 
                 BitmapImage imgBtAccount = new BitmapImage();
                 imgBtAccount.BeginInit();

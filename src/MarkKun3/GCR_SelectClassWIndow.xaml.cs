@@ -157,7 +157,7 @@ namespace MarkKun3
                 cmbCourceWorks.ItemsSource = null;
 
                 //Googleから画像取得
-                string url = markSheetDownloader.GetTeacherPhotoUrl2();
+                string url = markSheetDownloader.GetTeacherPhotoUrl();
                 BitmapImage img = new BitmapImage();
                 img.BeginInit();
                 // The photo URL may lack a scheme, such as one starting with "//", so "https:" is

@@ -100,7 +100,7 @@ namespace MarkKun3
             try
             {
                 uploader = new ReportUploader(signIn.DriveService, signIn.ClassroomService);
-                string photoUrl = signIn.GetTeacherPhotoUrl2();
+                string photoUrl = signIn.GetTeacherPhotoUrl();
                 if (photoUrl.Length > 0)
                 {
                     imgTeacherPhoto.Source = new BitmapImage(new Uri(Regex.IsMatch(photoUrl, "^https?:") ? photoUrl : "https:" + photoUrl));
