@@ -371,12 +371,12 @@ namespace AttendanceOutputUI
 			switch (DispRateMode)
 			{
 				case displayRateModeEnum.rate:
-					displayChangeStr_Rate2();
+					displayChangeStr_RateToPercent();
 					DispRateMode = displayRateModeEnum.percent;
 					btnChangeDisplayRate.Content = "出席をパーセントで表示する";
 					break;
 				case displayRateModeEnum.percent:
-					displayChangeStr_Percent2();
+					displayChangeStr_PercentToRate();
 					DispRateMode = displayRateModeEnum.rate;
 					btnChangeDisplayRate.Content = "出席を分数で表示する";
 					break;
@@ -395,7 +395,7 @@ namespace AttendanceOutputUI
 		/// therefore always belongs to the column on display. The old name is freed before the
 		/// other column takes it, because two columns with the same name would throw.
 		/// </summary>
-		private void displayChangeStr_Rate2()
+		private void displayChangeStr_RateToPercent()
 		{
 
 			DataColumn dc = null;
@@ -418,7 +418,7 @@ namespace AttendanceOutputUI
 		/// Reverses the swap above: the percent column is moved aside to name + colName_Per and the
 		/// rate column takes the plain name.
 		/// </summary>
-		private void displayChangeStr_Percent2()
+		private void displayChangeStr_PercentToRate()
 		{
 			DataColumn dc = null;
 
@@ -436,7 +436,7 @@ namespace AttendanceOutputUI
 			changeColumnVisible();
 		}
 
-		private void MyEvent(object sender, EventArgs e)
+		private void updateTimer_Tick(object sender, EventArgs e)
 		{
 			updateTimer.Stop();
 			DrawingDataGrid(Core.ConfigControler.GetUserConfigValue<int>("AttendanceBaselineRateValue", 50));
@@ -445,7 +445,7 @@ namespace AttendanceOutputUI
 		private void updateTimerStart()
 		{
 			updateTimer = new System.Windows.Forms.Timer();
-			updateTimer.Tick += new EventHandler(this.MyEvent);
+			updateTimer.Tick += new EventHandler(this.updateTimer_Tick);
 			updateTimer.Interval = 1;
 			updateTimer.Start();
 		}
