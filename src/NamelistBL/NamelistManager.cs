@@ -45,7 +45,7 @@ namespace NamelistBL
                     // 基本項目ではない場合、2回目の入力判定を行う。
                     if (basePropertyList.Contains(propertyName) == false)// 基本項目ではない
                     {
-                        alert = new PropertyValueAlertGetter(row).GetAlert2(propertyValue);
+                        alert = new PropertyValueAlertGetter(row).GetSpecialCharacterAlert(propertyValue);
                     }
                 }
 

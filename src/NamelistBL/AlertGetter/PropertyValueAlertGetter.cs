@@ -112,7 +112,7 @@ namespace NamelistBL.AlertGetter
         /// </summary>
         /// <param name="propertyValue">チェックする値</param>
         /// <returns>エラーの有無を返す</returns>
-        public string GetAlert2(string propertyValue)
+        public string GetSpecialCharacterAlert(string propertyValue)
         {
             // Forbidden symbols are checked separately from GetAlert, so callers must call both
             // methods to get both warnings.
