@@ -243,7 +243,7 @@ namespace CommonConfirmerUI
                             // Row numbers longer than four characters drop to a 6-point font so
                             // they stay inside the band.
                             if (row.Field<object>("rowNo").ToString().Length > 4) { font = new Font("Arial", 6); }
-                            DrawString2(ref img0, RectF_row, GP, row.Field<object>("rowNo").ToString(), font, GraphicsUnit.Millimeter);
+                            DrawStringCentered(ref img0, RectF_row, GP, row.Field<object>("rowNo").ToString(), font, GraphicsUnit.Millimeter);
                             // Box rows come back in _rectDt order, so the title range uses the
                             // first and last rows as they come, not the true minimum and maximum.
                             if (idx == 0) { minRoeNo = Convert.ToInt32(row.Field<object>("rowNo")); }
@@ -296,7 +296,7 @@ namespace CommonConfirmerUI
         /// This is the same as DrawString, but the text is centred horizontally in rect. The pen
         /// argument is not used; text is always drawn in red.
         /// </summary>
-        public void DrawString2(ref System.Drawing.Image bmp, RectangleF rect, System.Drawing.Pen pen, string drawStr, Font font, GraphicsUnit unit = GraphicsUnit.Millimeter) {
+        public void DrawStringCentered(ref System.Drawing.Image bmp, RectangleF rect, System.Drawing.Pen pen, string drawStr, Font font, GraphicsUnit unit = GraphicsUnit.Millimeter) {
 
             StringFormat sf = new StringFormat();
             sf.Alignment = StringAlignment.Center;
