@@ -687,7 +687,7 @@ namespace CommonConfirmerBL
                     }
 
                     //新規ならチェックを行う
-                    IEnumerable<MarkErrorSetting> settings = CheckError2(displayScannedDataTable, rowIndex, markErrorSetting,
+                    IEnumerable<MarkErrorSetting> settings = CheckError(displayScannedDataTable, rowIndex, markErrorSetting,
                         duplicationErrorKeyValues, markErrorSettingEntity);
 
                     //エラーが見つかった場合
@@ -937,7 +937,7 @@ namespace CommonConfirmerBL
         /// <param name="duplicationErrorKeyValues"></param>
         /// <param name="markErrorSettingEntity"></param>
         /// <returns></returns>
-        protected virtual IEnumerable<MarkErrorSetting> CheckError2(DataTable sourceTable, int rowIndex,
+        protected virtual IEnumerable<MarkErrorSetting> CheckError(DataTable sourceTable, int rowIndex,
             MarkErrorSetting markErrorSetting, string[] duplicationErrorKeyValues, MarkErrorSettingEntity markErrorSettingEntity)
         {
             var judgeType = markErrorDifinitionEntity.GetErrorJudgeType(markErrorSetting.MarkErrorNumber);
@@ -1152,7 +1152,7 @@ namespace CommonConfirmerBL
                     MarkErrorSetting tempError = new MarkErrorSetting(markErrorSetting.TargetColumNames, requirementError.MarkErrorNumber, requirementError.optionValues);
 
                     //新たに作ったMarkErrorSettingでチェックし、エラーがあれば元の設定を結果に入れる
-                    if (CheckError2(sourceTable, rowIndex, tempError, duplicationErrorKeyValues, markErrorSettingEntity).Any())
+                    if (CheckError(sourceTable, rowIndex, tempError, duplicationErrorKeyValues, markErrorSettingEntity).Any())
                     {
                         result.Add(markErrorSetting);
                         return result;
@@ -1192,7 +1192,7 @@ namespace CommonConfirmerBL
                     MarkErrorSetting tempError2 = new MarkErrorSetting(markErrorSetting.TargetColumNames, requirementError2.MarkErrorNumber, requirementError2.optionValues);
 
                     //新たに作ったMarkErrorSettingでチェックし、エラーがあればそれを結果に入れる
-                    if (CheckError2(sourceTable, rowIndex, tempError2, duplicationErrorKeyValues, markErrorSettingEntity).Any())
+                    if (CheckError(sourceTable, rowIndex, tempError2, duplicationErrorKeyValues, markErrorSettingEntity).Any())
                     {
                         result.Add(tempError2);
                         return result;

@@ -219,7 +219,7 @@ namespace CommonConfirmerBL
         /// Adds the roster, unscored and unanswered checks to the plain ones. The correct-answer and
         /// points rows are no examinee's and get none of them.
         /// </summary>
-        protected override IEnumerable<MarkErrorSetting> CheckError2(DataTable sourceTable, int rowIndex,
+        protected override IEnumerable<MarkErrorSetting> CheckError(DataTable sourceTable, int rowIndex,
             MarkErrorSetting markErrorSetting, string[] duplicationErrorKeyValues, MarkErrorSettingEntity markErrorSettingEntity)
         {
             var judgeType = markErrorDifinitionEntity.GetErrorJudgeType(markErrorSetting.MarkErrorNumber);
@@ -243,7 +243,7 @@ namespace CommonConfirmerBL
                     return new MarkErrorSetting[0];
 
                 default:
-                    return base.CheckError2(sourceTable, rowIndex, markErrorSetting, duplicationErrorKeyValues, markErrorSettingEntity);
+                    return base.CheckError(sourceTable, rowIndex, markErrorSetting, duplicationErrorKeyValues, markErrorSettingEntity);
             }
         }
 
