@@ -470,7 +470,7 @@ namespace CommonConfirmerUI
 				for (int i = 0; i < sheetOrderNumbers.Length; i++)
 				{
 					var correctPanel = (CorrectGroupCorrectPanel)correctPanels[i];
-					CorrectCellValueFromPanel2(sheetOrderNumbers[i], columnDisplayNameList, correctPanel, scannedDataEntity);
+					CorrectCellValueFromGroupPanel(sheetOrderNumbers[i], columnDisplayNameList, correctPanel, scannedDataEntity);
 					foreach (var columnDisplayName2 in columnDisplayNameList)
 					{
 						shownCellList.Add(new Tuple<int, string>(sheetOrderNumbers[i], columnDisplayName2));
@@ -480,7 +480,7 @@ namespace CommonConfirmerUI
 			else 
 			{
 				var correctPanel = (CorrectGroupCorrectPanel)correctPanels.First();
-				CorrectCellValueFromPanel2(sheetOrderNumber, columnDisplayNameList, correctPanel, scannedDataEntity);
+				CorrectCellValueFromGroupPanel(sheetOrderNumber, columnDisplayNameList, correctPanel, scannedDataEntity);
 
 				// 表示するセルをリスト化しておく
 				shownCellList = new List<Tuple<int, string>>();
@@ -491,7 +491,7 @@ namespace CommonConfirmerUI
 			}		
 		}
 
-		protected void CorrectCellValueFromPanel2(int sheetOrderNumber, string[] columnDisplayNameList, CorrectGroupCorrectPanel correctGroupCorrectPanel, 
+		protected void CorrectCellValueFromGroupPanel(int sheetOrderNumber, string[] columnDisplayNameList, CorrectGroupCorrectPanel correctGroupCorrectPanel, 
 			ScannedDataEntity scannedDataEntity)
 		{
 			// 修正対象の列のコントロールを取得する

@@ -167,7 +167,7 @@ namespace CommonConfirmerUI
                 for (var i = 0; i < sheetOrderNumberList.Length; i++)
                 {
                     var correctGroupCorrectPanel = (CorrectGroupCorrectPanel)panelList[i];
-                    CorrectCellValueFromPanel2(sheetOrderNumberList[i], columnNameList, correctGroupCorrectPanel, scannedDataEntity);
+                    CorrectCellValueFromGroupPanel(sheetOrderNumberList[i], columnNameList, correctGroupCorrectPanel, scannedDataEntity);
                     if ((correctGroupCorrectPanel as CorrectGroupCorrectPanelForScoring).checkAddToNameList)
                     {
                         addNameListOrderNumbers.Add(sheetOrderNumberList[i]);
@@ -184,7 +184,7 @@ namespace CommonConfirmerUI
             else
             {
                 var correctGroupCorrectPanel = (CorrectGroupCorrectPanel)panelList.First();
-                CorrectCellValueFromPanel2(sheetOrderNumber, columnNameList, correctGroupCorrectPanel, scannedDataEntity);
+                CorrectCellValueFromGroupPanel(sheetOrderNumber, columnNameList, correctGroupCorrectPanel, scannedDataEntity);
                 this.AddNameListSheetOrderNumbers = new List<int>();
                 if ((correctGroupCorrectPanel as CorrectGroupCorrectPanelForScoring).checkAddToNameList)
                 {
