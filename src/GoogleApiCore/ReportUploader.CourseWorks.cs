@@ -47,7 +47,7 @@ namespace GoogleApiCore
         /// The drive folders of the reports under the application's folder in the teacher's Drive:
         /// 全体成績資料 (reports of the whole class) and 生徒別成績資料 (each student's reports).
         /// </summary>
-        public Dictionary<string, string> GetTestFolderDict2(string appDispName)
+        public Dictionary<string, string> GetReportFolderDict(string appDispName)
         {
             string appFolderId = GetDriveFolderID(appDispName, "root");
             return new Dictionary<string, string>
@@ -63,7 +63,7 @@ namespace GoogleApiCore
         /// </summary>
         public Dictionary<string, string> GetTestFolderDict(string appDispName, ReportUploadEntity entity)
         {
-            string studentsFolderId = GetTestFolderDict2(appDispName)[ReportUploadDefs.driveFileName_Student];
+            string studentsFolderId = GetReportFolderDict(appDispName)[ReportUploadDefs.driveFileName_Student];
             var dict = new Dictionary<string, string>();
             foreach (DataRow student in entity.StudentDt.Rows)
             {

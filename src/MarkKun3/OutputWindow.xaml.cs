@@ -2427,7 +2427,7 @@ namespace MarkKun3
 				List<string> failedReportList = new List<string>();
 
 				// GGLクラスルームの場合は、生徒側のGoogleDriveにすでに親フォルダがあれば、それを使用するようにする。
-				var TestFolderDict = uploadWin.uploader.GetTestFolderDict2(appDispName);
+				var TestFolderDict = uploadWin.uploader.GetReportFolderDict(appDispName);
 
 
 				System.Drawing.Point loadingRingLocation;
