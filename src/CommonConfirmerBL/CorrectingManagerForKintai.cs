@@ -51,7 +51,7 @@ namespace CommonConfirmerBL
             var result = new List<Tuple<int, int>>();
             foreach (var row in deletedRows)
             {
-                result.Add(new Tuple<int, int>((int)row.sheetOrderNum, (int)row.day));
+                result.Add(new Tuple<int, int>(row.sheetOrderNum, row.day));
             }
             var resultArray = result.ToArray();
             return resultArray;

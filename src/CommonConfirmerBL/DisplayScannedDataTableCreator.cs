@@ -798,7 +798,7 @@ namespace CommonConfirmerBL
             }
 
             SetKeyValue(ref displayScannedDataTable, scannedDataEntity, keyColumnDisplayNames);
-            if ((int)j == 2)
+            if (j == 2)
             {
                 // Rows 0 and 1 exist exactly when j sheets were read, so the labels follow the
                 // same j.

@@ -811,7 +811,7 @@ namespace CommonConfirmerBL
                 DataTable partHeight = scannedDataEntity.GetPartsInSheetExsistFreePart(sheet.Field<string>("type"));
                 DataRow[] parts = partHeight.Select("height = MAX(height)");
 
-                double height = (double)parts.First().Field<double>("height");
+                double height = parts.First().Field<double>("height");
                 partHeights.Add(sheet.Field<string>("type"), height);
             }
 

@@ -63,14 +63,14 @@ namespace CommonConfirmerUI
 
             // Only these two correct types build controls. For any other type the panel stays
             // empty, but the cell value is still set below.
-            switch ((Definition.Enums.CorrectType)(long)markCategory.Field<long>("correctType"))//正答タイプ
+            switch ((Definition.Enums.CorrectType)markCategory.Field<long>("correctType"))//正答タイプ
             {
                 case Definition.Enums.CorrectType.checkBox:
 
                     pictureBoxPanel = CreatePictureBoxPanel(imageFile, filePath, filePathsAndAngleForWhole, parts, angle, markCategory, scannedDataEntity, sheetInfoEntity);
 
                     string[] buttonTexts = new string[] { "出席", "遅刻", "早退", "公欠", "病欠", "欠席" };
-                    string correctTypeMatrix = (string)markCategory.Field<string>("correctTypeMatrix");//正答タイプマトリクス
+                    string correctTypeMatrix = markCategory.Field<string>("correctTypeMatrix");//正答タイプマトリクス
                     var checkPanel = CreateCheckBoxPanel(correctTypeMatrix, buttonTexts, pictureBoxPanel.Size, addAttendanceMarkValues);
                     checkPanel.Location = new System.Drawing.Point(pictureBoxPanel.Location.X, pictureBoxPanel.Location.Y + pictureBoxPanel.Height);
 
@@ -82,7 +82,7 @@ namespace CommonConfirmerUI
 
                     var partDispWidth = (int)parts.First().Field<long>("dispWidth");
                     var markGroupType = markCategory.Field<long>("markGroupType");
-                    var textBoxPanel = this.CreateTextBoxPanel(partDispWidth, markGroupType, (string)markCategory.Field<string>("correctTypeMatrix"), 0);
+                    var textBoxPanel = this.CreateTextBoxPanel(partDispWidth, markGroupType, markCategory.Field<string>("correctTypeMatrix"), 0);
                     // グリッドテキストボックスのハンドラを取得
                     this.txtBox = (TextBox)textBoxPanel.Controls[0];
 

@@ -225,10 +225,10 @@ namespace CommonConfirmerUI
                         int minRoeNo = 0;
                         for (int idx = 0; idx <= targetRows.Length - 1; idx++) {
                             DataRow row = targetRows[idx];
-                            float _X = (float)row.Field<float>("x");
-                            float _Y = (float)row.Field<float>("y");
-                            float _Width = (float)row.Field<float>("width");
-                            float _Height = (float)row.Field<float>("height");
+                            float _X = row.Field<float>("x");
+                            float _Y = row.Field<float>("y");
+                            float _Width = row.Field<float>("width");
+                            float _Height = row.Field<float>("height");
 
                             RectangleF RectF_1 = new RectangleF(_X, _Y, _Width, _Height);
                             // Coordinates are in millimetres because PageUnit is set to
