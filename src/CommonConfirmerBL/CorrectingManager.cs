@@ -1951,7 +1951,7 @@ namespace CommonConfirmerBL
                     {//チェック画面以外は信頼済み以外のみ出力
                         // Outside the check screen, only cells whose state is 0 are returned.
                         CorrectStateType cellState = (CorrectStateType)(long)scannedDataEntity.GetCellProparty("cellState", sheetOrderNumber, columnName);
-                        if ((int)cellState != 0)
+                        if (cellState != CorrectStateType.notChanged)
                         {
 
                             continue;

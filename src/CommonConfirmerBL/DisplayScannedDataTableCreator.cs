@@ -741,7 +741,7 @@ namespace CommonConfirmerBL
             int[] sheetOrderNumbers = scannedDataEntity.GetSheetOrderNumbersAns();
             int j;
             // Read sheet type 2 takes two sheets (answer and points), any other type takes one.
-            if ((int)readSheetType == 2)
+            if (readSheetType == readSheettype.ansAndScoreSheets)
             {
                 j = 2;
             }
