@@ -688,8 +688,7 @@ namespace AttendanceOutputUI
             Rect scrollRect = new Rect(0.0, 0.0, dataGrid.ActualWidth, dataGrid.ActualHeight);
             // A cell counts as visible when either its top-left or its bottom-right corner is
             // inside the grid, so partly shown cells are still painted.
-            bool isInView = (scrollRect.Contains(cellRect.TopLeft) || scrollRect.Contains(cellRect.BottomRight));
-            return isInView;
+            return (scrollRect.Contains(cellRect.TopLeft) || scrollRect.Contains(cellRect.BottomRight));
         }
 
         DispatcherTimer dispatcherTimer = new DispatcherTimer();

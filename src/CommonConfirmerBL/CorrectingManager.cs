@@ -1616,8 +1616,7 @@ namespace CommonConfirmerBL
 
             // The result is materialised so the stopwatch timings cover the built items and later
             // enumeration does no rework.
-            IEnumerable<PicturePanelItemBase> ret = src.ToArray();
-            return ret;
+            return src.ToArray();
         }
 
         /// <summary>
@@ -1920,8 +1919,7 @@ namespace CommonConfirmerBL
             DataRow scannedDataPage = scannedDataEntity.GetScannedDataPage((int)imageFile.Field<long>("scannedDataPageID"));
             string sheetType = scannedDataPage.Field<string>("sheetType");
 
-            string filePath = Path.Combine(Path.Combine(currentSaveDirectoryPath, sheetType), fileName);
-            return filePath;
+            return Path.Combine(Path.Combine(currentSaveDirectoryPath, sheetType), fileName);
         }
 
         public Tuple<int, string>[] GetMarkErrors(bool checkCheckedError,

@@ -53,8 +53,7 @@ namespace CommonConfirmerBL
             {
                 result.Add(new Tuple<int, int>(row.sheetOrderNum, row.day));
             }
-            var resultArray = result.ToArray();
-            return resultArray;
+            return result.ToArray();
         }
 
         /// <summary>

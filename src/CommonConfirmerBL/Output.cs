@@ -966,8 +966,7 @@ namespace CommonConfirmerBL
         public static double sheetPartMostHeight(Dictionary<string, double> sheetPartHeight, string sheetType)
         {
             // Throws KeyNotFoundException if the sheet type was not collected in partHeights.
-            double height = sheetPartHeight[sheetType];
-            return height;
+            return sheetPartHeight[sheetType];
         }
 
         /// <summary>

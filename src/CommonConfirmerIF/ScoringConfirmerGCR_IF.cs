@@ -252,8 +252,7 @@ namespace CommonConfirmerIF
         {
             // Item1 is a column index and Item2 the tab-separated question names; searching starts
             // at startColumnIndex.
-            Tuple<int, string> ret = ((CorrectingManagerForScoring_GCR)correctingManager).GetNotScoringCellFirst(targetCheckCell, startColumnIndex);
-            return ret;
+            return ((CorrectingManagerForScoring_GCR)correctingManager).GetNotScoringCellFirst(targetCheckCell, startColumnIndex);
         }
 
 

@@ -91,8 +91,7 @@ namespace CommonConfirmerUI
 
             // Single quotes in the file name are doubled so the name stays a valid string literal
             // inside the DataTable.Select filter; a null name matches as an empty string.
-            DataRow[] rectRows = this._rectDt.Select("[" + jpgFileNameColumn + "] = '" + (targetSheetName ?? "").Replace("'", "''") + "'");
-            return rectRows;
+            return this._rectDt.Select("[" + jpgFileNameColumn + "] = '" + (targetSheetName ?? "").Replace("'", "''") + "'");
 
         }
 

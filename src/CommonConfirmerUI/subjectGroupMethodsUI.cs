@@ -423,8 +423,7 @@ namespace CommonConfirmerUI
                 //満点を返却 
                 DataRow[] rowIsPointSelect2 = this.dataUnitEntity.OptionDt.Select("DATAUNITID =" + dataunitId.ToString() + " AND DATAUNITOPTIONNAME = 'perfectScore'");
 
-                double point = double.Parse(rowIsPointSelect2[0]["DATAUNITOPTIONTYPE"].ToString());
-                return point;
+                return double.Parse(rowIsPointSelect2[0]["DATAUNITOPTIONTYPE"].ToString());
                 
             }else
             {       

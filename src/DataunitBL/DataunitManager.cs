@@ -42,8 +42,7 @@ namespace DataunitBL
         {
             using (DataUnitDAO dao = dataunitEntity.CreateDao())
             {
-                long returnDataunitId = dao.GetMaxIDDataUnit() + 1;
-                return returnDataunitId;
+                return dao.GetMaxIDDataUnit() + 1;
             }
         }
 
@@ -56,8 +55,7 @@ namespace DataunitBL
         {
             using (DataUnitDAO dao = dataunitEntity.CreateDao())
             {
-                long returnDataunitId = dao.GetMaxIDDataunitOption() + 1;
-                return returnDataunitId;
+                return dao.GetMaxIDDataunitOption() + 1;
             }
         }
         #endregion
