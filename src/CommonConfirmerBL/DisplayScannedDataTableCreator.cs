@@ -741,7 +741,7 @@ namespace CommonConfirmerBL
             int[] sheetOrderNumbers = scannedDataEntity.GetSheetOrderNumbersAns();
             int j;
             // Read sheet type 2 takes two sheets (answer and points), any other type takes one.
-            if ((int)readSheetType == 2)
+            if (readSheetType == readSheettype.ansAndScoreSheets)
             {
                 j = 2;
             }
@@ -798,7 +798,7 @@ namespace CommonConfirmerBL
             }
 
             SetKeyValue(ref displayScannedDataTable, scannedDataEntity, keyColumnDisplayNames);
-            if ((int)j == 2)
+            if (j == 2)
             {
                 // Rows 0 and 1 exist exactly when j sheets were read, so the labels follow the
                 // same j.

@@ -86,13 +86,12 @@ namespace CommonConfirmerUI
 
             // The column follows the side toggle. While the button reads "表面を表示", the back image
             // is showing, so boxes are looked up by jpgFileName1; otherwise by jpgFileName0.
-            var aiDispDt = "jpgFileName0";
-            if (this.btnChangeSide.Text.Contains("表面")) { aiDispDt = "jpgFileName1"; }
+            var jpgFileNameColumn = "jpgFileName0";
+            if (this.btnChangeSide.Text.Contains("表面")) { jpgFileNameColumn = "jpgFileName1"; }
 
             // Single quotes in the file name are doubled so the name stays a valid string literal
             // inside the DataTable.Select filter; a null name matches as an empty string.
-            DataRow[] rectRows = this._rectDt.Select("[" + aiDispDt + "] = '" + (targetSheetName ?? "").Replace("'", "''") + "'");
-            return rectRows;
+            return this._rectDt.Select("[" + jpgFileNameColumn + "] = '" + (targetSheetName ?? "").Replace("'", "''") + "'");
 
         }
 
@@ -225,10 +224,10 @@ namespace CommonConfirmerUI
                         int minRoeNo = 0;
                         for (int idx = 0; idx <= targetRows.Length - 1; idx++) {
                             DataRow row = targetRows[idx];
-                            float _X = (float)row.Field<float>("x");
-                            float _Y = (float)row.Field<float>("y");
-                            float _Width = (float)row.Field<float>("width");
-                            float _Height = (float)row.Field<float>("height");
+                            float _X = row.Field<float>("x");
+                            float _Y = row.Field<float>("y");
+                            float _Width = row.Field<float>("width");
+                            float _Height = row.Field<float>("height");
 
                             RectangleF RectF_1 = new RectangleF(_X, _Y, _Width, _Height);
                             // Coordinates are in millimetres because PageUnit is set to
@@ -243,7 +242,7 @@ namespace CommonConfirmerUI
                             // Row numbers longer than four characters drop to a 6-point font so
                             // they stay inside the band.
                             if (row.Field<object>("rowNo").ToString().Length > 4) { font = new Font("Arial", 6); }
-                            DrawString2(ref img0, RectF_row, GP, row.Field<object>("rowNo").ToString(), font, GraphicsUnit.Millimeter);
+                            DrawStringCentered(ref img0, RectF_row, GP, row.Field<object>("rowNo").ToString(), font, GraphicsUnit.Millimeter);
                             // Box rows come back in _rectDt order, so the title range uses the
                             // first and last rows as they come, not the true minimum and maximum.
                             if (idx == 0) { minRoeNo = Convert.ToInt32(row.Field<object>("rowNo")); }
@@ -296,7 +295,7 @@ namespace CommonConfirmerUI
         /// This is the same as DrawString, but the text is centred horizontally in rect. The pen
         /// argument is not used; text is always drawn in red.
         /// </summary>
-        public void DrawString2(ref System.Drawing.Image bmp, RectangleF rect, System.Drawing.Pen pen, string drawStr, Font font, GraphicsUnit unit = GraphicsUnit.Millimeter) {
+        public void DrawStringCentered(ref System.Drawing.Image bmp, RectangleF rect, System.Drawing.Pen pen, string drawStr, Font font, GraphicsUnit unit = GraphicsUnit.Millimeter) {
 
             StringFormat sf = new StringFormat();
             sf.Alignment = StringAlignment.Center;
