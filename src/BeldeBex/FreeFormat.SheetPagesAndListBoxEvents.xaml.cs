@@ -740,7 +740,7 @@ namespace BeldeBex
                     else
                     {
                         categoryListBoxItem = listBox1.Items[auto_selectedIndex] as CategoryItemListBoxItem;
-                        categoryName = (string)categoryListBoxItem.ChildTextBox.Text;
+                        categoryName = categoryListBoxItem.ChildTextBox.Text;
                     }
 
                     // 選択している設問のpage番号かつindex番号のlistに対して、「文字認識の設定ボタン」を押したとき、nullかどうかチェック

@@ -326,7 +326,7 @@ namespace BeldeBex
                     // owner id, which is the whole group and not only the clicked row. Field<long>
                     // needs the column to hold Int64 values; otherwise it throws
                     // InvalidCastException.
-                    return  questionGroupOwnerDt.AsEnumerable().Where(r => r.Field<string>("QUESTIONNAME") == (string)tbx.Text && 
+                    return  questionGroupOwnerDt.AsEnumerable().Where(r => r.Field<string>("QUESTIONNAME") == tbx.Text && 
                         Convert.ToInt32(r["LISTNUMBER"]) == ownerListIndex).Join(questionGroupOwnerDt.AsEnumerable(), r => r.Field<long>("GROUPOWNERID"),
                      r2 => r2.Field<long>("GROUPOWNERID"), (r, r2) => { return r2; }).ToArray();
 
