@@ -295,9 +295,7 @@ namespace DigiRakuUI
                 byte[] a_monoData = Core.CharacterRecognition.GetMonoArray(monoBitmap, m_a_data, m_i_stride, x_pxl, y_pxl,
                     width_pxl, height_pxl, out int m_w_stride_return, out int m_w_max, threshold1, threshold2);
 
-                string result = string.Empty;
-                result = Core.CharacterRecognition.Recognition3(a_monoData, width_pxl, height_pxl, out int scale, characterRecognitionType, rotate, monoResolutionX, monoResolutionY, monoBitmap, true, flip);
-                return result;
+                return Core.CharacterRecognition.Recognition3(a_monoData, width_pxl, height_pxl, out int scale, characterRecognitionType, rotate, monoResolutionX, monoResolutionY, monoBitmap, true, flip);
             }
         }
 
