@@ -574,15 +574,15 @@ namespace DigiRakuUI
                     {
                         // If the mark already equals what right-click would set, nothing is done
                         // and no dialog is shown.
-                        if ((rightClickScoring == 1 && ucImagePanelContainer.SelectedImagePanel.getSymbolValueStr() == "○")
-                            || (rightClickScoring == 2 && ucImagePanelContainer.SelectedImagePanel.getSymbolValueStr() == "×"))
+                        if ((rightClickScoring == (int)AllCircleMode.AllCorrect && ucImagePanelContainer.SelectedImagePanel.getSymbolValueStr() == "○")
+                            || (rightClickScoring == (int)AllCircleMode.AllIncorrect && ucImagePanelContainer.SelectedImagePanel.getSymbolValueStr() == "×"))
                         {
                             //後の確認を行わず、右クリック採点を行わない
                         }
                         else
                         {
                             MessageBoxResult result = MessageBoxResult.None;
-                            if (rightClickScoring == 1)
+                            if (rightClickScoring == (int)AllCircleMode.AllCorrect)
                             {
                                 result = MessageBox.Show("クリックした解答欄を正解としてしまってよろしいでしょうか？", ConfigControler.GetAppConfigValue("ApplicationDisplayName"),
                                 MessageBoxButton.YesNo, MessageBoxImage.Warning);
@@ -639,7 +639,7 @@ namespace DigiRakuUI
         /// <param name="e"></param>
         private void rightClickScoring(int iRightClickScoring, object sender, RoutedEventArgs e)
         {
-            if (iRightClickScoring == 1)
+            if (iRightClickScoring == (int)AllCircleMode.AllCorrect)
             {
                 // Right-click goes through the same ○ and × handlers as the buttons, so input-only
                 // mode and the scoring-type rules apply the same way.
