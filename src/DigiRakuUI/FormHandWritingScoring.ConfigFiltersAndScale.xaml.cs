@@ -55,7 +55,7 @@ namespace DigiRakuUI
             keyCommentHistory = (Key)int.Parse(ConfigControler.GetUserConfigValue("DigitalScoringkeyCommentHistory", ((int)Key.H).ToString()));                           // 定型文履歴
 
             //右クリック時の対象設定
-            if (1 == int.Parse(Core.ConfigControler.GetUserConfigValue("RightClickScoring", "2")))
+            if ((int)AllCircleMode.AllCorrect == int.Parse(Core.ConfigControler.GetUserConfigValue("RightClickScoring", "2")))
             {
                 lblRightClickKind.Content = "解答欄右クリック：正解";
             }
