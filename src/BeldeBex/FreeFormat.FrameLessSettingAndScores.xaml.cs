@@ -265,17 +265,17 @@ namespace BeldeBex
                 {
                     if (!isDigiRakuQuestionnaire)
                     {
-                        MenuItem test = new MenuItem();
-                        test.Header = "分割";
-                        test.Visibility = Visibility.Visible;
-                        test.IsEnabled = true;
-                        test.Click += event_DivideRectangle;
+                        MenuItem divideMenuItem = new MenuItem();
+                        divideMenuItem.Header = "分割";
+                        divideMenuItem.Visibility = Visibility.Visible;
+                        divideMenuItem.IsEnabled = true;
+                        divideMenuItem.Click += event_DivideRectangle;
                         // The menu is replaced, not appended to, on each right click, so it never
                         // holds more than one 分割 item. It is built only while nothing has been
                         // read and not for questionnaires. Otherwise, any menu set earlier is left
                         // in place.
                         ucFrameLessCategory.listBoxFrameLess.ContextMenu = new ContextMenu();
-                        ucFrameLessCategory.listBoxFrameLess.ContextMenu.Items.Add(test);
+                        ucFrameLessCategory.listBoxFrameLess.ContextMenu.Items.Add(divideMenuItem);
                     }
                 }
             }
