@@ -666,7 +666,7 @@ namespace BeldeBex
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        public void test(object sender, RoutedEventArgs e)
+        public void frameLessResetButton_Click(object sender, RoutedEventArgs e)
         {
         }
 
