@@ -52,7 +52,7 @@ namespace DigiRakuUI
                 });
             };
             // ShowDialog is modal, so the steps below run only after the scoring data exists.
-            ProgressDialog_WPF.ShowDialog(worker_DoWork, (Window)this, point_TL, false, ProgressDialog_WPF.ValueStyle.Normal, 100, null, null, (long)maxCount);
+            ProgressDialog_WPF.ShowDialog(worker_DoWork, this, point_TL, false, ProgressDialog_WPF.ValueStyle.Normal, 100, null, null, (long)maxCount);
             ToggleButton_Checked();
             setGrdCorrectAnswerMaxSize();
             answerBorder.Visibility = Visibility.Visible;

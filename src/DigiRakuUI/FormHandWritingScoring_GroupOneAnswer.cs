@@ -207,7 +207,7 @@ namespace DigiRakuUI
 			}
 			finally
 			{
-				((Window)digitalScoringWindow).Close();
+				digitalScoringWindow.Close();
 			}
 		}
 
