@@ -1,1027 +1,787 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
-using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
+using System.Media;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
+using DigiRakuFreeFormatIF;
+using System.Data;
+using CommonXDAO;
 using Core;
 using Definition;
-using static Definition.Enums;
 using Definition.QuestionSetting;
-using Input = System.Windows;
-using Microsoft.VisualBasic;
+using DigiRakuCore;
+using System.Windows.Threading;
+using System.Windows.Controls.Primitives;
 
 namespace BeldeBex
 {
-    /// <summary>
-    /// FreeFormat.xaml の相互作用ロジック
-    /// </summary>
     public partial class FreeFormat : Window
     {
-        /// <summary>
-        /// 並び替え
-        /// </summary>
-        /// <param name="groupSource"></param>
-        /// <param name="sourceDtIndex"></param>
-        /// <param name="sourceItemName"></param>
-        /// <param name="tmpListBoxItemList"></param>
-        /// <param name="addDr"></param>
-        /// <param name="addCreateRectangle"></param>
-        /// <param name="addRecSettingItem"></param>
-        /// <param name="createRectList"></param>
-        /// <param name="addCategoryNameList"></param>
-        /// <param name="sourceIndex"></param>
-        /// <param name="destIndex"></param>
-        private void reSortListBoxItem(ListBoxItem groupSource, int sourceDtIndex, string sourceItemName, List<ListBoxItem> tmpListBoxItemList, 
-            List<DataRow> addDr, List<createRectangle> addCreateRectangle,
-            List<CharacterRecognitionSettingWindow.CharRecSettingItem> addRecSettingItem, List<createRectangle> createRectList , List<string> addCategoryNameList, int sourceIndex, int destIndex)
+        private WindowFreeFormatManual windowFreeFormatManual;
+
+        public static createRectangle SeletedImage;
+        SheetInfoEntity sheetInfoEntity;
+        IF digiRakuFreeFormatIf;
+        string connectionString;
+        string[] sheetTypes;
+        long parentId;
+        string connStringReadSetting;
+        string currentSaveDirecrotyPath;
+        BaseDAO.DBType SheetInfoSettingDBType;
+        public string ConnStringScannedData;
+
+        long sheetPage_Angle = 0;
+        private double sheetPage_Width;
+        private double sheetPage_Height;
+
+        long sheetPageCount = 0;
+        DataTable questionCategoryItemMaster;
+        private bool isCangeFlag = false;
+        public string NewSheetType
         {
-            // Moves a group's fields, rows, rectangles and settings to a new list position. This
-            // is the same list object as categoryNameListSD[selectionPageNumber], so tmpIndex has
-            // to be worked out here, before the inserts below shift its contents.
-            List<string> tmpCategoryNameList2 = categoryNameListSD[selectionPageNumber];
-            int tmpIndex = 0;
-
-            var destRows = questionGroupOwnerDt.AsEnumerable().Where(r => Convert.ToInt32(r["LISTNUMBER"]) == destIndex).ToArray();
-            if (sourceIndex > destIndex)
-            {                
-                if (destRows.Length != 0)
-                {
-                    // IndexOf gives -1 for a missing name; in this branch it is clamped to 0, so
-                    // the insert lands at the top.
-                    tmpIndex = tmpCategoryNameList2.IndexOf(sourceItemName);
-                    if (tmpIndex < 0)
-                    {
-                        tmpIndex = 0;
-                    }
-                }                
-                else
-                {
-                    tmpIndex = tmpCategoryNameList2.IndexOf(sourceItemName);
-                }
-                // When moving up, the rows that sat at destIndex are pushed down by the number of
-                // moved rows. For example, destIndex 2 with three moved rows gives LISTNUMBER 5.
-                destRows.ToList().ForEach(listNum => listNum["LISTNUMBER"] = destIndex + addDr.Count);
-            }
-            else
+            get
             {
-                if (destRows.Length != 0)
-                {
-                    // When moving down past a group, the insert goes after all of that group's
-                    // rows, hence the offset by its row count.
-                    tmpIndex = tmpCategoryNameList2.IndexOf(sourceItemName) + destRows.Length;
-                }                
-                else
-                {
-                    // When moving down past a single field, the insert goes one position after it.
-                    tmpIndex = tmpCategoryNameList2.IndexOf(sourceItemName) + 1;
-                }
-                // When moving down, the rows that sat at destIndex take over the source position.
-                destRows.ToList().ForEach(listNum => listNum["LISTNUMBER"] = sourceIndex);
+                return newSheetType;
             }
-
-            for (int j = 0; j < tmpListBoxItemList.Count; j++)
+        }
+        string newSheetType;
+        public bool IsCangeSheetTypeFlag
+        {
+            get
             {
-                if (tmpIndex < listBox1.Items.Count)
-                {
-                    listBox1.Items.Insert(tmpIndex + j, tmpListBoxItemList[j]);
-                }
-                else
-                {
-                    listBox1.Items.Add(tmpListBoxItemList[j]);
-                }
+                return isCangeFlag;
             }
-            listBox1.UpdateLayout();
-           
-            for (int i = 0; i < (groupSource.Content as StackPanel).Children.Count; i++)
+        }
+
+        public DataTable SaveDisplayQuestionSetting
+        {
+            get
             {
-                // The display table row is the page offset plus the list position plus the child
-                // position. With sourceDtIndex 10, tmpIndex 3 and the second child (i = 1), the
-                // row is 14.
-                int dr = sourceDtIndex +  tmpIndex + i;
-                int id = tmpIndex + i;
-                string questionName = ((((groupSource.Content as StackPanel).Children[i]) as ListBoxItem).Content as TextBox).Text;
-                var row = questionGroupOwnerDt.AsEnumerable().Where(r => r.Field<string>("QUESTIONNAME") == questionName)
-                    .FirstOrDefault();
-                if(row != null)
-                {
-                    // Every child of the moved group gets the group's list position. Only the
-                    // first row with a matching name is updated, so a second row with the same
-                    // name keeps its old number.
-                    row["LISTNUMBER"] = tmpIndex;
-                }
-                if (addCategoryNameList.Count > i)
-                {
-                    if (categoryNameListSD[selectionPageNumber].Count > id)
-                    {
-                        categoryNameListSD[selectionPageNumber].Insert(id, addCategoryNameList[i]);
-                    }
-                    else
-                    {
-                        categoryNameListSD[selectionPageNumber].Add(addCategoryNameList[i]);
-                    }
-                }
-            
-                // Insert when the position is inside the table and append when it is at or past
-                // the end, so the table stays parallel to the list box.
-                if (displayQuestionSettingDt.Rows.Count > dr)
-                {
-                    displayQuestionSettingDt.Rows.InsertAt(addDr[i], dr);
-                }
-                else
-                {
-                    displayQuestionSettingDt.Rows.Add(addDr[i]);
-                }
-
-                if (createRectList.Count > id)
-                {
-                    createRectList.Insert(id, addCreateRectangle[i]);
-                }
-                else
-                {
-                    createRectList.Add(addCreateRectangle[i]);
-                }
-
-                // Recognition settings are inserted only for moved fields that have one. Fields at
-                // or past addRecSettingItem.Count are skipped.
-                if (addRecSettingItem.Count > i)
-                {
-                    if (charRecSettingList.Count > id)
-                    {
-                        charRecSettingList.Insert(id, addRecSettingItem[i]);
-                    }
-                    else
-                    {
-                        charRecSettingList.Add(addRecSettingItem[i]);
-                    }
-                }
-                // The dictionary entry is set to the list passed in, so after the loop it points
-                // at createRectList.
-                createRectListSD[selectionPageNumber] = createRectList;
+                return saveDisplayQuestionSettingDt;
             }
+        }
+
+        public DataTable SaveQuestionGroupOwnerSetting
+        {
+            get
+            {
+                return saveQuestionGroupOwnerDt;
+            }
+        }
+
+        public DataTable QuestionCategory
+        {
+            get
+            {
+                return questionCategoryDt;
+            }
+        }
+
+        public DataTable QuestionCategoryItem
+        {
+            get
+            {
+                return questionCategoryItemMaster;
+            }
+        }
+
+        public bool saved = false;
+
+        private ucSheetPage mem_ucSheetPage;
+        private List<ucSheetPage> mem_ucSheetPageList;
+        private ucTextBox mem_ucTextBox;
+
+        public DataSet mem_DataUnitDs;
+        public DataunitEntity mem_DataUnitEntity;
+
+        private bool isLoaded = false;
+        public bool isVertical = true;
+        private int questionNumber = 1;
+        private int selectionPageNumber = 0;
+
+        private List<string> printMarkCategoryDisplayNameList = new List<string>();
+        /// <summary>
+        /// Five default category score names. Frameless setup may replace them with the first
+        /// category's item names.
+        /// </summary>
+        private List<string> categoryNameList { get; set; } = new List<string> { "分類項目得点1", "分類項目得点2", "分類項目得点3", "分類項目得点4", "分類項目得点5" };
+        private int selectItemIndex = -1;
+        private int toMoveItemIndex = -1;
+
+        private bool isFrameLess = false;
+        private bool isFrameLessFirstSheetRead = false;
+        QuestionSettingEntity questionSettingEntity;
+        public DataTable displayQuestionSettingDt;
+        public DataTable questionGroupOwnerDt;
+        public DataTable questionCategoryDt;
+        DataTable saveDisplayQuestionSettingDt;
+        DataTable saveQuestionGroupOwnerDt;
+        DataTable cmbCategoryItemDataContext;
+        public int cmbEdit_SelectIndex { get; set; }
+        /// <summary>
+        /// Keyed by 1-based page number, holding each page's rectangle list.
+        /// </summary>
+        SortedDictionary<int, List<createRectangle>> createRectListSD;
+        /// <summary>
+        /// Keyed by page number. The ascending key order is what the display-table row offsets
+        /// below depend on.
+        /// </summary>
+        SortedDictionary<int, List<string>> categoryNameListSD;
+        SortedDictionary<int, SortedDictionary<string, FrameLessRec>> frameLessCreateRectListSD;
+
+        int readCount;
+        int formReadingReadCount;
+        List<string> oldCategoryNameList;
+        /// <summary>
+        /// Returns the display-table row where the given page's question names begin. It starts
+        /// from the first page's row and adds the name count of every page that comes before it.
+        /// SortedDictionary walks its keys in ascending order, so a lower page number always counts
+        /// first. Example: first row 3, counts {1:4, 2:2, 3:5}, page 3 gives 3+4+2 = 9. A page
+        /// number that is not a key adds every page, giving 14.
+        /// </summary>
+        private int GetDisplayTableOffsetSD(int pageNumber)
+        {
+            var offset = displayTableRowIndex_FirstPage;
+            foreach (var page in this.categoryNameListSD.Keys)
+            {
+                if (page == pageNumber)
+                {
+                    break;
+                }
+                offset += this.categoryNameListSD[page].Count;
+            }
+            return offset;
         }
 
         /// <summary>
-        /// 矩形順序並び替え
+        /// Same walk as the offset above, but the requested page's own count is added before the
+        /// loop stops, so the result is one past its last row. Example: first row 3, counts {1:4,
+        /// 2:2, 3:5}, page 2 gives 3+4+2 = 9 and page 3 gives 14.
         /// </summary>
-        private void moveRectangleList()
+        private int GetDisplayTableOfLastSD(int pageNumber)
         {
-            // -1 means none; nothing moves without both a selected item and a target.
-            if (selectItemIndex == -1)
+            var ret = displayTableRowIndex_FirstPage;
+            foreach (var page in this.categoryNameListSD.Keys)
             {
-                return;
-            }
-
-            if (toMoveItemIndex == -1)
-            {
-                return;
-            }
-            List<createRectangle> cl = createRectListSD[selectionPageNumber];
-            var item = cl[selectItemIndex];
-            cl.Remove(item);
-            // The insert index counts positions after the removal. A B C D with selectItemIndex 0
-            // and toMoveItemIndex 2 becomes B C A D. The name list below is moved the same way so
-            // both lists stay parallel.
-            cl.Insert(toMoveItemIndex, item);
-            
-            //categoryNameListも合わせて修正する
-            List<string> nameList = categoryNameListSD[Tab1.SelectedIndex + 1];
-            string nameItem = nameList[selectItemIndex];
-            nameList.Remove(nameItem);
-            nameList.Insert(toMoveItemIndex, nameItem);
-            isEditFlag = true;
-            // Reset so that a repeated call returns early until a new target is chosen.
-            toMoveItemIndex = -1;
-        }
-
-        private void listBox1_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
-        {
-            // Right-button releases are left to the right-click handler.
-            if (e.ChangedButton == MouseButton.Right)
-            {
-                return;
-            }
-            if (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift))
-            {
-                e.Handled = true;
-                return;
-            }
-            else
-            {
-                if (e.ChangedButton == MouseButton.Right)
-                {   
-                    return;
-
-                }
-                ListBoxItem item = sender as ListBoxItem;
-                if (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl))
+                ret += this.categoryNameListSD[page].Count;
+                if (page == pageNumber)
                 {
-
-                    // With -1 the item is looked up by name, so dataRows is non-empty only for
-                    // fields that already belong to a group.
-                    var dataRows = getDataRows(item, -1);
-
-                    bool addGroup = mem_ucSheetPage.CheckAddGroup();
-                    if (mem_ucSheetPage._inGroup == true && dataRows.Length != 0)
-                    {
-                        multiSelecte(item);
-                        
-                    }
-                    else if (mem_ucSheetPage._inGroup == true && dataRows.Length == 0 && addGroup)
-                    {
-                        mem_ucSheetPage.AllResetGroupTangle();
-                        mem_ucSheetPage.SetGroupRect();
-
-                    }
-                    else if(mem_ucSheetPage._inGroupListboxItemTbxSeleted == false && (!listBox1.SelectedItems.Contains(item)))
-                    {
-                        // A Ctrl-click on a field that is no longer selected drops its temporary
-                        // group frame at the position recorded on mouse down.
-                        mem_ucSheetPage.ResetGroupTangleLine(mem_ucSheetPage.tmpGroupRect[ListBoxSeletedItemIndex]);
-                        mem_ucSheetPage.tmpGroupRect.RemoveAt(ListBoxSeletedItemIndex);
-                        
-                    }
-                    else
-                    {
-                        item.IsSelected = true;
-                    }
-
-                }
-                else
-                {
-
-                    if (mem_ucSheetPage._inGroup == true)
-                    {
-                    
-                        // Keep the current selection before the group frames are redrawn.
-                        auto_selectedIndex = listBox1.SelectedIndex;
-                        multiSelecte(item);
-                    }
-                  
-                }
-            }
-        }
-
-        private void multiSelecte(ListBoxItem item)
-        {            
-                mem_ucSheetPage._inGroup = true;
-                mem_ucSheetPage.AllResetGroupTangle();
-                mem_ucSheetPage.SetGroupRect();            
-        }
-
-        private DataRow[] getDataRows( ListBoxItem item, int selectedIndex)
-        {
-            TextBox tbx;
-
-            if(item.Content.GetType() == typeof(StackPanel))
-            {
-                // For a group item this also puts the sheet page into group mode and sets
-                // auto_selectedIndex to selectedIndex. When called with -1, it stays -1 unless a
-                // matching row is found below.
-                mem_ucSheetPage._inGroup = true;
-                ListBoxItem cli = (item.Content as StackPanel).Children[0] as ListBoxItem;
-                tbx = (TextBox)cli.Content;
-                auto_selectedIndex = selectedIndex;
-            }
-            else
-            {
-                tbx = (TextBox)item.Content;
-            }                    
-
-            // The result is never null: an empty array means the item is not in a group. Below 0
-            // rows are matched by the item's text, using the first child for a group; otherwise
-            // they are matched by list position and text.
-            if (selectedIndex <0 )
-            {
-                var groupRows = questionGroupOwnerDt.AsEnumerable().Where(r => r["QUESTIONNAME"].ToString() == tbx.Text).ToArray();
-                if (groupRows == null || groupRows.Length == 0)
-                {
-                    List<DataRow> rt = new List<DataRow>();
-                    return rt.ToArray();
-                }
-                else
-                {
-                    // All rows of a group share LISTNUMBER, so the first row gives the group's
-                    // list position.
-                    auto_selectedIndex = Convert.ToInt32(groupRows[0]["LISTNUMBER"]);
-                    return groupRows;
-                }
-            }
-            else
-            {
-                int ownerListIndex = 0;
-                var groupRows = questionGroupOwnerDt.AsEnumerable().Where(r => Convert.ToInt32(r["LISTNUMBER"]) == selectedIndex).FirstOrDefault();
-
-                if (groupRows == null)
-                {
-                    List<DataRow> rt = new List<DataRow>();
-                    return rt.ToArray();
-                }
-                else
-                {
-                    ownerListIndex = Convert.ToInt32(groupRows["LISTNUMBER"]);
-                    // The join on GROUPOWNERID returns every row that shares the matched row's
-                    // owner id, which is the whole group and not only the clicked row. Field<long>
-                    // needs the column to hold Int64 values; otherwise it throws
-                    // InvalidCastException.
-                    return  questionGroupOwnerDt.AsEnumerable().Where(r => r.Field<string>("QUESTIONNAME") == tbx.Text && 
-                        Convert.ToInt32(r["LISTNUMBER"]) == ownerListIndex).Join(questionGroupOwnerDt.AsEnumerable(), r => r.Field<long>("GROUPOWNERID"),
-                     r2 => r2.Field<long>("GROUPOWNERID"), (r, r2) => { return r2; }).ToArray();
-
-                }
-            }
-        }
-
-        private void listBox1_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
-        {
-
-            // Shift-clicks are swallowed, so the list box never does a range selection.
-            if (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift))
-            {
-                e.Handled = true;
-                return;
-            }
-            int cnt = 0;
-            ListBoxItem LBI = sender as ListBoxItem;
-            if (LBI != null)
-            {
-                try
-                {
-                    if (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl))
-                    {
-                        if (!listBox1.SelectedItems.Contains(LBI))
-                        {
-                            var dataRows = getDataRows(LBI, -1);
-                            if(dataRows.Length != 0)
-                            {
-                                mem_ucSheetPage._inGroup = true;
-                            }
-                            else
-                            {
-                                // tmpGroupRect holds at most five entries. A Ctrl-click that would
-                                // add a sixth ungrouped field is refused with a warning.
-                                if(mem_ucSheetPage.tmpGroupRect.Count > 4)
-                                {
-                                    System.Windows.MessageBox.Show("グループ設定上限は最大5個までです。", Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), MessageBoxButton.OK, MessageBoxImage.Warning);
-                                    return;
-                                }
-                                groupItemAdd = true;
-                                LBI.IsSelected = true;
-                                selectListBoxItem(LBI, true);
-                                mem_ucSheetPage._inGroupListboxItemTbxSeleted = true;
-                             }
-
-                        }
-                        else
-                        {
-                            if (listBox1.SelectedItems.Count > 1)
-                            {
-                                // Records where the clicked item sits within SelectedItems. The
-                                // mouse-up handler removes tmpGroupRect at this same position, so
-                                // that list has to stay in selection order.
-                                foreach (ListBoxItem item in listBox1.SelectedItems)
-                                {
-                                    if (item == LBI)
-                                    {
-                                        mem_ucSheetPage._inGroupListboxItemTbxSeleted = false;
-                                        ListBoxSeletedItemIndex = cnt;
-                                    }
-                                    cnt++;
-                                }
-
-                            }
-                            else
-                            {
-                                // With only one item selected, its frame highlight is cleared as
-                                // well.
-                                foreach (ListBoxItem item in listBox1.SelectedItems)
-                                {
-                                    if (item == LBI)
-                                    {
-                                        selectListBoxItem(LBI, false);
-                                        mem_ucSheetPage._inGroupListboxItemTbxSeleted = false;
-                                        ListBoxSeletedItemIndex = cnt;
-                                    }
-                                    cnt++;
-                                }
-
-                            }
-                        }
-
-                    }
-                    else
-
-                    {
-               
-                        int selectedIndex = listBox1.Items.IndexOf(LBI);
-                        var groupRows = getDataRows(LBI, selectedIndex);
-                        if (groupRows.Length != 0)
-                        {
-
-                            mem_ucSheetPage.AllResetGroupTangle();
-
-                            // LISTNUMBER is the group's position in listBox1, so the group item
-                            // itself is selected even when one of its children was clicked.
-                            int index = int.Parse(groupRows[0]["LISTNUMBER"].ToString());
-                            auto_selectedIndex = index;
-                            mem_ucSheetPage.SetGroupRect();
-                            mem_ucSheetPage._inGroup = true;
-                            ((ListBoxItem)listBox1.Items[index]).IsSelected = true;
-                            listBox1.SelectedIndex = index;
-
-                            //グループの場合、自動的に一番目のアイテムが選択される
-                            StackPanel sp = (listBox1.Items[index] as ListBoxItem).Content as StackPanel;
-
-
-                            for (int i = 0; i < sp.Children.Count; i++)
-                            {
-                                TextBox spTbx = ((sp.Children[i]) as ListBoxItem).Content as TextBox;
-
-                                ListBoxItem etbx;
-                                
-                                // e.Source is the element the click came from, and it is matched
-                                // by text against each child. With the group at position 3 and its
-                                // second child clicked, selectAnswerIndex becomes 4.
-                                var source = e.Source;
-
-                                if ((etbx = source as ListBoxItem) != null)
-                                {
-                                    TextBox sptbx;
-                                    if ((sptbx = etbx.Content as TextBox) != null)
-                                    {
-                                        if (spTbx.Text == sptbx.Text)
-                                        {
-                                            selectAnswerIndex = i + index;
-                                        }
-                                        continue;
-                                    }
-
-                                    foreach (ListBoxItem group in (etbx.Content as StackPanel).Children)
-                                    {
-                                        if (spTbx.Text == (group.Content as TextBox).Text)
-                                        {
-                                            selectAnswerIndex = i + index;
-
-                                            break;
-                                        }
-                                    }
-
-                                }
-                                else
-                                {
-                                    TextBox sourceTbx;
-                                    if ((sourceTbx = source as TextBox) != null && spTbx.Text == sourceTbx.Text)
-                                    {
-                                        selectAnswerIndex = i + index;
-                                    }
-                                }
-
-                            }                            
-                        }
-                        else
-                        {
-                            int index = listBox1.Items.IndexOf(LBI);
-                            TextBox tbx;
-                            // Only single fields, whose content is a TextBox, go on from here.
-                            if ((tbx = (listBox1.Items[index] as ListBoxItem).Content as TextBox) == null)
-                            {
-                                return;
-                            }
-                            mem_ucSheetPage._inGroup = false;
-                                selectListBoxItem(LBI,false);
-                                mem_ucSheetPage._inGroupListboxItemTbxSeleted = false;
-
-                                //選択したものに合わせてカーソルを最初の位置にする
-                                TextBox textCuse = ((listBox1.Items[auto_selectedIndex] as ListBoxItem).Content as TextBox);
-                                textCuse.Select(0, 0);                            
-                        }
-                    }
-                }
-                catch (Exception)
-                {
-
-                }
-            }
-
-        }
-
-
-        /// <summary>
-        /// リストにアイテムを選択して、枠を塗りつぶす処理
-        /// </summary>
-        /// <param name="item"></param>
-        private void selectListBoxItem(ListBoxItem item, Boolean isFrameClick = false)
-        {
-            int selectedIndex = -1;
-            for (int i = 0; i < listBox1.Items.Count; i++)
-            {
-                if (listBox1.Items[i] == item)
-                {
-                    auto_selectedIndex = i;
                     break;
                 }
             }
-
-            // Only single fields reach the rectangle selection. A group item, with StackPanel
-            // content, leaves selectedIndex at -1 and nothing happens.
-            if (item.Content != null)
-            {
-                if (item.Content.GetType() == typeof(TextBox))
-                {
-                    selectedIndex = auto_selectedIndex;
-                }
-            }
-
-
-            if (selectedIndex >= 0)
-            {
-                if (createRectListSD.ContainsKey(selectionPageNumber) && createRectListSD[selectionPageNumber].Count > selectedIndex)
-                {
-                    bool specialQuestionChange = true;
-
-                    // Special question change is turned off once reading has happened or on the
-                    // TOUEILIMIT tab.
-                    if (readCount > 0 || nowSelectedFrameLessWizrd == FreeFormatTabEnum.SectionRec)
-                    {
-                        specialQuestionChange = false;
-                    }
-                    List<createRectangle> cl = createRectListSD[selectionPageNumber];
-                    var item1 = cl[selectedIndex];
-
-                    // pageNumber starts at 1 while the sheet page list starts at 0.
-                    mem_ucSheetPage = mem_ucSheetPageList[item1.pageNumber - 1];
-
-                    // A Ctrl frame click keeps group mode and the existing group frames. Any other
-                    // click leaves group mode, clears the frames and moves the list selection to
-                    // this field.
-                    if (isFrameClick && (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)))
-                    {
-                        mem_ucSheetPage._inGroup = true;
-                    }
-                    else
-                    {
-                        mem_ucSheetPage._inGroup = false;
-                        mem_ucSheetPage.AllResetGroupTangle();
-                        listBox1.SelectedIndex = selectedIndex;
-                    }
-                   
-                    mem_ucSheetPage.AddTmpGroupRect(mem_ucSheetPage.selectRectangleForRectangleList(selectedIndex, specialQuestionChange, isFrameClick,GetMarkQuestionCount()));
-                    charRecSettingDecision();
-
-                }
-            }
+            return ret;
         }
 
-         /// <summary>
-        /// リストで選択されているカテゴリのページへ飛ぶ
+        /// <summary>
+        /// One past the last row of all pages together. Example: first row 3, counts {1:4, 2:2,
+        /// 3:5} gives 14.
         /// </summary>
-        /// <param name="selectedIndex"></param>
-        private void selectListBoxItem_SelctedIndex(int selectedIndex)
+        private int GetDisplayTableOfLastSD()
         {
-            if (selectedIndex < 0)
+            var ret = displayTableRowIndex_FirstPage;
+            foreach (var page in this.categoryNameListSD.Keys)
             {
-                return;
+                ret += this.categoryNameListSD[page].Count;
+            }
+            return ret;
+        }
+
+        List<CharacterRecognitionSettingWindow.CharRecSettingItem> charRecSettingList;
+        public static List<CharacterRecognitionSettingWindow.CharRecSettingItem> GroupCharRecSettingList;
+        ContextMenu cMenu_ListBox;
+        public List<CategoryItemListBoxItem> reAddCategoryItem;
+        bool groupItemAdd;
+        private int displayTableRowIndex_FirstPage;
+        bool isDigiRakuQuestionnaire;
+        DataTable frameLessDt;
+        int categoryScoreCount;
+
+        public bool isTurned = false;
+
+        public FreeFormat(string ConnectionString, string[] SheetTypes, long ParentId, string ConnStringReadSetting, string CurrentSaveDirecrotyPath, BaseDAO.DBType sheetInfoSettingDBType, string connStringScannedData, DataSet dataunitDs, DataunitEntity dataunmitEntity, QuestionSettingEntity questionSettingEntity, bool isDigiRakuQuestionnaire, bool isFrameLess, bool withScorer)
+        {
+            InitializeComponent();
+            this.isDigiRakuQuestionnaire = isDigiRakuQuestionnaire;
+            connectionString = ConnectionString;
+            sheetTypes = SheetTypes;
+            parentId = ParentId;
+            connStringReadSetting = ConnStringReadSetting;
+            currentSaveDirecrotyPath = CurrentSaveDirecrotyPath;
+            SheetInfoSettingDBType = sheetInfoSettingDBType;
+            ConnStringScannedData = connStringScannedData;
+
+            displayImageExpandingFlag = true;
+
+            var sheetDirectoryPath = Path.Combine(ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", ""),"CustomSetting","sheet");
+
+            this.digiRakuFreeFormatIf = new IF(connectionString, sheetDirectoryPath, SheetTypes, SheetInfoSettingDBType, ConnStringScannedData, ParentId, isFrameLess);
+            this.sheetInfoEntity = this.digiRakuFreeFormatIf.getSheetInfoEntity();
+
+            this.btnTurnSheetPage_Right.Visibility = Visibility.Collapsed;
+            this.tbkStartPosition.Visibility = Visibility.Collapsed;
+            this.rbStartPositionUpRight.Visibility = Visibility.Collapsed;
+            this.rbStartPositionUpLeft.Visibility = Visibility.Collapsed;
+            nowSelectedFrameLessWizrd = Definition.Enums.FreeFormatTabEnum.QuestionRec;
+            foreach (var sheetType in SheetTypes)
+            {
+                // For frameless sheets the right-turn button is always shown, and the prefix
+                // checks are skipped. With an empty SheetTypes the loop never runs and the button
+                // stays collapsed.
+                if (isFrameLess)
+                {
+                    this.btnTurnSheetPage_Right.Visibility = Visibility.Visible;
+                    break;
+                }
+                // The Length checks keep Substring from throwing on short type names. The 7- and
+                // 8-character prefixes are tested on their own, so a name needs to match only one
+                // list.
+                if (sheetType.Length >= 7)
+                {
+                    switch (sheetType.Substring(0, 7))
+                    {
+                        case "SN-0467":
+                        case "SN-0468":
+                        case "SN-0469":
+                        case "SN-0470":
+                        case "SN-0471":
+                        case "SN-0472":
+                        case "SN-0488":
+                        case "SN-0489":
+                        case "SN-0496":
+                        case "SN-0497":
+                        case "SN-0606":
+                        case "SN-0607":
+                        case "SN-0612":
+                        case "SN-0613":
+                        case "SN-0616":
+                        case "SN-0617":
+                        case "SN-0628":
+                        case "SN-0629":
+                        case "SN-0632":
+                        case "SN-0633":
+                        case "SN-0650":
+                        case "SN-0651":
+                        case "SN-0652":
+                        case "SN-0653":
+                            this.btnTurnSheetPage_Right.Visibility = Visibility.Visible;
+                            break;
+                    }
+                }
+                if (sheetType.Length >= 8)
+                {
+                    switch (sheetType.Substring(0, 8))
+                    {
+                        case "SN-P0467":
+                        case "SN-P0468":
+                        case "SN-P0469":
+                        case "SN-P0470":
+                        case "SN-P0471":
+                        case "SN-P0472":
+                        case "SN-P0488":
+                        case "SN-P0489":
+                        case "SN-P0496":
+                        case "SN-P0497":
+                        case "SN-P0606":
+                        case "SN-P0607":
+                        case "SN-P0612":
+                        case "SN-P0613":
+                        case "SN-P0616":
+                        case "SN-P0617":
+                        case "SN-P0628":
+                        case "SN-P0629":
+                        case "SN-P0632":
+                        case "SN-P0633":
+                        case "SN-P0650":
+                        case "SN-P0651":
+                        case "SN-P0652":
+                        case "SN-P0653":
+                            this.btnTurnSheetPage_Right.Visibility = Visibility.Visible;
+                            break;
+                    }
+                }
             }
 
-            List<createRectangle> cl = createRectListSD[selectionPageNumber];
-            var item = cl[selectedIndex];
-            mem_ucSheetPage = mem_ucSheetPageList[item.pageNumber - 1];
-
-            // With Ctrl held, the list selection is left as it is.
-            if (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl))
+            // Any sheet type whose first angle checkSheetIsDuplex accepts sets isVertical to
+            // false. Nothing here sets it back to true.
+            foreach (var sheetType in SheetTypes)
             {
+                var angleList = this.sheetInfoEntity.getSheetAngleFromSheetType(sheetType);
+                if (angleList != null && angleList.Count > 0)
+                {
+                    int tmpSheetAngle = angleList.First();
+                    if (checkSheetIsDuplex(tmpSheetAngle))
+                    {
+                        isVertical = false;
+                    }
+                }
+            }
+
+
+
+
+
+
+            this.sheetPageCount = this.digiRakuFreeFormatIf.getSheetPageCount();
+
+            this.mem_DataUnitDs = dataunitDs;
+            this.mem_DataUnitEntity = dataunmitEntity;
+
+            // Copy() takes a full copy of each table with its rows. Edits made in this window do
+            // not reach the tables held by the passed entity.
+            this.displayQuestionSettingDt = questionSettingEntity.DisplayQuestionSettingDt.Copy();
+            // Makes string compare, Select and Find on this table tell upper and lower case apart.
+            this.displayQuestionSettingDt.CaseSensitive = true;       // Case Sensitive
+
+            this.questionGroupOwnerDt = questionSettingEntity.QuestionTableGroupOwner.Copy();
+
+            this.questionCategoryDt = questionSettingEntity.QuestionCategoryDt.Copy();
+
+            this.questionCategoryItemMaster = questionSettingEntity.QuestionCategoryItemMaster.Copy();
+
+            // This reduces to: withScorer, or the display name equals one of the three names
+            // tested. Any of these gives the scorer entity; everything else gets the plain entity.
+            if (!(!withScorer
+                && !(ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "デジらく採点")
+                && !(ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "デジらく採点2"))
+                || (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "デジらく採点2 普通紙対応版"))
+            {
+                // sheetTypes[0] is read here, so the constructor needs at least one sheet type, or
+                // it throws.
+                this.questionSettingEntity = new QuestionSettingEntityWithScorer(ConnStringScannedData, parentId, this.sheetInfoEntity, this.sheetTypes[0], SheetInfoSettingDBType);
             }
             else
             {
-                listBox1.SelectedIndex = selectedIndex;
+                this.questionSettingEntity = new QuestionSettingEntity(ConnStringScannedData, parentId, this.sheetInfoEntity, this.sheetTypes[0], SheetInfoSettingDBType);
             }
-        }
 
+            this.tbxSubjectName.Text = "設問";
 
-
-        #region リストボックス メニュー周り
-        /// <summary>
-        /// 右クリックメニュー
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        private void listBox1_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
-        {
-            ListBoxItem item = sender as ListBoxItem;
-
-            if (item != null)
+            this.isFrameLess = isFrameLess;
+            if (isFrameLess)
             {
-                int selectedIndex = listBox1.Items.IndexOf(item);
-
-                var groupRows = getDataRows(item, selectedIndex);
-                if (groupRows.Length != 0)
-                {                
-                    int beforeIndex = auto_selectedIndex;
-
-                    int index = int.Parse(groupRows[0]["LISTNUMBER"].ToString());
-                    // When a different group is right-clicked, the previous item and its children
-                    // are deselected first; auto_selectedIndex still equals beforeIndex at this
-                    // point.
-                    if (beforeIndex != index)
-                    {
-                        ((ListBoxItem)listBox1.Items[beforeIndex]).IsSelected = false;
-                        StackPanel sptemp = (listBox1.Items[auto_selectedIndex] as ListBoxItem).Content as StackPanel;
-                        if ( sptemp != null)
-                        {
-                            for (int i = 0; i < sptemp.Children.Count; i++)
-                            {
-                                ListBoxItem lbi = (sptemp.Children[i]) as ListBoxItem;
-                                ((ListBoxItem)lbi).IsSelected = false;
-                            }
-                        }
-
-
-                        auto_selectedIndex = index;
-                    }
-
-                    mem_ucSheetPage.AllResetGroupTangle();
-                    mem_ucSheetPage.SetGroupRect();
-                   
-
-                    // true shows the group menu; false, below, shows the single-field menu.
-                    SetContextMenu(true);
-                }
-                else
+                // Here questionSettingEntity is the constructor parameter, not the field assigned
+                // just above.
+                var categoryNameList = questionSettingEntity.GetQuestionCategoryNameList();
+                if (categoryNameList.Any())
                 {
-                    if (selectedIndex < 0)
+                    var categoryName = categoryNameList[0];
+                    var categoryItemNameList = questionSettingEntity.GetQuestionCategoryItemNamelist(categoryName);
+                    // Only the first category is used, and at most its first five item names. Each
+                    // name fills the matching default slot of this.categoryNameList. Slots with no
+                    // item keep their default name.
+                    for (int i = 0; i < categoryItemNameList.Count && i < 5; i++)
                     {
-
-                        return;
-                    }
-
-
-                    if (auto_selectedIndex >= 0)
-                    {
-
-                        int index = listBox1.Items.IndexOf(item);
-                        TextBox tbx;
-                        if((tbx = (listBox1.Items[index] as ListBoxItem).Content as TextBox) != null)
+                        var categoryItemName = categoryItemNameList[i];
+                        // Names are cut to 10 characters. Example: a 12-character name keeps only
+                        // its first 10.
+                        if (categoryItemName.Length > 10)
                         {
-                            mem_ucSheetPage._inGroup = false;
-                            selectListBoxItem(item, true);
-                            mem_ucSheetPage._inGroupListboxItemTbxSeleted = false;
-
-                            //選択したものに合わせてカーソルを最初の位置にする
-                            TextBox textCuse = ((listBox1.Items[auto_selectedIndex] as ListBoxItem).Content as TextBox);
-                            textCuse.Select(0, 0);
+                            categoryItemName = categoryItemName.Substring(0, 10);
                         }
-
-                        // The clicked position becomes auto_selectedIndex, which is where a paste
-                        // from the menu starts.
-                        auto_selectedIndex = listBox1.Items.IndexOf(item);
-
-
-                        SetContextMenu(false);
+                        this.categoryNameList[i] = categoryItemName;
                     }
                 }
             }
         }
 
-
         /// <summary>
-        /// 範囲指定されたテキストボックスにクリップボードの内容を貼り付ける。
+        /// 読み込み処理
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void setCategoryNameToClipBoard(object sender, RoutedEventArgs e)
+        private void Window_Loaded(object sender, RoutedEventArgs e)
         {
+            // Creates the per-page views, rectangle lists and frameless tab entries. It then locks
+            // editing if sheets were already read and applies the questionnaire and frameless
+            // layouts.
+            tbcAll.SelectedIndex = (int)Definition.Enums.FreeFormatTabEnum.CategoryRec;
+            this.createRectListSD = new SortedDictionary<int, List<createRectangle>>();
+            this.frameLessCreateRectListSD = new SortedDictionary<int, SortedDictionary<string, FrameLessRec>>();
+            isEditFlag = false;
+            this.WindowState = System.Windows.WindowState.Maximized;
 
+            mem_ucSheetPageList = new List<ucSheetPage>();
 
-            //list textbox -> category name / textblock ocr -> ocrAnswerName -> textbox ->ocrAnswerName
-            string textdata = "";
+            bool printMarkFlag = true;
 
-                        //クリップボードにデータがあるか確認
-            IDataObject data = System.Windows.Clipboard.GetDataObject();
-            // Pastes one clipboard line per field, starting at auto_selectedIndex, and a group
-            // takes one line per child. Lines split only on CRLF, and empty lines are dropped so
-            // they don't use up a field. For example, "A\r\nB\r\nC" pasted at a group of two
-            // followed by a single field gives A and B to the children and C to the field. The
-            // paste stops when either the lines or the list items run out.
-            if (data.GetDataPresent(DataFormats.Text))
+            oldCategoryNameList = new List<string>();
+
+            chkAutoSetupAnswer.IsChecked = true;
+
+            // Page numbers passed to the interface and used as dictionary keys are 1-based (i +
+            // 1).
+            for (int i = 0; i < this.sheetPageCount; i++)
             {
-                //クリップボードにあるテキストデータを取得
-                textdata = (string)data.GetData(DataFormats.Text);           
 
-                //それぞれの区切り文字
-                var delimiter = new[] { "\r\n" };            
-                //各行をString配列に格納
-                var splittedDatas = textdata.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
+                Tab1.Background = new SolidColorBrush(Colors.Gray) { Opacity = 0.4 };
+                string imageSourceFilePath = getImageSourceFilePathToTargetSheetPageNumber(i + 1);
 
-                int lastListIndex = 0;
-                //貼り付けしたい場所から、必要件数があるか
-                if (splittedDatas.Length <= listBox1.Items.Count - auto_selectedIndex)
+
+                List<createRectangle> createRectTmpList = new List<createRectangle>();
+
+                sheetPage_Angle = this.digiRakuFreeFormatIf.getSheetPage_sheetAngle(i + 1);
+                int sheetAngleOfSetting = this.digiRakuFreeFormatIf.getOptionValue_turnSheetPageAngle(i + 1);
+
+                this.sheetPage_Width = this.digiRakuFreeFormatIf.getSheetPage_width(i + 1);
+                this.sheetPage_Height = this.digiRakuFreeFormatIf.getSheetPage_height(i + 1);
+
+                var sheetPage = new ucSheetPage(this.sheetPage_Width, this.sheetPage_Height, this.sheetPage_Angle, createRectTmpList, this.mem_ucTextBox, this.displayQuestionSettingDt, (i + 1), sheetAngleOfSetting, this.questionGroupOwnerDt, this.listBox1, this.parentId, this.isDigiRakuQuestionnaire, this.isFrameLess);
+                sheetPage.event_rectangleAdd += new EventHandler(event_addLbxItem);
+                sheetPage.event_rectangleDeleate += new KeyEventHandler(event_rectangleDeleate);
+                sheetPage.event_rectangSelected += new EventHandler(event_seletedItem);
+                sheetPage.event_seletedItemsClear += new EventHandler(event_seletedItemsClear);
+                sheetPage.event_rectangDoubleClick += new EventHandler(event_CharacterRecognitionSettingWindow_Open);
+                sheetPage.event_rectangleGroupSelected += new EventHandler(event_seletedGroupItem);
+                sheetPage.event_removeListBoxSelectedItem += new EventHandler(event_removeListBoxSelectedItem);
+                sheetPage.event_reSortListBox += new EventHandler(event_reSortListBox);
+                sheetPage.event_UnSetGroup += new EventHandler(event_UnSetGroup);
+                sheetPage.event_SetGroup += new EventHandler(event_SetGroup);
+                sheetPage.sViewer.Loaded += SViewer_Loaded;
+                sheetPage.ConnStringScannedData = this.ConnStringScannedData;
+                sheetPage.event_SortAndSearch += new EventHandler(event_SortAndSearch);
+                sheetPage.event_CheckSetChara += new EventHandler(event_IsSetCharactor);
+                sheetPage.event_DivideRectangle += new EventHandler(event_DivideRectangle);
+                foreach (TabItem item in this.tbcAll.Items)
                 {
-                    lastListIndex = auto_selectedIndex + splittedDatas.Length;
-                }
-                else if ((splittedDatas.Length > listBox1.Items.Count - auto_selectedIndex))
-                {
-                    lastListIndex = listBox1.Items.Count;
-                }
-                int splittedDatasIndex = 0;
-                ListBoxItem targetItem = (ListBoxItem)listBox1.Items[auto_selectedIndex];
-                TextBox tbx = new TextBox();
-
-                String preName = "";
-                for (int i = auto_selectedIndex; i < listBox1.Items.Count; i++)
-                { 
-                    if (i< listBox1.Items.Count && splittedDatasIndex < splittedDatas.Count())
+                    FrameLessRec frameLessRec = new FrameLessRec();
+                    frameLessRec.TabInex = item.TabIndex;
+                    frameLessRec.TabRecName = item.Header.ToString();
+                    frameLessRec.CreateRectangles = new SortedDictionary<int, List<createRectangle>>();
+                    // Each tab's TabIndex must be one of the listed enum values, or the default
+                    // case throws and loading stops. The frameless tabs are hidden unless the
+                    // sheet is frameless and the license check passes.
+                    switch (item.TabIndex)
                     {
-                        if(((ListBoxItem)listBox1.Items[i]).Content is StackPanel sp)
-                        {
-                            // These are the owner rows of the group at position i on this page.
-                            // drs[j] is used as the row of the j-th child, so their order must
-                            // match the children.
-                            var drs = questionGroupOwnerDt.AsEnumerable().Where(r => int.Parse(r["PAGENUMBER"].ToString()) == selectionPageNumber)
-                                .Where(r => int.Parse(r["LISTNUMBER"].ToString()) == i).ToArray();
-                            for (int j = 0; j < sp.Children.Count; j++)
+                        case (int)Definition.Enums.FreeFormatTabEnum.QuestionRec:
+                            if (LicenseForPP.IsLicenseForPP())
                             {
-                                if (splittedDatasIndex < splittedDatas.Length)
+                                if (sheetPage.createRecListQuestionSD != null)
                                 {
-                                    ListBoxItem group = (ListBoxItem)sp.Children[j] as ListBoxItem;
-                                    tbx = (TextBox)group.Content;
-                                    preName = tbx.Text;
-                                    // The handler is detached while the text is set by code, so
-                                    // tbx_TextChanged does not run for the paste; the tables are
-                                    // updated directly below.
-                                    tbx.TextChanged -= new TextChangedEventHandler(this.tbx_TextChanged);
-                                    tbx.Text = splittedDatas[splittedDatasIndex];
-                                    tbx.TextChanged += new TextChangedEventHandler(this.tbx_TextChanged);
-
-                                    // Page offset 20, a group at position 4 and its third child
-                                    // give row 26.
-                                    int dIndex = GetDisplayTableOffsetSD(selectionPageNumber) + i + j;
-                                    displayQuestionSettingDt.Rows[dIndex][
-                                        QuestionSettingEntity.GetColumnName_displayTable_QuestionName()] =
-                                        splittedDatas[splittedDatasIndex];
-
-                                    //枠表示が合計とかになっているので罫線指定された回答欄もコピーを実施しておく
-                                    int popGourOwn = mem_ucSheetPage.questionGroupOwnerDt.Rows.IndexOf(drs[j]);
-                                    // The sheet page keeps its own owner table, which gets the
-                                    // same name.
-                                    mem_ucSheetPage.questionGroupOwnerDt.Rows[popGourOwn][
-                                        "QUESTIONNAME"] =
-                                        splittedDatas[splittedDatasIndex];
-                                    drs[j]["QUESTIONNAME"] =
-                                        splittedDatas[splittedDatasIndex];
-                                    int cListIndex = categoryNameListSD[selectionPageNumber].IndexOf(preName);
-                                    // Category names follow list positions, so the name goes to i
-                                    // + j.
-                                    categoryNameListSD[selectionPageNumber][i + j] = splittedDatas[splittedDatasIndex];
-                                    
-                                    mem_ucSheetPage.chgTmpRectListTextBlock(i + j, QuestionSettingEntity.GetColumnName_displayTable_QuestionName(), splittedDatas[splittedDatasIndex], false);
-
-                                    // The setting index is the group's list number plus the child
-                                    // position.
-                                    int index = Convert.ToInt32(drs[j]["LISTNUMBER"]) + j;
-
-                                    // The setting is looked up by preName, the name before this
-                                    // paste. preName must be read before the text box is
-                                    // overwritten, or the lookup finds nothing.
-                                    var setItem = getCharRecSettingItem(preName, index, selectionPageNumber);
-                                    if (setItem != null)
-                                    {
-                                        setItem.QuestionName = splittedDatas[splittedDatasIndex];
-                                    }
-
-                                    splittedDatasIndex++;
+                                    frameLessRec.TabRecName = "④添削解答欄";
+                                    frameLessRec.CreateRectangles.CopyTo(sheetPage.createRecListQuestionSD.ToArray(), 0);
                                 }
                             }
-                        }
-                        else if(((ListBoxItem)listBox1.Items[i]).Content is TextBox ctb)
-                        {
-                            // Single fields must be CategoryItemListBoxItem; otherwise the cast
-                            // throws.
-                            CategoryItemListBoxItem categoryItem = (CategoryItemListBoxItem)listBox1.Items[i];
-                            categoryItem.ChildTextBox.TextChanged -= new TextChangedEventHandler(this.tbx_TextChanged);
-                            preName = categoryItem.ChildTextBox.Text;
-                            categoryItem.ChildTextBox.Text = splittedDatas[splittedDatasIndex];
-                            categoryItem.ChildTextBox.TextChanged += new TextChangedEventHandler(this.tbx_TextChanged);
-
-                            int dIndex = GetDisplayTableOffsetSD(selectionPageNumber) + i;
-                            displayQuestionSettingDt.Rows[dIndex][
-                                QuestionSettingEntity.GetColumnName_displayTable_QuestionName()] = splittedDatas[splittedDatasIndex];
-
-                            categoryNameListSD[selectionPageNumber][i] = splittedDatas[splittedDatasIndex];
-
-                           mem_ucSheetPage.chgTmpRectListTextBlock(i, QuestionSettingEntity.GetColumnName_displayTable_QuestionName(), splittedDatas[splittedDatasIndex], false);
-
-                            var setItem = getCharRecSettingItem(preName, i, selectionPageNumber);
-                            if (setItem != null)
+                            break;
+                        case (int)Definition.Enums.FreeFormatTabEnum.ScoreRec:
+                            if (this.isFrameLess && LicenseForPP.IsLicenseForPP() && sheetPage.createRecListScoreSD != null)
                             {
-                                setItem.QuestionName = splittedDatas[splittedDatasIndex];
+                                frameLessRec.CreateRectangles.CopyTo(sheetPage.createRecListScoreSD.ToArray(), 0);
                             }
-
-                            splittedDatasIndex++;                            
-                         }
-                        
+                            else
+                            {
+                                item.Visibility = Visibility.Collapsed;
+                            }
+                            break;
+                        case (int)Definition.Enums.FreeFormatTabEnum.NumberRec:
+                            if (this.isFrameLess && LicenseForPP.IsLicenseForPP() && sheetPage.createRecListNumberSD != null)
+                            {
+                                frameLessRec.CreateRectangles.CopyTo(sheetPage.createRecListNumberSD.ToArray(), 0);
+                            }
+                            else
+                            {
+                                item.Visibility = Visibility.Collapsed;
+                            }
+                            break;
+                        case (int)Definition.Enums.FreeFormatTabEnum.NameRec:
+                            if (this.isFrameLess && LicenseForPP.IsLicenseForPP() && sheetPage.createRecListNameSD != null)
+                            {
+                                frameLessRec.CreateRectangles.CopyTo(sheetPage.createRecListNameSD.ToArray(), 0);
+                            }
+                            else
+                            {
+                                item.Visibility = Visibility.Collapsed;
+                            }
+                            break;
+                        case (int)Definition.Enums.FreeFormatTabEnum.CategoryRec:
+                            if (this.isFrameLess && LicenseForPP.IsLicenseForPP() && sheetPage.createRecListScoreSD != null)
+                            {
+                                frameLessRec.CreateRectangles.CopyTo(sheetPage.createRecListScoreSD.ToArray(), 0);
+                            }
+                            else
+                            {
+                                item.Visibility = Visibility.Collapsed;
+                            }
+                            break;
+                        case (int)Definition.Enums.FreeFormatTabEnum.SectionRec:
+                            if (LicenseForPP.IsLicenseForPP())
+                            {
+                                if (sheetPage.createRecListSectionSD != null)
+                                {
+                                    frameLessRec.TabRecName = "⑤配点・分類を設定する";
+                                    frameLessRec.CreateRectangles.CopyTo(sheetPage.createRecListSectionSD.ToArray(), 0);
+                                }
+                            }
+                            break;
+                        default:
+                            throw new Exception("存在しないTabInexです。");
                     }
-                    else
+                    // Entries are keyed by TabRecName. The lookups by "①添削解答欄" below only work if
+                    // one tab produced that name here.
+                    sheetPage.FrameLessAndSheetManageRecList.Add(frameLessRec.TabRecName, frameLessRec);
+                }
+                mem_ucSheetPageList.Add(sheetPage);
+
+                createRectListSD.Add(i + 1, createRectTmpList);
+
+                setTabItems(imageSourceFilePath, i + 1, sheetPage);
+
+                //分類の格納
+                setlbx_categoryNameListSD(this.digiRakuFreeFormatIf);
+                setlbx_charRecSettingList(this.digiRakuFreeFormatIf);
+
+                // This is worked out again on every page pass from everything gathered so far. It
+                // finds the first page with at least one category name and looks up that name
+                // among the display-table question names. The loop does not break, so the last
+                // matching row wins. It must be set before any GetDisplayTable* call, since all of
+                // them start from it.
+                displayTableRowIndex_FirstPage = -1;
+                foreach (var pageNumber in categoryNameListSD.Keys)
+                {
+                    if (categoryNameListSD[pageNumber].Count > 0)
                     {
+                        var first_sd = categoryNameListSD[pageNumber][0].ToString();
+                        for (int j = 0; j < displayQuestionSettingDt.Rows.Count; j++)
+                        {
+                            if (first_sd == displayQuestionSettingDt.Rows[j][QuestionSettingEntity.GetColumnName_displayTable_QuestionName()].ToString())
+                            {
+                                displayTableRowIndex_FirstPage = j;
+                            }
+                        }
                         break;
                     }
                 }
-                // The form is marked as edited whenever the clipboard held text, even if no line
-                // was pasted.
-                isEditFlag = true;
+
+                // If no page has names, or the first name matches no row, page rows start after
+                // every existing row. Example: 12 rows gives 12.
+                if (displayTableRowIndex_FirstPage < 0)
+                {
+                    displayTableRowIndex_FirstPage = displayQuestionSettingDt.Rows.Count;
+                }
+
+
+                // A missing file or an empty path both take the no-image branch.
+                if (imageSourceFilePath.Length > 0 && File.Exists(imageSourceFilePath))
+                {
+                    isFrameLessFirstSheetRead = false;
+                    // Each page's entry holds only that page's own rectangle list, under its
+                    // 1-based page number.
+                    sheetPage.FrameLessAndSheetManageRecList["①添削解答欄"].CreateRectangles.Add(i + 1, createRectListSD[i + 1]);
+                    if (this.isFrameLess)
+                    {
+                        createFrameLessRectListSD(ref sheetPage, i + 1);
+                    }
+                    //画像表示
+                    sheetPage.setImgSource(imageSourceFilePath, ImageControler.getImageAngle(System.IO.Path.GetFullPath(imageSourceFilePath)));
+
+                    isEditFlag = false;
+                    sheetPage.setTmpRectListItems(this.digiRakuFreeFormatIf);
+
+                    setlbx_createRectItems_TargetSheetPage(1);
+                    sheetPage.categoryNameListSD = this.mem_ucSheetPage.categoryNameListSD;
+
+                    sheetPage.setTmpRectListTextBlock(QuestionSettingEntity.GetColumnName_displayTable_QuestionName());
+
+                    this.cmbCategoryGroup.DataContext = this.questionCategoryDt;
+                    cmbCategoryGroup.DisplayMemberPath = this.questionCategoryDt.Columns["QUESTIONCATEGORYNAME"].ToString();
+
+                    UpdateCmbCategoryItemDataContext();
+
+                    this.cmbCategoryName.DataContext = this.cmbCategoryItemDataContext;
+                    cmbCategoryName.DisplayMemberPath = this.cmbCategoryItemDataContext.Columns["QUESTIONCATEGORYITEMNAME"].ToString();
+
+                    this.tbxSumScore.Text = getPointAllocation();
+
+                    createRectTmpList = this.createRectListSD[1];
+                    foreach (var item in createRectTmpList)
+                    {
+                        item.tmpRect.IsEnabledChanged += event_IsEnabledChanged_Rectangle;
+                    }
+                    sheetPage.setImageAngle(this.sheetPage_Angle);
+                    if (this.isFrameLess)
+                    {
+                        setNumberAndNameAndScoreRect(ref sheetPage, i + 1);
+                    }
+
+
+                }
+                else
+                {
+                    sheetPage.FrameLessAndSheetManageRecList["①添削解答欄"].CreateRectangles.Add(i + 1, createRectListSD[i + 1]);
+
+
+                    setWizardController();
+                    printMarkFlag = false;
+                    btnTurnSheetPage.IsEnabled = false;
+                    btnTurnSheetPage_Right.IsEnabled = false;
+                    btnReSizeWindowSize.IsEnabled = false;
+                    btnAnotherTest.IsEnabled = false;
+                    btnAutoSetupAnswer.IsEnabled = false;
+                    btnDeleteAnswer.IsEnabled = false;
+                    MenuItemImportQuestionName.IsEnabled = false;
+                }
+                // The image branch clears this flag before its own createFrameLessRectListSD call.
+                // So this call runs only if the flag is true after the branch that ran.
+                if (this.isFrameLess && isFrameLessFirstSheetRead)
+                {
+                    createFrameLessRectListSD(ref sheetPage, i + 1);
+                }
             }
-           else{
-                //テキストデータがない場合、メッセージ
-                System.Windows.MessageBox.Show("コピーしたデータが文字列ではありません。");
-            }
-        }
-
-
-        /// <summary>
-        /// グループ設定をコピーして貼り付ける
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        private void setGroupSetting(object sender, RoutedEventArgs e)
-        {
-
-            //list textbox -> category name / textblock ocr -> ocrAnswerName -> textbox ->ocrAnswerName
-            string textdata = "";
-
-            //クリップボードにデータがあるか確認
-            IDataObject data = System.Windows.Clipboard.GetDataObject();
-            // Writes clipboard lines into consecutive items from auto_selectedIndex, stopping at
-            // the end of the list. With 5 items, a start of 3 and 4 lines, only items 3 and 4 are
-            // filled. Every item in that range must be a CategoryItemListBoxItem. The text is set
-            // while handlers stay attached, so any TextChanged handler on the box runs for each
-            // item.
-            if (data.GetDataPresent(DataFormats.Text))
+            selectionPageNumber = 1;
+            if (mem_ucSheetPageList.Count > 0)
             {
-                //クリップボードにあるテキストデータを取得
-                textdata = (string)data.GetData(DataFormats.Text);
+                // The page loop leaves the last page's angle in sheetPage_Angle. It is reset to
+                // the first page's, since the page selected after loading is 1.
+                sheetPage_Angle = mem_ucSheetPageList[0].SheetPage_Angle;
+            }
 
-                //それぞれの区切り文字
-                var delimiter = new[] { "\r\n" };
-                //各行をString配列に格納
-                var splittedDatas = textdata.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
 
-                int lastListIndex = 0;
-                //貼り付けしたい場所から、必要件数があるか
-                if (splittedDatas.Length <= listBox1.Items.Count - auto_selectedIndex)
+            this.readCount = this.digiRakuFreeFormatIf.getReadCount();
+            // Sheets have already been read with this setting. Sheet choice, setting name,
+            // question deletion, page turning, auto setup and sort order are locked, but saving
+            // stays possible.
+            if (this.readCount > 0)
+            {
+                ucSheetPage.isReadSheet = true;
+                this.cmbSelectSheet.IsEnabled = false;
+                this.btnSave.IsEnabled = true;
+                this.tbxSettingName.IsEnabled = false;
+                this.listBox1.IsEnabled = true;
+
+                btnQuestionDeleate.IsEnabled = false;
+                btnTurnSheetPage.IsEnabled = false;
+                btnTurnSheetPage_Right.IsEnabled = false;
+                btnAnotherTest.IsEnabled = false;
+                btnAutoSetupAnswer.IsEnabled = false;
+                btnDeleteAnswer.IsEnabled = false;
+                btnSortAreaOrder.IsEnabled = false;
+
+                // Keeps the category names as they were at load time, taken page by page in
+                // ascending page order, for later comparison.
+                foreach (var categoryList in this.categoryNameListSD.Values)
                 {
-                    lastListIndex = auto_selectedIndex + splittedDatas.Length;
-                }
-                else if ((splittedDatas.Length > listBox1.Items.Count - auto_selectedIndex))
-                {
-                    lastListIndex = listBox1.Items.Count;
+                    foreach (var categoryName in categoryList)
+                    {
+                        this.oldCategoryNameList.Add(categoryName);
+                    }
                 }
 
-                int splittedDatasIndex = 0;
-                for (int i = auto_selectedIndex; i < lastListIndex; i++)
-                {
-                    CategoryItemListBoxItem  i3 = (CategoryItemListBoxItem)listBox1.Items[i];
-                    i3.ChildTextBox.Text = splittedDatas[splittedDatasIndex];
-                    splittedDatasIndex++;
-                }
+
             }
             else
             {
-                //テキストデータがない場合、メッセージ
-                System.Windows.MessageBox.Show("コピーしたデータが文字列ではありません。");
-            }
-        }
-#endregion
-
-
-         /// <summary>
-        /// ReaderTabControlのタブの選択が変更されるたびに呼び出される
-        /// 
-        /// 
-        /// これだけだと、インスタンスの時に該当ページが見れないのでそれらを下のメソッドで返還する。
-        /// </summary>
-        /// <param name="e"></param>
-        private void Tab1_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
-        {
-            
-            saveTabItem(); 
-            changeSelectionTabItem(); // タブ切り後のアクション
-            // The sheet page gets the same dictionary object, so later edits here are seen there.
-            // The frameless step runs only when both objects exist, which is also why it can use
-            // mem_ucSheetPage directly.
-            if (categoryNameListSD != null && mem_ucSheetPage != null)
-            {
-                mem_ucSheetPage.categoryNameListSD = categoryNameListSD;
-                frameLessTab1_SelectionChanged(); //332該当ページへ移動する処理
+                ucSheetPage.isReadSheet = false;
             }
 
-        }
-
-        #region 枠ありの場合
-
-        /// <summary>
-        /// 枠なし解答用
-        /// 
-        /// インスタンスごとにその処理を実行する
-        /// </summary>
-        private void frameLessTab1_SelectionChanged()
-        {
-
-            if (isFrameLess)
+            // Any area with a character-recognition type other than none gets a purple border.
+            // Only the current selection page, page 1 here, is marked.
+            foreach (var tmp in charRecSettingList)
             {
-                int index = Tab1.SelectedIndex;
-
-                mem_ucSheetPage.nowSelectedTabEnum = nowSelectedFrameLessWizrd;
-                mem_ucSheetPage.frameLessCreateRectListSD = frameLessCreateRectListSD;
-                mem_ucSheetPage.FrameLessAndSheetManageRecList = frameLessCreateRectListSD[index + 1];
-
-                // The lists are cleared first because frameLessListBoxItemAdd numbers its labels
-                // from the current item count.
-                clearLbxItemForFrameLess();
-
-                if (mem_ucSheetPage != null && mem_ucSheetPage.createRecListScoreSD.ContainsKey(selectionPageNumber))
+                //1つ以上のチェックが入っていたら着色
+                if (tmp.CharacterRecognitionType != CharacterRecognition.CharacterRecognitionTypeEnum.None)
                 {
-                    frameLessRecAllDelete();
-
-                    TabItem selectedTabItem = tbcAll.SelectedItem as TabItem;
-                    // The position is cleared before the rectangles are rebuilt, so no earlier
-                    // selection carries over to the new tab.
-                    auto_selectedIndex = -1;
-                    reCreateRec(selectedTabItem);
-                    oldFramelessTabIndex = selectedTabItem.TabIndex;
-
+                    for (int i = 0; i < listBox1.Items.Count; i++)
+                    {
+                        // GetType() is compared exactly, so a CategoryItemListBoxItem never takes
+                        // the plain ListBoxItem branch. Single items match on list index, grouped
+                        // ones on question name.
+                        if (listBox1.Items[i].GetType() == typeof(CategoryItemListBoxItem))
+                        {
+                            CategoryItemListBoxItem item = (CategoryItemListBoxItem)listBox1.Items[i];
+                            if (i == tmp.TargetIndex && this.selectionPageNumber == tmp.PageNumber)
+                            {
+                                item.BorderBrush = Brushes.MediumPurple;
+                            }
+                        }
+                        else if (listBox1.Items[i].GetType() == typeof(ListBoxItem))
+                        {
+                            // A plain ListBoxItem must hold a StackPanel whose children are all
+                            // ListBoxItems with TextBox content. Any other shape throws here.
+                            StackPanel stacklbxItem = ((ListBoxItem)(listBox1.Items[i])).Content as StackPanel;
+                            for (int j = 0; j < stacklbxItem.Children.Count; j++)
+                            {
+                                var textBox = (((TextBox)(stacklbxItem.Children[j] as ListBoxItem).Content).Text);
+                                if (this.selectionPageNumber == tmp.PageNumber && tmp.QuestionName == textBox)
+                                {
+                                    ((ListBoxItem)(stacklbxItem.Children[j])).BorderBrush = Brushes.MediumPurple;
+                                }
+                            }
+                        }
+                    }
                 }
-                frameLessListBoxItemAdd();
             }
-            else
+
+            cMenu_ListBox = new ContextMenu();
+
+            MenuItem menuItem = new MenuItem();
+            menuItem.Header = "設問名の貼り付け";
+            menuItem.Click += setCategoryNameToClipBoard;
+            cMenu_ListBox.Items.Add(menuItem);
+
+            // The group set and unset entries exist only before any sheet has been read, and never
+            // for the questionnaire. They start disabled.
+            if ((this.readCount == 0) && !this.isDigiRakuQuestionnaire)
             {
-                // The key checks avoid a KeyNotFoundException when this answer area has no
-                // rectangles on the page.
-                if (mem_ucSheetPage != null 
-                    && mem_ucSheetPage.FrameLessAndSheetManageRecList.ContainsKey("①添削解答欄")
-                    && mem_ucSheetPage.FrameLessAndSheetManageRecList["①添削解答欄"].CreateRectangles.ContainsKey(selectionPageNumber))
+                menuItem = new MenuItem();
+                menuItem.Header = "グループ設定";
+                menuItem.IsEnabled = false;
+                menuItem.Click += SetGroupSetting;
+                cMenu_ListBox.Items.Add(menuItem);
+
+                menuItem = new MenuItem();
+                menuItem.Header = "グループ解除";
+                menuItem.IsEnabled = false;
+                menuItem.Click += UnSetGroupSetting;
+                cMenu_ListBox.Items.Add(menuItem);
+            }
+            this.listBox1.SelectionMode = SelectionMode.Extended;
+
+            if (this.isDigiRakuQuestionnaire)
+            {
+                this.btnAnotherTest.Visibility = Visibility.Hidden;
+
+                this.Title = "記述解答欄設定画面";
+
+                this.btnAutoSetupAnswer.Content = "記述解答欄再設定";
+
+                this.MenuItemSetRotateAngle.Header = "記述解答欄自動認識設定(_A)";
+
+                this.tabItemSection.Visibility = Visibility.Hidden;
+
+                this.tabItemQuestion.Header = "添削解答欄";
+            }
+            nowSelectedFrameLessWizrd = Definition.Enums.FreeFormatTabEnum.QuestionRec;
+            if (this.isFrameLess)
+            {
+                this.imgManual.Visibility = Visibility.Visible;
+                this.imgManual.ToolTip = "添削解答欄の設定操作説明を表示";
+
+                this.ucFrameLessNumber.imgManual.ToolTip = "番号欄の設定操作説明を表示";
+                this.ucFrameLessName.imgManual.ToolTip = "氏名欄の設定操作説明を表示";
+                this.ucFrameLessScore.imgManual.ToolTip = "合計得点欄の設定操作説明を表示";
+                this.ucFrameLessCategory.imgManual.ToolTip = "分類項目得点欄の設定操作説明を表示";
+
+                this.tabItemQuestion.Header = "⑤添削解答欄を設定する";
+                this.tabItemSection.Header = "⑥配点・分類を設定する";
+                setFrameLessControl();
+                if (this.createRectListSD != null && this.mem_ucSheetPage != null)
                 {
-                    TabItem selectedTabItem = tbcAll.SelectedItem as TabItem;
-                    auto_selectedIndex = -1;
-                    reCreateRec(selectedTabItem);
-                    oldFramelessTabIndex = selectedTabItem.TabIndex;
+                    // For frameless sheets the entry is rebuilt to hold every page's list. The
+                    // per-page entries above held only one page each. The same list objects are
+                    // shared, not copied.
+                    this.mem_ucSheetPage.FrameLessAndSheetManageRecList["①添削解答欄"].CreateRectangles = new SortedDictionary<int, List<createRectangle>>();
+                    foreach (var item in this.createRectListSD)
+                    {
+                        this.mem_ucSheetPage.FrameLessAndSheetManageRecList["①添削解答欄"].CreateRectangles.Add(item.Key, item.Value);
+                    }
                 }
-               
             }
+            oldFramelessTabIndex = (int)Definition.Enums.FreeFormatTabEnum.QuestionRec;
+            // Marks the end of setup; everything above runs while this is still false.
+            isLoaded = true;
         }
-
-        /// <summary>
-        /// リストにアイテムを追加する
-        /// </summary>
-        private void frameLessListBoxItemAdd()
-        {
-            int index = Tab1.SelectedIndex;
-
-            String layoutName = "";
-            switch (mem_ucSheetPage.nowSelectedTabEnum)
-            {
-                case FreeFormatTabEnum.NumberRec:
-
-                    // Adds one label per rectangle on this page, numbered from Items.Count + 1. An
-                    // empty list with three rectangles gives 番号1, 番号2 and 番号3. The indexer throws
-                    // if the page has no entry.
-                    for (int i = 0; i < mem_ucSheetPage.FrameLessAndSheetManageRecList["①番号欄を設定する"].CreateRectangles[index + 1].Count; i++)
-                    {
-
-                        layoutName = "番号" + (ucFrameLessNumber.listBoxFrameLess.Items.Count + 1).ToString();
-                        ucFrameLessNumber.listBoxFrameLess.Items.Add(layoutName);
-                    }
-
-                    break;
-                case FreeFormatTabEnum.NameRec:
-
-                    for (int i = 0; i < mem_ucSheetPage.FrameLessAndSheetManageRecList["②氏名欄を設定する"].CreateRectangles[index + 1].Count; i++)
-                    {
-                        layoutName = "氏名" + (ucFrameLessName.listBoxFrameLess.Items.Count + 1).ToString();
-                        ucFrameLessName.listBoxFrameLess.Items.Add(layoutName);
-                    }
-
-                    break;
-                case FreeFormatTabEnum.ScoreRec:
-
-                    for (int i = 0; i < mem_ucSheetPage.FrameLessAndSheetManageRecList["③合計得点欄を設定する"].CreateRectangles[index + 1].Count; i++)
-                    {
-                        layoutName = "合計得点" + (ucFrameLessScore.listBoxFrameLess.Items.Count + 1).ToString();
-                        ucFrameLessScore.listBoxFrameLess.Items.Add(layoutName);
-                    }
-                    break;
-
-                case FreeFormatTabEnum.CategoryRec:
-                    // The category tab renames its items instead of adding new ones.
-                    RenameListbox_FrameLessCategory();
-
-                    break;
-
-                default:
-                    break;
-            }
-
-        }
-        #endregion
     }
 }
