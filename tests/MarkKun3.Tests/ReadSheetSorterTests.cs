@@ -19,14 +19,14 @@ namespace MarkKun3.Tests
 	// automatic sort matches a sheet's 科目 cell to a test's 科目. The exam's page has the
 	// duplicate-number check on its key's correct group.
 	[Collection("RootSaveDirectoryPath")]
-	public class WpfParts2LogicTests : IDisposable
+	public class ReadSheetSorterTests : IDisposable
 	{
 		private readonly string dir = Path.Combine(Path.GetTempPath(), "sorter_" + Guid.NewGuid().ToString("N"));
 		private readonly string conn;
 		private readonly string oldRoot;
 		private readonly bool hadUserConfig = File.Exists(ConfigControler.GetUserConfigFilePath());
 
-		public WpfParts2LogicTests()
+		public ReadSheetSorterTests()
 		{
 			Directory.CreateDirectory(dir);
 			ConfigControler.CreateUserConfigFile();
@@ -34,7 +34,7 @@ namespace MarkKun3.Tests
 			ConfigControler.SetUserConfigValue("RootSaveDirectoryPath", dir);
 
 			string db = Path.Combine(dir, "SCANNEDDATABOOK.SSDATA");
-			File.Copy(Path.Combine(Path.GetDirectoryName(typeof(WpfParts2LogicTests).Assembly.Location), "Components", "SCANNEDDATABOOK.SSDATA"), db);
+			File.Copy(Path.Combine(Path.GetDirectoryName(typeof(ReadSheetSorterTests).Assembly.Location), "Components", "SCANNEDDATABOOK.SSDATA"), db);
 			conn = "Data Source=" + db + ";Cache=Shared;PRAGMA journal_mode=WAL;";
 			var sql = new List<string> {
 				"INSERT INTO DATAUNIT VALUES (1, 0, '期末', 1, 0), (2, 1, '国語', 3, 0), (3, 1, '数学', 3, 0)",
@@ -174,7 +174,7 @@ namespace MarkKun3.Tests
 		{
 			var units = new DataunitEntity(conn, DBType.SQLite);
 			string sheetInfo = Path.Combine(dir, "SHEETINFO.SSDATA");
-			File.Copy(Path.Combine(Path.GetDirectoryName(typeof(WpfParts2LogicTests).Assembly.Location), "Components", "SHEETINFO.SSDATA"), sheetInfo);
+			File.Copy(Path.Combine(Path.GetDirectoryName(typeof(ReadSheetSorterTests).Assembly.Location), "Components", "SHEETINFO.SSDATA"), sheetInfo);
 			new ReadDataSorter().StartSortReadSheet_NotCopy(1, units, conn, "Data Source=" + sheetInfo, Path.Combine(dir, "custom"), "");
 			return units;
 		}
