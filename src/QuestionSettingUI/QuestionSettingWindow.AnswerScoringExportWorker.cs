@@ -25,10 +25,10 @@ namespace QuestionSettingUI
     /// </summary>
     public partial class QuestionSettingWindow : Window
     {
-        private sealed partial class n
+        private sealed partial class AnswerScoringExportWorker
         {
             /// <summary>出力元の画面と作業フォルダ</summary>
-            internal co co;
+            internal AnswerScoringExportSource source;
             /// <summary>出力先を選んだダイアログ</summary>
             internal SaveFileDialog sfd;
             /// <summary>出力が済んだファイル名（未完了ならnull）</summary>
@@ -37,12 +37,12 @@ namespace QuestionSettingUI
             /// <summary>
             /// 正解配点情報の出力処理
             /// </summary>
-            internal void cp(object sender2, DoWorkEventArgs e2)
+            internal void Export(object sender2, DoWorkEventArgs e2)
             {
                 string rootSaveDirectoryPath = ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", "");
 
                 // 枠なしシートの使用有無
-                DataRow[] frameLessOptionRows = co.cn.dataunitDs.Tables[DataunitEntity.GetTableName_OptionTable()]
+                DataRow[] frameLessOptionRows = source.window.dataunitDs.Tables[DataunitEntity.GetTableName_OptionTable()]
                     .AsEnumerable()
                     .Where(r => r[DataunitEntity.GetColumnName_OptionTable_OptionName()].ToString() == "isUsed_FrameLessSheet")
                     .ToArray();
@@ -50,46 +50,46 @@ namespace QuestionSettingUI
                 // turns frameless mode on. Nothing here ever sets it back to false.
                 if (frameLessOptionRows.Length != 0 && !string.IsNullOrEmpty(frameLessOptionRows[0][DataunitEntity.GetColumnName_OptionTable_OptionValue()].ToString()))
                 {
-                    co.cn.isFrameLess = true;
+                    source.window.isFrameLess = true;
                 }
 
                 // The chosen folder is remembered before the export runs, so it is saved even if
                 // the export later fails.
                 ConfigControler.SetUserConfigValue("OutputDirectoryPath", Path.GetDirectoryName(sfd.FileName));
 
-                DataRow sheetRow = co.cn.sheetInfoEntity.GetSheet(co.cn.sheetType);
+                DataRow sheetRow = source.window.sheetInfoEntity.GetSheet(source.window.sheetType);
                 long sheetId = sheetRow.Field<long>("ID");
-                string sheetTypeName = co.cn.getSheetType(sheetId, co.cn.getFreeFormat(sheetId));
+                string sheetTypeName = source.window.getSheetType(sheetId, source.window.getFreeFormat(sheetId));
 
                 // 作業フォルダ作成
-                co.sTempFolder = Path.Combine(rootSaveDirectoryPath, "TEMP");
-                if (!Directory.Exists(co.sTempFolder))
+                source.sTempFolder = Path.Combine(rootSaveDirectoryPath, "TEMP");
+                if (!Directory.Exists(source.sTempFolder))
                 {
-                    Directory.CreateDirectory(co.sTempFolder);
+                    Directory.CreateDirectory(source.sTempFolder);
                 }
                 // A second-resolution timestamp separates exports; two exports started within the
                 // same second share this folder and overwrite each other's files.
-                co.sTempFolder = Path.Combine(co.sTempFolder, "exp_" + DateTime.Now.ToString("yyyyMMddHHmmss"));
-                if (!Directory.Exists(co.sTempFolder))
+                source.sTempFolder = Path.Combine(source.sTempFolder, "exp_" + DateTime.Now.ToString("yyyyMMddHHmmss"));
+                if (!Directory.Exists(source.sTempFolder))
                 {
-                    Directory.CreateDirectory(co.sTempFolder);
+                    Directory.CreateDirectory(source.sTempFolder);
                 }
-                string imageFolder = Path.Combine(co.sTempFolder, sheetTypeName);
+                string imageFolder = Path.Combine(source.sTempFolder, sheetTypeName);
                 if (!Directory.Exists(imageFolder))
                 {
                     Directory.CreateDirectory(imageFolder);
                 }
 
                 int questionNameType = -1;
-                string[] questionNameTypeOption = co.cn.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Sheet, (int)sheetId, "questionNameType");
+                string[] questionNameTypeOption = source.window.sheetInfoEntity.GetOptionValue(Definition.Enums.Attribute.Sheet, (int)sheetId, "questionNameType");
                 // The combo box choice is used only when the sheet option is exactly "1";
                 // otherwise -1 is passed to mean no question name type.
                 if (questionNameTypeOption.Length != 0 && questionNameTypeOption[0] == "1")
                 {
-                    questionNameType = (int)co.cn.cmbQuestionNameType.Dispatcher.Invoke(new Func<int>(() => co.cn.cmbQuestionNameType.SelectedIndex));
+                    questionNameType = (int)source.window.cmbQuestionNameType.Dispatcher.Invoke(new Func<int>(() => source.window.cmbQuestionNameType.SelectedIndex));
                 }
 
-                long sheetPageCount = co.cn.getSheetPageCount();
+                long sheetPageCount = source.window.getSheetPageCount();
                 SortedDictionary<int, IEnumerable<DataRow>> partsByPage = new SortedDictionary<int, IEnumerable<DataRow>>();
                 SortedDictionary<int, List<string>> categoryNamesByPage = new SortedDictionary<int, List<string>>();
                 Dictionary<int, long> sheetAngles = new Dictionary<int, long>();
@@ -98,10 +98,10 @@ namespace QuestionSettingUI
                 {
                     // Sheet page IDs are looked up with one-based page numbers while the loop
                     // index stays zero-based.
-                    int sheetPageId = co.cn.getSheetPageID(page + 1);
-                    partsByPage.Add(page, co.cn.sheetInfoEntity.GetPartsToTargetCategoryType(sheetPageId, MarkGroupType.kana));
+                    int sheetPageId = source.window.getSheetPageID(page + 1);
+                    partsByPage.Add(page, source.window.sheetInfoEntity.GetPartsToTargetCategoryType(sheetPageId, MarkGroupType.kana));
 
-                    DataRow[] markCategories = co.cn.sheetInfoEntity.GetMarkCategories(sheetPageId);
+                    DataRow[] markCategories = source.window.sheetInfoEntity.GetMarkCategories(sheetPageId);
                     List<string> categoryNames = new List<string>();
                     foreach (DataRow category in markCategories)
                     {
@@ -115,7 +115,7 @@ namespace QuestionSettingUI
                     categoryNamesByPage.Add(page, categoryNames);
 
                     // 正解シート画像のコピー
-                    string sourceImagePath = co.cn.getImageSourceFilePathToTargetSheetPageNumber(page + 1);
+                    string sourceImagePath = source.window.getImageSourceFilePathToTargetSheetPageNumber(page + 1);
                     string destImagePath = Path.Combine(imageFolder, Path.GetFileName(sourceImagePath));
                     // Pages with no source image path are skipped without error, but a path whose
                     // file is missing aborts the whole export.
@@ -140,7 +140,7 @@ namespace QuestionSettingUI
                         }
                     }
 
-                    DataRow sheetPageRow = co.cn.sheetInfoEntity.GetSheetPage(sheetPageId);
+                    DataRow sheetPageRow = source.window.sheetInfoEntity.GetSheetPage(sheetPageId);
                     long sheetAngle = sheetPageRow.Field<long>("sheetAngle");
                     // Angles are keyed by page + 1, so a two-page sheet yields keys 1 and 2, not 0
                     // and 1.
@@ -148,18 +148,18 @@ namespace QuestionSettingUI
                 }
 
                 List<CharacterRecognitionSetting> characterRecognitionSettings;
-                using (CharacterRecognitionDAO dao = new CharacterRecognitionDAO(co.cn.connectionString, DBType.SQLite))
+                using (CharacterRecognitionDAO dao = new CharacterRecognitionDAO(source.window.connectionString, DBType.SQLite))
                 {
-                    characterRecognitionSettings = dao.GetCharacterRecognitionSetting(co.cn.parentId);
+                    characterRecognitionSettings = dao.GetCharacterRecognitionSetting(source.window.parentId);
                 }
 
-                Dictionary<string, string> graderList = co.cn.getGraderList();
-                ScannedDataEntityUseDataUnit scannedData = new ScannedDataEntityUseDataUnit(co.cn.connectionString, co.cn.parentId, DBType.SQLite, true, co.cn.isFrameLess, false);
+                Dictionary<string, string> graderList = source.window.getGraderList();
+                ScannedDataEntityUseDataUnit scannedData = new ScannedDataEntityUseDataUnit(source.window.connectionString, source.window.parentId, DBType.SQLite, true, source.window.isFrameLess, false);
 
                 IEnumerable<DataRow> frameLessParts = null;
-                if (co.cn.isFrameLess)
+                if (source.window.isFrameLess)
                 {
-                    DataRow[] mapFrameLessParts = ((ScannedDataEntity)scannedData).GetMapFrameLessPartForFreeFormatTabEnum(4L, co.cn.parentId);
+                    DataRow[] mapFrameLessParts = ((ScannedDataEntity)scannedData).GetMapFrameLessPartForFreeFormatTabEnum(4L, source.window.parentId);
                     // Frameless parts stay null when frameless mode is off or no mapped parts
                     // exist; the exporter receives null in both cases.
                     if (mapFrameLessParts.Any())
@@ -167,15 +167,15 @@ namespace QuestionSettingUI
                         // PartID is parsed from its string form, so a non-numeric value throws
                         // FormatException.
                         IEnumerable<long> partIds = mapFrameLessParts.AsEnumerable().Select(x => long.Parse(x["PartID"].ToString()));
-                        frameLessParts = co.cn.sheetInfoEntity.GetParts(partIds);
+                        frameLessParts = source.window.sheetInfoEntity.GetParts(partIds);
                     }
                 }
 
-                string excelPath = Path.Combine(co.sTempFolder, "正解配点情報.xlsx");
-                string infoPath = Path.Combine(co.sTempFolder, "正解配点情報.info");
+                string excelPath = Path.Combine(source.sTempFolder, "正解配点情報.xlsx");
+                string infoPath = Path.Combine(source.sTempFolder, "正解配点情報.info");
                 // The per-page collections are keyed by zero-based page, while sheetAngles is
                 // keyed by one-based page number; the exporter receives both as built here.
-                QuestionSettingManager.OutputCorrectAllInfoFile(ref co.cn.questionSettingEntity, scannedData, excelPath, questionNameType, partsByPage, categoryNamesByPage, characterRecognitionSettings, sheetAngles, graderList, frameLessParts);
+                QuestionSettingManager.OutputCorrectAllInfoFile(ref source.window.questionSettingEntity, scannedData, excelPath, questionNameType, partsByPage, categoryNamesByPage, characterRecognitionSettings, sheetAngles, graderList, frameLessParts);
                 File.Delete(infoPath);
                 // The exporter writes an .xlsx file, but the archive must hold the file under the
                 // .info name, so any earlier .info is removed first, because File.Move throws if
@@ -201,9 +201,9 @@ namespace QuestionSettingUI
         /// <summary>
         /// 正解配点情報出力の対象画面と作業フォルダ
         /// </summary>
-        private sealed class co
+        private sealed class AnswerScoringExportSource
         {
-            internal QuestionSettingWindow cn;
+            internal QuestionSettingWindow window;
             internal string sTempFolder;
         }
 

@@ -119,9 +119,9 @@ namespace QuestionSettingUI
 					// ウインドウレスのローディング中リングコントロールを呼出す
 
 					// 正解配点情報(.info)と正解シート画像を一時フォルダに出力し、選択されたファイルへ圧縮する
-					// (インポートして登録が読む形式)。処理本体は n.cp。
-					n exportWorker = new n { co = new co { cn = this }, sfd = sfd };
-					using (FormLoadingRing ring = new FormLoadingRing(exportWorker.cp, null))
+					// (インポートして登録が読む形式)。処理本体は AnswerScoringExportWorker.Export。
+					AnswerScoringExportWorker exportWorker = new AnswerScoringExportWorker { source = new AnswerScoringExportSource { window = this }, sfd = sfd };
+					using (FormLoadingRing ring = new FormLoadingRing(exportWorker.Export, null))
 					{
 						// This blocks until the export delegate finishes; the ring is shown while
 						// it runs. The worker's TEMP\exp_* folder is removed in finally below.
@@ -131,7 +131,7 @@ namespace QuestionSettingUI
 						}
 						finally
 						{
-							sTempFolder = exportWorker.co.sTempFolder ?? "";
+							sTempFolder = exportWorker.source.sTempFolder ?? "";
 						}
 					}
 					sFileName = exportWorker.sFileName ?? "";
