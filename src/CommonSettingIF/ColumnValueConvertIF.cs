@@ -113,7 +113,7 @@ namespace CommonSettingIF
         /// <summary>
         /// 列値変換設定テーブル
         /// </summary>
-        public DataTable GetColumnValueConvertTable2()
+        public DataTable GetSurveyColumnValueConvertTable()
         {
             DataTable dt = new DataTable();
             dt.Columns.Add("start", typeof(int));
@@ -122,7 +122,7 @@ namespace CommonSettingIF
             DataRow dr = dt.NewRow();
             dr["start"] = 1;
             // The survey dictionary covers columns 1 through 100. Its dictionaryName must match
-            // the rows in GetDictionaryTable2 and GetDictionaryValueTable2.
+            // the rows in GetSurveyDictionaryTable and GetSurveyDictionaryValueTable.
             dr["end"] = 100;
             dr["dictionaryName"] = "アンケート用";
             dt.Rows.Add(dr);
@@ -132,7 +132,7 @@ namespace CommonSettingIF
         /// <summary>
         /// ディレクトリ名・説明テーブル
         /// </summary>
-        public DataTable GetDictionaryTable2()
+        public DataTable GetSurveyDictionaryTable()
         {
             DataTable dt = new DataTable();
             dt.Columns.Add("dictionaryName", typeof(string));
@@ -141,7 +141,7 @@ namespace CommonSettingIF
 
             DataRow dr = dt.NewRow();
             dr["dictionaryName"] = "アンケート用";
-            // beforeValueLength is 2 here, even though the keys in GetDictionaryValueTable2 are
+            // beforeValueLength is 2 here, even though the keys in GetSurveyDictionaryValueTable are
             // single half-width digits "1" to "5".
             dr["beforeValueLength"] = 2;
             dr["contents"] = "１→そう思う、２→どちらかというとそう思う、３→どちらともいえない、４→どちらかというとそうは思わない、５→そう思わない";
@@ -152,7 +152,7 @@ namespace CommonSettingIF
         /// <summary>
         /// ディレクトリ名テーブル
         /// </summary>
-        public DataTable GetDictionaryValueTable2()
+        public DataTable GetSurveyDictionaryValueTable()
         {
             DataTable dt = new DataTable();
             dt.Columns.Add("dictionaryName", typeof(string));
