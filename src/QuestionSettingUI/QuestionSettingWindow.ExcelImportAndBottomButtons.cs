@@ -253,11 +253,11 @@ namespace QuestionSettingUI
         }
 
         /// <summary>
-        /// 配点取一致（MyEvent）
+        /// 配点取一致（updateTimer_Tick）
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void MyEvent(object sender, EventArgs e)
+        private void updateTimer_Tick(object sender, EventArgs e)
         {
             // The timer is stopped first so this refresh runs once per UpdateTimerStart call and
             // does not repeat every millisecond.
@@ -374,7 +374,7 @@ namespace QuestionSettingUI
             lock(updateTimerLock) {
                 if(updateTimer == null) {
                     updateTimer = new System.Windows.Forms.Timer();
-                    updateTimer.Tick += MyEvent;
+                    updateTimer.Tick += updateTimer_Tick;
                     // An interval of 1 ms defers the refresh to the next message-loop turn.
                     updateTimer.Interval = 1;
                 }
