@@ -31,7 +31,7 @@ namespace QuestionSettingUI
 
         public event EventHandler<EventArgs> ValueChanged;
 
-        public void ValueChangedB()
+        public void RaiseValueChanged()
         {
             // The event carries no data; the answer itself is in answerText and isFocus.
             ValueChanged(this, new EventArgs());
@@ -111,7 +111,7 @@ namespace QuestionSettingUI
         }
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            callTemp();
+            SelectTemplate();
         }
         /// <summary>
         /// 二つのタイプで選択肢のテンプレートを変更するには
@@ -119,7 +119,7 @@ namespace QuestionSettingUI
         /// LayoutUpdated で表示が更新された場合と、Loaded で読み込まれた場合でテンプレートを変更する
         /// </summary>
         # region selectTemplete
-        public void callTemp()
+        public void SelectTemplate()
         {
             // Every type other than NumInput gets the drop-down.
             if (answerType != (int)QuestionType.NumInput)
@@ -146,14 +146,14 @@ namespace QuestionSettingUI
             }
           
             // Raised for every text change, whether typed or not.
-            ValueChangedB();
+            RaiseValueChanged();
         }
 
         private void UserControl_LayoutUpdated(object sender, EventArgs e)
         {
             // Re-applies the template on every layout pass, so a cell whose answerType changes
             // after loading switches between text box and drop-down.
-            callTemp();
+            SelectTemplate();
         }
 
         private void cmbCategoryGroup_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -176,7 +176,7 @@ namespace QuestionSettingUI
                 answerText = "";
             }
           
-            ValueChangedB();
+            RaiseValueChanged();
         }
     }
 }
