@@ -300,8 +300,8 @@ namespace CommonSettingBL
                     case Enums.ReadType.markArea:
                     case Enums.ReadType.barcode_NW7:
                     case Enums.ReadType.qrcode:
-                        var row11 = dataTable.Rows[dataTableIndex];
-                        var categoryIsUsed = Convert.ToBoolean(row11.Field<object>("areaIsUsed"));
+                        var categoryRow = dataTable.Rows[dataTableIndex];
+                        var categoryIsUsed = Convert.ToBoolean(categoryRow.Field<object>("areaIsUsed"));
                         scannedDataEntity.SetIsUsed(Enums.Attribute.MarkCategory, markCategoryID, categoryIsUsed);
                         dataTableIndex++;
                         break;
@@ -314,8 +314,8 @@ namespace CommonSettingBL
                         {
                             var area = areas[i];
                             var areaID = Convert.ToInt32(area.Field<object>("ID"));
-                            var row1 = dataTable.Rows[i + dataTableIndex];
-                            var areaIsUsed = Convert.ToBoolean(row1.Field<object>("areaIsUsed"));
+                            var areaRow = dataTable.Rows[i + dataTableIndex];
+                            var areaIsUsed = Convert.ToBoolean(areaRow.Field<object>("areaIsUsed"));
                             scannedDataEntity.SetIsUsed(Enums.Attribute.MarkArea, areaID, areaIsUsed);
                             if (areaIsUsed) markCategoryIsUsed = true;
 
@@ -324,7 +324,7 @@ namespace CommonSettingBL
                             {
                                 var markUnitID = Convert.ToInt32(markUnit.Field<object>("ID"));
                                 var markValue = markUnit.Field<string>("markValue");
-                                var markUnitIsUsed = Convert.ToBoolean(row1.Field<object>(markValue));
+                                var markUnitIsUsed = Convert.ToBoolean(areaRow.Field<object>(markValue));
                                 scannedDataEntity.SetIsUsed(Enums.Attribute.MarkUnit, markUnitID, markUnitIsUsed);
                             }
                         }

@@ -1237,13 +1237,13 @@ namespace ImporterUI
                 int.Parse(cmbTitleRow.SelectedValue.ToString());
             }
 
-            System.Data.DataTable dummyTbl = importEntity.FileContents.Tables[cmbTargetSheet.SelectedValue.ToString()];
+            System.Data.DataTable targetSheetTable = importEntity.FileContents.Tables[cmbTargetSheet.SelectedValue.ToString()];
 
             // タイトル行の列要素に display name が格納されていないか調べる
             bool existDisplayNameOnTitleRow = false;
-            for (int i = 0; cmbTitleRow.SelectedValue != null && i < dummyTbl.Columns.Count; i++)
+            for (int i = 0; cmbTitleRow.SelectedValue != null && i < targetSheetTable.Columns.Count; i++)
             {
-                string displayName = dummyTbl.Rows[int.Parse(cmbTitleRow.SelectedValue.ToString()) - 1][i].ToString();
+                string displayName = targetSheetTable.Rows[int.Parse(cmbTitleRow.SelectedValue.ToString()) - 1][i].ToString();
                 if (this.displayColumnNameList.Contains(displayName))
                 {
                     existDisplayNameOnTitleRow = true;
@@ -1268,12 +1268,12 @@ namespace ImporterUI
             {
                 UcImportFile ucImportFile = (UcImportFile)pnlAttribute.Children[entryNo];
                 // 一旦指示なしの状態にする。（存在しない選択肢を指定している状態かもしれないので、強制的に「指示なし」を指示する）
-                ucImportFile.cmbAttribute.SelectedIndex = dummyTbl.Columns.Count;
+                ucImportFile.cmbAttribute.SelectedIndex = targetSheetTable.Columns.Count;
 
                 //タイトル行の各列から設問名に一致する列の位置を算出してコンボボックスに入力する。
-                for (int i = 0; cmbTitleRow.SelectedValue != null && i < dummyTbl.Columns.Count; i++)
+                for (int i = 0; cmbTitleRow.SelectedValue != null && i < targetSheetTable.Columns.Count; i++)
                 {
-                    string displayName = dummyTbl.Rows[int.Parse(cmbTitleRow.SelectedValue.ToString()) - 1][i].ToString();
+                    string displayName = targetSheetTable.Rows[int.Parse(cmbTitleRow.SelectedValue.ToString()) - 1][i].ToString();
                     if (this.displayColumnNameList[entryNo] == displayName)
                     {
                         ucImportFile.cmbAttribute.SelectedIndex = i;

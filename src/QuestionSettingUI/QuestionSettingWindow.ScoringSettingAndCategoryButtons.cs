@@ -469,7 +469,7 @@ namespace QuestionSettingUI
 
 			for (int i = iStartRange; i <= iEndRange; i++)
 			{
-				string tempScore2 = Microsoft.VisualBasic.Strings.StrConv(tbxScore.Text.Trim(), Microsoft.VisualBasic.VbStrConv.Narrow, 0x0411);
+				string scoreText = Microsoft.VisualBasic.Strings.StrConv(tbxScore.Text.Trim(), Microsoft.VisualBasic.VbStrConv.Narrow, 0x0411);
 
 				QuestionSettingEntity.ScoringTypeEnum scoringType = (QuestionSettingEntity.ScoringTypeEnum)Enum.Parse(typeof(QuestionSettingEntity.ScoringTypeEnum), questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
 				string questionname = questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_QuestionName()].ToString();
@@ -477,12 +477,12 @@ namespace QuestionSettingUI
 					|| scoringType == QuestionSettingEntity.ScoringTypeEnum.pointDeduction)
 				{
 
-					tempScore2 = deleteScorePointsAfterComma(tempScore2);
+					scoreText = deleteScorePointsAfterComma(scoreText);
 				}
 				else
 				{
 
-					tempScore2 = QuestionSettingManager.TransformScoreText(tempScore2, questionname, questionSettingEntity);
+					scoreText = QuestionSettingManager.TransformScoreText(scoreText, questionname, questionSettingEntity);
 				}
 				if (rdbScore.IsChecked == true)
 				{
@@ -500,10 +500,10 @@ namespace QuestionSettingUI
                             if (scoringType == QuestionSettingEntity.ScoringTypeEnum.normal
                                || scoringType == QuestionSettingEntity.ScoringTypeEnum.MatchPartial)
                             {
-                                setScore_MatchPartial(i, tempScore2);
+                                setScore_MatchPartial(i, scoreText);
                             }
                             DataRow dataRow = questionSettingEntity.DisplayQuestionSettingDt.Rows[i];
-							dataRow[QuestionSettingEntity.GetColumnName_displayTable_Score()] = tempScore2;
+							dataRow[QuestionSettingEntity.GetColumnName_displayTable_Score()] = scoreText;
 
 						if (scoringType == QuestionSettingEntity.ScoringTypeEnum.normal)
 						{
@@ -512,35 +512,35 @@ namespace QuestionSettingUI
 							bool isAddWritingCategory = questionSettingEntity.CheckWritingScoreMarkAddCategory(questionname);
 							string correctAnswerChk = questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_CorrectAnswer()].ToString();
 
-							if (tempScore2.Length > 0 || correctAnswerChk.Length > 0)
+							if (scoreText.Length > 0 || correctAnswerChk.Length > 0)
 							{
-								int intHensyu1 = 0;
+								int newScoringType = 0;
 								if (isDegitalCategory)
 								{
 
-									if (tempScore2 == "0,0")
+									if (scoreText == "0,0")
 									{
-										intHensyu1 = (int)QuestionSettingEntity.ScoringTypeEnum.normal;
+										newScoringType = (int)QuestionSettingEntity.ScoringTypeEnum.normal;
 									}
 									else
 									{
-										intHensyu1 = (int)QuestionSettingEntity.ScoringTypeEnum.numMark;
+										newScoringType = (int)QuestionSettingEntity.ScoringTypeEnum.numMark;
 									}
 								}
 								if (isWritingCategory)
 								{
-									intHensyu1 = (int)QuestionSettingEntity.ScoringTypeEnum.judgeByUser;
+									newScoringType = (int)QuestionSettingEntity.ScoringTypeEnum.judgeByUser;
 								}
 								if (isAddWritingCategory)
 								{
-									intHensyu1 = (int)QuestionSettingEntity.ScoringTypeEnum.judgeByUser;
+									newScoringType = (int)QuestionSettingEntity.ScoringTypeEnum.judgeByUser;
 								}
-								questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = intHensyu1;
+								questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = newScoringType;
 								}
 							}
 						else if (scoringType == QuestionSettingEntity.ScoringTypeEnum.numMark)
 						{
-							if (tempScore2 == "0,0")
+							if (scoreText == "0,0")
 							{
 								questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.normal;
 							}
@@ -548,7 +548,7 @@ namespace QuestionSettingUI
 						}
 						else if (scoringType == QuestionSettingEntity.ScoringTypeEnum.judgeByUser)
 						{
-							if (tempScore2 == "0")
+							if (scoreText == "0")
 							{
 								questionSettingEntity.DisplayQuestionSettingDt.Rows[i][QuestionSettingEntity.GetColumnName_displayTable_ScoringType()] = (int)QuestionSettingEntity.ScoringTypeEnum.normal;
 							}
@@ -562,7 +562,7 @@ namespace QuestionSettingUI
 						&& !questionSettingEntity.CheckWritingScoreMarkCategory(questionname))
 					{
 						DataRow dataRow = questionSettingEntity.DisplayQuestionSettingDt.Rows[i];
-						dataRow[QuestionSettingEntity.GetColumnName_displayTable_ScoreDown()] = tempScore2;
+						dataRow[QuestionSettingEntity.GetColumnName_displayTable_ScoreDown()] = scoreText;
 					}
 				}
 			}
