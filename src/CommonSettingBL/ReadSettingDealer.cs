@@ -560,7 +560,7 @@ namespace CommonSettingBL
         private double getCalibrationValueToMultiplier(double tickValue, int trackBarValue)
         {
             // 目盛の値を二乗して調整
-            double value = tickValue * Math.Pow((double)trackBarValue, 2);
+            double value = tickValue * Math.Pow(trackBarValue, 2);
 
             // 既定値より小さい場合
             if (trackBarValue < 0)

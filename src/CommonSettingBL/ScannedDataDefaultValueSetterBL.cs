@@ -560,7 +560,7 @@ namespace CommonSettingBL
             {
                 errorEnum |= ErrorJudgeType.multiMarkError;
                 // readType 4 adds a second multi-response check on top of the general one.
-                if (markCategory.Field<long>("readType") == 4)
+                if (markCategory.Field<long>("readType") == (long)ReadType.digitalMark)
                 {
                     errorEnum |= ErrorJudgeType.multiMarkError;
                 }

@@ -1072,7 +1072,7 @@ namespace ImporterUI
             }
             // The list starts just after the selected title row. For example, with title index 0
             // (row 1) and 10 rows, the list is 2..10, plus a leading 1 for law data.
-            for (int i = (int)cmbTitleRow.SelectedIndex + 1; i < importEntity.FileContents.Tables[cmbTargetSheet.SelectedValue.ToString()].Rows.Count; i++)
+            for (int i = cmbTitleRow.SelectedIndex + 1; i < importEntity.FileContents.Tables[cmbTargetSheet.SelectedValue.ToString()].Rows.Count; i++)
             {
                 rowNumList.Add(i + 1);
             }
@@ -1226,7 +1226,7 @@ namespace ImporterUI
             // the range can include the first row.
             rowNumList.Add(1);
 
-            for (int i = (int)cmbTitleRow.SelectedIndex + 1; i < importEntity.FileContents.Tables[cmbTargetSheet.SelectedValue.ToString()].Rows.Count; i++)
+            for (int i = cmbTitleRow.SelectedIndex + 1; i < importEntity.FileContents.Tables[cmbTargetSheet.SelectedValue.ToString()].Rows.Count; i++)
             {
                 rowNumList.Add(i + 1);
             }

@@ -285,7 +285,7 @@ namespace QuestionSettingBL
             {
                 foreach (DataRow imageRow in scannedDataEntity.GetCorrectAnswerImageFileNames())
                 {
-                    if (imageRow != null && imageRow.Field<long>("readErrorType") == 0)
+                    if (imageRow != null && imageRow.Field<long>("readErrorType") == (long)Enums.ReadErrorType.NoError)
                     {
                         imageFileDt.Rows.Add(imageRow.Field<string>("fileName"));
                     }

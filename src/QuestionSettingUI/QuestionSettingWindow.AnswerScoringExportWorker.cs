@@ -159,7 +159,7 @@ namespace QuestionSettingUI
                 IEnumerable<DataRow> frameLessParts = null;
                 if (source.window.isFrameLess)
                 {
-                    DataRow[] mapFrameLessParts = ((ScannedDataEntity)scannedData).GetMapFrameLessPartForFreeFormatTabEnum(4L, source.window.parentId);
+                    DataRow[] mapFrameLessParts = ((ScannedDataEntity)scannedData).GetMapFrameLessPartForFreeFormatTabEnum((long)FreeFormatTabEnum.CategoryRec, source.window.parentId);
                     // Frameless parts stay null when frameless mode is off or no mapped parts
                     // exist; the exporter receives null in both cases.
                     if (mapFrameLessParts.Any())

@@ -290,7 +290,7 @@ namespace QuestionSettingUI
                 if (row != null)
                 {
                     // Only pages read without an error (type 0) are used.
-                    if ((int)(long)row["readErrorType"] == 0)
+                    if ((int)(long)row["readErrorType"] == (int)ReadErrorType.NoError)
                     {
                         // There is no break, so the last matching row decides the path.
                         if (sheetPageNumber == (long)row["pageNumber"])

@@ -426,7 +426,7 @@ namespace ReadSheetSorter
                     DataRow[] oldMarkCategory = scannedDataEntity.GetMarkCategory((int)oldKeyGoup.Field<long>("groupID"));
                     var unitValues = scannedDataEntity.GetUnitValueByMarkCategory((int)oldMarkCategory[0].Field<long>("markCategoryID"), imageFileOrderNumber).ToList();
                     int newMarkCategoryId = (int)scannedDataEntity.GetMarkCategory((int)newGroups[cnt].Field<long>("groupID"))[0].Field<long>("markCategoryID");
-                    DataRow[] NewMarkAreas = sheetInfoEntit.GetMarkAreasInMarkCategory((int)newMarkCategoryId);
+                    DataRow[] NewMarkAreas = sheetInfoEntit.GetMarkAreasInMarkCategory(newMarkCategoryId);
                     int unitValueIndex = 0;
 
                     foreach (DataRow NewMarkArea in NewMarkAreas)
