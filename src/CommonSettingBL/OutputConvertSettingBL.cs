@@ -120,9 +120,7 @@ namespace CommonSettingBL
                 // The pattern table is taken from a new DataSet on each call, so edits made by the
                 // caller do not reach the file until SavePatternTable runs.
                 var patterDs = GetDataSetFromPatternFile(filePath);
-                var patternTable = patterDs.Tables[patternTableName];
-
-                return patternTable;
+                return patterDs.Tables[patternTableName];
             }
             else
             {

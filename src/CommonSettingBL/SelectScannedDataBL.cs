@@ -82,8 +82,7 @@ namespace CommonSettingBL
             // The "type" column is read as long here, but as string in getUseSheets. The two
             // queries must keep those column types, or Field<T> throws InvalidCastException.
             var orderedRows = sheetTable.AsEnumerable().OrderBy(row => row.Field<long>("type"));
-            DataRow[] dataRows = orderedRows.ToArray();
-            return dataRows;
+            return orderedRows.ToArray();
         }
 
         /// <summary>
@@ -115,8 +114,7 @@ namespace CommonSettingBL
             }
 
             var orderedRows = sheetTable.AsEnumerable().OrderBy(row => row.Field<string>("type"));
-            DataRow[] dataRows = orderedRows.ToArray();
-            return dataRows;
+            return orderedRows.ToArray();
         }
 
         /// <summary>
@@ -215,8 +213,7 @@ namespace CommonSettingBL
             // All sheet rows are returned sorted by type, including sheets that matched none of
             // the joins. Their added columns stay DBNull.
             var orderedRows = sheetInfoDataSet.Tables["Sheet"].AsEnumerable().OrderBy(row => row.Field<string>("type"));
-            DataRow[] dataRows = orderedRows.ToArray();
-            return dataRows;
+            return orderedRows.ToArray();
         }
     }
 }

@@ -16,8 +16,7 @@ namespace CommonSettingBL
         public DataSet ImportSheetInfo(string targetFullPath)
         {
             // This returns a new empty DataSet. targetFullPath is not read.
-            DataSet sheetInfo = new DataSet();
-            return sheetInfo;
+            return new DataSet();
         }
     }
 }

@@ -108,8 +108,7 @@ namespace CommonSettingBL
             if (File.Exists(patternFilePath))
             {
                 DataSet dataSetFromPatternFile = GetDataSetFromPatternFile(patternFilePath);
-                DataTable patternTable = dataSetFromPatternFile.Tables[patternTableName];
-                return patternTable;
+                return dataSetFromPatternFile.Tables[patternTableName];
             }
             else
             {

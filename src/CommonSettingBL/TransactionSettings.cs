@@ -189,8 +189,7 @@ namespace CommonSettingBL
             object[] objArray = new object[2];
             objArray[0] = sum_unit;
             objArray[1] = pageTypes;
-            Array obj = objArray.ToArray();
-            return obj;
+            return objArray.ToArray();
         }
 
         /// <summary>
@@ -218,8 +217,7 @@ namespace CommonSettingBL
 
         private static string[] getSubFolderSummary(string rootFolder)
         {
-            string[] sub_folders = null;
-            return sub_folders;
+            return null;
         }
 
         private static void createScannedDatainfoxml(DataTable dt, string path)

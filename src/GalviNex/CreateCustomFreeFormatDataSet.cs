@@ -317,15 +317,13 @@ namespace GalviNex
         public DataRow[] getFreeFormatCategoryDrArray(int pageNumber)
         {
             int sheetPageID = getSheetPageID(pageNumber);
-            var categoryDrArray = sheetInfoEntity.GetMarkCategories(sheetPageID);
-            return categoryDrArray;
+            return sheetInfoEntity.GetMarkCategories(sheetPageID);
         }
 
         public IEnumerable<DataRow> getFreeFormatPartDrArray(int pageNumber)
         {
             int sheetPageID = getSheetPageID(pageNumber);
-            var PartDrArray = sheetInfoEntity.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.FreeDescriptive);
-            return PartDrArray;
+            return sheetInfoEntity.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.FreeDescriptive);
         }
 
         public DataRow getFrameLessgradeClassNumbePartDr(int pageNumber, int partID)

@@ -738,8 +738,7 @@ namespace QuestionSettingBL
                 DataRow[] kobetsu = query.Where(i => i.SCORERNAME == scorerName).Select(i => i.row).ToArray();
                 if (kobetsu.Length > 0)
                 {
-                    long iRet = (long)kobetsu[0]["DATAFOLDERUSERID"];
-                    return iRet;
+                    return (long)kobetsu[0]["DATAFOLDERUSERID"];
                 }
             }
             return -1;

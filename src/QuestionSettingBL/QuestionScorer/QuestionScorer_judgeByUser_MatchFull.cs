@@ -52,8 +52,7 @@ namespace QuestionSettingBL.QuestionScorer
             if (correctFlag)//すべて正解の時
             {
                 //配点を取得
-                var correctScore = QuestionScorer.QuestionPointGetter.GetQuestionScore(questionSettingDs);
-                return correctScore;
+                return QuestionScorer.QuestionPointGetter.GetQuestionScore(questionSettingDs);
             }
             else
             {
