@@ -38,7 +38,7 @@ namespace QuestionSettingUI
                     break;
             }
 
-            //#574 デジらく1特注対応 START
+            //デジらく1特注対応 START
             string applicationDisplayName = Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName","");
             // For these display names the checkbox is hidden. Its state is still saved on OK, so
             // the "show this dialog" setting can be changed without the user seeing it.
@@ -66,7 +66,7 @@ namespace QuestionSettingUI
                         break;
                 }
             }
-            //#574 END
+            //デジらく1特注対応 END
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace QuestionSettingUI
                 Core.ConfigControler.SetUserConfigValue("QuestionImportFileFormat", "1");
             }
 
-            //#574 デジらく1特注対応 START
+            //デジらく1特注対応 START
             //表示・非表示
             if ((bool)this.cbxDisplayimportSetting.IsChecked)
             {
@@ -99,7 +99,7 @@ namespace QuestionSettingUI
                 // An unchecked or hidden checkbox saves "0".
                 Core.ConfigControler.SetUserConfigValue("DisplaysImportFileFormatSetting", "0");
             }
-            //#574 END
+            //デジらく1特注対応 END
             this.DialogResult = true;
             // DialogResult is set before closing, so that ShowDialog returns true only through OK.
             this.Close();
