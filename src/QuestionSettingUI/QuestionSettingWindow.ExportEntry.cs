@@ -119,9 +119,9 @@ namespace QuestionSettingUI
 					// ウインドウレスのローディング中リングコントロールを呼出す
 
 					// 正解配点情報(.info)と正解シート画像を一時フォルダに出力し、選択されたファイルへ圧縮する
-					// (インポートして登録が読む形式)。処理本体は n.cp。
-					n exportWorker = new n { co = new co { cn = this }, sfd = sfd };
-					using (FormLoadingRing ring = new FormLoadingRing(exportWorker.cp, null))
+					// (インポートして登録が読む形式)。処理本体は AnswerScoringExportWorker.Export。
+					AnswerScoringExportWorker exportWorker = new AnswerScoringExportWorker { source = new AnswerScoringExportSource { window = this }, sfd = sfd };
+					using (FormLoadingRing ring = new FormLoadingRing(exportWorker.Export, null))
 					{
 						// This blocks until the export delegate finishes; the ring is shown while
 						// it runs. The worker's TEMP\exp_* folder is removed in finally below.
@@ -131,7 +131,7 @@ namespace QuestionSettingUI
 						}
 						finally
 						{
-							sTempFolder = exportWorker.co.sTempFolder ?? "";
+							sTempFolder = exportWorker.source.sTempFolder ?? "";
 						}
 					}
 					sFileName = exportWorker.sFileName ?? "";
@@ -150,7 +150,7 @@ namespace QuestionSettingUI
                         }
                         else
                         {
-                            // SCB3502:00003 入力事項未修正の正解配点编集メインから正解配点を登録してエクスポートすると、登録しましたが編集を行っていないのに閉める時保存を確認するメッセを表示する問い合わせ 070
+                            // 入力事項未修正の正解配点编集メインから正解配点を登録してエクスポートすると、登録しましたが編集を行っていないのに閉める時保存を確認するメッセを表示する
                             // 保存が成功した場合、設問設定が未修正です。
                             isEdited = false;
                             
@@ -290,7 +290,7 @@ namespace QuestionSettingUI
                 if (row != null)
                 {
                     // Only pages read without an error (type 0) are used.
-                    if ((int)(long)row["readErrorType"] == 0)
+                    if ((int)(long)row["readErrorType"] == (int)ReadErrorType.NoError)
                     {
                         // There is no break, so the last matching row decides the path.
                         if (sheetPageNumber == (long)row["pageNumber"])
