@@ -626,11 +626,11 @@ namespace ReportCreatorBL
             if (count == 0) return "-";
 
             // Population standard deviation over the examinees who have a score.
-            double tmp2 = Math.Sqrt((double)total / count);
+            double standardDeviation = Math.Sqrt((double)total / count);
 
             // A zero spread or a score equal to the average gives the standard score 50, avoiding
             // a division by zero.
-            if (tmp2 == 0) {
+            if (standardDeviation == 0) {
                 return "50";
             }
             double deviation = (double)(examinee_score - avg);
@@ -640,7 +640,7 @@ namespace ReportCreatorBL
 
             // Standard score: (score − average) ÷ standard deviation × 10 + 50. Example: score 70,
             // average 60, deviation 5 gives 70.
-            return (deviation / tmp2 * 10.0 + 50).ToString();
+            return (deviation / standardDeviation * 10.0 + 50).ToString();
             //( (解析得点 - 教科平均 ) ×10 ) ÷ 教科標準偏差 + 50
 
         }

@@ -846,14 +846,14 @@ namespace ReportCreatorBL
             {
                 return "-";
             }
-            DataTable testTemp_sougbBognOcheckTstsUed = this.resultDataFactory.GetTestScoreDataTable(long.Parse(testId));
-            if (testTemp_sougbBognOcheckTstsUed == null)
+            DataTable testScoreDt = this.resultDataFactory.GetTestScoreDataTable(long.Parse(testId));
+            if (testScoreDt == null)
             {
                 return "-";
             }
             // The average covers only rows flagged as having examinee data. With no such row, Avg
             // gives DBNull and the result is "-".
-            object oldExamKamokuAve = testTemp_sougbBognOcheckTstsUed.Compute("Avg([" + TestScoreDtCreator.GetColumnNameScore() + "])", "[" + ResultDatasetCreator.GetColumnName_ExistsExamineeData() + "] = '" + true.ToString() + "'");
+            object oldExamKamokuAve = testScoreDt.Compute("Avg([" + TestScoreDtCreator.GetColumnNameScore() + "])", "[" + ResultDatasetCreator.GetColumnName_ExistsExamineeData() + "] = '" + true.ToString() + "'");
             if (oldExamKamokuAve is System.DBNull == false)
             {
                 averageAll = averageAll + (decimal)oldExamKamokuAve;
@@ -876,7 +876,7 @@ namespace ReportCreatorBL
             {
                 return "-";
             }
-            DataTable dt_compyu_sougobunyaOcheckTestsUsed = dt.Copy();
+            DataTable dtCopy = dt.Copy();
             bool use = false;
             if (this.checkTestUsed(long.Parse(testId)) == false)
             {
@@ -887,19 +887,19 @@ namespace ReportCreatorBL
             // each row below.
             List<long> getExamineeTestExamineeIdList = this.GetExamineeTestIdList_Attending(long.Parse(testId));
             // 配列初期化
-            if (dt_compyu_sougobunyaOcheckTestsUsed.Columns.Contains(ReportItemCreator.columnName_ExamineeId) == false)
+            if (dtCopy.Columns.Contains(ReportItemCreator.columnName_ExamineeId) == false)
             {
-                dt_compyu_sougobunyaOcheckTestsUsed.Columns.Add(ReportItemCreator.columnName_ExamineeId);
+                dtCopy.Columns.Add(ReportItemCreator.columnName_ExamineeId);
             }
             // 出席ＩＤをそれぞれのベースにしてを取得進める。
             foreach (long examineeTestExamineeId in getExamineeTestExamineeIdList)
             {
                 // 出席ＩＤを配列に一通り入れる。
-                foreach (DataRow dr in dt_compyu_sougobunyaOcheckTestsUsed.Rows)
+                foreach (DataRow dr in dtCopy.Rows)
                 {
                     dr[ReportItemCreator.columnName_ExamineeId] = examineeTestExamineeId;
                 }
-                foreach (DataRow dr in dt_compyu_sougobunyaOcheckTestsUsed.Rows)
+                foreach (DataRow dr in dtCopy.Rows)
                 {
                     long examineeId = long.Parse(dr[ReportItemCreator.columnName_ExamineeId].ToString());
                     bool attendance = this.getExamineeAttendance(long.Parse(testId), examineeId);
@@ -908,7 +908,7 @@ namespace ReportCreatorBL
                         use = true;
                         // maxAll starts at 0. If every score is negative, 0 is reported, but "use"
                         // still tells a real result apart from having no examinees.
-                        maxAll = Math.Max(maxAll, this.GetExamineeScore_IDTests(dt_compyu_sougobunyaOcheckTestsUsed, long.Parse(testId)));
+                        maxAll = Math.Max(maxAll, this.GetExamineeScore_IDTests(dtCopy, long.Parse(testId)));
                     }
                 }
             }
@@ -932,7 +932,7 @@ namespace ReportCreatorBL
             {
                 return "-";
             }
-            DataTable dt_compyu_sougobunyaOcheckTestsUsed = dt.Copy();
+            DataTable dtCopy = dt.Copy();
             bool use = false;
             if (this.checkTestUsed(long.Parse(testId)) == false)
             {
@@ -940,26 +940,26 @@ namespace ReportCreatorBL
             }
             List<long> getExamineeTestExamineeIdList = this.GetExamineeTestIdList_Attending(long.Parse(testId));
             // 配列初期化
-            if (dt_compyu_sougobunyaOcheckTestsUsed.Columns.Contains(ReportItemCreator.columnName_ExamineeId) == false)
+            if (dtCopy.Columns.Contains(ReportItemCreator.columnName_ExamineeId) == false)
             {
-                dt_compyu_sougobunyaOcheckTestsUsed.Columns.Add(ReportItemCreator.columnName_ExamineeId);
+                dtCopy.Columns.Add(ReportItemCreator.columnName_ExamineeId);
             }
             // 出席ＩＤをそれぞれのベースにしてを取得進める。
             foreach (long examineeTestExamineeId in getExamineeTestExamineeIdList)
             {
                 // 出席ＩＤを配列に一通り入れる。
-                foreach (DataRow dr in dt_compyu_sougobunyaOcheckTestsUsed.Rows)
+                foreach (DataRow dr in dtCopy.Rows)
                 {
                     dr[ReportItemCreator.columnName_ExamineeId] = examineeTestExamineeId;
                 }
-                foreach (DataRow dr in dt_compyu_sougobunyaOcheckTestsUsed.Rows)
+                foreach (DataRow dr in dtCopy.Rows)
                 {
                     long examineeId = long.Parse(dr[ReportItemCreator.columnName_ExamineeId].ToString());
                     bool attendance = this.getExamineeAttendance(long.Parse(testId), examineeId);
                     if (attendance == true)
                     {
                         use = true;
-                        minAll = Math.Min(minAll, this.GetExamineeScore_IDTests(dt_compyu_sougobunyaOcheckTestsUsed, long.Parse(testId)));
+                        minAll = Math.Min(minAll, this.GetExamineeScore_IDTests(dtCopy, long.Parse(testId)));
                     }
                 }
             }
@@ -990,15 +990,15 @@ namespace ReportCreatorBL
 
             // The ExamineeId column is dropped and re-added so that each examinee ID can be
             // written into a fresh column, whatever type the column had before.
-            DataTable dttemp_Temp_bunyaSougougene = dt.Copy();
-            if (dttemp_Temp_bunyaSougougene.Columns.Contains(ReportItemCreator.columnName_ExamineeId) == true)
+            DataTable dtCopy = dt.Copy();
+            if (dtCopy.Columns.Contains(ReportItemCreator.columnName_ExamineeId) == true)
             {
-                dttemp_Temp_bunyaSougougene.Columns.Remove(ReportItemCreator.columnName_ExamineeId);
-                dttemp_Temp_bunyaSougougene.Columns.Add(ReportItemCreator.columnName_ExamineeId);
+                dtCopy.Columns.Remove(ReportItemCreator.columnName_ExamineeId);
+                dtCopy.Columns.Add(ReportItemCreator.columnName_ExamineeId);
             }
             else
             {
-                dttemp_Temp_bunyaSougougene.Columns.Add(ReportItemCreator.columnName_ExamineeId);
+                dtCopy.Columns.Add(ReportItemCreator.columnName_ExamineeId);
             }
 
             decimal variance = 0;
@@ -1014,17 +1014,17 @@ namespace ReportCreatorBL
             foreach (long examineeExamineeId in getOrigExamineeExamineeIdList)
             {
                 // 出席ＩＤを配列に一通り入れる。
-                foreach (DataRow dr in dttemp_Temp_bunyaSougougene.Rows)
+                foreach (DataRow dr in dtCopy.Rows)
                 {
                     dr[ReportItemCreator.columnName_ExamineeId] = examineeExamineeId;
                 }
-                foreach (DataRow dr in dttemp_Temp_bunyaSougougene.Rows)
+                foreach (DataRow dr in dtCopy.Rows)
                 {
                     long examineeId = long.Parse(dr[ReportItemCreator.columnName_ExamineeId].ToString());
                     bool attendance = this.getExamineeAttendance(long.Parse(testId), examineeId);
                     if (attendance == true)
                     {
-                        decimal sheetScore = this.GetExamineeScore_IDTests(dttemp_Temp_bunyaSougougene, long.Parse(testId));
+                        decimal sheetScore = this.GetExamineeScore_IDTests(dtCopy, long.Parse(testId));
                         decimal tempScore = sheetScore - sougou_avarage;
                         tempScore = tempScore * tempScore;
                         variance = variance + tempScore;
@@ -1057,7 +1057,7 @@ namespace ReportCreatorBL
             {
                 return "-";
             }
-            DataTable dt_sougobunyaOcheckTestsUsed = dt.Copy();
+            DataTable dtCopy = dt.Copy();
             int useCount = 0;
             if (this.checkTestUsed(long.Parse(testId)) == false)
             {
@@ -1065,9 +1065,9 @@ namespace ReportCreatorBL
             }
 
             // 偏差値の計算に使用するTestScoreDtの列を初期化
-            if (dt_sougobunyaOcheckTestsUsed.Columns.Contains(ReportItemCreator.columnName_ExamineeId) == false)
+            if (dtCopy.Columns.Contains(ReportItemCreator.columnName_ExamineeId) == false)
             {
-                dt_sougobunyaOcheckTestsUsed.Columns.Add(ReportItemCreator.columnName_ExamineeId);
+                dtCopy.Columns.Add(ReportItemCreator.columnName_ExamineeId);
             }
             List<long> getExamineeTestExamineeIdList = this.GetExamineeTestIdList_Attending(long.Parse(testId));
             // 配列初期化
@@ -1075,11 +1075,11 @@ namespace ReportCreatorBL
             foreach (long examineeTestExamineeId in getExamineeTestExamineeIdList)
             {
                 // 出席ＩＤを配列に一通り入れる。
-                foreach (DataRow dr in dt_sougobunyaOcheckTestsUsed.Rows)
+                foreach (DataRow dr in dtCopy.Rows)
                 {
                     dr[ReportItemCreator.columnName_ExamineeId] = examineeTestExamineeId;
                 }
-                foreach (DataRow dr in dt_sougobunyaOcheckTestsUsed.Rows)
+                foreach (DataRow dr in dtCopy.Rows)
                 {
                     long examineeId = long.Parse(dr[ReportItemCreator.columnName_ExamineeId].ToString());
                     bool attendance = this.getExamineeAttendance(long.Parse(testId), examineeId);

@@ -362,10 +362,10 @@ namespace ReportCreatorBL
                         string nomarkFlag = getQuestionNomark(testId,namelistId,itemName);
                         // The flag starts as true, and TryParse only runs on a parsed result, so a
                         // flag string that isn't "True" or "False" leaves the answer uncounted.
-                        bool nomarkFlagXXX = true;
-                        if (bool.TryParse(nomarkFlag, out nomarkFlagXXX))
+                        bool isNomark = true;
+                        if (bool.TryParse(nomarkFlag, out isNomark))
                         {
-                            if (!nomarkFlagXXX)
+                            if (!isNomark)
                             {
                                 incorrectAnswerCount++;
                             }

@@ -491,13 +491,13 @@ namespace ReportCreatorBL
             {
                 dt_temp.Rows[0][columnName_ExamineeId] = item;
 
-                string intake_day_temp = GetExamineeScore_Kyouka_Sougou_jikosaiten(dt_temp);
-                if (intake_day_temp != "-")
+                string scoreStr = GetExamineeScore_Kyouka_Sougou_jikosaiten(dt_temp);
+                if (scoreStr != "-")
                 {
-                    decimal tempp = decimal.Parse(intake_day_temp);
-                    if (max < tempp)
+                    decimal score = decimal.Parse(scoreStr);
+                    if (max < score)
                     {
-                        max = tempp;
+                        max = score;
                     }
                 }
             }
@@ -551,13 +551,13 @@ namespace ReportCreatorBL
             {
                 dt_temp.Rows[0][columnName_ExamineeId] = item;
 
-                string intake_day_temp = GetExamineeScore_Kyouka_Sougou_jikosaiten(dt_temp);
-                if (intake_day_temp != "-")
+                string scoreStr = GetExamineeScore_Kyouka_Sougou_jikosaiten(dt_temp);
+                if (scoreStr != "-")
                 {
-                    decimal tempp = decimal.Parse(intake_day_temp);
-                    if (min > tempp)
+                    decimal score = decimal.Parse(scoreStr);
+                    if (min > score)
                     {
-                        min = tempp;
+                        min = score;
                     }
                 }
             }
