@@ -324,14 +324,14 @@ namespace ReportCreatorBL
 
             // The rank lookup gets its own two-column table, with the id reset for each examinee
             // below.
-            DataTable dt_for82 = new DataTable();
-            dt_for82.Columns.Add("テスト");
-            dt_for82.Columns.Add("ExamineeId");
+            DataTable rankArgDt = new DataTable();
+            rankArgDt.Columns.Add("テスト");
+            rankArgDt.Columns.Add("ExamineeId");
 
-            DataRow dr = dt_for82.NewRow();
+            DataRow dr = rankArgDt.NewRow();
             dr[0] = "テスト1";
             dr[1] = (Int64)0;
-            dt_for82.Rows.Add(dr);
+            rankArgDt.Rows.Add(dr);
 
             int j = 6;
             foreach (Int64 iExamineeId in ExamineeIdList)
@@ -343,7 +343,7 @@ namespace ReportCreatorBL
                 // dt is shared with setSPChart, and every per-examinee lookup reads row 0. So
                 // ExamineeId must be reassigned before any of the calls below.
                 dt.Rows[0]["ExamineeId"] = ExamineeId;
-                dt_for82.Rows[0]["ExamineeId"] = ExamineeId;
+                rankArgDt.Rows[0]["ExamineeId"] = ExamineeId;
 
                 xlsSheetErrata.Cells[j, 1].Value = this.reportItemCreator.GetExamineeKeyValueString(dt);
                 xlsSheetErrata.Cells[j, 1].Style.ShrinkToFit = true;
@@ -357,7 +357,7 @@ namespace ReportCreatorBL
                 // int.Parse throws if the rank string is empty or not numeric. The catch in
                 // createErrataSPReport_Test then logs the exception, and this test gets no output
                 // file.
-                xlsSheetErrata.Cells[j, 4].Value = int.Parse(this.reportItemCreator.GetExamineeRank_Test(dt_for82));
+                xlsSheetErrata.Cells[j, 4].Value = int.Parse(this.reportItemCreator.GetExamineeRank_Test(rankArgDt));
                 xlsSheetErrata.Cells[j, 4].Style.ShrinkToFit = true;
 
                 var ErrataValueList = this.reportItemCreator.GetErrataValueListForErrata(dt);
@@ -467,14 +467,14 @@ namespace ReportCreatorBL
 
             xlsSheetSPChart.Cells["A" + (5 + examineeIdList.Count()) + ":" + Core.OutputData_ElectionManager.changeNumberToAlphabet(5 + questionNumberList_row4.Count()) + (5 + examineeIdList.Count)].Style.Border.Bottom.Style = OfficeOpenXml.Style.ExcelBorderStyle.Dotted;
 
-            DataTable dt_for82 = new DataTable();
-            dt_for82.Columns.Add("テスト");
-            dt_for82.Columns.Add("ExamineeId");
+            DataTable rankArgDt = new DataTable();
+            rankArgDt.Columns.Add("テスト");
+            rankArgDt.Columns.Add("ExamineeId");
 
-            DataRow dr_forExamId = dt_for82.NewRow();
+            DataRow dr_forExamId = rankArgDt.NewRow();
             dr_forExamId[0] = "テスト1";
             dr_forExamId[1] = (Int64)0;
-            dt_for82.Rows.Add(dr_forExamId);
+            rankArgDt.Rows.Add(dr_forExamId);
 
             int examLoop = 6;
             foreach (Int64 iExamineeId in examineeIdList)
@@ -482,7 +482,7 @@ namespace ReportCreatorBL
                 int ExamineeId = (int)iExamineeId;
 
                 dt.Rows[0]["ExamineeId"] = ExamineeId;
-                dt_for82.Rows[0]["ExamineeId"] = ExamineeId;
+                rankArgDt.Rows[0]["ExamineeId"] = ExamineeId;
 
                 xlsSheetSPChart.Cells[examLoop, 1].Value = this.reportItemCreator.GetExamineeKeyValueString(dt);
                 xlsSheetSPChart.Cells[examLoop, 1].Style.ShrinkToFit = true;
@@ -493,7 +493,7 @@ namespace ReportCreatorBL
                 xlsSheetSPChart.Cells[examLoop, 3].Value = this.reportItemCreator.GetExamineeScore_Test(dt);
                 xlsSheetSPChart.Cells[examLoop, 3].Style.ShrinkToFit = true;
 
-                xlsSheetSPChart.Cells[examLoop, 4].Value = int.Parse(this.reportItemCreator.GetExamineeRank_Test(dt_for82));
+                xlsSheetSPChart.Cells[examLoop, 4].Value = int.Parse(this.reportItemCreator.GetExamineeRank_Test(rankArgDt));
                 xlsSheetSPChart.Cells[examLoop, 4].Style.ShrinkToFit = true;
 
                 // １人の受験者の全問に対する正誤表記（○or×）を取得

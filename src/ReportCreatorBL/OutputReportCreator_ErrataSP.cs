@@ -946,8 +946,8 @@ namespace ReportCreatorBL
                 yokobono1.Style.Border.Left.Style = ExcelBorderStyle.Hair;
                 yokobono1.Style.Border.Right.Style = ExcelBorderStyle.Hair;
 
-                var dalnam = OutputData_ElectionManager.changeNumberToAlphabet(7 + (questionNumberList_SP.Count()));
-                var yokobono = workSheet.Cells[dalnam + "6" + ":" + dalnam + (5 + ExamineeIdList_SP.Count()).ToString()];
+                var lastColumnLetter = OutputData_ElectionManager.changeNumberToAlphabet(7 + (questionNumberList_SP.Count()));
+                var yokobono = workSheet.Cells[lastColumnLetter + "6" + ":" + lastColumnLetter + (5 + ExamineeIdList_SP.Count()).ToString()];
                 yokobono.Style.Border.BorderAround(ExcelBorderStyle.Hair);
             }
 

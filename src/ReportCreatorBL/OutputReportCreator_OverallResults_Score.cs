@@ -89,19 +89,19 @@ namespace ReportCreatorBL
                 pstDt_dum.Columns.Add("ExamineeId");
                 pstDt_dum.Columns.Add("テスト属性名称");
                 pstDt_dum.Columns.Add(ReportItemCreator.GetColumnName_ExamineePropertyName());
-                DataRow rwdm = pstDt_dum.NewRow();
-                rwdm["テスト"] = "テスト1";
-                rwdm["ExamineeId"] = "GetExamineeId";
-                rwdm["テスト属性名称"] = "startDate";
-                pstDt_dum.Rows.Add(rwdm);
+                DataRow dummyRow = pstDt_dum.NewRow();
+                dummyRow["テスト"] = "テスト1";
+                dummyRow["ExamineeId"] = "GetExamineeId";
+                dummyRow["テスト属性名称"] = "startDate";
+                pstDt_dum.Rows.Add(dummyRow);
                 //
                 DataTable DataDt_dum = new DataTable();
                 DataDt_dum.Columns.Add("テスト");
                 DataDt_dum.Columns.Add(ReportItemCreator.GetColumnName_ExamineePropertyName());
                 DataDt_dum.Columns.Add(ReportItemCreator.GetColumnName_ExamineePropertyValue());
-                rwdm = DataDt_dum.NewRow();
-                rwdm["テスト"] = "テスト1";
-                DataDt_dum.Rows.Add(rwdm);
+                dummyRow = DataDt_dum.NewRow();
+                dummyRow["テスト"] = "テスト1";
+                DataDt_dum.Rows.Add(dummyRow);
                 //
                 var examKyokaList = reportItemCreator.GetExamineeKeyPropertyNameList();
 
@@ -178,11 +178,11 @@ namespace ReportCreatorBL
                         for (int i = 0; i < TestExamineePropertyValueListDt; i++)
                         {
                             DataDt_dum.Rows[0][ReportItemCreator.GetColumnName_ExamineePropertyValue()] = "属性値" + (i + 1).ToString();
-                            var pstxb = reportItemCreator.GetPropertyValue(DataDt_dum);
-                            var proxl = reportItemCreator.GetNamelistPropertyName(DataDt_dum);
-                            if (pstxb != "")
+                            var namelistPropertyValue = reportItemCreator.GetPropertyValue(DataDt_dum);
+                            var namelistPropertyName = reportItemCreator.GetNamelistPropertyName(DataDt_dum);
+                            if (namelistPropertyValue != "")
                             {
-                                string PropertyValue = proxl + "（" + pstxb + "）";
+                                string PropertyValue = namelistPropertyName + "（" + namelistPropertyValue + "）";
                                 string workSheetName = Normalization.ToSafetyNameExcelWorkSheet(PropertyValue);
                                 // Duplicates are detected by the unescaped "name（value）" text. A
                                 // sheet name that clashes is passed through editSameWorkSheetName
@@ -192,9 +192,9 @@ namespace ReportCreatorBL
                                     workSheetName = Normalization.editSameWorkSheetName(workSheetName, workSheetName, propertyNameList, 2);
                                     propertyNameList.Add(workSheetName);
                                     propertyValueList.Add(PropertyValue);
-                                    Dt = getPropertynamelistdt(proxl, pstxb, dtx);
+                                    Dt = getPropertynamelistdt(namelistPropertyName, namelistPropertyValue, dtx);
                                     sheetType = Enum_SheetType.Property;
-                                    setSheet(xlsPackage, pstDt_dum, workSheetName, pstxb, Dt, OutputType, sheetType);
+                                    setSheet(xlsPackage, pstDt_dum, workSheetName, namelistPropertyValue, Dt, OutputType, sheetType);
                                 }
                             }
                         }
@@ -724,20 +724,20 @@ namespace ReportCreatorBL
                 }
             }
             workSheet.Cells[7 + pstDt.Rows.Count, 1, 11 + pstDt.Rows.Count, 3].Merge = true;
-            string test2 = "";
+            string summaryLabel = "";
             if (sheetType == Enum_SheetType.Property)
             {
-                test2 = PropertyValue;
+                summaryLabel = PropertyValue;
             }
             else if (sheetType == Enum_SheetType.YearClass)
             {
-                test2 = "クラス";
+                summaryLabel = "クラス";
             }
             else if (sheetType == Enum_SheetType.all)
             {
-                test2 = "全体";
+                summaryLabel = "全体";
             }
-            workSheet.Cells[7 + pstDt.Rows.Count, 1].Value = test2;
+            workSheet.Cells[7 + pstDt.Rows.Count, 1].Value = summaryLabel;
             workSheet.Cells[7 + pstDt.Rows.Count, 1].Style.HorizontalAlignment = OfficeOpenXml.Style.ExcelHorizontalAlignment.Center;
             workSheet.Cells[7 + pstDt.Rows.Count, 4].Value = "平均点";
             workSheet.Cells[7 + pstDt.Rows.Count, 4].Style.HorizontalAlignment = OfficeOpenXml.Style.ExcelHorizontalAlignment.Center;
@@ -763,9 +763,9 @@ namespace ReportCreatorBL
             if (!(sheetType == Enum_SheetType.all))
             {
                 sentouBun_x = 5;
-                test2 = "全体";
+                summaryLabel = "全体";
                 workSheet.Cells[sentouBun_x + 7 + pstDt.Rows.Count, 1, sentouBun_x + 11 + pstDt.Rows.Count, 3].Merge = true;
-                workSheet.Cells[sentouBun_x + 7 + pstDt.Rows.Count, 1].Value = test2;
+                workSheet.Cells[sentouBun_x + 7 + pstDt.Rows.Count, 1].Value = summaryLabel;
                 workSheet.Cells[sentouBun_x + 7 + pstDt.Rows.Count, 1].Style.HorizontalAlignment = OfficeOpenXml.Style.ExcelHorizontalAlignment.Center;
                 workSheet.Cells[sentouBun_x + 7 + pstDt.Rows.Count, 4].Value = "平均点";
                 workSheet.Cells[sentouBun_x + 7 + pstDt.Rows.Count, 4].Style.HorizontalAlignment = OfficeOpenXml.Style.ExcelHorizontalAlignment.Center;
@@ -1123,13 +1123,13 @@ namespace ReportCreatorBL
                                         }
                                         else
                                         {
-                                            double sukea = tenStr - heikin;
-                                            if (sukea == 0)
+                                            double diffFromMean = tenStr - heikin;
+                                            if (diffFromMean == 0)
                                             {
                                                 this_Dt.Rows[j][testName] = 50;
                                             }
                                             else
-                                                this_Dt.Rows[j][testName] = sukea / hensa * 10 + 50;
+                                                this_Dt.Rows[j][testName] = diffFromMean / hensa * 10 + 50;
                                         }
                                     }
                                     else

@@ -725,7 +725,7 @@ namespace ReportCreatorBL
             // their loops.
             rowCount = 11 + 1;
 
-            int rrr = 1;
+            int colIndex = 1;
             // Absent examinees keep their row but get blank score, rate and deviation cells; the
             // rank cell is blank only when the rank value does not parse as an integer.
             List<long> examineeId_NoAttend = reportItemCreator.GetExamineeIdList_NoAttending();
@@ -748,54 +748,54 @@ namespace ReportCreatorBL
                         dt_wLocal.Rows[0]["ExamineeId"] = Idint;
 
                         /* 番号 */
-                        rrr = 1;
+                        colIndex = 1;
                         // Key properties go into columns 1 onward, one per entry of pNameList; the
                         // name always starts at column 4 regardless of how many there were.
                         foreach (var pname in pNameList)
                         {
                             dt_wLocal.Rows[0][ReportItemCreator.GetColumnName_ExamineePropertyName()] = pname;
-                            workSheet.Cells[rowCount, rrr].Value = reportItemCreator.GetExamineePropertyValue(dt_wLocal);
-                            workSheet.Cells[rowCount, rrr].Style.ShrinkToFit = true;
-                            workSheet.Cells[rowCount, rrr].Style.HorizontalAlignment = ExcelHorizontalAlignment.Center;
-                            rrr++;
+                            workSheet.Cells[rowCount, colIndex].Value = reportItemCreator.GetExamineePropertyValue(dt_wLocal);
+                            workSheet.Cells[rowCount, colIndex].Style.ShrinkToFit = true;
+                            workSheet.Cells[rowCount, colIndex].Style.HorizontalAlignment = ExcelHorizontalAlignment.Center;
+                            colIndex++;
                         }
-                        rrr = 4;
+                        colIndex = 4;
 
                         /* 生徒氏名 */
-                        workSheet.Cells[rowCount, rrr].Value = reportItemCreator.GetExamineeName(dt);
-                        workSheet.Cells[rowCount, rrr, rowCount, rrr + 1].Merge = true;
-                        workSheet.Cells[rowCount, rrr, rowCount, rrr + 1].Style.ShrinkToFit = true;
-                        rrr++;
-                        rrr++;
+                        workSheet.Cells[rowCount, colIndex].Value = reportItemCreator.GetExamineeName(dt);
+                        workSheet.Cells[rowCount, colIndex, rowCount, colIndex + 1].Merge = true;
+                        workSheet.Cells[rowCount, colIndex, rowCount, colIndex + 1].Style.ShrinkToFit = true;
+                        colIndex++;
+                        colIndex++;
                         /* 得点 */
                         decimal center = reportItemCreator.GetExamineeScore_Test(dt);
                         if (Is_NoAttendStudent == false)
                         {
-                            workSheet.Cells[rowCount, rrr].Value = center;
+                            workSheet.Cells[rowCount, colIndex].Value = center;
                         }
                         else
                         {
-                            workSheet.Cells[rowCount, rrr].Value = "";
+                            workSheet.Cells[rowCount, colIndex].Value = "";
                         }
-                        rrr++;
+                        colIndex++;
                         /* 得点率 */
                         if (Is_NoAttendStudent == false)
                         {
                             if (center != 0 && PointAllocation != 0)
                             {
-                                workSheet.Cells[rowCount, rrr].Value = center / PointAllocation;
+                                workSheet.Cells[rowCount, colIndex].Value = center / PointAllocation;
                             }
                             else
                             {
-                                workSheet.Cells[rowCount, rrr].Value = 0;
+                                workSheet.Cells[rowCount, colIndex].Value = 0;
                             }
                         }
                         else
                         {
-                            workSheet.Cells[rowCount, rrr].Value = "";
+                            workSheet.Cells[rowCount, colIndex].Value = "";
                         }
-                        workSheet.Cells[rowCount, rrr].Style.Numberformat.Format = "0.0%";
-                        rrr++;
+                        workSheet.Cells[rowCount, colIndex].Style.Numberformat.Format = "0.0%";
+                        colIndex++;
                         /* 順位 テスト内　 */
                         int examRank = 0;
 
@@ -805,26 +805,26 @@ namespace ReportCreatorBL
                         if (rs == true)
                         {
                             // 値が有る場合
-                            workSheet.Cells[rowCount, rrr].Value = examRank;
+                            workSheet.Cells[rowCount, colIndex].Value = examRank;
                         }
                         else
                         {
                             // 値が無い場合
-                            workSheet.Cells[rowCount, rrr].Value = "";
+                            workSheet.Cells[rowCount, colIndex].Value = "";
                         }
-                        rrr++;
+                        colIndex++;
                         /* 偏差値 */
                         decimal Deviation = reportItemCreator.GetExamineeDeviation_Test(dt);
                         if (Is_NoAttendStudent == false)
                         {
-                            workSheet.Cells[rowCount, rrr].Value = Deviation;
+                            workSheet.Cells[rowCount, colIndex].Value = Deviation;
                         }
                         else
                         {
-                            workSheet.Cells[rowCount, rrr].Value = "";
+                            workSheet.Cells[rowCount, colIndex].Value = "";
                         }
-                        workSheet.Cells[rowCount, rrr].Style.Numberformat.Format = "0.0";
-                        rrr++;
+                        workSheet.Cells[rowCount, colIndex].Style.Numberformat.Format = "0.0";
+                        colIndex++;
                         /* 分類 */
                         foreach (int curCategoryNum in categoryNumList)
                         {
@@ -841,44 +841,44 @@ namespace ReportCreatorBL
                                 decimal CenterScore = reportItemCreator.GetExamineeScore_Category(dt2);
                                 if (Is_NoAttendStudent == false)
                                 {
-                                    workSheet.Cells[rowCount, rrr].Value = CenterScore;
+                                    workSheet.Cells[rowCount, colIndex].Value = CenterScore;
                                 }
                                 else
                                 {
-                                    workSheet.Cells[rowCount, rrr].Value = "";
+                                    workSheet.Cells[rowCount, colIndex].Value = "";
                                 }
-                                rrr++;
+                                colIndex++;
                                 /* 得点率 */
                                 decimal pointAllo = reportItemCreator.GetPointAllocation_Category(dt2);
                                 if (Is_NoAttendStudent == false)
                                 {
                                     if (CenterScore != 0 && pointAllo != 0)
                                     {
-                                        workSheet.Cells[rowCount, rrr].Value = CenterScore / pointAllo;
+                                        workSheet.Cells[rowCount, colIndex].Value = CenterScore / pointAllo;
                                     }
                                     else
                                     {
-                                        workSheet.Cells[rowCount, rrr].Value = 0;
+                                        workSheet.Cells[rowCount, colIndex].Value = 0;
                                     }
                                 }
                                 else
                                 {
-                                    workSheet.Cells[rowCount, rrr].Value = "";
+                                    workSheet.Cells[rowCount, colIndex].Value = "";
                                 }
-                                workSheet.Cells[rowCount, rrr].Style.Numberformat.Format = "0.0%";
-                                rrr++;
+                                workSheet.Cells[rowCount, colIndex].Style.Numberformat.Format = "0.0%";
+                                colIndex++;
                                 /* 偏差値 */
                                 decimal CategoryDeviation = reportItemCreator.GetExamineeDeviation_Category(dt2);
                                 if (Is_NoAttendStudent == false)
                                 {
-                                    workSheet.Cells[rowCount, rrr].Value = CategoryDeviation;
+                                    workSheet.Cells[rowCount, colIndex].Value = CategoryDeviation;
                                 }
                                 else
                                 {
-                                    workSheet.Cells[rowCount, rrr].Value = "";
+                                    workSheet.Cells[rowCount, colIndex].Value = "";
                                 }
-                                workSheet.Cells[rowCount, rrr].Style.Numberformat.Format = "0.0";
-                                rrr++;
+                                workSheet.Cells[rowCount, colIndex].Style.Numberformat.Format = "0.0";
+                                colIndex++;
                             }
                         }
 
@@ -978,51 +978,51 @@ namespace ReportCreatorBL
                         dt_cType.Rows[0]["ExamineeId"] = Idint;
 
                         /* 番号 */
-                        rrr = 1;
+                        colIndex = 1;
                         foreach (var pname in pNameList)
                         {
                             dt_wLocal.Rows[0][ReportItemCreator.GetColumnName_ExamineePropertyName()] = pname;
-                            workSheet.Cells[rowCount, rrr].Value = reportItemCreator.GetExamineePropertyValue(dt_wLocal);
-                            workSheet.Cells[rowCount, rrr].Style.ShrinkToFit = true;
-                            workSheet.Cells[rowCount, rrr].Style.HorizontalAlignment = ExcelHorizontalAlignment.Center;
-                            rrr++;
+                            workSheet.Cells[rowCount, colIndex].Value = reportItemCreator.GetExamineePropertyValue(dt_wLocal);
+                            workSheet.Cells[rowCount, colIndex].Style.ShrinkToFit = true;
+                            workSheet.Cells[rowCount, colIndex].Style.HorizontalAlignment = ExcelHorizontalAlignment.Center;
+                            colIndex++;
                         }
-                        rrr = 4;
+                        colIndex = 4;
 
                         /* 生徒氏名 */
-                        workSheet.Cells[rowCount, rrr].Value = reportItemCreator.GetExamineeName(dt);
-                        workSheet.Cells[rowCount, rrr, rowCount, rrr + 1].Merge = true;
-                        rrr++;
-                        rrr++;
+                        workSheet.Cells[rowCount, colIndex].Value = reportItemCreator.GetExamineeName(dt);
+                        workSheet.Cells[rowCount, colIndex, rowCount, colIndex + 1].Merge = true;
+                        colIndex++;
+                        colIndex++;
                         /* 得点 */
                         decimal center = reportItemCreator.GetExamineeScore_Test(dt);
                         if (Is_NoAttendStudent == false)
                         {
-                            workSheet.Cells[rowCount, rrr].Value = center;
+                            workSheet.Cells[rowCount, colIndex].Value = center;
                         }
                         else
                         {
-                            workSheet.Cells[rowCount, rrr].Value = "";
+                            workSheet.Cells[rowCount, colIndex].Value = "";
                         }
-                        rrr++;
+                        colIndex++;
                         /* 得点率 */
                         if (Is_NoAttendStudent == false)
                         {
                             if (center != 0 && PointAllocation != 0)
                             {
-                                workSheet.Cells[rowCount, rrr].Value = center / PointAllocation;
+                                workSheet.Cells[rowCount, colIndex].Value = center / PointAllocation;
                             }
                             else
                             {
-                                workSheet.Cells[rowCount, rrr].Value = 0;
+                                workSheet.Cells[rowCount, colIndex].Value = 0;
                             }
                         }
                         else
                         {
-                            workSheet.Cells[rowCount, rrr].Value = "";
+                            workSheet.Cells[rowCount, colIndex].Value = "";
                         }
-                        workSheet.Cells[rowCount, rrr].Style.Numberformat.Format = "0.0%";
-                        rrr++;
+                        workSheet.Cells[rowCount, colIndex].Style.Numberformat.Format = "0.0%";
+                        colIndex++;
                         /* 順位 テスト内　 */
 
                         int examRank = 0;
@@ -1031,51 +1031,51 @@ namespace ReportCreatorBL
                         if (rs == true)
                         {
                             // 値が有る場合
-                            workSheet.Cells[rowCount, rrr].Value = examRank;
+                            workSheet.Cells[rowCount, colIndex].Value = examRank;
                         }
                         else
                         {
                             // 値が無い場合
-                            workSheet.Cells[rowCount, rrr].Value = "";
+                            workSheet.Cells[rowCount, colIndex].Value = "";
                         }
-                        rrr++;
+                        colIndex++;
                         /* 偏差値 */
                         decimal Deviation = reportItemCreator.GetExamineeDeviation_Test(dt);
                         if (Is_NoAttendStudent == false)
                         {
-                            workSheet.Cells[rowCount, rrr].Value = Deviation;
+                            workSheet.Cells[rowCount, colIndex].Value = Deviation;
                         }
                         else
                         {
-                            workSheet.Cells[rowCount, rrr].Value = "";
+                            workSheet.Cells[rowCount, colIndex].Value = "";
                         }
-                        workSheet.Cells[rowCount, rrr].Style.Numberformat.Format = "0.0";
-                        rrr++;
+                        workSheet.Cells[rowCount, colIndex].Style.Numberformat.Format = "0.0";
+                        colIndex++;
                         /* 順位 テスト＋属性内　*/
                         rs = int.TryParse(reportItemCreator.GetExamineeRank_Test(dt_cType), out examRank);
                         if (rs == true)
                         {
                             // 値が有る場合
-                            workSheet.Cells[rowCount, rrr].Value = examRank;
+                            workSheet.Cells[rowCount, colIndex].Value = examRank;
                         }
                         else
                         {
                             // 値が無い場合
-                            workSheet.Cells[rowCount, rrr].Value = "";
+                            workSheet.Cells[rowCount, colIndex].Value = "";
                         }
-                        rrr++;
+                        colIndex++;
                         /* 偏差値 テスト＋属性毎　*/
                         decimal DeviationPropertyName = reportItemCreator.GetExamineeDeviation_Test_Property(dt_cType);
                         if (Is_NoAttendStudent == false)
                         {
-                            workSheet.Cells[rowCount, rrr].Value = DeviationPropertyName;
+                            workSheet.Cells[rowCount, colIndex].Value = DeviationPropertyName;
                         }
                         else
                         {
-                            workSheet.Cells[rowCount, rrr].Value = "";
+                            workSheet.Cells[rowCount, colIndex].Value = "";
                         }
-                        workSheet.Cells[rowCount, rrr].Style.Numberformat.Format = "0.0";
-                        rrr++;
+                        workSheet.Cells[rowCount, colIndex].Style.Numberformat.Format = "0.0";
+                        colIndex++;
 
                         /* 分類 */
                         foreach (int curCategoryNum in categoryNumList)
@@ -1093,44 +1093,44 @@ namespace ReportCreatorBL
                                 decimal CenterScore = reportItemCreator.GetExamineeScore_Category(dt2);
                                 if (Is_NoAttendStudent == false)
                                 {
-                                    workSheet.Cells[rowCount, rrr].Value = CenterScore;
+                                    workSheet.Cells[rowCount, colIndex].Value = CenterScore;
                                 }
                                 else
                                 {
-                                    workSheet.Cells[rowCount, rrr].Value = "";
+                                    workSheet.Cells[rowCount, colIndex].Value = "";
                                 }
-                                rrr++;
+                                colIndex++;
                                 /* 得点率 */
                                 decimal pointAllo = reportItemCreator.GetPointAllocation_Category(dt2);
                                 if (Is_NoAttendStudent == false)
                                 {
                                     if (CenterScore != 0 && pointAllo != 0)
                                     {
-                                        workSheet.Cells[rowCount, rrr].Value = CenterScore / pointAllo;
+                                        workSheet.Cells[rowCount, colIndex].Value = CenterScore / pointAllo;
                                     }
                                     else
                                     {
-                                        workSheet.Cells[rowCount, rrr].Value = 0;
+                                        workSheet.Cells[rowCount, colIndex].Value = 0;
                                     }
                                 }
                                 else
                                 {
-                                    workSheet.Cells[rowCount, rrr].Value = "";
+                                    workSheet.Cells[rowCount, colIndex].Value = "";
                                 }
-                                workSheet.Cells[rowCount, rrr].Style.Numberformat.Format = "0.0%";
-                                rrr++;
+                                workSheet.Cells[rowCount, colIndex].Style.Numberformat.Format = "0.0%";
+                                colIndex++;
                                 /* 偏差値 */
                                 decimal CategoryDeviation = reportItemCreator.GetExamineeDeviation_Category(dt2);
                                 if (Is_NoAttendStudent == false)
                                 {
-                                    workSheet.Cells[rowCount, rrr].Value = CategoryDeviation;
+                                    workSheet.Cells[rowCount, colIndex].Value = CategoryDeviation;
                                 }
                                 else
                                 {
-                                    workSheet.Cells[rowCount, rrr].Value = "";
+                                    workSheet.Cells[rowCount, colIndex].Value = "";
                                 }
-                                workSheet.Cells[rowCount, rrr].Style.Numberformat.Format = "0.0";
-                                rrr++;
+                                workSheet.Cells[rowCount, colIndex].Style.Numberformat.Format = "0.0";
+                                colIndex++;
                             }
                         }
 
@@ -1213,48 +1213,48 @@ namespace ReportCreatorBL
                         dt_cType.Rows[0]["ExamineeId"] = Idint;
 
                         /* 番号 */
-                        rrr = 1;
+                        colIndex = 1;
                         dt_wLocal.Rows[0][ReportItemCreator.GetColumnName_ExamineePropertyName()] = "番号";
-                        workSheet.Cells[rowCount, rrr].Value = reportItemCreator.GetExamineePropertyValue(dt_wLocal);
-                        workSheet.Cells[rowCount, rrr].Style.ShrinkToFit = true;
-                        workSheet.Cells[rowCount, rrr].Style.HorizontalAlignment = ExcelHorizontalAlignment.Center;
+                        workSheet.Cells[rowCount, colIndex].Value = reportItemCreator.GetExamineePropertyValue(dt_wLocal);
+                        workSheet.Cells[rowCount, colIndex].Style.ShrinkToFit = true;
+                        workSheet.Cells[rowCount, colIndex].Style.HorizontalAlignment = ExcelHorizontalAlignment.Center;
 
-                        rrr = 4;
+                        colIndex = 4;
 
                         /* 生徒氏名 */
-                        workSheet.Cells[rowCount, rrr].Value = reportItemCreator.GetExamineeName(dt);
-                        workSheet.Cells[rowCount, rrr, rowCount, rrr + 1].Merge = true;
-                        rrr++;
-                        rrr++;
+                        workSheet.Cells[rowCount, colIndex].Value = reportItemCreator.GetExamineeName(dt);
+                        workSheet.Cells[rowCount, colIndex, rowCount, colIndex + 1].Merge = true;
+                        colIndex++;
+                        colIndex++;
                         /* 得点 */
                         decimal center = reportItemCreator.GetExamineeScore_Test(dt);
                         if (Is_NoAttendStudent == false)
                         {
-                            workSheet.Cells[rowCount, rrr].Value = center;
+                            workSheet.Cells[rowCount, colIndex].Value = center;
                         }
                         else
                         {
-                            workSheet.Cells[rowCount, rrr].Value = "";
+                            workSheet.Cells[rowCount, colIndex].Value = "";
                         }
-                        rrr++;
+                        colIndex++;
                         /* 得点率 */
                         if (Is_NoAttendStudent == false)
                         {
                             if (center != 0 && PointAllocation != 0)
                             {
-                                workSheet.Cells[rowCount, rrr].Value = center / PointAllocation;
+                                workSheet.Cells[rowCount, colIndex].Value = center / PointAllocation;
                             }
                             else
                             {
-                                workSheet.Cells[rowCount, rrr].Value = 0;
+                                workSheet.Cells[rowCount, colIndex].Value = 0;
                             }
                         }
                         else
                         {
-                            workSheet.Cells[rowCount, rrr].Value = "";
+                            workSheet.Cells[rowCount, colIndex].Value = "";
                         }
-                        workSheet.Cells[rowCount, rrr].Style.Numberformat.Format = "0.0%";
-                        rrr++;
+                        workSheet.Cells[rowCount, colIndex].Style.Numberformat.Format = "0.0%";
+                        colIndex++;
                         /* 順位 テスト内　*/
 
                         int examRank = 0;
@@ -1263,51 +1263,51 @@ namespace ReportCreatorBL
                         if (rs == true)
                         {
                             // 値が有る場合
-                            workSheet.Cells[rowCount, rrr].Value = examRank;
+                            workSheet.Cells[rowCount, colIndex].Value = examRank;
                         }
                         else
                         {
                             // 値が無い場合
-                            workSheet.Cells[rowCount, rrr].Value = "";
+                            workSheet.Cells[rowCount, colIndex].Value = "";
                         }
-                        rrr++;
+                        colIndex++;
                         /* 偏差値 */
                         decimal Deviation = reportItemCreator.GetExamineeDeviation_Test(dt);
                         if (Is_NoAttendStudent == false)
                         {
-                            workSheet.Cells[rowCount, rrr].Value = Deviation;
+                            workSheet.Cells[rowCount, colIndex].Value = Deviation;
                         }
                         else
                         {
-                            workSheet.Cells[rowCount, rrr].Value = "";
+                            workSheet.Cells[rowCount, colIndex].Value = "";
                         }
-                        workSheet.Cells[rowCount, rrr].Style.Numberformat.Format = "0.0";
-                        rrr++;
+                        workSheet.Cells[rowCount, colIndex].Style.Numberformat.Format = "0.0";
+                        colIndex++;
                         /* 順位 テスト＋年クラス内　*/
                         rs = int.TryParse(reportItemCreator.GetExamineeRank_Test_YearClass(dt_cType), out examRank);
                         if (rs == true)
                         {
                             // 値が有る場合
-                            workSheet.Cells[rowCount, rrr].Value = examRank;
+                            workSheet.Cells[rowCount, colIndex].Value = examRank;
                         }
                         else
                         {
                             // 値が無い場合
-                            workSheet.Cells[rowCount, rrr].Value = "";
+                            workSheet.Cells[rowCount, colIndex].Value = "";
                         }
-                        rrr++;
+                        colIndex++;
                         /* 偏差値 テスト＋年クラス毎　*/
                         decimal DeviationYearClass = reportItemCreator.GetExamineeDeviation_Test_YearClass(dt_cType);
                         if (Is_NoAttendStudent == false)
                         {
-                            workSheet.Cells[rowCount, rrr].Value = DeviationYearClass;
+                            workSheet.Cells[rowCount, colIndex].Value = DeviationYearClass;
                         }
                         else
                         {
-                            workSheet.Cells[rowCount, rrr].Value = "";
+                            workSheet.Cells[rowCount, colIndex].Value = "";
                         }
-                        workSheet.Cells[rowCount, rrr].Style.Numberformat.Format = "0.0";
-                        rrr++;
+                        workSheet.Cells[rowCount, colIndex].Style.Numberformat.Format = "0.0";
+                        colIndex++;
 
                         /* 分類 */
                         foreach (int curCategoryNum in categoryNumList)
@@ -1325,44 +1325,44 @@ namespace ReportCreatorBL
                                 decimal CenterScore = reportItemCreator.GetExamineeScore_Category(dt2);
                                 if (Is_NoAttendStudent == false)
                                 {
-                                    workSheet.Cells[rowCount, rrr].Value = CenterScore;
+                                    workSheet.Cells[rowCount, colIndex].Value = CenterScore;
                                 }
                                 else
                                 {
-                                    workSheet.Cells[rowCount, rrr].Value = "";
+                                    workSheet.Cells[rowCount, colIndex].Value = "";
                                 }
-                                rrr++;
+                                colIndex++;
                                 /* 得点率 */
                                 decimal pointAllo = reportItemCreator.GetPointAllocation_Category(dt2);
                                 if (Is_NoAttendStudent == false)
                                 {
                                     if (CenterScore != 0 && pointAllo != 0)
                                     {
-                                        workSheet.Cells[rowCount, rrr].Value = CenterScore / pointAllo;
+                                        workSheet.Cells[rowCount, colIndex].Value = CenterScore / pointAllo;
                                     }
                                     else
                                     {
-                                        workSheet.Cells[rowCount, rrr].Value = 0;
+                                        workSheet.Cells[rowCount, colIndex].Value = 0;
                                     }
                                 }
                                 else
                                 {
-                                    workSheet.Cells[rowCount, rrr].Value = "";
+                                    workSheet.Cells[rowCount, colIndex].Value = "";
                                 }
-                                workSheet.Cells[rowCount, rrr].Style.Numberformat.Format = "0.0%";
-                                rrr++;
+                                workSheet.Cells[rowCount, colIndex].Style.Numberformat.Format = "0.0%";
+                                colIndex++;
                                 /* 偏差値 */
                                 decimal CategoryDeviation = reportItemCreator.GetExamineeDeviation_Category(dt2);
                                 if (Is_NoAttendStudent == false)
                                 {
-                                    workSheet.Cells[rowCount, rrr].Value = CategoryDeviation;
+                                    workSheet.Cells[rowCount, colIndex].Value = CategoryDeviation;
                                 }
                                 else
                                 {
-                                    workSheet.Cells[rowCount, rrr].Value = "";
+                                    workSheet.Cells[rowCount, colIndex].Value = "";
                                 }
-                                workSheet.Cells[rowCount, rrr].Style.Numberformat.Format = "0.0";
-                                rrr++;
+                                workSheet.Cells[rowCount, colIndex].Style.Numberformat.Format = "0.0";
+                                colIndex++;
                             }
                         }
 

@@ -880,17 +880,17 @@ namespace ReportCreatorBL
                     break;
 
                 case QuestionSettingEntity.ScoringTypeEnum.MatchConsecutionOR:    // 特殊複数解答
-                    var abcDealer = "";
+                    var consecutionOrAnswers = "";
                     for (int i = 0; i < correctAnswerDt.Columns.Count; i++)
                     {
                         for (int j = 0; j < correctAnswerDt.Rows.Count; j++)
                         {
-                            if (abcDealer.Length > 0)
-                                abcDealer += QuestionSettingEntity.GetDelimiter_Comma();
-                            abcDealer = abcDealer + correctAnswerDt.Rows[j][i].ToString().Replace(QuestionSettingEntity.GetDelimiter_Comma(), "").Replace(QuestionSettingEntity.GetDelimiter_Pipe(), "");
+                            if (consecutionOrAnswers.Length > 0)
+                                consecutionOrAnswers += QuestionSettingEntity.GetDelimiter_Comma();
+                            consecutionOrAnswers = consecutionOrAnswers + correctAnswerDt.Rows[j][i].ToString().Replace(QuestionSettingEntity.GetDelimiter_Comma(), "").Replace(QuestionSettingEntity.GetDelimiter_Pipe(), "");
                         }
                     }
-                   returnValue = abcDealer;
+                   returnValue = consecutionOrAnswers;
                     break;
 
                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:                 // 記述問題

@@ -747,15 +747,15 @@ namespace ReportCreatorBL
                     }
                     for (int j = 0; j < examineeAnswerList.Count; j++)
                     {
-                        int aa = 16777215;
+                        int answerCellColor = 16777215;
                         // Index j counts the label at 0, so j + i - 50 is the question number. For
                         // example, at i = 100, j = 1 is question 51. Marked answers get a colored
                         // background.
                         if (redColorDicAnswer.Keys.Contains(j + i - 50))
                         {
-                            aa = 0xFF7C80;
+                            answerCellColor = 0xFF7C80;
                         }
-                        createItextCellList(ref checkGroupList, examineeAnswerList[j], 4.8f, 1, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, cellColor: aa);
+                        createItextCellList(ref checkGroupList, examineeAnswerList[j], 4.8f, 1, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, cellColor: answerCellColor);
                     }
                     for (int j = 0; j < correctAnswerRateList.Count; j++)
                     {
