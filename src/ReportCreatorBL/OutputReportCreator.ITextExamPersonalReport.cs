@@ -243,17 +243,17 @@ namespace ReportCreatorBL
                     if (ConfigControler.GetAppConfigValue("ApplicationDisplayName", "") == "デジらく採点")
                     {
                         //文言を変更する
-                        pdf.addItextCellList(ref correctionItextCellList, "正解…　＊：解答者全員正解　　＃：全員正解　　Ｎ：空欄正解　　　　‐:記述欄", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
-                        pdf.addItextCellList(ref correctionItextCellList, "配点…　（　）：順不同全一致　　｛　｝：部分一致　　〈　〉：連続一致　　[　]：連続一致OR", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
-                        pdf.addItextCellList(ref correctionItextCellList, "解答…　Ｍ：複数マーク　　Ｎ：ノーマーク　　‐：大問未選択　　　　○：正解　　×：不正解　　△：部分正解　　　　誤答は色が付きます。", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
-                        pdf.addItextCellList(ref correctionItextCellList, "正答率… 誤答でかつ正答率が50.0%以上の場合、色が付きます。", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
+                        pdf.addItextCellList(ref correctionItextCellList, "正解…　＊：解答者全員正解　　＃：全員正解　　Ｎ：空欄正解　　　　‐:記述欄", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, cellColor_white, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
+                        pdf.addItextCellList(ref correctionItextCellList, "配点…　（　）：順不同全一致　　｛　｝：部分一致　　〈　〉：連続一致　　[　]：連続一致OR", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, cellColor_white, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
+                        pdf.addItextCellList(ref correctionItextCellList, "解答…　Ｍ：複数マーク　　Ｎ：ノーマーク　　‐：大問未選択　　　　○：正解　　×：不正解　　△：部分正解　　　　誤答は色が付きます。", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, cellColor_white, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
+                        pdf.addItextCellList(ref correctionItextCellList, "正答率… 誤答でかつ正答率が50.0%以上の場合、色が付きます。", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, cellColor_white, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
 
                     }
                     else
                     {
-                        pdf.addItextCellList(ref correctionItextCellList, "正解…　＊：解答者全員正解　　＃：全員正解　　Ｎ：空欄正解　　　　  　　配点…　（　）：順不同全一致　　｛　｝：部分一致　　〈　〉：連続一致　　[　]：連続一致OR", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
-                        pdf.addItextCellList(ref correctionItextCellList, "解答…　Ｍ：複数マーク　　Ｎ：ノーマーク  ‐：大問未選択　　　　誤答は色が付きます。", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
-                        pdf.addItextCellList(ref correctionItextCellList, "正答率… 誤答でかつ正答率が50.0%以上の場合、色が付きます。", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, 16777215, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
+                        pdf.addItextCellList(ref correctionItextCellList, "正解…　＊：解答者全員正解　　＃：全員正解　　Ｎ：空欄正解　　　　  　　配点…　（　）：順不同全一致　　｛　｝：部分一致　　〈　〉：連続一致　　[　]：連続一致OR", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, cellColor_white, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
+                        pdf.addItextCellList(ref correctionItextCellList, "解答…　Ｍ：複数マーク　　Ｎ：ノーマーク  ‐：大問未選択　　　　誤答は色が付きます。", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, cellColor_white, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
+                        pdf.addItextCellList(ref correctionItextCellList, "正答率… 誤答でかつ正答率が50.0%以上の場合、色が付きます。", 3f, 0, 5, 8, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, cellColor_white, 0, 1, 1, 0f, 0f, 0f, 0f, 0);
 
                     }
 
