@@ -1352,23 +1352,19 @@ namespace ReportCreatorBL
 
         public bool createOverallResults_Score_Exam(string tmpFileName, string outputFileDir, Int64 dataunitId, string choiceXmlPass)
         {
-            bool successFlag = this.createOverallResults_Common(tmpFileName, outputFileDir, dataunitId, Enum_OutputType.Score, choiceXmlPass);
-            return successFlag;
+            return this.createOverallResults_Common(tmpFileName, outputFileDir, dataunitId, Enum_OutputType.Score, choiceXmlPass);
         }
         public bool createOverallResults_Rank_Exam(string tmpFileName, string outputFileDir, Int64 dataunitId, string choiceXmlPass)
         {
-            bool successFlag = this.createOverallResults_Common(tmpFileName, outputFileDir, dataunitId, Enum_OutputType.Rank, choiceXmlPass);
-            return successFlag;
+            return this.createOverallResults_Common(tmpFileName, outputFileDir, dataunitId, Enum_OutputType.Rank, choiceXmlPass);
         }
         public bool createOverallResults_Deviation_Exam(string tmpFileName, string outputFileDir, Int64 dataunitId, string choiceXmlPass)
         {
-            bool successFlag = this.createOverallResults_Common(tmpFileName, outputFileDir, dataunitId, Enum_OutputType.Deviation, choiceXmlPass);
-            return successFlag;
+            return this.createOverallResults_Common(tmpFileName, outputFileDir, dataunitId, Enum_OutputType.Deviation, choiceXmlPass);
         }
         public bool createOverallResults_Score_Self_Test(string tmpFileName, string outputFileDir, Int64 dataunitId, string choiceXmlPass)
         {
-            bool successFlag = this.createOverallResults_Common(tmpFileName, outputFileDir, dataunitId, Enum_OutputType.Score_Self, choiceXmlPass);
-            return successFlag;
+            return this.createOverallResults_Common(tmpFileName, outputFileDir, dataunitId, Enum_OutputType.Score_Self, choiceXmlPass);
         }
     }
 }

@@ -386,8 +386,7 @@ namespace ReportCreatorBL
             // All non-digits are stripped and 1 is subtracted, giving a 0-based index: "Q3" gives
             // 2. Separate digit groups join together: "A1B2" gives 12, so 11. A string with no
             // digits makes int.Parse throw.
-            int ret = int.Parse(r.Replace(str, "")) - 1;
-            return ret;
+            return int.Parse(r.Replace(str, "")) - 1;
         }
 
 
@@ -400,8 +399,7 @@ namespace ReportCreatorBL
         {
             Regex r = new Regex("[^0-9]");
             // Same stripping as returnNumOnly, without the −1: "Q3" gives 3.
-            int ret = int.Parse(r.Replace(str, ""));
-            return ret;
+            return int.Parse(r.Replace(str, ""));
         }
 
 
@@ -746,8 +744,7 @@ namespace ReportCreatorBL
 
             if (rows.Length != 0)
             {
-                string str = rows[0]["グループ"].ToString();
-                return str;
+                return rows[0]["グループ"].ToString();
             }
                 return "";
         }
@@ -862,8 +859,7 @@ namespace ReportCreatorBL
                     DataRow[] r = this.dataUnitEntity.OptionDt.Select("DATAUNITID =" + testId + " AND DATAUNITOPTIONNAME = 'perfectScore'");
                     // When isBigQuestionChoice is "True", a perfectScore option row must exist
                     // too, or r[0] throws. The comparison with "True" is exact and case-sensitive.
-                    decimal ss = decimal.Parse(r[0]["DATAUNITOPTIONTYPE"].ToString());
-                    return ss;
+                    return decimal.Parse(r[0]["DATAUNITOPTIONTYPE"].ToString());
                 }
                 else
                 {

@@ -582,8 +582,7 @@ namespace ReportCreatorBL
                 {
                     // 該当テストが大問選択だったら
                     DataRow[] option_perfectScore = this.dataUnitEntity.OptionDt.Select("DATAUNITID =" + oldTestID.ToString() + " AND DATAUNITOPTIONNAME = 'perfectScore'");
-                    decimal PointAllocation_bigQuestionChoice = decimal.Parse(option_perfectScore[0]["DATAUNITOPTIONTYPE"].ToString());
-                    return PointAllocation_bigQuestionChoice;
+                    return decimal.Parse(option_perfectScore[0]["DATAUNITOPTIONTYPE"].ToString());
                 }
             }
             // そうでなければ、設問満点

@@ -718,8 +718,7 @@ namespace ReportCreatorBL
                 {
                     return "";
                 }
-                string filepath = System.IO.Path.Combine(directoryPath, fileName);
-                return filepath;
+                return System.IO.Path.Combine(directoryPath, fileName);
             }
         }
         /// <summary>

@@ -1034,8 +1034,7 @@ namespace ReportCreatorBL
             DataRow[] examTypeDrs = examTypeds.Tables["tableName_examType"].Select("unitID ='" + parentDataunitId.ToString() + "' AND 受験型ID = '" + typeID + "'");
             if (examTypeDrs.Length>num2)
             {
-                decimal kajyu = getKajyu(examTypeDrs[num2]["加重"].ToString());
-                return kajyu;
+                return getKajyu(examTypeDrs[num2]["加重"].ToString());
             }
             else
             {
@@ -1060,8 +1059,7 @@ namespace ReportCreatorBL
             if (examTypeDrs.Length>num2)
             {
                 // The 点数 column must parse as a decimal, or this throws.
-                decimal maxScore = decimal.Parse(examTypeDrs[num2]["点数"].ToString());
-                return maxScore;
+                return decimal.Parse(examTypeDrs[num2]["点数"].ToString());
             }
             else
             {

@@ -798,8 +798,7 @@ namespace ReportCreatorBL
             }
             // The name is passed through Normalization.ToSafetyNameWithoutBackQuart, unlike the
             // DataTable overload, which returns it as stored.
-            string testName = Core.Normalization.ToSafetyNameWithoutBackQuart(resultDataFactory.GetDataunitEntity().GetDataunitName(testId));
-            return testName;
+            return Core.Normalization.ToSafetyNameWithoutBackQuart(resultDataFactory.GetDataunitEntity().GetDataunitName(testId));
         }
         public string GetExamName(DataTable dt)
         {
@@ -1064,8 +1063,7 @@ namespace ReportCreatorBL
         public DataTable getExamineeSoreDt_Test(long testId)
         {
             //テスト用のテストスコアデータテーブルを取得する
-            DataTable testScoreDataTable = resultDataFactory.GetTestScoreDataTable(testId);
-            return testScoreDataTable;
+            return resultDataFactory.GetTestScoreDataTable(testId);
         }
 
         public string getChoiceOutPutName(DataTable dt)
