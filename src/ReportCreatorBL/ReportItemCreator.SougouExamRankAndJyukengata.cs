@@ -204,8 +204,8 @@ namespace ReportCreatorBL
             dt_temp.Columns.Add(columnName_ExamineeId);
 
 
-            decimal av_sa2;
-            av_sa2 = 0;
+            decimal sumOfSquares;
+            sumOfSquares = 0;
 
             var ExamineeArray1 = GetExamineeIdList_Attending_Exam(dt);
 
@@ -219,22 +219,22 @@ namespace ReportCreatorBL
             {
                 dt_temp.Rows[0][columnName_ExamineeId] = item;
 
-                string sa22 = GetExamineeScore_Kyouka_Sougou(dt_temp);
+                string scoreStr = GetExamineeScore_Kyouka_Sougou(dt_temp);
 
-                if (sa22 == "-")
+                if (scoreStr == "-")
                 {
                     continue;
                 }
-                decimal sa2 = decimal.Parse(sa22);
+                decimal score = decimal.Parse(scoreStr);
                 // Only positive scores enter the spread. A score of 0 is left out of both the
                 // squared sum and the count, although it remains in the average.
-                if (sa2 > 0)
+                if (score > 0)
                 {
-                    decimal sa4 = (ave - sa2);
+                    decimal diff = (ave - score);
 
-                    sa4 = sa4 * sa4;
+                    diff = diff * diff;
 
-                    av_sa2 = av_sa2 + sa4;
+                    sumOfSquares = sumOfSquares + diff;
 
 
                     counter++;
@@ -247,8 +247,8 @@ namespace ReportCreatorBL
 
             // This is the population standard deviation around ave. For example, scores 40 and 60
             // with average 50 give sqrt((100 + 100) / 2) = 10.
-            double senser = Math.Sqrt((double)av_sa2 / counter);
-            if (senser == 0)
+            double standardDeviation = Math.Sqrt((double)sumOfSquares / counter);
+            if (standardDeviation == 0)
             {
                 // With no spread, every examinee gets the centre value of 50.
                 return "50";
@@ -262,7 +262,7 @@ namespace ReportCreatorBL
 
             // This is the standard deviation score: 10 points per standard deviation around 50.
             // For example, a score of 70 with average 50 and spread 10 gives 70.
-            double Deviation = DeviationD / senser * 10.0 + 50.0;
+            double Deviation = DeviationD / standardDeviation * 10.0 + 50.0;
 
 
             return Deviation.ToString();
@@ -318,10 +318,10 @@ namespace ReportCreatorBL
             {
                 dt_temp.Rows[0][columnName_ExamineeId] = item;
 
-                string sa21 = GetExamineeScore_Kyouka_Sougou_jikosaiten(dt_temp);
-                if (sa21 != "-")
+                string scoreStr = GetExamineeScore_Kyouka_Sougou_jikosaiten(dt_temp);
+                if (scoreStr != "-")
                 {
-                    kei = kei + decimal.Parse(sa21);
+                    kei = kei + decimal.Parse(scoreStr);
                     cou = cou + 1;
                 }
             }
@@ -338,35 +338,35 @@ namespace ReportCreatorBL
             dt_temp2.Columns.Add(columnName_ExamineeId);
 
 
-            decimal av_sa2;
-            av_sa2 = 0;
+            decimal sumOfSquares;
+            sumOfSquares = 0;
             int counter = 0;
             foreach (var item in examineeIdList)
             {
 
                 dt_temp2.Rows[0][columnName_ExamineeId] = item;
 
-                string sa22 = GetExamineeScore_Kyouka_Sougou_jikosaiten(dt_temp2);
+                string scoreStr = GetExamineeScore_Kyouka_Sougou_jikosaiten(dt_temp2);
 
-                if (sa22 == "-")
+                if (scoreStr == "-")
                 {
                     continue;
                 }
-                decimal sa2 = decimal.Parse(sa22);
-                if (sa2 > 0)
+                decimal score = decimal.Parse(scoreStr);
+                if (score > 0)
                 {
-                    decimal sa4 = (ave - sa2);
+                    decimal diff = (ave - score);
 
-                    sa4 = sa4 * sa4;
+                    diff = diff * diff;
 
-                    av_sa2 = av_sa2 + sa4;
+                    sumOfSquares = sumOfSquares + diff;
 
                     counter++;
                 }
             }
 
-            double senser = Math.Sqrt((double)av_sa2 / counter);
-            if (senser == 0)
+            double standardDeviation = Math.Sqrt((double)sumOfSquares / counter);
+            if (standardDeviation == 0)
             {
                 return "50";
             }
@@ -377,7 +377,7 @@ namespace ReportCreatorBL
                 return "50";
             }
 
-            double Deviation = DeviationD / senser * 10.0 + 50.0;
+            double Deviation = DeviationD / standardDeviation * 10.0 + 50.0;
 
 
             return Deviation.ToString();
@@ -428,10 +428,10 @@ namespace ReportCreatorBL
             {
                 dt_temp.Rows[0][columnName_ExamineeId] = item;
 
-                string sa21 = GetExamineeScore_Kyouka_Sougou_jikosaiten(dt_temp);
-                if (sa21 != "-")
+                string scoreStr = GetExamineeScore_Kyouka_Sougou_jikosaiten(dt_temp);
+                if (scoreStr != "-")
                 {
-                    kei = kei + decimal.Parse(sa21);
+                    kei = kei + decimal.Parse(scoreStr);
                     counter = counter + 1;
                 }
             }
@@ -596,10 +596,10 @@ namespace ReportCreatorBL
             {
                 dt_temp.Rows[0][columnName_ExamineeId] = item;
 
-                string sa21 = GetExamineeScore_Kyouka_Sougou_jikosaiten(dt_temp);
-                if (sa21 != "-")
+                string scoreStr = GetExamineeScore_Kyouka_Sougou_jikosaiten(dt_temp);
+                if (scoreStr != "-")
                 {
-                    kei = kei + decimal.Parse(sa21);
+                    kei = kei + decimal.Parse(scoreStr);
                     cou = cou + 1;
                 }
             }
@@ -614,36 +614,36 @@ namespace ReportCreatorBL
             dt_temp2.Columns.Add(columnName_ExamineeId);
 
 
-            decimal av_sa2;
-            av_sa2 = 0;
+            decimal sumOfSquares;
+            sumOfSquares = 0;
             int counter = 0;
             foreach (var item in examineeIdList)
             {
 
                 dt_temp2.Rows[0][columnName_ExamineeId] = item;
 
-                string sa22 = GetExamineeScore_Kyouka_Sougou_jikosaiten(dt_temp2);
+                string scoreStr = GetExamineeScore_Kyouka_Sougou_jikosaiten(dt_temp2);
 
-                if (sa22 == "-")
+                if (scoreStr == "-")
                 {
                     continue;
                 }
-                decimal sa2 = decimal.Parse(sa22);
-                if (sa2 > 0)
+                decimal score = decimal.Parse(scoreStr);
+                if (score > 0)
                 {
-                    decimal sa4 = (ave - sa2);
+                    decimal diff = (ave - score);
 
-                    sa4 = sa4 * sa4;
+                    diff = diff * diff;
 
-                    av_sa2 = av_sa2 + sa4;
+                    sumOfSquares = sumOfSquares + diff;
 
                     counter++;
                 }
             }
 
-            double senser = Math.Sqrt((double)av_sa2 / counter);
+            double standardDeviation = Math.Sqrt((double)sumOfSquares / counter);
             // This returns the raw spread, with no deviation-score scaling.
-            return senser.ToString();
+            return standardDeviation.ToString();
         }
 
         public DataTable setExamNum(DataTable dt, long examID)
