@@ -759,18 +759,18 @@ namespace ReportCreatorBL
                     }
                     for (int j = 0; j < correctAnswerRateList.Count; j++)
                     {
-                        int str4 = 8;
+                        int rateFontSize = 8;
                         // The "正答率" label uses size 7. Values of three or more characters, such as
                         // "100", use size 5.
                         if (correctAnswerRateList[j] == "正答率")
                         {
-                            str4 = 7;
+                            rateFontSize = 7;
                         }
                         else if (correctAnswerRateList[j].Length >= 3)
                         {
-                            str4 = 5;
+                            rateFontSize = 5;
                         }
-                        createItextCellList(ref checkGroupList, correctAnswerRateList[j], 4.8f, 1, 5, str4, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, cellColor: 0xFFFFFF);
+                        createItextCellList(ref checkGroupList, correctAnswerRateList[j], 4.8f, 1, 5, rateFontSize, ItextFont.FontFamily.msgothic, 0, "0, 0, 0", 5f, cellColor: 0xFFFFFF);
                     }
 
                     SetPdfPTable(checkGroupList, pdfCreator, 12f, locY, 184f, columnWidths);
