@@ -196,10 +196,10 @@ namespace ReportCreatorBL
                 return "";
             }
             decimal rate_;
-            rate_ = (decimal)0;
+            rate_ = 0;
             if (decimal.TryParse(rate, out rate_))
             {
-                if (rate_ == (decimal)0)
+                if (rate_ == 0)
                 {
                     return "0";
                 }
@@ -811,7 +811,7 @@ namespace ReportCreatorBL
                 return (decimal)50;
             }
             else
-                return ((decimal)subtractionValue / (decimal)standardDiviation) * (decimal)10 + (decimal)50;
+                return (subtractionValue / (decimal)standardDiviation) * (decimal)10 + (decimal)50;
         }
         /// <summary>
         /// 母集団の標準偏差：配置フォルダ内の全受験者の標準偏差／カテゴリ単位
@@ -862,7 +862,7 @@ namespace ReportCreatorBL
             {
                 return 0;
             }
-            decimal total = (decimal )0;
+            decimal total = 0;
             int count = 0;
             foreach (DataRow dr in categoryScoreDt.Rows)
             {
@@ -941,7 +941,7 @@ namespace ReportCreatorBL
             examineePropertyValue = ArgumentConverter.ConvertNamelistPropertyValue(examineePropertyValue, namelistPropertyName,
                 this.resultDataFactory.GetNamelistPropertyValueDictionary());
 
-            decimal total = (decimal)0;
+            decimal total = 0;
             int count = 0;
             foreach (DataRow dr in categoryScoreDt.Rows)
             {
@@ -1027,7 +1027,7 @@ namespace ReportCreatorBL
 
             List<long> examineeIdList = GetExamineeIdList_YearClass(dt);
 
-            decimal total = (decimal)0;
+            decimal total = 0;
             int count = 0;
             foreach (DataRow dr in categoryScoreDt.Rows)
             {
