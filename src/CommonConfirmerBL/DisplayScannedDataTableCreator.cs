@@ -1816,7 +1816,7 @@ namespace CommonConfirmerBL
                     // Every name returned by GetNumberColumnNames must resolve to a group with at
                     // least one mark category. Otherwise the indexer or First() throws before any
                     // row is touched.
-                    DataRow groupRow = scannedDataEntity.GetGroup4(numberColumnName);
+                    DataRow groupRow = scannedDataEntity.GetGroupByDisplayName(numberColumnName);
                     int groupID = Convert.ToInt32(groupRow["groupID"]);
                     DataRow row = scannedDataEntity.GetMarkCategory(groupID).First();
 
@@ -1995,12 +1995,12 @@ namespace CommonConfirmerBL
         {
             string outputValue = sourceValue;
 
-            DataRow row = scannedDataEntity.GetGroup2((int)sheetOrderNumber, displayColumnName);
+            DataRow row = scannedDataEntity.GetGroupOnSheet((int)sheetOrderNumber, displayColumnName);
             if (row != null)
             {
                 int groupID = Convert.ToInt32(row["groupID"]);
                 // First() throws if the group has no mark category, so every group returned by
-                // GetGroup2 must own at least one category.
+                // GetGroupOnSheet must own at least one category.
                 DataRow markCategoryRow = scannedDataEntity.GetMarkCategory(groupID).First();
                 MarkGroupType markGroupType = (MarkGroupType)Convert.ToInt64(markCategoryRow["markGroupType"]);
                 switch (markGroupType & MarkGroupType.page)

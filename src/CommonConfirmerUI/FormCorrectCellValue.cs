@@ -510,7 +510,7 @@ namespace CommonConfirmerUI
 					string srcString = groupPanel.GetCellValue();
 
 					// マーク欄の記載方法IDを調べる
-					System.Data.DataRow groupRow = scannedDataEntity.GetGroup2(sheetOrderNumber,
+					System.Data.DataRow groupRow = scannedDataEntity.GetGroupOnSheet(sheetOrderNumber,
 						columnDisplayNameList[k]);
 					if (groupRow != null)
 					{

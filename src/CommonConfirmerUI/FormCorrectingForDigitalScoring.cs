@@ -193,7 +193,7 @@ namespace CommonConfirmerUI
             int scannedDataPageID = Convert.ToInt32(imageFileRow["scannedDataPageID"]);
             DataRow page = scannedDataEntity.GetScannedDataPage(scannedDataPageID);
             string identifierValue = page["identifierValue"].ToString();
-            long groupID = Convert.ToInt64(scannedDataEntity.GetGroup3(scannedDataPageID, columnName)["groupID"]);
+            long groupID = Convert.ToInt64(scannedDataEntity.GetGroupOnPage(scannedDataPageID, columnName)["groupID"]);
             int markCategoryID = Convert.ToInt32(scannedDataEntity.GetMarkCategory((int)groupID).First()["markCategoryID"]);
             DataRow part = sheetInfoEntity.GetPart((int)sheetInfoEntity.GetMapMarkCategoryParts(markCategoryID).First().Field<long>("partId"));
             DataRow sheetPage = sheetInfoEntity.GetSheetPage(identifierValue);

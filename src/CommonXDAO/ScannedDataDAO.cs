@@ -13,7 +13,7 @@ namespace CommonXDAO {
     public class ScannedDataDAO : BaseDAO {
 
 		private XControler xc;
-        public static Stopwatch sw11;
+        public static Stopwatch cellValueReadStopwatch;
 
 		public ScannedDataDAO(string connString, BaseDAO.DBType targetDB, bool isAppStartUpOrSaveFolderChange = false) : base(connString, targetDB) {
 			this.xc = new XControler(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), @"ScannedDataQuery.sssetting"));
@@ -2426,17 +2426,17 @@ namespace CommonXDAO {
             string ret;
             using(var dr = this.ExecuteReader2(query)) {
 				if(dr.Read()) {
-					ScannedDataDAO.sw11.Start();
+					ScannedDataDAO.cellValueReadStopwatch.Start();
 
-					var temp0 = dr[0];
-					var temp1 = dr[1];
-					var temp2 = dr[2];
+					var imageOrderNumberField = dr[0];
+					var groupIDField = dr[1];
+					var cellValueField = dr[2];
 
-					ScannedDataDAO.sw11.Stop();
+					ScannedDataDAO.cellValueReadStopwatch.Stop();
 
-					imageOrderNumber = Convert.ToInt64(temp0);
-					groupID = Convert.ToInt64(temp1);
-					ret = temp2.ToString();
+					imageOrderNumber = Convert.ToInt64(imageOrderNumberField);
+					groupID = Convert.ToInt64(groupIDField);
+					ret = cellValueField.ToString();
 				}
 				else {
 					ret = "";

@@ -248,29 +248,29 @@ namespace Definition
 
 		public bool ContainKey(Definition.Enums.MarkUnitType unitType, string colorCode)
 		{
-			var tmp = new Tuple<Enums.MarkUnitType, string>(unitType, colorCode);
-			return this.threshold.ContainsKey(tmp);
+			var key = new Tuple<Enums.MarkUnitType, string>(unitType, colorCode);
+			return this.threshold.ContainsKey(key);
 		}
 
 		public double this[Definition.Enums.MarkUnitType unitType, string colorCode]
 		{
 			get
 			{
-				var tmp = new Tuple<Enums.MarkUnitType, string>(unitType, colorCode);
-				return this.threshold[tmp];
+				var key = new Tuple<Enums.MarkUnitType, string>(unitType, colorCode);
+				return this.threshold[key];
 			}
 			set
 			{
-				var tmp = new Tuple<Enums.MarkUnitType, string>(unitType, colorCode);
-				this.threshold[tmp] = value;
+				var key = new Tuple<Enums.MarkUnitType, string>(unitType, colorCode);
+				this.threshold[key] = value;
 			}
 		}
 
 		public void Add(Definition.Enums.MarkUnitType unitType, string colorCode, double threshold)
 		{
-			var tmp = new Tuple<Enums.MarkUnitType, string>(unitType, colorCode);
+			var key = new Tuple<Enums.MarkUnitType, string>(unitType, colorCode);
 			// Add throws on a duplicate key. The indexer setter overwrites instead.
-			this.threshold.Add(tmp, threshold);
+			this.threshold.Add(key, threshold);
 		}
 
 		public int Count

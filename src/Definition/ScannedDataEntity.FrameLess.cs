@@ -514,9 +514,9 @@ namespace Definition
             // those rows are excluded below so only threshold rows remain.
             var retRows2 = scannedDataSet.Tables["OptionValue"].AsEnumerable().Where(row1 => row1.Field<long>("attribute") == (long)Enums.Attribute.OptionValue).Where(row1 => row1.Field<string>("optionName") == "licenseCode");
 
-            var hoge = retRows2.Select(row1 => row1.Field<long>("targetID"));
+            var licenseCodeParentIDs = retRows2.Select(row1 => row1.Field<long>("targetID"));
             //OptionValueに書き込まれている閾値情報の取得
-            var retRows = from row1 in scannedDataSet.Tables["OptionValue"].AsEnumerable().Where(row1 => row1.Field<long>("attribute") == (long)Enums.Attribute.ImageFile).Where(row1 => imageFileOrderNumbers.Contains((int)row1.Field<long>("targetID"))).Where(row1 => !hoge.Contains(row1.Field<long>("optionValueID")))
+            var retRows = from row1 in scannedDataSet.Tables["OptionValue"].AsEnumerable().Where(row1 => row1.Field<long>("attribute") == (long)Enums.Attribute.ImageFile).Where(row1 => imageFileOrderNumbers.Contains((int)row1.Field<long>("targetID"))).Where(row1 => !licenseCodeParentIDs.Contains(row1.Field<long>("optionValueID")))
                           join row2 in scannedDataSet.Tables["OptionValue"].AsEnumerable()
                           on row1.Field<long>("optionValueID") equals row2.Field<long>("targetID")
                           select new { row1, row2 };

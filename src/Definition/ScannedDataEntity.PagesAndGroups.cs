@@ -153,7 +153,7 @@ namespace Definition
         /// Same as the lookup above, but reaches the image through its sheetOrderNumber, so any
         /// image on that sheet can match.
         /// </summary>
-        public DataRow GetGroup2(int sheetOrderNumber, string groupDisplayName)
+        public DataRow GetGroupOnSheet(int sheetOrderNumber, string groupDisplayName)
         {
             IEnumerable<DataRow> query = from groupAndCellAndImageFile in (
                                         from groupAndCell in
@@ -253,7 +253,7 @@ namespace Definition
         /// The group is picked by display name within one page, or null if none; display names are
         /// only assumed unique per page.
         /// </summary>
-        public DataRow GetGroup3(long scannedDataPageID, string groupDisplayName)
+        public DataRow GetGroupOnPage(long scannedDataPageID, string groupDisplayName)
         {
             EnumerableRowCollection<DataRow> query = from groupRow in scannedDataSet.Tables["Groups"].AsEnumerable()
                                                      where groupRow.Field<String>("displayName") == groupDisplayName
@@ -267,7 +267,7 @@ namespace Definition
         /// Searches every page, so when several pages hold a group with this display name, the
         /// first in table order is returned.
         /// </summary>
-        public DataRow GetGroup4(string groupDisplayName)
+        public DataRow GetGroupByDisplayName(string groupDisplayName)
         {
             EnumerableRowCollection<DataRow> query = from groupRow in scannedDataSet.Tables["Groups"].AsEnumerable()
                                                      where groupRow.Field<String>("displayName") == groupDisplayName

@@ -821,7 +821,7 @@ namespace DigiRakuBL
             #region 設問が所属する枠情報を取得し、枠内に位置合わせしてから画像を取得する。
             //その科目が所属する「枠」が設問単位なので、A4枠や伝票枠で同じ部品を使っても別枠として扱う
             DataRow sheet = sheetInfoEntity.GetSheet(scannedDataPage.Field<string>("sheetType"));
-            long groupId = Convert.ToInt64(scannedDataEntity.GetGroup3(scannedDataPageIDNum, questionName)["groupID"]);
+            long groupId = Convert.ToInt64(scannedDataEntity.GetGroupOnPage(scannedDataPageIDNum, questionName)["groupID"]);
             long markCategoryID = Convert.ToInt64(scannedDataEntity.GetMarkCategory((int)groupId).First()["markCategoryID"]);
             DataRow[] mapMarkCategoryPartsRows = sheetInfoEntity.GetMapMarkCategoryParts((int)markCategoryID);
             //mapMarkCategoryPartsRows(N).Item("partId")==部品一覧のIDで特定できる部品が一意に決まる。
@@ -956,7 +956,7 @@ namespace DigiRakuBL
         /// <param name="questionName">設問名</param>
         public DataRow AddNewRowForIndividualCellValueAdminTable(string cellValue, long sheetOrderNumber, string questionName)
         {
-            DataRow existGroupRow = scannedDataEntity.GetGroup2((int)sheetOrderNumber, questionName);
+            DataRow existGroupRow = scannedDataEntity.GetGroupOnSheet((int)sheetOrderNumber, questionName);
 
             DataRow existImageFileRow = scannedDataEntity.GetImageFileRow((int)sheetOrderNumber, questionName);
 

@@ -365,12 +365,12 @@ namespace DigitalScoring
         public static bool CheckChangeOldVersion(string connectionString, long dataUnitID)
         {
             //旧バージョンからの無刷新添削設定切替の場合は、true。 それ以外の場合はfalseを返す。
-            bool? check1 = DigitalScoringBL.CheckUseDistributedScoring(connectionString, dataUnitID);
-            bool check2 = DigitalScoringBL.CheckScorerSetting(connectionString, dataUnitID);
+            bool? useDistributedScoring = DigitalScoringBL.CheckUseDistributedScoring(connectionString, dataUnitID);
+            bool hasScorerSetting = DigitalScoringBL.CheckScorerSetting(connectionString, dataUnitID);
 
             // True only when distributed scoring is explicitly false, not null, and a scorer
             // setting exists.
-            if (check1 == false && check2)
+            if (useDistributedScoring == false && hasScorerSetting)
             {
                 return true;
             }
