@@ -44,7 +44,7 @@ namespace Definition
 			// column values, so targetID and ID must hold the same type to match.
 			var query = 
 					from optionValueRow in sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
-					where Convert.ToInt64(optionValueRow["attribute"]) == 1024 &&
+					where Convert.ToInt64(optionValueRow["attribute"]) == (long)Enums.Attribute.Part &&
                                        optionValueRow["optionName"].ToString() == "scoreArea_AbcScoring"
 					join partRow in sheetInfoDataSet.Tables["Part"].AsEnumerable()
 					on optionValueRow["targetID"]

@@ -950,7 +950,7 @@ namespace Definition
 											int columnIndex = dataSource.Columns.IndexOf(columnName);
 
 											var groupTarget = (from groupRow in questionGrouoTable.AsEnumerable()
-															   where (string)groupRow.Field<string>("QUESTIONNAME") == columnName
+															   where groupRow.Field<string>("QUESTIONNAME") == columnName
 															   join childGroupRow in questionGrouoTable.AsEnumerable()
 															   on groupRow.Field<long>("GROUPOWNERID") equals childGroupRow.Field<long>("GROUPOWNERID")
 															   select childGroupRow).ToArray();

@@ -16,10 +16,10 @@ namespace Definition
             var query = from sheet in this.sheet.AsEnumerable().Where(sheet => sheet.Field<string>("type") == sheetType)
                         join row1 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                         on sheet.Field<long>("ID") equals row1.Field<long>("targetID")
-                        where row1.Field<long>("attribute") == 65536 && row1.Field<String>("optionName") == "markErrorType" && long.Parse(row1.Field<String>("optionValue")) == markErrorType
+                        where row1.Field<long>("attribute") == (long)Enums.Attribute.Sheet && row1.Field<String>("optionName") == "markErrorType" && long.Parse(row1.Field<String>("optionValue")) == markErrorType
                         join row2 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                         on row1.Field<long>("optionValueID") equals row2.Field<long>("targetID")
-                        where row2.Field<long>("attribute") == 256 && row2.Field<String>("optionName") == "errorName"
+                        where row2.Field<long>("attribute") == (long)Enums.Attribute.OptionValue && row2.Field<String>("optionName") == "errorName"
                         select row2.Field<String>("optionValue");
             // Returns the first match, or an empty string when no sheet of this type defines the
             // error; duplicates beyond the first are ignored.
@@ -38,13 +38,13 @@ namespace Definition
             var query = from sheet in this.sheet.AsEnumerable().Where(sheet => sheet.Field<string>("type") == sheetType)
                         join row1 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                         on sheet.Field<long>("ID") equals row1.Field<long>("targetID")
-                        where row1.Field<long>("attribute") == 65536 && row1.Field<String>("optionName") == "markErrorType" && (int.Parse(row1.Field<String>("optionValue")) | markErrorType) == markErrorType
+                        where row1.Field<long>("attribute") == (long)Enums.Attribute.Sheet && row1.Field<String>("optionName") == "markErrorType" && (int.Parse(row1.Field<String>("optionValue")) | markErrorType) == markErrorType
                         join row5 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                         on row1.Field<long>("optionValueID") equals row5.Field<long>("targetID")
-                        where row5.Field<long>("attribute") == 256 && row5.Field<String>("optionName") == "judgeType"
+                        where row5.Field<long>("attribute") == (long)Enums.Attribute.OptionValue && row5.Field<String>("optionName") == "judgeType"
                         join row6 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                         on row1.Field<long>("optionValueID") equals row6.Field<long>("targetID")
-                        where row6.Field<long>("attribute") == 256 && row6.Field<String>("optionName") == "checkOrderNumber"
+                        where row6.Field<long>("attribute") == (long)Enums.Attribute.OptionValue && row6.Field<String>("optionName") == "checkOrderNumber"
                         orderby int.Parse(row6.Field<String>("optionValue"))
                         select new { markErrorType = int.Parse(row1.Field<String>("optionValue")), errorJudgeType = (ErrorJudgeType)int.Parse(row5.Field<String>("optionValue"))};
             List<Tuple<int, ErrorJudgeType>> result = new List<Tuple<int, ErrorJudgeType>>();
@@ -65,20 +65,20 @@ namespace Definition
             // The sheetID is matched directly against targetID, so no sheet-type lookup happens
             // here.
             var query = from row1 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable().Where(row1
-                            => row1.Field<long>("attribute") == 65536 && row1.Field<String>("optionName") == "markErrorType"
+                            => row1.Field<long>("attribute") == (long)Enums.Attribute.Sheet && row1.Field<String>("optionName") == "markErrorType"
                             && row1.Field<long>("targetID") == sheetID).OrderBy(row1 => row1.Field<long>("optionValueID"))
                         join row2 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                         on row1.Field<long>("optionValueID") equals row2.Field<long>("targetID")
-                        where row2.Field<long>("attribute") == 256 && row2.Field<String>("optionName") == "errorName"
+                        where row2.Field<long>("attribute") == (long)Enums.Attribute.OptionValue && row2.Field<String>("optionName") == "errorName"
                         join row3 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                         on row1.Field<long>("optionValueID") equals row3.Field<long>("targetID")
-                        where row3.Field<long>("attribute") == 256 && row3.Field<String>("optionName") == "cellColor"
+                        where row3.Field<long>("attribute") == (long)Enums.Attribute.OptionValue && row3.Field<String>("optionName") == "cellColor"
                         join row4 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                         on row1.Field<long>("optionValueID") equals row4.Field<long>("targetID")
-                        where row4.Field<long>("attribute") == 256 && row4.Field<String>("optionName") == "cellColorChecked"
+                        where row4.Field<long>("attribute") == (long)Enums.Attribute.OptionValue && row4.Field<String>("optionName") == "cellColorChecked"
                         join row5 in this.sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                         on row1.Field<long>("optionValueID") equals row5.Field<long>("targetID")
-                        where row5.Field<long>("attribute") == 256 && row5.Field<String>("optionName") == "judgeType"
+                        where row5.Field<long>("attribute") == (long)Enums.Attribute.OptionValue && row5.Field<String>("optionName") == "judgeType"
                         select new
                         {
                             // Selected but never copied into the dictionaries, so callers get no

@@ -87,7 +87,7 @@ namespace DigiRakuCore
             isErasing = false;
 
             //手書き画像の不透明度
-            OPACITY_CORRECT_IMAGE = (double)ConfigControler.GetUserConfigOrApplicationConfigValue("OpacityCorrectImage", 1d);
+            OPACITY_CORRECT_IMAGE = ConfigControler.GetUserConfigOrApplicationConfigValue("OpacityCorrectImage", 1d);
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace DigiRakuCore
             isErasing = false;
 
             //手書き画像の不透明度
-            OPACITY_CORRECT_IMAGE = (double)ConfigControler.GetUserConfigOrApplicationConfigValue("OpacityCorrectImage", 1d);
+            OPACITY_CORRECT_IMAGE = ConfigControler.GetUserConfigOrApplicationConfigValue("OpacityCorrectImage", 1d);
         }
 
         #endregion
