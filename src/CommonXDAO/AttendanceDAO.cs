@@ -105,8 +105,7 @@ namespace CommonXDAO
             queryStr = xc.GetStringBy( MethodBase.GetCurrentMethod().Name, "" );
             queryStr = String.Format(queryStr, DataUnitID);
             var parentIDStr =  base.ExecuteScalar(queryStr).ToString();
-            long parentID = long.Parse( parentIDStr );
-            return parentID;
+            return long.Parse( parentIDStr );
         }
 
         public bool ExecuteScalarAttendanceAttribute(DataTable dt)

@@ -218,8 +218,7 @@ namespace CommonXDAO
             String queryStr;
             queryStr = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             queryStr = String.Format(queryStr, parentID, sheetOrderNumber, EscapeLiteral(questionName));
-            Object resultObj = base.ExecuteScalar(queryStr);
-            return resultObj;
+            return base.ExecuteScalar(queryStr);
         }
 
         /// <summary>

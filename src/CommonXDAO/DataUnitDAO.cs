@@ -141,24 +141,21 @@ namespace CommonXDAO
         {
             string sql = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             sql = string.Format(sql, dataunitID);
-            DataTable dt = Execute(sql);
-            return dt;
+            return Execute(sql);
         }
 
         public DataTable GetDataUnit_Subject(string dataunitID)
         {
             string sql = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             sql = string.Format(sql, dataunitID);
-            DataTable dt = Execute(sql);
-            return dt;
+            return Execute(sql);
         }
 
         public DataTable GetDataUnit_Work(string dataunitID)
         {
             string sql = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             sql = string.Format(sql, dataunitID);
-            DataTable dt = Execute(sql);
-            return dt;
+            return Execute(sql);
         }
 
         public bool? CheckUseDistributedScoring(long parentDataUnitID)

@@ -223,16 +223,14 @@ namespace CommonXDAO
         {
             string sql = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             sql = string.Format(sql, columnStr, parentDataUnitID);
-            DataTable dt = Execute(sql);
-            return dt;
+            return Execute(sql);
         }
 
         public DataTable getColumnNameFromMarkCategory(string parentDataUnitID)
         {
             string sql = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             sql = string.Format(sql, parentDataUnitID);
-            DataTable dt = Execute(sql);
-            return dt;
+            return Execute(sql);
         }
     }
 }

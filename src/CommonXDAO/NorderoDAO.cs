@@ -58,8 +58,7 @@ namespace CommonXDAO
         {
             string sql = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             sql = string.Format(sql, dataunitID);
-            DataTable dt = Execute(sql);
-            return dt;
+            return Execute(sql);
         }
 
         public DataTable GetQUESTIONTABLEGROUPOWNER(string parentid)
@@ -73,8 +72,7 @@ namespace CommonXDAO
         {
             string sql = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             sql = string.Format(sql, dataunitID);
-            DataTable dt = Execute(sql);
-            return dt;
+            return Execute(sql);
         }
 
         public DataTable GetGroupByParentDataUnitID(long parentDataUnitID)

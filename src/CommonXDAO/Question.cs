@@ -191,8 +191,7 @@ namespace CommonXDAO
         {
             string query = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
              
-            int rowCount = (int)this.ExecuteScalar(query);
-            return rowCount;
+            return (int)this.ExecuteScalar(query);
         }
 
         public int GetCountIDQUESTION(string whereStr)
@@ -200,8 +199,7 @@ namespace CommonXDAO
             StringBuilder query = new StringBuilder(xc.GetStringBy(MethodBase.GetCurrentMethod().Name, ""));
             query.Append(" WHERE ");
             query.Append(whereStr);
-            int rowCount = Convert.ToInt32(this.ExecuteScalar(query.ToString()));
-            return rowCount;
+            return Convert.ToInt32(this.ExecuteScalar(query.ToString()));
         }
 
         public void DeleteQUESTION(string whereStr)
@@ -272,8 +270,7 @@ namespace CommonXDAO
         { 
             string query = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             query = string.Format(query, scorerID, testID);
-            int count = int.Parse(this.ExecuteScalar(query).ToString());
-            return count;
+            return int.Parse(this.ExecuteScalar(query).ToString());
         }
 
         public DataTable GetDataunitOption(string whereStr)

@@ -127,8 +127,7 @@ namespace CommonXDAO
         {
             string query = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             query = string.Format(query, dataunitID);
-            DataTable rt = base.Execute(query);
-            return rt;
+            return base.Execute(query);
         }
 
         public string getDataUnitType(long dataunitID)
@@ -346,32 +345,28 @@ namespace CommonXDAO
         {
             string query = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             query = string.Format(query, DataUnitID, ReadType);
-            DataTable rt = base.Execute(query);
-            return rt;
+            return base.Execute(query);
         }
 
         public DataTable getParentDataUnit(long DataUnitID)
         {
             string query = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             query = string.Format(query, DataUnitID);
-            DataTable rt = base.Execute(query);
-            return rt;
+            return base.Execute(query);
         }
 
         public DataTable getDisplayName(long DataUnitID, string isKey)
         {
             string query = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             query = string.Format(query, DataUnitID, isKey);
-            DataTable rt = base.Execute(query);
-            return rt;
+            return base.Execute(query);
         }
 
         public DataTable getDisplayName_AddSheetType(long DataUnitID, string isKey,string sheetType)
         {
             string query = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             query = string.Format(query, DataUnitID, isKey,sheetType);
-            DataTable rt = base.Execute(query);
-            return rt;
+            return base.Execute(query);
         }
              
 
@@ -510,8 +505,7 @@ namespace CommonXDAO
         {
             string query = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             query = string.Format(query, partAttribute, optionName, optionValue, DataUnitID, optionValueAttribute);
-            DataTable rt = base.Execute(query);
-            return rt;
+            return base.Execute(query);
         }
         /// <summary>
         /// ABC評価記号を取得
@@ -520,8 +514,7 @@ namespace CommonXDAO
         {
             string query = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             query = string.Format(query, partAttribute, optionName, DataUnitID, optionValueAttribute);
-            DataTable rt = base.Execute(query);
-            return rt;
+            return base.Execute(query);
         }
     }
 }

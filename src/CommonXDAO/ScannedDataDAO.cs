@@ -712,8 +712,7 @@ namespace CommonXDAO {
         public DataTable GetUnitValueAllByParentDataUnitID(long parentDataUnitID) {
             string query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
             query = string.Format(query, parentDataUnitID);
-            DataTable dt = base.Execute(query);
-            return dt;
+            return base.Execute(query);
         }
 
 		public DbDataReader GetUnitValueAllByParentDataUnitID_Reader(long parentDataUnitID) {
@@ -1417,8 +1416,7 @@ namespace CommonXDAO {
         public DataTable getQuestionTable(long dataunitID) {
             string query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
             query = string.Format(query, dataunitID);
-            DataTable dt = base.Execute(query);
-            return dt;
+            return base.Execute(query);
         }
 
 		public void CreateTableWORKINGUSER() {

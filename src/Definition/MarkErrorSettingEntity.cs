@@ -456,8 +456,7 @@ namespace Definition
 					dic.Add(row2.Field<string>(columnName_OptionKey), row2.Field<string>(columnName_OptionValue));
 				}
 
-				var setting = new MarkErrorSetting(row1.Field<IEnumerable<string>>(columnName_TargetColumnNames), row1.Field<long>(columnName_ErrorNumber), dic);
-				return setting;
+				return new MarkErrorSetting(row1.Field<IEnumerable<string>>(columnName_TargetColumnNames), row1.Field<long>(columnName_ErrorNumber), dic);
 			}
 
 			return null;

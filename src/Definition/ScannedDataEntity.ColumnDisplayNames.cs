@@ -48,8 +48,7 @@ namespace Definition
             // Distinct collapses a display name shared by several groups or pages into one entry.
             // In LINQ to Objects the first occurrence keeps its place in the sort, so the order
             // stays orderNumber, then page ID, then group ID.
-            var res = columns.Distinct().ToArray();
-            return res;
+            return columns.Distinct().ToArray();
         }
 
         public IEnumerable<string> GetColumnDisplayNamesAns_MarkGroupType(bool? isKey = null, Enums.MarkGroupType withoutMarkGroupType= Enums.MarkGroupType.none)
@@ -82,8 +81,7 @@ namespace Definition
                 .ThenBy(c => c.scannedDataPage.Field<Int64>("scannedDataPageID"))
                 .ThenBy(c => c.c.gp.Field<Int64>("groupID"))
                 .Select(c => c.c.gp.Field<string>("displayName"));
-            var res = columns.Distinct().ToArray();
-            return res;
+            return columns.Distinct().ToArray();
         }
 
         public string[] GetUsedColumnDisplayNames(bool? isKey = null)
@@ -115,8 +113,7 @@ namespace Definition
                 .ThenBy(c => c.scannedDataPage.Field<Int64>("scannedDataPageID"))
                 .ThenBy(c => c.c.gp.Field<Int64>("groupID"))
                 .Select(c => c.c.gp.Field<string>("displayName"));
-            var res = columns.Distinct().ToArray();
-            return res;
+            return columns.Distinct().ToArray();
         }
 
         public string[] GetUsedColumnDisplayNames_TargetGroupType(Enums.MarkGroupType targetGroupType, bool? isKey = null)
@@ -149,8 +146,7 @@ namespace Definition
                 .ThenBy(c => c.scannedDataPage.Field<Int64>("scannedDataPageID"))
                 .ThenBy(c => c.c.gp.Field<Int64>("groupID"))
                 .Select(c => c.c.gp.Field<string>("displayName"));
-            var res = columns.Distinct().ToArray();
-            return res;
+            return columns.Distinct().ToArray();
         }
 
         public virtual int GetImageFileID()

@@ -133,8 +133,7 @@ namespace Definition
         /// </summary>
         public System.Data.DataRow GetNewGroupRow()
         {
-            var groups = scannedDataSet.Tables["Groups"].NewRow();
-            return groups;
+            return scannedDataSet.Tables["Groups"].NewRow();
         }
 
         public virtual void AddGroupRow(System.Data.DataRow newRow)

@@ -79,8 +79,7 @@ namespace Definition
             var orderBy = join2.OrderBy(x => x.row3.Field<long>("partsID"));
             var select0 = orderBy.Select(x => (int)x.row3.Field<Int64>("partsID")).Distinct();
             var rows = scannedDataSet.Tables["Part"].AsEnumerable();
-            var join = select0.AsEnumerable().Join(rows, x0 => x0, x1 => x1.Field<Int64>("partsID"), (x0, x1) => x1);
-            return join;
+            return select0.AsEnumerable().Join(rows, x0 => x0, x1 => x1.Field<Int64>("partsID"), (x0, x1) => x1);
         }
 
         public DataRow GetNewMapMarkCategoryPartRow()

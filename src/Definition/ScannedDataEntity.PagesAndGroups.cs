@@ -243,8 +243,7 @@ namespace Definition
             var q = from dr in joined_Group_ScannedDataCell_ImageFile_Dt.AsEnumerable()
                        where dr["Groups_displayName"].ToString() == groupDisplayName && (long)dr["ImageFile_sheetOrderNumber"] == sheetOrderNumber
                        select dr;
-            DataRow r = q.DefaultIfEmpty(null).First();
-            return r;
+            return q.DefaultIfEmpty(null).First();
         }
 
 

@@ -30,8 +30,7 @@ namespace Definition
                 usedCategory.Add(categoryCollection);
             }
 
-            var result = usedCategory.ToArray();
-            return result;
+            return usedCategory.ToArray();
         }
 
         /// <summary>
@@ -423,8 +422,7 @@ namespace Definition
                            select parts;
 
             // First() throws when no Part row has this ID.
-            var part = resParts.First();
-            return part;
+            return resParts.First();
         }
 
         /// <summary>
@@ -504,8 +502,7 @@ namespace Definition
                                         (r, bd) => bd);
 
             // Array化して返す
-            var result = parts.ToArray();
-            return result;
+            return parts.ToArray();
         }
     }
 }

@@ -80,8 +80,7 @@ namespace Definition
         /// <returns></returns>
         public IEnumerable<DataRow> GetTotalScorePart(int targetSheetPageID)
         {
-            IEnumerable<DataRow> parts = GetParts(targetSheetPageID, Enums.PartTypeEnum.TotalScore);
-            return parts;
+            return GetParts(targetSheetPageID, Enums.PartTypeEnum.TotalScore);
         }
 
         /// <summary>
@@ -426,8 +425,7 @@ namespace Definition
             // The id is put into the filter unquoted, so it has to be numeric text.
             var filter = "sheetPAgeID = " + sheetPageID.ToString();
             // Only the first match is used. No match throws IndexOutOfRangeException.
-            var dr = categorySocreArea.Select(filter)[0];
-            return dr;
+            return categorySocreArea.Select(filter)[0];
         }
     }
 }

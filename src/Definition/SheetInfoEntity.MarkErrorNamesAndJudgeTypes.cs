@@ -52,8 +52,7 @@ namespace Definition
             {
                 result.Add(new Tuple<int, ErrorJudgeType>(row.markErrorType, row.errorJudgeType));
             }
-            Tuple<int, ErrorJudgeType>[] resultArray = result.ToArray();
-            return resultArray;
+            return result.ToArray();
         }
 
         /// <summary>
@@ -102,8 +101,7 @@ namespace Definition
                 temp.Add("judgeType", row.judgeType);
                 result.Add(temp);
             }
-            Dictionary<string, string>[] resultArray = result.ToArray();
-            return resultArray;
+            return result.ToArray();
         }
 	}
 }

@@ -197,13 +197,11 @@ namespace Definition
 
         public IEnumerable<DataRow> GetFrameLessgradeClassNumbePartDr(int pageNumber, int sheetPageID)
         {
-            var result = this.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.gradeClassNumber);
-            return result;
+            return this.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.gradeClassNumber);
         }
         public IEnumerable<DataRow> GetFrameLessCategoryScorePartDr(int pageNumber, int sheetPageID)
         {
-            var result = this.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.gradeClassNumber);
-            return result;
+            return this.GetPartsToTargetCategoryType(sheetPageID, Enums.MarkGroupType.gradeClassNumber);
         }
         /// <summary>
         /// 依MarkGroupType 取得指定的part
@@ -330,8 +328,7 @@ namespace Definition
             // DefaultIfEmpty makes an empty table give 0, so the first generated ID is 1. The long
             // IDs are narrowed to int before Max, so values past Int32 range wrap instead of
             // failing.
-            Int32 maxID = optionValue.AsEnumerable().Select(row => (int)row.Field<long>("optionValueID")).DefaultIfEmpty().Max() + 1;
-            return maxID;
+            return optionValue.AsEnumerable().Select(row => (int)row.Field<long>("optionValueID")).DefaultIfEmpty().Max() + 1;
         }
 
         public DataRow GetNewOptionValueRow()

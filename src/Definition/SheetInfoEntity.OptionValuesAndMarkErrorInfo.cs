@@ -42,8 +42,7 @@ namespace Definition {
         /// syntax and column names. An empty result is an empty array.
         /// </summary>
         public DataRow[] GetOptionValue(string filter) {
-            var dtFilter = optionValue.Select(filter);
-            return dtFilter;
+            return optionValue.Select(filter);
         }
 
         #endregion
@@ -54,8 +53,7 @@ namespace Definition {
             var rows = markCategoryBarcodeNW7.AsEnumerable().Where(row => row.Field<long>("markCategoryId") == markCategoryId);
             // Returns null, not an exception, when the category has no NW7 barcode settings. If
             // several rows share the ID, the first in table order wins.
-            var row_ = rows.DefaultIfEmpty(null).First();
-            return row_;
+            return rows.DefaultIfEmpty(null).First();
         }
 
         #endregion
@@ -66,8 +64,7 @@ namespace Definition {
             var rows = markCategoryQRcode.AsEnumerable().Where(row => row.Field<long>("markCategoryId") == markCategoryId);
             // Returns null when the category has no QR code settings, and the first row when there
             // are several.
-            var row_ = rows.DefaultIfEmpty(null).First();
-            return row_;
+            return rows.DefaultIfEmpty(null).First();
         }
 
         #endregion
@@ -78,8 +75,7 @@ namespace Definition {
             var rows = markCategoryTesseract.AsEnumerable().Where(row => row.Field<long>("markCategoryId") == markCategoryId);
             // Returns null when the category has no text-recognition settings, and the first row
             // when there are several.
-            var row_ = rows.DefaultIfEmpty(null).First();
-            return row_;
+            return rows.DefaultIfEmpty(null).First();
         }
 
         #endregion

@@ -39,8 +39,7 @@ namespace Definition.QuestionSetting
         /// <returns></returns>
         public static string GetXmlDirectoryPath() 
         {
-            string baseSaveDirectoryPath = ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", "");
-            return baseSaveDirectoryPath;
+            return ConfigControler.GetUserConfigValue("RootSaveDirectoryPath", "");
         }
 
         public static string GetXmlFileNamePart(long parentID)
