@@ -378,9 +378,7 @@ namespace CommonXDAO
         {
             string query = xc.GetStringBy(MethodBase.GetCurrentMethod().Name, "");
             query = string.Format(query, DataUnitID);
-            long parentID = long.Parse(base.ExecuteScalar(query).ToString());
-
-            return parentID;
+            return long.Parse(base.ExecuteScalar(query).ToString());
         }
 
         /// <summary>

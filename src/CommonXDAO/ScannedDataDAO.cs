@@ -275,9 +275,7 @@ namespace CommonXDAO {
 
 		public DbDataReader GetUnitValueAll_Reader() {
 			string query = this.xc.GetStringBy("GetUnitValueAll");
-			DbDataReader dr = base.ExecuteReader(query);
-
-			return dr;
+			return base.ExecuteReader(query);
 		}
 
         /// <summary>
@@ -302,17 +300,13 @@ namespace CommonXDAO {
         public DataTable GetUsedUnitMaxValue() {
             string query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
 
-            DataTable dt = base.Execute(query);
-
-            return dt;
+            return base.Execute(query);
         }
 
         public DataTable GetUsedUnitMaxValue_answerSheet() {
             string query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
 
-            DataTable dt = base.Execute(query);
-
-            return dt;
+            return base.Execute(query);
         }
 
         /// <summary>
@@ -718,9 +712,7 @@ namespace CommonXDAO {
 		public DbDataReader GetUnitValueAllByParentDataUnitID_Reader(long parentDataUnitID) {
 			string query = this.xc.GetStringBy("GetUnitValueAllByParentDataUnitID");
 			query = string.Format(query, parentDataUnitID);
-			DbDataReader dr = base.ExecuteReader(query);
-
-			return dr;
+			return base.ExecuteReader(query);
 		}
 
         /// <summary>
@@ -730,9 +722,7 @@ namespace CommonXDAO {
         public DataTable GetUsedUnitMaxValueByParentDataUnitID(long parentDataUnitID) {
             string query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
             query = string.Format(query, parentDataUnitID);
-            DataTable dt = base.Execute(query);
-
-            return dt;
+            return base.Execute(query);
         }
 
         /// <summary>
@@ -1363,23 +1353,17 @@ namespace CommonXDAO {
 
 		public DataTable GetWorkingUserJoinDataFolderUserDt() {
 			string query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
-            DataTable dt = base.Execute(query);
-
-			return dt;
+            return base.Execute(query);
 		}
 
         public DataTable GetOnlineWorkingUserJoinDataFolderUserDt() {
             string query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
-            DataTable dt = base.Execute(query);
-
-            return dt;
+            return base.Execute(query);
         }
 
 		public DataTable GetWorkingUserJoinDataFolderUserDtDistinct() {
 			string query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
-            DataTable dt = base.Execute(query);
-
-			return dt;
+            return base.Execute(query);
 		}
 
 		public long GetMaxWorkingUserID() {
@@ -2121,9 +2105,7 @@ namespace CommonXDAO {
 			var query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
 			query = string.Format(query, dataunitID_exam);
 
-			DataTable dt = base.Execute(query);
-
-			return dt;
+			return base.Execute(query);
 		}
 
 		#endregion
@@ -2565,9 +2547,7 @@ namespace CommonXDAO {
             var query = this.xc.GetStringBy("GetCellValue3");
             query = string.Format(query, dataUnitID);
 
-            var dt = this.Execute(query);
-
-            return dt;
+            return this.Execute(query);
         }
 
 

@@ -72,9 +72,7 @@ namespace Definition
 		private long GenerateMarkErrorSettingID()
 		{
 			var markErrorSettingIds = this.markErrorSettingTable.AsEnumerable().Select(row => row.Field<long>(columnName_MarkErrorSettingId));
-			var newMarkErrorSettingId = markErrorSettingIds.DefaultIfEmpty(0).Max() + 1;
-
-			return newMarkErrorSettingId;
+			return markErrorSettingIds.DefaultIfEmpty(0).Max() + 1;
 		}
 
 		private long AddMarkErrorSetting(string targetColumnName, long markErrorNumber)

@@ -62,9 +62,7 @@ namespace Definition
         /// <returns></returns>
         public DataRow CreateFrameLessScannedDataCell()
         {
-            var dr = scannedDataSet.Tables["ScannedDataCell"].NewRow();
-
-            return dr;
+            return scannedDataSet.Tables["ScannedDataCell"].NewRow();
         }
 
         /// <summary>

@@ -85,11 +85,10 @@ namespace Definition
 
         public DataRow[] GetSheetPage_Target(string IdentifierValue)
         {
-            DataRow[] query =
+            return
                 (from r in scannedDataSet.Tables["ScannedDataPage"].AsEnumerable()
                 where r.Field<String>("identifierValue") == IdentifierValue
                 select r).ToArray();
-            return query;
         }
 
         /// <summary>

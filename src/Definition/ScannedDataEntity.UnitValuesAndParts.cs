@@ -439,9 +439,7 @@ namespace Definition
                           orderby Convert.ToInt64(map.Field<Object>("orderNumber"))
                           select parts;
 
-            var result = resPart.ToArray();
-
-            return result;
+            return resPart.ToArray();
         }
 
         /// <summary>

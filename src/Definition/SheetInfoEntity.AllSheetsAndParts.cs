@@ -160,9 +160,7 @@ namespace Definition
             sheetRowList.AddRange(getAllCustomSheets(customSheetDirectoryPath));
             sheetRowList.AddRange(getAllStandardSheets(connStringSheetInfo, targetDB));
 
-            DataRow[] rows = sheetRowList.ToArray();
-
-            return rows;
+            return sheetRowList.ToArray();
         }
         /// <summary>
         /// 標準帳票の情報を取る
@@ -182,9 +180,7 @@ namespace Definition
 
             var query = from row in sheetDataTable.AsEnumerable() orderby row.Field<long>("ID") select row;
 
-            DataRow[] rows = query.ToArray();
-
-            return rows;
+            return query.ToArray();
         }
         /// <summary>
         /// カスタム帳票の情報を取る

@@ -15,7 +15,7 @@ namespace Definition
 		{
 			// Pages are matched on both identifier and SheetID, so the same identifier on another
 			// sheet is excluded.
-			var normalItems = (
+			return (
 				from page in sheetPage.AsEnumerable()
 				where page.Field<string>("identifier") == identifierValue
 					&& page.Field<long>("SheetID") == sheetID
@@ -24,20 +24,18 @@ namespace Definition
 				join adjPt in adjustPoint.AsEnumerable()
 				on map.Field<long>("adjustPointID") equals adjPt.Field<long>("ID")
 				select adjPt).ToArray();
-			return normalItems;
 		}
 
 		// SheetPageのkeyで検索して、該当するmarkCategory行を返す
 		public DataRow[] GetMarkCategoryInSheetPage(string identifierValue)
 		{
 
-			var normalItems = (
+			return (
 				from categorys in markCategory.AsEnumerable()
 				join sheetPages in sheetPage.AsEnumerable()
 				on categorys.Field<long>("sheetPageID") equals sheetPages.Field<long>("ID")
 				where sheetPages.Field<string>("identifier") == identifierValue
 				select categorys).ToArray();	
-			return normalItems;
 		}
 
 		// SheetPageで検索して、その下位にあるmarkCategory行を返す
@@ -407,7 +405,7 @@ namespace Definition
 
 		public DataRow[] GetMarkUnitsInSheetPage(string identifierValue)
 		{
-			var normalItems = (
+			return (
 				from units in markUnit.AsEnumerable()
 				join areas in markArea.AsEnumerable()
 				on units.Field<long>("markAreaId") equals areas.Field<long>("ID")
@@ -419,19 +417,17 @@ namespace Definition
 
 				select new { units, areas, categorys, sheetPages }.units
 				).ToArray();
-			return normalItems;
 		}
 
 		public DataRow[] GetMarkUnitsInMarkCategory(int markCategoryId)
         {
-			var normalItems = (
+			return (
 				from units in markUnit.AsEnumerable()
 				join areas in markArea.AsEnumerable()
 				on units.Field<long>("markAreaId") equals areas.Field<long>("ID")
 				where areas.Field<long>("markCategoryId") == markCategoryId
 				select new { units, areas}.units
 				).ToArray();
-			return normalItems;
 		}
 
         /// <summary>

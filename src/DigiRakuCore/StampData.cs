@@ -76,9 +76,8 @@ namespace DigiRakuCore
                 
                 // Keeps the last three folder names and the file name of the stored path, and
                 // swaps only the root. For example, old\A\B\C\x.png becomes root\A\B\C\x.png.
-                string filePath = Path.Combine(exStampFolderPath, userName_Category_Operation,
+                return Path.Combine(exStampFolderPath, userName_Category_Operation,
                     userName_Category_operation_ExcelName, userName_Category_operation_ExcelName_sheetName, fileName);
-                return filePath;
             }
             return string.Empty;
         }
