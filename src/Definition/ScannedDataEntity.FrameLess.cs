@@ -444,7 +444,7 @@ namespace Definition
             // The key is built from cells of key groups on error-free images of this sheet, joined
             // in group orderNumber order; for groups with order 1 and 2 holding "12" and "34" the
             // result is "1234". With no key cells it returns an empty string.
-            var retRows = from imgFile in scannedDataSet.Tables["ImageFile"].AsEnumerable().Where(imgFile => imgFile.Field<long>("readErrorType") == 0 && imgFile.Field<long>("sheetOrderNumber") == sheetOrderNumber)
+            var retRows = from imgFile in scannedDataSet.Tables["ImageFile"].AsEnumerable().Where(imgFile => imgFile.Field<long>("readErrorType") == (long)Enums.ReadErrorType.NoError && imgFile.Field<long>("sheetOrderNumber") == sheetOrderNumber)
                           join cell in scannedDataSet.Tables["ScannedDataCell"].AsEnumerable() on imgFile.Field<long>("imageFileOrderNumber") equals cell.Field<long>("imageFileOrderNumber")
                           join gr in scannedDataSet.Tables["Groups"].AsEnumerable() on cell.Field<long>("groupID") equals gr.Field<long>("groupID")
                           where bool.Parse(gr.Field<string>("isKey")) == true
@@ -467,7 +467,7 @@ namespace Definition
         public int GetSheetCount()
         {
             //総ページ数、OCR対象グループの作成
-            var hashListMax = from imgFile in (from imgFile in scannedDataSet.Tables["ImageFile"].AsEnumerable() where imgFile.Field<long>("readErrorType") == 0 && imgFile.Field<long>("sheetImageType") == (int)Enums.sheetImageType.read && imgFile.Field<long>("pageNumber") == 1 select imgFile)
+            var hashListMax = from imgFile in (from imgFile in scannedDataSet.Tables["ImageFile"].AsEnumerable() where imgFile.Field<long>("readErrorType") == (long)Enums.ReadErrorType.NoError && imgFile.Field<long>("sheetImageType") == (int)Enums.sheetImageType.read && imgFile.Field<long>("pageNumber") == 1 select imgFile)
                               join sub in (from isUsed in scannedDataSet.Tables["IsUsed"].AsEnumerable().Where(isUsed => isUsed.Field<long>("attribute") == (int)Enums.Attribute.ImageFile) select isUsed)
                                   on imgFile.Field<long>("imageFileOrderNumber") equals sub.Field<long>("targetID")
                                   into g

@@ -14,7 +14,7 @@ namespace Definition
             // sheets here.
             var queryAllSheet =
                 from imgFile in scannedDataSet.Tables["ImageFile"].AsEnumerable()
-                where imgFile.Field<long>("readErrorType") == 0 && imgFile.Field<long>("sheetImageType") == 1
+                where imgFile.Field<long>("readErrorType") == (long)Enums.ReadErrorType.NoError && imgFile.Field<long>("sheetImageType") == (int)Enums.sheetImageType.read
                 orderby imgFile.Field<long>("sheetOrderNumber")
                 select (int)imgFile.Field<long>("sheetOrderNumber");
             // Several image files can share one sheetOrderNumber, so Distinct leaves one entry per
@@ -27,7 +27,7 @@ namespace Definition
             // Same as GetSheetOrderNumbers, but it selects sheetImageType 5 rows instead of 1.
             var queryAllSheet =
                 from imgFile in scannedDataSet.Tables["ImageFile"].AsEnumerable()
-                where imgFile.Field<long>("readErrorType") == 0 && imgFile.Field<long>("sheetImageType") == 5
+                where imgFile.Field<long>("readErrorType") == (long)Enums.ReadErrorType.NoError && imgFile.Field<long>("sheetImageType") == 5
                 orderby imgFile.Field<long>("sheetOrderNumber")
                 select (int)imgFile.Field<long>("sheetOrderNumber");
             return queryAllSheet.Distinct().ToArray();
@@ -52,7 +52,7 @@ namespace Definition
         {
             var noReadErrorRows =
                 from rows in scannedDataSet.Tables["ImageFile"].AsEnumerable()
-                where rows.Field<long>("imageFileOrderNumber") == imageFileOrderNumber && rows.Field<long>("readErrorType") == 0
+                where rows.Field<long>("imageFileOrderNumber") == imageFileOrderNumber && rows.Field<long>("readErrorType") == (long)Enums.ReadErrorType.NoError
                 select rows;
 
             // Returns null when no error-free row has this number, rather than throwing.

@@ -40,7 +40,7 @@ namespace Definition
         {
             // Only images read without errors are listed, in image order.
             var list = scannedDataSet.Tables["ImageFile"].AsEnumerable()
-                .Where(imgFile => imgFile.Field<long>("readErrorType") == 0).OrderBy(imgFile => imgFile.Field<long>("imageFileOrderNumber")).Select(imgFile => imgFile.Field<string>("fileName"));
+                .Where(imgFile => imgFile.Field<long>("readErrorType") == (long)Enums.ReadErrorType.NoError).OrderBy(imgFile => imgFile.Field<long>("imageFileOrderNumber")).Select(imgFile => imgFile.Field<string>("fileName"));
             return list.ToList();
         }
 
@@ -49,7 +49,7 @@ namespace Definition
             // Rows with a nonzero read error and the QR-reading lock image are both excluded, and
             // the rest are ordered by image order number.
             var allRows = scannedDataSet.Tables["FrameLessLockSheetImageFileAll"].AsEnumerable().Where(imgFile =>
-                   imgFile.Field<long>("readErrorType") == 0 && 
+                   imgFile.Field<long>("readErrorType") == (long)Enums.ReadErrorType.NoError && 
                    imgFile.Field<long>("sheetImageType") != (long)Enums.sheetImageType.correctAnswer).OrderBy(imgFile => imgFile.Field<long>("imageFileOrderNumber"));
             return allRows.ToArray();
         }

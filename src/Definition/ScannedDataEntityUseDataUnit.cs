@@ -475,7 +475,7 @@ namespace Definition
 		public DataRow GetCorrectAnswerImageFileName(string columnDisplayName)
 		{
 			var notErrorRows = from row in correctAnswerImageFile.AsEnumerable()
-							   where Convert.ToInt32(row["readErrorType"]) == 0
+							   where Convert.ToInt32(row["readErrorType"]) == (int)Enums.ReadErrorType.NoError
 							   select row;
 			var sheetOrderNumber = (from row in notErrorRows
 									where (row.Field<long>("sheetImageType") & 8L) == 8L
@@ -542,7 +542,7 @@ namespace Definition
 			// as long, unlike the Convert-based checks above; duplicates across pages are removed
 			// after sorting, so the array is ascending and unique.
 			var rows = from imgFile in correctAnswerImageFile.AsEnumerable()
-					   where imgFile.Field<long>("readErrorType") == 0 && imgFile.Field<long>("sheetImageType") == 5
+					   where imgFile.Field<long>("readErrorType") == (long)Enums.ReadErrorType.NoError && imgFile.Field<long>("sheetImageType") == 5
 					   orderby imgFile.Field<long>("sheetOrderNumber")
 					   select (int)imgFile.Field<long>("sheetOrderNumber");
 			return rows.Distinct().ToArray();

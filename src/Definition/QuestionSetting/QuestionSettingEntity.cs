@@ -2814,7 +2814,7 @@ namespace Definition.QuestionSetting
             foreach (var row in rows)
             {
                 // The last row read without error wins. The result is "" when there is none.
-                if (row != null && row.Field<long>("readErrorType") == 0)
+                if (row != null && row.Field<long>("readErrorType") == (long)Enums.ReadErrorType.NoError)
                 {
                     fileName = row.Field<string>("fileName");
                 }
@@ -2838,7 +2838,7 @@ namespace Definition.QuestionSetting
             var fileNames = new List<string>();
             foreach (var row in rows)
             {
-                if (row != null && row.Field<long>("readErrorType") == 0)
+                if (row != null && row.Field<long>("readErrorType") == (long)Enums.ReadErrorType.NoError)
                 {
                     fileNames.Add(row.Field<string>("fileName"));
                 }
