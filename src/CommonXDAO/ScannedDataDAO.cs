@@ -13,7 +13,7 @@ namespace CommonXDAO {
     public class ScannedDataDAO : BaseDAO {
 
 		private XControler xc;
-        public static Stopwatch sw11;
+        public static Stopwatch cellValueReadStopwatch;
 
 		public ScannedDataDAO(string connString, BaseDAO.DBType targetDB, bool isAppStartUpOrSaveFolderChange = false) : base(connString, targetDB) {
 			this.xc = new XControler(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), @"ScannedDataQuery.sssetting"));
@@ -275,9 +275,7 @@ namespace CommonXDAO {
 
 		public DbDataReader GetUnitValueAll_Reader() {
 			string query = this.xc.GetStringBy("GetUnitValueAll");
-			DbDataReader dr = base.ExecuteReader(query);
-
-			return dr;
+			return base.ExecuteReader(query);
 		}
 
         /// <summary>
@@ -302,17 +300,13 @@ namespace CommonXDAO {
         public DataTable GetUsedUnitMaxValue() {
             string query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
 
-            DataTable dt = base.Execute(query);
-
-            return dt;
+            return base.Execute(query);
         }
 
         public DataTable GetUsedUnitMaxValue_answerSheet() {
             string query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
 
-            DataTable dt = base.Execute(query);
-
-            return dt;
+            return base.Execute(query);
         }
 
         /// <summary>
@@ -712,16 +706,13 @@ namespace CommonXDAO {
         public DataTable GetUnitValueAllByParentDataUnitID(long parentDataUnitID) {
             string query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
             query = string.Format(query, parentDataUnitID);
-            DataTable dt = base.Execute(query);
-            return dt;
+            return base.Execute(query);
         }
 
 		public DbDataReader GetUnitValueAllByParentDataUnitID_Reader(long parentDataUnitID) {
 			string query = this.xc.GetStringBy("GetUnitValueAllByParentDataUnitID");
 			query = string.Format(query, parentDataUnitID);
-			DbDataReader dr = base.ExecuteReader(query);
-
-			return dr;
+			return base.ExecuteReader(query);
 		}
 
         /// <summary>
@@ -731,9 +722,7 @@ namespace CommonXDAO {
         public DataTable GetUsedUnitMaxValueByParentDataUnitID(long parentDataUnitID) {
             string query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
             query = string.Format(query, parentDataUnitID);
-            DataTable dt = base.Execute(query);
-
-            return dt;
+            return base.Execute(query);
         }
 
         /// <summary>
@@ -1364,23 +1353,17 @@ namespace CommonXDAO {
 
 		public DataTable GetWorkingUserJoinDataFolderUserDt() {
 			string query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
-            DataTable dt = base.Execute(query);
-
-			return dt;
+            return base.Execute(query);
 		}
 
         public DataTable GetOnlineWorkingUserJoinDataFolderUserDt() {
             string query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
-            DataTable dt = base.Execute(query);
-
-            return dt;
+            return base.Execute(query);
         }
 
 		public DataTable GetWorkingUserJoinDataFolderUserDtDistinct() {
 			string query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
-            DataTable dt = base.Execute(query);
-
-			return dt;
+            return base.Execute(query);
 		}
 
 		public long GetMaxWorkingUserID() {
@@ -1417,8 +1400,7 @@ namespace CommonXDAO {
         public DataTable getQuestionTable(long dataunitID) {
             string query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
             query = string.Format(query, dataunitID);
-            DataTable dt = base.Execute(query);
-            return dt;
+            return base.Execute(query);
         }
 
 		public void CreateTableWORKINGUSER() {
@@ -2123,9 +2105,7 @@ namespace CommonXDAO {
 			var query = this.xc.GetStringBy(MethodBase.GetCurrentMethod().Name);
 			query = string.Format(query, dataunitID_exam);
 
-			DataTable dt = base.Execute(query);
-
-			return dt;
+			return base.Execute(query);
 		}
 
 		#endregion
@@ -2426,17 +2406,17 @@ namespace CommonXDAO {
             string ret;
             using(var dr = this.ExecuteReader2(query)) {
 				if(dr.Read()) {
-					ScannedDataDAO.sw11.Start();
+					ScannedDataDAO.cellValueReadStopwatch.Start();
 
-					var temp0 = dr[0];
-					var temp1 = dr[1];
-					var temp2 = dr[2];
+					var imageOrderNumberField = dr[0];
+					var groupIDField = dr[1];
+					var cellValueField = dr[2];
 
-					ScannedDataDAO.sw11.Stop();
+					ScannedDataDAO.cellValueReadStopwatch.Stop();
 
-					imageOrderNumber = Convert.ToInt64(temp0);
-					groupID = Convert.ToInt64(temp1);
-					ret = temp2.ToString();
+					imageOrderNumber = Convert.ToInt64(imageOrderNumberField);
+					groupID = Convert.ToInt64(groupIDField);
+					ret = cellValueField.ToString();
 				}
 				else {
 					ret = "";
@@ -2567,9 +2547,7 @@ namespace CommonXDAO {
             var query = this.xc.GetStringBy("GetCellValue3");
             query = string.Format(query, dataUnitID);
 
-            var dt = this.Execute(query);
-
-            return dt;
+            return this.Execute(query);
         }
 
 

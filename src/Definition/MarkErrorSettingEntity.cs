@@ -72,9 +72,7 @@ namespace Definition
 		private long GenerateMarkErrorSettingID()
 		{
 			var markErrorSettingIds = this.markErrorSettingTable.AsEnumerable().Select(row => row.Field<long>(columnName_MarkErrorSettingId));
-			var newMarkErrorSettingId = markErrorSettingIds.DefaultIfEmpty(0).Max() + 1;
-
-			return newMarkErrorSettingId;
+			return markErrorSettingIds.DefaultIfEmpty(0).Max() + 1;
 		}
 
 		private long AddMarkErrorSetting(string targetColumnName, long markErrorNumber)
@@ -456,8 +454,7 @@ namespace Definition
 					dic.Add(row2.Field<string>(columnName_OptionKey), row2.Field<string>(columnName_OptionValue));
 				}
 
-				var setting = new MarkErrorSetting(row1.Field<IEnumerable<string>>(columnName_TargetColumnNames), row1.Field<long>(columnName_ErrorNumber), dic);
-				return setting;
+				return new MarkErrorSetting(row1.Field<IEnumerable<string>>(columnName_TargetColumnNames), row1.Field<long>(columnName_ErrorNumber), dic);
 			}
 
 			return null;

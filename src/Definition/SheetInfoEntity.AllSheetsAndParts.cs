@@ -80,8 +80,7 @@ namespace Definition
         /// <returns></returns>
         public IEnumerable<DataRow> GetTotalScorePart(int targetSheetPageID)
         {
-            IEnumerable<DataRow> parts = GetParts(targetSheetPageID, Enums.PartTypeEnum.TotalScore);
-            return parts;
+            return GetParts(targetSheetPageID, Enums.PartTypeEnum.TotalScore);
         }
 
         /// <summary>
@@ -161,9 +160,7 @@ namespace Definition
             sheetRowList.AddRange(getAllCustomSheets(customSheetDirectoryPath));
             sheetRowList.AddRange(getAllStandardSheets(connStringSheetInfo, targetDB));
 
-            DataRow[] rows = sheetRowList.ToArray();
-
-            return rows;
+            return sheetRowList.ToArray();
         }
         /// <summary>
         /// 標準帳票の情報を取る
@@ -183,9 +180,7 @@ namespace Definition
 
             var query = from row in sheetDataTable.AsEnumerable() orderby row.Field<long>("ID") select row;
 
-            DataRow[] rows = query.ToArray();
-
-            return rows;
+            return query.ToArray();
         }
         /// <summary>
         /// カスタム帳票の情報を取る
@@ -426,8 +421,7 @@ namespace Definition
             // The id is put into the filter unquoted, so it has to be numeric text.
             var filter = "sheetPAgeID = " + sheetPageID.ToString();
             // Only the first match is used. No match throws IndexOutOfRangeException.
-            var dr = categorySocreArea.Select(filter)[0];
-            return dr;
+            return categorySocreArea.Select(filter)[0];
         }
     }
 }

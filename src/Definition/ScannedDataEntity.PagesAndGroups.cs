@@ -85,11 +85,10 @@ namespace Definition
 
         public DataRow[] GetSheetPage_Target(string IdentifierValue)
         {
-            DataRow[] query =
+            return
                 (from r in scannedDataSet.Tables["ScannedDataPage"].AsEnumerable()
                 where r.Field<String>("identifierValue") == IdentifierValue
                 select r).ToArray();
-            return query;
         }
 
         /// <summary>
@@ -153,7 +152,7 @@ namespace Definition
         /// Same as the lookup above, but reaches the image through its sheetOrderNumber, so any
         /// image on that sheet can match.
         /// </summary>
-        public DataRow GetGroup2(int sheetOrderNumber, string groupDisplayName)
+        public DataRow GetGroupOnSheet(int sheetOrderNumber, string groupDisplayName)
         {
             IEnumerable<DataRow> query = from groupAndCellAndImageFile in (
                                         from groupAndCell in
@@ -243,8 +242,7 @@ namespace Definition
             var q = from dr in joined_Group_ScannedDataCell_ImageFile_Dt.AsEnumerable()
                        where dr["Groups_displayName"].ToString() == groupDisplayName && (long)dr["ImageFile_sheetOrderNumber"] == sheetOrderNumber
                        select dr;
-            DataRow r = q.DefaultIfEmpty(null).First();
-            return r;
+            return q.DefaultIfEmpty(null).First();
         }
 
 
@@ -253,7 +251,7 @@ namespace Definition
         /// The group is picked by display name within one page, or null if none; display names are
         /// only assumed unique per page.
         /// </summary>
-        public DataRow GetGroup3(long scannedDataPageID, string groupDisplayName)
+        public DataRow GetGroupOnPage(long scannedDataPageID, string groupDisplayName)
         {
             EnumerableRowCollection<DataRow> query = from groupRow in scannedDataSet.Tables["Groups"].AsEnumerable()
                                                      where groupRow.Field<String>("displayName") == groupDisplayName
@@ -267,7 +265,7 @@ namespace Definition
         /// Searches every page, so when several pages hold a group with this display name, the
         /// first in table order is returned.
         /// </summary>
-        public DataRow GetGroup4(string groupDisplayName)
+        public DataRow GetGroupByDisplayName(string groupDisplayName)
         {
             EnumerableRowCollection<DataRow> query = from groupRow in scannedDataSet.Tables["Groups"].AsEnumerable()
                                                      where groupRow.Field<String>("displayName") == groupDisplayName

@@ -62,9 +62,7 @@ namespace Definition
         /// <returns></returns>
         public DataRow CreateFrameLessScannedDataCell()
         {
-            var dr = scannedDataSet.Tables["ScannedDataCell"].NewRow();
-
-            return dr;
+            return scannedDataSet.Tables["ScannedDataCell"].NewRow();
         }
 
         /// <summary>
@@ -446,7 +444,7 @@ namespace Definition
             // The key is built from cells of key groups on error-free images of this sheet, joined
             // in group orderNumber order; for groups with order 1 and 2 holding "12" and "34" the
             // result is "1234". With no key cells it returns an empty string.
-            var retRows = from imgFile in scannedDataSet.Tables["ImageFile"].AsEnumerable().Where(imgFile => imgFile.Field<long>("readErrorType") == 0 && imgFile.Field<long>("sheetOrderNumber") == sheetOrderNumber)
+            var retRows = from imgFile in scannedDataSet.Tables["ImageFile"].AsEnumerable().Where(imgFile => imgFile.Field<long>("readErrorType") == (long)Enums.ReadErrorType.NoError && imgFile.Field<long>("sheetOrderNumber") == sheetOrderNumber)
                           join cell in scannedDataSet.Tables["ScannedDataCell"].AsEnumerable() on imgFile.Field<long>("imageFileOrderNumber") equals cell.Field<long>("imageFileOrderNumber")
                           join gr in scannedDataSet.Tables["Groups"].AsEnumerable() on cell.Field<long>("groupID") equals gr.Field<long>("groupID")
                           where bool.Parse(gr.Field<string>("isKey")) == true
@@ -469,7 +467,7 @@ namespace Definition
         public int GetSheetCount()
         {
             //総ページ数、OCR対象グループの作成
-            var hashListMax = from imgFile in (from imgFile in scannedDataSet.Tables["ImageFile"].AsEnumerable() where imgFile.Field<long>("readErrorType") == 0 && imgFile.Field<long>("sheetImageType") == (int)Enums.sheetImageType.read && imgFile.Field<long>("pageNumber") == 1 select imgFile)
+            var hashListMax = from imgFile in (from imgFile in scannedDataSet.Tables["ImageFile"].AsEnumerable() where imgFile.Field<long>("readErrorType") == (long)Enums.ReadErrorType.NoError && imgFile.Field<long>("sheetImageType") == (int)Enums.sheetImageType.read && imgFile.Field<long>("pageNumber") == 1 select imgFile)
                               join sub in (from isUsed in scannedDataSet.Tables["IsUsed"].AsEnumerable().Where(isUsed => isUsed.Field<long>("attribute") == (int)Enums.Attribute.ImageFile) select isUsed)
                                   on imgFile.Field<long>("imageFileOrderNumber") equals sub.Field<long>("targetID")
                                   into g
@@ -514,9 +512,9 @@ namespace Definition
             // those rows are excluded below so only threshold rows remain.
             var retRows2 = scannedDataSet.Tables["OptionValue"].AsEnumerable().Where(row1 => row1.Field<long>("attribute") == (long)Enums.Attribute.OptionValue).Where(row1 => row1.Field<string>("optionName") == "licenseCode");
 
-            var hoge = retRows2.Select(row1 => row1.Field<long>("targetID"));
+            var licenseCodeParentIDs = retRows2.Select(row1 => row1.Field<long>("targetID"));
             //OptionValueに書き込まれている閾値情報の取得
-            var retRows = from row1 in scannedDataSet.Tables["OptionValue"].AsEnumerable().Where(row1 => row1.Field<long>("attribute") == (long)Enums.Attribute.ImageFile).Where(row1 => imageFileOrderNumbers.Contains((int)row1.Field<long>("targetID"))).Where(row1 => !hoge.Contains(row1.Field<long>("optionValueID")))
+            var retRows = from row1 in scannedDataSet.Tables["OptionValue"].AsEnumerable().Where(row1 => row1.Field<long>("attribute") == (long)Enums.Attribute.ImageFile).Where(row1 => imageFileOrderNumbers.Contains((int)row1.Field<long>("targetID"))).Where(row1 => !licenseCodeParentIDs.Contains(row1.Field<long>("optionValueID")))
                           join row2 in scannedDataSet.Tables["OptionValue"].AsEnumerable()
                           on row1.Field<long>("optionValueID") equals row2.Field<long>("targetID")
                           select new { row1, row2 };
