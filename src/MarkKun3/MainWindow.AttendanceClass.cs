@@ -122,7 +122,7 @@ namespace MarkKun3
         {
             // The -1 id is passed as given. WorkWindow receives this set as the starting data for
             // a new item.
-            DataSet dataUnitDs = w.dataunitEntity.GetDataunitDs(-1);
+            DataSet dataUnitDs = w.dataunitEntity.GetDataunitDs(newData);
             List<string> testNameList = new List<string>();
             TestData parentData = null;
             // Without the tree view, the parent is looked up as a subject. With the tree view, it
@@ -886,7 +886,7 @@ namespace MarkKun3
 
             // && binds tighter than ||, so this means root, or a direct child of a top folder.
             // Only those cases scroll to the end, since new items there are appended last.
-            if (w.ucTvData != null && (parentID == 0 || parentID > 0 && test.parent.testType == TestData.EnumTestType.topFolder))
+            if (w.ucTvData != null && (parentID == noParent || parentID > 0 && test.parent.testType == TestData.EnumTestType.topFolder))
             {
                 //一番下の部分までスクロールさせる。
                 ScrollViewer sv = w.GetFirstVisualChild<ScrollViewer>(w.ucTvData.tvData);

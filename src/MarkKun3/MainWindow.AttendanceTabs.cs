@@ -532,7 +532,7 @@ namespace MarkKun3
 
 		public static void CallCreateFolderWindow(MainWindow w, long parentID, TestData.EnumTestType testType = TestData.EnumTestType.folder)
 		{
-			DataSet dataunitDs = w.dataunitEntity.GetDataunitDs(-1);
+			DataSet dataunitDs = w.dataunitEntity.GetDataunitDs(newData);
 			FolderWindow dialog = new FolderWindow(ref w.dataunitEntity, dataunitDs, parentID, w.markKunSetting, testType);
 			dialog.Owner = w;
 			bool? result = dialog.ShowDialog();
@@ -545,7 +545,7 @@ namespace MarkKun3
 
 		public static void CallCreateYearindow(MainWindow w, long parentID)
 		{
-			DataSet dataunitDs = w.dataunitEntity.GetDataunitDs(-1);
+			DataSet dataunitDs = w.dataunitEntity.GetDataunitDs(newData);
 			YearWindow dialog = new YearWindow(ref w.dataunitEntity, dataunitDs, parentID, w.markKunSettingFilePath);
 			dialog.Owner = w;
 			bool? result = dialog.ShowDialog();
@@ -557,7 +557,7 @@ namespace MarkKun3
 
 		public static void CallCreateAttSubjectWindow(MainWindow w, long parentID)
 		{
-			DataSet dataunitDs = w.dataunitEntity.GetDataunitDs(-1);
+			DataSet dataunitDs = w.dataunitEntity.GetDataunitDs(newData);
 
 			TestData selectedNodeTestData = null;
 

@@ -492,7 +492,7 @@ namespace MarkKun3
             }
             else
             {
-                CallCreateFolderWindow(this, 0);
+                CallCreateFolderWindow(this, noParent);
             }
         }
 
@@ -503,7 +503,7 @@ namespace MarkKun3
         public static void CallCreateFolderWindow(MainWindow w, long parentID)
         {
             // A new item loads its dataset with -1, where edits pass the item's own id.
-            DataSet dSet = w.dataunitEntity.GetDataunitDs(-1);
+            DataSet dSet = w.dataunitEntity.GetDataunitDs(newData);
 
             FolderWindow fw = new FolderWindow(ref w.dataunitEntity, dSet, parentID, w.markKunSetting, TestData.EnumTestType.folder);
             fw.Owner = w;
@@ -534,7 +534,7 @@ namespace MarkKun3
             }
             else
             {
-                CallCreateExamWindow(this, 0);
+                CallCreateExamWindow(this, noParent);
             }
         }
 
@@ -547,7 +547,7 @@ namespace MarkKun3
             TestData parentTestData = w.ucTvData.tvData.SelectedItem as TestData;
             long unitID = parentTestData != null ? parentTestData.id : parentID;
 
-            DataSet dSet = w.dataunitEntity.GetDataunitDs(-1);
+            DataSet dSet = w.dataunitEntity.GetDataunitDs(newData);
             //試験型の作成
             ExamWindow ew = new ExamWindow(w.dataunitEntity, dSet, parentID, w.markKunSettingFilePath, w.sheetInfoConnectionString, w.customSheetDirectoryPath, unitID, w.SettingConnectionString, w.markKunSetting);
             ew.Owner = w;
@@ -602,7 +602,7 @@ namespace MarkKun3
             }
             else
             {
-                CallCreateTest(this, 0, TestData.EnumTestType.test);
+                CallCreateTest(this, noParent, TestData.EnumTestType.test);
             }
         }
 
@@ -620,7 +620,7 @@ namespace MarkKun3
             }
             else
             {
-                CallCreateTest(this, 0, TestData.EnumTestType.questionnaire);
+                CallCreateTest(this, noParent, TestData.EnumTestType.questionnaire);
             }
         }
 
@@ -643,7 +643,7 @@ namespace MarkKun3
             }
             else
             {
-                CallCreateTest(this, 0, TestData.EnumTestType.test, true);
+                CallCreateTest(this, noParent, TestData.EnumTestType.test, true);
             }
         }
         /// <summary>
@@ -652,7 +652,7 @@ namespace MarkKun3
         /// </summary>
         public static void CallCreateTest(MainWindow w, long parentID, TestData.EnumTestType testType, bool isCombineTest = false)
         {
-            DataSet dSet = w.dataunitEntity.GetDataunitDs(-1);
+            DataSet dSet = w.dataunitEntity.GetDataunitDs(newData);
             bool isPriderenFree = Definition.License.License.GetLicense().CheckExistOption("prideren");
             //テスト型の作成
             TestWindow tw = new TestWindow(w.dataunitEntity, dSet, parentID, testType, w.sheetInfoConnectionString, w.customSheetDirectoryPath, w.markKunSettingFilePath, w.markKunSetting, w.readSettingConnectionString, w.isFrameLess, isPriderenFree, isCombineTest);
@@ -719,7 +719,7 @@ namespace MarkKun3
             testData.IsSelected = true;
 
             //作成したフォルダがトップの時、（最下部へスクロールしているのに）最上部へスクロールする不具合対策
-            if (parentID == 0 || (parentID > 0 && testData.parent.testType == TestData.EnumTestType.topFolder))
+            if (parentID == noParent || (parentID > 0 && testData.parent.testType == TestData.EnumTestType.topFolder))
             {
                 ScrollViewer firstScrollViewer = w.GetFirstVisualChild<ScrollViewer>(w.ucTvData) as ScrollViewer;
                 if (firstScrollViewer != null)

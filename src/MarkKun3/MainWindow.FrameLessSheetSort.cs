@@ -165,7 +165,7 @@ namespace MarkKun3
 
             // -1 is passed to GetDataunitDs here and again after the import, when the data is
             // reloaded.
-            DataSet ds = w.dataunitEntity.GetDataunitDs(-1);
+            DataSet ds = w.dataunitEntity.GetDataunitDs(newData);
             Definition.AttendanceEntity attendanceEntity = Definition.AttendanceEntity.CreateAttendanceEntity(w.settingConnectionString, Core.BaseDAO.DBType.SQLite);
 
             //科目のDGを更新する日付リスト
@@ -182,7 +182,7 @@ namespace MarkKun3
                 using (FormLoadingRing f = new FormLoadingRing(delegate (object sender2, DoWorkEventArgs e2)
                 {
                     w.dataunitEntity = new Definition.DataunitEntity(w.settingConnectionString, Core.BaseDAO.DBType.SQLite);
-                    ds = w.dataunitEntity.GetDataunitDs(-1);
+                    ds = w.dataunitEntity.GetDataunitDs(newData);
                     // ツリービューにココの最新データを反映
                     w.testDataList = new MainModel().GetTestDataTreeView(w.dataunitEntity);
 
@@ -421,7 +421,7 @@ namespace MarkKun3
 
             int side = sheetInfoEntity.GetScanningSide();
             // GetScanningSide 0 is passed on as side 2, and any other value as side 1.
-            if (side == 0)
+            if (side == (int)ScanningSideType.DOUBLE)
             {
                 side = 2;
             }

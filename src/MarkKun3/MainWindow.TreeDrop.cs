@@ -397,7 +397,7 @@ namespace MarkKun3
     	    else
     	    {
     	        // A drop outside any row moves the item to parent 0, which is the top level.
-    	        var returnMsg = DataunitManager.MoveDataunit(testDragItem.id, 0, ref dataunitEntity);
+    	        var returnMsg = DataunitManager.MoveDataunit(testDragItem.id, noParent, ref dataunitEntity);
     	    }
 
     	    // ドロップ後の処理（再描画するなど）
@@ -752,7 +752,7 @@ namespace MarkKun3
 			}
 			else
 			{
-				CallCreateYearindow(this, 0);
+				CallCreateYearindow(this, noParent);
 			}
 
 		}
@@ -962,12 +962,12 @@ namespace MarkKun3
 			if (dataunitEntity.KeyDt.Rows.Count == 0)
 			{
 				//テーブル作る
-				DataSet ds = dataunitEntity.GetDataunitDs(-1);
-				MainModel.SetDatataTable(ref ds, 0, TestData.EnumTestType.topFolder, "トップ");
+				DataSet ds = dataunitEntity.GetDataunitDs(newData);
+				MainModel.SetDatataTable(ref ds, noParent, TestData.EnumTestType.topFolder, "トップ");
 				DataunitIF.DataunitManager.AddDataunit(ds, ref dataunitEntity);
 
-				ds = dataunitEntity.GetDataunitDs(-1);
-				MainModel.SetDatataTable(ref ds, 0, TestData.EnumTestType.att_topFolder, "出席管理");
+				ds = dataunitEntity.GetDataunitDs(newData);
+				MainModel.SetDatataTable(ref ds, noParent, TestData.EnumTestType.att_topFolder, "出席管理");
 				DataunitIF.DataunitManager.AddDataunit(ds, ref dataunitEntity);
 			}
 			else
@@ -977,8 +977,8 @@ namespace MarkKun3
 				// Only the attendance root is added here. An existing トップ is left as it is.
 				if(ds.Tables[0].Rows.Count == 0)
 				{
-					ds = dataunitEntity.GetDataunitDs(-1);
-					MainModel.SetDatataTable(ref ds, 0, TestData.EnumTestType.att_topFolder, "出席管理");
+					ds = dataunitEntity.GetDataunitDs(newData);
+					MainModel.SetDatataTable(ref ds, noParent, TestData.EnumTestType.att_topFolder, "出席管理");
 					DataunitIF.DataunitManager.AddDataunit(ds, ref dataunitEntity);
 				}
 			}

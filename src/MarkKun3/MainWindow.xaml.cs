@@ -348,7 +348,7 @@ namespace MarkKun3
             if (dataunitEntity.KeyDt.Rows.Count == 0)
             {
                 System.Data.DataSet ds = dataunitEntity.GetDataunitDs(newData);
-                MainModel.SetDatataTable(ref ds, 0, TestData.EnumTestType.topFolder, "トップ");
+                MainModel.SetDatataTable(ref ds, noParent, TestData.EnumTestType.topFolder, "トップ");
                 DataunitManager.AddDataunit(ds, ref dataunitEntity);
             }
 
@@ -532,7 +532,7 @@ namespace MarkKun3
             {
                 //年度ないとき → トップフォルダを作る
                 System.Data.DataSet ds = dataunitEntity.GetDataunitDs(newData);
-                MainModel.SetDatataTable(ref ds, 0, TestData.EnumTestType.att_topFolder, "出席管理");
+                MainModel.SetDatataTable(ref ds, noParent, TestData.EnumTestType.att_topFolder, "出席管理");
                 DataunitManager.AddDataunit(ds, ref dataunitEntity);
             }
 

@@ -217,7 +217,7 @@ namespace MarkKun3
                             int selectNumberType = int.Parse(row[Definition.DataunitEntity.GetColumnName_OptionTable_OptionValue()].ToString());
                             MainModel.numberType target = (MainModel.numberType)Enum.Parse
                              (typeof(MainModel.numberType), row[Definition.DataunitEntity.GetColumnName_OptionTable_OptionValue()].ToString());
-                            if (selectNumberType == 0)//numberType
+                            if (selectNumberType == (int)MainModel.numberType.number)
                             {
                                 rdbNumber.IsChecked = true;
                                 // Type 0 keeps a single digit count in number_digit. Select finds
@@ -226,7 +226,7 @@ namespace MarkKun3
                                 DataRow[] selectedRow = this.dataunitDs.Tables[Definition.DataunitEntity.GetTableName_OptionTable()].Select(Definition.DataunitEntity.GetColumnName_OptionTable_OptionName() + "= 'number_digit'");
                                 ucNumberList[0].numericUpDown.Value = int.Parse(selectedRow[0][Definition.DataunitEntity.GetColumnName_OptionTable_OptionValue()].ToString());
                             }
-                            else if (selectNumberType == 1)//gradeClassNumber
+                            else if (selectNumberType == (int)MainModel.numberType.gradeClassNumber)
                             {
                                 rdbGradeClassNumber.IsChecked = true;
                                 DataRow[] selectedRow = this.dataunitDs.Tables[Definition.DataunitEntity.GetTableName_OptionTable()].Select(Definition.DataunitEntity.GetColumnName_OptionTable_OptionName() + "= 'number_digit'");
@@ -244,7 +244,7 @@ namespace MarkKun3
                                     }
                                 }
                             }
-                            else if (selectNumberType == 2)//customize
+                            else if (selectNumberType == (int)MainModel.numberType.customize)
                             {
                                 rdbCustom.IsChecked = true;
                                 DataRow[] selectedRow = this.dataunitDs.Tables[Definition.DataunitEntity.GetTableName_OptionTable()].Select(Definition.DataunitEntity.GetColumnName_OptionTable_OptionName() + "= 'number_digit'");
