@@ -1501,17 +1501,17 @@ namespace MarkKun3
 						// keeps those rows.
 						if (ExamTypeNameList.Contains(typeNameTmp))
 						{
-							((DataRow)dt.Rows[cnt])["checkCol"] = true;
-							((DataRow)dt.Rows[cnt])["isUse"] = true;
+							dt.Rows[cnt]["checkCol"] = true;
+							dt.Rows[cnt]["isUse"] = true;
 						}
 						else
 						{
-							((DataRow)dt.Rows[cnt])["checkCol"] = false;
+							dt.Rows[cnt]["checkCol"] = false;
 						}
 					}
 					else
 					{
-						((DataRow)dt.Rows[cnt])["checkCol"] = false;
+						dt.Rows[cnt]["checkCol"] = false;
 					}
 					cnt += 1;
 				}

@@ -576,7 +576,7 @@ namespace MarkKun3
                     // becomes a child of the new exam.
                     foreach (var testDS in ew.testdataunitDss)
                     {
-                        SetTestData(w, testDS, (long)ew.unitId);
+                        SetTestData(w, testDS, ew.unitId);
                     }
                 }
             }
@@ -872,7 +872,7 @@ namespace MarkKun3
                     {
                         // Tests created from the edit dialog are attached under ew.unitId, which
                         // must be an exam already in the tree.
-                        SetTestData(this, testDS, (long)ew.unitId);
+                        SetTestData(this, testDS, ew.unitId);
                     }
                 }
 

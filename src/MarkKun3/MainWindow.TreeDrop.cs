@@ -933,8 +933,7 @@ namespace MarkKun3
 
 		//TestType取ってきて判定できるように
 		public TestData getSelectedTreeViewItem(){
-			var item = ucTvData.tvData.SelectedItem as TestData;
-			return item;
+			return ucTvData.tvData.SelectedItem as TestData;
 		}
 
 		protected virtual void SetUpWindow_Markkun3_AttendanceManagement()

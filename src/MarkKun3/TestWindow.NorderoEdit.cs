@@ -204,9 +204,7 @@ namespace MarkKun3
             // Returns the first row of the option table whose option name equals the argument, or
             // null when no row matches. Callers that index the result without a null check will
             // throw when the option was never stored.
-            DataRow Target = dataunitDs.Tables[DataunitEntity.GetTableName_OptionTable()].AsEnumerable().Where(r => r[DataunitEntity.GetColumnName_OptionTable_OptionName()].ToString() == optionaName).FirstOrDefault();
-
-            return Target;
+            return dataunitDs.Tables[DataunitEntity.GetTableName_OptionTable()].AsEnumerable().Where(r => r[DataunitEntity.GetColumnName_OptionTable_OptionName()].ToString() == optionaName).FirstOrDefault();
         }
         #endregion
     }

@@ -337,7 +337,7 @@ namespace MarkKun3
                       where checkList_Days.Count() == 0 ||
                         checkList_Days.Contains(r.Field<string>("曜日"))
                       where checkList_Hour.Count() == 0 ||
-                        checkList_Hour.Contains((string)r["時限"].ToString())
+                        checkList_Hour.Contains(r["時限"].ToString())
                       where fillterStr == "" ||
                         (r["教員名"].ToString().Contains(fillterStr) ||
                         r["科目名"].ToString().Contains(fillterStr) ||
@@ -568,13 +568,11 @@ namespace MarkKun3
         /// <param name="y">比較する値２</param>
         public override int Compare(object x, object y)
         {
-            object tmp1 = x;
-            object tmp2 = y;
             if (this._direction != ListSortDirection.Ascending)
             {
-                return base.Compare(tmp2, tmp1);
+                return base.Compare(y, x);
             }
-            return base.Compare(tmp1, tmp2);
+            return base.Compare(x, y);
         }
     }
     /// <summary>

@@ -266,8 +266,8 @@ namespace MarkKun3
 
                     // Rescales from the file's DPI to the requested one. Example: 2480 px at 300
                     // DPI gives 2480×96/300 = 793 px. The cast to int truncates the result.
-                    int newWidth = (int)((double)targetbitmap.Width * (double)newDpiX / (double)targetbitmap.HorizontalResolution);
-                    int newHeight = (int)((double)targetbitmap.Height * (double)newDpiY / (double)targetbitmap.VerticalResolution);
+                    int newWidth = (int)((double)targetbitmap.Width * newDpiX / (double)targetbitmap.HorizontalResolution);
+                    int newHeight = (int)((double)targetbitmap.Height * newDpiY / (double)targetbitmap.VerticalResolution);
                     rect.Width = newWidth;
                     rect.Height = newHeight;
                 }
