@@ -1258,12 +1258,12 @@ namespace MarkKun3
                             }
                             else
                             {
-                                var hogeRow = questionSettingEntity.QuestionTableGroupOwner.AsEnumerable().Where(r => r.Field<string>("QUESTIONNAME") == row["OWNERQUESTIONNAME"].ToString()).FirstOrDefault();
-                                if (hogeRow == null)
+                                var ownerGroupRow = questionSettingEntity.QuestionTableGroupOwner.AsEnumerable().Where(r => r.Field<string>("QUESTIONNAME") == row["OWNERQUESTIONNAME"].ToString()).FirstOrDefault();
+                                if (ownerGroupRow == null)
                                 {
                                     continue;
                                 }
-                                ownerRow["GROUPOWNERID"] = hogeRow.Field<long>("GROUPID");
+                                ownerRow["GROUPOWNERID"] = ownerGroupRow.Field<long>("GROUPID");
                             }
 
                             // The page is matched by comparing the layout row's areaIsFaceSide

@@ -734,18 +734,18 @@ namespace MarkKun3
         {
             for (int i = 0; i < tView.Items.Count; i++)
             {
-                TestData ret1 = tView.Items[i] as TestData;
-                if (ret1.id == testID)
+                TestData topItem = tView.Items[i] as TestData;
+                if (topItem.id == testID)
                 {
-                    return ret1;
+                    return topItem;
                 }
                 else
                 {
                     //子のフォルダ判定
-                    TestData ret2 = GetTesData(ret1, testID);
-                    if (ret2 != null)
+                    TestData found = GetTesData(topItem, testID);
+                    if (found != null)
                     {
-                        return ret2;
+                        return found;
                     }
                 }
             }
@@ -762,10 +762,10 @@ namespace MarkKun3
                 }
                 else
                 {
-                    TestData sel = GetTesData(tData, testID);
-                    if (sel != null)
+                    TestData found = GetTesData(tData, testID);
+                    if (found != null)
                     {
-                        return sel;
+                        return found;
                     }
                 }
             }

@@ -642,10 +642,10 @@ namespace MarkKun3
                 //テスト番号変更出来るかどうかチェック
                 var testid = long.Parse(dataunitDs.Tables[DataunitEntity.GetTableName_KeyTable()].Rows[0][DataunitEntity.GetColumnName_KeyTable_ID()].ToString());
                 // The same connection string and SQLite type are passed for both data sources.
-                bool b = DataunitManager.ChangeableTestNumber(testid
+                bool isTestNumberChangeable = DataunitManager.ChangeableTestNumber(testid
                                                             , dataunitEntity, dataunitEntity.ConnectionString, Core.BaseDAO.DBType.SQLite
                                                             , dataunitEntity.ConnectionString, Core.BaseDAO.DBType.SQLite);
-                if (!b)
+                if (!isTestNumberChangeable)
                 {
                     this.stackNumber.IsEnabled = false;
                 }
@@ -664,10 +664,10 @@ namespace MarkKun3
                     case "SN-0431L":
                     case "SN-0431R":
                         //読取ってるかどうか
-                        bool b2 = ScannedDataEntityUseDataUnit.GetExistReadSheet(
+                        bool isSheetRead = ScannedDataEntityUseDataUnit.GetExistReadSheet(
                                 dataunitEntity.ConnectionString, testid,
                                 Core.BaseDAO.DBType.SQLite);
-                        if (b2)
+                        if (isSheetRead)
                         {
                             this.sPanelSheetSetting.IsEnabled = false;
                             return;

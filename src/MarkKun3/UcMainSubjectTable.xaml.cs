@@ -333,7 +333,7 @@ namespace MarkKun3
                 SelectDATAUNITID = (long)drv[0];
             }
 
-            var tmp = from r in this.displayDt.AsEnumerable()
+            var filteredRows = from r in this.displayDt.AsEnumerable()
                       where checkList_Days.Count() == 0 ||
                         checkList_Days.Contains(r.Field<string>("曜日"))
                       where checkList_Hour.Count() == 0 ||
@@ -346,19 +346,19 @@ namespace MarkKun3
                       select r;
 
             // The new view drops any earlier sort, which is why dataGridSort runs at the end.
-            var tmpView = tmp.AsDataView();
-            dgSubject.ItemsSource = tmpView;
+            var filteredView = filteredRows.AsDataView();
+            dgSubject.ItemsSource = filteredView;
 
-            System.Data.EnumerableRowCollection<System.Data.DataRow> tmp2 = null;
-            if (tmp.Any())
+            System.Data.EnumerableRowCollection<System.Data.DataRow> selectedRows = null;
+            if (filteredRows.Any())
             {
-                tmp2 = from r in tmpView.ToTable().AsEnumerable()
+                selectedRows = from r in filteredView.ToTable().AsEnumerable()
                        where r.Field<Int64>("DATAUNITID") == SelectDATAUNITID
                        select r;
 
                 // If the previously selected subject was filtered out, the first row is selected
                 // instead.
-                if (tmp2 != null && tmp2.Any() == false)
+                if (selectedRows != null && selectedRows.Any() == false)
                 {
                     DataGridSelectCell(0, 0);
                 }
