@@ -676,7 +676,7 @@ namespace MarkKun3
                 return;
             }
             TestData targetData = target.DataContext as TestData;
-            w.isDropForbidden = targetData == null || w.DropChecker(w.testDragItem, targetData);
+            w.isDropForbidden = targetData == null || w.IsDropRefused(w.testDragItem, targetData);
             e.Effects = w.isDropForbidden ? DragDropEffects.None : DragDropEffects.Move;
 
             ScrollViewer scrollViewer = w.GetFirstVisualChild<ScrollViewer>(w.ucTvData);

@@ -242,10 +242,9 @@ namespace MarkKun3
 
 
     	/// <summary>
-    	/// Returns true when the drop must be refused. The meaning is inverted compared with the
-    	/// name.
+    	/// Returns true when the drop must be refused.
     	/// </summary>
-    	protected virtual bool DropChecker(TestData dragItem, TestData targetItem)
+    	protected virtual bool IsDropRefused(TestData dragItem, TestData targetItem)
     	{
     	    // TestDataとその親子関係にアクセスする辞書を作成
     	    var parentMap = GetParentMap(dataunitEntity.KeyDt);
@@ -383,7 +382,7 @@ namespace MarkKun3
 
 				// testDragItem is the field set when the drag started. It must be non-null when a
 				// drop arrives.
-				if (DropChecker(testDragItem, curItem))
+				if (IsDropRefused(testDragItem, curItem))
 				{
     	        	e.Effects = DragDropEffects.None;
     	        	e.Handled = true;

@@ -2347,9 +2347,9 @@ namespace MarkKun3
 			try
 			{
 				this.IsEnabled = false;
-				// Runs synchronously despite its name; the method disables and re-enables the
+				// Runs synchronously; the method disables and re-enables the
 				// window itself as well.
-				uploadBtn_TeamsClickAsync();
+				uploadBtn_TeamsClick();
 			}
 			catch (Exception ex)
 			{
@@ -2587,7 +2587,7 @@ namespace MarkKun3
 				}
 			}
 		}
-		private void uploadBtn_TeamsClickAsync()
+		private void uploadBtn_TeamsClick()
 		{
 			string appDispName = ConfigControler.GetAppConfigValue("ApplicationDisplayName", "");
 			List<CheckBox> cbxList = this.getOutputCbxList();

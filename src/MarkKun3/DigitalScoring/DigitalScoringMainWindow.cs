@@ -810,7 +810,7 @@ namespace DigitalScoring
             }
         }
 
-        public static void CorrectData2(DigitalScoringMainWindow w)
+        public static void CorrectDataForDigitalScoring(DigitalScoringMainWindow w)
         {
             MarkKun3.TestData selectItem = w.ucTvData.tvData.SelectedItem as MarkKun3.TestData;
             long dataUnitID = selectItem.id;
@@ -1762,7 +1762,7 @@ namespace DigitalScoring
                 return;
             }
 
-            // Unlike CorrectData2, the pre-scorer check here applies to administrators too.
+            // Unlike CorrectDataForDigitalScoring, the pre-scorer check here applies to administrators too.
             if (!WorkingUser.CheckSubuserStartableScoring_PreScorerSetting(w.SettingConnectionString, Core.BaseDAO.DBType.SQLite, License.GetLicense(), dataUnitID))
             {
                 return;
@@ -2273,7 +2273,7 @@ namespace DigitalScoring
         {
             try
             {
-                CorrectData2(this);
+                CorrectDataForDigitalScoring(this);
             }
             catch (Exception ex)
             {

@@ -65,7 +65,7 @@ namespace DigitalScoring
             {
                 // `as` gives null instead of throwing when the window is another MainWindow type,
                 // and that null is passed on unchanged.
-                DigitalScoringMainWindow.CorrectData2(this.w as DigitalScoringMainWindow);
+                DigitalScoringMainWindow.CorrectDataForDigitalScoring(this.w as DigitalScoringMainWindow);
             }
             catch(Exception ex)
             {

@@ -68,7 +68,7 @@ namespace DigitalScoring
             try
             {
                 // `as` gives null for a window of another type. The callee receives that null.
-                DigitalScoringMainWindow.CorrectData2(this.w as DigitalScoringMainWindow);
+                DigitalScoringMainWindow.CorrectDataForDigitalScoring(this.w as DigitalScoringMainWindow);
             }
             catch (Exception ex)
             {
