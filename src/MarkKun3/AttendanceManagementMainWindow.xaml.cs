@@ -27,7 +27,7 @@ namespace MarkKun3
             this.Icon = icon;
 
             // ロゴイメージも変更
-            this.fk = versionImage;
+            this.versionLogo = versionImage;
             
             // Passed by ref so the menu item field itself is the one set up for this variant.
             setToolItem(ref mItemTool);
@@ -61,7 +61,7 @@ namespace MarkKun3
                 System.Reflection.Assembly.GetExecutingAssembly(),
                 typeof(System.Reflection.AssemblyCompanyAttribute));
 
-            CommonSettingUI.Forms.AboutBoxWindow.Show(this, fk, Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), verStr, ac.Copyright, comp.Company);
+            CommonSettingUI.Forms.AboutBoxWindow.Show(this, versionLogo, Core.ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""), verStr, ac.Copyright, comp.Company);
 
             System.Diagnostics.FileVersionInfo ver = System.Diagnostics.FileVersionInfo.GetVersionInfo("C:\\WINDOWS\\NOTEPAD.EXE");
         }

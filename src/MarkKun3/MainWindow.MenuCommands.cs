@@ -129,7 +129,7 @@ namespace MarkKun3
         /// </summary>
         protected virtual void MunuItem_Version_Click(object sender, RoutedEventArgs e)
         {
-            CommonSettingUI.Forms.AboutBoxWindow.Show(this, fk, ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""),
+            CommonSettingUI.Forms.AboutBoxWindow.Show(this, versionLogo, ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""),
                 AssemblyInfoGetter.GetProductVersion(), AssemblyInfoGetter.GetCopyright(), AssemblyInfoGetter.GetCompany());
         }
 

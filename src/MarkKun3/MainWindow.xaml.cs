@@ -82,7 +82,7 @@ namespace MarkKun3
         private string markKunSettingFilePath;
 
         protected MarkKunSetting markKunSetting;
-        protected System.Drawing.Bitmap fk;
+        protected System.Drawing.Bitmap versionLogo;
         protected bool IsDisplayAttendanceAlarm = true;
         protected System.Data.DataTable kamokuTypesDt;
         private DateTime lastUpdateTime = DateTime.Now;
@@ -116,7 +116,7 @@ namespace MarkKun3
         public void SetIconAndVersionImage(ImageSource icon, System.Drawing.Bitmap versionImage)
         {
             Icon = icon;
-            fk = versionImage;
+            versionLogo = versionImage;
         }
 
         protected virtual void Window_Loaded(object sender, RoutedEventArgs e)
@@ -197,9 +197,9 @@ namespace MarkKun3
             }
             // A version image passed through SetIconAndVersionImage takes priority. The built-in
             // logo is used only when none was given before loading.
-            if (this.fk == null)
+            if (this.versionLogo == null)
             {
-                this.fk = Properties.Resources.logo_256x256;
+                this.versionLogo = Properties.Resources.logo_256x256;
             }
             if (!MainModel.CheckStartable(this))
             {
