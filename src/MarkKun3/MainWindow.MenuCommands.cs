@@ -129,7 +129,7 @@ namespace MarkKun3
         /// </summary>
         protected virtual void MunuItem_Version_Click(object sender, RoutedEventArgs e)
         {
-            CommonSettingUI.Forms.AboutBoxWindow.Show(this, fk, ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""),
+            CommonSettingUI.Forms.AboutBoxWindow.Show(this, versionLogo, ConfigControler.GetAppConfigValue("ApplicationDisplayName", ""),
                 AssemblyInfoGetter.GetProductVersion(), AssemblyInfoGetter.GetCopyright(), AssemblyInfoGetter.GetCompany());
         }
 
@@ -676,7 +676,7 @@ namespace MarkKun3
                 return;
             }
             TestData targetData = target.DataContext as TestData;
-            w.isDropForbidden = targetData == null || w.DropChecker(w.testDragItem, targetData);
+            w.isDropForbidden = targetData == null || w.IsDropRefused(w.testDragItem, targetData);
             e.Effects = w.isDropForbidden ? DragDropEffects.None : DragDropEffects.Move;
 
             ScrollViewer scrollViewer = w.GetFirstVisualChild<ScrollViewer>(w.ucTvData);

@@ -242,10 +242,9 @@ namespace MarkKun3
 
 
     	/// <summary>
-    	/// Returns true when the drop must be refused. The meaning is inverted compared with the
-    	/// name.
+    	/// Returns true when the drop must be refused.
     	/// </summary>
-    	protected virtual bool DropChecker(TestData dragItem, TestData targetItem)
+    	protected virtual bool IsDropRefused(TestData dragItem, TestData targetItem)
     	{
     	    // TestDataとその親子関係にアクセスする辞書を作成
     	    var parentMap = GetParentMap(dataunitEntity.KeyDt);
@@ -383,7 +382,7 @@ namespace MarkKun3
 
 				// testDragItem is the field set when the drag started. It must be non-null when a
 				// drop arrives.
-				if (DropChecker(testDragItem, curItem))
+				if (IsDropRefused(testDragItem, curItem))
 				{
     	        	e.Effects = DragDropEffects.None;
     	        	e.Handled = true;
@@ -397,7 +396,7 @@ namespace MarkKun3
     	    else
     	    {
     	        // A drop outside any row moves the item to parent 0, which is the top level.
-    	        var returnMsg = DataunitManager.MoveDataunit(testDragItem.id, 0, ref dataunitEntity);
+    	        var returnMsg = DataunitManager.MoveDataunit(testDragItem.id, noParent, ref dataunitEntity);
     	    }
 
     	    // ドロップ後の処理（再描画するなど）
@@ -752,7 +751,7 @@ namespace MarkKun3
 			}
 			else
 			{
-				CallCreateYearindow(this, 0);
+				CallCreateYearindow(this, noParent);
 			}
 
 		}
@@ -933,8 +932,7 @@ namespace MarkKun3
 
 		//TestType取ってきて判定できるように
 		public TestData getSelectedTreeViewItem(){
-			var item = ucTvData.tvData.SelectedItem as TestData;
-			return item;
+			return ucTvData.tvData.SelectedItem as TestData;
 		}
 
 		protected virtual void SetUpWindow_Markkun3_AttendanceManagement()
@@ -962,12 +960,12 @@ namespace MarkKun3
 			if (dataunitEntity.KeyDt.Rows.Count == 0)
 			{
 				//テーブル作る
-				DataSet ds = dataunitEntity.GetDataunitDs(-1);
-				MainModel.SetDatataTable(ref ds, 0, TestData.EnumTestType.topFolder, "トップ");
+				DataSet ds = dataunitEntity.GetDataunitDs(newData);
+				MainModel.SetDatataTable(ref ds, noParent, TestData.EnumTestType.topFolder, "トップ");
 				DataunitIF.DataunitManager.AddDataunit(ds, ref dataunitEntity);
 
-				ds = dataunitEntity.GetDataunitDs(-1);
-				MainModel.SetDatataTable(ref ds, 0, TestData.EnumTestType.att_topFolder, "出席管理");
+				ds = dataunitEntity.GetDataunitDs(newData);
+				MainModel.SetDatataTable(ref ds, noParent, TestData.EnumTestType.att_topFolder, "出席管理");
 				DataunitIF.DataunitManager.AddDataunit(ds, ref dataunitEntity);
 			}
 			else
@@ -977,8 +975,8 @@ namespace MarkKun3
 				// Only the attendance root is added here. An existing トップ is left as it is.
 				if(ds.Tables[0].Rows.Count == 0)
 				{
-					ds = dataunitEntity.GetDataunitDs(-1);
-					MainModel.SetDatataTable(ref ds, 0, TestData.EnumTestType.att_topFolder, "出席管理");
+					ds = dataunitEntity.GetDataunitDs(newData);
+					MainModel.SetDatataTable(ref ds, noParent, TestData.EnumTestType.att_topFolder, "出席管理");
 					DataunitIF.DataunitManager.AddDataunit(ds, ref dataunitEntity);
 				}
 			}
