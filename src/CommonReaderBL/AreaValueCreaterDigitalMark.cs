@@ -372,16 +372,16 @@ namespace CommonReaderBL
                     double rngH = 10;
                     double rngK = 20;
 
-                    double dibedesabun = 0;
+                    double averageMinusThreshold = 0;
                     if (cnt > 0)
                     {
                         // The bands scale with the lit-segment average minus the threshold. An
                         // average of 180 with threshold 4 gives 176, so rngK is 96.8, rngU is 70.4
                         // and rngH is 44.
-                        dibedesabun = sumVal / cnt - threshold;
-                        rngK = (dibedesabun) * (55.0 / 100);
-                        rngU = (dibedesabun) * (40.0 / 100);
-                        rngH = (dibedesabun) * (25.0 / 100);
+                        averageMinusThreshold = sumVal / cnt - threshold;
+                        rngK = (averageMinusThreshold) * (55.0 / 100);
+                        rngU = (averageMinusThreshold) * (40.0 / 100);
+                        rngH = (averageMinusThreshold) * (25.0 / 100);
                     }
 
                     int pointS = 0;
@@ -482,9 +482,9 @@ namespace CommonReaderBL
                         {
                             int ju = onTgt.AsEnumerable().Where(row => ((row.same == true) && row.ONOFF == 1)).OrderBy(row => row.iSegVal).First().iSegVal;
 
-                            int okey = Targets[0].ONOFF;
+                            int firstTargetOnOff = Targets[0].ONOFF;
                             int NG = 0;
-                            if (okey == 1)
+                            if (firstTargetOnOff == 1)
                             {
                                 // Integer division: a ju of 101 gives 50.
                                 if (pointS > ju * 5 / 10)
@@ -492,7 +492,7 @@ namespace CommonReaderBL
                                     NG = 1;
                                 }
                             }
-                            else if (okey == 0)
+                            else if (firstTargetOnOff == 0)
                             {
                                 if (pointS > ju * 65 / 100)
                                 {
@@ -500,7 +500,7 @@ namespace CommonReaderBL
                                 }
                             }
 
-                            if (okey == NG)
+                            if (firstTargetOnOff == NG)
                             {
                                 retStr = "(" + target1.markValue + target2.markValue + ")";
                             }

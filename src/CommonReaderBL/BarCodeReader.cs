@@ -170,11 +170,11 @@ namespace CommonReaderBL
                         double averageWhiteCount = ((double)whiteCountTotal / (double)checkWhiteCount) * 5;
 
                         whiteCountRe = 0;
-                        for (int xxx = 0; xxx < t.Length; xxx++)
+                        for (int charIndex = 0; charIndex < t.Length; charIndex++)
                         {
-                            sDataStreamTmp += t[xxx].ToString();
+                            sDataStreamTmp += t[charIndex].ToString();
 
-                            if ((t[xxx] == 'W'))
+                            if ((t[charIndex] == 'W'))
                             {
                                 //130831-1 間隔がブランクのとき
                                 whiteCountRe++;
@@ -189,7 +189,7 @@ namespace CommonReaderBL
                                     {
                                         //平均値より大きい値の場合[*][*][*]|[*][*][*]が転記される。
                                         //130827-1 限りなくハゲタカに近いばめんではブランクが平均値を下回る
-                                        sDataStreamTmp = t[xxx].ToString();
+                                        sDataStreamTmp = t[charIndex].ToString();
                                     }
                                     whiteCountRe = 0;
                                 }

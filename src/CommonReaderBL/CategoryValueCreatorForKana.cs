@@ -49,21 +49,21 @@ namespace CommonReaderBL
                 return string.Empty;
             //先頭に？がつけばそのまま、
             //それ以外の？はスペースにして前後を詰める
-            string egVa1 = string.Empty;
+            string leadingMarks = string.Empty;
             // Leading '?' are kept as-is so the value still shows it was not read from the start,
             // e.g. "??アイ?ウ" gives prefix "??".
             for (int i = 0; i < ret.Length; i++)
             {
                 if (ret[i] == '?')
-                    egVa1 += "?";
+                    leadingMarks += "?";
                 else
                     break;
             }
 
             // Inner '?' become spaces and the rest is trimmed, so "??アイ?ウ" ends as "??アイ ウ".
-            string egVa2 = ret.Replace("?", " ");
-            ret = egVa2.Trim();
-            ret = egVa1 + ret;
+            string spacedValue = ret.Replace("?", " ");
+            ret = spacedValue.Trim();
+            ret = leadingMarks + ret;
 
             return ret;
         }

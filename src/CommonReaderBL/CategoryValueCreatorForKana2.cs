@@ -50,20 +50,20 @@ namespace CommonReaderBL
             //先頭に？がつけばそのまま、
             //それ以外の？はスペースにして前後を詰める
             //濁音などは文字変換する
-            string egVa1 = string.Empty;
+            string leadingMarks = string.Empty;
             // Counts only the leading run of '?', which is put back in front after the trim.
             for (int i = 0; i < ret.Length; i++)
             {
                 if (ret[i] == '?')
-                    egVa1 += "?";
+                    leadingMarks += "?";
                 else
                     break;
             }
 
             // Inner '?' turn into spaces, so a skipped column reads as a blank between characters.
-            string egVa2 = ret.Replace("?", " ");
-            ret = egVa2.Trim();
-            ret = egVa1 + ret;
+            string spacedValue = ret.Replace("?", " ");
+            ret = spacedValue.Trim();
+            ret = leadingMarks + ret;
             // Replacement runs after the '?' handling, so a mapping key containing '?' or a space
             // would see the cleaned text, not the raw marks.
             var replace = readSettingEntity.GetAreaValueKanaDakuten();

@@ -721,13 +721,13 @@ namespace CommonReaderBL {
 																bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, Angle);
 							targetRow["disp2"] = 0;
 						} else if (FirstsDr != null || LastsDr != null) {
-							DataRow tekitou = null;
+							DataRow foundSide = null;
 							if (FirstsDr != null) {
-								tekitou = FirstsDr;
+								foundSide = FirstsDr;
 							} else if (LastsDr != null) {
-								tekitou = LastsDr;
+								foundSide = LastsDr;
 							}
-							fixToInvolvedSegmentCountIs1(ref tekitou, tmpDmDir, ref targetRow, ref nowRow, ref fixSegmentPosition, bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, true);
+							fixToInvolvedSegmentCountIs1(ref foundSide, tmpDmDir, ref targetRow, ref nowRow, ref fixSegmentPosition, bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, true);
 						} else {
 							targetRow["disp2"] = 0;
 						}
@@ -878,13 +878,13 @@ namespace CommonReaderBL {
 																bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, Angle);
 							targetRow.disp2 = 0;
 						} else if (FirstsDr != null || LastsDr != null) {
-							segmentPosition tekitou = null;
+							segmentPosition foundSide = null;
 							if (FirstsDr != null) {
-								tekitou = FirstsDr;
+								foundSide = FirstsDr;
 							} else if (LastsDr != null) {
-								tekitou = LastsDr;
+								foundSide = LastsDr;
 							}
-							fixToInvolvedSegmentCountIs1_Test(tekitou, tmpDmDir, ref targetRow, ref nowRow, ref fixSQList, bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, true);
+							fixToInvolvedSegmentCountIs1_Test(foundSide, tmpDmDir, ref targetRow, ref nowRow, ref fixSQList, bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, true);
 						} else {
 							targetRow.disp2 = 0;
 						}
@@ -2379,7 +2379,7 @@ namespace CommonReaderBL {
 								// accepted peak lies within baseW, so the new peak is added.
 								for (int posW = 0; !(posW > prePeaksList.Rows.Count); posW++) {
 									if (posW == prePeaksList.Rows.Count) {
-										DataRow Neworef = prePeaksList.NewRow();
+										DataRow newPeakRow = prePeaksList.NewRow();
 										int NewPeak = setIten;
 										int chengePosition = NewPeak;
 										int maxValue = 0;
@@ -2394,11 +2394,11 @@ namespace CommonReaderBL {
 											}
 										}
 
-										Neworef["x"] = chengePosition;
-										Neworef["h"] = htenScore;
-										Neworef["fixFlag"] = findPeakFlag;
-										Neworef["No"] = l;
-										prePeaksList.Rows.Add(Neworef);
+										newPeakRow["x"] = chengePosition;
+										newPeakRow["h"] = htenScore;
+										newPeakRow["fixFlag"] = findPeakFlag;
+										newPeakRow["No"] = l;
+										prePeaksList.Rows.Add(newPeakRow);
 
 										break;
 									}

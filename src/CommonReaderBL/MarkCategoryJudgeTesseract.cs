@@ -90,9 +90,9 @@ namespace CommonReaderBL
                     // matches what was read.
                     if (isDebugMode)
                     {
-                        var locAdjGohan = GetPixRect(locationAdjuster, markCategoryRect,0, bmpWidth, bmpHeight, horizontalResolution, verticalResolution);
-                        DebugImageCreator.debugImageCreator.DrawRectangle(Color.Red, (int)locAdjGohan.X, (int)locAdjGohan.Y, (int)locAdjGohan.Width, (int)locAdjGohan.Height);
-                        DebugImageCreator.debugImageCreator.DrawString(locAdjGohan, text);
+                        var markCategoryPixRect = GetPixRect(locationAdjuster, markCategoryRect,0, bmpWidth, bmpHeight, horizontalResolution, verticalResolution);
+                        DebugImageCreator.debugImageCreator.DrawRectangle(Color.Red, (int)markCategoryPixRect.X, (int)markCategoryPixRect.Y, (int)markCategoryPixRect.Width, (int)markCategoryPixRect.Height);
+                        DebugImageCreator.debugImageCreator.DrawString(markCategoryPixRect, text);
                     }
                 }
             }

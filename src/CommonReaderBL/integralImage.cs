@@ -38,7 +38,7 @@ namespace CommonReaderBL
             // offBits - 1.
             System.Array.Resize(ref _integralBmpBytes, bmpHeight * bmpWidth + (int)offBits);
             _OffBits = offBits;
-            _bW3 = bmpWidth;
+            _bmpWidth = bmpWidth;
             _imgWidth = bmpWidth;
 
             //カラーをモノクロ化しつつ、積分画像を生成
@@ -109,16 +109,16 @@ namespace CommonReaderBL
             int _return = 0;
             {
                 int _integralValueYb = sXYInt_x - 1;
-                long _integralValueY = 1 * _bW3 * (sXYInt_y + 1) + _OffBits - 1 + _integralValueYb;
+                long _integralValueY = 1 * _bmpWidth * (sXYInt_y + 1) + _OffBits - 1 + _integralValueYb;
 
                 int _integralValueXb = sXYInt_x - 1;
-                long _integralValueX = 1 * _bW3 * eXYInt_y + _OffBits - 1 + _integralValueXb;
+                long _integralValueX = 1 * _bmpWidth * eXYInt_y + _OffBits - 1 + _integralValueXb;
 
                 int _integralValueVb = eXYInt_x;
-                long _integralValueV = 1 * _bW3 * (sXYInt_y + 1) + _OffBits - 1 + _integralValueVb;
+                long _integralValueV = 1 * _bmpWidth * (sXYInt_y + 1) + _OffBits - 1 + _integralValueVb;
 
                 int integralValueHeadb = eXYInt_x;
-                long integralValueHead = 1 * _bW3 * eXYInt_y + _OffBits - 1 + integralValueHeadb;
+                long integralValueHead = 1 * _bmpWidth * eXYInt_y + _OffBits - 1 + integralValueHeadb;
 
 
                 int _integralValueY2 = this._integralBmpBytes[_integralValueY];
@@ -175,7 +175,7 @@ namespace CommonReaderBL
         /// <summary>
         /// bmpデータ幅(pixel)
         /// </summary>
-        private int _bW3;
+        private int _bmpWidth;
 
         /// <summary>
         /// 画像幅(pixel)

@@ -1568,7 +1568,7 @@ namespace Core
         /// result is returned as a new Bitmap that the caller owns. The two inputs must have the
         /// same pixel size, since line coordinates are used as they are.
         /// </summary>
-        public static Bitmap DeleteLine(byte[] byteArray, string srcImageFilePath, float horizonobreViklution, float verticalRezolution, string destMonoImageFilePath = "")
+        public static Bitmap DeleteLine(byte[] byteArray, string srcImageFilePath, float horizontalResolution, float verticalRezolution, string destMonoImageFilePath = "")
         {
             var img = OpenCvSharp.Cv2.ImDecode(byteArray, OpenCvSharp.ImreadModes.Grayscale);
             //HoughLines用設定値取得
@@ -1579,9 +1579,9 @@ namespace Core
 
             double minLineLength_mm = ConfigControler.GetUserConfigOrApplicationConfigValue("HoughLines_minLineLength_mm", 15.0);
             double maxLineGap_mm = ConfigControler.GetUserConfigOrApplicationConfigValue("HoughLines_maxLineGap_mm", 1.0);
-            double minLineLength = ImageControler.ConvertMillimeterToPixel(minLineLength_mm, horizonobreViklution);
+            double minLineLength = ImageControler.ConvertMillimeterToPixel(minLineLength_mm, horizontalResolution);
             // Both lengths use the horizontal DPI. For example, 15 mm at 300 DPI is about 177 px.
-            double maxLineGap = ImageControler.ConvertMillimeterToPixel(maxLineGap_mm, horizonobreViklution);
+            double maxLineGap = ImageControler.ConvertMillimeterToPixel(maxLineGap_mm, horizontalResolution);
 
             double rho = ConfigControler.GetUserConfigOrApplicationConfigValue("HoughLines_rho", 10.0);
             // Theta is configured in degrees and converted to radians below. The default of 90
@@ -1634,7 +1634,7 @@ namespace Core
                 });
 
             // The erasing pen is 1 mm wide at the horizontal DPI, about 12 px at 300 DPI.
-            float lineWidth = (float)ImageControler.ConvertMillimeterToPixel(1, horizonobreViklution);
+            float lineWidth = (float)ImageControler.ConvertMillimeterToPixel(1, horizontalResolution);
             using (var ms = new MemoryStream())
             {
                 //元画像を編集

@@ -69,8 +69,8 @@ namespace Core
                     cell.Value = outputTable.Columns[ i ].ColumnName;
                 }
                 //範囲を指定
-                string eratV = changeNumberToAlphabet( outputTable.Columns.Count );
-                worksheet.Range( "A1:" + eratV + "1" ).Style
+                string lastColumnLetter = changeNumberToAlphabet( outputTable.Columns.Count );
+                worksheet.Range( "A1:" + lastColumnLetter + "1" ).Style
                     .Border.SetTopBorder( XLBorderStyleValues.Thin ).Border.SetBottomBorder( XLBorderStyleValues.Thin )
                     .Border.SetLeftBorder( XLBorderStyleValues.Thin ).Border.SetRightBorder( XLBorderStyleValues.None )
                     .Alignment.SetHorizontal( XLAlignmentHorizontalValues.Center )
@@ -88,7 +88,7 @@ namespace Core
                     }
                     rowNumber_write++;
                 }
-                worksheet.Range( "A2:" + eratV + ( outputTable.Rows.Count + 1 ).ToString() ).Style
+                worksheet.Range( "A2:" + lastColumnLetter + ( outputTable.Rows.Count + 1 ).ToString() ).Style
                     .Alignment.SetHorizontal( XLAlignmentHorizontalValues.Center );
                 worksheet.Columns( 1, outputTable.Columns.Count ).AdjustToContents();
 
