@@ -112,8 +112,8 @@ namespace CommonReaderBL
             double searchH_pix = ImageControler.ConvertMillimeterToPixel(mmSearchH, verticalResolution);
             // Moves the start from the expected centre to the corner of the search window, so the
             // window is centred on the expected mark position.
-            overallW -= Convert.ToInt32((double)(searchW_pix / 2.0));
-            overallH -= Convert.ToInt32((double)(searchH_pix / 2.0));
+            overallW -= Convert.ToInt32(searchW_pix / 2.0);
+            overallH -= Convert.ToInt32(searchH_pix / 2.0);
 
             // サーチ範囲を描画
             if (isDebugMode)
@@ -211,7 +211,7 @@ namespace CommonReaderBL
             int markEnd;
             int whiteCount;
             // byteArrayの添え字。[3]は、アルファチャンネル
-            int pixelIndex = Convert.ToInt32((Double)(offBits + 4.0 * ((bmpWidth * startY) + startX)));
+            int pixelIndex = Convert.ToInt32(offBits + 4.0 * ((bmpWidth * startY) + startX));
             // サーチして格納するBitArray
             BitArray arrayCheckMarkOld = new BitArray(((int)searchW + 1) * ((int)searchH + 1));
             int blue;
@@ -274,11 +274,11 @@ namespace CommonReaderBL
             Int32 blackLineCount = 0;
             markStart = startX;
             markEnd = startX + ((int)searchW);
-            Int32 gapLimit = Convert.ToInt32((Double)(markW * 0.15));
+            Int32 gapLimit = Convert.ToInt32(markW * 0.15);
             Int32 gapCount = 0;
             bitIndex = 0;
             Int32 scanX = 0;
-            Int32 verticalGapLimit = Convert.ToInt32((Double)(markH * 0.15));
+            Int32 verticalGapLimit = Convert.ToInt32(markH * 0.15);
             Int32 searchTop = 0;
             Int32 searchBottom = (Int32)searchH;
             Int32 firstBlackRow = -1;
@@ -342,9 +342,9 @@ namespace CommonReaderBL
                     searchTop = Math.Max(firstBlackRow - ((int)markH), 0);
                     searchBottom = Math.Min(lastBlackRow + ((int)markH), (int)searchH);
                 }
-                if (blackLineCount <= ((Convert.ToInt32((Double)(markW * ADJUSTPOINT_MINLENGTH)) - 1)))
+                if (blackLineCount <= ((Convert.ToInt32(markW * ADJUSTPOINT_MINLENGTH) - 1)))
                 {
-                    if (blackCount < Convert.ToInt32((Double)(markH * ADJUSTPOINT_MINLENGTH)))
+                    if (blackCount < Convert.ToInt32(markH * ADJUSTPOINT_MINLENGTH))
                     {
                         // Before the run is long enough, more than gapLimit weak columns drop the
                         // partial run and rescan from its first column, whose black bits have
@@ -389,7 +389,7 @@ namespace CommonReaderBL
                         markEnd = (startX + scanX) - gapCount;
                         arrayCheckMarkList.Add(item);
                         item = new BitArray(arrayCheckMarkOld.Length);
-                        xList.Add(Convert.ToInt32((Double)((((double)markStart) + markEnd) / 2.0)));
+                        xList.Add(Convert.ToInt32((((double)markStart) + markEnd) / 2.0));
                         blackLineCount = 0;
                         scanX = markStartColumn;
                         searchTop = 0;
@@ -425,7 +425,7 @@ namespace CommonReaderBL
             {
                 arrayCheckMarkList.Add(item);
                 item = new BitArray(arrayCheckMarkOld.Length);
-                xList.Add(Convert.ToInt32((Double)((((double)markStart) + markEnd) / 2.0)));
+                xList.Add(Convert.ToInt32((((double)markStart) + markEnd) / 2.0));
             }
             List<Int32> yList = new List<Int32>();
             Int32 markIndex = 0;
@@ -436,7 +436,7 @@ namespace CommonReaderBL
                 blackLineCount = 0;
                 markStart = startY;
                 markEnd = startY + ((int)searchH);
-                gapLimit = Convert.ToInt32((Double)(markH * 0.15));
+                gapLimit = Convert.ToInt32(markH * 0.15);
                 gapCount = 0;
                 bitIndex = 0;
                 for (Int32 scanRow = 0; scanRow <= searchH; scanRow++)
@@ -448,7 +448,7 @@ namespace CommonReaderBL
                             blackCount++;
                         bitIndex++;
                     }
-                    if (blackLineCount <= (Convert.ToInt32((Double)(markH * ADJUSTPOINT_MINLENGTH)) - 1))
+                    if (blackLineCount <= (Convert.ToInt32(markH * ADJUSTPOINT_MINLENGTH) - 1))
                     {
                         if (blackCount < (markW * 0.6))
                         {
@@ -486,14 +486,14 @@ namespace CommonReaderBL
                         gapCount = 0;
                     }
                 }
-                if (blackLineCount < Convert.ToInt32((Double)(markH * ADJUSTPOINT_MINLENGTH)))
+                if (blackLineCount < Convert.ToInt32(markH * ADJUSTPOINT_MINLENGTH))
                 {
                     arrayCheckMarkList.RemoveAt(markIndex);
                     xList.RemoveAt(markIndex);
                 }
                 else
                 {
-                    yList.Add(Convert.ToInt32((Double)((markStart + markEnd) / 2.0)));
+                    yList.Add(Convert.ToInt32((markStart + markEnd) / 2.0));
                     markIndex++;
                 }
             }
@@ -597,12 +597,12 @@ namespace CommonReaderBL
         {
             // These are half-sizes. The full mark window is 2 * half + 1 pixels, so it is always
             // odd and centred.
-            Int32 markW = Convert.ToInt32((Double)(ImageControler.ConvertMillimeterToPixel(markW_mm, horizontalResolution) / 2.0));
-            Int32 markH = Convert.ToInt32((Double)(ImageControler.ConvertMillimeterToPixel(markH_mm, verticalResolution) / 2.0));
-            Int32 searchW = Convert.ToInt32((Double)(ImageControler.ConvertMillimeterToPixel(searchW_mm, horizontalResolution) / 2.0));
-            Int32 searchH = Convert.ToInt32((Double)(ImageControler.ConvertMillimeterToPixel(searchH_mm, verticalResolution) / 2.0));
-            Int32 startX = Convert.ToInt32((Double)(centerX_pix - searchW));
-            Int32 startY = Convert.ToInt32((Double)(centerY_pix - searchH));
+            Int32 markW = Convert.ToInt32(ImageControler.ConvertMillimeterToPixel(markW_mm, horizontalResolution) / 2.0);
+            Int32 markH = Convert.ToInt32(ImageControler.ConvertMillimeterToPixel(markH_mm, verticalResolution) / 2.0);
+            Int32 searchW = Convert.ToInt32(ImageControler.ConvertMillimeterToPixel(searchW_mm, horizontalResolution) / 2.0);
+            Int32 searchH = Convert.ToInt32(ImageControler.ConvertMillimeterToPixel(searchH_mm, verticalResolution) / 2.0);
+            Int32 startX = Convert.ToInt32(centerX_pix - searchW);
+            Int32 startY = Convert.ToInt32(centerY_pix - searchH);
             // One entry per row of the buffered area, which is the search span plus a half mark on
             // each side.
             Int32[] arrayCheckMarkY = new Int32[((searchH + markH) * 2) + 1];
@@ -1003,7 +1003,7 @@ namespace CommonReaderBL
                 return false;
             }
             Int32 centerY = (Int32)((markStart + markEnd) / 2.0);
-            Boolean flag = SearchMaxPoint(out imgAdjustPointX, out imgAdjustPointY, (double)centerX, (double)centerY, markW_mm, markH_mm, markW_mm, markH_mm, byteArray, (UInt32)offBits, bmpWidth, bmpHeight, horizontalResolution, verticalResolution);
+            Boolean flag = SearchMaxPoint(out imgAdjustPointX, out imgAdjustPointY, (double)centerX, (double)centerY, markW_mm, markH_mm, markW_mm, markH_mm, byteArray, offBits, bmpWidth, bmpHeight, horizontalResolution, verticalResolution);
             return flag;
         }
 
@@ -1198,8 +1198,8 @@ namespace CommonReaderBL
             // to top-down. On failure both outputs are zero.
             if ((((maxCount * 100) / (((markW * 2) + 1) * ((markH * 2) + 1))) > 40))
             {
-                Double left = ImageControler.ConvertPixelToMillimeter((Double)(minX + 0.5), (Double)horizontalResolution);
-                Double top = ImageControler.ConvertPixelToMillimeter((Double)((((bmpHeight - maxY) - 1) + 0.5)), (Double)verticalResolution);
+                Double left = ImageControler.ConvertPixelToMillimeter(minX + 0.5, (Double)horizontalResolution);
+                Double top = ImageControler.ConvertPixelToMillimeter((((bmpHeight - maxY) - 1) + 0.5), (Double)verticalResolution);
                 Double width = ImageControler.ConvertPixelToMillimeter((Double)((maxX - minX)), (Double)horizontalResolution);
                 Double height = ImageControler.ConvertPixelToMillimeter((Double)((maxY - minY)), (Double)verticalResolution);
                 Double pointXmm = left + (width / 2.0);

@@ -1176,7 +1176,7 @@ namespace CommonReaderBL {
 			switch (tmpDmDir) {
 				case digitalMarkDirection.タテ棒:
 					//ピクセルをmmに変換		
-					disp2 = (double)ImageControler.ConvertPixelToMillimeter((double)fixNum, verticalResolution);
+					disp2 = ImageControler.ConvertPixelToMillimeter((double)fixNum, verticalResolution);
 					//ターゲットに割り当て
 					newtargetDr["disp2"] = disp2;
 					// Select returns rows by markValue. Indexing [0] requires that the neighbour's
@@ -1239,9 +1239,9 @@ namespace CommonReaderBL {
 						//高さは間隔から1ピクセル分引いた値とする
 						newtargetDr["H"] = distanceMM - (double)ImageControler.ConvertPixelToMillimeter(1, verticalResolution);
                         if (Angle == 90) {
-                            newtargetDr["Y"] = (double)sDr.Field<double>("Y");
+                            newtargetDr["Y"] = sDr.Field<double>("Y");
                         } else {
-						    newtargetDr["Y"] = (double)sDr.Field<double>("Y");
+						    newtargetDr["Y"] = sDr.Field<double>("Y");
                         }
 					} else {
 						//ここでずらす
@@ -1306,7 +1306,7 @@ namespace CommonReaderBL {
 			switch (tmpDmDir) {
 				case digitalMarkDirection.タテ棒:
 					//ピクセルをmmに変換		
-					disp2 = (double)ImageControler.ConvertPixelToMillimeter((double)fixNum, verticalResolution);
+					disp2 = ImageControler.ConvertPixelToMillimeter((double)fixNum, verticalResolution);
 					//ターゲットに割り当て
 					newtargetDr.disp2 = disp2;
 					var ts=from sq in nSegmentPositonDt where sq.markValue==ivDr.markValue select sq;
@@ -2307,7 +2307,7 @@ namespace CommonReaderBL {
 						addNewPeaks["No"] = pCnt;
 
 						// Example: samples 10, 20, 40, 30, 10 give integral 110 and a mean of 22.
-						int integral = lastPeaksValue + thisPeaksValue + afterPeaksValue + (int)pDR[s + 1] + (int)pDR[s - 1];
+						int integral = lastPeaksValue + thisPeaksValue + afterPeaksValue + pDR[s + 1] + pDR[s - 1];
 
 						addNewPeaks["integral"] = integral / 5d;
 						HensaTable.Rows.Add(addNewPeaks);
@@ -2701,7 +2701,7 @@ namespace CommonReaderBL {
 				//積分値の大きい順に並べる
 				List<peak> pSQ = ((from q in histList[key] orderby q.integral descending select q)).ToList();
 				//中央値
-				var tmpHist = pSQ[(int)pSQ.Count / 2].integral;
+				var tmpHist = pSQ[pSQ.Count / 2].integral;
 
 				//絞り込み後
 				var prePeaksList = new List<peak>();
@@ -3054,10 +3054,10 @@ namespace CommonReaderBL {
 			digitalMarkHistgramDirection dir;
 			foreach (var XyByDr in xyDt) {
 				dir = (digitalMarkHistgramDirection)XyByDr.dmHistDir;
-				startX = (int)XyByDr.sX;
-				startY = (int)XyByDr.sY;
-				endX = (int)XyByDr.eX;
-				endY = (int)XyByDr.eY;
+				startX = XyByDr.sX;
+				startY = XyByDr.sY;
+				endX = XyByDr.eX;
+				endY = XyByDr.eY;
 
 				retArray = getHistgramToArrayForIntegralImage(iImg,dir, startX, startY, endX, endY);
 
@@ -3082,10 +3082,10 @@ namespace CommonReaderBL {
 			List<peak> retArray=new List<peak>();
 			foreach(var XyByDr in xyDt){
 				dir= (digitalMarkHistgramDirection)XyByDr.dmHistDir;
-				startX = (int)XyByDr.sX;
-				startY = (int)XyByDr.sY;
-				endX = (int)XyByDr.eX;
-				endY = (int)XyByDr.eY;
+				startX = XyByDr.sX;
+				startY = XyByDr.sY;
+				endX = XyByDr.eX;
+				endY = XyByDr.eY;
 
 				retArray = getHistgramToArrayForIntegralImage_edit(iImg,dir, startX, startY, endX, endY);
 
@@ -3144,7 +3144,7 @@ namespace CommonReaderBL {
 					Array.Resize(ref dbHistArray, endX - startX);
 					for (int x = startX; !(x > endX - 1); x++) {
 						int X = x;
-						int chkY = (int)endY - 1;
+						int chkY = endY - 1;
 						int tX = x;
 						int tY = startY;
 
@@ -3160,9 +3160,9 @@ namespace CommonReaderBL {
 					//Y方向に1行ずつ積分値を取る
 					Array.Resize(ref dbHistArray, endY - startY);
 					for (int y = startY; !(y > endY - 1); y++) {
-						int X = (int)startX;
+						int X = startX;
 						int chkY = y;
-						int tX = (int)endX - 1;
+						int tX = endX - 1;
 						int tY = y;
 
 						int integral = jpgIntegralImg.getIntegralValue(X, chkY, tX, tY);
@@ -3384,7 +3384,7 @@ namespace CommonReaderBL {
 
 			// A zero end means the whole bitmap in that direction.
 			if (eHeight == 0) {
-				eHeight = (int)(bmpHeight);
+				eHeight = bmpHeight;
 			}
 			if (eWidth == 0) {
 				eWidth = bmpWidth;
@@ -3574,7 +3574,7 @@ namespace CommonReaderBL {
 										float horizontalResolution, float verticalResolution, LocationAdjuster locationAdjuster,
 										int startX = 1, int startY = 1, int eWidth = 0, int eHeight = 0) {
 			if (eHeight == 0) {
-				eHeight = (int)(bmpHeight);
+				eHeight = bmpHeight;
 			}
 			if (eWidth == 0) {
 				eWidth = bmpWidth;
@@ -3593,7 +3593,7 @@ namespace CommonReaderBL {
 
 			byte[] retSobelBytes = null;
 			//リサイズ
-			Array.Resize<byte>(ref retSobelBytes, (int)(bmpHeight * bmpWidth));
+			Array.Resize<byte>(ref retSobelBytes, bmpHeight * bmpWidth);
 
 
 			List<edge> xEdge = new List<edge>();

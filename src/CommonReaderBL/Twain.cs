@@ -1994,7 +1994,7 @@ namespace CommonReaderBL
             winmsg_m.wParam = m.WParam;
             winmsg_m.lParam = m.LParam;
             winmsg_m.time = GetMessageTime();
-            winmsg_m.x = (int)pos;
+            winmsg_m.x = pos;
             // GetMessagePos packs x in the low word and y in the high word. Dividing by 2^16 gives
             // y. For example, 0x00C80064 gives y = 200.
             winmsg_m.y = (int)((pos / System.Math.Pow(2, 16)));

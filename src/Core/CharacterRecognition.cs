@@ -348,7 +348,7 @@ namespace Core
                 dummyBitmap.Dispose();
             }
             //出力用の配列
-            var monoByteArray = Enumerable.Repeat<byte>(0, (int)(stride * height_pix)).ToArray();
+            var monoByteArray = Enumerable.Repeat<byte>(0, stride * height_pix).ToArray();
 
             int margin_horizontal_pix = (int)ImageControler.ConvertMillimeterToPixel(MARGIN_HORIZONTAL_mm, image.HorizontalResolution);
             int margin_vertical_pix = (int)ImageControler.ConvertMillimeterToPixel(MARGIN_VERTICAL_mm, image.VerticalResolution);
@@ -681,8 +681,8 @@ namespace Core
             threadSPoint.y = 0;
             POINT threadEPoint;
             // The search window covers the whole image, from (0, 0) to (width - 1, height - 1).
-            threadEPoint.x = (int)(imgXp - 1);
-            threadEPoint.y = (int)(imgYp - 1);
+            threadEPoint.x = imgXp - 1;
+            threadEPoint.y = imgYp - 1;
             //結果格納用
             byte[] strValue1 = new byte[15000];
             // Every byte but the last is filled with 0x41, so the buffer always ends in a zero
@@ -1132,8 +1132,8 @@ namespace Core
             threadSPoint.x = 1;
             threadSPoint.y = 1;
             POINT threadEPoint;
-            threadEPoint.x = (int)(trimWidth_pix - 2);
-            threadEPoint.y = (int)(trimHeight_pix - 2);
+            threadEPoint.x = trimWidth_pix - 2;
+            threadEPoint.y = trimHeight_pix - 2;
             byte th = 0;
             //結果格納用
             byte[] strValue1 = new byte[255];
@@ -1587,7 +1587,7 @@ namespace Core
             // Theta is configured in degrees and converted to radians below. The default of 90
             // degrees means lines are searched at two orientations only.
             double theta = ConfigControler.GetUserConfigOrApplicationConfigValue("HoughLines_theta", 90.0);
-            int threshold = (int)ConfigControler.GetUserConfigOrApplicationConfigValue("HoughLines_threshold", 100);
+            int threshold = ConfigControler.GetUserConfigOrApplicationConfigValue("HoughLines_threshold", 100);
             //しきい値で2値化
             OpenCvSharp.Cv2.Threshold(img, img, brightness, 255, OpenCvSharp.ThresholdTypes.BinaryInv);
             // Lines are found on the thresholded image. This must happen before the background

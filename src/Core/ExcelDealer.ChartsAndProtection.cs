@@ -57,7 +57,7 @@ namespace Core
                     xlWorksheet = xlSheets[sheetName] as Worksheet;
 
 
-                chartObj = ((Worksheet)xlWorksheet).ChartObjects(chartIndex) as ChartObject;
+                chartObj = xlWorksheet.ChartObjects(chartIndex) as ChartObject;
                 chart = chartObj.Chart;
                 // FullSeriesCollection indexes series including filtered-out ones, while the
                 // colour and formula setters use SeriesCollection, so the same seriesIndex can
@@ -90,7 +90,7 @@ namespace Core
                     xlWorksheet = xlSheets[sheetName] as Worksheet;
 
 
-                chartObj = ((Worksheet)xlWorksheet).ChartObjects(chartIndex) as ChartObject;
+                chartObj = xlWorksheet.ChartObjects(chartIndex) as ChartObject;
                 chart = chartObj.Chart;
                 series = chart.SeriesCollection(seriesIndex) as Series;
                 // The same formula is written in A1, local, R1C1 and local R1C1 forms; each local
@@ -124,7 +124,7 @@ namespace Core
                 else
                     xlWorksheet =  xlSheets[sheetName] as Worksheet;
 
-                chartObj = ((Worksheet)xlWorksheet).ChartObjects(chartIndex) as ChartObject;
+                chartObj = xlWorksheet.ChartObjects(chartIndex) as ChartObject;
                 chart = chartObj.Chart;
                 series = chart.SeriesCollection(seriesIndex) as Series;
                 point = series.Points(iPointIdx) as Point;

@@ -349,7 +349,7 @@ namespace Core
                 this.xlRange = (Excel.Range)myrange[r, c];
                 // Resize extends from the top-left cell to rCount rows by cCount columns, e.g. r
                 // 2, c 3, 4 by 2 covers C2:D5.
-                xlRange2 = (Excel.Range)xlRange.Resize[rCount, cCount];
+                xlRange2 = xlRange.Resize[rCount, cCount];
                 // NumberFormatLocal takes the format in the user's locale; the default "@" sets
                 // the cells to text.
                 xlRange2.NumberFormatLocal = numType;
@@ -390,7 +390,7 @@ namespace Core
                 if (rNum > 0 && cNum > 0 && rCount > 0 && cCount > 0)
                 {
                     this.xlRange = (Excel.Range)myrange[rNum, cNum];
-                    xlRange2 = (Excel.Range)xlRange.Resize[rCount, cCount];
+                    xlRange2 = xlRange.Resize[rCount, cCount];
                 }
                 else
                 {

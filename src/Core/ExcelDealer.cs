@@ -142,7 +142,7 @@ namespace Core
 
             // The Workbooks collection is kept so that AddNewBook and OpenExcelFile can replace it
             // later.
-            xlBooks = (Excel.Workbooks)xlApp.Workbooks;
+            xlBooks = xlApp.Workbooks;
         }
 
         /// <summary>
