@@ -1003,8 +1003,7 @@ namespace CommonReaderBL
                 return false;
             }
             Int32 centerY = (Int32)((markStart + markEnd) / 2.0);
-            Boolean flag = SearchMaxPoint(out imgAdjustPointX, out imgAdjustPointY, (double)centerX, (double)centerY, markW_mm, markH_mm, markW_mm, markH_mm, byteArray, offBits, bmpWidth, bmpHeight, horizontalResolution, verticalResolution);
-            return flag;
+            return SearchMaxPoint(out imgAdjustPointX, out imgAdjustPointY, (double)centerX, (double)centerY, markW_mm, markH_mm, markW_mm, markH_mm, byteArray, offBits, bmpWidth, bmpHeight, horizontalResolution, verticalResolution);
         }
 
         /// <summary>
@@ -1222,8 +1221,7 @@ namespace CommonReaderBL
             // Ratio of the actual image length to the length the sheet should have at this dpi.
             // Example: a 210 mm sheet at 200 dpi expects about 1654 px, so a 1700 px image gives
             // about 1.028.
-            Double coefficient = ((Double)imageLength_pix) / sheetLength_pix;
-            return coefficient;
+            return ((Double)imageLength_pix) / sheetLength_pix;
         }
         #endregion
 

@@ -2889,8 +2889,7 @@ namespace CommonReaderBL {
 			double disY = thisPos_Y - lastPos_Y;
 			// Returns the slope. All calls here pass points two apart, so it is half the
 			// difference.
-			double retVal = disY / disX;
-			return retVal;
+			return disY / disX;
 		}
 
 		/// <summary>
@@ -3565,8 +3564,7 @@ namespace CommonReaderBL {
 
 			byte[] imgBytes = chgMaxValFromRGB(byteArray, offBits, bmpWidth, bmpHeight, startX, eHeight, eWidth, startY);
 
-			separateValue cIntegral = judgeScore(imgBytes, offBits, bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, startX, eHeight, eWidth, startY);
-			return cIntegral;
+			return judgeScore(imgBytes, offBits, bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, startX, eHeight, eWidth, startY);
 
 		}
 		//ソーベルフィルタでエッジを検出してスコアを求める
@@ -3672,8 +3670,7 @@ namespace CommonReaderBL {
 		/// <returns>大きさ</returns>
 		private int getEdgeValue(byte[] sobelBmpBytes) {
 
-			int retVal = 0;
-			return retVal;
+			return 0;
 		}
 
 	}

@@ -156,8 +156,7 @@ namespace CommonReaderBL
       // bmpHeight 1000, pixel y 10 becomes row 989.
       unitY_pixel = (double)bmpHeight - unitY_pixel - 1;
 
-      double value = getJudgeValue(dmDirection, unitX_pixel, unitY_pixel, unitWidth, unitHeight, horizontalResolution, verticalResolution, bmpWidth, bmpHeight, jpgIntegralImg, usesSegMoveFlag, offBits, byteArray, doubtFlag);
-      return value;
+      return getJudgeValue(dmDirection, unitX_pixel, unitY_pixel, unitWidth, unitHeight, horizontalResolution, verticalResolution, bmpWidth, bmpHeight, jpgIntegralImg, usesSegMoveFlag, offBits, byteArray, doubtFlag);
     }
 
     /// <summary>

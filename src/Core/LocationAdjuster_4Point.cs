@@ -209,8 +209,7 @@ namespace Core
             double px = (imgPoint1.X * ad2 + imgPoint2.X * ad1) / a;
             double py = (imgPoint1.Y * ad2 + imgPoint2.Y * ad1) / a;
 
-            Point fix = new Point(px, py);
-            return fix;
+            return new Point(px, py);
         }
 
         /// <summary>
@@ -234,8 +233,7 @@ namespace Core
             double px = (imgPoint2.X * ad2 + imgPoint1.X * ad1) / a;
             double py = (imgPoint2.Y * ad2 + imgPoint1.Y * ad1) / a;
 
-            Point fix = new Point(px, py);
-            return fix;
+            return new Point(px, py);
         }
     }
 }

@@ -50,14 +50,12 @@ namespace Core
         {
             var appConfigFilePath = attendanceSymbolControler.GetAppConfigFilePath();
 
-            var value = attendanceSymbolControler.GetConfigValue(appConfigFilePath, targetKey, defaultValue);
-            return value;
+            return attendanceSymbolControler.GetConfigValue(appConfigFilePath, targetKey, defaultValue);
         }
 
         public static string GetAppConfigValue(string appConfigFilePath, string targetKey, string defaultValue = "")
         {
-            var value = attendanceSymbolControler.GetConfigValue(appConfigFilePath, targetKey, defaultValue);
-            return value;
+            return attendanceSymbolControler.GetConfigValue(appConfigFilePath, targetKey, defaultValue);
         }
 
         /// <summary>
@@ -153,14 +151,12 @@ namespace Core
 
         public static string GetAttendanceSymbolFilePath()
         {
-            var readingSetting = System.IO.Path.Combine(attendanceSymbolControler.GetAttendanceSymbolDirectoryPath(), attendanceSymbolFileName);
-            return readingSetting;
+            return System.IO.Path.Combine(attendanceSymbolControler.GetAttendanceSymbolDirectoryPath(), attendanceSymbolFileName);
         }
 
         public static string GetAttendanceSYmbolFilePath(string productName)
         {
-            var readingSetting = System.IO.Path.Combine(attendanceSymbolControler.GetAttendanceSymbolDirectoryPath(productName), attendanceSymbolFileName);
-            return readingSetting;
+            return System.IO.Path.Combine(attendanceSymbolControler.GetAttendanceSymbolDirectoryPath(productName), attendanceSymbolFileName);
         }
 
         public static string GetConfigValue(string configFilePath, string targetKey, string defaultValue = "")
@@ -169,8 +165,7 @@ namespace Core
             {
                 using (var cofigControler = new XControler(configFilePath))
                 {
-                    var returnValue = cofigControler.GetStringBy(targetKey, defaultValue);
-                    return returnValue;
+                    return cofigControler.GetStringBy(targetKey, defaultValue);
                 }
             }
 
