@@ -2320,17 +2320,17 @@ namespace CommonReaderBL {
 				}
 
 				//ピークの高い順に絞り込む
-				DataView  hentaiDtView = new DataView(HensaTable, "", "h DESC", DataViewRowState.CurrentRows);
-				DataTable hentaiDt = hentaiDtView.ToTable();
-				if (hentaiDt.Rows.Count > 0) {
+				DataView  hensaDtView = new DataView(HensaTable, "", "h DESC", DataViewRowState.CurrentRows);
+				DataTable hensaDt = hensaDtView.ToTable();
+				if (hensaDt.Rows.Count > 0) {
 					double noCsenba = 0d;
 					double noGsenba = 0d;
 					string findPeakFlag = true.ToString();
 
 					noCsenba = senbaba;
 					noGsenba = senbaba * 0.8;
-					for (int l = 0; !(l > hentaiDt.Rows.Count - 1); l++) {
-						DataRow tmpRow = hentaiDt.Rows[l];
+					for (int l = 0; !(l > hensaDt.Rows.Count - 1); l++) {
+						DataRow tmpRow = hensaDt.Rows[l];
 						int setIten = tmpRow.Field<Int16>("x");
 						int htenScore = tmpRow.Field<Int16>("h");
 						double integralTen = (double)tmpRow.Field<double>("integral");
@@ -2549,7 +2549,7 @@ namespace CommonReaderBL {
 				//絞り込み後
 				var prePeaksList = new List<peak>();
 				//絞り込み前のピーク
-				var hentaiSQ = new List<peak>();
+				var hensaSQ = new List<peak>();
 
 				int pCnt = 0;
 				bool CancelFlag = false;
@@ -2573,7 +2573,7 @@ namespace CommonReaderBL {
 						int integral = lastPeaksValue + thisPeaksValue + afterPeaksValue + pSQ[s + 1] + pSQ[s - 1];
 
 						addNewPeaks.integral = integral * 0.2d;
-						hentaiSQ.Add(addNewPeaks);
+						hensaSQ.Add(addNewPeaks);
 
 						pCnt++;
 						CancelFlag = false;
@@ -2583,9 +2583,9 @@ namespace CommonReaderBL {
 				}
 
 				//ピークの高い順に絞り込む
-				var orderdHentaiSQ = (from q in hentaiSQ orderby q.h descending select q).ToList();
+				var orderdHensaSQ = (from q in hensaSQ orderby q.h descending select q).ToList();
 
-				if (orderdHentaiSQ.Count() > 0) {
+				if (orderdHensaSQ.Count() > 0) {
 					double noCsenba = 0d;
 					double noGsenba = 0d;
 					string findPeakFlag = true.ToString();
@@ -2593,8 +2593,8 @@ namespace CommonReaderBL {
 					noCsenba = senbaba;
 					noGsenba = senbaba * 0.8;
 
-					for (int l = 0; !(l > orderdHentaiSQ.Count - 1); l++) {
-						var tmpRow = orderdHentaiSQ[l];
+					for (int l = 0; !(l > orderdHensaSQ.Count - 1); l++) {
+						var tmpRow = orderdHensaSQ[l];
 						int setIten = tmpRow.x;
 						int htenScore = tmpRow.h;
 						double integralTen = (double)tmpRow.integral;
@@ -2705,7 +2705,7 @@ namespace CommonReaderBL {
 
 				//絞り込み後
 				var prePeaksList = new List<peak>();
-				var hentaiSQ = new List<peak>();
+				var hensaSQ = new List<peak>();
 
 				switch (sheetDirection) {
 					case digitalMarkDirection.タテ棒:

@@ -1788,16 +1788,16 @@ namespace CommonReaderBL
 
                             System.Threading.Tasks.Task ts = System.Threading.Tasks.Task.Factory.StartNew(() =>
                             {
-                                var savefi = System.IO.Path.GetDirectoryName(monoImageSaveFilePath);
+                                var monoImageDirectoryPath = System.IO.Path.GetDirectoryName(monoImageSaveFilePath);
                                 // The file name is the mono image name followed by "__" and the
                                 // group ID, with a .bmp extension. Example: a.jpg with group 7
                                 // gives a__7.bmp.
-                                var monoImageSaveFilePath2 = System.IO.Path.Combine(savefi, System.IO.Path.GetFileNameWithoutExtension(monoImageSaveFilePath) + "__" + groupID.ToString() + ".bmp");
+                                var monoImageSaveFilePath2 = System.IO.Path.Combine(monoImageDirectoryPath, System.IO.Path.GetFileNameWithoutExtension(monoImageSaveFilePath) + "__" + groupID.ToString() + ".bmp");
                                 try
                                 {
-                                    if (!System.IO.Directory.Exists(savefi))
+                                    if (!System.IO.Directory.Exists(monoImageDirectoryPath))
                                     {
-                                        System.IO.Directory.CreateDirectory(savefi);
+                                        System.IO.Directory.CreateDirectory(monoImageDirectoryPath);
                                     }
 
                                     byte[] bytearray1;

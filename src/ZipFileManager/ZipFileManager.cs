@@ -337,15 +337,15 @@ namespace ZipFileManager
             // The archive is written on a new thread, but Join below blocks the caller until it
             // ends, so the call is still synchronous. ThreadZip catches every exception itself, so
             // none escapes the worker thread.
-            Thread thTest = new Thread(() =>
+            Thread zipSaveThread = new Thread(() =>
             {
                 // zipFile名を使用してZipフォルダから7zを返す
                 ex_zipSaveTh = ThreadZip(folder, zipFilePath, password, (SevenZip.CompressionMethod)methodType, (CompressionLevel)levelType, (OutArchiveFormat)archiveFormat);
             });
 
             //実行して完了まで待つ
-            thTest.Start();
-            thTest.Join();
+            zipSaveThread.Start();
+            zipSaveThread.Join();
 
             //==========================================
             // 戻り値取得
@@ -443,16 +443,16 @@ namespace ZipFileManager
             // 別スレッド実行用
             //==========================================
             Exception ex_zipOpenTh = null;
-			Thread thTest = new Thread(() =>
+			Thread zipOpenThread = new Thread(() =>
 			{
                 ex_zipOpenTh = ThreadOpenZip(zipFilePath, destDirectoryPath, password);
             });
 			
             //実行して完了まで待つ
-			thTest.Start();
+			zipOpenThread.Start();
             // The thread writes ex_zipOpenTh before it ends, so the value is safe to read once
             // Join returns.
-            thTest.Join();
+            zipOpenThread.Join();
             
             //==========================================
             // 戻り値取得
