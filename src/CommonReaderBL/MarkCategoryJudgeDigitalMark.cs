@@ -721,13 +721,13 @@ namespace CommonReaderBL {
 																bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, Angle);
 							targetRow["disp2"] = 0;
 						} else if (FirstsDr != null || LastsDr != null) {
-							DataRow tekitou = null;
+							DataRow foundSide = null;
 							if (FirstsDr != null) {
-								tekitou = FirstsDr;
+								foundSide = FirstsDr;
 							} else if (LastsDr != null) {
-								tekitou = LastsDr;
+								foundSide = LastsDr;
 							}
-							fixToInvolvedSegmentCountIs1(ref tekitou, tmpDmDir, ref targetRow, ref nowRow, ref fixSegmentPosition, bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, true);
+							fixToInvolvedSegmentCountIs1(ref foundSide, tmpDmDir, ref targetRow, ref nowRow, ref fixSegmentPosition, bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, true);
 						} else {
 							targetRow["disp2"] = 0;
 						}
@@ -878,13 +878,13 @@ namespace CommonReaderBL {
 																bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, Angle);
 							targetRow.disp2 = 0;
 						} else if (FirstsDr != null || LastsDr != null) {
-							segmentPosition tekitou = null;
+							segmentPosition foundSide = null;
 							if (FirstsDr != null) {
-								tekitou = FirstsDr;
+								foundSide = FirstsDr;
 							} else if (LastsDr != null) {
-								tekitou = LastsDr;
+								foundSide = LastsDr;
 							}
-							fixToInvolvedSegmentCountIs1_Test(tekitou, tmpDmDir, ref targetRow, ref nowRow, ref fixSQList, bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, true);
+							fixToInvolvedSegmentCountIs1_Test(foundSide, tmpDmDir, ref targetRow, ref nowRow, ref fixSQList, bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, true);
 						} else {
 							targetRow.disp2 = 0;
 						}
@@ -1176,7 +1176,7 @@ namespace CommonReaderBL {
 			switch (tmpDmDir) {
 				case digitalMarkDirection.タテ棒:
 					//ピクセルをmmに変換		
-					disp2 = (double)ImageControler.ConvertPixelToMillimeter((double)fixNum, verticalResolution);
+					disp2 = ImageControler.ConvertPixelToMillimeter((double)fixNum, verticalResolution);
 					//ターゲットに割り当て
 					newtargetDr["disp2"] = disp2;
 					// Select returns rows by markValue. Indexing [0] requires that the neighbour's
@@ -1239,9 +1239,9 @@ namespace CommonReaderBL {
 						//高さは間隔から1ピクセル分引いた値とする
 						newtargetDr["H"] = distanceMM - (double)ImageControler.ConvertPixelToMillimeter(1, verticalResolution);
                         if (Angle == 90) {
-                            newtargetDr["Y"] = (double)sDr.Field<double>("Y");
+                            newtargetDr["Y"] = sDr.Field<double>("Y");
                         } else {
-						    newtargetDr["Y"] = (double)sDr.Field<double>("Y");
+						    newtargetDr["Y"] = sDr.Field<double>("Y");
                         }
 					} else {
 						//ここでずらす
@@ -1306,7 +1306,7 @@ namespace CommonReaderBL {
 			switch (tmpDmDir) {
 				case digitalMarkDirection.タテ棒:
 					//ピクセルをmmに変換		
-					disp2 = (double)ImageControler.ConvertPixelToMillimeter((double)fixNum, verticalResolution);
+					disp2 = ImageControler.ConvertPixelToMillimeter((double)fixNum, verticalResolution);
 					//ターゲットに割り当て
 					newtargetDr.disp2 = disp2;
 					var ts=from sq in nSegmentPositonDt where sq.markValue==ivDr.markValue select sq;
@@ -2307,7 +2307,7 @@ namespace CommonReaderBL {
 						addNewPeaks["No"] = pCnt;
 
 						// Example: samples 10, 20, 40, 30, 10 give integral 110 and a mean of 22.
-						int integral = lastPeaksValue + thisPeaksValue + afterPeaksValue + (int)pDR[s + 1] + (int)pDR[s - 1];
+						int integral = lastPeaksValue + thisPeaksValue + afterPeaksValue + pDR[s + 1] + pDR[s - 1];
 
 						addNewPeaks["integral"] = integral / 5d;
 						HensaTable.Rows.Add(addNewPeaks);
@@ -2320,17 +2320,17 @@ namespace CommonReaderBL {
 				}
 
 				//ピークの高い順に絞り込む
-				DataView  hentaiDtView = new DataView(HensaTable, "", "h DESC", DataViewRowState.CurrentRows);
-				DataTable hentaiDt = hentaiDtView.ToTable();
-				if (hentaiDt.Rows.Count > 0) {
+				DataView  hensaDtView = new DataView(HensaTable, "", "h DESC", DataViewRowState.CurrentRows);
+				DataTable hensaDt = hensaDtView.ToTable();
+				if (hensaDt.Rows.Count > 0) {
 					double noCsenba = 0d;
 					double noGsenba = 0d;
 					string findPeakFlag = true.ToString();
 
 					noCsenba = senbaba;
 					noGsenba = senbaba * 0.8;
-					for (int l = 0; !(l > hentaiDt.Rows.Count - 1); l++) {
-						DataRow tmpRow = hentaiDt.Rows[l];
+					for (int l = 0; !(l > hensaDt.Rows.Count - 1); l++) {
+						DataRow tmpRow = hensaDt.Rows[l];
 						int setIten = tmpRow.Field<Int16>("x");
 						int htenScore = tmpRow.Field<Int16>("h");
 						double integralTen = (double)tmpRow.Field<double>("integral");
@@ -2379,7 +2379,7 @@ namespace CommonReaderBL {
 								// accepted peak lies within baseW, so the new peak is added.
 								for (int posW = 0; !(posW > prePeaksList.Rows.Count); posW++) {
 									if (posW == prePeaksList.Rows.Count) {
-										DataRow Neworef = prePeaksList.NewRow();
+										DataRow newPeakRow = prePeaksList.NewRow();
 										int NewPeak = setIten;
 										int chengePosition = NewPeak;
 										int maxValue = 0;
@@ -2394,11 +2394,11 @@ namespace CommonReaderBL {
 											}
 										}
 
-										Neworef["x"] = chengePosition;
-										Neworef["h"] = htenScore;
-										Neworef["fixFlag"] = findPeakFlag;
-										Neworef["No"] = l;
-										prePeaksList.Rows.Add(Neworef);
+										newPeakRow["x"] = chengePosition;
+										newPeakRow["h"] = htenScore;
+										newPeakRow["fixFlag"] = findPeakFlag;
+										newPeakRow["No"] = l;
+										prePeaksList.Rows.Add(newPeakRow);
 
 										break;
 									}
@@ -2549,7 +2549,7 @@ namespace CommonReaderBL {
 				//絞り込み後
 				var prePeaksList = new List<peak>();
 				//絞り込み前のピーク
-				var hentaiSQ = new List<peak>();
+				var hensaSQ = new List<peak>();
 
 				int pCnt = 0;
 				bool CancelFlag = false;
@@ -2573,7 +2573,7 @@ namespace CommonReaderBL {
 						int integral = lastPeaksValue + thisPeaksValue + afterPeaksValue + pSQ[s + 1] + pSQ[s - 1];
 
 						addNewPeaks.integral = integral * 0.2d;
-						hentaiSQ.Add(addNewPeaks);
+						hensaSQ.Add(addNewPeaks);
 
 						pCnt++;
 						CancelFlag = false;
@@ -2583,9 +2583,9 @@ namespace CommonReaderBL {
 				}
 
 				//ピークの高い順に絞り込む
-				var orderdHentaiSQ = (from q in hentaiSQ orderby q.h descending select q).ToList();
+				var orderdHensaSQ = (from q in hensaSQ orderby q.h descending select q).ToList();
 
-				if (orderdHentaiSQ.Count() > 0) {
+				if (orderdHensaSQ.Count() > 0) {
 					double noCsenba = 0d;
 					double noGsenba = 0d;
 					string findPeakFlag = true.ToString();
@@ -2593,8 +2593,8 @@ namespace CommonReaderBL {
 					noCsenba = senbaba;
 					noGsenba = senbaba * 0.8;
 
-					for (int l = 0; !(l > orderdHentaiSQ.Count - 1); l++) {
-						var tmpRow = orderdHentaiSQ[l];
+					for (int l = 0; !(l > orderdHensaSQ.Count - 1); l++) {
+						var tmpRow = orderdHensaSQ[l];
 						int setIten = tmpRow.x;
 						int htenScore = tmpRow.h;
 						double integralTen = (double)tmpRow.integral;
@@ -2701,11 +2701,11 @@ namespace CommonReaderBL {
 				//積分値の大きい順に並べる
 				List<peak> pSQ = ((from q in histList[key] orderby q.integral descending select q)).ToList();
 				//中央値
-				var tmpHist = pSQ[(int)pSQ.Count / 2].integral;
+				var tmpHist = pSQ[pSQ.Count / 2].integral;
 
 				//絞り込み後
 				var prePeaksList = new List<peak>();
-				var hentaiSQ = new List<peak>();
+				var hensaSQ = new List<peak>();
 
 				switch (sheetDirection) {
 					case digitalMarkDirection.タテ棒:
@@ -2889,8 +2889,7 @@ namespace CommonReaderBL {
 			double disY = thisPos_Y - lastPos_Y;
 			// Returns the slope. All calls here pass points two apart, so it is half the
 			// difference.
-			double retVal = disY / disX;
-			return retVal;
+			return disY / disX;
 		}
 
 		/// <summary>
@@ -3054,10 +3053,10 @@ namespace CommonReaderBL {
 			digitalMarkHistgramDirection dir;
 			foreach (var XyByDr in xyDt) {
 				dir = (digitalMarkHistgramDirection)XyByDr.dmHistDir;
-				startX = (int)XyByDr.sX;
-				startY = (int)XyByDr.sY;
-				endX = (int)XyByDr.eX;
-				endY = (int)XyByDr.eY;
+				startX = XyByDr.sX;
+				startY = XyByDr.sY;
+				endX = XyByDr.eX;
+				endY = XyByDr.eY;
 
 				retArray = getHistgramToArrayForIntegralImage(iImg,dir, startX, startY, endX, endY);
 
@@ -3082,10 +3081,10 @@ namespace CommonReaderBL {
 			List<peak> retArray=new List<peak>();
 			foreach(var XyByDr in xyDt){
 				dir= (digitalMarkHistgramDirection)XyByDr.dmHistDir;
-				startX = (int)XyByDr.sX;
-				startY = (int)XyByDr.sY;
-				endX = (int)XyByDr.eX;
-				endY = (int)XyByDr.eY;
+				startX = XyByDr.sX;
+				startY = XyByDr.sY;
+				endX = XyByDr.eX;
+				endY = XyByDr.eY;
 
 				retArray = getHistgramToArrayForIntegralImage_edit(iImg,dir, startX, startY, endX, endY);
 
@@ -3144,7 +3143,7 @@ namespace CommonReaderBL {
 					Array.Resize(ref dbHistArray, endX - startX);
 					for (int x = startX; !(x > endX - 1); x++) {
 						int X = x;
-						int chkY = (int)endY - 1;
+						int chkY = endY - 1;
 						int tX = x;
 						int tY = startY;
 
@@ -3160,9 +3159,9 @@ namespace CommonReaderBL {
 					//Y方向に1行ずつ積分値を取る
 					Array.Resize(ref dbHistArray, endY - startY);
 					for (int y = startY; !(y > endY - 1); y++) {
-						int X = (int)startX;
+						int X = startX;
 						int chkY = y;
-						int tX = (int)endX - 1;
+						int tX = endX - 1;
 						int tY = y;
 
 						int integral = jpgIntegralImg.getIntegralValue(X, chkY, tX, tY);
@@ -3384,7 +3383,7 @@ namespace CommonReaderBL {
 
 			// A zero end means the whole bitmap in that direction.
 			if (eHeight == 0) {
-				eHeight = (int)(bmpHeight);
+				eHeight = bmpHeight;
 			}
 			if (eWidth == 0) {
 				eWidth = bmpWidth;
@@ -3565,8 +3564,7 @@ namespace CommonReaderBL {
 
 			byte[] imgBytes = chgMaxValFromRGB(byteArray, offBits, bmpWidth, bmpHeight, startX, eHeight, eWidth, startY);
 
-			separateValue cIntegral = judgeScore(imgBytes, offBits, bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, startX, eHeight, eWidth, startY);
-			return cIntegral;
+			return judgeScore(imgBytes, offBits, bmpWidth, bmpHeight, horizontalResolution, verticalResolution, locationAdjuster, startX, eHeight, eWidth, startY);
 
 		}
 		//ソーベルフィルタでエッジを検出してスコアを求める
@@ -3574,7 +3572,7 @@ namespace CommonReaderBL {
 										float horizontalResolution, float verticalResolution, LocationAdjuster locationAdjuster,
 										int startX = 1, int startY = 1, int eWidth = 0, int eHeight = 0) {
 			if (eHeight == 0) {
-				eHeight = (int)(bmpHeight);
+				eHeight = bmpHeight;
 			}
 			if (eWidth == 0) {
 				eWidth = bmpWidth;
@@ -3593,7 +3591,7 @@ namespace CommonReaderBL {
 
 			byte[] retSobelBytes = null;
 			//リサイズ
-			Array.Resize<byte>(ref retSobelBytes, (int)(bmpHeight * bmpWidth));
+			Array.Resize<byte>(ref retSobelBytes, bmpHeight * bmpWidth);
 
 
 			List<edge> xEdge = new List<edge>();
@@ -3672,8 +3670,7 @@ namespace CommonReaderBL {
 		/// <returns>大きさ</returns>
 		private int getEdgeValue(byte[] sobelBmpBytes) {
 
-			int retVal = 0;
-			return retVal;
+			return 0;
 		}
 
 	}

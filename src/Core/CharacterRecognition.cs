@@ -348,7 +348,7 @@ namespace Core
                 dummyBitmap.Dispose();
             }
             //出力用の配列
-            var monoByteArray = Enumerable.Repeat<byte>(0, (int)(stride * height_pix)).ToArray();
+            var monoByteArray = Enumerable.Repeat<byte>(0, stride * height_pix).ToArray();
 
             int margin_horizontal_pix = (int)ImageControler.ConvertMillimeterToPixel(MARGIN_HORIZONTAL_mm, image.HorizontalResolution);
             int margin_vertical_pix = (int)ImageControler.ConvertMillimeterToPixel(MARGIN_VERTICAL_mm, image.VerticalResolution);
@@ -681,8 +681,8 @@ namespace Core
             threadSPoint.y = 0;
             POINT threadEPoint;
             // The search window covers the whole image, from (0, 0) to (width - 1, height - 1).
-            threadEPoint.x = (int)(imgXp - 1);
-            threadEPoint.y = (int)(imgYp - 1);
+            threadEPoint.x = imgXp - 1;
+            threadEPoint.y = imgYp - 1;
             //結果格納用
             byte[] strValue1 = new byte[15000];
             // Every byte but the last is filled with 0x41, so the buffer always ends in a zero
@@ -1132,8 +1132,8 @@ namespace Core
             threadSPoint.x = 1;
             threadSPoint.y = 1;
             POINT threadEPoint;
-            threadEPoint.x = (int)(trimWidth_pix - 2);
-            threadEPoint.y = (int)(trimHeight_pix - 2);
+            threadEPoint.x = trimWidth_pix - 2;
+            threadEPoint.y = trimHeight_pix - 2;
             byte th = 0;
             //結果格納用
             byte[] strValue1 = new byte[255];
@@ -1568,7 +1568,7 @@ namespace Core
         /// result is returned as a new Bitmap that the caller owns. The two inputs must have the
         /// same pixel size, since line coordinates are used as they are.
         /// </summary>
-        public static Bitmap DeleteLine(byte[] byteArray, string srcImageFilePath, float horizonobreViklution, float verticalRezolution, string destMonoImageFilePath = "")
+        public static Bitmap DeleteLine(byte[] byteArray, string srcImageFilePath, float horizontalResolution, float verticalRezolution, string destMonoImageFilePath = "")
         {
             var img = OpenCvSharp.Cv2.ImDecode(byteArray, OpenCvSharp.ImreadModes.Grayscale);
             //HoughLines用設定値取得
@@ -1579,15 +1579,15 @@ namespace Core
 
             double minLineLength_mm = ConfigControler.GetUserConfigOrApplicationConfigValue("HoughLines_minLineLength_mm", 15.0);
             double maxLineGap_mm = ConfigControler.GetUserConfigOrApplicationConfigValue("HoughLines_maxLineGap_mm", 1.0);
-            double minLineLength = ImageControler.ConvertMillimeterToPixel(minLineLength_mm, horizonobreViklution);
+            double minLineLength = ImageControler.ConvertMillimeterToPixel(minLineLength_mm, horizontalResolution);
             // Both lengths use the horizontal DPI. For example, 15 mm at 300 DPI is about 177 px.
-            double maxLineGap = ImageControler.ConvertMillimeterToPixel(maxLineGap_mm, horizonobreViklution);
+            double maxLineGap = ImageControler.ConvertMillimeterToPixel(maxLineGap_mm, horizontalResolution);
 
             double rho = ConfigControler.GetUserConfigOrApplicationConfigValue("HoughLines_rho", 10.0);
             // Theta is configured in degrees and converted to radians below. The default of 90
             // degrees means lines are searched at two orientations only.
             double theta = ConfigControler.GetUserConfigOrApplicationConfigValue("HoughLines_theta", 90.0);
-            int threshold = (int)ConfigControler.GetUserConfigOrApplicationConfigValue("HoughLines_threshold", 100);
+            int threshold = ConfigControler.GetUserConfigOrApplicationConfigValue("HoughLines_threshold", 100);
             //しきい値で2値化
             OpenCvSharp.Cv2.Threshold(img, img, brightness, 255, OpenCvSharp.ThresholdTypes.BinaryInv);
             // Lines are found on the thresholded image. This must happen before the background
@@ -1634,7 +1634,7 @@ namespace Core
                 });
 
             // The erasing pen is 1 mm wide at the horizontal DPI, about 12 px at 300 DPI.
-            float lineWidth = (float)ImageControler.ConvertMillimeterToPixel(1, horizonobreViklution);
+            float lineWidth = (float)ImageControler.ConvertMillimeterToPixel(1, horizontalResolution);
             using (var ms = new MemoryStream())
             {
                 //元画像を編集
