@@ -702,7 +702,7 @@ namespace MarkKun3
 
 			DataSet attendanceFillterDs = null;
 			// The DataSet and out lists are filled inside the loading callback. ShowDialog blocks
-			// until that work ends, so they are set before line 623 reads them.
+			// until that work ends, so they are set before callAttendanceFillterWindow reads them.
 			using (FormLoadingRing loading = new FormLoadingRing((sender2, e2) =>
 			{
                 attendanceFillterDs = getAttendanceAlartDs_TargetYear(this, AttendancePercent, tmpAbsentCount, days, out namelistColumnArrayList, out isKeyColumnsList, out yearIDsList);
