@@ -841,10 +841,11 @@ namespace DigiRakuUI
                 rbtnClicked.IsChecked = true;
 
 
-                // Passing null clears all marks, or restores the A/B/C mark from ScoreStr. The
-                // clicked button was re-checked just above while its handlers were still attached,
-                // so its Checked handler runs with isNotScoring set and leaves the score alone.
-                this.setScoreToControl(null, Allotment,AllotmentTriangle);
+                // Redraws the marks from the current score (or, when it is null, from ScoreStr).
+                // The clicked button was re-checked just above while its handlers were still
+                // attached, so its Checked handler runs with isNotScoring set and leaves the score
+                // alone.
+                this.setScoreToControl(this._score, Allotment,AllotmentTriangle);
 
                 this.isNotScoring = false;
             }
