@@ -280,8 +280,8 @@ namespace MarkKun3
             else if (ucTvData.tvData.SelectedItem != null)
             {
                 //ツリービューではなく、選択状態のものを非選択にする
-                TreeViewItem selTvi = ucTvData.tvData.SelectedItem as TreeViewItem;
-                selTvi.IsSelected = false;
+                TestData selectedTest = ucTvData.tvData.SelectedItem as TestData;
+                selectedTest.IsSelected = false;
             }
         }
 

@@ -303,10 +303,10 @@ namespace DigitalScoring
                 // Treeview以外　
                 if (ucTvData.tvData.SelectedItem != null)
                 {
-                    TreeViewItem tvitem = ucTvData.tvData.SelectedItem as TreeViewItem;
-                    // The as-cast gives null when the selected item is a data object rather than a
-                    // TreeViewItem, and the next line would then throw.
-                    tvitem.IsSelected = false;
+                    // The tree is bound to TestData, so its selected item is a TestData; its
+                    // IsSelected is bound to the item's.
+                    MarkKun3.TestData selectedTest = ucTvData.tvData.SelectedItem as MarkKun3.TestData;
+                    selectedTest.IsSelected = false;
 
                 }
             }
