@@ -575,15 +575,15 @@ namespace QuestionSettingUI
             }
             else
             {
+                // The pending cell edit is committed first so that the value being typed is
+                // checked, compared with the defaults and included in the save.
+                dataGrid.CommitEdit(DataGridEditingUnit.Cell, true);
                 //入力チェック
                 if (!QuestionSettingManager.CheckRegisterableEntity(questionSettingEntity.DisplayQuestionSettingDt, questionSettingEntity)) { return false; }
                 //設問設定情報
                 if (!CheckConvertPreScorerTable()) { return false; }
                 //設問設定情報(外部ファイル読込時)
                 if (!CheckChangesDigitalScoringQuestionData()) { return false; }
-                // The pending cell edit is committed so that the value being typed is included in
-                // the save.
-                dataGrid.CommitEdit(DataGridEditingUnit.Cell, true);
                 QuestionSettingManager.SaveQuestionSetting(ref questionSettingEntity, parentId, bMenuItemExportEntry);
 
                 // 値を0に変更して次回訂正分を保存しない (外部ファイル読込時)
