@@ -16,7 +16,7 @@ namespace SSCore
 
         public struct COPYDATASTRUCT
         {
-            public int dwData;
+            public IntPtr dwData;
             /// <summary>
             /// Byte count of the block at lpData; it must match the real buffer length or the
             /// receiver reads past it.

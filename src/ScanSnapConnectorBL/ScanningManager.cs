@@ -182,7 +182,7 @@ namespace ScanSnapConnectorBL
             cds = new SSCore.Defs.COPYDATASTRUCT();
             // dwData 2 selects the connection-control request; Mode carries 0 for connect and 1
             // for disconnect.
-            cds.dwData = 2;
+            cds.dwData = (IntPtr)2;
       
             SSCore.Defs.SS_NOTIFY notify;
             notify = new SSCore.Defs.SS_NOTIFY();
@@ -226,7 +226,7 @@ namespace ScanSnapConnectorBL
             SSCore.Defs.COPYDATASTRUCT cds;
             cds = new SSCore.Defs.COPYDATASTRUCT();
             // dwData 3 selects the start-scan request.
-            cds.dwData = 3;
+            cds.dwData = (IntPtr)3;
 
             SSCore.Defs.SS_SCAN scan;
             scan = new SSCore.Defs.SS_SCAN();

@@ -1,6 +1,8 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using Core;
 using Microsoft.Win32;
 using ScanSnapConnectorBL;
@@ -59,6 +61,17 @@ namespace MarkKun3.Tests
             ScanSnapSettingCreator.CreateScanSnapSetting(out ScanSnapSetting setting);
             Assert.Equal("1", setting.ifVersion);
             Assert.Equal(setting.label, setting.profileName);
+        }
+
+        // The program is x64: WM_COPYDATA's receiver reads Windows' 64-bit COPYDATASTRUCT
+        // (pointer-sized dwData, cbData at 8, lpData at 16).
+        [Fact]
+        public void CopyDataStruct_HasTheNativeX64Layout()
+        {
+            Assert.Equal(8, IntPtr.Size);
+            Assert.Equal(24, Marshal.SizeOf(typeof(Defs.COPYDATASTRUCT)));
+            Assert.Equal(8, (int)Marshal.OffsetOf(typeof(Defs.COPYDATASTRUCT), "cbData"));
+            Assert.Equal(16, (int)Marshal.OffsetOf(typeof(Defs.COPYDATASTRUCT), "lpData"));
         }
 
         [Theory]
