@@ -406,12 +406,11 @@ namespace Core
                 excelApp.Quit();
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                // The exception is not rethrown here. The caller gets the DataSet holding only the
-                // sheets that were read before the failure, or an empty one.
                 Console.Write("Excelファイルを読み込めませんでした。");
                 excelApp.Quit();
+                throw e;
             }
             return ds;
         }
