@@ -49,8 +49,8 @@ namespace MelveLorLib
            );
 
 		/// <summary>
-		/// Unlike the other calls, rectxt here is declared as a string. A string argument is
-		/// marshalled in only, as an ANSI copy.
+		/// As in the other calls, rectxt is caller storage that the native side writes the
+		/// recognised text through.
 		/// </summary>
 		[DllImport("N_melvelordll.dll", EntryPoint = "N_hordll_1pat_rec_another")]
 		public static extern int
@@ -59,7 +59,7 @@ namespace MelveLorLib
 			byte      dnumfp,
 			ref  UInt64 PAT,
 			ref  int   Difp,
-			string    rectxt
+			ref  byte  rectxt
 		   );
 
 		/// <summary>
@@ -117,7 +117,7 @@ namespace MelveLorLib
 			byte   dnumfp,
 			ref  UInt64 PAT,
 			ref  int  Difp,
-			string rectxt
+			ref  byte rectxt
 		   );
 
 		[DllImport("cer_mun.dll", EntryPoint = "N_hordll_memory_free")]
