@@ -596,7 +596,9 @@ namespace CommonReaderBL
 
             try
             {
-                using (Image image = Image.FromFile(fileName))
+                // The image is read from a copy in memory, so the file is not locked when it is
+                // saved over.
+                using (Image image = Image.FromStream(new MemoryStream(File.ReadAllBytes(fileName))))
                 {
                     // Landscape images are rotated in place and saved over the file before reading
                     // their properties.
