@@ -800,7 +800,7 @@ namespace CommonReaderBL
                             // Success on the rotated data makes the file on disk rotated too. This
                             // keeps the saved image consistent with the byte array used from here
                             // on.
-                            using (Image image4 = new Bitmap(imageFilePath))
+                            using (Image image4 = new Bitmap(new MemoryStream(File.ReadAllBytes(imageFilePath))))
                             {
                                 image4.RotateFlip(RotateFlipType.Rotate180FlipNone);
                                 image4.Save(imageFilePath);
