@@ -596,7 +596,9 @@ namespace CommonReaderBL
 
             try
             {
-                using (Image image = Image.FromFile(fileName))
+                // The image is read from a copy in memory, so the file is not locked when it is
+                // saved over.
+                using (Image image = Image.FromStream(new MemoryStream(File.ReadAllBytes(fileName))))
                 {
                     // Landscape images are rotated in place and saved over the file before reading
                     // their properties.
@@ -798,7 +800,7 @@ namespace CommonReaderBL
                             // Success on the rotated data makes the file on disk rotated too. This
                             // keeps the saved image consistent with the byte array used from here
                             // on.
-                            using (Image image4 = new Bitmap(imageFilePath))
+                            using (Image image4 = new Bitmap(new MemoryStream(File.ReadAllBytes(imageFilePath))))
                             {
                                 image4.RotateFlip(RotateFlipType.Rotate180FlipNone);
                                 image4.Save(imageFilePath);
