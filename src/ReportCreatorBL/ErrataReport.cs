@@ -142,8 +142,8 @@ namespace ReportCreatorBL
             if (markValueRow.Length != 1)
                 return errataVlaueList;
 
-            // Examinees flagged as having no data get an empty list, which the SP methods then
-            // index in step with the count list.
+            // Examinees flagged as having no data get an empty list, which the SP methods pass on
+            // as an empty list.
             if (!bool.Parse(errataRow[0][ResultDatasetCreator.GetColumnName_ExistsExamineeData()].ToString()))
                 return errataVlaueList;
 
@@ -714,6 +714,8 @@ namespace ReportCreatorBL
             // The value list is indexed alongside the count list. Both produce one entry per
             // sub-question for the same question sets.
             List<string> errataValueList = GetErrataValueListForErrata(testId, examineeId, resultDataFactory_All);
+            if (errataValueList.Count < 1)
+                return valueList;
 
             DataTable sortTable = new DataTable();
             sortTable.Columns.Add("correctCount", typeof(int));
@@ -804,6 +806,8 @@ namespace ReportCreatorBL
             List<string> errataQuestionNumberList = GetQuestionNumberListForErrata(testId, resultDataFactory_All);
             List<string> correctAnswerList = GetCorrectAnswerCountListForErrata_Property(testId, resultDataFactory_All,propertyName,propertyValue);
             List<string> errataValueList = GetErrataValueListForErrata(testId, examineeId, resultDataFactory_All);
+            if (errataValueList.Count < 1)
+                return valueList;
 
             DataTable sortTable = new DataTable();
             sortTable.Columns.Add("correctCount", typeof(int));
@@ -884,6 +888,8 @@ namespace ReportCreatorBL
             List<string> errataQuestionNumberList = GetQuestionNumberListForErrata(testId, resultDataFactory_All);
             List<string> correctAnswerList = GetCorrectAnswerCountListForErrata_YearClass(testId, resultDataFactory_All, yearValue, classValue,pNameList);
             List<string> errataValueList = GetErrataValueListForErrata(testId, examineeId, resultDataFactory_All);
+            if (errataValueList.Count < 1)
+                return valueList;
 
             DataTable sortTable = new DataTable();
             sortTable.Columns.Add("correctCount", typeof(int));

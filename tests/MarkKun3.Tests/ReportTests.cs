@@ -296,6 +296,23 @@ namespace MarkKun3.Tests
             }
         }
 
+        // A custom report's S list (right/wrong marks in SP order) of 小テスト2 for student 2, who
+        // has no sheet there: empty, as the errata list of that student, not an index error.
+        [Fact]
+        public void CustomReport_SPListOfAStudentWithoutData()
+        {
+            var units = new DataunitEntity(f.Scanned, BaseDAO.DBType.SQLite);
+            using (var report = new OutputReport(f.Scanned, ScoredTestFixture.Test2ID, f.Sheet, BaseDAO.DBType.SQLite, new Dictionary<long, string> { { ScoredTestFixture.Test2ID, f.Dir } },
+                ScoredTestFixture.Test2ID, f.SheetInfo, BaseDAO.DBType.SQLite, Path.Combine(f.Dir, "CustomSetting", "sheet"), ScoredTestFixture.Test2ID, units, null))
+            {
+                var argument = new DataTable();
+                argument.Columns.Add("テスト");
+                argument.Columns.Add("ExamineeId");
+                argument.Rows.Add("テスト1", "2");
+                Assert.Empty((List<string>)report.callUpTargetMethod("GetErrataValueListForSP", new object[] { argument }));
+            }
+        }
+
         static readonly string Exists = ResultDatasetCreator.GetColumnName_ExistsExamineeData();
 
         // The report settings name attributes as 属性1, 属性2 … : the name-list columns after 氏名
