@@ -195,16 +195,19 @@ namespace ReportCreatorBL
                     // When the examinee's errata cell parses as true, the examinee's own mark is
                     // shown as the correct answer. When it parses as false, the first
                     // correct-answer row is shown. When it is not "True" or "False", the result is
-                    // "". This branch reads both markRow and errataRow without a null check.
-                    string item1 = markRow[questionName].ToString();
-                    bool result1 = false;
-                    if (!bool.TryParse(errataRow[questionName].ToString(), out result1))
+                    // "". With no mark row for the examinee, the first correct answer is shown.
+                    if (markRow != null)
                     {
-                        return "";
-                    }
-                    if (result1)
-                    {
-                        return item1;
+                        string item1 = markRow[questionName].ToString();
+                        bool result1 = false;
+                        if (!bool.TryParse(errataRow[questionName].ToString(), out result1))
+                        {
+                            return "";
+                        }
+                        if (result1)
+                        {
+                            return item1;
+                        }
                     }
                     return correctAnswerDt.Rows[0][0].ToString();
                 case QuestionSettingEntity.ScoringTypeEnum.PluralMarkChoice:
@@ -220,34 +223,45 @@ namespace ReportCreatorBL
 
                 case QuestionSettingEntity.ScoringTypeEnum.PluralMarkMatchFull:
                     // A true errata cell shows the examinee's mark and a false one shows row 0.
-                    // Both have "|" removed.
-                    string item2 = markRow[questionName].ToString();
-                    bool result2 = false;
-                    if (!bool.TryParse(errataRow[questionName].ToString(), out result2))
+                    // Both have "|" removed. With no mark row, row 0 is shown.
+                    if (markRow != null)
                     {
-                        return "";
-                    }
-                    if (result2)
-                    {
-                        return item2.Replace("|", "");
+                        string item2 = markRow[questionName].ToString();
+                        bool result2 = false;
+                        if (!bool.TryParse(errataRow[questionName].ToString(), out result2))
+                        {
+                            return "";
+                        }
+                        if (result2)
+                        {
+                            return item2.Replace("|", "");
+                        }
                     }
                     return correctAnswerDt.Rows[0][0].ToString().Replace("|", "");
 
                 case QuestionSettingEntity.ScoringTypeEnum.judgeByUser:
                     // The cell is the examinee's mark when the errata cell is true, otherwise the
                     // correct-answer row at the member position. It is then bracketed with [ ]
-                    // across the group in the same way as the other grouped types.
+                    // across the group in the same way as the other grouped types. With no mark
+                    // row, the correct-answer row is used directly.
                     int index5 = questionNameList.IndexOf(questionName);
-                    string item5 = markRow[questionName].ToString();
-                    bool result5 = false;
-                    if (!bool.TryParse(errataRow[questionName].ToString(), out result5))
-                    {
-                        return "";
-                    }
                     string c5 = "";
-                    if (result5)
+                    if (markRow != null)
                     {
-                        c5 = item5;
+                        string item5 = markRow[questionName].ToString();
+                        bool result5 = false;
+                        if (!bool.TryParse(errataRow[questionName].ToString(), out result5))
+                        {
+                            return "";
+                        }
+                        if (result5)
+                        {
+                            c5 = item5;
+                        }
+                        else
+                        {
+                            c5 = correctAnswerDt.Rows[index5][0].ToString();
+                        }
                     }
                     else
                     {

@@ -313,6 +313,39 @@ namespace MarkKun3.Tests
             }
         }
 
+        // The individual report's answer cell of a multiple-mark question (複数マークの合算, 完全一致半点)
+        // for an examinee not on 小テスト2's roster (as when an exam's tests keep name lists of
+        // their own), so without mark and errata rows there: the question's correct answer, as
+        // GetCorrectAnswerForIndividualReport2 shows it.
+        [Fact]
+        public void CustomReport_MultipleMarkAnswerOfAStudentWithoutData()
+        {
+            void Type(int type)
+            {
+                using (var conn = new System.Data.SQLite.SQLiteConnection(f.Scanned.Split(';')[0]))
+                {
+                    conn.Open();
+                    using (var cmd = new System.Data.SQLite.SQLiteCommand($"UPDATE QUESTIONTABLE SET SCORINGTYPE = {type} WHERE QUESTIONID = 6", conn)) cmd.ExecuteNonQuery();
+                }
+            }
+            var units = new DataunitEntity(f.Scanned, BaseDAO.DBType.SQLite);
+            Type(7);
+            try
+            {
+                using (var report = new OutputReport(f.Scanned, ScoredTestFixture.Test2ID, f.Sheet, BaseDAO.DBType.SQLite, new Dictionary<long, string> { { ScoredTestFixture.Test2ID, f.Dir } },
+                    ScoredTestFixture.Test2ID, f.SheetInfo, BaseDAO.DBType.SQLite, Path.Combine(f.Dir, "CustomSetting", "sheet"), ScoredTestFixture.Test2ID, units, null))
+                {
+                    var argument = new DataTable();
+                    argument.Columns.Add("テスト");
+                    argument.Columns.Add("QuestionNumber");
+                    argument.Columns.Add("ExamineeId");
+                    argument.Rows.Add("テスト1", "1", "4");
+                    Assert.Equal(report.callUpTargetMethod("GetCorrectAnswerForIndividualReport2", new object[] { argument }), report.callUpTargetMethod("GetCorrectAnswerForIndividualReport", new object[] { argument }));
+                }
+            }
+            finally { Type(0); }
+        }
+
         static readonly string Exists = ResultDatasetCreator.GetColumnName_ExistsExamineeData();
 
         // The report settings name attributes as 属性1, 属性2 … : the name-list columns after 氏名
