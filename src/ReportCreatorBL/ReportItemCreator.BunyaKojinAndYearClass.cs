@@ -404,12 +404,9 @@ namespace ReportCreatorBL
             List<long> childDataunitList = dataunitEntity.GetChildDataunitIdList(parentDataunitId);
             foreach (long childDataunit in childDataunitList)
             {
-                // A child with no read sheet is not searched at all, so read sheets further down
-                // under that child are never collected.
-                if (Definition.ScannedDataEntityUseDataUnit.GetExistReadSheet(connectionString, childDataunit, dbType))
-                {
-                    rtnList.AddRange(CreateScannedDataEntityList(childDataunit, dataunitEntity, connectionString, dbType));
-                }
+                // Every child is searched; the call adds the child itself only when it has a read
+                // sheet, and still collects read sheets further down under it.
+                rtnList.AddRange(CreateScannedDataEntityList(childDataunit, dataunitEntity, connectionString, dbType));
             }
 
             return rtnList;

@@ -346,6 +346,15 @@ namespace MarkKun3.Tests
             finally { Type(0); }
         }
 
+        // The read sheets under a folder whose one child, the exam 前期, has none of its own: its
+        // tests' sheets (小テスト and 小テスト2) all the same.
+        [Fact]
+        public void ReadSheetsUnderAUnitWithoutItsOwn()
+        {
+            using (var factory = new ResultDataFactory(f.Scanned, 1, f.Sheet, BaseDAO.DBType.SQLite, new Dictionary<long, string>(), null))
+                Assert.Equal(new[] { ScoredTestFixture.TestID, ScoredTestFixture.Test2ID }, factory.GetScannedDataEntityList().Select(s => s.parentDataUnitID).OrderBy(id => id));
+        }
+
         static readonly string Exists = ResultDatasetCreator.GetColumnName_ExistsExamineeData();
 
         // The report settings name attributes as 属性1, 属性2 … : the name-list columns after 氏名
