@@ -245,10 +245,10 @@ namespace ReportCreatorBL
         /// <returns>最小得点</returns>
         public decimal GetMinimumScore_TestxYearClass(DataTable dt)
         {
-            decimal ansValue = decimal.MaxValue;
+            decimal ansValue = 0;
             List<string> pNameList = this.GetExamineeKeyPropertyNameList();
             // This uses the same three-part key-name test as the maximum version. Any other layout
-            // returns decimal.MaxValue, not 0, because the initial sentinel is never replaced.
+            // returns 0 unchanged.
             if (pNameList.Count == 3 && (pNameList[0] == "年" || pNameList[0] == "学年") && (pNameList[1] == "組" || pNameList[1] == "クラス") && (pNameList[2] == "番号" || pNameList[2] == "学籍番号"))
             {
                 string columnNmae_ConditionTest = dt.Rows[0][columnName_TestName].ToString();

@@ -355,6 +355,23 @@ namespace MarkKun3.Tests
                 Assert.Equal(new[] { ScoredTestFixture.TestID, ScoredTestFixture.Test2ID }, factory.GetScannedDataEntityList().Select(s => s.parentDataUnitID).OrderBy(id => id));
         }
 
+        // The lowest score of a year and class when the name list's keys are not 年/組/番号 (here
+        // 番号 alone): 0, as the highest score gives, not decimal.MaxValue.
+        [Fact]
+        public void MinimumScoreOfAYearClassWithoutYearClassKeys()
+        {
+            var units = new DataunitEntity(f.Scanned, BaseDAO.DBType.SQLite);
+            using (var items = new ReportItemCreator(f.Scanned, ScoredTestFixture.TestID, f.Sheet, BaseDAO.DBType.SQLite, new Dictionary<long, string> { { ScoredTestFixture.TestID, f.Dir } },
+                f.SheetInfo, BaseDAO.DBType.SQLite, Path.Combine(f.Dir, "CustomSetting", "sheet"), ScoredTestFixture.TestID, units, null))
+            {
+                var argument = new DataTable();
+                foreach (var c in new[] { "テスト", "YearValue", "ClassValue" }) argument.Columns.Add(c);
+                argument.Rows.Add("テスト1", "1", "1");
+                Assert.Equal(0m, items.GetMaximumScore_TestxYearClass(argument));
+                Assert.Equal(0m, items.GetMinimumScore_TestxYearClass(argument));
+            }
+        }
+
         static readonly string Exists = ResultDatasetCreator.GetColumnName_ExistsExamineeData();
 
         // The report settings name attributes as 属性1, 属性2 … : the name-list columns after 氏名
