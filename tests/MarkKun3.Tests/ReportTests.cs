@@ -296,6 +296,82 @@ namespace MarkKun3.Tests
             }
         }
 
+        // A custom report's S list (right/wrong marks in SP order) of 小テスト2 for student 2, who
+        // has no sheet there: empty, as the errata list of that student, not an index error.
+        [Fact]
+        public void CustomReport_SPListOfAStudentWithoutData()
+        {
+            var units = new DataunitEntity(f.Scanned, BaseDAO.DBType.SQLite);
+            using (var report = new OutputReport(f.Scanned, ScoredTestFixture.Test2ID, f.Sheet, BaseDAO.DBType.SQLite, new Dictionary<long, string> { { ScoredTestFixture.Test2ID, f.Dir } },
+                ScoredTestFixture.Test2ID, f.SheetInfo, BaseDAO.DBType.SQLite, Path.Combine(f.Dir, "CustomSetting", "sheet"), ScoredTestFixture.Test2ID, units, null))
+            {
+                var argument = new DataTable();
+                argument.Columns.Add("テスト");
+                argument.Columns.Add("ExamineeId");
+                argument.Rows.Add("テスト1", "2");
+                Assert.Empty((List<string>)report.callUpTargetMethod("GetErrataValueListForSP", new object[] { argument }));
+            }
+        }
+
+        // The individual report's answer cell of a multiple-mark question (複数マークの合算, 完全一致半点)
+        // for an examinee not on 小テスト2's roster (as when an exam's tests keep name lists of
+        // their own), so without mark and errata rows there: the question's correct answer, as
+        // GetCorrectAnswerForIndividualReport2 shows it.
+        [Fact]
+        public void CustomReport_MultipleMarkAnswerOfAStudentWithoutData()
+        {
+            void Type(int type)
+            {
+                using (var conn = new System.Data.SQLite.SQLiteConnection(f.Scanned.Split(';')[0]))
+                {
+                    conn.Open();
+                    using (var cmd = new System.Data.SQLite.SQLiteCommand($"UPDATE QUESTIONTABLE SET SCORINGTYPE = {type} WHERE QUESTIONID = 6", conn)) cmd.ExecuteNonQuery();
+                }
+            }
+            var units = new DataunitEntity(f.Scanned, BaseDAO.DBType.SQLite);
+            Type(7);
+            try
+            {
+                using (var report = new OutputReport(f.Scanned, ScoredTestFixture.Test2ID, f.Sheet, BaseDAO.DBType.SQLite, new Dictionary<long, string> { { ScoredTestFixture.Test2ID, f.Dir } },
+                    ScoredTestFixture.Test2ID, f.SheetInfo, BaseDAO.DBType.SQLite, Path.Combine(f.Dir, "CustomSetting", "sheet"), ScoredTestFixture.Test2ID, units, null))
+                {
+                    var argument = new DataTable();
+                    argument.Columns.Add("テスト");
+                    argument.Columns.Add("QuestionNumber");
+                    argument.Columns.Add("ExamineeId");
+                    argument.Rows.Add("テスト1", "1", "4");
+                    Assert.Equal(report.callUpTargetMethod("GetCorrectAnswerForIndividualReport2", new object[] { argument }), report.callUpTargetMethod("GetCorrectAnswerForIndividualReport", new object[] { argument }));
+                }
+            }
+            finally { Type(0); }
+        }
+
+        // The read sheets under a folder whose one child, the exam 前期, has none of its own: its
+        // tests' sheets (小テスト and 小テスト2) all the same.
+        [Fact]
+        public void ReadSheetsUnderAUnitWithoutItsOwn()
+        {
+            using (var factory = new ResultDataFactory(f.Scanned, 1, f.Sheet, BaseDAO.DBType.SQLite, new Dictionary<long, string>(), null))
+                Assert.Equal(new[] { ScoredTestFixture.TestID, ScoredTestFixture.Test2ID }, factory.GetScannedDataEntityList().Select(s => s.parentDataUnitID).OrderBy(id => id));
+        }
+
+        // The lowest score of a year and class when the name list's keys are not 年/組/番号 (here
+        // 番号 alone): 0, as the highest score gives, not decimal.MaxValue.
+        [Fact]
+        public void MinimumScoreOfAYearClassWithoutYearClassKeys()
+        {
+            var units = new DataunitEntity(f.Scanned, BaseDAO.DBType.SQLite);
+            using (var items = new ReportItemCreator(f.Scanned, ScoredTestFixture.TestID, f.Sheet, BaseDAO.DBType.SQLite, new Dictionary<long, string> { { ScoredTestFixture.TestID, f.Dir } },
+                f.SheetInfo, BaseDAO.DBType.SQLite, Path.Combine(f.Dir, "CustomSetting", "sheet"), ScoredTestFixture.TestID, units, null))
+            {
+                var argument = new DataTable();
+                foreach (var c in new[] { "テスト", "YearValue", "ClassValue" }) argument.Columns.Add(c);
+                argument.Rows.Add("テスト1", "1", "1");
+                Assert.Equal(0m, items.GetMaximumScore_TestxYearClass(argument));
+                Assert.Equal(0m, items.GetMinimumScore_TestxYearClass(argument));
+            }
+        }
+
         static readonly string Exists = ResultDatasetCreator.GetColumnName_ExistsExamineeData();
 
         // The report settings name attributes as 属性1, 属性2 … : the name-list columns after 氏名
