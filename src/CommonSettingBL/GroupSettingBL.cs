@@ -63,7 +63,7 @@ namespace CommonSettingBL
                     var markCategoryID = Convert.ToInt32(markCategoryRow.Field<object>("markCategoryID"));
                     if (i == 0)
                     {
-                        newRow.SetField("columnName", markCategoryRow.Field<string>("displayName"));
+                        newRow.SetField("columnName", groupRow.Field<string>("displayName"));
                         var categoryIsUsed = scannedDataEntity.GetIsUsed(Enums.Attribute.MarkCategory, markCategoryID);
                         // The Boolean is stored as "True"/"False", which the Boolean column
                         // converts back.

@@ -176,7 +176,8 @@ namespace MarkKun3.Tests
 	
 		// The group dialog as the mark-error window opens it, on the answer group (回答) of the
 		// shipped sheet set up for reading: a mark of 問1 turned off and its column renamed go into
-		// the read data; a first row without a column name is refused and changes nothing.
+		// the read data and are shown when the dialog opens again; a first row without a column
+		// name is refused and changes nothing.
 		[Fact]
 		public void GroupSetting_MarkUseAndColumnName_GoIntoTheReadData()
 		{
@@ -198,6 +199,14 @@ namespace MarkKun3.Tests
 				table.Rows[0]["columnName"] = "設問1";
 				Assert.Null(Click(form, "btnOK_Click"));
 				Assert.Equal(DialogResult.OK, form.DialogResult);
+			}
+			// Opened again, the dialog shows the group's name, and OK keeps it.
+			using (var form = new FormGroupSetting(scanned, sheet, new MarkErrorSettingEntity()))
+			{
+				Get<ComboBox>(form, "cmbMarkGroup").SelectedItem = "回答";
+				var table = (DataTable)Get<DataGridView>(form, "dgvGroup").DataSource;
+				Assert.Equal("設問1", table.Rows[0]["columnName"]);
+				Assert.Null(Click(form, "btnOK_Click"));
 			}
 			// 問1's choices 1..4 are the shipped units 41..44.
 			Assert.False(scanned.GetIsUsed(Enums.Attribute.MarkUnit, 42));
