@@ -64,11 +64,11 @@ namespace CommonSettingBL
                     if (i == 0)
                     {
                         newRow.SetField("columnName", groupRow.Field<string>("displayName"));
-                        var categoryIsUsed = scannedDataEntity.GetIsUsed(Enums.Attribute.MarkCategory, markCategoryID);
-                        // The Boolean is stored as "True"/"False", which the Boolean column
-                        // converts back.
-                        newRow.SetField("categoryIsUsed", categoryIsUsed.ToString());
                     }
+                    var categoryIsUsed = scannedDataEntity.GetIsUsed(Enums.Attribute.MarkCategory, markCategoryID);
+                    // The Boolean is stored as "True"/"False", which the Boolean column
+                    // converts back.
+                    newRow.SetField("categoryIsUsed", categoryIsUsed.ToString());
                     newRow.SetField("markCategoryName", markCategoryRow.Field<string>("displayName"));
 
                     var markUnitsRows = sheetInfoEntity.GetMarkUnitsInMarkCategory(markCategoryID);

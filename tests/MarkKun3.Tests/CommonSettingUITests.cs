@@ -200,13 +200,22 @@ namespace MarkKun3.Tests
 				Assert.Null(Click(form, "btnOK_Click"));
 				Assert.Equal(DialogResult.OK, form.DialogResult);
 			}
-			// Opened again, the dialog shows the group's name, and OK keeps it.
+			// Opened again, the dialog shows the group's name, and OK keeps it; 問2 joins 設問1.
 			using (var form = new FormGroupSetting(scanned, sheet, new MarkErrorSettingEntity()))
 			{
 				Get<ComboBox>(form, "cmbMarkGroup").SelectedItem = "回答";
 				var table = (DataTable)Get<DataGridView>(form, "dgvGroup").DataSource;
 				Assert.Equal("設問1", table.Rows[0]["columnName"]);
+				table.Rows[1]["columnName"] = "";
+				table.Rows[1]["categoryIsUsed"] = false;
 				Assert.Null(Click(form, "btnOK_Click"));
+			}
+			// 問2, joined to 設問1 and turned off, is shown off the next time.
+			using (var form = new FormGroupSetting(scanned, sheet, new MarkErrorSettingEntity()))
+			{
+				Get<ComboBox>(form, "cmbMarkGroup").SelectedItem = "回答";
+				var table = (DataTable)Get<DataGridView>(form, "dgvGroup").DataSource;
+				Assert.Equal(new object[] { "", "問2", false }, table.Rows[1].ItemArray.Take(3));
 			}
 			// 問1's choices 1..4 are the shipped units 41..44.
 			Assert.False(scanned.GetIsUsed(Enums.Attribute.MarkUnit, 42));
