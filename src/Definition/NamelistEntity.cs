@@ -648,12 +648,11 @@ namespace Definition
                 // ======生徒番号等ほかの属性と共同してキー情報に寄与している属性を取得
                 var keyPropertyNameList = namelistEntity.GetKeyPropertyNameList();
 
-                // キーになる属性を内属性テーブル情報の行から取得
+                // キーになる属性を取得
                 for (int i = 0; i < keyPropertyNameList.Count; i++)
                 {
-                    var dr = namelistEntity.PropertyDt.Rows[i];
                     // テーブル名を取得
-                    var tableName = dr[GetColumnName_property_PROPERTYNAME()].ToString();
+                    var tableName = keyPropertyNameList[i];
                     // テーブル名に該当する値を取得
                     keyvalueList.Add(displayNamelistDr[tableName].ToString());
                 }
@@ -675,12 +674,11 @@ namespace Definition
                 // ======生徒番号等ほかの属性と共同してキー情報に寄与している属性を取得
                 var keyPropertyNameList = namelistEntity.GetKeyPropertyNameList();
 
-                // キーになる属性を内属性テーブル情報の行から取得
+                // キーになる属性を取得
                 for (int i = 0; i < keyPropertyNameList.Count; i++)
                 {
-                    var dr = namelistEntity.PropertyDt.Rows[i];
                     // テーブル名を取得
-                    var tableName = dr[GetColumnName_property_PROPERTYNAME()].ToString();
+                    var tableName = keyPropertyNameList[i];
                     // テーブル名に該当する値を取得
                     keyvalueList.Add(examineeDictionary[tableName]);
                 }

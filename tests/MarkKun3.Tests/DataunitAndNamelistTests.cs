@@ -276,6 +276,23 @@ namespace MarkKun3.Tests
 			Assert.Equal("", NamelistBL.NamelistManager.GetOverwriteAlert_ImportFile(ImportRows("0002", "佐藤"), entity));
 		}
 
+		// A list whose key number is not its first property: a number already there is still found
+		// as a duplicate, by the number alone.
+		[Fact]
+		public void NamelistBL_FindsTheDuplicateByTheKeyWhereverItStands()
+		{
+			string conn = NewDb();
+			DataTable baseDt = NamelistIF.NamelistManager.GetEmptyPropertyDt(conn, DBType.SQLite);
+			baseDt.Rows.Add(null, 10L, 1L, "氏名", "False", 0L, 100L, "True", "False", "");
+			baseDt.Rows.Add(null, 10L, 1L, "番号", "True", 4L, 4L, "True", "True", "^[0-9]+$");
+			var entity = new NamelistEntity(conn, 10, baseDt, DBType.SQLite);
+			NamelistIF.NamelistManager.RegistUnregisteredProperties(conn, ref entity);
+			NamelistIF.NamelistManager.AddExaminee(Examinee("0001", "山田"), ref entity);
+
+			Assert.Equal("既に登録済みです。", NamelistBL.NamelistManager.GetAlert_RegistExaminee(0, Examinee("0001", "佐藤"), entity));
+			Assert.Equal("", NamelistBL.NamelistManager.GetAlert_RegistExaminee(0, Examinee("0002", "山田"), entity));
+		}
+
 		// Adding a student to an attendance subject's name list, with the properties the main
 		// window makes for it from the year's number settings: a number of other digits is refused,
 		// a right one is stored.
