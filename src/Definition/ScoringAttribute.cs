@@ -106,7 +106,7 @@ namespace Definition
         OriginalFileName = 30200005,
         FileName = 30200006,
         SheetImageType = 30200007,
-        ImageFileOrderNumber = 30200007,
+        ImageFileOrderNumber = 30200008,
         AdjustPointID = 30201001,
         markUnitID = 30300001,
         imageFileID = 30300002,

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using Definition;
 using Definition.Components;
 using Definition.QuestionSetting;
@@ -39,6 +40,13 @@ namespace MarkKun3.Tests
             Assert.Equal(256, (int)Enums.Attribute.OptionValue);
             Assert.Equal(5, (int)Enums.CorrectStateType.corrected_saved);
             Assert.Equal(Enums.CorrectStateType.corrected_saved, Enums.CorrectStateType.corrected | Enums.CorrectStateType.saved);
+        }
+
+        [Fact]
+        public void ScoringAttributeCodesNameOneAttributeEach()
+        {
+            // No two attributes share a code, so a code read back names the attribute it was written for.
+            Assert.Equal(Enum.GetNames(typeof(ScoringAttribute)).Length, Enum.GetValues(typeof(ScoringAttribute)).Cast<int>().Distinct().Count());
         }
 
         [Fact]
