@@ -90,17 +90,20 @@ namespace Definition
         /// <param name="targetPartType"></param>
         public IEnumerable<DataRow> GetParts(int targetSheetPageID, Enums.PartTypeEnum targetPartType)
         {
-            // A part is linked to its page and to its type by two separate OptionValue rows on the
-            // same targetID. Only parts that have both rows are returned. Both are compared as
-            // text, so the page id and the enum's integer must match the stored strings exactly.
+            // A part is linked to its page and to its type by two separate OptionValue rows
+            // (parentSheetPageID and partType) on the same targetID. Only parts that have both rows
+            // are returned. Both are compared as text, so the page id and the enum's integer must
+            // match the stored strings exactly.
             var joinedSheetPAgeAndOptionValueAndPart =
                    from optParentSheetPageID
                       in sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                       .Where(r => r.Field<long>("attribute") == (long)Enums.Attribute.Part)
+                      .Where(r => r.Field<string>("optionName") == "parentSheetPageID")
                       .Where(r => r.Field<string>("optionValue") == targetSheetPageID.ToString())
                    join optPartType
                       in sheetInfoDataSet.Tables["OptionValue"].AsEnumerable()
                       .Where(r => r.Field<long>("attribute") == (long)Enums.Attribute.Part)
+                      .Where(r => r.Field<string>("optionName") == "partType")
                       .Where(r => r.Field<string>("optionValue") == ((int)targetPartType).ToString())
                    on optParentSheetPageID.Field<long>("targetID") equals optPartType.Field<long>("targetID")
                    join part

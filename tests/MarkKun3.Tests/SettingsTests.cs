@@ -109,6 +109,19 @@ namespace MarkKun3.Tests
 			Assert.Equal(new[] { "270" }, sheet.GetOptionValue(Enums.Attribute.SheetPage, (int)page.Field<long>("ID"), "turnSheetPageAngle"));
 		}
 
+		// The parts of a page by type, as the free-format sheet is made from them: on page 1 of the
+		// shipped sheet, part 1 a normal part and part 2 the total score; each is found under its
+		// own type only.
+		[Fact]
+		public void SheetParts_OfAPageAndType_AreFoundByTheirOwnOptions()
+		{
+			string sheetInfo = Db("SHEETINFO.SSDATA", "INSERT INTO OptionValue (attribute, targetID, optionName, optionValue) VALUES " +
+				"(1024, 1, 'parentSheetPageID', '1'), (1024, 1, 'partType', '0'), (1024, 2, 'parentSheetPageID', '1'), (1024, 2, 'partType', '1')");
+			var sheet = SheetInfoEntity.CreateSheetInfoEntity(sheetInfo, Path.Combine(dir, "sheet"), new[] { ShippedSheet.Type }, BaseDAO.DBType.SQLite);
+			Assert.Equal(new[] { 1L }, sheet.GetParts(1, PartTypeEnum.Normal).Select(p => p.Field<long>("ID")));
+			Assert.Equal(new[] { 2L }, sheet.GetTotalScorePart(1).Select(p => p.Field<long>("ID")));
+		}
+
 		// A free-format sheet from a custom-settings package (CustomSetting/sheet/A4-5Q-F.sssetting as
 		// SheetInfoEntity.WriteXml writes it: A4-5Q's rows, freeFormat TRUE) on a new user's test: the
 		// answer sheet read as the question-setting window's ReadSheet reads it, two written-answer
