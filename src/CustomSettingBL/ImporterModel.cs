@@ -58,15 +58,6 @@ namespace CustomSettingBL
                 // .sssetting ファイルは削除
                 File.Delete(tempSetting);
 
-                //すでに読み込んでいるCustomSettingがあった時は削除
-                if (customSettingDirectory.Exists)
-                {
-                    // The existing settings are removed before the package is checked, so a
-                    // package rejected for the wrong app or version still leaves no settings
-                    // installed.
-                    customSettingDirectory.RemoveDirectory();
-                }
-
                 //CustomSettingのファイルを一時ディレクトリから取り込み設定する
                 // sharing violation への対処(最大1000回リトライする)
                 bool retryFlag = false;
@@ -85,6 +76,15 @@ namespace CustomSettingBL
                             // 異常(=アプリが違うためリトライ無し)
                             result = false;
                             break; // 直ちに処理を抜ける
+                        }
+
+                        //すでに読み込んでいるCustomSettingがあった時は削除
+                        if (customSettingDirectory.Exists)
+                        {
+                            // The existing settings are removed only after the package passed the
+                            // check, so a package refused for the wrong app or version leaves them
+                            // installed.
+                            customSettingDirectory.RemoveDirectory();
                         }
 
                         // Directory.Move fails if the target still exists, for example while the
