@@ -245,12 +245,8 @@ namespace MarkKun3.Tests
         {
             void Numbers(string prefix)
             {
-                using (var conn = new System.Data.SQLite.SQLiteConnection(f.Scanned.Split(';')[0]))
-                {
-                    conn.Open();
-                    for (int s = 1; s <= 3; s++)
-                        using (var cmd = new System.Data.SQLite.SQLiteCommand($"UPDATE ScannedDataCell SET cellValue = '{prefix}{s}' WHERE imageFileOrderNumber = {s} AND groupID = 1", conn)) cmd.ExecuteNonQuery();
-                }
+                for (int s = 1; s <= 3; s++)
+                    Sql($"UPDATE ScannedDataCell SET cellValue = '{prefix}{s}' WHERE imageFileOrderNumber = {s} AND groupID = 1");
             }
             string output = Path.Combine(f.Dir, "examSP");
             Numbers("009");
@@ -320,14 +316,7 @@ namespace MarkKun3.Tests
         [Fact]
         public void CustomReport_MultipleMarkAnswerOfAStudentWithoutData()
         {
-            void Type(int type)
-            {
-                using (var conn = new System.Data.SQLite.SQLiteConnection(f.Scanned.Split(';')[0]))
-                {
-                    conn.Open();
-                    using (var cmd = new System.Data.SQLite.SQLiteCommand($"UPDATE QUESTIONTABLE SET SCORINGTYPE = {type} WHERE QUESTIONID = 6", conn)) cmd.ExecuteNonQuery();
-                }
-            }
+            void Type(int type) => Sql($"UPDATE QUESTIONTABLE SET SCORINGTYPE = {type} WHERE QUESTIONID = 6");
             var units = new DataunitEntity(f.Scanned, BaseDAO.DBType.SQLite);
             Type(7);
             try
@@ -369,6 +358,16 @@ namespace MarkKun3.Tests
                 argument.Rows.Add("テスト1", "1", "1");
                 Assert.Equal(0m, items.GetMaximumScore_TestxYearClass(argument));
                 Assert.Equal(0m, items.GetMinimumScore_TestxYearClass(argument));
+            }
+        }
+
+        // Changes the fixture's read data in place; a test puts it back before it ends.
+        void Sql(string statement)
+        {
+            using (var conn = new System.Data.SQLite.SQLiteConnection(f.Scanned.Split(';')[0]))
+            {
+                conn.Open();
+                using (var cmd = new System.Data.SQLite.SQLiteCommand(statement, conn)) cmd.ExecuteNonQuery();
             }
         }
 
