@@ -50,6 +50,8 @@ namespace ReportCreatorBL
                 {
                     // These types do not appear on the errata sheet. Their row and any following
                     // Cluster rows are skipped together, so no number is produced for any of them.
+                    // An unused question (none) is left out as the value and count lists leave it.
+                    case QuestionSettingEntity.ScoringTypeEnum.none:
                     case QuestionSettingEntity.ScoringTypeEnum.Skip:
                     case QuestionSettingEntity.ScoringTypeEnum.judgeByUser_ABCScoring:
                     case QuestionSettingEntity.ScoringTypeEnum.digiRakuQuestionnaireNotUse:
