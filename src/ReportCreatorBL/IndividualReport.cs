@@ -982,8 +982,9 @@ namespace ReportCreatorBL
                 questionName = qse.DisplayQuestionSettingDt.Rows[questionNumber - 1][
                     QuestionSettingEntity.GetColumnName_displayTable_QuestionName()].ToString();
             }
-            // A question with no column in the mark table gives "" before any row is read.
-            if (string.IsNullOrEmpty(questionName) ||
+            // A question with no column in the mark table, or an examinee without a mark row,
+            // gives "" before any row is read.
+            if (string.IsNullOrEmpty(questionName) || markRow == null ||
                 !markTable.Columns.Cast<DataColumn>().Select(x => x.ColumnName).Contains(questionName))
             {
                 return "";
@@ -1001,8 +1002,6 @@ namespace ReportCreatorBL
                     return "‐";
                 }
             }
-            // markRow is read without a null check, so the examinee must have a mark row by this
-            // point.
             string markValue = markRow[questionName].ToString();
             DataSet ds = getQuestionDs(dsList, questionName);
             QuestionSettingEntity.ScoringTypeEnum scoringType = QuestionSettingDsListGetter.GetScoringTypeEnum(ds);
@@ -1312,8 +1311,8 @@ namespace ReportCreatorBL
             
             bool result;
             // Any errata value that is not "True" or "False", such as an empty cell, counts as not
-            // correct and gets the mark.
-            if (!bool.TryParse(errataRow[questionName].ToString(), out result))
+            // correct and gets the mark, and so does an examinee without an errata row.
+            if (errataRow == null || !bool.TryParse(errataRow[questionName].ToString(), out result))
             {
                 return true;
             }
@@ -1392,9 +1391,9 @@ namespace ReportCreatorBL
             List<string> questionNameList = QuestionSettingDsListGetter.GetQuestionNamelist(ds);
 
             bool result;
-            // An errata value that cannot be parsed is treated as not correct. A correct examinee
-            // returns false before any counting.
-            if (!bool.TryParse(errataRow[questionName].ToString(), out result))
+            // An errata value that cannot be parsed, or no errata row for the examinee, is treated
+            // as not correct. A correct examinee returns false before any counting.
+            if (errataRow == null || !bool.TryParse(errataRow[questionName].ToString(), out result))
             {
                 result = false;
             }

@@ -361,6 +361,51 @@ namespace MarkKun3.Tests
             }
         }
 
+        // The individual report's cells of 問1 for an examinee without mark and errata rows in 小テスト
+        // (not on its roster): no answer; not correct, so the answer is coloured, and as 2 of 3 got
+        // it right, the correct rate too.
+        [Fact]
+        public void CustomReport_AnswerCellsOfAStudentWithoutData()
+        {
+            using (var items = Items(ScoredTestFixture.TestID))
+            {
+                var argument = Argument(("テスト", "テスト1"), ("QuestionNumber", "1"), ("ExamineeId", "4"));
+                Assert.Equal("", items.GetExamineeAnswerForIndividualReport(argument));
+                Assert.Equal("True", items.GetDrawBackColorForIndividualReport_Answer(argument));
+                Assert.Equal("True", items.GetDrawBackColorForIndividualReport_CorrectAnswerRate(argument));
+            }
+        }
+
+        // The SP lists of 小テスト when 問1 is unused (its scoring type reset to none), which the
+        // counts and values leave out: 問2 alone, with its number, right once, student 1's ○.
+        [Fact]
+        public void CustomReport_SPListsWithAnUnusedQuestion()
+        {
+            Sql("UPDATE QUESTIONTABLE SET SCORINGTYPE = -1 WHERE QUESTIONID = 1");
+            try
+            {
+                using (var items = Items(ScoredTestFixture.TestID))
+                {
+                    var argument = Argument(("テスト", "テスト1"), ("ExamineeId", "1"));
+                    Assert.Equal(new[] { "2" }, items.GetQuestionNumberListForSP(argument));
+                    Assert.Equal(new[] { "○" }, items.GetErrataValueListForSP(argument));
+                }
+            }
+            finally { Sql("UPDATE QUESTIONTABLE SET SCORINGTYPE = 0 WHERE QUESTIONID = 1"); }
+        }
+
+        ReportItemCreator Items(long unit) => new ReportItemCreator(f.Scanned, unit, f.Sheet, BaseDAO.DBType.SQLite, new Dictionary<long, string> { { unit, f.Dir } },
+            f.SheetInfo, BaseDAO.DBType.SQLite, Path.Combine(f.Dir, "CustomSetting", "sheet"), unit, new DataunitEntity(f.Scanned, BaseDAO.DBType.SQLite), null);
+
+        // A report method's argument: one row of the named columns.
+        static DataTable Argument(params (string column, string value)[] cells)
+        {
+            var argument = new DataTable();
+            foreach (var c in cells) argument.Columns.Add(c.column);
+            argument.Rows.Add(cells.Select(c => (object)c.value).ToArray());
+            return argument;
+        }
+
         // Changes the fixture's read data in place; a test puts it back before it ends.
         void Sql(string statement)
         {
