@@ -693,16 +693,18 @@ namespace Definition
             var selectStr = "";
 
             int keyNumber = 0;
+            var keyNameList = new List<string>();
 
-            // Key values are consumed in the order of the ISKEY rows, so keyvalueList needs at
-            // least one entry per key row. Otherwise indexing throws.
+            // Key values are consumed in the order of the ISKEY rows, one for each key name, as
+            // GetKeyPropertyNameList lists them: a name that several units' rows repeat is used once.
             for (int i = 0; i < PropertyDt.Rows.Count; i++)
             {
                 var dr = PropertyDt.Rows[i];
+                var propertyName = dr[columnName_property_PROPERTYNAME].ToString();
 
-                if (Convert.ToBoolean(dr[GetColumnName_property_ISKEY()]))
+                if (Convert.ToBoolean(dr[GetColumnName_property_ISKEY()]) && !keyNameList.Contains(propertyName))
                 {
-                    var propertyName = dr[columnName_property_PROPERTYNAME].ToString();
+                    keyNameList.Add(propertyName);
                     if (selectStr.Length > 0)
                     {
                         selectStr += " AND ";

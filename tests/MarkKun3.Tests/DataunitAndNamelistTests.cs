@@ -293,6 +293,26 @@ namespace MarkKun3.Tests
 			Assert.Equal("", NamelistBL.NamelistManager.GetAlert_RegistExaminee(0, Examinee("0002", "山田"), entity));
 		}
 
+		// A list read over two units that both key on 番号 (as the attendance rate reads its
+		// subjects): a student is found by the number alone.
+		[Fact]
+		public void NamelistOfSeveralUnits_FindsAStudentByTheKey()
+		{
+			string conn = NewDb();
+			foreach (long unit in new[] { 10L, 11L })
+			{
+				DataTable baseDt = NamelistIF.NamelistManager.GetEmptyPropertyDt(conn, DBType.SQLite);
+				baseDt.Rows.Add(null, unit, 1L, "番号", "True", 4L, 4L, "True", "True", "^[0-9]+$");
+				baseDt.Rows.Add(null, unit, 1L, "氏名", "False", 0L, 100L, "True", "False", "");
+				var entity = new NamelistEntity(conn, unit, baseDt, DBType.SQLite);
+				NamelistIF.NamelistManager.RegistUnregisteredProperties(conn, ref entity);
+				NamelistIF.NamelistManager.AddExaminee(Examinee("000" + (unit - 9), "生徒" + unit), ref entity);
+			}
+			var both = new NamelistEntity(conn, 10, null, DBType.SQLite, new List<long> { 10, 11 });
+
+			Assert.Equal("生徒11", Assert.Single(NamelistBL.NamelistManager.GetTargetRow(new Dictionary<string, string> { ["番号"] = "0002" }, both))["氏名"]);
+		}
+
 		// Adding a student to an attendance subject's name list, with the properties the main
 		// window makes for it from the year's number settings: a number of other digits is refused,
 		// a right one is stored.
