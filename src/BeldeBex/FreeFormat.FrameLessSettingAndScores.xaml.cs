@@ -603,11 +603,10 @@ namespace BeldeBex
                     {
                         if (mem_ucSheetPage.createRectList[i].tmpRect == rect)
                         {
-                            // The scoring type is read from row i shifted by the mark-question
-                            // count, while the score below is written at the per-page offset plus
-                            // i. Rows of the three listed Task2 types are left unchanged by these
-                            // buttons.
-                            Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum scoringType = (Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum)int.Parse(displayQuestionSettingDt.Rows[(i + markQuestionCount)][Definition.QuestionSetting.QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
+                            // The scoring type is read from the row the score below is written
+                            // to, at the page's offset plus i. Rows of the three listed Task2
+                            // types are left unchanged by these buttons.
+                            Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum scoringType = (Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum)int.Parse(displayQuestionSettingDt.Rows[(GetDisplayTableOffsetSD(selectionPageNumber) + i)][Definition.QuestionSetting.QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
                             if (scoringType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal &&
                                 scoringType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal &&
                                 scoringType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal)
