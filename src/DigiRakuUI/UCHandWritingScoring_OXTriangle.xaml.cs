@@ -593,11 +593,12 @@ namespace DigiRakuUI
             //〇　配点　★　配点　以外　と　★　0　以外
             else
             {
+                // Any other value is treated as a partial score and shown in the input box. It is
+                // written first, as its TextChanged unchecks △.
+                this.tbxInputScore.Text = score.ToString();
                 this.rbtnCircle.IsChecked = false;// ○
                 this.rbtnCross.IsChecked = false;//  ×
                 this.rbtnTriangle.IsChecked = true;// △
-                // Any other value is treated as a partial score and shown in the input box.
-                this.tbxInputScore.Text = score.ToString();
             }
             //チェックイベントを元に戻す
             this.rbtnCircle.Checked += new RoutedEventHandler(this.rbtnCircle_Checked);
