@@ -693,7 +693,7 @@ namespace NamelistUI
             {
                 // The default file name is built from the unit name; brackets are replaced in
                 // Output.
-                Output("名簿一覧_" + DataunitEntity.GetDataunitName(parentId, connectionString, DBType.SQLite) + ".csv", "CSV（カンマ区切り）(*.csv)|*.csv");
+                Output("名簿一覧_" + DataunitEntity.GetDataunitName(parentId, connectionString, dbType) + ".csv", "CSV（カンマ区切り）(*.csv)|*.csv");
             }
             catch (FileOverwriteException ex)
             {
@@ -721,7 +721,7 @@ namespace NamelistUI
         {
             try
             {
-                Output("名簿一覧_" + DataunitEntity.GetDataunitName(parentId, connectionString, DBType.SQLite) + ".xlsx", "Excelブック(*.xlsx)|*.xlsx");
+                Output("名簿一覧_" + DataunitEntity.GetDataunitName(parentId, connectionString, dbType) + ".xlsx", "Excelブック(*.xlsx)|*.xlsx");
             }
             catch (FileOverwriteException ex)
             {
