@@ -1186,9 +1186,8 @@ namespace DigitalScoring
                     bool isStop = false;
                     foreach (MarkKun3.TestData testData in selectItem.children)
                     {
-                        // The read count is queried for the exam id, not the child test, so every
-                        // child sees the same count.
-                        if (Definition.ScannedDataEntityUseDataUnit.GetReadCount(w.SettingConnectionString, selectItem.id, Core.BaseDAO.DBType.SQLite) > 0
+                        // Each child test is checked on its own read sheets.
+                        if (Definition.ScannedDataEntityUseDataUnit.GetReadCount(w.SettingConnectionString, testData.id, Core.BaseDAO.DBType.SQLite) > 0
                             && (testData.IsFrameLess && !testData.IsCombineTest && !checkLockSheet(w.SettingConnectionString, testData)))
                         {
                             // A lock failure returns before the pruning at the end of the case, so
@@ -1202,7 +1201,7 @@ namespace DigitalScoring
                     }
                     foreach (MarkKun3.TestData testData in selectItem.children)
                     {
-                        if (Definition.ScannedDataEntityUseDataUnit.GetReadCount(w.SettingConnectionString, selectItem.id, Core.BaseDAO.DBType.SQLite) > 0)
+                        if (Definition.ScannedDataEntityUseDataUnit.GetReadCount(w.SettingConnectionString, testData.id, Core.BaseDAO.DBType.SQLite) > 0)
                         {
                             string[] preSheetType = { w.dataunitEntity.GetOptionValue(testData.id, "SheetType") };
                             Definition.SheetInfoEntity preSheetInfoEntity = Definition.SheetInfoEntity.CreateSheetInfoEntity(w.sheetInfoConnectionString, w.customSheetDirectoryPath, preSheetType, Core.BaseDAO.DBType.SQLite);
