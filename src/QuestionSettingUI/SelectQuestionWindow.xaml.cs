@@ -241,9 +241,10 @@ namespace QuestionSettingUI
                         return;
 
                     isBigQuestionChoice = false;
-                    // With fewer than two checked, the maximum is only the unchecked sum; a single
-                    // checked question's points are not added.
-                    scoreTotal = scoreNotChoice;
+                    // With fewer than two checked there is no choice, so the maximum is every
+                    // question's points: the unchecked sum and a single checked question's (score
+                    // stays 0 when none is checked).
+                    scoreTotal = scoreNotChoice + score;
                 }
                 else
                 {
