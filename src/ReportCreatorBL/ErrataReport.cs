@@ -213,9 +213,9 @@ namespace ReportCreatorBL
                         if (correct == null)
                         {
                             string value = errataDr[questionNamelist[0]].ToString();
-                            // A null result with a non-empty entry adds no mark here. Only the
-                            // blank padding entries below are added for this question set.
-                            if (value == "")
+                            // A blank entry, or a set whose later sub-question was skipped, shows
+                            // a hyphen.
+                            if (value == "" || questionNamelist.Any(skipColumnNameList.Contains))
                             {
                                 errataValueList.Add(errataValueHyphen);
                             }
@@ -378,13 +378,13 @@ namespace ReportCreatorBL
                 case QuestionSettingEntity.ScoringTypeEnum.markScore:
 
                     // For MCAS, partial score and point selection types, null with a blank entry
-                    // shows a hyphen.
+                    // or a skipped sub-question shows a hyphen.
                     bool? correctMs = getCorrect(questionNamelist, errataDr, scoringTypeEnum, mvDr, correctAnswerDt, skipColumnNameList);
 
                     if (correctMs == null)
                     {
                         string valueMs = errataDr[questionNamelist[0]].ToString();
-                        if (valueMs == "")
+                        if (valueMs == "" || questionNamelist.Any(skipColumnNameList.Contains))
                         {
                             errataValueList.Add(errataValueHyphen);
                         }
