@@ -1420,8 +1420,8 @@ namespace CommonReaderBL
                                     else
                                     {
                                         csDr["cellValue"] = "○";
-                                        values0.Remove(result);
                                     }
+                                    // Consumes the matched answer, or the wildcard when none matched.
                                     if (values0.Contains(result))
                                         values0.Remove(result);
                                     else
@@ -1434,8 +1434,8 @@ namespace CommonReaderBL
                                     else
                                     {
                                         csDr["cellValue"] = "○";
-                                        values0.Remove(result);
                                     }
+                                    // Consumes the matched answer, or the wildcard when none matched.
                                     if (values0.Contains(result))
                                         values0.Remove(result);
                                     else
