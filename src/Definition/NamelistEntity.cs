@@ -863,7 +863,7 @@ namespace Definition
 
             if (dtProperty.Rows.Count < 1 || string.IsNullOrEmpty(dtProperty.Rows[0][columnName_property_PROPERTYID].ToString()))
             {
-                using (var dao = new NameList(ConnectionString, DBType.SQLite))
+                using (var dao = new NameList(ConnectionString, DbType))
                 {
                     dao.DeleteNAMELIST(GetColumnName_namelist_PARENTID() + " = " + destParentID.ToString());
                     dao.DeleteNAMELISTATTRIBUTE(GetColumnName_namelist_PARENTID() + " = " + destParentID.ToString());
@@ -874,7 +874,7 @@ namespace Definition
             {
                 // The destination's old rows are deleted before the maximum IDs are read, so they
                 // no longer count toward the new numbering.
-                using (var dao = new NameList(ConnectionString, DBType.SQLite))
+                using (var dao = new NameList(ConnectionString, DbType))
                 {
                     dao.DeleteNAMELIST(GetColumnName_namelist_PARENTID() + " = " + destParentID.ToString());
                     dao.DeleteNAMELISTATTRIBUTE(GetColumnName_namelist_PARENTID() + " = " + destParentID.ToString());

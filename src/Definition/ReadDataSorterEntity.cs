@@ -245,9 +245,7 @@ namespace Definition
                         sheetTypeArray = new string[] { sheetType };
                     }
 
-                    // The destination entity is always opened as SQL Server, whatever targetDBType
-                    // says.
-                    var destScannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connectionString, destID, DBType.SQLite);
+                    var destScannedDataEntity = ScannedDataEntityUseDataUnit.CreateScannedDataEntity(connectionString, destID, targetDBType);
                     var destDataRows = destScannedDataEntity.GetScannedDataPages();
 
                     var sourceDataRows = sourceScannedDataEntity.GetScannedDataPages();
