@@ -592,7 +592,6 @@ namespace BeldeBex
 
         private void setQuestionSettingScore(string scoreValue, int decision)
         {
-            int markQuestionCount = GetMarkQuestionCount();
             if (mem_ucSheetPage.tmpGroupRect.Count > 0)
             {
                 // Rectangles are matched by reference against the current selection. Only selected
@@ -606,12 +605,12 @@ namespace BeldeBex
                             // The scoring type is read from the row the score below is written
                             // to, at the page's offset plus i. Rows of the three listed Task2
                             // types are left unchanged by these buttons.
-                            Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum scoringType = (Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum)int.Parse(displayQuestionSettingDt.Rows[(GetDisplayTableOffsetSD(selectionPageNumber) + i)][Definition.QuestionSetting.QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
+                            int rowIdx = GetDisplayTableOffsetSD(selectionPageNumber) + i;
+                            Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum scoringType = (Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum)int.Parse(displayQuestionSettingDt.Rows[rowIdx][Definition.QuestionSetting.QuestionSettingEntity.GetColumnName_displayTable_ScoringType()].ToString());
                             if (scoringType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal &&
                                 scoringType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal &&
                                 scoringType != Definition.QuestionSetting.QuestionSettingEntity.ScoringTypeEnum.normal)
                             {
-                                int rowIdx = GetDisplayTableOffsetSD(selectionPageNumber) + i;
                                 // The score cell holds "correct,partial". When it has fewer than
                                 // two parts, both parts are reset to "0" before the new value is
                                 // placed. For example, "" becomes "0,0".
