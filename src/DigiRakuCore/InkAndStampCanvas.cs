@@ -255,13 +255,12 @@ namespace DigiRakuCore
         /// <param name="color">色</param>
         public void AddText(String text, double locationX, double locationY, double fontSize, System.Windows.Media.Color color, bool selected, string remark = "", double scaleHorizontal = 1, double scaleVertical = 1, bool writingStyle = false, string sUpdateDate = "", bool isHandWriteLoaded = false)
         {
-            // The time key is built to the second, in yyyyMMdd_HHmmss form. Two stamps made within
-            // the same second get the same key, and the duplicate checks and group operations then
-            // treat them as one stamp.
+            // The time key is the time to the second, in yyyyMMdd_HHmmss form, and a unique suffix,
+            // so that stamps made or loaded within the same second keep keys of their own.
             if (sUpdateDate == null || sUpdateDate == "")
             {
                 DateTime dateTime = DateTime.Now;
-                sUpdateDate = dateTime.ToString("yyyyMMdd_HHmmss");
+                sUpdateDate = dateTime.ToString("yyyyMMdd_HHmmss_") + Guid.NewGuid().ToString("N");
             }
 
             if (!writingStyle)
@@ -764,12 +763,12 @@ namespace DigiRakuCore
         {
             SheetImage sheetImage = new SheetImage();
 
-            // An image with no time key receives one to the second, and that key becomes its group
-            // key in AddControl.
+            // An image with no time key receives one to the second with a unique suffix, as a text
+            // stamp does, and that key becomes its group key in AddControl.
             if ((imageInfo.GroupImageAddTime == "" || imageInfo.GroupImageAddTime == null))
             {
                 DateTime dateTime = DateTime.Now;
-                imageInfo.GroupImageAddTime = dateTime.ToString("yyyyMMdd_HHmmss");
+                imageInfo.GroupImageAddTime = dateTime.ToString("yyyyMMdd_HHmmss_") + Guid.NewGuid().ToString("N");
 
             }
 
