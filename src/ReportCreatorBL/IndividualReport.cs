@@ -1557,9 +1557,13 @@ namespace ReportCreatorBL
                         List<string> questionNameList = QuestionSettingDsListGetter.GetQuestionNamelist(ds);
                         QuestionSettingEntity.ScoringTypeEnum scoringType = QuestionSettingDsListGetter.GetScoringTypeEnum(ds);
                         DataTable scoreDt = QuestionSettingDsListGetter.GetScoreDt(ds);
-                        // The points must parse as a decimal. A comma list or an empty cell makes
-                        // decimal.Parse throw.
-                        all += decimal.Parse(scoreDt.Rows[0][1].ToString());
+                        // A comma list counts its first entry, as GetAnswerScore shows it; an empty
+                        // cell adds nothing.
+                        string points = scoreDt.Rows[0][1].ToString().Split(',')[0];
+                        if (points != "")
+                        {
+                            all += decimal.Parse(points);
+                        }
                     }
                 }
             }
