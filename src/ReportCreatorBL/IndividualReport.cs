@@ -1477,7 +1477,8 @@ namespace ReportCreatorBL
         /// <summary>
         /// Sums the points of every question the examinee skipped, with each question worth column
         /// 1 of row 0 of its score table. For example, skipped questions worth 2 and 3 give 5.
-        /// Nothing is skipped when there are no big-question settings, so the result is 0.
+        /// Nothing is skipped when there are no big-question settings or the examinee has no mark
+        /// row, so the result is 0.
         /// </summary>
         public decimal GetNotSelectScore(long testID, ResultDataFactory_All resultDataFactory_All, long examineeID)
         {
@@ -1541,7 +1542,7 @@ namespace ReportCreatorBL
                 }
 
                 List<string> skipName = new List<string>();
-                if (qse.BigQuestionSettingDt.Rows.Count > 0)
+                if (qse.BigQuestionSettingDt.Rows.Count > 0 && markRow != null)
                 {
                     // The Scorer and its skip list are rebuilt for every question row. The result
                     // is the same on each pass for the same markRow.
