@@ -266,10 +266,7 @@ namespace MarkKun3.Tests
             using (var report = new OutputReport(f.Scanned, ScoredTestFixture.TestID, f.Sheet, BaseDAO.DBType.SQLite, new Dictionary<long, string> { { ScoredTestFixture.TestID, f.Dir } },
                 ScoredTestFixture.TestID, f.SheetInfo, BaseDAO.DBType.SQLite, Path.Combine(f.Dir, "CustomSetting", "sheet"), ScoredTestFixture.TestID, units, null))
             {
-                var argument = new DataTable();
-                argument.Columns.Add("テスト");
-                argument.Columns.Add("QuestionNumber");
-                argument.Rows.Add("テスト1", "1");
+                var argument = Argument(("テスト", "テスト1"), ("QuestionNumber", "1"));
                 Assert.Equal("0", report.callUpTargetMethod("GetDiscriminationIndex_Test_SameFolder_SameTestName", new object[] { argument }));
             }
         }
@@ -301,10 +298,7 @@ namespace MarkKun3.Tests
             using (var report = new OutputReport(f.Scanned, ScoredTestFixture.Test2ID, f.Sheet, BaseDAO.DBType.SQLite, new Dictionary<long, string> { { ScoredTestFixture.Test2ID, f.Dir } },
                 ScoredTestFixture.Test2ID, f.SheetInfo, BaseDAO.DBType.SQLite, Path.Combine(f.Dir, "CustomSetting", "sheet"), ScoredTestFixture.Test2ID, units, null))
             {
-                var argument = new DataTable();
-                argument.Columns.Add("テスト");
-                argument.Columns.Add("ExamineeId");
-                argument.Rows.Add("テスト1", "2");
+                var argument = Argument(("テスト", "テスト1"), ("ExamineeId", "2"));
                 Assert.Empty((List<string>)report.callUpTargetMethod("GetErrataValueListForSP", new object[] { argument }));
             }
         }
@@ -324,11 +318,7 @@ namespace MarkKun3.Tests
                 using (var report = new OutputReport(f.Scanned, ScoredTestFixture.Test2ID, f.Sheet, BaseDAO.DBType.SQLite, new Dictionary<long, string> { { ScoredTestFixture.Test2ID, f.Dir } },
                     ScoredTestFixture.Test2ID, f.SheetInfo, BaseDAO.DBType.SQLite, Path.Combine(f.Dir, "CustomSetting", "sheet"), ScoredTestFixture.Test2ID, units, null))
                 {
-                    var argument = new DataTable();
-                    argument.Columns.Add("テスト");
-                    argument.Columns.Add("QuestionNumber");
-                    argument.Columns.Add("ExamineeId");
-                    argument.Rows.Add("テスト1", "1", "4");
+                    var argument = Argument(("テスト", "テスト1"), ("QuestionNumber", "1"), ("ExamineeId", "4"));
                     Assert.Equal(report.callUpTargetMethod("GetCorrectAnswerForIndividualReport2", new object[] { argument }), report.callUpTargetMethod("GetCorrectAnswerForIndividualReport", new object[] { argument }));
                 }
             }
@@ -349,13 +339,9 @@ namespace MarkKun3.Tests
         [Fact]
         public void MinimumScoreOfAYearClassWithoutYearClassKeys()
         {
-            var units = new DataunitEntity(f.Scanned, BaseDAO.DBType.SQLite);
-            using (var items = new ReportItemCreator(f.Scanned, ScoredTestFixture.TestID, f.Sheet, BaseDAO.DBType.SQLite, new Dictionary<long, string> { { ScoredTestFixture.TestID, f.Dir } },
-                f.SheetInfo, BaseDAO.DBType.SQLite, Path.Combine(f.Dir, "CustomSetting", "sheet"), ScoredTestFixture.TestID, units, null))
+            using (var items = Items(ScoredTestFixture.TestID))
             {
-                var argument = new DataTable();
-                foreach (var c in new[] { "テスト", "YearValue", "ClassValue" }) argument.Columns.Add(c);
-                argument.Rows.Add("テスト1", "1", "1");
+                var argument = Argument(("テスト", "テスト1"), ("YearValue", "1"), ("ClassValue", "1"));
                 Assert.Equal(0m, items.GetMaximumScore_TestxYearClass(argument));
                 Assert.Equal(0m, items.GetMinimumScore_TestxYearClass(argument));
             }
